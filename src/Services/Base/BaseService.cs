@@ -1,0 +1,58 @@
+using System;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Caching.Memory;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+using TorroRex.Common.Configuration;
+
+namespace TorroRex.Services.Base
+{
+    public abstract class BaseService
+    {
+        protected readonly IServiceProvider _services;
+        protected readonly ILogger _logger;
+        protected readonly ConfigurationSettings _config;
+        protected readonly IMemoryCache _cache;
+        protected readonly IHttpContextAccessor _httpContextAccessor;
+
+        public BaseService(IServiceProvider serviceProvider)
+        {
+            _services = serviceProvider;
+            _logger = _services.GetService<ILoggerFactory>().CreateLogger(GetType());
+            _config = _services.GetService<ConfigurationSettings>();
+        }
+
+        public BaseService(IServiceProvider serviceProvider, IMemoryCache memoryCache)
+        {
+            _services = serviceProvider;
+            _logger = _services.GetService<ILoggerFactory>().CreateLogger(GetType());
+            _config = _services.GetService<ConfigurationSettings>();
+            _cache = memoryCache;
+        }
+
+        public BaseService(IServiceProvider serviceProvider, IHttpContextAccessor httpContextAccessor)
+        {
+            _services = serviceProvider;
+            _logger = _services.GetService<ILoggerFactory>().CreateLogger(GetType());
+            _config = _services.GetService<ConfigurationSettings>();
+            _httpContextAccessor = httpContextAccessor;
+        }
+
+        public BaseService(IServiceProvider serviceProvider, IMemoryCache memoryCache, IHttpContextAccessor httpContextAccessor)
+        {
+            _services = serviceProvider;
+            _logger = _services.GetService<ILoggerFactory>().CreateLogger(GetType());
+            _config = _services.GetService<ConfigurationSettings>();
+            _cache = memoryCache;
+            _httpContextAccessor = httpContextAccessor;
+        }
+
+        protected bool GatewayValidationAccess(int gatewayPercentageAccess)
+        {
+            var randomNumber = new Random();
+            var gatewayAccessCheck = randomNumber.Next(0, 9);
+            return gatewayPercentageAccess < 0 || gatewayPercentageAccess > 9 ||
+                   gatewayAccessCheck <= gatewayPercentageAccess;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorroRex.Services.Services.Contracts
+{
+    public interface IBillFilesSettingsService
+    {
+        void DeleteAllBillFiles(string path);
+    }
+}

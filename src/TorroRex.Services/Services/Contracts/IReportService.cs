@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+
+namespace TorroRex.Services.Services.Contracts
+{
+    public interface IReportService
+    {
+        Task SendSimOrderReportEmail();
+
+    }
+}
