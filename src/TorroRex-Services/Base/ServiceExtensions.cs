@@ -10,7 +10,7 @@ using TorroRex.Common.Configuration;
 
 namespace TorroRex.Services.Base
 {
-    public static class ServiceExtensions
+    public static partial class ServiceExtensions
     {
         public static IServiceCollection AddNamedHttpClients(this IServiceCollection services, IConfigurationRoot config)
         {

@@ -1,7 +1,6 @@
 using TorroRex.Entities.API.Models.Base;
 using TorroRex.Entities.API.Models.EtisalModels;
 using TorroRex.Entities.API.Models.EtisalModels.CreateTT;
-using TorroRex.Entities.API.Models.EtisalModels.GetAllTT;
 using TorroRex.Entities.API.Models.EtisalModels.GetAllTTByNumber;
 using TorroRex.Entities.API.Models.EtisalModels.GetAllTTPaths;
 using TorroRex.Entities.API.Models.EtisalModels.GetTTByID;

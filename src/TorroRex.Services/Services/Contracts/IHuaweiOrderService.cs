@@ -1,6 +1,5 @@
 using TorroRex.Entities.API.Models.CommitmentModels;
 using TorroRex.Entities.API.Models.HuaweiModels;
-using TorroRex.Entities.API.Models.HuaweiOTAModels;
 using TorroRex.Entities.Database.Models.OrderServices;
 using TorroRex.Entities.Database.Models.SubscriberServices;
 using System.Threading.Tasks;

@@ -1,4 +1,3 @@
-using Common.Api.Models;
 using Hangfire;
 using TorroRex.Entities.API.Models.Base;
 using TorroRex.Entities.API.Models.HyperPayModels;

@@ -3,7 +3,6 @@ using TorroRex.Entities.API.Models.Base;
 using TorroRex.Entities.API.Models.PlanModels;
 using TorroRex.Entities.API.Models.PlanModels.Base;
 using TorroRex.Entities.API.Models.PlanModels.Mobile;
-using TorroRex.Entities.API.Models.PlanModels.PlanFilters;
 using TorroRex.Entities.API.Models.PlanModels.PrimaryPlans;
 using TorroRex.Entities.API.WebParams;
 using TorroRex.Entities.API.WebParams.Mobile;

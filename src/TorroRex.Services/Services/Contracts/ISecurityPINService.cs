@@ -1,5 +1,4 @@
 using TorroRex.Entities.API.Models.SecurityPINModels;
-using TorroRex.Entities.Database.Models.Configurations;
 using System.Threading.Tasks;
 using TorroRex.Entities.Enums;
 

@@ -1,0 +1,26 @@
+using System;
+
+namespace TorroRex.Common.Exceptions
+{
+    public class KSAException : Exception
+    {
+        public Enum Code { get; }
+
+        public string Details { get; }
+
+        public bool Log { get; }
+
+        public KSAException(Enum code) : base(code.ToString())
+        {
+            Code = code;
+            Log = true;
+        }
+
+        public KSAException(Enum code, string details, bool log = true) : base($"{code}: {details}")
+        {
+            Code = code;
+            Details = details;
+            Log = log;
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.AddressModels
+{
+    public class CreateClientAddressRequest
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.Adjust
+{
+    public class AdjustEventDto
+    {
+    }
+}

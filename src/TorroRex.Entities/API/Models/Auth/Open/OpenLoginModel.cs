@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.Auth.Open
+{
+    public class OpenLoginModel
+    {
+    }
+}

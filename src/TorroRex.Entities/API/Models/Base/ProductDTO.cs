@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.Base
+{
+    public class ProductDTO
+    {
+    }
+}

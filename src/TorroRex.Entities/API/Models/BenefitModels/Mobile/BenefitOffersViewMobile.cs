@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.BenefitModels.Mobile
+{
+    public class BenefitOffersViewMobile
+    {
+    }
+}

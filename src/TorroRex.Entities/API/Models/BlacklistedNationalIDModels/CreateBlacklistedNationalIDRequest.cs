@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.BlacklistedNationalIDModels
+{
+    public class CreateBlacklistedNationalIDRequest
+    {
+    }
+}

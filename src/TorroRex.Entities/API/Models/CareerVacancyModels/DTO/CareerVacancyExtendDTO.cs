@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.CareerVacancyModels.DTO
+{
+    public class CareerVacancyExtendDTO
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.ContactUsModels.Requests
+{
+    public class CreateContactUsRequest
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace TorroRex.Entities.API.Models.DToneModels
+{
+    public enum TransactionStatus
+    {
+        CONFIRMED,
+        Length
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.EContractModels
+{
+    public class FormEContractRequest
+    {
+    }
+}

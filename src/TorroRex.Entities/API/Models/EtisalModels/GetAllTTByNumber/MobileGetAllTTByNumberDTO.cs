@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.EtisalModels.GetAllTTByNumber
+{
+    public class MobileGetAllTTByNumberDTO
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.EtisalModels
+{
+    public class SubRequest2DTO
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.FAQModels.Mobile
+{
+    public class FAQMobile
+    {
+    }
+}

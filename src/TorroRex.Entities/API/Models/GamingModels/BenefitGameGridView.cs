@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.GamingModels
+{
+    public class BenefitGameGridView
+    {
+    }
+}

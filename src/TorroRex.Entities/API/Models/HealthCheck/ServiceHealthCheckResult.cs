@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.HealthCheck
+{
+    public class ServiceHealthCheckResult
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.InterestModels
+{
+    public class InterestDetailsView
+    {
+    }
+}

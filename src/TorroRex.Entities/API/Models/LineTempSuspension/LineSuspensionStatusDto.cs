@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.LineTempSuspension
+{
+    public class LineSuspensionStatusDto
+    {
+    }
+}

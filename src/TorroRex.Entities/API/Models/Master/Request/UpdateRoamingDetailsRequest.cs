@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.Master.Request
+{
+    public class UpdateRoamingDetailsRequest
+    {
+    }
+}

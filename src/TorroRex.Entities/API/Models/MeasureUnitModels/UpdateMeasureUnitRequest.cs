@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.API.Models.MeasureUnitModels
+{
+    public class UpdateMeasureUnitRequest : CreateMeasureUnitRequest
+    {
+        public int Id { get; set; }
+    }
+}

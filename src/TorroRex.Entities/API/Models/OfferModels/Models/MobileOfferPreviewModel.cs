@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.OfferModels.Models
+{
+    public class MobileOfferPreviewModel
+    {
+    }
+}

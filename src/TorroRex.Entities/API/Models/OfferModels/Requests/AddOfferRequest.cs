@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.OfferModels.Requests
+{
+    public class AddOfferRequest
+    {
+    }
+}

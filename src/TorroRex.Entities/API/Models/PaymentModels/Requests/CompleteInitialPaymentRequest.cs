@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.PaymentModels.Requests
+{
+    public class CompleteInitialPaymentRequest
+    {
+    }
+}

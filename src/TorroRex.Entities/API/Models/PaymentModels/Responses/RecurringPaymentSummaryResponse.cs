@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.PaymentModels.Responses
+{
+    public class RecurringPaymentSummaryResponse
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.PlanModels.Base
+{
+    public class OfferingDTO
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.PlanModels.Categories
+{
+    public class PlanCategoryDTO
+    {
+    }
+}

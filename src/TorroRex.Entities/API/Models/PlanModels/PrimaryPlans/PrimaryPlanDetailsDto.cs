@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.PlanModels.PrimaryPlans
+{
+    public class PrimaryPlanDetailsDto
+    {
+    }
+}

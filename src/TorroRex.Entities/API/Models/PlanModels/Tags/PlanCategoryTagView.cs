@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.PlanModels.Tags
+{
+    public class PlanCategoryTagView
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.RechargeDenominationModels.DTO
+{
+    public class RechargeDenominationMobileDTO
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.RechargeDenominationModels.Requests
+{
+    public class CreateRechargeDenominationRequest
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.ReferralCode.DTO
+{
+    public class ReferralCodeDTO
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.ReferralCode.RequestModels
+{
+    public class ReferralCodeReq
+    {
+    }
+}

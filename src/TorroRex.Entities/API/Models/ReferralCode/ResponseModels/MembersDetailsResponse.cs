@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.ReferralCode.ResponseModels
+{
+    public class MembersDetailsResponse
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.RoamingTariffModels
+{
+    public class RoamingTariffView
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.SematiModels
+{
+    public class ActivationStatusResponse
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.SematiModels.LoginService
+{
+    public class LoginServiceRequestModel
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.SimUsageModels
+{
+    public class SimUsageResponse
+    {
+    }
+}

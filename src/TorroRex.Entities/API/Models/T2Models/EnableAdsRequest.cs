@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.T2Models
+{
+    public class EnableAdsRequest
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.ValueAddedInfo
+{
+    public class ValueAddedParameters
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.WebParams
+{
+    public class InvoiceHistoryParameters
+    {
+    }
+}

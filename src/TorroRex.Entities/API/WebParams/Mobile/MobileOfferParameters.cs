@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.WebParams.Mobile
+{
+    public class MobileOfferParameters
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.Database.Models
+{
+    public class Attachment
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.Database.Models.InventoryServices
+{
+    public class QueryAvailableNumberRspMsgAvailableNumber
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.Database.Models.Semati.IndividualService
+{
+    public class PersonResponseModel
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.Database.Models.UtilityServices
+{
+    public class CalOneOffFeeRspMsgOneOffFeeListOneOffFee
+    {
+    }
+}

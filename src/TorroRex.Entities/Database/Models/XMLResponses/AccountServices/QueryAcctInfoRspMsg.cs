@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.Database.Models.XMLResponses.AccountServices
+{
+    public class QueryAcctInfoRspMsg
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.Database
+{
+    public class OutgoingLogEntry
+    {
+    }
+}

@@ -1,0 +1,41 @@
+namespace TorroRex.Entities.Enums
+{
+    public enum AdjustEvent
+    {
+        ViewedInvoiceHistory,
+        ViewedSimUsage,
+        Pay,
+        PortIn,
+        ActivationSuccessful,
+        Login,
+        RechargeUtcAccountFailure,
+        UsageViewPage,
+        Signup,
+        DeepLinking,
+        RECHARGE_SUCCESSFUL,
+        DowngradePlan,
+        UpgradePlan,
+        PurchaseBundlePackAddOn,
+        UpgradeRoamingPlan,
+        PurchaseOneTimePass,
+        SimHomeDelivery,
+        PortInEsim,
+        Purchase,
+        Complete,
+        MNPPorting,
+        RechargeSuccessSharedVoucher,
+        GET_AVAILABLE_ADDONS_PLAN,
+        GET_AVAILABLE_ROAMING_PLANS,
+        GET_ADDON_PLAN_DETAILS,
+        GET_ADDON_BALANCE_DETAIL,
+        ADDON_NEED_RECHARGE,
+        SimReplacement,
+        PaymentConfirmationReceived,
+        NonLineRechargeRequest,
+        NonComMPPSubscriberPaymentConfirmationReceived,
+        SimRequestWithDeliveryConfirm,
+        NewLineSIMRequestWithSelfCOllectionConfirm,
+        ValidationCompleteRBUSSIMDelivery,
+        ValidationCompleteRBUSSimSelfDelivery
+    }
+}

@@ -1,0 +1,29 @@
+namespace TorroRex.Entities.Enums
+{
+    public enum AttachmentCategory
+    {
+        Product,
+        CarouselNews,
+        CarouselCommunity,
+        CarouselEntertainment,
+        CarouselProduct,
+        CarouselWorkout,
+        Interest,
+        Carousel,
+        TeaserVideo,
+        VideoThumbnail,
+        Plan,
+        PlanEntertainment,
+        PlanCategory,
+        CreateCategory,
+        EntertainmentEnImage,
+        EntertainmentDetailsEnglish,
+        EntertainmentHomeImageEn,
+        BenefitImage,
+        HeroPackage,
+        OfferImage,
+        Benefit_Attachment_Redeem,
+        Benefit_NQR_Image,
+        Benefit_Attachment_HomePage
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.Enums.Customer
+{
+    public static class T2Enum
+    {
+    }
+}

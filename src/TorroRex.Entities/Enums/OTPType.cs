@@ -1,0 +1,11 @@
+namespace TorroRex.Entities.Enums
+{
+    public enum OTPType
+    {
+        ConfirmSimPurchase,
+        Login,
+        UpdatePassword,
+        Email,
+        SMS
+    }
+}

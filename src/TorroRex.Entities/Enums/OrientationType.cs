@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.Enums
+{
+    public enum OrientationType
+    {
+    }
+}

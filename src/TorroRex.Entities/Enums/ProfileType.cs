@@ -1,0 +1,13 @@
+namespace TorroRex.Entities.Enums
+{
+    public enum ProfileType
+    {
+        NonPrivilegedWithNoKYCUpdate,
+        PrivilegedWithKYC,
+        NonPrivilegedWithKYCUpdate,
+        Base,
+        MultiSim,
+        Data,
+        Guest
+    }
+}

@@ -1,0 +1,37 @@
+using System;
+using System.Data;
+using TorroRex.Repositories.Base.Contracts;
+
+namespace TorroRex.Repositories.Base
+{
+    // Repositories reached through one unit share its data store, so its connection and transaction.
+    public class UnitOfWork : IUnitOfWork, IDisposable
+    {
+        private readonly DataStore _dataStore;
+
+        public UnitOfWork(IDbConnectionFactory connectionFactory)
+        {
+            _dataStore = new DataStore(connectionFactory);
+        }
+
+        public void Begin(IsolationLevel isolationLevel)
+        {
+            _dataStore.BeginTransaction(isolationLevel);
+        }
+
+        public void Commit()
+        {
+            _dataStore.Commit();
+        }
+
+        public void Rollback()
+        {
+            _dataStore.Rollback();
+        }
+
+        public void Dispose()
+        {
+            _dataStore.Dispose();
+        }
+    }
+}

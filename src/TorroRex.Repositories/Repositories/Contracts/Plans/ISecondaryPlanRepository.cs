@@ -1,0 +1,6 @@
+namespace TorroRex.Repositories.Repositories.Contracts.Plans
+{
+    public interface ISecondaryPlanRepository
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorroRex.Services.Services.Benefits
+{
+    public class BenefitExperienceValidationStrategy
+    {
+    }
+}

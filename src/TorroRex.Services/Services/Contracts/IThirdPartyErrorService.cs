@@ -1,0 +1,6 @@
+namespace TorroRex.Services.Services.Contracts
+{
+    public interface IThirdPartyErrorService
+    {
+    }
+}

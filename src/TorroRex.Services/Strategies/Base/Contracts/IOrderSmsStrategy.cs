@@ -1,0 +1,6 @@
+namespace TorroRex.Services.Strategies.Base.Contracts
+{
+    public interface IOrderSmsStrategy
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorroRex.Services.Strategies.Email
+{
+    public interface IEmailSendingStrategy<T>
+    {
+    }
+}

@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using MySqlConnector;
+using TorroRex.API;
+using Xunit;
+
+namespace TorroRex.Tests
+{
+    // The program's composition on a fresh MariaDB database made from schema.sql.
+    public class BackEndFixture : IDisposable
+    {
+        private readonly string _serverConnection;
+        private readonly string _database = "torrorex_test_" + Guid.NewGuid().ToString("N").Substring(0, 12);
+
+        public IConfigurationRoot Configuration { get; }
+        public ServiceProvider Services { get; }
+
+        public BackEndFixture()
+        {
+            var settings = new ConfigurationBuilder()
+                .SetBasePath(AppContext.BaseDirectory)
+                .AddJsonFile("appsettings.json")
+                .Build();
+            var connection = new MySqlConnectionStringBuilder(settings["ConnectionStrings:DefaultConnection"]) { Database = "" };
+            _serverConnection = connection.ConnectionString;
+            connection.Database = _database;
+
+            Run($"CREATE DATABASE `{_database}`");
+            Run($"USE `{_database}`;\n" + File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Database", "schema.sql")));
+
+            Configuration = new ConfigurationBuilder()
+                .AddConfiguration(settings)
+                .AddInMemoryCollection(new Dictionary<string, string> { ["ConnectionStrings:DefaultConnection"] = connection.ConnectionString })
+                .Build();
+            Services = new ServiceCollection().AddBackEnd(Configuration).BuildServiceProvider();
+        }
+
+        public IServiceScope Scope()
+        {
+            return Services.CreateScope();
+        }
+
+        private void Run(string sql)
+        {
+            using var connection = new MySqlConnection(_serverConnection);
+            connection.Open();
+            using var command = new MySqlCommand(sql, connection);
+            command.ExecuteNonQuery();
+        }
+
+        public void Dispose()
+        {
+            Services.Dispose();
+            Run($"DROP DATABASE IF EXISTS `{_database}`");
+        }
+    }
+
+    [CollectionDefinition("BackEnd")]
+    public class BackEndCollection : ICollectionFixture<BackEndFixture>
+    {
+    }
+}
