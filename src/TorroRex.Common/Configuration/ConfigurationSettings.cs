@@ -1,6 +1,6 @@
 namespace TorroRex.Common.Configuration
 {
-    public class ConfigurationSettings
+    public partial class ConfigurationSettings
     {
         public ConnectionStringsSettings ConnectionStrings { get; set; }
         public HuaweiSettings Huawei { get; set; }

@@ -2,7 +2,7 @@ using System;
 
 namespace TorroRex.Common.Exceptions
 {
-    public static class KSAExceptionCode
+    public static partial class KSAExceptionCode
     {
         public static readonly Enum AdjustEventApiKeyInvalid = ApiKey.AdjustEventApiKeyInvalid;
         public static readonly Enum AdjustEventApiKeyMissing = ApiKey.AdjustEventApiKeyMissing;
