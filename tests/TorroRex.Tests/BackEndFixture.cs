@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using MySqlConnector;
 using TorroRex.API;
+using TorroRex.StandIns;
 using Xunit;
 
 namespace TorroRex.Tests
@@ -15,6 +18,7 @@ namespace TorroRex.Tests
         private readonly string _serverConnection;
         private readonly string _database = "torrorex_test_" + Guid.NewGuid().ToString("N").Substring(0, 12);
 
+        public WebApplication StandIns { get; }
         public IConfigurationRoot Configuration { get; }
         public ServiceProvider Services { get; }
 
@@ -31,9 +35,15 @@ namespace TorroRex.Tests
             Run($"CREATE DATABASE `{_database}`");
             Run($"USE `{_database}`;\n" + File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Database", "schema.sql")));
 
+            // The stand-ins run in-process on a free loopback port; every setting that points at them follows.
+            (StandIns, var standInsUrl) = StandInApp.Start();
+            var overrides = settings.AsEnumerable()
+                .Where(s => s.Value != null && s.Value.StartsWith("http://127.0.0.1:5090"))
+                .ToDictionary(s => s.Key, s => standInsUrl + s.Value.Substring("http://127.0.0.1:5090".Length));
+            overrides["ConnectionStrings:DefaultConnection"] = connection.ConnectionString;
             Configuration = new ConfigurationBuilder()
                 .AddConfiguration(settings)
-                .AddInMemoryCollection(new Dictionary<string, string> { ["ConnectionStrings:DefaultConnection"] = connection.ConnectionString })
+                .AddInMemoryCollection(overrides)
                 .Build();
             Services = new ServiceCollection().AddBackEnd(Configuration).BuildServiceProvider();
         }
@@ -54,6 +64,7 @@ namespace TorroRex.Tests
         public void Dispose()
         {
             Services.Dispose();
+            StandIns.StopAsync().GetAwaiter().GetResult();
             Run($"DROP DATABASE IF EXISTS `{_database}`");
         }
     }
