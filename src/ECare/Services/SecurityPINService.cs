@@ -92,7 +92,7 @@ namespace TorroRex.Services.Services
             if (clientExistingPIN == null)
                 throw new KSAException(KSAExceptionCode.SecurityPIN.NotFound);
 
-            DateTime pastMinutes = DateTime.UtcNow.AddMinutes(-bnm.SecurityPINLockout.LockoutDurationInMinutes);
+            DateTime pastMinutes = DateTime.UtcNow.AddMinutes(-_config.SecurityPINLockout.LockoutDurationInMinutes);
 
             // check from existing PIN record to unclock if time exceeded
             if (clientExistingPIN.IsLocked)
@@ -120,7 +120,7 @@ namespace TorroRex.Services.Services
                 clientExistingPIN.RetryCount++;
 
                 // check retry
-                if (clientExistingPIN.RetryCount == bnm.SecurityPINLockout.LockoutTrialCount)
+                if (clientExistingPIN.RetryCount == _config.SecurityPINLockout.LockoutTrialCount)
                 {
                     // activate lockout
                     clientExistingPIN.IsLocked = true;
@@ -188,8 +188,8 @@ namespace TorroRex.Services.Services
 
         public void ThrowLockoutError(ServiceLanguage language)
         {
-            string errorEn = $"You've exceeded the limit of Security PIN verification attempts, please try again after {bnm.SecurityPINLockout.LockoutDurationInMinutes} minutes.";
-            string errorAr = $"لقد تجاوزت حد محاولات التحقق من رمز الأمان الشخصي، يرجى المحاولة مرة أخرى بعد {bnm.SecurityPINLockout.LockoutDurationInMinutes} دقيقة.";
+            string errorEn = $"You've exceeded the limit of Security PIN verification attempts, please try again after {_config.SecurityPINLockout.LockoutDurationInMinutes} minutes.";
+            string errorAr = $"لقد تجاوزت حد محاولات التحقق من رمز الأمان الشخصي، يرجى المحاولة مرة أخرى بعد {_config.SecurityPINLockout.LockoutDurationInMinutes} دقيقة.";
             throw new KSAException(KSAExceptionCode.SecurityPIN.LockedOut, language == ServiceLanguage.English ? errorEn : errorAr, true);
         }
 

@@ -63,7 +63,7 @@ namespace TorroRex.Services.Services
             SessionToken token = SessionToken.FormToken(sessionTokenType
                 , clientId
                 , phoneNumber
-                , bnm.SessionToken.LifetimeMinutes
+                , _config.SessionToken.LifetimeMinutes
                 , primaryClientId
                 , primaryMSISDN);
 
@@ -92,7 +92,7 @@ namespace TorroRex.Services.Services
 
         public async Task<SessionToken> GenerateToken(int clientId, string phoneNumber, SessionTokenType sessionTokenType)
         {
-            SessionToken token = SessionToken.FormToken(sessionTokenType, clientId, phoneNumber,  bnm.SessionToken.LifetimeMinutes);
+            SessionToken token = SessionToken.FormToken(sessionTokenType, clientId, phoneNumber,  _config.SessionToken.LifetimeMinutes);
             token.Token = await GenerateTokenString(sessionTokenType, token.Expires, clientId);
             using (TransactionSession session = new TransactionSession(_services))
             {
@@ -101,7 +101,7 @@ namespace TorroRex.Services.Services
                 uow.Begin(System.Data.IsolationLevel.ReadCommitted);
                 try
                 {
-                    if (!bnm.General.IsMultiSessionForSameUserEnabled)
+                    if (!_config.General.IsMultiSessionForSameUserEnabled)
                         await LogoutClient(clientId, uow);
 
                     SessionToken result = await uow.SessionTokenRepository.Add(token);
@@ -120,7 +120,7 @@ namespace TorroRex.Services.Services
 
         public async Task<SessionToken> GenerateGuestTokenMobile()
         {
-            SessionToken token = SessionToken.FormToken(SessionTokenType.GuestMobile, null, null, bnm.SessionToken.LifetimeMinutes);
+            SessionToken token = SessionToken.FormToken(SessionTokenType.GuestMobile, null, null, _config.SessionToken.LifetimeMinutes);
             token.Token = GenerateGuestTokenString(SessionTokenType.GuestMobile, token.Expires);
 
             return token;
@@ -128,7 +128,7 @@ namespace TorroRex.Services.Services
 
         public async Task<SessionToken> GenerateGuestTokenWeb()
         {
-            SessionToken token = SessionToken.FormToken(SessionTokenType.GuestWeb, null, null, bnm.SessionToken.LifetimeMinutes);
+            SessionToken token = SessionToken.FormToken(SessionTokenType.GuestWeb, null, null, _config.SessionToken.LifetimeMinutes);
             token.Token = GenerateGuestTokenString(SessionTokenType.GuestWeb, token.Expires);
 
             return token;
@@ -136,7 +136,7 @@ namespace TorroRex.Services.Services
 
         public async Task<SessionToken> GenerateAdminToken(int userId)
         {
-            SessionToken token = SessionToken.FormAdminToken(userId, bnm.SessionToken.LifetimeMinutes);
+            SessionToken token = SessionToken.FormAdminToken(userId, _config.SessionToken.LifetimeMinutes);
             token.Token = await GenerateTokenString(SessionTokenType.Admin, token.Expires, userId);
           
             return await _sessionTokenRepository.Add(token);
@@ -151,7 +151,7 @@ namespace TorroRex.Services.Services
 
         public async Task<SessionToken> GenerateGameSessionToken(int gameConfigId, int clientId)
         {
-            SessionToken token = SessionToken.FormGameSessionToken(clientId, gameConfigId, bnm.SessionToken.LifetimeMinutes);
+            SessionToken token = SessionToken.FormGameSessionToken(clientId, gameConfigId, _config.SessionToken.LifetimeMinutes);
             token.Token = GenerateGameSessionTokenString(token.Expires, clientId, gameConfigId);
 
             using (TransactionSession session = new TransactionSession(_services))
@@ -187,7 +187,7 @@ namespace TorroRex.Services.Services
 
         private async Task<SessionToken> PrepareApiKeyToken(int userId)
         {
-            DateTime expiryDate = DateTime.UtcNow.AddMinutes(bnm.SessionToken.LifetimeMinutes);
+            DateTime expiryDate = DateTime.UtcNow.AddMinutes(_config.SessionToken.LifetimeMinutes);
             SessionToken token = new SessionToken 
             { 
                 Expires         = expiryDate,
@@ -202,7 +202,7 @@ namespace TorroRex.Services.Services
 
         private async Task<string> GenerateTokenString(SessionTokenType type, DateTime expireDate, int userId, string phoneNumber = "")
         {
-            byte[] randomMultipliers = _services.GetRngService().Bytes(bnm.SessionToken.ByteCount);
+            byte[] randomMultipliers = _services.GetRngService().Bytes(_config.SessionToken.ByteCount);
             string tokenString = Base32Encoding.Standard.GetString(randomMultipliers);
             string typeEncoded = Base32Encoding.Standard.GetString(BitConverter.GetBytes((int)type));
             string userIdEncoded;
@@ -225,7 +225,7 @@ namespace TorroRex.Services.Services
 
         private string GenerateGameSessionTokenString(DateTime expireDate, int userId, int gameConfigId)
         {
-            byte[] randomMultipliers = _services.GetRngService().Bytes(bnm.SessionToken.ByteCount);
+            byte[] randomMultipliers = _services.GetRngService().Bytes(_config.SessionToken.ByteCount);
             string tokenString = Base32Encoding.Standard.GetString(randomMultipliers);
             string typeEncoded = Base32Encoding.Standard.GetString(BitConverter.GetBytes((int)SessionTokenType.GameSession));
             string dateTimeEncoded = Base32Encoding.Standard.GetString(BitConverter.GetBytes(expireDate.ToUInt64UnixTimeStamp()));
@@ -235,7 +235,7 @@ namespace TorroRex.Services.Services
         }
         private string GenerateGuestTokenString(SessionTokenType type, DateTime expireDate)
         {
-            byte[] randomMultipliers = _services.GetRngService().Bytes(bnm.SessionToken.ByteCount);
+            byte[] randomMultipliers = _services.GetRngService().Bytes(_config.SessionToken.ByteCount);
             string tokenString = Base32Encoding.Standard.GetString(randomMultipliers);
             string typeEncoded = Base32Encoding.Standard.GetString(BitConverter.GetBytes((int)type));
             string dateTimeEncoded = Base32Encoding.Standard.GetString(BitConverter.GetBytes(expireDate.ToUInt64UnixTimeStamp()));

@@ -14,6 +14,9 @@ namespace TorroRex.Services.Base
         protected readonly ConfigurationSettings _config;
         protected readonly IMemoryCache _cache;
         protected readonly IHttpContextAccessor _httpContextAccessor;
+        protected IMemoryCache _memoryCache => _cache;
+        protected ConfigurationSettings _appSettings => _config;
+        protected ConfigurationSettings _configuration => _config;
 
         public BaseService(IServiceProvider serviceProvider)
         {

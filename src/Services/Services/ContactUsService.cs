@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using TorroRex.Common.Exceptions;
 using TorroRex.Common.Extensions;
-using TorroRex.Common.Providers.Contracts;
 using TorroRex.Entities.API.Models.ContactUsModels.Requests;
 using TorroRex.Services.Base;
 using TorroRex.Services.Services.Contracts;
@@ -24,7 +23,7 @@ namespace TorroRex.Services.Services
             }
             request.Query = request.Query.SanitizeInput();
             var content = GetSubmitContactUsContent(request);
-            await _emailService.SendRawViaSmtp(General.ContactUsEmail, request.Subject, content, null);
+            await _emailService.SendRawViaSmtp(_config.General.ContactUsEmail, request.Subject, content, null);
         }
         private static string GetSubmitContactUsContent(CreateContactUsRequest request)
         {

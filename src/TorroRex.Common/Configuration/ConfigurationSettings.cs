@@ -101,5 +101,12 @@ namespace TorroRex.Common.Configuration
     public class PortalSettings
     {
         public string ApiKey { get; set; }
+        public string General { get; set; }
+        public string EncryptionKey { get; set; }
+        public string Email { get; set; }
+        public string Encryption { get; set; }
+        public string Smpp { get; set; }
+        public string mobily_Smpp { get; set; }
+        public string Mobily_MSISDN_Ranges { get; set; }
     }
 }

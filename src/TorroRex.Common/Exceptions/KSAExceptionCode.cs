@@ -16,7 +16,16 @@ namespace TorroRex.Common.Exceptions
         public enum General
         {
             InvalidRequest = 100,
-            InvalidParameter = 101
+            InvalidParameter = 101,
+            InvalidInput,
+            StoreTypeParametersIsNull,
+            InvalidArgument,
+            DataIntegrity,
+            ModelNull,
+            PasswordsDontMatch_10110,
+            InvalidPassword_10111,
+            PasswordsCannotMatch_10112,
+            InvalidPassword_10102
         }
 
         public enum MeasureUnit

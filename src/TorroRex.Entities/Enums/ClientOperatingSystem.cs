@@ -2,6 +2,7 @@ namespace TorroRex.Entities.Enums
 {
     public enum ClientOperatingSystem
     {
-        Android
+        Android,
+        IOS
     }
 }

@@ -8,6 +8,7 @@ namespace TorroRex.Entities.Enums
         EN,
         Default,
         AR,
-        Ar
+        Ar,
+        en
     }
 }

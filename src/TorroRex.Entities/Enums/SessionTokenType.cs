@@ -2,16 +2,16 @@ namespace TorroRex.Entities.Enums
 {
     public enum SessionTokenType
     {
-        GuestMobile,
-        GuestWeb,
-        Admin,
-        ApiKey,
-        GameSession,
+        None,
         Android,
         IOs,
+        Admin,
+        ApiKey,
+        GuestMobile,
+        GuestWeb,
+        GameSession,
         GuestOTOGeneratedToken,
         IAMToken,
-        CMSAdminApp,
-        None
+        CMSAdminApp
     }
 }

@@ -37,6 +37,11 @@ namespace TorroRex.Repositories.Base
             return _dataStore.QueryFirstOrDefault<T>($"SELECT * FROM `{_table}` WHERE `Id` = @id", new { id });
         }
 
+        public virtual Task<T> Get(int id)
+        {
+            return Find(id);
+        }
+
         public virtual Task<IEnumerable<T>> GetAll()
         {
             return _dataStore.Query<T>($"SELECT * FROM `{_table}`");
@@ -110,6 +115,19 @@ namespace TorroRex.Repositories.Base
             return entity;
         }
 
+        // Records who added the entity and when, where it has those columns.
+        public virtual Task<T> Add(T entity, int? userId)
+        {
+            Stamp(entity, "AddedBy", "AddedDate", userId);
+            return Add(entity);
+        }
+
+        private static void Stamp(T entity, string byColumn, string dateColumn, int? userId)
+        {
+            typeof(T).GetProperty(byColumn)?.SetValue(entity, userId);
+            typeof(T).GetProperty(dateColumn)?.SetValue(entity, DateTime.UtcNow);
+        }
+
         public virtual async Task AddMany(IEnumerable<T> entities)
         {
             foreach (var entity in entities)
@@ -121,6 +139,12 @@ namespace TorroRex.Repositories.Base
         public virtual Task Update(T entity)
         {
             return _dataStore.Execute($"UPDATE `{_table}` SET {string.Join(", ", Editable.Select(c => $"`{c}` = @{c}"))} WHERE `Id` = @Id", entity);
+        }
+
+        public virtual Task Update(T entity, int? userId)
+        {
+            Stamp(entity, "ModifiedBy", "ModifiedDate", userId);
+            return Update(entity);
         }
 
         public virtual Task Delete(T entity)

@@ -7,3 +7,9 @@ CREATE TABLE IF NOT EXISTS `MeasureUnit` (
     `NameAR` VARCHAR(200) NULL,
     `HuaweiUnitName` VARCHAR(200) NULL
 );
+
+CREATE TABLE IF NOT EXISTS `AppVersion` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `MinimumRequiredVersion` VARCHAR(50) NULL,
+    `OperatingSystem` INT NOT NULL
+);

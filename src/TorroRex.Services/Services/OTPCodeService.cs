@@ -23,7 +23,7 @@ using System.Linq;
 using System.Text;
 using System.Text.Json;
 using System.Threading.Tasks;
-using static TorroRex.Entities.API.Models.PromoOffersModels;
+using TorroRex.Entities.API.Models.PromoOffersModels;
 
 namespace TorroRex.Services.Services
 {

@@ -3,8 +3,6 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using TorroRex.Common;
-using TorroRex.Entities.ViewModels.Membership.Request;
-using TorroRex.Entities.ViewModels.Utility;
 using TorroRex.Services.Base;
 using TorroRex.Services.Services.Contracts;
 

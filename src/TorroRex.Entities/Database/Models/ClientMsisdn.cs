@@ -2,5 +2,9 @@ namespace TorroRex.Entities.Database.Models
 {
     public class ClientMsisdn
     {
+        public int ClientId { get; set; }
+        public string PhoneNumber { get; set; }
+        public string SubscriberStatus { get; set; }
+        public string PaymentType { get; set; }
     }
 }

@@ -2,5 +2,7 @@ namespace TorroRex.Entities.Database.Models
 {
     public class LoginMobileWithPassword
     {
+        public string Login { get; set; }
+        public string Password { get; set; }
     }
 }

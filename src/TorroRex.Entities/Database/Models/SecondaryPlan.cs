@@ -2,5 +2,19 @@ namespace TorroRex.Entities.Database.Models
 {
     public class SecondaryPlan
     {
+        public string OfferingId { get; set; }
+        public string PlanType { get; set; }
+        public string Comment2EN { get; set; }
+        public string Comment1AR { get; set; }
+        public string Comment2AR { get; set; }
+        public string Comment1EN { get; set; }
+        public string DisplayNameAR { get; set; }
+        public string DisplayNameEN { get; set; }
+        public string ValidityPeriod { get; set; }
+        public string AdditionalBenefitAR { get; set; }
+        public string AdditionalBenefitEN { get; set; }
+        public string ValidityPeriodType { get; set; }
+        public decimal Price { get; set; }
+        public int Id { get; set; }
     }
 }

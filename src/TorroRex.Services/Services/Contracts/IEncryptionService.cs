@@ -9,6 +9,6 @@ namespace TorroRex.Services.Services.Contracts
         string Decrypt(string cipherText);
 
         string DecryptGCM(string httpBody, string iv, string authTag);
-        (string encryptedData, string randomNumber, string hash) EncryptGCM(string plaintext);
+        (string httpBody, string iv, string authTag) EncryptGCM(string plaintext);
     }
 }

@@ -2,5 +2,6 @@ namespace TorroRex.Entities.API.Models.EarlyAccessCodeModels
 {
     public class MobileEarlyAccessCodeModel
     {
+        public string PhoneNumber { get; set; }
     }
 }

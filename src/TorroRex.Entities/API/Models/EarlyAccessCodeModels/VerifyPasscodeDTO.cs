@@ -2,5 +2,6 @@ namespace TorroRex.Entities.API.Models.EarlyAccessCodeModels
 {
     public class VerifyPasscodeDTO
     {
+        public string VerificationStatus { get; set; }
     }
 }

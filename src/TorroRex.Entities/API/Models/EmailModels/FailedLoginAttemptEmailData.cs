@@ -2,5 +2,6 @@ namespace TorroRex.Entities.API.Models.EmailModels
 {
     public class FailedLoginAttemptEmailData
     {
+        public string Client { get; set; }
     }
 }

@@ -2,5 +2,6 @@ namespace TorroRex.Entities.API.Models.EsimInformation
 {
     public class SimInfoResponse
     {
+        public bool IsESIM { get; set; }
     }
 }

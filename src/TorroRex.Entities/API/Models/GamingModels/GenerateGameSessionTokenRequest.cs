@@ -2,5 +2,6 @@ namespace TorroRex.Entities.API.Models.GamingModels
 {
     public class GenerateGameSessionTokenRequest
     {
+        public int BenefitId { get; set; }
     }
 }

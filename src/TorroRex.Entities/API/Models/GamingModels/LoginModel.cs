@@ -2,5 +2,7 @@ namespace TorroRex.Entities.API.Models.GamingModels
 {
     public class LoginModel
     {
+        public string Email { get; set; }
+        public string Password { get; set; }
     }
 }

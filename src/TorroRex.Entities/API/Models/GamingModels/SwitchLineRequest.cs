@@ -2,5 +2,6 @@ namespace TorroRex.Entities.API.Models.GamingModels
 {
     public class SwitchLineRequest
     {
+        public string MSISDN { get; set; }
     }
 }

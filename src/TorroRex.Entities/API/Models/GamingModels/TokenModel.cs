@@ -2,5 +2,6 @@ namespace TorroRex.Entities.API.Models.GamingModels
 {
     public class TokenModel
     {
+        public int Id { get; set; }
     }
 }

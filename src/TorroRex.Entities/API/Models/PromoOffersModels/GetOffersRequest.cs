@@ -2,5 +2,6 @@ namespace TorroRex.Entities.API.Models.PromoOffersModels
 {
     public class GetOffersRequest
     {
+        public string Msisdn { get; set; }
     }
 }

@@ -1,6 +1,8 @@
+using TorroRex.Entities.API.WebParams.Base;
+
 namespace TorroRex.Entities.API.Models.StoreTypeModels
 {
-    public class StoreTypeParameters
+    public class StoreTypeParameters : WebParameters
     {
     }
 }

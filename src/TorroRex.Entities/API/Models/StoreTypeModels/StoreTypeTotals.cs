@@ -1,6 +1,8 @@
+using TorroRex.Entities.API.Models.Base;
+
 namespace TorroRex.Entities.API.Models.StoreTypeModels
 {
-    public class StoreTypeTotals
+    public class StoreTypeTotals : TotalsBase
     {
     }
 }

@@ -1,6 +1,7 @@
 namespace TorroRex.Entities.API.Models.StoreTypeModels
 {
-    public class UpdateStoreTypeRequest
+    public class UpdateStoreTypeRequest : CreateStoreTypeRequest
     {
+        public int Id { get; set; }
     }
 }

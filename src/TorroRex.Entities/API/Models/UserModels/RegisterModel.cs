@@ -2,5 +2,6 @@ namespace TorroRex.Entities.API.Models.UserModels
 {
     public class RegisterModel
     {
+        public string Password { get; set; }
     }
 }

@@ -2,5 +2,6 @@ namespace TorroRex.Entities.API.Models.UserModels
 {
     public class ResetTokenModel
     {
+        public string ResetToken { get; set; }
     }
 }

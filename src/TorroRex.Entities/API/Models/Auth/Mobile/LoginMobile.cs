@@ -2,5 +2,7 @@ namespace TorroRex.Entities.API.Models.Auth.Mobile
 {
     public class LoginMobile
     {
+        public string PhoneNumber { get; set; }
+        public string Code { get; set; }
     }
 }

@@ -2,5 +2,7 @@ namespace TorroRex.Entities.API.Models.Auth.Open
 {
     public class OpenLoginModel
     {
+        public string Username { get; set; }
+        public string Password { get; set; }
     }
 }

@@ -1,6 +1,8 @@
+using TorroRex.Entities.API.WebParams.Base;
+
 namespace TorroRex.Entities.API.Models.StoreModels.Mobile
 {
-    public class StoreGridParameters
+    public class StoreGridParameters : WebParameters
     {
     }
 }

@@ -1,6 +1,8 @@
+using TorroRex.Entities.API.Models.Base;
+
 namespace TorroRex.Entities.API.Models.StoreModels.Mobile
 {
-    public class StoreTotals
+    public class StoreTotals : TotalsBase
     {
     }
 }

@@ -1,6 +1,7 @@
 namespace TorroRex.Entities.API.Models.StoreModels.Mobile
 {
-    public class UpdateStoreRequest
+    public class UpdateStoreRequest : AddStoreRequest
     {
+        public int Id { get; set; }
     }
 }

@@ -1,0 +1,1 @@
+namespace TorroRex.Common.Helpers { public static class ZZDummyHelpers { } }

@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.PlanModels.Mobile
+{
+    public class PrimaryPlanMobile
+    {
+    }
+}

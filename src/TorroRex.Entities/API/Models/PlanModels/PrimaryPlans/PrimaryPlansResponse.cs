@@ -1,6 +1,0 @@
-namespace TorroRex.Entities.API.Models.PlanModels.PrimaryPlans
-{
-    public class PrimaryPlansResponse
-    {
-    }
-}

@@ -1,0 +1,10 @@
+namespace TorroRex.Entities.API.Models.PromoOffersModels
+{
+    public class OTPPlanDTO
+    {
+        public string PlanUrl { get; set; }
+        public string Name { get; set; }
+        public string Validity { get; set; }
+        public decimal Price { get; set; }
+    }
+}

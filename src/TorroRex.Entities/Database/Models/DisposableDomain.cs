@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.Database.Models
+{
+    public class DisposableDomain
+    {
+        public string Domain { get; set; }
+    }
+}

@@ -1,0 +1,1 @@
+namespace TorroRex.Entities.API.Models.Mobile.StoreModels { public static class ZZDummyTorroRexEntitiesAPIModelsMobileStoreModels { } }

@@ -1,0 +1,1 @@
+namespace TorroRex.Entities.DTOs { public static class ZZDummyTorroRexEntitiesDTOs { } }

@@ -1,0 +1,1 @@
+namespace TorroRex.Entities.StaticTypes { public static class ZZDummyTorroRexEntitiesStaticTypes { } }
