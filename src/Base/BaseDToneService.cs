@@ -1,5 +1,6 @@
 	using Microsoft.Extensions.DependencyInjection;
 	using Microsoft.Extensions.Logging;
+	using TorroRex.Common.Configuration;
 	using TorroRex.Common.Exceptions;
 	using TorroRex.Entities.API.Models.DToneModels;
 	using TorroRex.Entities.Database.Models.Dtone;
@@ -37,6 +38,8 @@
 		private readonly IHttpClientFactory _httpClientFactory;
 		private readonly IRandomGeneratorService _rng;
 		private readonly ILogger<BaseDToneService> _logger;
+		private ConfigurationSettings bnm => _config;
+		protected ConfigurationSettings _appSettings => _config;
 
 		#endregion Properties
 

@@ -1,11 +1,9 @@
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
-using TorroRex.Entities.API.Models.GenericModels;
 using TorroRex.Entities.API.Models.ITGModels;
 using TorroRex.Entities.API.Models.MappingModels;
 using TorroRex.Entities.API.Models.PromoOffersModels;
-using TorroRex.Entities.API.Models.UseMovilyModels;
 using TorroRex.Entities.API.Models.UserModels;
 using TorroRex.Services.Base;
 using TorroRex.Services.Services.Contracts;

@@ -1,5 +1,6 @@
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
+using TorroRex.Common.Configuration;
 using TorroRex.Common.Exceptions;
 using TorroRex.Entities.API.Models.WBK;
 using System;
@@ -24,6 +25,7 @@ namespace TorroRex.Services.Base
 
         private readonly IHttpClientFactory _httpClientFactory;
         private readonly ILogger<BaseWBKService> _logger;
+        protected ConfigurationSettings Settings => _config;
 
         protected BaseWBKService(IServiceProvider serviceProvider) : base(serviceProvider)
         {

@@ -3,10 +3,9 @@ using MailChimp.Net.Models;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using TorroRex.Common.Extensions;
-using TorroRex.Common.HelperObject;
 using TorroRex.Entities.API.Models.ClientModels.Mobile;
 using TorroRex.Entities.API.Models.MailChimpModel;
-using TorroRex.Entities.Configurations;
+using TorroRex.Common.Configuration;
 using TorroRex.Services.Base;
 using TorroRex.Services.Services.Contracts;
 using System;
@@ -17,6 +16,7 @@ namespace TorroRex.Services.Services
     public class MailChimpService : BaseService, IMailChimpService
     {
         private readonly ILogger<MailChimpService> _logger;
+        private ConfigurationSettings AppSettings => _config;
         public MailChimpService(IServiceProvider serviceProvider)
             : base(serviceProvider)
         {

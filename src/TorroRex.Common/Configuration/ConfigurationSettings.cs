@@ -33,7 +33,7 @@ namespace TorroRex.Common.Configuration
         public string BillHistoryFileURL { get; set; }
     }
 
-    public class SematiSettings
+    public partial class SematiSettings
     {
         public string BaseUrl { get; set; }
         public string SematiBaseUrl { get; set; }
@@ -41,37 +41,37 @@ namespace TorroRex.Common.Configuration
         public string ClientActivationToken { get; set; }
     }
 
-    public class T2Config
+    public partial class T2Config
     {
         public string BaseUrl { get; set; }
     }
 
-    public class DToneSettings
+    public partial class DToneSettings
     {
         public string BaseUrl { get; set; }
     }
 
-    public class DingSettings
+    public partial class DingSettings
     {
         public string BaseUrl { get; set; }
     }
 
-    public class WBKSettings
+    public partial class WBKSettings
     {
         public string BaseUrl { get; set; }
     }
 
-    public class PrireNoSettings
+    public partial class PrireNoSettings
     {
         public string BaseUrl { get; set; }
     }
 
-    public class ITGSettings
+    public partial class ITGSettings
     {
         public string BaseUrl { get; set; }
     }
 
-    public class AbsherConfig
+    public partial class AbsherConfig
     {
         public string EndPointUrl { get; set; }
     }

@@ -1,4 +1,5 @@
 using System;
+using Microsoft.Extensions.Logging;
 
 namespace TorroRex.Common.Exceptions
 {
@@ -21,6 +22,12 @@ namespace TorroRex.Common.Exceptions
             Code = code;
             Details = details;
             Log = log;
+        }
+
+        public KSAException(Enum code, LogLevel logLevel) : base(code.ToString())
+        {
+            Code = code;
+            Log = logLevel >= LogLevel.Error;
         }
     }
 }

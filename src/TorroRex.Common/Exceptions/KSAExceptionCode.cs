@@ -16,7 +16,15 @@ namespace TorroRex.Common.Exceptions
         public enum General
         {
             InvalidRequest = 100,
-            InvalidParameter = 101
+            InvalidParameter = 101,
+            AllServicesAreDown = 102,
+            CLIENT_INFO_DOESNOT_EXIST = 103,
+            EligibilityNull = 104,
+            InternalException = 105,
+            Invalid_Request = 106,
+            Semati_LoginRequestIsNull = 107,
+            UnexpectedError = 108,
+            UnexpectedErrorWithoutNotification = 109
         }
 
         public enum MeasureUnit

@@ -2,6 +2,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
+using TorroRex.Common.Configuration;
 using TorroRex.Common.Exceptions;
 using TorroRex.Entities.API.Models.Absher;
 using TorroRex.Entities.API.Models.Prireno;
@@ -25,6 +26,7 @@ namespace TorroRex.Services.Base
         private readonly IHttpClientFactory _httpClientFactory;
         private readonly ILogger<BaseDingService> _logger;
         private readonly IAbsherTokenProcessRepository _absherTokenProcessRepository;
+        private ConfigurationSettings bnm => _config;
 
         protected BaseAbsherService(IServiceProvider serviceProvider) : base(serviceProvider)
         {

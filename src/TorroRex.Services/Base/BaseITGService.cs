@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
+using TorroRex.Common.Configuration;
 using TorroRex.Common.Exceptions;
 using TorroRex.Entities.API.Models.ITGModels;
 using TorroRex.Entities.Database;
@@ -26,6 +27,7 @@ namespace TorroRex.Services.Base
         private readonly IHttpClientFactory _httpClientFactory;
         private readonly ILogger<BaseITGService> _logger;
         protected readonly IoutgoingLogEntryService _outgoingLogEntryService;
+        protected ConfigurationSettings Configurations => _config;
 
         protected BaseITGService(IServiceProvider serviceProvider) : base(serviceProvider)
         {

@@ -1,5 +1,6 @@
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
+using TorroRex.Common.Configuration;
 using TorroRex.Common.Exceptions;
 using TorroRex.Entities.API.Models.Absher;
 using TorroRex.Entities.API.Models.Prireno;
@@ -17,6 +18,7 @@ namespace TorroRex.Services.Base
         private const string CLIENT_NAME = "PrireNo";
         private readonly IHttpClientFactory _httpClientFactory;
         private readonly ILogger<BaseDingService> _logger;        
+        private ConfigurationSettings bnm => _config;
 
         protected BasePrirenoService(IServiceProvider serviceProvider) : base(serviceProvider)
         {

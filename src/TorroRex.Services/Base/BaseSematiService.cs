@@ -1,7 +1,7 @@
-using meltaRo.General;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
+using TorroRex.Common.Configuration;
 using TorroRex.Common.Exceptions;
 using TorroRex.Entities.API.Models.SematiModels;
 using TorroRex.Entities.Database.Models.Semati;
@@ -23,6 +23,8 @@ namespace TorroRex.Services.Base
         private readonly IHttpClientFactory _httpClientFactory;
         private readonly IRandomGeneratorService _rng;
         private readonly ILogger<BaseSematiService> _logger;
+        private ConfigurationSettings bnm => _config;
+        protected ConfigurationSettings _appSettings => _config;
 
 
         protected BaseSematiService(IServiceProvider serviceProvider) : base(serviceProvider)

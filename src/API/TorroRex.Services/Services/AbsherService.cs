@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
-using TorroRex.Common.Logging;
 using TorroRex.Services.Base;
 using TorroRex.Repositories.Repositories.Contracts;
 using TorroRex.Entities.Database.Models;
@@ -14,7 +13,6 @@ using TorroRex.Common.Exceptions;
 using TorroRex.Entities.Enums;
 using TorroRex.Entities.Enums.AbsherSettings;
 using TorroRex.Entities.API.Models.OnboardingModels;
-using TorroRex.Entities.Auth;
 using System.Security.Claims;
 using Newtonsoft.Json;
 
@@ -136,7 +134,7 @@ namespace TorroRex.Services.Services
             try
             {
                 var absherResponse = await SendAsync<CreateAbsherVerificationRequest, CreateAbsherVerificationResponse>(
-                    HttpMethod.Post, $"/digital-card/v1/biometric-verification", request: JsonConvert.SerializeObject(request), accessToken: request.AccessToken);
+                    HttpMethod.Post, $"/digital-card/v1/biometric-verification", body: JsonConvert.SerializeObject(request), accessToken: request.AccessToken);
 
                 await _absherTokenProcessRepository.Add(new AbsherTokenProcess
                 {
@@ -175,7 +173,7 @@ namespace TorroRex.Services.Services
             try
             {
                 var absherResponse = await SendAsync<CreateAbsherTokenRequest, CreateAbsherTokenResponse>(
-                    HttpMethod.Post, $"/authorization/oauth2/token", request: JsonConvert.SerializeObject(request));
+                    HttpMethod.Post, $"/authorization/oauth2/token", body: JsonConvert.SerializeObject(request));
 
                 return absherResponse;
             }
@@ -191,8 +189,8 @@ namespace TorroRex.Services.Services
             try
             {
                 return await SendAsync<CreateAbshserInfoRequest, CreateAbshserInfoResponse>(
-                    HttpMethod.Get, $"/digital-card/v1/biometric-verification", request: JsonConvert.SerializeObject(request), accessToken: request.AccessToken, 
-                    keyValuePairs: new Dictionary<string, string> { { "transactionId", request.TransactionId } },
+                    HttpMethod.Get, $"/digital-card/v1/biometric-verification", body: JsonConvert.SerializeObject(request), accessToken: request.AccessToken, 
+                    queryParams: new Dictionary<string, string> { { "transactionId", request.TransactionId } },
                     transactionId: request.TransactionId, absherTokenProcess
                     );
             }
@@ -208,7 +206,7 @@ namespace TorroRex.Services.Services
             try
             {
                 return await SendAsync<CreateUpdateMobileRequest, CreateUpdateMobileResponse>(
-                    HttpMethod.Post, $"/Biometric_Verification/v1/update", request: JsonConvert.SerializeObject(request));
+                    HttpMethod.Post, $"/Biometric_Verification/v1/update", body: JsonConvert.SerializeObject(request));
             }
             catch (Exception ex)
             {

@@ -10,10 +10,10 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using TorroRex.Common;
+using TorroRex.Common.Configuration;
 using TorroRex.Common.Exceptions;
 using TorroRex.Entities.API.Models.DingModels;
 using TorroRex.Entities.Database.Models.Ding;
-using TorroRex.Services.Helpers;
 using TorroRex.Services.Services.Contracts;
 using JsonSerializer = System.Text.Json.JsonSerializer;
 
@@ -36,6 +36,7 @@ namespace TorroRex.Services.Base
         private readonly IHttpClientFactory _httpClientFactory;
         private readonly IRandomGeneratorService _rng;
         private readonly ILogger<BaseDingService> _logger;
+        private ConfigurationSettings bnm => _config;
 
         protected BaseDingService(IServiceProvider serviceProvider) : base(serviceProvider)
         {

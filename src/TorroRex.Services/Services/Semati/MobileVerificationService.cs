@@ -5,7 +5,6 @@ using TorroRex.Common.Exceptions;
 using TorroRex.Common.Extensions;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Database.Models.Semati.MobileVerification;
-using TorroRex.Entities.Database.Models.Semati.OperatorTCN;
 using TorroRex.Repositories.Repositories.Contracts;
 using TorroRex.Services.Base;
 using TorroRex.Services.Services.Contracts.Semati;

@@ -2,5 +2,6 @@ namespace TorroRex.Entities.API.Models.Absher
 {
     public class InitiateAbsherVerificationRequest
     {
+        public int OrderId { get; set; }
     }
 }

@@ -1,0 +1,89 @@
+namespace TorroRex.Common.Configuration
+{
+    public partial class ConfigurationSettings
+    {
+        public GeneralSettings General { get; set; }
+        public DisabledServicesSettings DisabledServices { get; set; }
+        public MailChimpSettings MailChimpConfig { get; set; }
+    }
+
+    public class GeneralSettings
+    {
+        public string Environment { get; set; }
+        public bool EnableMaintenaceModeForActivation { get; set; }
+        public string HybridNationalId { get; set; }
+        public bool IsDingProduction { get; set; }
+        public bool IsDToneProduction { get; set; }
+
+        public bool IsPreproduction()
+        {
+            return Environment == "Preproduction";
+        }
+    }
+
+    public class DisabledServicesSettings
+    {
+        public bool BypassSematiEligibilityCheck { get; set; }
+        public bool IsCorrectNationalityDisabled { get; set; }
+        public bool IsInternationalTransferDisabled { get; set; }
+    }
+
+    public class MailChimpSettings
+    {
+        public string ApiKey { get; set; }
+        public string RegisterationAudienceId { get; set; }
+        public string SimOrderAudienceId { get; set; }
+        public string SimActivationAudienceId { get; set; }
+    }
+
+    public partial class SematiSettings
+    {
+        public string ApiKey { get; set; }
+        public string EmployeeId { get; set; }
+        public int LastVerification { get; set; }
+        public int CallBackExpirationPeriodInSeconds { get; set; }
+        public int CallBackExpirationMaxPeriodInSeconds { get; set; }
+    }
+
+    public partial class T2Config
+    {
+        public string ApiToken { get; set; }
+    }
+
+    public partial class DToneSettings
+    {
+        public string ApiToken { get; set; }
+        public string Type { get; set; }
+    }
+
+    public partial class DingSettings
+    {
+        public string Api_key { get; set; }
+    }
+
+    public partial class WBKSettings
+    {
+        public string BearerToken { get; set; }
+        public string token { get; set; }
+        public string booking_source { get; set; }
+    }
+
+    public partial class PrireNoSettings
+    {
+        public string Api_key { get; set; }
+    }
+
+    public partial class ITGSettings
+    {
+        public string ICT_QUAVORIAAuthToken { get; set; }
+        public string Offers_QUAVORIAAuthToken { get; set; }
+        public string QUAVORIA_Auth_Token { get; set; }
+        public string PushNotificationToken { get; set; }
+    }
+
+    public partial class AbsherConfig
+    {
+        public string UserName { get; set; }
+        public string Password { get; set; }
+    }
+}

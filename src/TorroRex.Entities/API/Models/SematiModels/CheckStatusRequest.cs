@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.API.Models.SematiModels
+{
+    public class CheckStatusRequest
+    {
+        public string TransactionId { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace TorroRex.Entities.Database.Models.Ding
+{
+    public class ProvidersRsp : BaseResponse
+    {
+        public List<DingProvider> Items { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.Database.Models.Semati
+{
+    public class BaseSematiRequest
+    {
+        public string ApiKey { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+using TorroRex.Entities.Enums;
+
+namespace TorroRex.Entities.Database.Models.Semati.CheckEligibilityService
+{
+    public class CheckEligibilityServiceResponse : BaseSematiResponse
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.Database.Models.Semati.MobileVerification
+{
+    public class MobileVerificationResponse : BaseSematiResponse
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace TorroRex.Entities.Enums.AbsherSettings
+{
+    public enum AbsherRequestStatus
+    {
+        MATCHED,
+        NOT_MATCHED
+    }
+}

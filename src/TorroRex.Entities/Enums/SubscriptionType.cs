@@ -1,0 +1,8 @@
+namespace TorroRex.Entities.Enums
+{
+    public enum SubscriptionType
+    {
+        Prepaid = 5,
+        Postpaid = 11
+    }
+}
