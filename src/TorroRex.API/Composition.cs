@@ -11,6 +11,7 @@ using TorroRex.Repositories.Repositories.Contracts;
 using TorroRex.Services.Base;
 using TorroRex.Services.Services;
 using TorroRex.Services.Services.Contracts;
+using TorroRex.Services.Services.Semati;
 
 namespace TorroRex.API
 {
@@ -36,6 +37,15 @@ namespace TorroRex.API
             services.AddScoped<IMeasureUnitService, MeasureUnitService>();
             services.AddScoped<AdjustEventKeyAttribute>();
             services.AddScoped<PortalEventKeyAttribute>();
+
+            // Area PT
+            services.AddScoped<IMailChimpService, MailChimpService>();
+            services.AddScoped<IMobileVerificationRepository, MobileVerificationRepository>();
+            services.AddScoped<TorroRex.Services.Services.Contracts.Semati.ILoginService, TorroRex.Services.Services.Semati.LoginService>();
+            services.AddScoped<TorroRex.Services.Services.Contracts.Semati.IMobileVerificationService, TorroRex.Services.Services.Semati.MobileVerificationService>();
+            services.AddScoped<IITGService, ITGService>();
+            services.AddScoped<IClientRepository, ClientRepository>();
+            services.AddScoped<IRandomGeneratorService, RandomGeneratorService>();
             return services;
         }
     }

@@ -19,6 +19,8 @@ namespace TorroRex.StandIns
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
             var app = builder.Build();
             // Each system's file maps its endpoints here.
+            app.MapSemati();
+            app.MapITG();
             return app;
         }
 

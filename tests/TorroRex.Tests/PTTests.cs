@@ -1,0 +1,134 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using MailChimp.Net;
+using TorroRex.Common.Exceptions;
+using TorroRex.Entities.API.Models.ClientModels.Mobile;
+using TorroRex.Entities.API.Models.ITGModels;
+using TorroRex.Entities.API.Models.MailChimpModel;
+using TorroRex.Entities.API.Models.PromoOffersModels;
+using TorroRex.Entities.API.Models.SematiModels.LoginService;
+using TorroRex.Services.Base;
+using TorroRex.StandIns;
+using Xunit;
+
+namespace TorroRex.Tests
+{
+    [Collection("BackEnd")]
+    public class PTTests
+    {
+        private readonly BackEndFixture _fixture;
+
+        public PTTests(BackEndFixture fixture)
+        {
+            _fixture = fixture;
+        }
+
+        private static string Unique(string prefix, int digits)
+        {
+            return prefix + Math.Abs(Guid.NewGuid().GetHashCode()).ToString().PadLeft(digits, '0').Substring(0, digits);
+        }
+
+        [Fact]
+        public async Task SematiLoginGivesATokenOnlyForAKnownUser()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetLoginService();
+            var user = Unique("user", 8);
+            SematiStandIn.Users[user] = "secret";
+
+            var token = await service.GenerateLoginToken(new LoginServiceRequestModel { UserName = user, Password = "secret" });
+            Assert.Equal(user, SematiStandIn.Tokens[token]);
+
+            var wrong = await Assert.ThrowsAsync<KSAException>(() => service.GenerateLoginToken(new LoginServiceRequestModel { UserName = user, Password = "other" }));
+            Assert.Equal(KSAExceptionCode.Semati.NoHit_HatikvaError_360007, wrong.Code);
+            Assert.Equal(KSAExceptionCode.General.Semati_LoginRequestIsNull, (await Assert.ThrowsAsync<KSAException>(() => service.GenerateLoginToken(null))).Code);
+        }
+
+        [Fact]
+        public async Task MobileVerificationAsksSematiOnceAMatchIsStored()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetMobileVerificationService();
+            var nationalId = Unique("1", 9);
+            var mobile = Unique("5", 8);
+            SematiStandIn.People[nationalId] = "966" + mobile;
+
+            Assert.True((await service.MobileValidity("+966" + mobile, nationalId)).IsMatched);
+
+            // The stored match answers without Semati.
+            SematiStandIn.People.TryRemove(nationalId, out _);
+            Assert.True((await service.MobileValidity("0" + mobile, nationalId)).IsMatched);
+        }
+
+        [Fact]
+        public async Task MobileVerificationRefusesBadInputAndMismatches()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetMobileVerificationService();
+            var nationalId = Unique("2", 9);
+            var mobile = Unique("5", 8);
+            SematiStandIn.People[nationalId] = "966500000000";
+
+            async Task<Enum> Code(string phone, string id) => (await Assert.ThrowsAsync<KSAException>(() => service.MobileValidity(phone, id))).Code;
+            Assert.Equal(KSAExceptionCode.Semati.MobileVerificationSematiError_1201, await Code(mobile, nationalId));
+            // A recent mismatch is not asked again.
+            SematiStandIn.People[nationalId] = "966" + mobile;
+            Assert.Equal(KSAExceptionCode.Semati.MobileVerificationSematiError_1201, await Code(mobile, nationalId));
+
+            Assert.Equal(KSAExceptionCode.Semati.PersonIsNotFound, await Code(mobile, Unique("1", 9)));
+            Assert.Equal(KSAExceptionCode.Semati.InvalidNationalId, await Code(mobile, Unique("3", 9)));
+            Assert.Equal(KSAExceptionCode.Semati.InvalidNationalId, await Code(mobile, "12345"));
+            Assert.Equal(KSAExceptionCode.Semati.InvalidMobileNumber, await Code(" ", nationalId));
+            Assert.Equal(KSAExceptionCode.General.Invalid_Request, (await Assert.ThrowsAsync<KSAException>(() => service.MobileValidity((int?)null))).Code);
+            Assert.Equal(KSAExceptionCode.Client.NotFound, (await Assert.ThrowsAsync<KSAException>(() => service.MobileValidity(-1))).Code);
+        }
+
+        [Fact]
+        public async Task ITGChargesRefundsAndAnswersOffersAndEligibility()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetITGService();
+            var msisdn = Unique("9665", 8);
+            ITGStandIn.Balances[msisdn] = 50m;
+            ITGStandIn.Offers[msisdn] = new List<object> { new { offerId = "OF1", name = "Data 10GB", description = "10GB", price = 30m } };
+            ITGStandIn.PostpaidEligible[msisdn] = true;
+
+            Assert.Equal(200, (await service.Charge(new ChargeRequest { msisdn = msisdn, fees = 20m })).code);
+            Assert.Equal(30m, ITGStandIn.Balances[msisdn]);
+            Assert.Equal(KSAExceptionCode.ITG230014, (await Assert.ThrowsAsync<KSAException>(() => service.Charge(new ChargeRequest { msisdn = msisdn, fees = 31m }))).Code);
+            Assert.Equal(KSAExceptionCode.ITG230401, (await Assert.ThrowsAsync<KSAException>(() => service.Charge(new ChargeRequest { msisdn = "9660", fees = 1m }))).Code);
+            Assert.Equal(200, (await service.Refund(new ChargeRequest { msisdn = msisdn, fees = 20m })).code);
+            Assert.Equal(50m, ITGStandIn.Balances[msisdn]);
+
+            Assert.Equal(new List<string> { "OF1" }, (await service.GetOffers(new GetOffersRequest { Msisdn = msisdn })).OfferIds);
+            Assert.Equal(200, (await service.CheckPostpaidEligibility(new PostpaidEligibilityRequest { msisdn = msisdn })).code);
+            // Eligibility answers the refusal instead of throwing.
+            Assert.Equal(405, (await service.CheckPostpaidEligibility(new PostpaidEligibilityRequest { msisdn = "9660" })).code);
+        }
+
+        [Fact]
+        public async Task MailChimpKeepsMembersPerAudienceAndUpdatesTheirFields()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetMailChimpService();
+            var email = Unique("member", 6) + "@Example.com";
+
+            var member = await service.MemberAddOrUpdateAsync(new MemberDTO { Email = email, FirstName = "Sara", LastName = "<Ali>", Nationality = "SA" });
+            Assert.Equal("&lt;Ali&gt;", member.MergeFields["LNAME"]);
+            Assert.False(member.MergeFields.ContainsKey("CONTACTNUM"));
+
+            await service.OrderSimAddOrUpdateAsync(new SimOrderData { Email = email, BookedNumber = "0512345678", Address = "Riyadh" });
+            var activated = await service.ActivateSimAddOrUpdateAsync(new SimActivateData { Email = email, BookedNumber = "0512345678", eSIM = email, DateOfBirth = new DateTime(1990, 1, 2) });
+
+            var lists = MemberLogic.Lists;
+            Assert.Equal("Sara", lists["registration"][email.ToLowerInvariant()].MergeFields["FNAME"]);
+            Assert.Equal("Riyadh", lists["sim-order"][email.ToLowerInvariant()].MergeFields["ADDRESS"]);
+            Assert.Equal(email, activated.MergeFields["ESIMEMAIL"]);
+            Assert.True(activated.MergeFields.ContainsKey("DOB"));
+
+            // A failing call is logged and answers no member.
+            Assert.Null(await service.MemberAddOrUpdateAsync(new MemberDTO()));
+        }
+    }
+}
