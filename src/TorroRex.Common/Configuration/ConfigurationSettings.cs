@@ -1,8 +1,11 @@
+using System;
+
 namespace TorroRex.Common.Configuration
 {
     public partial class ConfigurationSettings
     {
         public ConnectionStringsSettings ConnectionStrings { get; set; }
+        public GeneralSettings General { get; set; }
         public HuaweiSettings Huawei { get; set; }
         public SematiSettings Semati { get; set; }
         public T2Config T2Config { get; set; }
@@ -27,13 +30,38 @@ namespace TorroRex.Common.Configuration
         public string DefaultConnection { get; set; }
     }
 
+    public class GeneralSettings
+    {
+        public string Environment { get; set; }
+        public bool EnableMaintenaceModeForActivation { get; set; }
+        public string HybridNationalId { get; set; }
+        public bool IsDingProduction { get; set; }
+        public bool IsDToneProduction { get; set; }
+        public string ContactUsEmail { get; set; }
+        public double cachingAbsoluteExpirationRelativeToNowDays { get; set; }
+        public double cachingSlidingExpirationDays { get; set; }
+        public string SMSSendingEnable { get; set; }
+        public string EarlyAccessCode { get; set; }
+        public string ExpiredAccessCode { get; set; }
+        public bool EnableEligibilityCheck { get; set; }
+        public string CachingEnableFreeCache { get; set; }
+        public DateTime NewUserActivationDate { get; set; }
+        public string DevelopmentOTPCode { get; set; }
+        public string ProductionOTPCode { get; set; }
+
+        public bool IsPreproduction()
+        {
+            return Environment == "Preproduction";
+        }
+    }
+
     public class HuaweiSettings
     {
         public string URL { get; set; }
         public string BillHistoryFileURL { get; set; }
     }
 
-    public class SematiSettings
+    public partial class SematiSettings
     {
         public string BaseUrl { get; set; }
         public string SematiBaseUrl { get; set; }
@@ -41,37 +69,37 @@ namespace TorroRex.Common.Configuration
         public string ClientActivationToken { get; set; }
     }
 
-    public class T2Config
+    public partial class T2Config
     {
         public string BaseUrl { get; set; }
     }
 
-    public class DToneSettings
+    public partial class DToneSettings
     {
         public string BaseUrl { get; set; }
     }
 
-    public class DingSettings
+    public partial class DingSettings
     {
         public string BaseUrl { get; set; }
     }
 
-    public class WBKSettings
+    public partial class WBKSettings
     {
         public string BaseUrl { get; set; }
     }
 
-    public class PrireNoSettings
+    public partial class PrireNoSettings
     {
         public string BaseUrl { get; set; }
     }
 
-    public class ITGSettings
+    public partial class ITGSettings
     {
         public string BaseUrl { get; set; }
     }
 
-    public class AbsherConfig
+    public partial class AbsherConfig
     {
         public string EndPointUrl { get; set; }
     }

@@ -25,7 +25,15 @@ namespace TorroRex.Common.Exceptions
             PasswordsDontMatch_10110,
             InvalidPassword_10111,
             PasswordsCannotMatch_10112,
-            InvalidPassword_10102
+            InvalidPassword_10102,
+            AllServicesAreDown,
+            CLIENT_INFO_DOESNOT_EXIST,
+            EligibilityNull,
+            InternalException,
+            Invalid_Request,
+            Semati_LoginRequestIsNull,
+            UnexpectedError,
+            UnexpectedErrorWithoutNotification
         }
 
         public enum MeasureUnit

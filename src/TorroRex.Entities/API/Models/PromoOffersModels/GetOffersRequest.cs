@@ -1,3 +1,7 @@
+using System.Collections.Generic;
+using System.Linq;
+using TorroRex.Entities.API.Models.ITGModels;
+
 namespace TorroRex.Entities.API.Models.PromoOffersModels
 {
     public class GetOffersRequest

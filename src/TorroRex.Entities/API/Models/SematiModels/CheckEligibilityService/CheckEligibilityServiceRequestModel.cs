@@ -1,11 +1,14 @@
+using TorroRex.Entities.Enums;
+
 namespace TorroRex.Entities.API.Models.SematiModels.CheckEligibilityService
 {
     public class CheckEligibilityServiceRequestModel
     {
         public string PersonId { get; set; }
-        public string SubscriptionType { get; set; }
-        public string Nationality { get; set; }
-        public string PersonTypeId { get; set; }
-        public string ActionType { get; set; }
+        public ActionType ActionType { get; set; }
+        public int? PersonTypeId { get; set; }
+        public int? Nationality { get; set; }
+        public PaymentType SubscriptionType { get; set; }
+        public LineType LineType { get; set; }
     }
 }

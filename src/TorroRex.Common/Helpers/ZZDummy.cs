@@ -1,1 +1,0 @@
-namespace TorroRex.Common.Helpers { public static class ZZDummyHelpers { } }
