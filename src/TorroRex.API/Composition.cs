@@ -1,6 +1,7 @@
 using Hangfire;
 using Hangfire.InMemory;
 using Microsoft.Extensions.Configuration;
+using System.Security.Cryptography;
 using Microsoft.Extensions.DependencyInjection;
 using TorroRex.API.Attributes;
 using TorroRex.Common.Configuration;
@@ -46,6 +47,30 @@ namespace TorroRex.API
             services.AddScoped<IITGService, ITGService>();
             services.AddScoped<IClientRepository, ClientRepository>();
             services.AddScoped<IRandomGeneratorService, RandomGeneratorService>();
+            // Area A
+            services.AddScoped<ISessionTokenService, SessionTokenService>();
+            services.AddScoped<IRngService, RngService>();
+            services.AddScoped<IPasswordService, PasswordService>();
+            services.AddScoped<IStoreService, StoreService>();
+            services.AddScoped<IStoreTypeService, StoreTypeService>();
+            services.AddScoped<IEmailService, EmailService>();
+            services.AddScoped<IAppVersionService, AppVersionService>();
+            services.AddScoped<ISecurityPINService, SecurityPINService>();
+            services.AddScoped<IEncryptionService, EncryptionService>();
+            services.AddScoped<IContactUsService, ContactUsService>();
+            services.AddScoped<ISessionTokenRepository, SessionTokenRepository>();
+            services.AddScoped<IStoreRepository, StoreRepository>();
+            services.AddScoped<IClientMsisdnRepository, ClientMsisdnRepository>();
+            services.AddScoped<IStoreTypeRepository, StoreTypeRepository>();
+            services.AddScoped<IAppVersionRepository, AppVersionRepository>();
+            services.AddScoped<ISmsPhoneNumberRepository, SmsPhoneNumberRepository>();
+            services.AddScoped<IErrorLogEntryRepository, ErrorLogEntryRepository>();
+            services.AddScoped<ISmsMessageRepository, SmsMessageRepository>();
+            services.AddScoped<ISecurityPINRepository, SecurityPINRepository>();
+            services.AddSingleton<RNGCryptoServiceProvider>();
+            services.AddSingleton<ISmsService, SmsService>();
+            services.AddScoped<IDisposableDomainRepository, DisposableDomainRepository>();
+            services.AddScoped<IDisposableDomainService, DisposableDomainService>();
             return services;
         }
     }

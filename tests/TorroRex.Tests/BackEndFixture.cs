@@ -41,6 +41,9 @@ namespace TorroRex.Tests
                 .Where(s => s.Value != null && s.Value.StartsWith("http://127.0.0.1:5090"))
                 .ToDictionary(s => s.Key, s => standInsUrl + s.Value.Substring("http://127.0.0.1:5090".Length));
             overrides["ConnectionStrings:DefaultConnection"] = connection.ConnectionString;
+            var smscPort = SmscStandIn.Start().ToString();
+            overrides["Smpp:Port"] = smscPort;
+            overrides["mobily_Smpp:Port"] = smscPort;
             Configuration = new ConfigurationBuilder()
                 .AddConfiguration(settings)
                 .AddInMemoryCollection(overrides)

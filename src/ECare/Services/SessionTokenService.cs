@@ -45,17 +45,17 @@ namespace TorroRex.Services.Services
 
         public async Task LogoutUser(int userId, SessionTokenType type, IUnitOfWork uow = null)
         {
-            
+            await GetSessionTokenRepository(uow).DeleteUserTokens(userId, type);
         }
 
         public async Task LogoutClient(int clientId, IUnitOfWork uow = null)
         {
-          
+            await GetSessionTokenRepository(uow).DeleteClientTokens(clientId);
         }
 
         public async Task DropGameSessions(int clientId, IUnitOfWork uow = null)
         {
-            
+            await GetSessionTokenRepository(uow).DeleteGameTokens(clientId);
         }
 
         public async Task<SessionToken> GenerateSecondaryLineToken(int clientId, string phoneNumber, SessionTokenType sessionTokenType, int primaryClientId, string primaryMSISDN)
@@ -177,12 +177,12 @@ namespace TorroRex.Services.Services
 
         public async Task DeleteGameTokens(int clientId)
         {
-            
+            await _sessionTokenRepository.DeleteGameTokens(clientId);
         }
 
         public async Task DeleteGameToken(int clientId, int gameConfigId)
         {
-            
+            await _sessionTokenRepository.DeleteGameTokens(clientId, gameConfigId);
         }
 
         private async Task<SessionToken> PrepareApiKeyToken(int userId)

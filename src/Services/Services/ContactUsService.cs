@@ -23,7 +23,7 @@ namespace TorroRex.Services.Services
             }
             request.Query = request.Query.SanitizeInput();
             var content = GetSubmitContactUsContent(request);
-            await _emailService.SendRawViaSmtp(_config.General.ContactUsEmail, request.Subject, content, null);
+            await _emailService.SendRawViaSmtp(_config.General.ContactUsEmail, request.Subject, content);
         }
         private static string GetSubmitContactUsContent(CreateContactUsRequest request)
         {

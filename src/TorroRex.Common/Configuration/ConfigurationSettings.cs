@@ -38,6 +38,7 @@ namespace TorroRex.Common.Configuration
         public bool IsDingProduction { get; set; }
         public bool IsDToneProduction { get; set; }
         public string ContactUsEmail { get; set; }
+        public bool IsMultiSessionForSameUserEnabled { get; set; }
         public double cachingAbsoluteExpirationRelativeToNowDays { get; set; }
         public double cachingSlidingExpirationDays { get; set; }
         public string SMSSendingEnable { get; set; }

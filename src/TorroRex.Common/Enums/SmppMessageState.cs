@@ -2,14 +2,14 @@ namespace TorroRex.Common.Enums
 {
     public enum SmppMessageState
     {
-        DeliveredToTerminal,
         Scheduled,
         Enroute,
-        NotDeliveredToTerminal,
-        Undeliverable,
+        DeliveredToTerminal,
         Expired,
         Deleted,
+        NotDeliveredToTerminal,
         Accepted,
-        Unknown
+        Unknown,
+        Undeliverable
     }
 }

@@ -1,6 +1,8 @@
 using System;
 using System.Data;
 using TorroRex.Repositories.Base.Contracts;
+using TorroRex.Repositories.Repositories;
+using TorroRex.Repositories.Repositories.Contracts;
 
 namespace TorroRex.Repositories.Base
 {
@@ -13,6 +15,8 @@ namespace TorroRex.Repositories.Base
         {
             _dataStore = new DataStore(connectionFactory);
         }
+
+        public ISessionTokenRepository SessionTokenRepository => new SessionTokenRepository(_dataStore);
 
         public void Begin(IsolationLevel isolationLevel)
         {

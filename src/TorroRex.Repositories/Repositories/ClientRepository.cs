@@ -1,4 +1,3 @@
-using System.Threading.Tasks;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Repositories.Base;
 using TorroRex.Repositories.Base.Contracts;
@@ -10,11 +9,6 @@ namespace TorroRex.Repositories.Repositories
     {
         public ClientRepository(IDataStore dataStore) : base(dataStore)
         {
-        }
-
-        public Task<Client> Get(int id)
-        {
-            return Find(id);
         }
     }
 }

@@ -2,6 +2,7 @@ namespace TorroRex.Entities.Database.Models
 {
     public class ClientMsisdn
     {
+        public int Id { get; set; }
         public int ClientId { get; set; }
         public string PhoneNumber { get; set; }
         public string SubscriberStatus { get; set; }

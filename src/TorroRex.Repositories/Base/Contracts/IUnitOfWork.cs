@@ -1,9 +1,11 @@
 using System.Data;
+using TorroRex.Repositories.Repositories.Contracts;
 
 namespace TorroRex.Repositories.Base.Contracts
 {
     public interface IUnitOfWork
     {
+        ISessionTokenRepository SessionTokenRepository { get; }
         void Begin(IsolationLevel isolationLevel);
         void Commit();
         void Rollback();

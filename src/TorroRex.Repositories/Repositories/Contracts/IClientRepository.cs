@@ -1,4 +1,3 @@
-using System.Threading.Tasks;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Repositories.Base.Contracts;
 
@@ -6,6 +5,5 @@ namespace TorroRex.Repositories.Repositories.Contracts
 {
     public interface IClientRepository : IBaseRepository<Client>
     {
-        Task<Client> Get(int id);
     }
 }

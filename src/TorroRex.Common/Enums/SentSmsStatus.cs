@@ -1,0 +1,9 @@
+namespace TorroRex.Common.Enums
+{
+    public enum SentSmsStatus
+    {
+        Submitted,
+        Sent,
+        Delivered
+    }
+}

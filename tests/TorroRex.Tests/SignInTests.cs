@@ -1,0 +1,208 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using Microsoft.Extensions.DependencyInjection;
+using TorroRex.Common.Exceptions;
+using TorroRex.Entities.API.Models.AppVersionModels;
+using TorroRex.Entities.API.Models.ContactUsModels.Requests;
+using TorroRex.Entities.API.Models.SecurityPINModels;
+using TorroRex.Entities.API.Models.SmsModels;
+using TorroRex.Entities.API.Models.StoreModels.Mobile;
+using TorroRex.Entities.API.Models.StoreTypeModels;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Enums;
+using TorroRex.Repositories.Base;
+using TorroRex.Services.Base;
+using TorroRex.StandIns;
+using Xunit;
+
+namespace TorroRex.Tests
+{
+    [Collection("BackEnd")]
+    public class SignInTests
+    {
+        private const string MailDir = "/tmp/torrorex-mail/new";
+        private readonly BackEndFixture _fixture;
+
+        public SignInTests(BackEndFixture fixture)
+        {
+            _fixture = fixture;
+        }
+
+        private async Task<Client> AddClient(IServiceProvider services)
+        {
+            return await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), PhoneNumber = "5" + Random.Shared.Next(10000000, 99999999) });
+        }
+
+        private static string ReceivedMail(string marker)
+        {
+            for (var i = 0; i < 50; i++)
+            {
+                var found = Directory.Exists(MailDir) ? Directory.GetFiles(MailDir).Select(File.ReadAllText).FirstOrDefault(m => m.Contains(marker)) : null;
+                if (found != null)
+                {
+                    return found;
+                }
+                Task.Delay(100).Wait();
+            }
+            return null;
+        }
+
+        [Fact]
+        public async Task SessionTokensAreIssuedParsedAndDroppedOnLogout()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetSessionTokenService();
+            var client = await AddClient(scope.ServiceProvider);
+
+            var token = await service.GenerateToken(client.Id, client.PhoneNumber, SessionTokenType.Android);
+            Assert.True(service.IsValidFormat(token.Token));
+            Assert.False(service.IsGuestToken(token.Token));
+            Assert.Equal(client.Id, service.ParseUserId(token.Token));
+            Assert.Equal(SessionTokenType.Android, service.ParseUserType(token.Token));
+            Assert.True(token.Expires > DateTime.UtcNow.AddMinutes(59));
+
+            var guest = await service.GenerateGuestTokenMobile();
+            Assert.True(service.IsGuestToken(guest.Token));
+            Assert.Equal(SessionTokenType.GuestMobile, service.ParseUserType(guest.Token));
+
+            var secondary = await service.GenerateSecondaryLineToken(client.Id, "512345678", SessionTokenType.IOs, client.Id + 1000, "598765432");
+            Assert.Equal(6, secondary.Token.Count(c => c == '.'));
+            Assert.Equal(client.Id, service.ParseUserId(secondary.Token));
+
+            var tokens = scope.ServiceProvider.GetRequiredService<Repositories.Repositories.Contracts.ISessionTokenRepository>();
+            Assert.Equal(2, (await tokens.GetAll()).Count(t => t.ClientId == client.Id));
+            await service.LogoutClient(client.Id);
+            Assert.DoesNotContain(await tokens.GetAll(), t => t.ClientId == client.Id);
+        }
+
+        [Fact]
+        public async Task SecurityPinIsSetValidatedHintedAndLockedAfterTooManyTries()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetSecurityPINService();
+            var client = await AddClient(scope.ServiceProvider);
+
+            await service.SetPIN(new SecurityPINRequestModel { PIN = "123456" }, client.Id);
+            await service.ValidatePIN(new SecurityPINRequestModel { PIN = "123456" }, client.Id, ServiceLanguage.English);
+            Assert.Equal("56", (await service.GetLastTwoDigits(client.Id)).PINCodeHint);
+
+            var wrong = new SecurityPINRequestModel { PIN = "000000" };
+            Assert.Equal(KSAExceptionCode.SecurityPIN.InvalidPIN, (await Assert.ThrowsAsync<KSAException>(() => service.ValidatePIN(wrong, client.Id, ServiceLanguage.English))).Code);
+            Assert.Equal(KSAExceptionCode.SecurityPIN.InvalidPIN, (await Assert.ThrowsAsync<KSAException>(() => service.ValidatePIN(wrong, client.Id, ServiceLanguage.English))).Code);
+            Assert.Equal(KSAExceptionCode.SecurityPIN.LockedOut, (await Assert.ThrowsAsync<KSAException>(() => service.ValidatePIN(wrong, client.Id, ServiceLanguage.English))).Code);
+            Assert.Equal(KSAExceptionCode.SecurityPIN.LockedOut, (await Assert.ThrowsAsync<KSAException>(() => service.ValidatePIN(new SecurityPINRequestModel { PIN = "123456" }, client.Id, ServiceLanguage.English))).Code);
+            Assert.Equal(KSAExceptionCode.Client.NotFound, (await Assert.ThrowsAsync<KSAException>(() => service.SetPIN(new SecurityPINRequestModel { PIN = "123456" }, -1))).Code);
+        }
+
+        [Fact]
+        public void PasswordsAndEncryptionRoundTrip()
+        {
+            using var scope = _fixture.Scope();
+            var passwords = scope.ServiceProvider.GetPasswordService();
+            var guid = Guid.NewGuid();
+            var hash = passwords.HashPassword("Secret123", guid);
+            Assert.True(passwords.ValidatePassword("Secret123", guid, hash));
+            Assert.False(passwords.ValidatePassword("Secret124", guid, hash));
+            Assert.False(passwords.ValidatePassword("Secret123", Guid.NewGuid(), hash));
+
+            var encryption = scope.ServiceProvider.GetEncryptionService();
+            Assert.Equal("تجربة 42", encryption.Decrypt(encryption.Encrypt("تجربة 42")));
+            var (body, iv, tag) = encryption.EncryptGCM("{\"amount\":10}");
+            Assert.Equal("{\"amount\":10}", encryption.DecryptGCM(body, iv, tag));
+            Assert.ThrowsAny<Exception>(() => encryption.DecryptGCM(body, iv, "00" + tag.Substring(2)));
+        }
+
+        [Fact]
+        public async Task MailReachesTheSmtpServerAndContactUsReachesTheContactMailbox()
+        {
+            using var scope = _fixture.Scope();
+            var marker = Guid.NewGuid().ToString("N");
+            using var attachment = new System.Net.Mail.Attachment(new MemoryStream(Encoding.UTF8.GetBytes("report")), "report.txt");
+            await scope.ServiceProvider.GetEmailService().SendHtmlViaSmtp("someone@example.com", "Html " + marker, "<b>" + marker + "</b>", attachment);
+            var mail = ReceivedMail("Html " + marker);
+            Assert.Contains("someone@example.com", mail);
+            Assert.Contains("report.txt", mail);
+
+            var contactUs = scope.ServiceProvider.GetRequiredService<Services.Services.Contracts.IContactUsService>();
+            await contactUs.SubmitRequest(new CreateContactUsRequest { GuestName = "Sara", EmailAddress = "sara@example.com", PhoneNumber = "512345678", Subject = "Contact " + marker, Query = "<script>x</script>Where is my SIM?" });
+            var contact = ReceivedMail("Contact " + marker);
+            Assert.Contains("contact@torrorex.local", contact);
+            Assert.Contains("Where is my SIM?", contact);
+            Assert.DoesNotContain("<script>", contact);
+            Assert.Equal(KSAExceptionCode.General.DataIntegrity, (await Assert.ThrowsAsync<KSAException>(() => contactUs.SubmitRequest(new CreateContactUsRequest()))).Code);
+        }
+
+        [Fact]
+        public async Task SmsReachesTheSmscAndIsRecorded()
+        {
+            using var scope = _fixture.Scope();
+            var sms = scope.ServiceProvider.GetSmsService();
+            var number = "9665" + Random.Shared.Next(10000000, 99999999);
+            await sms.Send(number, "Your code is 1234");
+            Assert.Contains(SmscStandIn.Received, m => m.To == number && m.Text == "Your code is 1234" && m.SystemId == "torrorex");
+
+            var result = await sms.Send(new SendSMSRequestModel { LaunchContactNumber = number, SerialNumber = "S1", Message = new string('x', 100) });
+            Assert.StartsWith("Message sent.", result);
+            Assert.Equal(2, SmscStandIn.Received.Count(m => m.To == number && m.Text.All(c => c == 'x')));
+            Assert.True(await sms.IsPresent(number));
+            Assert.Equal("Destination number is of invalid format. Sms will not be sent.", await sms.Send(new SendSMSRequestModel { LaunchContactNumber = "0512345678", Message = "x" }));
+
+            var mobily = "96654" + Random.Shared.Next(1000000, 9999999);
+            await sms.Send(mobily, "via mobily");
+            Assert.Contains(SmscStandIn.Received, m => m.To == mobily && m.SystemId == "torrorex-mobily");
+        }
+
+        [Fact]
+        public async Task DisposableDomainsAreRecognised()
+        {
+            using var scope = _fixture.Scope();
+            await scope.ServiceProvider.GetDisposableDomainRepository().Add(new DisposableDomain { Domain = "mailinator.test" });
+            var service = scope.ServiceProvider.GetDisposableDomainService();
+            Assert.True(await service.IsDisposableEmail("someone@MAILINATOR.test"));
+            Assert.False(await service.IsDisposableEmail("someone@example.com"));
+            Assert.False(await service.IsDisposableEmail(null));
+        }
+
+        [Fact]
+        public async Task StoresAndStoreTypesAreManaged()
+        {
+            using var scope = _fixture.Scope();
+            var types = scope.ServiceProvider.GetStoreTypeService();
+            var type = await types.Create(new CreateStoreTypeRequest { EnglishName = "Kiosk", ArabicName = "كشك", Status = ActiveStatus.Active }, 1);
+            type = await types.Update(new UpdateStoreTypeRequest { Id = type.Id, EnglishName = "Shop", ArabicName = "متجر", Status = ActiveStatus.Active }, 1);
+            Assert.Equal("Shop", (await types.Get(type.Id)).EnglishName);
+            Assert.True((await types.GetTotals(new StoreTypeParameters())).Count >= 1);
+
+            var stores = scope.ServiceProvider.GetStoreService();
+            var city = "City" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var request = new AddStoreRequest { StoreTypeId = type.Id, NameEN = "Main", NameAR = "رئيسي", Latitude = "24.7", Longitude = "46.6", CountryEN = "KSA", CountryAR = "السعودية", RegionEN = "Riyadh", RegionAR = "الرياض", CityEN = city, CityAR = "مدينة", AddressEN = "King Rd", AddressAR = "طريق", Status = ActiveStatus.Active };
+            var store = await stores.AddStore(request, 1);
+            Assert.Equal("Shop", store.StoreTypeEnglishName);
+            Assert.Contains(city, (await stores.GetCities()).Items);
+            var mobile = await stores.GetStoreMobileView(new MobileStoreParameters { City = city, PerPage = 10 }, ServiceLanguage.English);
+            Assert.Equal("Main", Assert.Single(mobile.Items).Name);
+
+            request.Latitude = "95";
+            Assert.Equal(KSAExceptionCode.GeneralStoreCoordinatesError, (await Assert.ThrowsAsync<KSAException>(() => stores.AddStore(request, 1))).Code);
+            await stores.Delete(store.Id);
+            Assert.DoesNotContain(city, (await stores.GetCities()).Items);
+            Assert.Equal(KSAExceptionCode.Store.StoreTypeNotFound, (await Assert.ThrowsAsync<KSAException>(() => types.Delete(-1))).Code);
+        }
+
+        [Fact]
+        public async Task AppUpdateIsRequiredBelowTheMinimumVersion()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetRequiredService<Services.Services.Contracts.IAppVersionService>();
+            await service.AddOrReplaceRequiredAppVersion(new List<AppVersionModel> { new AppVersionModel { OperatingSystem = ClientOperatingSystem.IOS, MinimumRequiredVersion = "2.1.0" } });
+            Assert.True((await service.IsUpdateRequired(ClientOperatingSystem.IOS, new Version(2, 0, 9))).UpdateRequired);
+            Assert.False((await service.IsUpdateRequired(ClientOperatingSystem.IOS, new Version(2, 1, 0))).UpdateRequired);
+            Assert.Equal("2.1.0", Assert.Single((await service.GetAppVersions()).Items, v => v.OperatingSystem == ClientOperatingSystem.IOS).MinimumRequiredVersion);
+            Assert.Equal(KSAExceptionCode.AppVersion.Invalid_Value_Min_Required_Version, (await Assert.ThrowsAsync<KSAException>(() => service.AddOrReplaceRequiredAppVersion(new List<AppVersionModel> { new AppVersionModel { MinimumRequiredVersion = "two" } }))).Code);
+        }
+    }
+}
