@@ -71,6 +71,11 @@ namespace TorroRex.API
             services.AddSingleton<ISmsService, SmsService>();
             services.AddScoped<IDisposableDomainRepository, DisposableDomainRepository>();
             services.AddScoped<IDisposableDomainService, DisposableDomainService>();
+            services.AddScoped<IUserService, UserService>();
+            services.AddScoped<IUserRepository, UserRepository>();
+            services.AddScoped<IUserClaimRepository, UserClaimRepository>();
+            services.AddScoped<IEarlyAccessCodeRepository, EarlyAccessCodeRepository>();
+            services.AddScoped<IEarlyAccessCodeService, EarlyAccessCodeService>();
             return services;
         }
     }

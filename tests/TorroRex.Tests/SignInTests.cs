@@ -7,11 +7,15 @@ using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
 using TorroRex.Common.Exceptions;
 using TorroRex.Entities.API.Models.AppVersionModels;
+using TorroRex.Entities.API.Models.Auth;
+using TorroRex.Entities.API.Models.EarlyAccessCodeModels;
+using TorroRex.Entities.API.Models.UserModels;
 using TorroRex.Entities.API.Models.ContactUsModels.Requests;
 using TorroRex.Entities.API.Models.SecurityPINModels;
 using TorroRex.Entities.API.Models.SmsModels;
 using TorroRex.Entities.API.Models.StoreModels.Mobile;
 using TorroRex.Entities.API.Models.StoreTypeModels;
+using TorroRex.Entities.API.WebParams;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Enums;
 using TorroRex.Repositories.Base;
@@ -203,6 +207,48 @@ namespace TorroRex.Tests
             Assert.False((await service.IsUpdateRequired(ClientOperatingSystem.IOS, new Version(2, 1, 0))).UpdateRequired);
             Assert.Equal("2.1.0", Assert.Single((await service.GetAppVersions()).Items, v => v.OperatingSystem == ClientOperatingSystem.IOS).MinimumRequiredVersion);
             Assert.Equal(KSAExceptionCode.AppVersion.Invalid_Value_Min_Required_Version, (await Assert.ThrowsAsync<KSAException>(() => service.AddOrReplaceRequiredAppVersion(new List<AppVersionModel> { new AppVersionModel { MinimumRequiredVersion = "two" } }))).Code);
+        }
+
+        [Fact]
+        public async Task AdministratorsAreAddedWithPermissionsAndResetTheirPassword()
+        {
+            using var scope = _fixture.Scope();
+            var users = scope.ServiceProvider.GetUserService();
+            var email = Guid.NewGuid().ToString("N").Substring(0, 8) + "@torrorex.local";
+            var admin = await users.AddAdministrator(new AdministratorDetailView { Email = " " + email, PhoneNumber = "512345678", FirstName = "Noura", Permissions = new[] { AdminClaimType.ClientView, AdminClaimType.ClientWrite } }, 1);
+            Assert.Equal(new[] { AdminClaimType.ClientView, AdminClaimType.ClientWrite }.OrderBy(p => p), admin.Permissions.OrderBy(p => p));
+
+            var user = await scope.ServiceProvider.GetUserRepository().Get(email, true);
+            Assert.True(await users.GetResetTokenStatus(new ResetTokenModel { ResetToken = user.PasswordResetToken }));
+            await users.ResetPassword(new ResetPasswordModel { ResetToken = user.PasswordResetToken, Password = "Welcome123", RepeatPassword = "Welcome123" });
+            Assert.False(await users.GetResetTokenStatus(new ResetTokenModel { ResetToken = user.PasswordResetToken }));
+            await users.ChangePassword(new ChangePasswordDTO { OldPassword = "Welcome123", NewPassword = "Changed456", RepeatPassword = "Changed456" }, admin.Id);
+            Assert.Equal(KSAExceptionCode.General.InvalidPassword_10102, (await Assert.ThrowsAsync<KSAException>(() => users.ChangePassword(new ChangePasswordDTO { OldPassword = "Welcome123", NewPassword = "Other7890", RepeatPassword = "Other7890" }, admin.Id))).Code);
+
+            var edited = await users.EditAdministratorDetails(admin.Id, new AdministratorDetailView { Id = admin.Id, Email = email, PhoneNumber = "512345678", Status = ActiveStatus.Active, Permissions = new[] { AdminClaimType.AdminWrite, AdminClaimType.AdminView } }, 2);
+            Assert.Equal(new[] { AdminClaimType.AdminWrite, AdminClaimType.AdminView }.OrderBy(p => p), edited.Permissions.OrderBy(p => p));
+            Assert.Equal(KSAExceptionCode.User.InvalidPermissionCombination_21004, (await Assert.ThrowsAsync<KSAException>(() => users.AddAdministrator(new AdministratorDetailView { Email = "x" + email, PhoneNumber = "512345678", Permissions = new[] { AdminClaimType.AdminView } }, 1))).Code);
+            Assert.Equal(KSAExceptionCode.User.EmailAlreadyExists_21002, (await Assert.ThrowsAsync<KSAException>(() => users.AddAdministrator(new AdministratorDetailView { Email = email, PhoneNumber = "512345678" }, 1))).Code);
+        }
+
+        [Fact]
+        public async Task EarlyAccessCodesAreRequestedAndVerified()
+        {
+            using var scope = _fixture.Scope();
+            var codes = scope.ServiceProvider.GetRequiredService<Services.Services.Contracts.IEarlyAccessCodeService>();
+            var phone = "5" + Random.Shared.Next(10000000, 99999999);
+            await codes.RequestAccessCode(new MobileEarlyAccessCodeModel { PhoneNumber = "0" + phone }, ServiceLanguage.English);
+            Assert.Contains(SmscStandIn.Received, m => m.To == "966" + phone && m.Text.StartsWith("You're on the list!"));
+            Assert.Equal(KSAExceptionCode.EarlyAccessCode.AlreadyRequested, (await Assert.ThrowsAsync<KSAException>(() => codes.RequestAccessCode(new MobileEarlyAccessCodeModel { PhoneNumber = phone }, ServiceLanguage.English))).Code);
+
+            var pending = (await codes.GetAll(new EarlyAccessCodeParameters { Search = phone })).Items.Single();
+            await codes.Update(new UpdateEarlyAccessCodeModel { Id = pending.Id, Passcode = "RB-42", ExpiryDate = DateTime.UtcNow.AddDays(1), Status = EarlyAccessCodeStatus.ACTIVE });
+            Assert.Equal(PasscodeVerificationStatus.INVALID, (await codes.VerifyAccessCode(new MobilePasscodeModel { PhoneNumber = phone, Passcode = "RB-41" })).VerificationStatus);
+            Assert.Equal(PasscodeVerificationStatus.VALID, (await codes.VerifyAccessCode(new MobilePasscodeModel { PhoneNumber = phone, Passcode = "RB-42" })).VerificationStatus);
+            Assert.True((await codes.Get(pending.Id)).WasUsed);
+
+            await scope.ServiceProvider.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), PhoneNumber = phone });
+            Assert.Equal(KSAExceptionCode.Client.ClientAlreadyExits, (await Assert.ThrowsAsync<KSAException>(() => codes.VerifyAccessCode(new MobilePasscodeModel { PhoneNumber = phone, Passcode = "RB-42" }))).Code);
         }
     }
 }

@@ -41,7 +41,7 @@ namespace TorroRex.Common.Configuration
         public bool IsMultiSessionForSameUserEnabled { get; set; }
         public double cachingAbsoluteExpirationRelativeToNowDays { get; set; }
         public double cachingSlidingExpirationDays { get; set; }
-        public string SMSSendingEnable { get; set; }
+        public bool SMSSendingEnable { get; set; }
         public string EarlyAccessCode { get; set; }
         public string ExpiredAccessCode { get; set; }
         public bool EnableEligibilityCheck { get; set; }
@@ -53,6 +53,11 @@ namespace TorroRex.Common.Configuration
         public bool IsPreproduction()
         {
             return Environment == "Preproduction";
+        }
+
+        public bool IsProduction()
+        {
+            return Environment == "Production";
         }
     }
 
@@ -130,12 +135,5 @@ namespace TorroRex.Common.Configuration
     public class PortalSettings
     {
         public string ApiKey { get; set; }
-        public string General { get; set; }
-        public string EncryptionKey { get; set; }
-        public string Email { get; set; }
-        public string Encryption { get; set; }
-        public string Smpp { get; set; }
-        public string mobily_Smpp { get; set; }
-        public string Mobily_MSISDN_Ranges { get; set; }
     }
 }

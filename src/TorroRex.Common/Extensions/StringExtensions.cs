@@ -32,5 +32,10 @@ namespace TorroRex.Common.Extensions
         {
             return Convert.FromHexString(hex);
         }
+
+        public static bool InterpretBool(this string value)
+        {
+            return bool.TryParse(value, out var result) && result;
+        }
     }
 }

@@ -17,6 +17,8 @@ namespace TorroRex.Repositories.Base
         }
 
         public ISessionTokenRepository SessionTokenRepository => new SessionTokenRepository(_dataStore);
+        public IUserRepository UserRepository => new UserRepository(_dataStore);
+        public IUserClaimRepository UserClaimRepository => new UserClaimRepository(_dataStore);
 
         public void Begin(IsolationLevel isolationLevel)
         {

@@ -1,3 +1,5 @@
+using System.Threading.Tasks;
+using TorroRex.Common.Extensions;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Repositories.Base;
 using TorroRex.Repositories.Base.Contracts;
@@ -9,6 +11,12 @@ namespace TorroRex.Repositories.Repositories
     {
         public ClientRepository(IDataStore dataStore) : base(dataStore)
         {
+        }
+
+        // Any form of the number ("+9665…", "05…", "5…") finds the client.
+        public Task<Client> GetByPhoneNumber(string phoneNumber)
+        {
+            return _dataStore.QueryFirstOrDefault<Client>("SELECT * FROM `Client` WHERE `PhoneNumber` = @phoneNumber ORDER BY `Id` DESC LIMIT 1", new { phoneNumber = phoneNumber.RemoveCountryCode() });
         }
     }
 }

@@ -304,12 +304,12 @@ namespace TorroRex.Services.Services
 
                 storeModels.Add(new EarlyAccessCode
                 {
-                    Passcode = StoreService.GetSharedStringItemById(cells[0], sharedStringItems),
-                    PhoneNumber = StoreService.GetSharedStringItemById(cells[1], sharedStringItems),
-                    ExpiryDate = DateTime.Parse(StoreService.GetSharedStringItemById(cells[2], sharedStringItems)),
-                    Status = StoreService.GetSharedStringItemById(cells[3], sharedStringItems).StringToEnum<EarlyAccessCodeStatus>(),
-                    RequestedDate = DateTime.Parse(StoreService.GetSharedStringItemById(cells[4], sharedStringItems)),
-                    WasUsed = bool.Parse(StoreService.GetSharedStringItemById(cells[5], sharedStringItems)),
+                    Passcode = StoreService.GetSharedStringItemById(cells[1], sharedStringItems),
+                    PhoneNumber = StoreService.GetSharedStringItemById(cells[2], sharedStringItems),
+                    ExpiryDate = DateTime.Parse(StoreService.GetSharedStringItemById(cells[3], sharedStringItems)),
+                    Status = StoreService.GetSharedStringItemById(cells[4], sharedStringItems).StringToEnum<EarlyAccessCodeStatus>(),
+                    RequestedDate = DateTime.Parse(StoreService.GetSharedStringItemById(cells[5], sharedStringItems)),
+                    WasUsed = bool.Parse(StoreService.GetSharedStringItemById(cells[6], sharedStringItems)),
                 });
             }
 
@@ -318,15 +318,15 @@ namespace TorroRex.Services.Services
         private bool RowHasMandatoryValues(DocumentFormat.OpenXml.Spreadsheet.SheetData workSheet, DocumentFormat.OpenXml.Spreadsheet.Row row)
         {
             var cells = row.Elements<DocumentFormat.OpenXml.Spreadsheet.Cell>().ToArray();
-            if (cells.Length < 6)
+            if (cells.Length < 7)
             {
                 return false;
             }
-            if (cells[0] == null)
+            if (cells[1] == null)
             {
                 throw new KSAException(KSAExceptionCode.Upload.EmptyField, $"Passcode  is empty: {row.RowIndex}", false);
             }
-            if (cells[1] == null)
+            if (cells[2] == null)
             {
                 throw new KSAException(KSAExceptionCode.Upload.EmptyField, $"Phone number is empty: {row.RowIndex}", false);
             }

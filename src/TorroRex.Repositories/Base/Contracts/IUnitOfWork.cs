@@ -6,6 +6,8 @@ namespace TorroRex.Repositories.Base.Contracts
     public interface IUnitOfWork
     {
         ISessionTokenRepository SessionTokenRepository { get; }
+        IUserRepository UserRepository { get; }
+        IUserClaimRepository UserClaimRepository { get; }
         void Begin(IsolationLevel isolationLevel);
         void Commit();
         void Rollback();

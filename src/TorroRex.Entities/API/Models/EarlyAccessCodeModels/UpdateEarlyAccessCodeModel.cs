@@ -1,12 +1,13 @@
 using System;
+using TorroRex.Entities.Enums;
 
 namespace TorroRex.Entities.API.Models.EarlyAccessCodeModels
 {
     public class UpdateEarlyAccessCodeModel
     {
         public int Id { get; set; }
-        public DateTime ExpiryDate { get; set; }
         public string Passcode { get; set; }
-        public string Status { get; set; }
+        public DateTime ExpiryDate { get; set; }
+        public EarlyAccessCodeStatus Status { get; set; }
     }
 }

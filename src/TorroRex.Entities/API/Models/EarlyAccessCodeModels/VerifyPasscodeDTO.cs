@@ -1,7 +1,9 @@
+using TorroRex.Entities.Enums;
+
 namespace TorroRex.Entities.API.Models.EarlyAccessCodeModels
 {
     public class VerifyPasscodeDTO
     {
-        public string VerificationStatus { get; set; }
+        public PasscodeVerificationStatus VerificationStatus { get; set; }
     }
 }

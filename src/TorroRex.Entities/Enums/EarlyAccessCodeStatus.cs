@@ -1,0 +1,9 @@
+namespace TorroRex.Entities.Enums
+{
+    public enum EarlyAccessCodeStatus
+    {
+        PENDING,
+        ACTIVE,
+        INACTIVE
+    }
+}
