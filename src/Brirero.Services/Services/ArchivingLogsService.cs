@@ -17,7 +17,7 @@ namespace TorroRex.Services.Services
         {
             Log.Logger = new LoggerConfiguration()
               .WriteTo.File(
-                _configuration.LogsDirectory.FilePath,
+                _config.LogsDirectory.FilePath,
                 rollingInterval: RollingInterval.Day,
                 retainedFileCountLimit: 31)
               .CreateLogger();

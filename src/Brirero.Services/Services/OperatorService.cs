@@ -26,10 +26,10 @@ namespace TorroRex.Services.Services
         public async Task<BaseListResponse<OperatorDTO>> GetAll(ServiceLanguage language)
         {
             var key = OPERATOR_KEY;
-            return new BaseListResponse<OperatorDTO>((await _memoryCache.GetOrCreateAsync<IEnumerable<Operator>>(key, async (entry) =>
+            return new BaseListResponse<OperatorDTO>((await _cache.GetOrCreateAsync<IEnumerable<Operator>>(key, async (entry) =>
             {
-                entry.AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(_appSettings.General.cachingAbsoluteExpirationRelativeToNowDays);
-                entry.SetSlidingExpiration(TimeSpan.FromDays(_appSettings.General.cachingSlidingExpirationDays));
+                entry.AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(_config.General.cachingAbsoluteExpirationRelativeToNowDays);
+                entry.SetSlidingExpiration(TimeSpan.FromDays(_config.General.cachingSlidingExpirationDays));
                 return await _operatorRepository.GetAll();
             } ))
                 .Where(o => !o.IsDeleted && !o.IsRoaming)
@@ -54,7 +54,7 @@ namespace TorroRex.Services.Services
 
             try
             {
-                _memoryCache.Remove(OPERATOR_KEY);
+                _cache.Remove(OPERATOR_KEY);
             }
             catch { }
 
@@ -89,7 +89,7 @@ namespace TorroRex.Services.Services
 
             try
             {
-                _memoryCache.Remove(OPERATOR_KEY);
+                _cache.Remove(OPERATOR_KEY);
             }
             catch { }
         }
@@ -106,7 +106,7 @@ namespace TorroRex.Services.Services
 
             try
             {
-                _memoryCache.Remove(OPERATOR_KEY);
+                _cache.Remove(OPERATOR_KEY);
             }
             catch { }
         }

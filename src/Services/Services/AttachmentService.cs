@@ -16,7 +16,6 @@ using TorroRex.Entities.API.Models;
 using TorroRex.Entities.API.Models.AttachmentModels;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Enums;
-using TorroRex.Entities.Extensions;
 using TorroRex.Repositories.Base.Contracts;
 using TorroRex.Repositories.Repositories.Contracts;
 using TorroRex.Services.Base;

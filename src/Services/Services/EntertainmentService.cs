@@ -415,8 +415,8 @@ namespace TorroRex.Services.Services
                (await GetCachedActiveEntertainments()).FirstOrDefault(entertainment => entertainment.Id == entertainmentId),
                language,
                language == ServiceLanguage.English
-                            ? GlobalConfigurationService.General.English
-                            : GlobalConfigurationService.General.Arabic
+                            ? _config.General.English
+                            : _config.General.Arabic
                 );
         }
 
@@ -426,8 +426,8 @@ namespace TorroRex.Services.Services
                (await GetCachedActiveEntertainments()).FirstOrDefault(entertainment => entertainment.EntertainmentType == type),
                 language,
                 language == ServiceLanguage.English
-                            ? GlobalConfigurationService.General.English
-                            : GlobalConfigurationService.General.Arabic
+                            ? _config.General.English
+                            : _config.General.Arabic
                 );
         }
 
@@ -438,8 +438,8 @@ namespace TorroRex.Services.Services
 
             return await _cache.GetOrCreateAsync(cacheKey, async entry =>
             {
-                entry.AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(GlobalConfigurationService.General.cachingAbsoluteExpirationRelativeToNowDays);
-                entry.SetSlidingExpiration(TimeSpan.FromDays(GlobalConfigurationService.General.cachingSlidingExpirationDays));
+                entry.AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(_config.General.cachingAbsoluteExpirationRelativeToNowDays);
+                entry.SetSlidingExpiration(TimeSpan.FromDays(_config.General.cachingSlidingExpirationDays));
                 return await _entertainmentRepository.GetAllActive();
             });
         }

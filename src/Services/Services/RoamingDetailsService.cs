@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Microsoft.Extensions.Caching.Memory;
 using TorroRex.Common.Exceptions;
 using TorroRex.Entities.API.Models.HeroPackageModels;
+using TorroRex.Entities.API.Models.Master.Request;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Enums;
 using TorroRex.Repositories.Repositories.Contracts;

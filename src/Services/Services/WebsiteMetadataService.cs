@@ -41,7 +41,7 @@ namespace TorroRex.Services.Services
             var result = await _websiteMetadataRepository.Add(websiteMetadata);
             try
             {
-                _memoryCache.Remove(key: WEBSITE_METADATA_KEY);
+                _cache.Remove(key: WEBSITE_METADATA_KEY);
             }
             catch { }
             return new WebsiteMetadataDTO(result);
@@ -58,7 +58,7 @@ namespace TorroRex.Services.Services
             await _websiteMetadataRepository.Delete(websiteMetadataDB);
             try
             {
-                _memoryCache.Remove(key: WEBSITE_METADATA_KEY);
+                _cache.Remove(key: WEBSITE_METADATA_KEY);
             }
             catch { }
         }
@@ -88,10 +88,10 @@ namespace TorroRex.Services.Services
         {
             var key = $"{WEBSITE_METADATA_KEY}";
 
-            var websiteMetadataList = await _memoryCache.GetOrCreateAsync(key, async entry =>
+            var websiteMetadataList = await _cache.GetOrCreateAsync(key, async entry =>
             {
-                entry.AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(Settings.General.cachingAbsoluteExpirationRelativeToNowDays);
-                entry.SetSlidingExpiration(TimeSpan.FromDays(Settings.General.cachingSlidingExpirationDays));
+                entry.AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(_config.General.cachingAbsoluteExpirationRelativeToNowDays);
+                entry.SetSlidingExpiration(TimeSpan.FromDays(_config.General.cachingSlidingExpirationDays));
 
                 return await _websiteMetadataRepository.GetAll();
             });
@@ -125,7 +125,7 @@ namespace TorroRex.Services.Services
             await _websiteMetadataRepository.Update(websiteMetadataDB);
             try
             {
-                _memoryCache.Remove(key: WEBSITE_METADATA_KEY);
+                _cache.Remove(key: WEBSITE_METADATA_KEY);
             }
             catch { }
         }

@@ -16,7 +16,23 @@ namespace TorroRex.Common.Exceptions
         public enum General
         {
             InvalidRequest = 100,
-            InvalidParameter = 101
+            InvalidParameter = 101,
+            AttachmentNotFound = 102,
+            CareerVacanyInvalidCvFile = 103,
+            CareerVacanyInvalidParam = 104,
+            CareerVacanyNullParam = 105,
+            FileNotFound = 106,
+            General06 = 107,
+            InvalidDiscount = 108,
+            InvalidParameters = 109,
+            MaximumFileSize = 110,
+            NoDataProvided = 111,
+            NullRequest = 112,
+            OperatorRequired = 113,
+            RequestDataNull = 114,
+            RequestNull = 115,
+            UnknownError = 116,
+            ValueRequired = 117
         }
 
         public enum MeasureUnit

@@ -110,6 +110,26 @@ namespace TorroRex.Repositories.Base
             return entity;
         }
 
+        public virtual Task<T> Add(T entity, int? userId)
+        {
+            Stamp(entity, "AddedBy", userId);
+            Stamp(entity, "AddedDate", DateTime.UtcNow);
+            return Add(entity);
+        }
+
+        public virtual Task Update(T entity, int? userId)
+        {
+            Stamp(entity, "ModifiedBy", userId);
+            Stamp(entity, "ModifiedDate", DateTime.UtcNow);
+            return Update(entity);
+        }
+
+        // Sets an audit column the entity has; entities without it are left as they are.
+        private static void Stamp(T entity, string column, object value)
+        {
+            typeof(T).GetProperty(column)?.SetValue(entity, value);
+        }
+
         public virtual async Task AddMany(IEnumerable<T> entities)
         {
             foreach (var entity in entities)

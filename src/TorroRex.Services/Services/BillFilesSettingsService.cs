@@ -6,7 +6,7 @@ using Serilog;
 
 namespace TorroRex.Services.Services
 {
-    class BillFilesSettingsService : BaseService , IBillFilesSettingsService
+    public class BillFilesSettingsService : BaseService , IBillFilesSettingsService
     {
         public BillFilesSettingsService(IServiceProvider serviceProvider) : base(serviceProvider)
         {

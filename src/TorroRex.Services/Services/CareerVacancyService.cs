@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Mail;
+using Attachment = System.Net.Mail.Attachment;
 using System.Threading.Tasks;
 
 namespace TorroRex.Services.Services
@@ -31,10 +32,10 @@ namespace TorroRex.Services.Services
         {
             this._careerVacancyRepository = serviceProvider.GetCareerVacancyRepository();
             this._emailService = serviceProvider.GetEmailService();
-            this._allowedFileExtensions = new List<string>(bnm.CareerConfig
+            this._allowedFileExtensions = new List<string>(_config.CareerConfig
                 .AllowedFileExtensons
                 .Split(','));
-            this._maxFileSizeBytes = bnm.CareerConfig.MaxFileSizeMB * 1024 * 1024;
+            this._maxFileSizeBytes = _config.CareerConfig.MaxFileSizeMB * 1024 * 1024;
         }
 
         public async Task<CareerVacancyExtendDTO> Create(CreateCareerVacancyRequest request, int? userId)
@@ -113,7 +114,7 @@ namespace TorroRex.Services.Services
             var content = this.GetSubmitCareerVacancyContent(request);
             var mailAttachment = this.GetMailAttachment(request.CvFile);
 
-            await this._emailService.SendRawViaSmtp(bnm.CareerConfig.CareerVacancyEmail,
+            await this._emailService.SendRawViaSmtp(_config.CareerConfig.CareerVacancyEmail,
                 this.DEF_SUBMI_APPLICATION_SUBJECT, content, mailAttachment);
         }
 
@@ -156,8 +157,8 @@ namespace TorroRex.Services.Services
             if (cvFileName.Length > this._maxFileSizeBytes)
             {
                 throw new KSAException(KSAExceptionCode.General.MaximumFileSize,
-                    $"Maximum file size is {bnm.CareerConfig.MaxFileSizeMB}MB",
-                    throwOnlyDevelopment: false);
+                    $"Maximum file size is {_config.CareerConfig.MaxFileSizeMB}MB",
+                    log: false);
             }
 
             // Validate the extension
@@ -166,8 +167,8 @@ namespace TorroRex.Services.Services
             if (!this._allowedFileExtensions.Contains(extensionFile))
             {
                 throw new KSAException(KSAExceptionCode.General.CareerVacanyInvalidCvFile,
-                    $"Possible file extensions: {bnm.CareerConfig.AllowedFileExtensons}",
-                    throwOnlyDevelopment: false);
+                    $"Possible file extensions: {_config.CareerConfig.AllowedFileExtensons}",
+                    log: false);
             }
         }
 

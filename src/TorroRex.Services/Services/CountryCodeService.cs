@@ -1,5 +1,4 @@
 using Microsoft.Extensions.Caching.Memory;
-using TorroRex.Entities.API.Models.CountryCodeModels;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Repositories.Repositories.Contracts;
 using TorroRex.Services.Base;

@@ -27,7 +27,7 @@ namespace TorroRex.Services.Services
             var cacheExitingKey = COUNTRY_KEY;
 
             return new BaseListResponse<CountryDTO>(MoveDefaultCountryToTheTop(
-                (await _memoryCache.GetOrCreateAsync(cacheExitingKey, async (entry) =>
+                (await _cache.GetOrCreateAsync(cacheExitingKey, async (entry) =>
                 {
                     entry.AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(_config.General.cachingAbsoluteExpirationRelativeToNowDays);
                     entry.SetSlidingExpiration(TimeSpan.FromDays(_config.General.cachingSlidingExpirationDays));
@@ -74,7 +74,7 @@ namespace TorroRex.Services.Services
                     IsDeleted = false
                 });
 
-            try { _memoryCache.Remove(COUNTRY_KEY); } catch (Exception) { }
+            try { _cache.Remove(COUNTRY_KEY); } catch (Exception) { }
 
             return new CountryDTO(newCountry);
         }
@@ -91,7 +91,7 @@ namespace TorroRex.Services.Services
 
             await _countryRepository.Update(country);
 
-            try { _memoryCache.Remove(COUNTRY_KEY); } catch (Exception) { }
+            try { _cache.Remove(COUNTRY_KEY); } catch (Exception) { }
         }
 
         public async Task<BaseListResponse<CountryDTO>> GetAll(CountryParameters parameters)
@@ -132,7 +132,7 @@ namespace TorroRex.Services.Services
                 throw new KSAException(KSAExceptionCode.Country.UpdateFailed, ex.Message);
             }
 
-            try { _memoryCache.Remove(COUNTRY_KEY); } catch (Exception) { }
+            try { _cache.Remove(COUNTRY_KEY); } catch (Exception) { }
         }
     }
 }

@@ -1,7 +1,6 @@
 using Microsoft.Extensions.Caching.Memory;
 using TorroRex.Common.Enums;
 using TorroRex.Common.Exceptions;
-using TorroRex.Common.Resources;
 using TorroRex.Entities.API.Models.Base;
 using TorroRex.Entities.API.Models.FAQModels;
 using TorroRex.Entities.API.Models.FAQModels.Mobile;
@@ -92,8 +91,8 @@ namespace TorroRex.Services.Services
             var key = FAQ_KEY;
             var FAQs = await _cache.GetOrCreateAsync(key, async entry =>
             {
-                entry.AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(cachingDurationConfig.General.cachingAbsoluteExpirationRelativeToNowDays);
-                entry.SetSlidingExpiration(TimeSpan.FromDays(cachingDurationConfig.General.cachingSlidingExpirationDays));
+                entry.AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(_config.General.cachingAbsoluteExpirationRelativeToNowDays);
+                entry.SetSlidingExpiration(TimeSpan.FromDays(_config.General.cachingSlidingExpirationDays));
                 return await _faqRepository.GetAllActive();
             });
 

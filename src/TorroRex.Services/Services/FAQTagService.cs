@@ -1,6 +1,5 @@
 using TorroRex.Common.Enums;
 using TorroRex.Common.Exceptions;
-using TorroRex.Common.Resources;
 using TorroRex.Entities.API.Models.Base;
 using TorroRex.Entities.API.Models.FAQTagModels;
 using TorroRex.Entities.API.WebParams;

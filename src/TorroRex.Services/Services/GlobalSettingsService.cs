@@ -48,7 +48,7 @@ namespace TorroRex.Services.Services
             });
             try
             {
-                cache.Remove(GLOBAL_SETTINGS_KEY);
+                _cache.Remove(GLOBAL_SETTINGS_KEY);
             }
             catch { }
             return new GlobalSettingsDTO(globalSettings);
@@ -76,7 +76,7 @@ namespace TorroRex.Services.Services
             await _globalSettingsRepository.Update(globalSettings);
             try
             {
-                cache.Remove(GLOBAL_SETTINGS_KEY);
+                _cache.Remove(GLOBAL_SETTINGS_KEY);
             }
             catch { }
         }
@@ -106,10 +106,10 @@ namespace TorroRex.Services.Services
         public async Task<Dictionary<SettingsType, string>> GetSettings()
         {
             string key = $"{GLOBAL_SETTINGS_KEY}";
-            var result = await cache.GetOrCreateAsync(key, async (entry) =>
+            var result = await _cache.GetOrCreateAsync(key, async (entry) =>
             {
-                entry.AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(Config.General.cachingAbsoluteExpirationRelativeToNowDays);
-                entry.SetSlidingExpiration(TimeSpan.FromDays(Config.General.cachingSlidingExpirationDays));
+                entry.AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(_config.General.cachingAbsoluteExpirationRelativeToNowDays);
+                entry.SetSlidingExpiration(TimeSpan.FromDays(_config.General.cachingSlidingExpirationDays));
                 return await _globalSettingsRepository.GetAll();
             });
             var result2 = new Dictionary<SettingsType, string>();
@@ -135,7 +135,7 @@ namespace TorroRex.Services.Services
             await _globalSettingsRepository.Delete(globalSettings);
             try
             {
-                cache.Remove(GLOBAL_SETTINGS_KEY);
+                _cache.Remove(GLOBAL_SETTINGS_KEY);
             }
             catch { }
         }
@@ -146,8 +146,8 @@ namespace TorroRex.Services.Services
             {
                 if (key != null)
                 {
-                    logger.LogTrace("Remove Key from Cache {key}", key);
-                    cache.Remove(key);
+                    _logger.LogTrace("Remove Key from Cache {key}", key);
+                    _cache.Remove(key);
                     System.Threading.Thread.Sleep(100);
                 }
             }
@@ -155,8 +155,8 @@ namespace TorroRex.Services.Services
             foreach (var item in popUps)
             {
                 var key = $"PopUp:{item.Key}";
-                logger.LogTrace("Remove Key from Cache {key}", key);
-                cache.Remove(key);
+                _logger.LogTrace("Remove Key from Cache {key}", key);
+                _cache.Remove(key);
                 System.Threading.Thread.Sleep(100);
             }
         }
@@ -169,8 +169,8 @@ namespace TorroRex.Services.Services
                 {
                     if (key != null)
                     {
-                        logger.LogTrace("Remove selected key : {key}", key);
-                        cache.Remove(key);
+                        _logger.LogTrace("Remove selected key : {key}", key);
+                        _cache.Remove(key);
                         System.Threading.Thread.Sleep(100);
                     }
                 }

@@ -26,7 +26,7 @@ namespace TorroRex.Services.Services
 		{
 			try
 			{
-				if (General.EnableLogOutgoingRequestsAndResponses) await _outgoingLogEntryRepository.Add(logEntry);
+				if (_config.General.EnableLogOutgoingRequestsAndResponses) await _outgoingLogEntryRepository.Add(logEntry);
 			}
 			catch (Exception ex)
 			{

@@ -32,10 +32,10 @@ namespace TorroRex.Services.Services
 
             var comboKey = $"PopUp:{key}";
 
-            var queryResponse = await _memoryCache.GetOrCreateAsync(comboKey, async entry =>
+            var queryResponse = await _cache.GetOrCreateAsync(comboKey, async entry =>
             {
-                entry.AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(_appSettings.General.cachingAbsoluteExpirationRelativeToNowDays);
-                entry.SetSlidingExpiration(TimeSpan.FromDays(_appSettings.General.cachingSlidingExpirationDays));
+                entry.AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(_config.General.cachingAbsoluteExpirationRelativeToNowDays);
+                entry.SetSlidingExpiration(TimeSpan.FromDays(_config.General.cachingSlidingExpirationDays));
 
                 return await _popUpRepository.GetByKey(key);
             });

@@ -4,6 +4,7 @@ using TorroRex.Entities.API.Models.Base;
 using TorroRex.Entities.API.Models.SocialMediaDto;
 using TorroRex.Entities.Enums;
 using TorroRex.Repositories.Repositories;
+using TorroRex.Repositories.Repositories.Contracts;
 using TorroRex.Services.Base;
 using TorroRex.Services.Services.Contracts;
 using System;

@@ -1,6 +1,9 @@
+using TorroRex.Entities.API.WebParams.Base;
+
 namespace TorroRex.Entities.API.WebParams
 {
-    public class FAQTagParameters
+    public class FAQTagParameters : WebParameters
     {
+
     }
 }

@@ -12,6 +12,8 @@ namespace TorroRex.Repositories.Base.Contracts
         Task<IEnumerable<T>> GetAll<TParameters>(TParameters parameters) where TParameters : WebParameters;
         Task<TTotals> GetTotals<TParameters, TTotals>(TParameters parameters, string countColumn) where TParameters : WebParameters where TTotals : TotalsBase, new();
         Task<T> Add(T entity);
+        Task<T> Add(T entity, int? userId);
+        Task Update(T entity, int? userId);
         Task AddMany(IEnumerable<T> entities);
         Task Update(T entity);
         Task Delete(T entity);

@@ -132,14 +132,14 @@ namespace TorroRex.Services.Services
         {
             var key = NATIONALITY_KEY;
 
-            if (_redisDB.General.CachingEnableFreeCache) _cache.Remove(key);
+            if (_config.General.CachingEnableFreeCache) _cache.Remove(key);
 
             var dbNationalities = await
                 _cache.GetOrCreateAsync(key, async entry =>
                 {
                     entry.AbsoluteExpirationRelativeToNow =
-                        TimeSpan.FromDays(_redisDB.General.cachingAbsoluteExpirationRelativeToNowDays);
-                    entry.SetSlidingExpiration(TimeSpan.FromDays(_redisDB.General.cachingSlidingExpirationDays));
+                        TimeSpan.FromDays(_config.General.cachingAbsoluteExpirationRelativeToNowDays);
+                    entry.SetSlidingExpiration(TimeSpan.FromDays(_config.General.cachingSlidingExpirationDays));
 
                     var nationalities = await _nationalityRepository.GetAll();
 

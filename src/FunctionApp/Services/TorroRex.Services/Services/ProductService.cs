@@ -69,7 +69,7 @@ namespace TorroRex.Services.Services
                 await Task.WhenAll(updateAttachments);
                 try
                 {
-                    _memoryCache.Remove(PRODUCTS_KEY);
+                    _cache.Remove(PRODUCTS_KEY);
                 }
                 catch
                 {
@@ -92,7 +92,7 @@ namespace TorroRex.Services.Services
             await _productRepository.SoftDelete(cacheProduct);
             try
             {
-                _memoryCache.Remove(PRODUCTS_KEY);
+                _cache.Remove(PRODUCTS_KEY);
             }
             catch
             {
@@ -189,7 +189,7 @@ namespace TorroRex.Services.Services
                 await _productRepository.Update(dbProduct);
                 try
                 {
-                    _memoryCache.Remove(PRODUCTS_KEY);
+                    _cache.Remove(PRODUCTS_KEY);
                 }
                 catch
                 {
@@ -224,10 +224,10 @@ namespace TorroRex.Services.Services
         private async Task<IEnumerable<Product>> GetCachedProducts()
         {
             string cacheKey = $"{PRODUCTS_KEY}";
-            return await _memoryCache.GetOrCreateAsync(cacheKey, async (entry) =>
+            return await _cache.GetOrCreateAsync(cacheKey, async (entry) =>
             {
-                entry.AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(setting.General.cachingAbsoluteExpirationRelativeToNowDays);
-                entry.SetSlidingExpiration(TimeSpan.FromDays(setting.General.cachingSlidingExpirationDays));
+                entry.AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(_config.General.cachingAbsoluteExpirationRelativeToNowDays);
+                entry.SetSlidingExpiration(TimeSpan.FromDays(_config.General.cachingSlidingExpirationDays));
                 return await _productRepository.GetAll();
             });
         }

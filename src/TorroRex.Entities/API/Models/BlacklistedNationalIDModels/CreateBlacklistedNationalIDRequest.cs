@@ -2,5 +2,6 @@ namespace TorroRex.Entities.API.Models.BlacklistedNationalIDModels
 {
     public class CreateBlacklistedNationalIDRequest
     {
+        public string NationalId { get; set; }
     }
 }

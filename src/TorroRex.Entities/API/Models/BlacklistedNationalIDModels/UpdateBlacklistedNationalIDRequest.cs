@@ -2,5 +2,7 @@ namespace TorroRex.Entities.API.Models.BlacklistedNationalIDModels
 {
     public class UpdateBlacklistedNationalIDRequest
     {
+        public int Id { get; set; }
+        public string NationalId { get; set; }
     }
 }

@@ -2,5 +2,6 @@ namespace TorroRex.Entities.API.Models.ESimInstallationInstructionModels
 {
     public class ESimInstallationInstructionPageResponse
     {
+        public string InstallationInstructions { get; set; }
     }
 }

@@ -1,6 +1,9 @@
+using TorroRex.Entities.API.Models.Base;
+
 namespace TorroRex.Entities.API.Models.RoamingTariffModels
 {
-    public class RoamingTariffTotals
+    public class RoamingTariffTotals : TotalsBase
     {
+
     }
 }

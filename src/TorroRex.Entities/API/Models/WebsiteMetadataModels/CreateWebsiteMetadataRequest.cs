@@ -2,5 +2,11 @@ namespace TorroRex.Entities.API.Models.WebsiteMetadataModels
 {
     public class CreateWebsiteMetadataRequest
     {
+        public string Page { get; set; }
+        public string TitleEN { get; set; }
+        public string TitleAR { get; set; }
+        public string DescriptionEN { get; set; }
+        public string DescriptionAR { get; set; }
+        public string Keywords { get; set; }
     }
 }

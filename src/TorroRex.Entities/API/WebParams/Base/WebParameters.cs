@@ -7,5 +7,11 @@ namespace TorroRex.Entities.API.WebParams.Base
         public string Sort { get; set; }
         public string SortDir { get; set; }
         public string Search { get; set; }
+
+        public void StripPaging()
+        {
+            Page = 1;
+            PerPage = 0;
+        }
     }
 }

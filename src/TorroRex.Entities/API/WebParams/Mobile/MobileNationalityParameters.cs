@@ -2,5 +2,6 @@ namespace TorroRex.Entities.API.WebParams.Mobile
 {
     public class MobileNationalityParameters
     {
+        public string Name { get; set; }
     }
 }

@@ -2,5 +2,15 @@ namespace TorroRex.Entities.API.Models.FAQModels.Mobile
 {
     public class FAQView
     {
+        public int Id { get; set; }
+        public string QuestionEN { get; set; }
+        public string QuestionAR { get; set; }
+        public string AnswerEN { get; set; }
+        public string AnswerAR { get; set; }
+        public int? FAQTagId { get; set; }
+        public string TagNameEN { get; set; }
+        public string TagNameAR { get; set; }
+        public bool Status { get; set; }
+        public bool TopXIndicator { get; set; }
     }
 }

@@ -1,0 +1,16 @@
+using System;
+using System.ComponentModel;
+using System.Reflection;
+
+namespace TorroRex.Common.Extensions
+{
+    public static class EnumExtensions
+    {
+        public static string GetDescription(this Enum value)
+        {
+            var field = value.GetType().GetField(value.ToString());
+            var attribute = field?.GetCustomAttribute<DescriptionAttribute>();
+            return attribute?.Description ?? value.ToString();
+        }
+    }
+}

@@ -1,0 +1,19 @@
+namespace TorroRex.Entities.Constants
+{
+    public static class AppConstants
+    {
+        public static readonly string[] ALL_CACHE_KEY =
+        {
+            "FAQ:faq-all",
+            "Operator:operator-all#",
+            "Country:get-all#",
+            "Nationality:get-all#",
+            "product:product-all#",
+            "Website:website-metadata",
+            "GlobalSettings:get-all",
+            "RoamingTarrif:RoamingTarrif-all",
+            "Entertainment:entertainment-all#",
+            "Mapping:mapping-all"
+        };
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+
+namespace TorroRex.Entities.Database.Models
+{
+    public class CareerVacancy
+    {
+        public int Id { get; set; }
+        public string TitleEN { get; set; }
+        public string TitleAR { get; set; }
+        public string SubtitleEN { get; set; }
+        public string SubtitleAR { get; set; }
+        public string RequirementsTitleEN { get; set; }
+        public string RequirementsTitleAR { get; set; }
+        public string RequirementsDescriptionEN { get; set; }
+        public string RequirementsDescriptionAR { get; set; }
+        public string ResponsibilitiesTitleEN { get; set; }
+        public string ResponsibilitiesTitleAR { get; set; }
+        public string ResponsibilitiesDescriptionEN { get; set; }
+        public string ResponsibilitiesDescriptionAR { get; set; }
+        public int? AddedBy { get; set; }
+        public DateTime AddedDate { get; set; }
+        public int? ModifiedBy { get; set; }
+        public DateTime? ModifiedDate { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+namespace TorroRex.Entities.Database.Models
+{
+    public class FAQ
+    {
+        public int Id { get; set; }
+        public string QuestionEN { get; set; }
+        public string QuestionAR { get; set; }
+        public string AnswerEN { get; set; }
+        public string AnswerAR { get; set; }
+        public int? FAQTagId { get; set; }
+        public bool Status { get; set; }
+        public bool TopXIndicator { get; set; }
+    }
+}

@@ -1,0 +1,30 @@
+using Dapper;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using TorroRex.Entities.API.Models.Base;
+using TorroRex.Entities.API.Models.FAQModels.Mobile;
+using TorroRex.Entities.API.Models.RoamingTariffModels;
+using TorroRex.Entities.API.WebParams;
+using TorroRex.Entities.Database;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Enums;
+using TorroRex.Repositories.Base;
+using TorroRex.Repositories.Base.Contracts;
+using TorroRex.Repositories.Repositories.Contracts;
+
+namespace TorroRex.Repositories.Repositories
+{
+    public class ESimInstallationInstructionRepository : BaseRepository<ESimInstallationInstruction>, IESimInstallationInstructionRepository
+    {
+        public ESimInstallationInstructionRepository(IDataStore dataStore) : base(dataStore)
+        {
+        }
+
+        public Task<ESimInstallationInstruction> GetByDeviceType(DeviceType deviceType)
+        {
+            return _dataStore.QueryFirstOrDefault<ESimInstallationInstruction>(
+                "SELECT * FROM `ESimInstallationInstruction` WHERE `DeviceType` = @deviceType ORDER BY `Id` DESC LIMIT 1", new { deviceType });
+        }
+    }
+}
