@@ -2,7 +2,6 @@ namespace TorroRex.Common.Configuration
 {
     public partial class ConfigurationSettings
     {
-        public DisabledServicesSettings DisabledServices { get; set; }
         public MailChimpSettings MailChimpConfig { get; set; }
     }
 
@@ -12,6 +11,7 @@ namespace TorroRex.Common.Configuration
         public bool BypassSematiEligibilityCheck { get; set; }
         public bool IsCorrectNationalityDisabled { get; set; }
         public bool IsInternationalTransferDisabled { get; set; }
+        public bool IsDeeplinkingLogDisabled { get; set; }
     }
 
     public class MailChimpSettings

@@ -5,7 +5,6 @@ namespace TorroRex.Common.Configuration
     public partial class ConfigurationSettings
     {
         public ConnectionStringsSettings ConnectionStrings { get; set; }
-        public GeneralSettings General { get; set; }
         public HuaweiSettings Huawei { get; set; }
         public SematiSettings Semati { get; set; }
         public T2Config T2Config { get; set; }
@@ -45,10 +44,17 @@ namespace TorroRex.Common.Configuration
         public string EarlyAccessCode { get; set; }
         public string ExpiredAccessCode { get; set; }
         public bool EnableEligibilityCheck { get; set; }
-        public string CachingEnableFreeCache { get; set; }
+        public bool CachingEnableFreeCache { get; set; }
         public DateTime NewUserActivationDate { get; set; }
         public string DevelopmentOTPCode { get; set; }
         public string ProductionOTPCode { get; set; }
+        public bool EnableLogOutgoingRequestsAndResponses { get; set; }
+        public string English { get; set; }
+        public string Arabic { get; set; }
+        public string AttachmentsDirectory { get; set; }
+        public string BackendUrl { get; set; }
+        public string RemoteServers { get; set; }
+        public string RemoteAttachmentBase { get; set; }
 
         public bool IsPreproduction()
         {

@@ -33,7 +33,23 @@ namespace TorroRex.Common.Exceptions
             Invalid_Request,
             Semati_LoginRequestIsNull,
             UnexpectedError,
-            UnexpectedErrorWithoutNotification
+            UnexpectedErrorWithoutNotification,
+            AttachmentNotFound,
+            CareerVacanyInvalidCvFile,
+            CareerVacanyInvalidParam,
+            CareerVacanyNullParam,
+            FileNotFound,
+            General06,
+            InvalidDiscount,
+            InvalidParameters,
+            MaximumFileSize,
+            NoDataProvided,
+            NullRequest,
+            OperatorRequired,
+            RequestDataNull,
+            RequestNull,
+            UnknownError,
+            ValueRequired
         }
 
         public enum MeasureUnit

@@ -11,5 +11,9 @@ namespace TorroRex.Entities.Database
         public string ThirdParty { get; set; }
         public bool IsFail { get; set; }
         public string EndPoint { get; set; }
+        public string Url { get; set; }
+        public string Method { get; set; }
+        public int? StatusCode { get; set; }
+        public DateTime CreationDate { get; set; }
     }
 }

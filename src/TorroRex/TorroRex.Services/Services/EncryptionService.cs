@@ -120,7 +120,7 @@ namespace TorroRex.Services.Services
             
             //Concatenating the ciphertext with the auth tag
             var cipherText = httpBody.ToByteArray().Concat(tag).ToArray();
-            var cipher = new GcmBlockCipher(new AesFastEngine());
+            var cipher = new GcmBlockCipher(new AesEngine());
             var parameters = new AeadParameters(new KeyParameter(key), 128, iv.ToByteArray());
             cipher.Init(false, parameters);
 
