@@ -5,6 +5,7 @@ using System.Security.Cryptography;
 using Microsoft.Extensions.DependencyInjection;
 using TorroRex.API.Attributes;
 using TorroRex.Common.Configuration;
+using TorroRex.Entities.API.Models.EmailModels;
 using TorroRex.Repositories.Base;
 using TorroRex.Repositories.Base.Contracts;
 using TorroRex.Repositories.Repositories;
@@ -14,6 +15,7 @@ using TorroRex.Services.Exporting;
 using TorroRex.Services.Exporting.Contracts;
 using TorroRex.Services.Services;
 using TorroRex.Services.Services.Contracts;
+using TorroRex.Services.Strategies.Email;
 using TorroRex.Services.Services.Semati;
 
 namespace TorroRex.API
@@ -78,6 +80,10 @@ namespace TorroRex.API
             services.AddScoped<IUserClaimRepository, UserClaimRepository>();
             services.AddScoped<IEarlyAccessCodeRepository, EarlyAccessCodeRepository>();
             services.AddScoped<IEarlyAccessCodeService, EarlyAccessCodeService>();
+            services.AddScoped<IEmailSendingStrategy<ChangePasswordEmailData>, ChangePasswordEmailStrategy>();
+            services.AddScoped<IEmailSendingStrategy<ForgotPasswordEmailData>, ForgotPasswordEmailStrategy>();
+            services.AddScoped<IEmailSendingStrategy<EmailVerificationData>, EmailVerificationStrategy>();
+            services.AddScoped<IEmailSendingStrategy<FailedLoginAttemptEmailData>, FailedLoginAttemptEmailStrategy>();
             // Area C
             services.AddScoped<IFAQRepository, FAQRepository>();
             services.AddScoped<IFAQTagRepository, FAQTagRepository>();

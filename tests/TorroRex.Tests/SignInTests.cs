@@ -11,6 +11,7 @@ using TorroRex.Entities.API.Models.Auth;
 using TorroRex.Entities.API.Models.EarlyAccessCodeModels;
 using TorroRex.Entities.API.Models.UserModels;
 using TorroRex.Entities.API.Models.ContactUsModels.Requests;
+using TorroRex.Entities.API.Models.EmailModels;
 using TorroRex.Entities.API.Models.SecurityPINModels;
 using TorroRex.Entities.API.Models.SmsModels;
 using TorroRex.Entities.API.Models.StoreModels.Mobile;
@@ -249,6 +250,25 @@ namespace TorroRex.Tests
 
             await scope.ServiceProvider.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), PhoneNumber = phone });
             Assert.Equal(KSAExceptionCode.Client.ClientAlreadyExits, (await Assert.ThrowsAsync<KSAException>(() => codes.VerifyAccessCode(new MobilePasscodeModel { PhoneNumber = phone, Passcode = "RB-42" }))).Code);
+        }
+
+        [Fact]
+        public async Task AccountEmailsReachTheClient()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var client = new Client { FirstName = "Omar", Email = Guid.NewGuid().ToString("N").Substring(0, 10) + "@example.com" };
+            await services.GetChangePasswordEmailStrategy().Send(ServiceLanguage.English, new ChangePasswordEmailData { Client = client });
+            await services.GetForgotPasswordEmailStrategy().Send(ServiceLanguage.English, new ForgotPasswordEmailData { Client = client, OTPCode = "4821" });
+            await services.GetEmailVerifictionStrategy().Send(ServiceLanguage.English, new EmailVerificationData { Client = client, OTPCode = "7315" });
+            await services.GetFailedLoginAttemptEmailData().Send(ServiceLanguage.English, new FailedLoginAttemptEmailData { Client = client });
+
+            Assert.NotNull(ReceivedMail("verification code is 7315"));
+            var mails = Directory.GetFiles(MailDir).Select(File.ReadAllText).Where(m => m.Contains(client.Email)).ToList();
+            Assert.Equal(4, mails.Count);
+            Assert.Contains(mails, m => m.Contains("4821"));
+            Assert.Contains(mails, m => m.Contains("7315"));
+            Assert.Contains(mails, m => m.Contains("Failed login attempt"));
         }
     }
 }

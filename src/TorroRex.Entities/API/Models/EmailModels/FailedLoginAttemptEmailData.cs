@@ -1,7 +1,9 @@
+using TorroRex.Entities.Database.Models;
+
 namespace TorroRex.Entities.API.Models.EmailModels
 {
     public class FailedLoginAttemptEmailData
     {
-        public string Client { get; set; }
+        public Client Client { get; set; }
     }
 }

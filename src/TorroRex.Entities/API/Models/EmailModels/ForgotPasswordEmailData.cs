@@ -1,8 +1,10 @@
+using TorroRex.Entities.Database.Models;
+
 namespace TorroRex.Entities.API.Models.EmailModels
 {
     public class ForgotPasswordEmailData
     {
-        public string Client { get; set; }
+        public Client Client { get; set; }
         public string OTPCode { get; set; }
     }
 }
