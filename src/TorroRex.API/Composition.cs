@@ -46,6 +46,8 @@ namespace TorroRex.API
             services.AddScoped<IITGService, ITGService>();
             services.AddScoped<IClientRepository, ClientRepository>();
             services.AddScoped<IRandomGeneratorService, RandomGeneratorService>();
+            services.AddScoped<IDingInternatationalTransferRepository, DingInternatationalTransferRepository>();
+            services.AddScoped<IDingInternationalTransferService, DingInternationalTransferService>();
             return services;
         }
     }

@@ -1,13 +1,17 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using MailChimp.Net;
 using TorroRex.Common.Exceptions;
 using TorroRex.Entities.API.Models.ClientModels.Mobile;
+using TorroRex.Entities.API.Models.DingModels;
 using TorroRex.Entities.API.Models.ITGModels;
 using TorroRex.Entities.API.Models.MailChimpModel;
 using TorroRex.Entities.API.Models.PromoOffersModels;
 using TorroRex.Entities.API.Models.SematiModels.LoginService;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Enums;
 using TorroRex.Services.Base;
 using TorroRex.StandIns;
 using Xunit;
@@ -129,6 +133,74 @@ namespace TorroRex.Tests
 
             // A failing call is logged and answers no member.
             Assert.Null(await service.MemberAddOrUpdateAsync(new MemberDTO()));
+        }
+
+        private static async Task<Client> NewClient(IServiceProvider services, decimal balance)
+        {
+            var msisdn = Unique("9665", 8);
+            ITGStandIn.Balances[msisdn] = balance;
+            return await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), PhoneNumber = msisdn, NationalityId = Unique("1", 9) });
+        }
+
+        private static (string Provider, string Account, string Sku) DingCatalogue()
+        {
+            var provider = Unique("P", 5);
+            var account = Unique("2547", 8);
+            var sku = Unique("SKU", 6);
+            DingStandIn.Providers[provider] = new DingStandIn.Provider(provider, "KE", "Safaricom " + provider, new[] { "KE" });
+            DingStandIn.Regions["KE"] = new DingStandIn.Region("KE", "Kenya", "KE");
+            DingStandIn.Products[sku] = new DingStandIn.Product(sku, provider, "KE", "Mobile", "Airtime", 5m, 100m, 30m, "KES");
+            DingStandIn.Descriptions[(sku, "ar")] = "رصيد " + sku;
+            DingStandIn.Accounts[account] = provider;
+            return (provider, account, sku);
+        }
+
+        [Fact]
+        public async Task DingLooksUpAndSendsAChargedTransferAndRefundsItWhenItFails()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetDingInternationalTransferService();
+            var (provider, account, sku) = DingCatalogue();
+
+            var lookup = await service.Lookup(account);
+            Assert.Equal("KE", lookup.CountryIso);
+            Assert.Equal(provider, lookup.ProviderCodes.Single());
+            Assert.Equal("Safaricom " + provider, (await service.GetProviders(provider, null)).Providers.Single().Name);
+            Assert.Contains(await service.GetRegions("KE"), r => r.RegionName == "Kenya");
+            Assert.Equal("رصيد " + sku, (await service.GetAllProducts(account, "KE", null, null, ServiceLanguage.Arabic)).Products.Single().DisplayText);
+            Assert.Equal("Airtime", (await service.GetVouchersList("KE", provider, ServiceLanguage.English)).Vouchers.Single().DisplayText);
+
+            var client = await NewClient(scope.ServiceProvider, 50m);
+            var sent = await service.SendTransfer(new CreateTransactionRequestDto { SkuCode = sku, AccountNumber = account, SendValue = 20m }, client.Id, ServiceLanguage.English);
+            Assert.Equal(600m, sent.ReceiveValue);
+            Assert.Equal(30m, ITGStandIn.Balances[client.PhoneNumber]);
+            Assert.Equal(DingTransactionStatus.Submitted, await service.CheckTransactionStatus(sent.TransactionId));
+
+            // A transfer Ding reports failed is refunded once.
+            DingStandIn.Transfers[sent.DistributorRef].ProcessingState = "Failed";
+            Assert.Equal(DingTransactionStatus.Failed, await service.CheckTransactionStatus(sent.TransactionId));
+            Assert.Equal(DingTransactionStatus.Failed, await service.CheckTransactionStatus(sent.TransactionId));
+            Assert.Equal(50m, ITGStandIn.Balances[client.PhoneNumber]);
+        }
+
+        [Fact]
+        public async Task DingRefusalsAreMappedAndARefusedTransferIsRefunded()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetDingInternationalTransferService();
+            var (_, account, sku) = DingCatalogue();
+            var client = await NewClient(scope.ServiceProvider, 500m);
+
+            async Task<Enum> Code(Func<Task> call) => (await Assert.ThrowsAsync<KSAException>(call)).Code;
+            Assert.Equal(KSAExceptionCode.Ding.Out_OF_Range_Amount, await Code(() => service.SendTransfer(new CreateTransactionRequestDto { SkuCode = sku, AccountNumber = account, SendValue = 101m }, client.Id, ServiceLanguage.English)));
+            Assert.Equal(500m, ITGStandIn.Balances[client.PhoneNumber]);
+            Assert.Equal(KSAExceptionCode.Ding.Invalid_Request_Exception, await Code(() => service.SendTransfer(new CreateTransactionRequestDto { SkuCode = sku, AccountNumber = "2540", SendValue = 10m }, client.Id, ServiceLanguage.English)));
+            Assert.Equal(KSAExceptionCode.Ding.Invalid_Request_Exception, await Code(() => service.Lookup("2540")));
+            Assert.Equal(KSAExceptionCode.Client.NotFound, await Code(() => service.SendTransfer(new CreateTransactionRequestDto { SkuCode = sku, AccountNumber = account, SendValue = 10m }, -1, ServiceLanguage.English)));
+            Assert.Equal(KSAExceptionCode.Ding.Transaction_Not_Found, await Code(() => service.CheckTransactionStatus(-1)));
+            // Too little balance: ITG refuses the charge and nothing is sent.
+            var poor = await NewClient(scope.ServiceProvider, 1m);
+            Assert.Equal(KSAExceptionCode.ITG230014, await Code(() => service.SendTransfer(new CreateTransactionRequestDto { SkuCode = sku, AccountNumber = account, SendValue = 10m }, poor.Id, ServiceLanguage.English)));
         }
     }
 }

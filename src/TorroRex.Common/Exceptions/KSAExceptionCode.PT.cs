@@ -171,7 +171,8 @@ namespace TorroRex.Common.Exceptions
             Insufficient_Balance = 4803,
             Out_OF_Range_Amount = 4804,
             Operator_Error = 4805,
-            Unknown_Error = 4806
+            Unknown_Error = 4806,
+            Transaction_Not_Found = 4807
         }
 
         public enum DTone
