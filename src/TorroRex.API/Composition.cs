@@ -48,6 +48,8 @@ namespace TorroRex.API
             services.AddScoped<IRandomGeneratorService, RandomGeneratorService>();
             services.AddScoped<IDingInternatationalTransferRepository, DingInternatationalTransferRepository>();
             services.AddScoped<IDingInternationalTransferService, DingInternationalTransferService>();
+            services.AddScoped<IAdjustEventRepository, AdjustEventRepository>();
+            services.AddScoped<IAdjustService, AdjustService>();
             return services;
         }
     }

@@ -22,6 +22,7 @@ namespace TorroRex.StandIns
             app.MapSemati();
             app.MapITG();
             app.MapDing();
+            app.MapAdjust();
             return app;
         }
 

@@ -4,14 +4,17 @@ using System.Linq;
 using System.Threading.Tasks;
 using MailChimp.Net;
 using TorroRex.Common.Exceptions;
+using TorroRex.Entities.API.Models.Adjust;
 using TorroRex.Entities.API.Models.ClientModels.Mobile;
 using TorroRex.Entities.API.Models.DingModels;
 using TorroRex.Entities.API.Models.ITGModels;
 using TorroRex.Entities.API.Models.MailChimpModel;
+using TorroRex.Entities.API.Models.PlanModels;
 using TorroRex.Entities.API.Models.PromoOffersModels;
 using TorroRex.Entities.API.Models.SematiModels.LoginService;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Enums;
+using TorroRex.Entities.Enums.Plan;
 using TorroRex.Services.Base;
 using TorroRex.StandIns;
 using Xunit;
@@ -201,6 +204,65 @@ namespace TorroRex.Tests
             // Too little balance: ITG refuses the charge and nothing is sent.
             var poor = await NewClient(scope.ServiceProvider, 1m);
             Assert.Equal(KSAExceptionCode.ITG230014, await Code(() => service.SendTransfer(new CreateTransactionRequestDto { SkuCode = sku, AccountNumber = account, SendValue = 10m }, poor.Id, ServiceLanguage.English)));
+        }
+
+        [Fact]
+        public async Task AdjustSendsEventsWithTheDeviceDataAndKeepsPendingOnesUntilSubmitted()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetAdjustService();
+            var clientId = Random.Shared.Next(1_000_000, int.MaxValue);
+            var msisdn = Unique("5", 8);
+            AdjustStandIn.Event Sent(string device) => AdjustStandIn.Events.Last(e => e.Fields.ContainsValue(device));
+
+            // Without device data an event is only kept.
+            Assert.False(await service.SubmitEvent(new AdjustEventParameters(AdjustEvent.Signup, PaymentType.Prepaid, false, clientId, 0, null, msisdn)));
+            service.SetAdjustEventsTrackingData(DeviceType.IOS, "IDFA-" + msisdn, "IDFV-" + msisdn);
+            Assert.True(await service.SubmitEvent(new AdjustEventParameters(AdjustEvent.Purchase, PaymentType.Prepaid, true, clientId, 7, true, msisdn, 99.5f)));
+            var sent = Sent("IDFA-" + msisdn);
+            Assert.Equal(("event", "Purchase", "99.5", "SAR"), (sent.Path, sent.Fields["event_token"], sent.Fields["revenue"], sent.Fields["currency"]));
+            Assert.Contains("\"order_id\":\"7\"", sent.Fields["callback_params"]);
+            Assert.Equal("IDFV-" + msisdn, sent.Fields["idfv"]);
+
+            Assert.True(await service.SubmitDREvent(new AdjustEventDeepLinkingParameters(AdjustEvent.DeepLinking, clientId, msisdn, "plans", "app://plans")));
+            Assert.Equal("dr/event", Sent("IDFA-" + msisdn).Path);
+            Assert.True(await service.SubmitAddOnPlanEvent(new SecondaryPlanGridView { OfferingId = "ADD1", OfferingName = "Data 5GB", PlanType = PlanType.SecondaryPlan, Price = 25m }, clientId, msisdn));
+            Assert.Contains("\"offering_id\":\"ADD1\"", Sent("IDFA-" + msisdn).Fields["callback_params"]);
+
+            // A pending event waits for its order and is sent once.
+            Assert.True(await service.CreatePendingEvent(new AdjustEventParameters(AdjustEvent.ActivationSuccessful, PaymentType.Prepaid, false, clientId, 8, false, msisdn)));
+            Assert.Equal("PurchaseBundlePackAddOn", Sent("IDFA-" + msisdn).Fields["event_token"]);
+            Assert.False(await service.SubmitPendingEvent(AdjustEvent.ActivationSuccessful, clientId, msisdn, 9));
+            Assert.True(await service.SubmitPendingEvent(AdjustEvent.ActivationSuccessful, clientId, msisdn, 8));
+            Assert.Equal("ActivationSuccessful", Sent("IDFA-" + msisdn).Fields["event_token"]);
+            Assert.False(await service.SubmitPendingEvent(AdjustEvent.ActivationSuccessful, clientId, msisdn, 8));
+        }
+
+        [Fact]
+        public async Task AdjustListsKeptEventsAndCallsBackTheOnesAdjustMissed()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetAdjustService();
+            var clientId = Random.Shared.Next(1_000_000, int.MaxValue);
+            var device = Unique("GAID", 8);
+            var window = new AdjustEventsParameters { From = DateTime.Now.AddMinutes(-1), To = DateTime.Now.AddMinutes(1), AdjustToken = "Login", PerPage = 1000 };
+            async Task<AdjustEventDto> Listed() => (await service.GetAllEvents(window)).Data.Single(e => e.ClientId == clientId);
+
+            service.SetAdjustEventsTrackingData(DeviceType.Android, device, null);
+            AdjustStandIn.Unavailable = true;
+            try
+            {
+                Assert.False(await service.SubmitEvent(new AdjustEventParameters(AdjustEvent.Login, PaymentType.Postpaid, false, clientId, 0, null, "500000000")));
+            }
+            finally
+            {
+                AdjustStandIn.Unavailable = false;
+            }
+            Assert.Equal(("Callback", true, false), ((await Listed()).Action, (await Listed()).HasToken, (await Listed()).IsSubmitted));
+
+            await service.EventsCallback(new AdjustEventCallbackRequest { AdjustToken = "Login", From = window.From, To = window.To });
+            Assert.Equal("Login", AdjustStandIn.Events.Single(e => e.Fields.GetValueOrDefault("gps_adid") == device).Fields["event_token"]);
+            Assert.Equal(("None", true), ((await Listed()).Action, (await Listed()).IsSubmitted));
         }
     }
 }

@@ -2,5 +2,7 @@ namespace TorroRex.Entities.Enums
 {
     public enum DeviceType
     {
+        Android = 0,
+        IOS = 1
     }
 }

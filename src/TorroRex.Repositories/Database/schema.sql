@@ -23,6 +23,24 @@ CREATE TABLE IF NOT EXISTS `AbsherTokenProcess` (
     `CheckStatusDate` DATETIME(6) NULL
 );
 
+CREATE TABLE IF NOT EXISTS `AdjustEventLog` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Event` VARCHAR(500) NULL,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `OrderId` INT NOT NULL DEFAULT 0,
+    `Msisdn` VARCHAR(500) NULL,
+    `Revenue` DECIMAL(18,4) NULL,
+    `Parameters` VARCHAR(500) NULL,
+    `DeviceType` INT NULL,
+    `DeviceAdsId` VARCHAR(500) NULL,
+    `DeviceId` VARCHAR(500) NULL,
+    `IsDataResidency` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsPending` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsSubmitted` TINYINT(1) NOT NULL DEFAULT 0,
+    `CreationDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `SubmissionDate` DATETIME(6) NULL
+);
+
 CREATE TABLE IF NOT EXISTS `AppVersion` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `MinimumRequiredVersion` VARCHAR(500) NULL,

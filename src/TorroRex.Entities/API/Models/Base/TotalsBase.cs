@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace TorroRex.Entities.API.Models.Base
 {
     public class TotalsBase
@@ -8,5 +10,6 @@ namespace TorroRex.Entities.API.Models.Base
 
     public class TotalsBase<T> : TotalsBase
     {
+        public List<T> Data { get; set; }
     }
 }
