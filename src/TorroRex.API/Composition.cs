@@ -50,6 +50,7 @@ namespace TorroRex.API
             services.AddScoped<IDingInternationalTransferService, DingInternationalTransferService>();
             services.AddScoped<IAdjustEventRepository, AdjustEventRepository>();
             services.AddScoped<IAdjustService, AdjustService>();
+            services.AddScoped<TorroRex.Services.Services.Contracts.Semati.IIndividualService, TorroRex.Services.Services.Semati.IndividualService>();
             return services;
         }
     }

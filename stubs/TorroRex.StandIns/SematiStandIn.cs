@@ -1,7 +1,10 @@
-// Stand-in for Semati (the national sign-in and person information service): login, mobile verification and
-// eligibility, answered from the users and people the tests register here, in the shape BaseSematiService parses.
+// Stand-in for Semati (the national sign-in and person information service): login, mobile verification,
+// eligibility and the individual component (numbers and SIMs registered to a person), answered from the users,
+// people and persons the tests register here and the lines the requests create, in the shape BaseSematiService parses.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
@@ -16,6 +19,33 @@ namespace TorroRex.StandIns
         public static readonly ConcurrentDictionary<string, string> People = new ConcurrentDictionary<string, string>();
         // login tokens handed out
         public static readonly ConcurrentDictionary<string, string> Tokens = new ConcurrentDictionary<string, string>();
+        // person ID -> the person's registry record, for the individual component
+        public static readonly ConcurrentDictionary<string, Person> Persons = new ConcurrentDictionary<string, Person>();
+        // mobile number (with country code) -> the line registered to a person
+        public static readonly ConcurrentDictionary<string, Line> Lines = new ConcurrentDictionary<string, Line>();
+        public static int NumbersPerPerson = 20;
+
+        public class Person
+        {
+            public int NationalityCode { get; set; }
+            public string First { get; set; }
+            public string Father { get; set; }
+            public string Grandfather { get; set; }
+            public string Family { get; set; }
+            public string TrFirst { get; set; }
+            public string TrFather { get; set; }
+            public string TrGrandfather { get; set; }
+            public string TrFamily { get; set; }
+            public string Gender { get; set; }
+            public string Birthdate { get; set; }
+        }
+
+        public class Line
+        {
+            public string PersonId { get; set; }
+            public int SubscriptionType { get; set; }
+            public List<string> Iccids { get; set; } = new List<string>();
+        }
 
         public static void MapSemati(this WebApplication app)
         {
@@ -60,6 +90,68 @@ namespace TorroRex.StandIns
                 return People.ContainsKey(Text(body, "PersonId") ?? "")
                     ? Answer(new { Code = 600, Message = "Eligible", TCN = tcn })
                     : Answer(new { Code = 605, Message = "Not eligible", TCN = tcn });
+            });
+
+            semati.MapPost("/api/individual/{action}", (string action, JsonElement body) =>
+            {
+                var tcn = Text(body, "OperatorTCN");
+                var personId = Text(body, "PersonId") ?? "";
+                var mobile = Text(body, "MobileNumber") ?? "";
+                if (string.IsNullOrEmpty(Text(body, "ApiKey")))
+                {
+                    return Answer(new { Code = 711, Message = "API key is wrong", TCN = tcn });
+                }
+                if (!Persons.TryGetValue(personId, out var person))
+                {
+                    return Answer(new { Code = 747, Message = "Person is not found", TCN = tcn });
+                }
+                if (!body.TryGetProperty("NationalityCode", out var nationality) || nationality.GetInt32() != person.NationalityCode)
+                {
+                    return Answer(new { Code = 718, Message = "Invalid nationality", TCN = tcn });
+                }
+                var iccids = body.TryGetProperty("Sims", out var sims) && sims.ValueKind == JsonValueKind.Array
+                    ? sims.EnumerateArray().Select(x => Text(x, "ICCID")).Where(x => x != null).ToList()
+                    : new List<string>();
+                Lines.TryGetValue(mobile, out var line);
+                switch (action)
+                {
+                    case "new-number":
+                    case "transfer-number":
+                        if (line != null || Lines.Values.Count(l => l.PersonId == personId) >= NumbersPerPerson)
+                        {
+                            return Answer(new { Code = 605, Message = "Not eligible", TCN = tcn });
+                        }
+                        Lines[mobile] = new Line { PersonId = personId, SubscriptionType = body.GetProperty("SubscriptionType").GetInt32(), Iccids = iccids };
+                        break;
+                    case "new-sim":
+                    case "sim-replacement":
+                    case "cancel-number":
+                    case "terminate-line":
+                        if (line == null || line.PersonId != personId)
+                        {
+                            return Answer(new { Code = 605, Message = "Number is not registered to the person", TCN = tcn });
+                        }
+                        if (action == "new-sim")
+                        {
+                            line.Iccids.AddRange(iccids);
+                        }
+                        else if (action == "sim-replacement")
+                        {
+                            line.Iccids = iccids;
+                        }
+                        else if (action == "terminate-line" && iccids.Count > 0)
+                        {
+                            line.Iccids.RemoveAll(iccids.Contains);
+                        }
+                        else
+                        {
+                            Lines.TryRemove(mobile, out _);
+                        }
+                        break;
+                    default:
+                        return Results.NotFound();
+                }
+                return Answer(new { Code = 600, Message = "Success", TCN = tcn, Person = person });
             });
         }
 

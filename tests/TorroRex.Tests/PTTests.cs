@@ -11,6 +11,7 @@ using TorroRex.Entities.API.Models.ITGModels;
 using TorroRex.Entities.API.Models.MailChimpModel;
 using TorroRex.Entities.API.Models.PlanModels;
 using TorroRex.Entities.API.Models.PromoOffersModels;
+using TorroRex.Entities.API.Models.SematiModels.IndividualService;
 using TorroRex.Entities.API.Models.SematiModels.LoginService;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Enums;
@@ -263,6 +264,71 @@ namespace TorroRex.Tests
             await service.EventsCallback(new AdjustEventCallbackRequest { AdjustToken = "Login", From = window.From, To = window.To });
             Assert.Equal("Login", AdjustStandIn.Events.Single(e => e.Fields.GetValueOrDefault("gps_adid") == device).Fields["event_token"]);
             Assert.Equal(("None", true), ((await Listed()).Action, (await Listed()).IsSubmitted));
+        }
+
+        private static (Client Client, Nationality Nationality) SematiPerson()
+        {
+            var personId = Unique("1", 9);
+            SematiStandIn.Persons[personId] = new SematiStandIn.Person { NationalityCode = 113, First = "سارة", TrFirst = "Sara", Gender = "Female", Birthdate = "1990-01-02" };
+            return (new Client { Id = 1, NationalityId = personId, NationalityType = 1 }, new Nationality { Id = 1, SematiNationalityId = 113 });
+        }
+
+        [Fact]
+        public async Task SematiIndividualRegistersNumbersAndSimsToThePerson()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetIndividualSematiService();
+            var (client, nationality) = SematiPerson();
+            var msisdn = Unique("5", 8);
+            var request = new QueryNewMobileNumberModel { MSISDN = "0" + msisdn, SubscriptionType = PaymentType.Postpaid, SimList = new List<SimInfo> { new SimInfo(null, "8966001", false) } };
+
+            var response = await service.CheckIfAbleToGetNewNumber(request, nationality, client, new OtoOrder(), ServiceLanguage.English);
+            Assert.Equal(("Sara", "سارة", "1990-01-02"), (response.Person.TrFirst, response.Person.First, response.Person.Birthdate));
+            var line = SematiStandIn.Lines["966" + msisdn];
+            Assert.Equal((int)SubscriptionType.Postpaid, line.SubscriptionType);
+            // A number is registered once, whether new or ported.
+            Assert.Equal(KSAExceptionCode.Semati.NotEligible, (await Assert.ThrowsAsync<KSAException>(() => service.CheckIfAbleToTransferNumber(request, nationality, client, new OtoOrder(), ServiceLanguage.English))).Code);
+
+            await service.RequestNewSIM(new RequestNewSimModel { MSISDN = msisdn, SimList = new List<SimInfo> { new SimInfo(null, "8966002", true) } }, nationality, client, new OtoOrder(), ServiceLanguage.English);
+            Assert.Equal(new[] { "8966001", "8966002" }, line.Iccids);
+            await service.TerminateLine(new BaseIndividualServiceRequestModel { MSISDN = msisdn, SimList = new List<SimInfo> { new SimInfo { ICCID = "8966002" } } }, new OtoOrder(), nationality, client);
+            Assert.Equal(new[] { "8966001" }, line.Iccids);
+            await service.CancelMobileNumber(new BaseIndividualServiceRequestModel { MSISDN = msisdn }, nationality, client);
+            Assert.False(SematiStandIn.Lines.ContainsKey("966" + msisdn));
+        }
+
+        [Fact]
+        public async Task SematiIndividualRefusalsAndNumberTypes()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetIndividualSematiService();
+            var (client, nationality) = SematiPerson();
+            QueryNewMobileNumberModel Number() => new QueryNewMobileNumberModel { MSISDN = Unique("5", 8), SubscriptionType = PaymentType.Prepaid };
+            async Task<Enum> Code(Func<Task> call) => (await Assert.ThrowsAsync<KSAException>(call)).Code;
+
+            Assert.Equal(KSAExceptionCode.Semati.SemattiIndividualrNotFoundException, await Code(() => service.CheckIfAbleToGetNewNumber(Number(), nationality, new Client { NationalityId = Unique("1", 9) }, null, ServiceLanguage.English)));
+            Assert.Equal(KSAExceptionCode.Semati.Semati_Nationality_Is_Not_Supported, await Code(() => service.CheckIfAbleToGetNewNumber(Number(), new Nationality { SematiNationalityId = 1 }, client, null, ServiceLanguage.English)));
+            Assert.Equal(KSAExceptionCode.Semati.NotEligible, await Code(() => service.CancelMobileNumber(Number(), nationality, client)));
+            Assert.Equal(KSAExceptionCode.Client.NotFound, await Code(() => service.CancelMobileNumber(Number(), nationality, null)));
+            Assert.Equal(KSAExceptionCode.Client.NationalityNull, await Code(() => service.CancelMobileNumber(Number(), null, client)));
+            Assert.Equal(KSAExceptionCode.General.Invalid_Request, await Code(() => service.CancelMobileNumber(new BaseIndividualServiceRequestModel(), nationality, client)));
+
+            // The person's number limit.
+            SematiStandIn.NumbersPerPerson = 1;
+            try
+            {
+                await service.CheckIfAbleToGetNewNumber(Number(), nationality, client, null, ServiceLanguage.English);
+                Assert.Equal(KSAExceptionCode.Semati.NotEligible, await Code(() => service.CheckIfAbleToTransferNumber(Number(), nationality, client, null, ServiceLanguage.English)));
+            }
+            finally
+            {
+                SematiStandIn.NumbersPerPerson = 20;
+            }
+
+            Assert.Equal(IndividualServiceMsisdnType.Corporate, service.GetMsisdnType("966599012345"));
+            Assert.Equal(IndividualServiceMsisdnType.PostpaidData, service.GetMsisdnType("0598012345"));
+            Assert.Equal(IndividualServiceMsisdnType.Postpaid, service.GetMsisdnType("597012345"));
+            Assert.Equal(IndividualServiceMsisdnType.Prepaid, service.GetMsisdnType("550012345"));
         }
     }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace TorroRex.Common.Configuration
 {
     public partial class ConfigurationSettings
@@ -29,6 +31,9 @@ namespace TorroRex.Common.Configuration
         public int LastVerification { get; set; }
         public int CallBackExpirationPeriodInSeconds { get; set; }
         public int CallBackExpirationMaxPeriodInSeconds { get; set; }
+        public List<string> CorporateMsisdnPrefixes { get; set; } = new List<string>();
+        public List<string> PostpaidDataMsisdnPrefixes { get; set; } = new List<string>();
+        public List<string> PostpaidMsisdnPrefixes { get; set; } = new List<string>();
     }
 
     public partial class T2Config

@@ -221,7 +221,11 @@ namespace TorroRex.Common.Exceptions
             InvalidOperatorTCN = 5021,
             PersonIsNotFound = 5022,
             ServiceIsNotAvailable = 5023,
-            ServiceIsNotAvailable_360029 = 5024
+            ServiceIsNotAvailable_360029 = 5024,
+            SemattiIndividualrNotFoundException = 5025,
+            Semati_Nationality_Is_Not_Supported = 5026,
+            Semati_CanTransferNumberModelIsEmpty = 5027,
+            Semati_UnPickedNumber_Error = 5028
         }
 
         public enum SematiActivationProcess

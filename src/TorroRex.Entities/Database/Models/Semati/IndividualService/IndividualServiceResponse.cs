@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.Database.Models.Semati.IndividualService
+{
+    public class IndividualServiceResponse : BaseSematiResponse
+    {
+        public PersonResponseModel Person { get; set; }
+    }
+}
