@@ -23,6 +23,11 @@ namespace TorroRex.StandIns
             app.MapITG();
             app.MapDing();
             app.MapAdjust();
+            app.MapAbsher();
+            app.MapWBK();
+            app.MapT2();
+            app.MapDTone();
+            app.MapPrireno();
             return app;
         }
 
