@@ -119,6 +119,11 @@ namespace TorroRex.API
             services.AddScoped<IRoamingTariffService, RoamingTariffService>();
             services.AddScoped<IoutgoingLogEntryService, OutgoingLogEntryService>();
             services.AddScoped<ISocialMediaLookupService, SocialMediaLookupService>();
+            services.AddScoped<IDingInternatationalTransferRepository, DingInternatationalTransferRepository>();
+            services.AddScoped<IDingInternationalTransferService, DingInternationalTransferService>();
+            services.AddScoped<IAdjustEventRepository, AdjustEventRepository>();
+            services.AddScoped<IAdjustService, AdjustService>();
+            services.AddScoped<TorroRex.Services.Services.Contracts.Semati.IIndividualService, TorroRex.Services.Services.Semati.IndividualService>();
             return services;
         }
     }

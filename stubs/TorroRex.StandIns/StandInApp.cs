@@ -21,6 +21,13 @@ namespace TorroRex.StandIns
             // Each system's file maps its endpoints here.
             app.MapSemati();
             app.MapITG();
+            app.MapDing();
+            app.MapAdjust();
+            app.MapAbsher();
+            app.MapWBK();
+            app.MapT2();
+            app.MapDTone();
+            app.MapPrireno();
             return app;
         }
 

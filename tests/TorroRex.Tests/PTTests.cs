@@ -1,13 +1,21 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using MailChimp.Net;
 using TorroRex.Common.Exceptions;
+using TorroRex.Entities.API.Models.Adjust;
 using TorroRex.Entities.API.Models.ClientModels.Mobile;
+using TorroRex.Entities.API.Models.DingModels;
 using TorroRex.Entities.API.Models.ITGModels;
 using TorroRex.Entities.API.Models.MailChimpModel;
+using TorroRex.Entities.API.Models.PlanModels;
 using TorroRex.Entities.API.Models.PromoOffersModels;
+using TorroRex.Entities.API.Models.SematiModels.IndividualService;
 using TorroRex.Entities.API.Models.SematiModels.LoginService;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Enums;
+using TorroRex.Entities.Enums.Plan;
 using TorroRex.Services.Base;
 using TorroRex.StandIns;
 using Xunit;
@@ -129,6 +137,198 @@ namespace TorroRex.Tests
 
             // A failing call is logged and answers no member.
             Assert.Null(await service.MemberAddOrUpdateAsync(new MemberDTO()));
+        }
+
+        private static async Task<Client> NewClient(IServiceProvider services, decimal balance)
+        {
+            var msisdn = Unique("9665", 8);
+            ITGStandIn.Balances[msisdn] = balance;
+            return await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), PhoneNumber = msisdn, NationalityId = Unique("1", 9) });
+        }
+
+        private static (string Provider, string Account, string Sku) DingCatalogue()
+        {
+            var provider = Unique("P", 5);
+            var account = Unique("2547", 8);
+            var sku = Unique("SKU", 6);
+            DingStandIn.Providers[provider] = new DingStandIn.Provider(provider, "KE", "Safaricom " + provider, new[] { "KE" });
+            DingStandIn.Regions["KE"] = new DingStandIn.Region("KE", "Kenya", "KE");
+            DingStandIn.Products[sku] = new DingStandIn.Product(sku, provider, "KE", "Mobile", "Airtime", 5m, 100m, 30m, "KES");
+            DingStandIn.Descriptions[(sku, "ar")] = "رصيد " + sku;
+            DingStandIn.Accounts[account] = provider;
+            return (provider, account, sku);
+        }
+
+        [Fact]
+        public async Task DingLooksUpAndSendsAChargedTransferAndRefundsItWhenItFails()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetDingInternationalTransferService();
+            var (provider, account, sku) = DingCatalogue();
+
+            var lookup = await service.Lookup(account);
+            Assert.Equal("KE", lookup.CountryIso);
+            Assert.Equal(provider, lookup.ProviderCodes.Single());
+            Assert.Equal("Safaricom " + provider, (await service.GetProviders(provider, null)).Providers.Single().Name);
+            Assert.Contains(await service.GetRegions("KE"), r => r.RegionName == "Kenya");
+            Assert.Equal("رصيد " + sku, (await service.GetAllProducts(account, "KE", null, null, ServiceLanguage.Arabic)).Products.Single().DisplayText);
+            Assert.Equal("Airtime", (await service.GetVouchersList("KE", provider, ServiceLanguage.English)).Vouchers.Single().DisplayText);
+
+            var client = await NewClient(scope.ServiceProvider, 50m);
+            var sent = await service.SendTransfer(new CreateTransactionRequestDto { SkuCode = sku, AccountNumber = account, SendValue = 20m }, client.Id, ServiceLanguage.English);
+            Assert.Equal(600m, sent.ReceiveValue);
+            Assert.Equal(30m, ITGStandIn.Balances[client.PhoneNumber]);
+            Assert.Equal(DingTransactionStatus.Submitted, await service.CheckTransactionStatus(sent.TransactionId));
+
+            // A transfer Ding reports failed is refunded once.
+            DingStandIn.Transfers[sent.DistributorRef].ProcessingState = "Failed";
+            Assert.Equal(DingTransactionStatus.Failed, await service.CheckTransactionStatus(sent.TransactionId));
+            Assert.Equal(DingTransactionStatus.Failed, await service.CheckTransactionStatus(sent.TransactionId));
+            Assert.Equal(50m, ITGStandIn.Balances[client.PhoneNumber]);
+        }
+
+        [Fact]
+        public async Task DingRefusalsAreMappedAndARefusedTransferIsRefunded()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetDingInternationalTransferService();
+            var (_, account, sku) = DingCatalogue();
+            var client = await NewClient(scope.ServiceProvider, 500m);
+
+            async Task<Enum> Code(Func<Task> call) => (await Assert.ThrowsAsync<KSAException>(call)).Code;
+            Assert.Equal(KSAExceptionCode.Ding.Out_OF_Range_Amount, await Code(() => service.SendTransfer(new CreateTransactionRequestDto { SkuCode = sku, AccountNumber = account, SendValue = 101m }, client.Id, ServiceLanguage.English)));
+            Assert.Equal(500m, ITGStandIn.Balances[client.PhoneNumber]);
+            Assert.Equal(KSAExceptionCode.Ding.Invalid_Request_Exception, await Code(() => service.SendTransfer(new CreateTransactionRequestDto { SkuCode = sku, AccountNumber = "2540", SendValue = 10m }, client.Id, ServiceLanguage.English)));
+            Assert.Equal(KSAExceptionCode.Ding.Invalid_Request_Exception, await Code(() => service.Lookup("2540")));
+            Assert.Equal(KSAExceptionCode.Client.NotFound, await Code(() => service.SendTransfer(new CreateTransactionRequestDto { SkuCode = sku, AccountNumber = account, SendValue = 10m }, -1, ServiceLanguage.English)));
+            Assert.Equal(KSAExceptionCode.Ding.Transaction_Not_Found, await Code(() => service.CheckTransactionStatus(-1)));
+            // Too little balance: ITG refuses the charge and nothing is sent.
+            var poor = await NewClient(scope.ServiceProvider, 1m);
+            Assert.Equal(KSAExceptionCode.ITG230014, await Code(() => service.SendTransfer(new CreateTransactionRequestDto { SkuCode = sku, AccountNumber = account, SendValue = 10m }, poor.Id, ServiceLanguage.English)));
+        }
+
+        [Fact]
+        public async Task AdjustSendsEventsWithTheDeviceDataAndKeepsPendingOnesUntilSubmitted()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetAdjustService();
+            var clientId = Random.Shared.Next(1_000_000, int.MaxValue);
+            var msisdn = Unique("5", 8);
+            AdjustStandIn.Event Sent(string device) => AdjustStandIn.Events.Last(e => e.Fields.ContainsValue(device));
+
+            // Without device data an event is only kept.
+            Assert.False(await service.SubmitEvent(new AdjustEventParameters(AdjustEvent.Signup, PaymentType.Prepaid, false, clientId, 0, null, msisdn)));
+            service.SetAdjustEventsTrackingData(DeviceType.IOS, "IDFA-" + msisdn, "IDFV-" + msisdn);
+            Assert.True(await service.SubmitEvent(new AdjustEventParameters(AdjustEvent.Purchase, PaymentType.Prepaid, true, clientId, 7, true, msisdn, 99.5f)));
+            var sent = Sent("IDFA-" + msisdn);
+            Assert.Equal(("event", "Purchase", "99.5", "SAR"), (sent.Path, sent.Fields["event_token"], sent.Fields["revenue"], sent.Fields["currency"]));
+            Assert.Contains("\"order_id\":\"7\"", sent.Fields["callback_params"]);
+            Assert.Equal("IDFV-" + msisdn, sent.Fields["idfv"]);
+
+            Assert.True(await service.SubmitDREvent(new AdjustEventDeepLinkingParameters(AdjustEvent.DeepLinking, clientId, msisdn, "plans", "app://plans")));
+            Assert.Equal("dr/event", Sent("IDFA-" + msisdn).Path);
+            Assert.True(await service.SubmitAddOnPlanEvent(new SecondaryPlanGridView { OfferingId = "ADD1", OfferingName = "Data 5GB", PlanType = PlanType.SecondaryPlan, Price = 25m }, clientId, msisdn));
+            Assert.Contains("\"offering_id\":\"ADD1\"", Sent("IDFA-" + msisdn).Fields["callback_params"]);
+
+            // A pending event waits for its order and is sent once.
+            Assert.True(await service.CreatePendingEvent(new AdjustEventParameters(AdjustEvent.ActivationSuccessful, PaymentType.Prepaid, false, clientId, 8, false, msisdn)));
+            Assert.Equal("PurchaseBundlePackAddOn", Sent("IDFA-" + msisdn).Fields["event_token"]);
+            Assert.False(await service.SubmitPendingEvent(AdjustEvent.ActivationSuccessful, clientId, msisdn, 9));
+            Assert.True(await service.SubmitPendingEvent(AdjustEvent.ActivationSuccessful, clientId, msisdn, 8));
+            Assert.Equal("ActivationSuccessful", Sent("IDFA-" + msisdn).Fields["event_token"]);
+            Assert.False(await service.SubmitPendingEvent(AdjustEvent.ActivationSuccessful, clientId, msisdn, 8));
+        }
+
+        [Fact]
+        public async Task AdjustListsKeptEventsAndCallsBackTheOnesAdjustMissed()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetAdjustService();
+            var clientId = Random.Shared.Next(1_000_000, int.MaxValue);
+            var device = Unique("GAID", 8);
+            var window = new AdjustEventsParameters { From = DateTime.Now.AddMinutes(-1), To = DateTime.Now.AddMinutes(1), AdjustToken = "Login", PerPage = 1000 };
+            async Task<AdjustEventDto> Listed() => (await service.GetAllEvents(window)).Data.Single(e => e.ClientId == clientId);
+
+            service.SetAdjustEventsTrackingData(DeviceType.Android, device, null);
+            AdjustStandIn.Unavailable = true;
+            try
+            {
+                Assert.False(await service.SubmitEvent(new AdjustEventParameters(AdjustEvent.Login, PaymentType.Postpaid, false, clientId, 0, null, "500000000")));
+            }
+            finally
+            {
+                AdjustStandIn.Unavailable = false;
+            }
+            Assert.Equal(("Callback", true, false), ((await Listed()).Action, (await Listed()).HasToken, (await Listed()).IsSubmitted));
+
+            await service.EventsCallback(new AdjustEventCallbackRequest { AdjustToken = "Login", From = window.From, To = window.To });
+            Assert.Equal("Login", AdjustStandIn.Events.Single(e => e.Fields.GetValueOrDefault("gps_adid") == device).Fields["event_token"]);
+            Assert.Equal(("None", true), ((await Listed()).Action, (await Listed()).IsSubmitted));
+        }
+
+        private static (Client Client, Nationality Nationality) SematiPerson()
+        {
+            var personId = Unique("1", 9);
+            SematiStandIn.Persons[personId] = new SematiStandIn.Person { NationalityCode = 113, First = "سارة", TrFirst = "Sara", Gender = "Female", Birthdate = "1990-01-02" };
+            return (new Client { Id = 1, NationalityId = personId, NationalityType = 1 }, new Nationality { Id = 1, SematiNationalityId = 113 });
+        }
+
+        [Fact]
+        public async Task SematiIndividualRegistersNumbersAndSimsToThePerson()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetIndividualSematiService();
+            var (client, nationality) = SematiPerson();
+            var msisdn = Unique("5", 8);
+            var request = new QueryNewMobileNumberModel { MSISDN = "0" + msisdn, SubscriptionType = PaymentType.Postpaid, SimList = new List<SimInfo> { new SimInfo(null, "8966001", false) } };
+
+            var response = await service.CheckIfAbleToGetNewNumber(request, nationality, client, new OtoOrder(), ServiceLanguage.English);
+            Assert.Equal(("Sara", "سارة", "1990-01-02"), (response.Person.TrFirst, response.Person.First, response.Person.Birthdate));
+            var line = SematiStandIn.Lines["966" + msisdn];
+            Assert.Equal((int)SubscriptionType.Postpaid, line.SubscriptionType);
+            // A number is registered once, whether new or ported.
+            Assert.Equal(KSAExceptionCode.Semati.NotEligible, (await Assert.ThrowsAsync<KSAException>(() => service.CheckIfAbleToTransferNumber(request, nationality, client, new OtoOrder(), ServiceLanguage.English))).Code);
+
+            await service.RequestNewSIM(new RequestNewSimModel { MSISDN = msisdn, SimList = new List<SimInfo> { new SimInfo(null, "8966002", true) } }, nationality, client, new OtoOrder(), ServiceLanguage.English);
+            Assert.Equal(new[] { "8966001", "8966002" }, line.Iccids);
+            await service.TerminateLine(new BaseIndividualServiceRequestModel { MSISDN = msisdn, SimList = new List<SimInfo> { new SimInfo { ICCID = "8966002" } } }, new OtoOrder(), nationality, client);
+            Assert.Equal(new[] { "8966001" }, line.Iccids);
+            await service.CancelMobileNumber(new BaseIndividualServiceRequestModel { MSISDN = msisdn }, nationality, client);
+            Assert.False(SematiStandIn.Lines.ContainsKey("966" + msisdn));
+        }
+
+        [Fact]
+        public async Task SematiIndividualRefusalsAndNumberTypes()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetIndividualSematiService();
+            var (client, nationality) = SematiPerson();
+            QueryNewMobileNumberModel Number() => new QueryNewMobileNumberModel { MSISDN = Unique("5", 8), SubscriptionType = PaymentType.Prepaid };
+            async Task<Enum> Code(Func<Task> call) => (await Assert.ThrowsAsync<KSAException>(call)).Code;
+
+            Assert.Equal(KSAExceptionCode.Semati.SemattiIndividualrNotFoundException, await Code(() => service.CheckIfAbleToGetNewNumber(Number(), nationality, new Client { NationalityId = Unique("1", 9) }, null, ServiceLanguage.English)));
+            Assert.Equal(KSAExceptionCode.Semati.Semati_Nationality_Is_Not_Supported, await Code(() => service.CheckIfAbleToGetNewNumber(Number(), new Nationality { SematiNationalityId = 1 }, client, null, ServiceLanguage.English)));
+            Assert.Equal(KSAExceptionCode.Semati.NotEligible, await Code(() => service.CancelMobileNumber(Number(), nationality, client)));
+            Assert.Equal(KSAExceptionCode.Client.NotFound, await Code(() => service.CancelMobileNumber(Number(), nationality, null)));
+            Assert.Equal(KSAExceptionCode.Client.NationalityNull, await Code(() => service.CancelMobileNumber(Number(), null, client)));
+            Assert.Equal(KSAExceptionCode.General.Invalid_Request, await Code(() => service.CancelMobileNumber(new BaseIndividualServiceRequestModel(), nationality, client)));
+
+            // The person's number limit.
+            SematiStandIn.NumbersPerPerson = 1;
+            try
+            {
+                await service.CheckIfAbleToGetNewNumber(Number(), nationality, client, null, ServiceLanguage.English);
+                Assert.Equal(KSAExceptionCode.Semati.NotEligible, await Code(() => service.CheckIfAbleToTransferNumber(Number(), nationality, client, null, ServiceLanguage.English)));
+            }
+            finally
+            {
+                SematiStandIn.NumbersPerPerson = 20;
+            }
+
+            Assert.Equal(IndividualServiceMsisdnType.Corporate, service.GetMsisdnType("966599012345"));
+            Assert.Equal(IndividualServiceMsisdnType.PostpaidData, service.GetMsisdnType("0598012345"));
+            Assert.Equal(IndividualServiceMsisdnType.Postpaid, service.GetMsisdnType("597012345"));
+            Assert.Equal(IndividualServiceMsisdnType.Prepaid, service.GetMsisdnType("550012345"));
         }
     }
 }

@@ -110,7 +110,8 @@ namespace TorroRex.Common.Exceptions
             Insufficient_Balance = 4803,
             Out_OF_Range_Amount = 4804,
             Operator_Error = 4805,
-            Unknown_Error = 4806
+            Unknown_Error = 4806,
+            Transaction_Not_Found = 4807
         }
 
         public enum DTone
@@ -159,7 +160,11 @@ namespace TorroRex.Common.Exceptions
             InvalidOperatorTCN = 5021,
             PersonIsNotFound = 5022,
             ServiceIsNotAvailable = 5023,
-            ServiceIsNotAvailable_360029 = 5024
+            ServiceIsNotAvailable_360029 = 5024,
+            SemattiIndividualrNotFoundException = 5025,
+            Semati_Nationality_Is_Not_Supported = 5026,
+            Semati_CanTransferNumberModelIsEmpty = 5027,
+            Semati_UnPickedNumber_Error = 5028
         }
 
         public enum SematiActivationProcess

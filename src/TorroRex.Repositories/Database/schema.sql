@@ -23,6 +23,24 @@ CREATE TABLE IF NOT EXISTS `AbsherTokenProcess` (
     `CheckStatusDate` DATETIME(6) NULL
 );
 
+CREATE TABLE IF NOT EXISTS `AdjustEventLog` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Event` VARCHAR(500) NULL,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `OrderId` INT NOT NULL DEFAULT 0,
+    `Msisdn` VARCHAR(500) NULL,
+    `Revenue` DECIMAL(18,4) NULL,
+    `Parameters` VARCHAR(500) NULL,
+    `DeviceType` INT NULL,
+    `DeviceAdsId` VARCHAR(500) NULL,
+    `DeviceId` VARCHAR(500) NULL,
+    `IsDataResidency` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsPending` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsSubmitted` TINYINT(1) NOT NULL DEFAULT 0,
+    `CreationDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `SubmissionDate` DATETIME(6) NULL
+);
+
 CREATE TABLE IF NOT EXISTS `AppVersion` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `MinimumRequiredVersion` VARCHAR(500) NULL,
@@ -152,6 +170,17 @@ CREATE TABLE IF NOT EXISTS `LineTerminationReason` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `ReasonEn` VARCHAR(500) NULL,
     `ReasonAr` VARCHAR(500) NULL
+CREATE TABLE IF NOT EXISTS `DingInternationalTransfer` (
+    `Msisdn` VARCHAR(500) NULL,
+    `SkuCode` VARCHAR(500) NULL,
+    `AccountNumber` VARCHAR(500) NULL,
+    `SendValue` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `ReceiveValue` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `ReceiveCurrencyIso` VARCHAR(500) NULL,
+    `DistributorRef` VARCHAR(500) NULL,
+    `TransferRef` VARCHAR(500) NULL,
+    `Refunded` TINYINT(1) NOT NULL DEFAULT 0,
+    `CreationDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
 );
 
 CREATE TABLE IF NOT EXISTS `MeasureUnit` (
