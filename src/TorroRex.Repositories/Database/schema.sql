@@ -111,6 +111,22 @@ CREATE TABLE IF NOT EXISTS `CountryCode` (
     `NameAR` VARCHAR(500) NULL
 );
 
+CREATE TABLE IF NOT EXISTS `DingInternationalTransfer` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Msisdn` VARCHAR(500) NULL,
+    `SkuCode` VARCHAR(500) NULL,
+    `AccountNumber` VARCHAR(500) NULL,
+    `SendValue` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `ReceiveValue` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `ReceiveCurrencyIso` VARCHAR(500) NULL,
+    `DistributorRef` VARCHAR(500) NULL,
+    `TransferRef` VARCHAR(500) NULL,
+    `Status` INT NOT NULL DEFAULT 0,
+    `Refunded` TINYINT(1) NOT NULL DEFAULT 0,
+    `CreationDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
+);
+
 CREATE TABLE IF NOT EXISTS `DisposableDomain` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `Domain` VARCHAR(500) NULL
@@ -170,17 +186,6 @@ CREATE TABLE IF NOT EXISTS `LineTerminationReason` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `ReasonEn` VARCHAR(500) NULL,
     `ReasonAr` VARCHAR(500) NULL
-CREATE TABLE IF NOT EXISTS `DingInternationalTransfer` (
-    `Msisdn` VARCHAR(500) NULL,
-    `SkuCode` VARCHAR(500) NULL,
-    `AccountNumber` VARCHAR(500) NULL,
-    `SendValue` DECIMAL(18,4) NOT NULL DEFAULT 0,
-    `ReceiveValue` DECIMAL(18,4) NOT NULL DEFAULT 0,
-    `ReceiveCurrencyIso` VARCHAR(500) NULL,
-    `DistributorRef` VARCHAR(500) NULL,
-    `TransferRef` VARCHAR(500) NULL,
-    `Refunded` TINYINT(1) NOT NULL DEFAULT 0,
-    `CreationDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
 );
 
 CREATE TABLE IF NOT EXISTS `MeasureUnit` (
