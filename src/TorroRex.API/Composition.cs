@@ -8,6 +8,8 @@ using TorroRex.Repositories.Base;
 using TorroRex.Repositories.Base.Contracts;
 using TorroRex.Repositories.Repositories;
 using TorroRex.Repositories.Repositories.Contracts;
+using TorroRex.Repositories.Repositories.Contracts.Plans;
+using TorroRex.Repositories.Repositories.Plans;
 using TorroRex.Services.Base;
 using TorroRex.Services.Services;
 using TorroRex.Services.Services.Contracts;
@@ -20,6 +22,7 @@ namespace TorroRex.API
         public static IServiceCollection AddBackEnd(this IServiceCollection services, IConfigurationRoot config)
         {
             var settings = config.Get<ConfigurationSettings>();
+            ConfigurationSettings.Current = settings;
             services.AddSingleton(settings);
             services.Configure<ConfigurationSettings>(config);
             services.AddLogging();
@@ -36,6 +39,16 @@ namespace TorroRex.API
             services.AddScoped<IMeasureUnitService, MeasureUnitService>();
             services.AddScoped<AdjustEventKeyAttribute>();
             services.AddScoped<PortalEventKeyAttribute>();
+
+            // Area H1
+            services.AddScoped<IRandomGeneratorService, RandomGeneratorService>();
+            services.AddScoped<IoutgoingLogEntryService, OutgoingLogEntryService>();
+            services.AddScoped<IOutgoingLogEntryRepository, OutgoingLogEntryRepository>();
+            services.AddScoped<IEncryptionService, EncryptionService>();
+            services.AddScoped<IPlanTagRepository, PlanTagRepository>();
+            services.AddScoped<ICustomerHuaweiService, CustomerHuaweiService>();
+            services.AddScoped<ISubscriberHuaweiService, SubscriberHuaweiService>();
+            services.AddScoped<IHuaweiOrderService, HuaweiOrderService>();
             return services;
         }
     }

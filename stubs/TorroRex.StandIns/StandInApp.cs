@@ -19,6 +19,7 @@ namespace TorroRex.StandIns
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
             var app = builder.Build();
             // Each system's file maps its endpoints here.
+            app.MapHuawei();
             return app;
         }
 

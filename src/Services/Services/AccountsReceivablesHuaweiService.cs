@@ -81,7 +81,7 @@ namespace TorroRex.Services.Services
             response = await _accountHuaweiService.QueryBalanceAndFreeUnit(phoneNumber);
             if (response == null)
             {
-                throw new KSAException(KSAExceptionCode.Huawei);
+                throw new KSAException(KSAExceptionCode.Huawei.RequestFailed);
             }
             var purchasedPrimaryOffering = await _offeringHuaweiService.QueryPurchasedPrimaryOffering(phoneNumber.RemoveCountryCode());
 
@@ -104,7 +104,7 @@ namespace TorroRex.Services.Services
                 response = await _accountHuaweiService.QueryBalanceAndFreeUnit(juniorBlueLog.ParentMsisdn);
                 if (response == null)
                 {
-                    throw new KSAException(KSAExceptionCode.Huawei);
+                    throw new KSAException(KSAExceptionCode.Huawei.RequestFailed);
                 }
                 phoneNumber = juniorBlueLog.ParentMsisdn;
             }
@@ -152,7 +152,7 @@ namespace TorroRex.Services.Services
 
             if (response.ResultHeader.ResultCode != DEF_SUCCESS_RESULT_CODE)
             {
-                throw new KSAException(KSAExceptionCode.Huawei, response.ResultHeader.ResultDesc);
+                throw new KSAException(KSAExceptionCode.Huawei.RequestFailed, response.ResultHeader.ResultDesc);
             }
             _logger.LogError("response=", response);     
             return response;
@@ -204,7 +204,7 @@ namespace TorroRex.Services.Services
 
             if (response.ResultHeader.ResultCode != DEF_SUCCESS_RESULT_CODE)
             {
-                throw new KSAException(KSAExceptionCode.Huawei, response.ResultHeader.ResultDesc);
+                throw new KSAException(KSAExceptionCode.Huawei.RequestFailed, response.ResultHeader.ResultDesc);
             }
 
             return new PostpaidPaymentDTO(response, globalSettings);
@@ -451,7 +451,7 @@ namespace TorroRex.Services.Services
                 return config.SMS;
             }
             else
-                throw new KSAException(KSAExceptionCode.General);
+                throw new KSAException(KSAExceptionCode.General.InvalidRequest);
         }
         protected override void ModifyHttpClient(HttpClient client)
         {
@@ -513,7 +513,7 @@ namespace TorroRex.Services.Services
                         case TRANSFER_BALANCE_EXCEEDED_MAX_AMOUNT_PER_DAY:
                             throw new KSAException(KSAExceptionCode.BalanceTransfer_EXCEED_MAX_BALANCE_TRANSFER_DAILY);
                         default:
-                            throw new KSAException(KSAExceptionCode.Huawei, response.ResultDesc);
+                            throw new KSAException(KSAExceptionCode.Huawei.RequestFailed, response.ResultDesc);
                     }
                 }
                 else if (response.ResultCode == TRANSFER_BALANCE_PARAMS_ERR)
@@ -523,10 +523,10 @@ namespace TorroRex.Services.Services
                         throw new KSAException(KSAExceptionCode.BalanceTransfer_InsufficientBalance);
                     }
                     else
-                        throw new KSAException(KSAExceptionCode.Huawei, response.ResultDesc);
+                        throw new KSAException(KSAExceptionCode.Huawei.RequestFailed, response.ResultDesc);
                 }
 
-                throw new KSAException(KSAExceptionCode.Huawei, response.ResultDesc); ;
+                throw new KSAException(KSAExceptionCode.Huawei.RequestFailed, response.ResultDesc); ;
             }
         }
         const string ACCOUNT_FREE_UNIT_KEY = "Account:account-free-unit-all";
@@ -544,7 +544,7 @@ namespace TorroRex.Services.Services
 
             if (response.ResultHeader.ResultCode != DEF_SUCCESS_RESULT_CODE)
             {
-                throw new KSAException(KSAExceptionCode.Huawei, response.ResultHeader.ResultDesc);
+                throw new KSAException(KSAExceptionCode.Huawei.RequestFailed, response.ResultHeader.ResultDesc);
             }
             return new AdjustmentDTO(response);
         }
@@ -559,7 +559,7 @@ namespace TorroRex.Services.Services
                     settings.Items.FirstOrDefault(fu => fu.TypeId == "C_10000176")!.Division.ToString()
                     : settings.Items.FirstOrDefault(fu => fu.TypeId == "C_60001")!.Division.ToString();
             }
-            throw new KSAException(KSAExceptionCode.General,
+            throw new KSAException(KSAExceptionCode.General.InvalidRequest,
                 string.Format("Adjustment not configured for {0} type", adjustmentBalanceType));
         }
 

@@ -27,7 +27,7 @@ namespace TorroRex.Common.Configuration
         public string DefaultConnection { get; set; }
     }
 
-    public class HuaweiSettings
+    public partial class HuaweiSettings
     {
         public string URL { get; set; }
         public string BillHistoryFileURL { get; set; }

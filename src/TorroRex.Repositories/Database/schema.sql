@@ -7,3 +7,17 @@ CREATE TABLE IF NOT EXISTS `MeasureUnit` (
     `NameAR` VARCHAR(200) NULL,
     `HuaweiUnitName` VARCHAR(200) NULL
 );
+
+CREATE TABLE IF NOT EXISTS `OutgoingLogEntry` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `RequestUrl` VARCHAR(500) NULL,
+    `Request` LONGTEXT NULL,
+    `ThirdParty` VARCHAR(100) NULL,
+    `Response` LONGTEXT NULL,
+    `IsFail` TINYINT(1) NULL,
+    `EndPoint` VARCHAR(500) NULL
+);
+
+CREATE TABLE IF NOT EXISTS `PlanTag` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY
+);

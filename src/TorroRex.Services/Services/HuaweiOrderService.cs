@@ -92,7 +92,7 @@ namespace TorroRex.Services.Services
             _logger.LogInformation("New Pool activate numbers");
             string operatorId =$" <com:OperatorId>{_config.HuaweiNewPool.OperatorId}</com:OperatorId>";
             var Version = _config.Huawei.Version;
-            var TransactionId = await _securedRng.RandomId();
+            var TransactionId = await _randomGeneratorService.RandomId();
 
             return $@"<com:ReqHeader>
                             <com:Version>{Version}</com:Version>
@@ -115,7 +115,7 @@ namespace TorroRex.Services.Services
                        ? "<com:OperatorId>PreprodOperator</com:OperatorId>"
                        : isRequestedFromQueryAvailableNumbers ? $" <com:OperatorId>{_config.Huawei.HuaweiQueryNumberPool}</com:OperatorId>" : "";
             var Version = _config.Huawei.Version;
-            var TransactionId = await _securedRng.RandomId();
+            var TransactionId = await _randomGeneratorService.RandomId();
             return $@"<com:ReqHeader>
                             <com:Version>{Version}</com:Version>
                             <com:TransactionId>{TransactionId}</com:TransactionId>

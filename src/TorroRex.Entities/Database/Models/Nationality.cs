@@ -2,5 +2,6 @@ namespace TorroRex.Entities.Database.Models
 {
     public class Nationality
     {
+        public int SematiNationalityId { get; set; }
     }
 }

@@ -90,7 +90,7 @@ namespace TorroRex.Services.Services
             return cipherText;
         }
 
-        public (string httpBody, string iv, string authTag) EncryptGCM(string plaintext)
+        public (string encryptedData, string randomNumber, string hash) EncryptGCM(string plaintext)
         {
             var key = (_config.General.Environment == "Staging" ? _config.Encryption.HyperPayKey : _config.Encryption.HyperPayKeyProd).ToByteArray();
             var iv = GetRandomIV();

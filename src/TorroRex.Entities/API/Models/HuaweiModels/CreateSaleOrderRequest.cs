@@ -1,6 +1,170 @@
+using TorroRex.Entities.Enums;
+
 namespace TorroRex.Entities.API.Models.HuaweiModels
 {
     public class CreateSaleOrderRequest
     {
+        public SaleOrder Order { get; set; }
+        public SaleCustomer Customer { get; set; }
+        public SaleOrderItem OrderItem { get; set; }
+
+        public class SaleOrder
+        {
+            public string ExternalOrderId { get; set; }
+            public string ExistingCustId { get; set; }
+            public string ServiceNumber { get; set; }
+            public string EsimEmail { get; set; }
+        }
+
+        public class PersonName
+        {
+            public string FirstName { get; set; }
+            public string MiddleName { get; set; }
+            public string LastName { get; set; }
+        }
+
+        public class SaleCustomer
+        {
+            public CustomerLevel CustLevel { get; set; }
+            public PersonName Name { get; set; }
+            public string Nationality { get; set; }
+            public SaleCertificate Certificate { get; set; }
+            public SaleContact Contact { get; set; }
+        }
+
+        public class SaleCertificate
+        {
+            public IdType IdType { get; set; }
+            public string IdNum { get; set; }
+        }
+
+        public class SaleContact
+        {
+            public ContactType ContactType { get; set; }
+            public PersonName Name { get; set; }
+            public string Email { get; set; }
+        }
+
+        public class SaleOrderItem
+        {
+            public SaleSubscriber Subscriber { get; set; }
+        }
+
+        public class SaleSubscriber
+        {
+            public SubscriberInformation Information { get; set; }
+            public SaleAccount Account { get; set; }
+            public SalePrimaryOffering PrimaryOffering { get; set; }
+            public SaleSupplementaryOffering SupplementaryOffering { get; set; }
+            public SaleMNPPortIn MNPPortIn { get; set; }
+            public SaleMGM MGM { get; set; }
+            public SaleFNFGroup fnfGroup { get; set; }
+        }
+
+        public class SubscriberInformation
+        {
+            public string ServiceNum { get; set; }
+            public string ICCID { get; set; }
+            public string Language { get; set; }
+            public string WrittenLanguage { get; set; }
+            public string Password { get; set; }
+            public bool? TCCFlag { get; set; }
+            public string EsimFlag { get; set; }
+        }
+
+        public class SaleAccount
+        {
+            public int IsDefaultAcct { get; set; }
+            public SaleNewAccount NewAccount { get; set; }
+        }
+
+        public class SaleNewAccount
+        {
+            public PaymentType PaymentType { get; set; }
+            public decimal CreditLimit { get; set; }
+            public AccountTitle Title { get; set; }
+            public PersonName Name { get; set; }
+            public string BillCycleType { get; set; }
+            public string Currency { get; set; }
+            public decimal InitialBalance { get; set; }
+            public AccountPayMethod AcctPayMethod { get; set; }
+        }
+
+        public class OfferingIdInfo
+        {
+            public string OfferingId { get; set; }
+            public string PurchaseSeq { get; set; }
+        }
+
+        public class SalePrimaryOffering
+        {
+            public OfferingIdInfo OfferingId { get; set; }
+            public decimal Price { get; set; }
+        }
+
+        public class SaleOfferingInstance
+        {
+            public OfferingIdInfo OfferingId { get; set; }
+        }
+
+        public class SaleEffectiveMode
+        {
+            public string EffectiveDate { get; set; }
+        }
+
+        public class SaleActiveMode
+        {
+            public string ActiveDate { get; set; }
+        }
+
+        public class SaleSupplementaryOffering
+        {
+            public SaleOfferingInstance OfferingInstance { get; set; }
+            public SaleEffectiveMode EffectiveMode { get; set; }
+            public string ExpirationDate { get; set; }
+            public SaleActiveMode ActiveMode { get; set; }
+        }
+
+        public class SaleMNPPortIn
+        {
+            public bool MNPFlag { get; set; }
+            public string DonorId { get; set; }
+        }
+
+        public class SaleMGM
+        {
+            public string MgmServiceNumber { get; set; }
+            public string RewardItemId { get; set; }
+        }
+
+        public class SaleFNFGroup
+        {
+            public string FNFGroupId { get; set; }
+        }
+
+        public enum CustomerLevel
+        {
+            Normal = 1,
+            VIP = 2
+        }
+
+        public enum ContactType
+        {
+            Primary = 1,
+            Secondary = 2
+        }
+
+        public enum AccountTitle
+        {
+            Mr = 1,
+            Mrs = 2,
+            Ms = 3
+        }
+
+        public enum AccountPayMethod
+        {
+            Cash = 1,
+            Card = 2
+        }
     }
 }

@@ -1,6 +1,26 @@
+using TorroRex.Entities.Database.Models.CustomerServices;
+
 namespace TorroRex.Entities.API.Models.HuaweiModels
 {
     public class CustomerInformationDTO
     {
+        public long CustId { get; set; }
+        public string Status { get; set; }
+        public string Nationality { get; set; }
+        public CustInfoCertificate Certificate { get; set; }
+        public CustInfoName Name { get; set; }
+
+        public CustomerInformationDTO()
+        {
+        }
+
+        public CustomerInformationDTO(QueryCustInfoRspMsg response)
+        {
+            CustId = response?.Customer?.CustId ?? 0;
+            Status = response?.Customer?.Status;
+            Nationality = response?.Customer?.Nationality;
+            Certificate = response?.Customer?.Certificate;
+            Name = response?.Customer?.Name;
+        }
     }
 }

@@ -2,5 +2,7 @@ namespace TorroRex.Entities.API.Models.HuaweiModels
 {
     public class RechargeVoucherModel
     {
+        public string PhoneNumber { get; set; }
+        public string PIN { get; set; }
     }
 }

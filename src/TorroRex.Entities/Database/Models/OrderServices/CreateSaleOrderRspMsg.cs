@@ -1,6 +1,10 @@
 namespace TorroRex.Entities.Database.Models.OrderServices
 {
-    public class CreateSaleOrderRspMsg
+    public class CreateSaleOrderRspMsg : TorroRex.Entities.Database.Models.XMLResponses.Common.BaseResponseMessage
     {
+        public string OrderId { get; set; }
+        public long CustId { get; set; }
+        public long AcctId { get; set; }
+        public long SubId { get; set; }
     }
 }

@@ -1,6 +1,7 @@
 namespace TorroRex.Entities.Database.Models.SubscriberServices
 {
-    public class ChangeSubInfoRspMsg
+    public class ChangeSubInfoRspMsg : TorroRex.Entities.Database.Models.XMLResponses.Common.BaseResponseMessage
     {
+
     }
 }

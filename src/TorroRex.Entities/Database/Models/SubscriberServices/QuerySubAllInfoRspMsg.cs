@@ -1,6 +1,7 @@
 namespace TorroRex.Entities.Database.Models.SubscriberServices
 {
-    public class QuerySubAllInfoRspMsg
+    public class QuerySubAllInfoRspMsg : TorroRex.Entities.Database.Models.XMLResponses.Common.BaseResponseMessage
     {
+        public SubscriberInfo Subscriber { get; set; }
     }
 }

@@ -1,6 +1,0 @@
-namespace TorroRex.Entities.API.Models.CallScreenOptionDto
-{
-    public class CallScreenDetailsDto
-    {
-    }
-}

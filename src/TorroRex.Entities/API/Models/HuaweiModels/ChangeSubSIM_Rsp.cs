@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.API.Models.HuaweiModels
+{
+    public class ChangeSubSIM_Rsp
+    {
+        public ChangeSubSIMRspMsg ChangeSubSIMRspMsg { get; set; }
+    }
+}

@@ -1,6 +1,0 @@
-namespace TorroRex.Entities.Database.Models.SubscriberServices
-{
-    public class ChangeSubscriberInformation
-    {
-    }
-}

@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.Database.Models.SubscriberServices
+{
+    public class QueryMNPOrder_Rsp
+    {
+        public QueryMNPOrderRspMsg QueryMNPOrderRspMsg { get; set; }
+    }
+}

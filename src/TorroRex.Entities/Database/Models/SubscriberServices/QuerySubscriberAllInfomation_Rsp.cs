@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.Database.Models.SubscriberServices
+{
+    public class QuerySubscriberAllInfomation_Rsp
+    {
+        public QuerySubAllInfoRspMsg QuerySubAllInfoRspMsg { get; set; }
+    }
+}

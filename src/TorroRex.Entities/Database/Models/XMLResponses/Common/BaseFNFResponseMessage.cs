@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.Database.Models.XMLResponses.Common
+{
+    public class BaseFNFResponseMessage : BaseResponseMessage
+    {
+
+    }
+}

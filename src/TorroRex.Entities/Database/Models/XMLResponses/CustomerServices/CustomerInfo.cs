@@ -1,6 +1,0 @@
-namespace TorroRex.Entities.Database.Models.XMLResponses.CustomerServices
-{
-    public class CustomerInfo
-    {
-    }
-}

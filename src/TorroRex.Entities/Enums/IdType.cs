@@ -1,0 +1,9 @@
+namespace TorroRex.Entities.Enums
+{
+    public enum IdType
+    {
+        Id = 1,
+        Iqama = 2,
+        Passport = 3
+    }
+}

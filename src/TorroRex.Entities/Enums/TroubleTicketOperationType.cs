@@ -1,0 +1,8 @@
+namespace TorroRex.Entities.Enums
+{
+    public enum TroubleTicketOperationType
+    {
+        Add = 1,
+        Modify = 2
+    }
+}

@@ -1,0 +1,356 @@
+// Stand-in for the Huawei BSS (SOAP over HTTP, base URL Huawei:URL): reads each request by the root element of its
+// SOAP body, keeps in memory the customers, subscribers, offerings, balances and orders that requests create (or a
+// test seeds through HuaweiStandIn.Store), and answers in the shape the back end's response models parse, with the
+// BSS result codes: 0000 on success, the BSS error code where the request is wrong.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Xml.Linq;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+
+namespace TorroRex.StandIns
+{
+    public static class HuaweiStandIn
+    {
+        public const string SUCCESS = "0000";
+        public const string SUBSCRIBER_DOES_NOT_EXIST = "1211000305";
+        public const string CUSTOMER_DOES_NOT_EXIST = "1211000336";
+        public const string ORDER_ID_ALREADY_EXISTS = "1211000764";
+        public const string STATUS_IN_CORRECT = "1231000149";
+        public const string RESOURCE_SOLD = "1231000178";
+        public const string UNSUPPORTED = "1211000215";
+
+        public static readonly HuaweiStore Store = new HuaweiStore();
+
+        public static void MapHuawei(this WebApplication app)
+        {
+            app.MapPost("/huawei/{**path}", async (HttpContext context) =>
+            {
+                using var reader = new StreamReader(context.Request.Body);
+                var envelope = XDocument.Parse(await reader.ReadToEndAsync());
+                var message = envelope.Root.Elements().First(e => e.Name.LocalName == "Body").Elements().First();
+                var answer = Answer(message);
+                context.Response.ContentType = "text/xml; charset=utf-8";
+                await context.Response.WriteAsync(answer);
+            });
+        }
+
+        private static string Answer(XElement request)
+        {
+            string root = request.Name.LocalName;
+            lock (Store)
+            {
+                return root switch
+                {
+                    "QueryCustInfoReqMsg" => QueryCustomer(request),
+                    "QuerySubInfoReqMsg" => QuerySubscriber(request, "QuerySubInfoRspMsg"),
+                    "QuerySubAllInfoReqMsg" => QuerySubscriber(request, "QuerySubAllInfoRspMsg"),
+                    "QueryEntityIdsReqMsg" => QueryEntityIds(request),
+                    "ChangeSubInfoReqMsg" => ChangeSubscriber(request),
+                    "QueryMNPOrderReqMsg" => QueryMnpOrder(request),
+                    "CreateSaleOrderReqMsg" => CreateSaleOrder(request),
+                    "RetrieveOrderReqMsg" => RetrieveOrder(request),
+                    "ChangeSubSIMReqMsg" => ChangeSim(request),
+                    _ => Reply(root.Replace("ReqMsg", "RspMsg"), UNSUPPORTED, "operation not supported by the stand-in")
+                };
+            }
+        }
+
+        // Customers
+
+        private static string QueryCustomer(XElement request)
+        {
+            HuaweiCustomer customer = null;
+            string serviceNumber = Value(request, "ServiceNumber");
+            if (serviceNumber != null)
+            {
+                var subscriber = Store.FindSubscriber(serviceNumber);
+                customer = subscriber == null ? null : Store.Customers.GetValueOrDefault(subscriber.CustId);
+            }
+            else
+            {
+                string idNum = Value(Child(request, "Certificate"), "IdNum");
+                customer = Store.Customers.Values.FirstOrDefault(c => c.IdNum == idNum);
+            }
+            if (customer == null)
+            {
+                return Reply("QueryCustInfoRspMsg", CUSTOMER_DOES_NOT_EXIST, "The customer does not exist.");
+            }
+            return Reply("QueryCustInfoRspMsg", E("Customer",
+                E("CustId", customer.CustId) + E("Status", customer.Status) + E("Nationality", customer.Nationality) +
+                E("Certificate", E("IdType", customer.IdType) + E("IdNum", customer.IdNum)) +
+                E("Name", E("FirstName", customer.FirstName) + E("MiddleName", customer.MiddleName) + E("LastName", customer.LastName))));
+        }
+
+        // Subscribers
+
+        private static string QuerySubscriber(XElement request, string response)
+        {
+            var subscriber = Store.FindSubscriber(AccessNumber(request));
+            if (subscriber == null)
+            {
+                return Reply(response, SUBSCRIBER_DOES_NOT_EXIST, "The subscriber does not exist.");
+            }
+            return Reply(response, E("Subscriber", SubscriberFields(subscriber)));
+        }
+
+        private static string SubscriberFields(HuaweiSubscriber s)
+        {
+            return E("SubId", s.SubId) + E("ServiceNumber", s.ServiceNumber) + E("ICCID", s.ICCID) + E("IMSI", s.IMSI) +
+                   E("Status", s.Status) + E("AcctId", s.AcctId) + E("CustId", s.CustId) + E("PaymentType", s.PaymentType) +
+                   E("Language", s.Language) + E("WrittenLanguage", s.WrittenLanguage) + E("IMEI", s.IMEI) +
+                   E("PrimaryOfferingId", s.PrimaryOfferingId);
+        }
+
+        private static string QueryEntityIds(XElement request)
+        {
+            var subscriber = Store.FindSubscriber(Value(request, "ServiceNum"));
+            if (subscriber == null)
+            {
+                return Reply("QueryEntityIdsRspMsg", SUBSCRIBER_DOES_NOT_EXIST, "The subscriber does not exist.");
+            }
+            return Reply("QueryEntityIdsRspMsg", E("SubId", subscriber.SubId) + E("CustId", subscriber.CustId) + E("AcctId", subscriber.AcctId));
+        }
+
+        private static string ChangeSubscriber(XElement request)
+        {
+            var subscriber = Store.FindSubscriber(AccessNumber(request));
+            if (subscriber == null)
+            {
+                return Reply("ChangeSubInfoRspMsg", SUBSCRIBER_DOES_NOT_EXIST, "The subscriber does not exist.");
+            }
+            var changes = Child(request, "Subscriber");
+            subscriber.Language = Value(changes, "Language") ?? subscriber.Language;
+            subscriber.WrittenLanguage = Value(changes, "WrittenLanguage") ?? subscriber.WrittenLanguage;
+            subscriber.IMEI = Value(changes, "IMEI") ?? subscriber.IMEI;
+            return Reply("ChangeSubInfoRspMsg", "");
+        }
+
+        private static string QueryMnpOrder(XElement request)
+        {
+            var subscriber = Store.FindSubscriber(Value(request, "ServiceNumber"));
+            if (subscriber == null)
+            {
+                return Reply("QueryMNPOrderRspMsg", SUBSCRIBER_DOES_NOT_EXIST, "The subscriber does not exist.");
+            }
+            return Reply("QueryMNPOrderRspMsg", E("ServiceNumber", subscriber.ServiceNumber) + E("OrderStatus", subscriber.MnpOrderStatus));
+        }
+
+        private static string ChangeSim(XElement request)
+        {
+            var subscriber = Store.FindSubscriber(AccessNumber(request));
+            if (subscriber == null)
+            {
+                return Reply("ChangeSubSIMRspMsg", SUBSCRIBER_DOES_NOT_EXIST, "The subscriber does not exist.");
+            }
+            if (Value(request, "OldICCID") != subscriber.ICCID)
+            {
+                return Reply("ChangeSubSIMRspMsg", STATUS_IN_CORRECT, "The old SIM card does not belong to the subscriber.");
+            }
+            string newIccid = Value(request, "NewICCID");
+            if (Store.Subscribers.Values.Any(s => s.ICCID == newIccid))
+            {
+                return Reply("ChangeSubSIMRspMsg", RESOURCE_SOLD, "The SIM card is already in use.");
+            }
+            subscriber.ICCID = newIccid;
+            var order = Store.AddOrder(null, subscriber.ServiceNumber, "ChangeSIM");
+            return Reply("ChangeSubSIMRspMsg", E("OrderId", order.OrderId));
+        }
+
+        // Orders
+
+        private static string CreateSaleOrder(XElement request)
+        {
+            var order = Child(request, "Order");
+            string externalOrderId = Value(order, "ExternalOrderId");
+            if (!string.IsNullOrEmpty(externalOrderId) && Store.Orders.Values.Any(o => o.ExternalOrderId == externalOrderId))
+            {
+                return Reply("CreateSaleOrderRspMsg", ORDER_ID_ALREADY_EXISTS, "The external order ID already exists.");
+            }
+            var item = Child(Child(Child(request, "OrderItem"), "Subscriber"), "Subscriber");
+            string serviceNumber = Value(item, "ServiceNum") ?? Value(order, "ServiceNumber");
+            string iccid = Value(item, "ICCID");
+            if (Store.FindSubscriber(serviceNumber) != null || Store.Subscribers.Values.Any(s => !string.IsNullOrEmpty(iccid) && s.ICCID == iccid))
+            {
+                return Reply("CreateSaleOrderRspMsg", RESOURCE_SOLD, "The number or SIM card is already in use.");
+            }
+
+            HuaweiCustomer customer;
+            string existingCustId = Value(order, "ExistingCustId");
+            if (!string.IsNullOrEmpty(existingCustId))
+            {
+                customer = Store.Customers.GetValueOrDefault(long.Parse(existingCustId));
+                if (customer == null)
+                {
+                    return Reply("CreateSaleOrderRspMsg", CUSTOMER_DOES_NOT_EXIST, "The customer does not exist.");
+                }
+            }
+            else
+            {
+                var requestCustomer = Child(request, "Customer");
+                customer = Store.AddCustomer(new HuaweiCustomer
+                {
+                    FirstName = Value(Child(requestCustomer, "Name"), "FirstName"),
+                    MiddleName = Value(Child(requestCustomer, "Name"), "MiddleName"),
+                    LastName = Value(Child(requestCustomer, "Name"), "LastName"),
+                    Nationality = Value(requestCustomer, "Nationality"),
+                    IdType = Value(Child(requestCustomer, "Certificate"), "IdType"),
+                    IdNum = Value(Child(requestCustomer, "Certificate"), "IdNum")
+                });
+            }
+
+            var account = Child(Child(request, "OrderItem"), "Subscriber")?.Elements().FirstOrDefault(e => e.Name.LocalName == "Account");
+            string existingAcctId = Value(account, "ExistingAcctId");
+            long acctId = string.IsNullOrEmpty(existingAcctId) ? Store.NextId() : long.Parse(existingAcctId);
+            var primary = Child(Child(Child(Child(request, "OrderItem"), "Subscriber"), "PrimaryOffering"), "OfferingId");
+            var subscriber = Store.AddSubscriber(new HuaweiSubscriber
+            {
+                ServiceNumber = serviceNumber,
+                ICCID = iccid,
+                CustId = customer.CustId,
+                AcctId = acctId,
+                Language = Value(item, "Language"),
+                WrittenLanguage = Value(item, "WrittenLanguage"),
+                PaymentType = Value(Child(account, "NewAccount"), "PaymentType") ?? "0",
+                PrimaryOfferingId = Value(primary, "OfferingId")
+            });
+            var created = Store.AddOrder(externalOrderId, serviceNumber, "CreateSaleOrder");
+            return Reply("CreateSaleOrderRspMsg", E("OrderId", created.OrderId) + E("CustId", customer.CustId) + E("AcctId", subscriber.AcctId) + E("SubId", subscriber.SubId));
+        }
+
+        private static string RetrieveOrder(XElement request)
+        {
+            string orderId = Value(request, "OrderId");
+            var orders = Store.Orders.Values.Where(o => o.OrderId == orderId || o.ExternalOrderId == orderId).ToList();
+            return Reply("RetrieveOrderRspMsg", string.Concat(orders.Select(o => E("RetrieveOrderList",
+                E("OrderId", o.OrderId) + E("ExternalOrderId", o.ExternalOrderId) + E("OrderStatus", o.Status) +
+                E("ServiceNumber", o.ServiceNumber) + E("OrderType", o.OrderType)))));
+        }
+
+        // XML helpers
+
+        private static string AccessNumber(XElement request)
+        {
+            return Value(Child(request, "AccessInfo"), "ObjectId");
+        }
+
+        private static XElement Child(XElement element, string name)
+        {
+            return element?.Elements().FirstOrDefault(e => e.Name.LocalName == name);
+        }
+
+        private static string Value(XElement element, string name)
+        {
+            var found = element?.Descendants().FirstOrDefault(e => e.Name.LocalName == name && !e.HasElements);
+            return found == null ? null : found.Value.Trim();
+        }
+
+        private static string E(string name, object value)
+        {
+            if (value == null)
+            {
+                return "";
+            }
+            string text = value as string ?? Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
+            return value is string s && s.StartsWith("<") ? $"<{name}>{s}</{name}>" : $"<{name}>{SecurityElement.Escape(text)}</{name}>";
+        }
+
+        private static string Reply(string root, string body)
+        {
+            return Reply(root, SUCCESS, "success", body);
+        }
+
+        private static string Reply(string root, string code, string message, string body = "")
+        {
+            return "<soapenv:Envelope xmlns:soapenv=\"http://schemas.xmlsoap.org/soap/envelope/\"><soapenv:Body>" +
+                   $"<rsp:{root} xmlns:rsp=\"http://www.huawei.com/bss/soaif/interface/\" xmlns:com=\"http://www.huawei.com/bss/soaif/interface/common/\">" +
+                   $"<com:RspHeader><com:Version>1</com:Version><com:ReturnCode>{code}</com:ReturnCode><com:ReturnMsg>{SecurityElement.Escape(message)}</com:ReturnMsg>" +
+                   $"<com:RspTime>{DateTime.Now:yyyyMMddHHmmss}</com:RspTime></com:RspHeader>{body}</rsp:{root}></soapenv:Body></soapenv:Envelope>";
+        }
+    }
+
+    public class HuaweiStore
+    {
+        private long _lastId = 100000;
+
+        public ConcurrentDictionary<long, HuaweiCustomer> Customers { get; } = new ConcurrentDictionary<long, HuaweiCustomer>();
+        public ConcurrentDictionary<long, HuaweiSubscriber> Subscribers { get; } = new ConcurrentDictionary<long, HuaweiSubscriber>();
+        public ConcurrentDictionary<string, HuaweiOrder> Orders { get; } = new ConcurrentDictionary<string, HuaweiOrder>();
+
+        public long NextId()
+        {
+            return Interlocked.Increment(ref _lastId);
+        }
+
+        public HuaweiCustomer AddCustomer(HuaweiCustomer customer)
+        {
+            customer.CustId = customer.CustId == 0 ? NextId() : customer.CustId;
+            Customers[customer.CustId] = customer;
+            return customer;
+        }
+
+        public HuaweiSubscriber AddSubscriber(HuaweiSubscriber subscriber)
+        {
+            subscriber.SubId = subscriber.SubId == 0 ? NextId() : subscriber.SubId;
+            subscriber.AcctId = subscriber.AcctId == 0 ? NextId() : subscriber.AcctId;
+            Subscribers[subscriber.SubId] = subscriber;
+            return subscriber;
+        }
+
+        public HuaweiOrder AddOrder(string externalOrderId, string serviceNumber, string orderType)
+        {
+            var order = new HuaweiOrder { OrderId = NextId().ToString(), ExternalOrderId = externalOrderId, ServiceNumber = serviceNumber, OrderType = orderType };
+            Orders[order.OrderId] = order;
+            return order;
+        }
+
+        public HuaweiSubscriber FindSubscriber(string serviceNumber)
+        {
+            return string.IsNullOrEmpty(serviceNumber) ? null : Subscribers.Values.FirstOrDefault(s => s.ServiceNumber == serviceNumber);
+        }
+    }
+
+    public class HuaweiCustomer
+    {
+        public long CustId { get; set; }
+        public string Status { get; set; } = "A";
+        public string FirstName { get; set; }
+        public string MiddleName { get; set; }
+        public string LastName { get; set; }
+        public string Nationality { get; set; }
+        public string IdType { get; set; }
+        public string IdNum { get; set; }
+    }
+
+    public class HuaweiSubscriber
+    {
+        public long SubId { get; set; }
+        public string ServiceNumber { get; set; }
+        public string ICCID { get; set; }
+        public string IMSI { get; set; }
+        public string Status { get; set; } = "2";
+        public long AcctId { get; set; }
+        public long CustId { get; set; }
+        public string PaymentType { get; set; } = "0";
+        public string Language { get; set; }
+        public string WrittenLanguage { get; set; }
+        public string IMEI { get; set; }
+        public string PrimaryOfferingId { get; set; }
+        public string MnpOrderStatus { get; set; }
+    }
+
+    public class HuaweiOrder
+    {
+        public string OrderId { get; set; }
+        public string ExternalOrderId { get; set; }
+        public string ServiceNumber { get; set; }
+        public string OrderType { get; set; }
+        public string Status { get; set; } = "Completed";
+    }
+}
