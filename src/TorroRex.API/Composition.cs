@@ -49,6 +49,10 @@ namespace TorroRex.API
             services.AddScoped<ICustomerHuaweiService, CustomerHuaweiService>();
             services.AddScoped<ISubscriberHuaweiService, SubscriberHuaweiService>();
             services.AddScoped<IHuaweiOrderService, HuaweiOrderService>();
+            services.AddScoped<IClientRepository, ClientRepository>();
+            services.AddScoped<IClientMsisdnRepository, ClientMsisdnRepository>();
+            services.AddScoped<IPrimaryPlanRepository, PrimaryPlanRepository>();
+            services.AddScoped<IPickedMsisdnLogRepository, PickedMsisdnLogRepository>();
             return services;
         }
     }

@@ -57,6 +57,9 @@ namespace TorroRex.StandIns
                     "CreateSaleOrderReqMsg" => CreateSaleOrder(request),
                     "RetrieveOrderReqMsg" => RetrieveOrder(request),
                     "ChangeSubSIMReqMsg" => ChangeSim(request),
+                    "QueryAvailableNumberReqMsg" => QueryAvailableNumbers(request),
+                    "QuerySIMStatusReqMsg" => QuerySimStatus(request),
+                    "OperateMsisdnReqMsg" => OperateMsisdn(request),
                     _ => Reply(root.Replace("ReqMsg", "RspMsg"), UNSUPPORTED, "operation not supported by the stand-in")
                 };
             }
@@ -161,6 +164,44 @@ namespace TorroRex.StandIns
             subscriber.ICCID = newIccid;
             var order = Store.AddOrder(null, subscriber.ServiceNumber, "ChangeSIM");
             return Reply("ChangeSubSIMRspMsg", E("OrderId", order.OrderId));
+        }
+
+        // Inventory: numbers and SIM cards a test puts in stock (Store.Numbers, Store.Sims)
+
+        private static string QueryAvailableNumbers(XElement request)
+        {
+            string pattern = "^" + System.Text.RegularExpressions.Regex.Escape(Value(request, "Pattern") ?? "%").Replace("%", ".*") + "$";
+            string level = Value(request, "NumberLevel");
+            int count = int.Parse(Value(request, "ResCnt") ?? "1");
+            var numbers = Store.Numbers.Values
+                .Where(n => !n.Picked && Store.FindSubscriber(n.ServiceNumber) == null && System.Text.RegularExpressions.Regex.IsMatch(n.ServiceNumber, pattern) && (level == null || n.Level.ToString() == level))
+                .OrderBy(n => n.ServiceNumber).Take(count);
+            return Reply("QueryAvailableNumberRspMsg", string.Concat(numbers.Select(n => E("AvailableNumberList", E("ServiceNumber", n.ServiceNumber) + E("Level", n.Level)))));
+        }
+
+        private static string QuerySimStatus(XElement request)
+        {
+            var sim = Store.Sims.GetValueOrDefault(Value(request, "ICCID") ?? "");
+            var puk = request.Descendants().FirstOrDefault(e => e.Name.LocalName == "AdditionalProperty" && Value(e, "Code") == "PUK");
+            bool exists = sim != null && (puk == null || Value(puk, "Value") == sim.PUK);
+            var subscriber = exists ? Store.Subscribers.Values.FirstOrDefault(s => s.ICCID == sim.ICCID) : null;
+            return Reply("QuerySIMStatusRspMsg", E("SIMExists", exists ? "true" : "false") + (exists
+                ? E("SIMDetails", E("ICCID", sim.ICCID) + E("IMSI", sim.IMSI) + E("SIMStatus", subscriber == null ? sim.Status : 2) + E("ServiceNumber", subscriber?.ServiceNumber))
+                : ""));
+        }
+
+        private static string OperateMsisdn(XElement request)
+        {
+            string operType = Value(request, "OperType");
+            string number = Value(request, "ResCode");
+            var stock = Store.Numbers.GetValueOrDefault(number ?? "");
+            bool pick = operType == "0";
+            if (stock == null || (pick && (stock.Picked || Store.FindSubscriber(number) != null)))
+            {
+                return Reply("OperateMsisdnRspMsg", RESOURCE_SOLD, "The resource is sold or reserved.");
+            }
+            stock.Picked = pick;
+            return Reply("OperateMsisdnRspMsg", E("Result", E("ResCode", number) + E("OperResult", "0")));
         }
 
         // Orders
@@ -282,6 +323,8 @@ namespace TorroRex.StandIns
         public ConcurrentDictionary<long, HuaweiCustomer> Customers { get; } = new ConcurrentDictionary<long, HuaweiCustomer>();
         public ConcurrentDictionary<long, HuaweiSubscriber> Subscribers { get; } = new ConcurrentDictionary<long, HuaweiSubscriber>();
         public ConcurrentDictionary<string, HuaweiOrder> Orders { get; } = new ConcurrentDictionary<string, HuaweiOrder>();
+        public ConcurrentDictionary<string, HuaweiNumber> Numbers { get; } = new ConcurrentDictionary<string, HuaweiNumber>();
+        public ConcurrentDictionary<string, HuaweiSim> Sims { get; } = new ConcurrentDictionary<string, HuaweiSim>();
 
         public long NextId()
         {
@@ -352,5 +395,20 @@ namespace TorroRex.StandIns
         public string ServiceNumber { get; set; }
         public string OrderType { get; set; }
         public string Status { get; set; } = "Completed";
+    }
+
+    public class HuaweiNumber
+    {
+        public string ServiceNumber { get; set; }
+        public int Level { get; set; }
+        public bool Picked { get; set; }
+    }
+
+    public class HuaweiSim
+    {
+        public string ICCID { get; set; }
+        public string IMSI { get; set; }
+        public string PUK { get; set; }
+        public int Status { get; set; } = 1;
     }
 }

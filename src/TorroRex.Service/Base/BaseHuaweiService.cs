@@ -4,6 +4,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using TorroRex.Common.Configuration;
 using TorroRex.Common.Exceptions;
 using TorroRex.Common.Helpers;
 using TorroRex.Entities.Database;
@@ -91,6 +92,8 @@ namespace TorroRex.Services.Base
 		private readonly ILogger<BaseHuaweiService> _logger;
 		protected readonly IPlanTagRepository _planTagRepository;
 		protected readonly IoutgoingLogEntryService _outgoingLogEntryService;
+		protected ConfigurationSettings Configurations => _config;
+		protected IRandomGeneratorService RandomIdService => _randomGeneratorService;
 
 		public BaseHuaweiService(IServiceProvider serviceProvider, IHttpContextAccessor httpContextAccessor) : base(serviceProvider, httpContextAccessor)
 		{
@@ -109,7 +112,7 @@ namespace TorroRex.Services.Base
 			_outgoingLogEntryService = serviceProvider.GetOutgoingLogEntryService();
 		}
 
-		public async Task<P> Post<T, P>(string urlPath, string xmlMessage, string timeType = "2", bool cdr = false,bool isNewPool = false, bool isRequestedFromQueryAvailableNumbers = false) where T : class where P : BaseResponseMessage
+		public async Task<P> Post<T, P>(string urlPath, string xmlMessage, string timeType = "2", bool cdr = false,bool isNewPool = false, bool isRequestedFromQueryAvailableNumbers = false, bool isRequestedFromReserveMsisdn = false) where T : class where P : BaseResponseMessage
 		{
 			P response = await SendPostRequest<T, P>(urlPath, xmlMessage, timeType, cdr, isNewPool, isRequestedFromQueryAvailableNumbers);
 			ValidateReturnCode(response);

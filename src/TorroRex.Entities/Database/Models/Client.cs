@@ -9,5 +9,7 @@ namespace TorroRex.Entities.Database.Models
         public string FirstNameAR { get; set; }
         public string LastName { get; set; }
         public string LastNameAR { get; set; }
+        public string Guid { get; set; }
+        public bool? IsNewPool { get; set; }
     }
 }

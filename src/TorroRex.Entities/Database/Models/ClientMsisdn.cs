@@ -2,5 +2,8 @@ namespace TorroRex.Entities.Database.Models
 {
     public class ClientMsisdn
     {
+        public int Id { get; set; }
+        public int ClientId { get; set; }
+        public string PhoneNumber { get; set; }
     }
 }

@@ -1,6 +1,12 @@
+using System.Threading.Tasks;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Repositories.Base.Contracts;
+
 namespace TorroRex.Repositories.Repositories.Contracts
 {
-    public interface IPickedMsisdnLogRepository
+    public interface IPickedMsisdnLogRepository : IBaseRepository<PickedMsisdnLog>
     {
+        Task<PickedMsisdnLog> Add(PickedMsisdnLog entity, string createdBy);
+        Task<PickedMsisdnLog> GetPickedByMsisdnAndClientId(string msisdn, int clientId);
     }
 }

@@ -2,5 +2,7 @@ namespace TorroRex.Entities.Database.Models.InventoryServices
 {
     public class QueryAvailableNumberRspMsgAvailableNumber
     {
+        public long ServiceNumber { get; set; }
+        public int Level { get; set; }
     }
 }

@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.Database.Models.InventoryServices
+{
+    public class OperateMsisdn_pick_Rsp
+    {
+        public OperateMsisdnPickRspMsg OperateMsisdnPickRspMsg { get; set; }
+    }
+}

@@ -1,0 +1,20 @@
+using System.Threading.Tasks;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Repositories.Base;
+using TorroRex.Repositories.Base.Contracts;
+using TorroRex.Repositories.Repositories.Contracts;
+
+namespace TorroRex.Repositories.Repositories
+{
+    public class ClientMsisdnRepository : BaseRepository<ClientMsisdn>, IClientMsisdnRepository
+    {
+        public ClientMsisdnRepository(IDataStore dataStore) : base(dataStore)
+        {
+        }
+
+        public Task<ClientMsisdn> Get(int clientId)
+        {
+            return _dataStore.QueryFirstOrDefault<ClientMsisdn>("SELECT * FROM `ClientMsisdn` WHERE `ClientId` = @clientId ORDER BY `Id` LIMIT 1", new { clientId });
+        }
+    }
+}
