@@ -53,6 +53,8 @@ namespace TorroRex.API
             services.AddScoped<IClientMsisdnRepository, ClientMsisdnRepository>();
             services.AddScoped<IPrimaryPlanRepository, PrimaryPlanRepository>();
             services.AddScoped<IPickedMsisdnLogRepository, PickedMsisdnLogRepository>();
+            services.AddScoped<ISecondaryPlanRepository, SecondaryPlanRepository>();
+            services.AddScoped<IPostpondedCreditLimitRepository, PostpondedCreditLimitRepository>();
             return services;
         }
     }

@@ -25,6 +25,9 @@ namespace TorroRex.StandIns
         public const string STATUS_IN_CORRECT = "1231000149";
         public const string RESOURCE_SOLD = "1231000178";
         public const string UNSUPPORTED = "1211000215";
+        public const string NO_OFFERING_RELATION = "1211000952";
+        public const string ALREADY_SUBSCRIBED = "1221080076";
+        public const string NOT_SUBSCRIBED_OFFERING = "1219081813";
 
         public static readonly HuaweiStore Store = new HuaweiStore();
 
@@ -60,6 +63,12 @@ namespace TorroRex.StandIns
                     "QueryAvailableNumberReqMsg" => QueryAvailableNumbers(request),
                     "QuerySIMStatusReqMsg" => QuerySimStatus(request),
                     "OperateMsisdnReqMsg" => OperateMsisdn(request),
+                    "QueryPurchasedPrimaryOfferingReqMsg" => QueryPurchasedOfferings(request, true),
+                    "QueryPurchasedSupplementaryOfferingReqMsg" => QueryPurchasedOfferings(request, false),
+                    "ChangePrimaryOfferingReqMsg" => ChangePrimaryOffering(request),
+                    "ChangeSupplementaryOfferingReqMsg" => ChangeSupplementaryOffering(request),
+                    "ChangePaymentTypeReqMsg" => ChangePaymentType(request),
+                    "ChangeAccountCreditLimitReqMsg" => ChangeCreditLimit(request),
                     _ => Reply(root.Replace("ReqMsg", "RspMsg"), UNSUPPORTED, "operation not supported by the stand-in")
                 };
             }
@@ -204,6 +213,92 @@ namespace TorroRex.StandIns
             return Reply("OperateMsisdnRspMsg", E("Result", E("ResCode", number) + E("OperResult", "0")));
         }
 
+        // Offerings: the primary offering and the supplementary offerings a subscriber holds
+
+        private static string QueryPurchasedOfferings(XElement request, bool primary)
+        {
+            string response = primary ? "QueryPurchasedPrimaryOfferingRspMsg" : "QueryPurchasedSupplementaryOfferingRspMsg";
+            var subscriber = Store.FindSubscriber(AccessNumber(request));
+            if (subscriber == null)
+            {
+                return Reply(response, SUBSCRIBER_DOES_NOT_EXIST, "The subscriber does not exist.");
+            }
+            var offerings = subscriber.Offerings.Where(o => o.Primary == primary);
+            return Reply(response, string.Concat(offerings.Select(o => E(primary ? "PrimaryOffering" : "SupplementaryOffering",
+                E("OfferingId", E("OfferingId", o.OfferingId) + E("PurchaseSeq", o.PurchaseSeq)) + E("OfferingName", o.OfferingName) +
+                E("EffectiveDate", o.EffectiveDate) + E("ExpireDate", o.ExpireDate) + (primary ? E("PaymentType", subscriber.PaymentType) : "")))));
+        }
+
+        private static string ChangePrimaryOffering(XElement request)
+        {
+            var subscriber = Store.FindSubscriber(AccessNumber(request));
+            if (subscriber == null)
+            {
+                return Reply("ChangePrimaryOfferingRspMsg", SUBSCRIBER_DOES_NOT_EXIST, "The subscriber does not exist.");
+            }
+            var current = subscriber.Offerings.FirstOrDefault(o => o.Primary);
+            var old = Child(request, "OldPrimaryOffering");
+            if (current == null || Value(old, "OfferingId") != current.OfferingId || Value(old, "PurchaseSeq") != current.PurchaseSeq.ToString())
+            {
+                return Reply("ChangePrimaryOfferingRspMsg", NO_OFFERING_RELATION, "The old primary offering is not the subscriber's.");
+            }
+            subscriber.Offerings.Remove(current);
+            string newOffering = Value(Child(request, "NewPrimaryOffering"), "OfferingId");
+            subscriber.Offerings.Add(new HuaweiOffering { OfferingId = newOffering, Primary = true, PurchaseSeq = Store.NextId() });
+            subscriber.PrimaryOfferingId = newOffering;
+            return Reply("ChangePrimaryOfferingRspMsg", E("SubmitOrderResponse", E("OrderId", Store.AddOrder(null, subscriber.ServiceNumber, "ChangePrimaryOffering").OrderId)));
+        }
+
+        private static string ChangeSupplementaryOffering(XElement request)
+        {
+            var subscriber = Store.FindSubscriber(AccessNumber(request));
+            if (subscriber == null)
+            {
+                return Reply("ChangeSupplementaryOfferingRspMsg", SUBSCRIBER_DOES_NOT_EXIST, "The subscriber does not exist.");
+            }
+            foreach (var add in request.Elements().Where(e => e.Name.LocalName == "AddOffering"))
+            {
+                string offeringId = Value(add, "OfferingId");
+                if (subscriber.Offerings.Any(o => !o.Primary && o.OfferingId == offeringId))
+                {
+                    return Reply("ChangeSupplementaryOfferingRspMsg", ALREADY_SUBSCRIBED, "The offering is already subscribed.");
+                }
+                subscriber.Offerings.Add(new HuaweiOffering { OfferingId = offeringId, PurchaseSeq = Store.NextId() });
+            }
+            foreach (var delete in request.Elements().Where(e => e.Name.LocalName == "DeleteOffering"))
+            {
+                var held = subscriber.Offerings.FirstOrDefault(o => !o.Primary && o.OfferingId == Value(delete, "OfferingId"));
+                if (held == null)
+                {
+                    return Reply("ChangeSupplementaryOfferingRspMsg", NOT_SUBSCRIBED_OFFERING, "The offering is not subscribed.");
+                }
+                subscriber.Offerings.Remove(held);
+            }
+            return Reply("ChangeSupplementaryOfferingRspMsg", E("SubmitOrderResponse", E("OrderId", Store.AddOrder(null, subscriber.ServiceNumber, "ChangeSupplementaryOffering").OrderId)));
+        }
+
+        private static string ChangePaymentType(XElement request)
+        {
+            var subscriber = Store.FindSubscriber(AccessNumber(request));
+            if (subscriber == null)
+            {
+                return Reply("ChangePaymentTypeRspMsg", SUBSCRIBER_DOES_NOT_EXIST, "The subscriber does not exist.");
+            }
+            subscriber.PaymentType = request.Descendants().Any(e => e.Name.LocalName == "PostpaidAcct") ? "1" : "0";
+            return Reply("ChangePaymentTypeRspMsg", E("OrderId", Store.AddOrder(null, subscriber.ServiceNumber, "ChangePaymentType").OrderId));
+        }
+
+        private static string ChangeCreditLimit(XElement request)
+        {
+            var subscriber = Store.FindSubscriber(Value(request, "ServiceNo"));
+            if (subscriber == null)
+            {
+                return Reply("ChangeAccountCreditLimitRspMsg", SUBSCRIBER_DOES_NOT_EXIST, "The subscriber does not exist.");
+            }
+            subscriber.CreditLimit = decimal.Parse(Value(request, "LimitValue"), System.Globalization.CultureInfo.InvariantCulture);
+            return Reply("ChangeAccountCreditLimitRspMsg", "");
+        }
+
         // Orders
 
         private static string CreateSaleOrder(XElement request)
@@ -261,6 +356,7 @@ namespace TorroRex.StandIns
                 PaymentType = Value(Child(account, "NewAccount"), "PaymentType") ?? "0",
                 PrimaryOfferingId = Value(primary, "OfferingId")
             });
+            subscriber.Offerings.Add(new HuaweiOffering { OfferingId = subscriber.PrimaryOfferingId, Primary = true, PurchaseSeq = Store.NextId() });
             var created = Store.AddOrder(externalOrderId, serviceNumber, "CreateSaleOrder");
             return Reply("CreateSaleOrderRspMsg", E("OrderId", created.OrderId) + E("CustId", customer.CustId) + E("AcctId", subscriber.AcctId) + E("SubId", subscriber.SubId));
         }
@@ -386,6 +482,18 @@ namespace TorroRex.StandIns
         public string IMEI { get; set; }
         public string PrimaryOfferingId { get; set; }
         public string MnpOrderStatus { get; set; }
+        public decimal CreditLimit { get; set; }
+        public List<HuaweiOffering> Offerings { get; } = new List<HuaweiOffering>();
+    }
+
+    public class HuaweiOffering
+    {
+        public string OfferingId { get; set; }
+        public string OfferingName { get; set; }
+        public bool Primary { get; set; }
+        public long PurchaseSeq { get; set; }
+        public string EffectiveDate { get; set; } = DateTime.UtcNow.ToString("yyyyMMddHHmmss");
+        public string ExpireDate { get; set; } = "20370101000000";
     }
 
     public class HuaweiOrder

@@ -8,6 +8,7 @@ namespace TorroRex.Common.Configuration
         public HuaweiNewPoolSettings HuaweiNewPool { get; set; }
         public GeneralSettings General { get; set; }
         public EncryptionSettings Encryption { get; set; }
+        public DisabledServicesSettings DisabledServices { get; set; }
     }
 
     public partial class HuaweiSettings
@@ -40,6 +41,11 @@ namespace TorroRex.Common.Configuration
         public string HyperPayKeyProd { get; set; }
     }
 
+    public partial class DisabledServicesSettings
+    {
+        public bool IsSendInitialBalanceDisabled { get; set; }
+    }
+
     public partial class GeneralSettings
     {
         public string Environment { get; set; }
@@ -54,6 +60,8 @@ namespace TorroRex.Common.Configuration
         public decimal SIMReplacementFeesWithVat { get; set; }
         public decimal SIMReplacementFeesWithoutVat { get; set; }
         public bool EnableLogOutgoingRequestsAndResponses { get; set; }
+        public double cachingAbsoluteExpirationRelativeToNowDays { get; set; }
+        public double cachingSlidingExpirationDays { get; set; }
 
         public bool IsPreproduction()
         {

@@ -42,7 +42,30 @@ CREATE TABLE IF NOT EXISTS `ClientMsisdn` (
 
 CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `DefaultVanityLevel` INT NOT NULL DEFAULT 0
+    `DefaultVanityLevel` INT NOT NULL DEFAULT 0,
+    `OfferingId` VARCHAR(50) NULL,
+    `PaymentType` INT NOT NULL DEFAULT 0,
+    `IsNewUserPlan` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsHybrid` TINYINT(1) NOT NULL DEFAULT 0,
+    `SendInitialBalance` TINYINT(1) NOT NULL DEFAULT 0,
+    `CreditLimit` DECIMAL(18,4) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `SecondaryPlan` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `OfferingId` VARCHAR(50) NULL,
+    `OfferingName` VARCHAR(200) NULL,
+    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `PlanType` INT NOT NULL DEFAULT 0,
+    `SendInitialBalance` TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `PostpondedCreditLimit` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Msisdn` VARCHAR(20) NULL,
+    `NewCreditLimit` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `Status` INT NOT NULL DEFAULT 0,
+    `ReadyDate` DATETIME NOT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `PickedMsisdnLog` (

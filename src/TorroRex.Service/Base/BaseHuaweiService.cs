@@ -94,6 +94,9 @@ namespace TorroRex.Services.Base
 		protected readonly IoutgoingLogEntryService _outgoingLogEntryService;
 		protected ConfigurationSettings Configurations => _config;
 		protected IRandomGeneratorService RandomIdService => _randomGeneratorService;
+		protected IMemoryCache _memoryCache => _cache;
+		protected static GeneralSettings General => ConfigurationSettings.Current.General;
+		protected static DisabledServicesSettings DisabledServices => ConfigurationSettings.Current.DisabledServices;
 
 		public BaseHuaweiService(IServiceProvider serviceProvider, IHttpContextAccessor httpContextAccessor) : base(serviceProvider, httpContextAccessor)
 		{

@@ -24,6 +24,7 @@ using static TorroRex.Entities.API.Models.HuaweiModels.ChangePaymentToPostpaidMo
 using OfferingServices = TorroRex.Entities.Database.Models.OfferingServices;
 using SubscriberServices = TorroRex.Entities.Database.Models.XMLResponses.SubscriberServices;
 using AccountServices = TorroRex.Entities.Database.Models.XMLResponses.AccountServices;
+using Plan = TorroRex.Entities.Enums.Plan;
 
 namespace TorroRex.Services.Services
 {

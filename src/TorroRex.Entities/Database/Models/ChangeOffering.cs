@@ -2,5 +2,7 @@ namespace TorroRex.Entities.Database.Models
 {
     public class ChangeOffering
     {
+        public string PhoneNumber { get; set; }
+        public string NewOfferId { get; set; }
     }
 }

@@ -1,3 +1,9 @@
+using System.Collections.Generic;
+using System.Globalization;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Database.Models.SubscriberServices;
+using TorroRex.Entities.Enums;
+
 namespace TorroRex.Entities.API.Models.HuaweiModels
 {
     public class ChangePaymentToPostpaidModel
@@ -13,6 +19,21 @@ namespace TorroRex.Entities.API.Models.HuaweiModels
         public decimal InitialBalance { get; set; }
         public decimal CreditLimit { get; set; }
         public string AcctPayMethod { get; set; }
+
+        public ChangePaymentToPostpaidModel(Client client, SubscriberInfo subscriber, PrimaryPlan primaryPlan, Dictionary<SettingsType, string> settings)
+        {
+            AcctId = subscriber.AcctId.ToString();
+            AcctCode = subscriber.AcctId.ToString();
+            AcctStatus = "1";
+            AcctName = $"{client.FirstName} {client.LastName}".Trim();
+            Title = AccountTitle.Mr;
+            Name = new PersonName { FirstName = client.FirstName, LastName = client.LastName };
+            Email = client.Email;
+            ServiceNum = subscriber.ServiceNumber;
+            InitialBalance = 0;
+            CreditLimit = primaryPlan.CreditLimit * decimal.Parse(settings[SettingsType.HuaweiModelToPriceFactor], CultureInfo.InvariantCulture);
+            AcctPayMethod = "1";
+        }
 
         public enum AccountTitle
         {

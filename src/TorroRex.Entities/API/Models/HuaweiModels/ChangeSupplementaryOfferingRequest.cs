@@ -2,5 +2,14 @@ namespace TorroRex.Entities.API.Models.HuaweiModels
 {
     public class ChangeSupplementaryOfferingRequest
     {
+        public string PhoneNumber { get; set; }
+        public string NewOfferId { get; set; }
+        public string DiscountOfferingId { get; set; }
+        public bool IsOfferForYou { get; set; }
+        public bool? IsRetentionOffer { get; set; }
+        public bool IsPromo { get; set; }
+        public decimal DiscountedOfferPrice { get; set; }
+        public decimal? PromoDiscountPercentage { get; set; }
+        public bool? CallScreenCheckEligibility { get; set; }
     }
 }

@@ -1,6 +1,11 @@
+using System.Threading.Tasks;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Repositories.Base.Contracts;
+
 namespace TorroRex.Repositories.Repositories.Contracts.Plans
 {
-    public interface ISecondaryPlanRepository
+    public interface ISecondaryPlanRepository : IBaseRepository<SecondaryPlan>
     {
+        Task<SecondaryPlan> Get(string offeringId);
     }
 }

@@ -1,0 +1,31 @@
+using System.Globalization;
+
+namespace TorroRex.Common.Extensions
+{
+    public static class PriceExtensions
+    {
+        private const decimal VAT_PERCENTAGE = 15m;
+
+        // The BSS keeps amounts in its own unit: the price times the configured factor.
+        public static decimal ConvertToHuaweiPrice(this decimal price, string factor)
+        {
+            return price * decimal.Parse(factor, CultureInfo.InvariantCulture);
+        }
+
+        public static decimal ApplyDiscount(this decimal price, decimal percentage)
+        {
+            return price - price * percentage / 100m;
+        }
+
+        public static decimal ApplyVAT(this decimal price, string vatPercentage)
+        {
+            return price + price * decimal.Parse(vatPercentage, CultureInfo.InvariantCulture) / 100m;
+        }
+
+        // The VAT part of an amount that includes VAT.
+        public static decimal getVAT(this decimal amount)
+        {
+            return amount * VAT_PERCENTAGE / (100m + VAT_PERCENTAGE);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.Database.Models.OfferingServices
+{
+    public class ChangeSupplementaryOfferingRspMsg : TorroRex.Entities.Database.Models.XMLResponses.Common.BaseResponseMessage
+    {
+        public SubmitOrderResponse SubmitOrderResponse { get; set; }
+    }
+}

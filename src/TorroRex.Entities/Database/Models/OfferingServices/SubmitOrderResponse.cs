@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.Database.Models.OfferingServices
+{
+    public class SubmitOrderResponse
+    {
+        public string OrderId { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.Database.Models.XMLResponses.AccountServices
+{
+    public class ChangeCreditLimitRspMsg : TorroRex.Entities.Database.Models.XMLResponses.Common.BaseResponseMessage
+    {
+
+    }
+}

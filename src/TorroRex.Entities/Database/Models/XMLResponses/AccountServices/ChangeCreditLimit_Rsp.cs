@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.Database.Models.XMLResponses.AccountServices
+{
+    public class ChangeCreditLimit_Rsp
+    {
+        public ChangeCreditLimitRspMsg ChangeCreditLimitRspMsg { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace TorroRex.Entities.Enums
+{
+    public enum OfferingStatus
+    {
+        Promotion = 0,
+        Retention = 1
+    }
+}
