@@ -55,6 +55,7 @@ namespace TorroRex.API
             services.AddScoped<IPickedMsisdnLogRepository, PickedMsisdnLogRepository>();
             services.AddScoped<ISecondaryPlanRepository, SecondaryPlanRepository>();
             services.AddScoped<IPostpondedCreditLimitRepository, PostpondedCreditLimitRepository>();
+            services.AddScoped<IOtoOrderRepository, OtoOrderRepository>();
             return services;
         }
     }

@@ -25,6 +25,8 @@ namespace TorroRex.StandIns
         public const string STATUS_IN_CORRECT = "1231000149";
         public const string RESOURCE_SOLD = "1231000178";
         public const string UNSUPPORTED = "1211000215";
+        public const string INVALID_PIN = "20000002";
+        public const string VOUCHER_USED = "20000005";
         public const string NO_OFFERING_RELATION = "1211000952";
         public const string ALREADY_SUBSCRIBED = "1221080076";
         public const string NOT_SUBSCRIBED_OFFERING = "1219081813";
@@ -69,6 +71,9 @@ namespace TorroRex.StandIns
                     "ChangeSupplementaryOfferingReqMsg" => ChangeSupplementaryOffering(request),
                     "ChangePaymentTypeReqMsg" => ChangePaymentType(request),
                     "ChangeAccountCreditLimitReqMsg" => ChangeCreditLimit(request),
+                    "RechargeByCashReqMsg" => RechargeByCash(request),
+                    "RechargeByVoucherReqMsg" => RechargeByVoucher(request),
+                    "QueryRechargeLogReqMsg" => QueryRechargeLog(request),
                     _ => Reply(root.Replace("ReqMsg", "RspMsg"), UNSUPPORTED, "operation not supported by the stand-in")
                 };
             }
@@ -299,6 +304,64 @@ namespace TorroRex.StandIns
             return Reply("ChangeAccountCreditLimitRspMsg", "");
         }
 
+        // Recharge: the main balance (in the BSS unit) and its log; vouchers a test seeds (Store.Vouchers, PIN → face value)
+
+        private static string RechargeByCash(XElement request)
+        {
+            var subscriber = Store.FindSubscriber(AccessNumber(request));
+            if (subscriber == null)
+            {
+                return Reply("RechargeByCashRspMsg", SUBSCRIBER_DOES_NOT_EXIST, "The subscriber does not exist.");
+            }
+            return Reply("RechargeByCashRspMsg", Recharge(subscriber, decimal.Parse(Value(request, "Amount"), System.Globalization.CultureInfo.InvariantCulture), "Cash"));
+        }
+
+        private static string RechargeByVoucher(XElement request)
+        {
+            var subscriber = Store.FindSubscriber(AccessNumber(request));
+            if (subscriber == null)
+            {
+                return Reply("RechargeByVoucherRspMsg", SUBSCRIBER_DOES_NOT_EXIST, "The subscriber does not exist.");
+            }
+            var voucher = Store.Vouchers.GetValueOrDefault(Store.DecryptPin(Value(request, "RechargePIN")) ?? "");
+            if (voucher == null)
+            {
+                return Reply("RechargeByVoucherRspMsg", INVALID_PIN, "The PIN is invalid.");
+            }
+            if (voucher.Used)
+            {
+                return Reply("RechargeByVoucherRspMsg", VOUCHER_USED, "The voucher has been used.");
+            }
+            voucher.Used = true;
+            return Reply("RechargeByVoucherRspMsg", E("FaceValue", voucher.FaceValue) + Recharge(subscriber, voucher.FaceValue, "Voucher"));
+        }
+
+        private static string Recharge(HuaweiSubscriber subscriber, decimal amount, string type)
+        {
+            decimal old = subscriber.Balance;
+            subscriber.Balance += amount;
+            subscriber.RechargeLog.Add(new HuaweiRecharge { TradeTime = DateTime.UtcNow.ToString("yyyyMMddHHmmss"), Amount = amount, RechargeType = type, Channel = "APP" });
+            return E("BalanceInfo", E("BalanceType", "C_MAIN_ACCOUNT") + E("OldBalanceAmt", old) + E("NewBalanceAmt", subscriber.Balance));
+        }
+
+        private static string QueryRechargeLog(XElement request)
+        {
+            var subscriber = Store.FindSubscriber(AccessNumber(request));
+            if (subscriber == null)
+            {
+                return Reply("QueryRechargeLogRspMsg", SUBSCRIBER_DOES_NOT_EXIST, "The subscriber does not exist.");
+            }
+            var period = Child(request, "TimePeriod");
+            string from = Value(period, "StartTime");
+            string to = Value(period, "EndTime");
+            var paging = Child(request, "PagingInfo");
+            var entries = subscriber.RechargeLog
+                .Where(r => string.CompareOrdinal(r.TradeTime, from) >= 0 && string.CompareOrdinal(r.TradeTime, to) <= 0)
+                .Skip(int.Parse(Value(paging, "BeginRowNum") ?? "0")).Take(int.Parse(Value(paging, "FetchRowNum") ?? "100"));
+            return Reply("QueryRechargeLogRspMsg", string.Concat(entries.Select(r => E("RechargeLog",
+                E("TradeTime", r.TradeTime) + E("Amount", r.Amount) + E("RechargeType", r.RechargeType) + E("Channel", r.Channel)))));
+        }
+
         // Orders
 
         private static string CreateSaleOrder(XElement request)
@@ -421,6 +484,29 @@ namespace TorroRex.StandIns
         public ConcurrentDictionary<string, HuaweiOrder> Orders { get; } = new ConcurrentDictionary<string, HuaweiOrder>();
         public ConcurrentDictionary<string, HuaweiNumber> Numbers { get; } = new ConcurrentDictionary<string, HuaweiNumber>();
         public ConcurrentDictionary<string, HuaweiSim> Sims { get; } = new ConcurrentDictionary<string, HuaweiSim>();
+        public ConcurrentDictionary<string, HuaweiVoucher> Vouchers { get; } = new ConcurrentDictionary<string, HuaweiVoucher>();
+
+        // The AES-GCM key the back end encrypts voucher PINs with (Huawei:EncryptionKey); a test sets it.
+        public string PinKey { get; set; }
+
+        public string DecryptPin(string encrypted)
+        {
+            try
+            {
+                byte[] data = Convert.FromBase64String(encrypted);
+                byte[] iv = data.Take(12).ToArray();
+                byte[] tag = data.Skip(data.Length - 16).ToArray();
+                byte[] cipher = data.Skip(12).Take(data.Length - 28).ToArray();
+                byte[] plain = new byte[cipher.Length];
+                using var aes = new System.Security.Cryptography.AesGcm(System.Text.Encoding.UTF8.GetBytes(PinKey ?? ""), 16);
+                aes.Decrypt(iv, cipher, tag, plain);
+                return System.Text.Encoding.UTF8.GetString(plain);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
 
         public long NextId()
         {
@@ -484,6 +570,22 @@ namespace TorroRex.StandIns
         public string MnpOrderStatus { get; set; }
         public decimal CreditLimit { get; set; }
         public List<HuaweiOffering> Offerings { get; } = new List<HuaweiOffering>();
+        public decimal Balance { get; set; }
+        public List<HuaweiRecharge> RechargeLog { get; } = new List<HuaweiRecharge>();
+    }
+
+    public class HuaweiRecharge
+    {
+        public string TradeTime { get; set; }
+        public decimal Amount { get; set; }
+        public string RechargeType { get; set; }
+        public string Channel { get; set; }
+    }
+
+    public class HuaweiVoucher
+    {
+        public decimal FaceValue { get; set; }
+        public bool Used { get; set; }
     }
 
     public class HuaweiOffering

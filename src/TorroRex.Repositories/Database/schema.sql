@@ -78,3 +78,10 @@ CREATE TABLE IF NOT EXISTS `PickedMsisdnLog` (
     `CreatedDate` DATETIME NOT NULL,
     `ModifiedDate` DATETIME NULL
 );
+
+CREATE TABLE IF NOT EXISTS `OtoOrder` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `OtoOrderId` VARCHAR(64) NULL,
+    `PaymentStatus` INT NULL,
+    `SelectedPlanId` INT NULL
+);

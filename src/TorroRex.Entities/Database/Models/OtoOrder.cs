@@ -2,5 +2,9 @@ namespace TorroRex.Entities.Database.Models
 {
     public class OtoOrder
     {
+        public int Id { get; set; }
+        public string OtoOrderId { get; set; }
+        public TorroRex.Entities.Enums.DeliveryPaymentStatus? PaymentStatus { get; set; }
+        public int? SelectedPlanId { get; set; }
     }
 }

@@ -1,8 +1,8 @@
 namespace TorroRex.Entities.API.Models.HuaweiModels
 {
-    public class RechargeModel
+    public class RechargeModel : BaseRechargeModel
     {
-        public string PhoneNumber { get; set; }
         public decimal Amount { get; set; }
+        public string AssociatedOrderId { get; set; }
     }
 }

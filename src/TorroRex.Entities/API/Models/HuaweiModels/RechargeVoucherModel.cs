@@ -1,8 +1,7 @@
 namespace TorroRex.Entities.API.Models.HuaweiModels
 {
-    public class RechargeVoucherModel
+    public class RechargeVoucherModel : BaseRechargeModel
     {
-        public string PhoneNumber { get; set; }
         public string PIN { get; set; }
     }
 }

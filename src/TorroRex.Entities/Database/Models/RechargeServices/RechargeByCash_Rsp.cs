@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.Database.Models.RechargeServices
+{
+    public class RechargeByCash_Rsp
+    {
+        public RechargeByCashRspMsg RechargeByCashRspMsg { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.Database.Models.RechargeServices
+{
+    public class RechargeByVoucher_Rsp
+    {
+        public RechargeByVoucherRspMsg RechargeByVoucherRspMsg { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.Database.Models.XMLResponses.ArServices
+{
+    public class AdjustmentResult
+    {
+        public AdjustmentInfo AdjustmentInfo { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace TorroRex.Entities.Database.Models.XMLResponses.Common
+{
+    public class ResultHeader
+    {
+        public string Version { get; set; }
+        public string ResultCode { get; set; }
+        public string ResultDesc { get; set; }
+    }
+}
