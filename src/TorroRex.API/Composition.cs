@@ -56,6 +56,10 @@ namespace TorroRex.API
             services.AddScoped<ISecondaryPlanRepository, SecondaryPlanRepository>();
             services.AddScoped<IPostpondedCreditLimitRepository, PostpondedCreditLimitRepository>();
             services.AddScoped<IOtoOrderRepository, OtoOrderRepository>();
+            services.AddScoped<IJuniorBlueLogRepository, JuniorBlueLogRepository>();
+            services.AddScoped<ITransferDenominationRepository, TransferDenominationRepository>();
+            services.AddScoped<IBalanceTransferRepository, BalanceTransferRepository>();
+            services.AddScoped<ISharedBenefitsHistoryRepository, SharedBenefitsHistoryRepository>();
             return services;
         }
     }

@@ -25,6 +25,8 @@ namespace TorroRex.StandIns
         public const string STATUS_IN_CORRECT = "1231000149";
         public const string RESOURCE_SOLD = "1231000178";
         public const string UNSUPPORTED = "1211000215";
+        public const int SUBSCRIBER_DOES_NOT_EXIST_CODE = 102010220;
+        public const int ACCOUNT_DOES_NOT_EXIST_CODE = 102010221;
         public const string INVALID_PIN = "20000002";
         public const string VOUCHER_USED = "20000005";
         public const string NO_OFFERING_RELATION = "1211000952";
@@ -74,6 +76,9 @@ namespace TorroRex.StandIns
                     "RechargeByCashReqMsg" => RechargeByCash(request),
                     "RechargeByVoucherReqMsg" => RechargeByVoucher(request),
                     "QueryRechargeLogReqMsg" => QueryRechargeLog(request),
+                    "AdjustmentRequestMsg" => Adjust(request),
+                    "PaymentRequestMsg" => Pay(request),
+                    "TransferBalanceRequestMsg" => Transfer(request),
                     _ => Reply(root.Replace("ReqMsg", "RspMsg"), UNSUPPORTED, "operation not supported by the stand-in")
                 };
             }
@@ -362,6 +367,92 @@ namespace TorroRex.StandIns
                 E("TradeTime", r.TradeTime) + E("Amount", r.Amount) + E("RechargeType", r.RechargeType) + E("Channel", r.Channel)))));
         }
 
+        // Accounts receivable (CBS style: ResultHeader, result code 0): adjustments, payments, balance and benefit transfers
+
+        private static string Adjust(XElement request)
+        {
+            var subscriber = Store.FindSubscriber(Value(Child(request, "AdjustmentRequest"), "PrimaryIdentity"));
+            if (subscriber == null)
+            {
+                return ArReply("AdjustmentResultMsg", SUBSCRIBER_DOES_NOT_EXIST_CODE, "The subscriber does not exist.");
+            }
+            var freeUnit = request.Descendants().FirstOrDefault(e => e.Name.LocalName == "FreeUnitAdjustmentInfo");
+            var balance = request.Descendants().FirstOrDefault(e => e.Name.LocalName == "AdjustmentInfo");
+            var info = freeUnit ?? balance;
+            decimal amount = decimal.Parse(Value(info, "AdjustmentAmt"), System.Globalization.CultureInfo.InvariantCulture);
+            amount = Value(info, "AdjustmentType") == "2" ? -amount : amount;
+            string type = freeUnit != null ? Value(freeUnit, "FreeUnitType") : Value(balance, "BalanceType") ?? "C_MAIN_ACCOUNT";
+            decimal old;
+            if (freeUnit != null)
+            {
+                old = subscriber.FreeUnits.GetValueOrDefault(type);
+                subscriber.FreeUnits[type] = old + amount;
+            }
+            else
+            {
+                old = subscriber.Balance;
+                subscriber.Balance += amount;
+            }
+            return ArReply("AdjustmentResultMsg", 0, "Operation successfully.", E("AdjustmentResult", E("AdjustmentInfo",
+                E("BalanceType", type) + E("OldBalanceAmt", (long)old) + E("NewBalanceAmt", (long)(old + amount)))));
+        }
+
+        private static string Pay(XElement request)
+        {
+            string accountKey = Value(request, "AccountKey");
+            var subscriber = Store.Subscribers.Values.FirstOrDefault(s => s.AcctId.ToString() == accountKey);
+            if (subscriber == null)
+            {
+                return ArReply("PaymentResultMsg", ACCOUNT_DOES_NOT_EXIST_CODE, "The account does not exist.");
+            }
+            decimal amount = decimal.Parse(Value(request, "Amount"), System.Globalization.CultureInfo.InvariantCulture);
+            subscriber.Balance += amount;
+            return ArReply("PaymentResultMsg", 0, "Operation successfully.", E("PaymentResult",
+                E("PaymentSerialNo", Store.NextId()) + E("Amount", (long)amount) + E("NewBalanceAmt", (long)subscriber.Balance)));
+        }
+
+        private static string Transfer(XElement request)
+        {
+            var body = Child(request, "TransferBalanceRequest");
+            var transferor = Store.FindSubscriber(Value(Child(body, "TransferorAcct") ?? Child(body, "TransferorObj"), "PrimaryIdentity"));
+            var transferee = Store.FindSubscriber(Value(Child(body, "TransfereeAcct") ?? Child(body, "TransfereeObj"), "PrimaryIdentity"));
+            if (transferor == null || transferee == null)
+            {
+                return ArReply("TransferBalanceResultMsg", SUBSCRIBER_DOES_NOT_EXIST_CODE, "The subscriber does not exist.");
+            }
+            var freeUnit = Child(body, "FreeUnitTransferorInfo");
+            if (freeUnit != null)
+            {
+                string type = Value(freeUnit, "FreeUnitType");
+                decimal units = decimal.Parse(Value(freeUnit, "TransferAmt"), System.Globalization.CultureInfo.InvariantCulture);
+                if (transferor.FreeUnits.GetValueOrDefault(type) < units)
+                {
+                    return ArReply("TransferBalanceResultMsg", 20000002, "Parameter value range verification error: Insufficient transferable balance of the transferor.");
+                }
+                transferor.FreeUnits[type] -= units;
+                transferee.FreeUnits[type] = transferee.FreeUnits.GetValueOrDefault(type) + units;
+            }
+            else
+            {
+                decimal amount = decimal.Parse(Value(body, "TransferAmount"), System.Globalization.CultureInfo.InvariantCulture);
+                if (transferor.Balance < amount)
+                {
+                    return ArReply("TransferBalanceResultMsg", 20000002, "Parameter value range verification error: Insufficient transferable balance of the transferor.");
+                }
+                transferor.Balance -= amount;
+                transferee.Balance += amount;
+            }
+            return ArReply("TransferBalanceResultMsg", 0, "Operation successfully.", E("TransferBalanceResult",
+                E("TransferorBalance", (long)transferor.Balance) + E("TransfereeBalance", (long)transferee.Balance)));
+        }
+
+        private static string ArReply(string root, int code, string message, string body = "")
+        {
+            return "<soapenv:Envelope xmlns:soapenv=\"http://schemas.xmlsoap.org/soap/envelope/\"><soapenv:Body>" +
+                   $"<ars:{root} xmlns:ars=\"http://www.huawei.com/bme/cbsinterface/arservices\" xmlns:cbs=\"http://www.huawei.com/bme/cbsinterface/cbscommon\">" +
+                   $"<ResultHeader><cbs:Version>1</cbs:Version><cbs:ResultCode>{code}</cbs:ResultCode><cbs:ResultDesc>{SecurityElement.Escape(message)}</cbs:ResultDesc></ResultHeader>{body}</ars:{root}></soapenv:Body></soapenv:Envelope>";
+        }
+
         // Orders
 
         private static string CreateSaleOrder(XElement request)
@@ -571,6 +662,7 @@ namespace TorroRex.StandIns
         public decimal CreditLimit { get; set; }
         public List<HuaweiOffering> Offerings { get; } = new List<HuaweiOffering>();
         public decimal Balance { get; set; }
+        public Dictionary<string, decimal> FreeUnits { get; } = new Dictionary<string, decimal>();
         public List<HuaweiRecharge> RechargeLog { get; } = new List<HuaweiRecharge>();
     }
 

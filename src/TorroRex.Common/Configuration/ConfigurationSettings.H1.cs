@@ -9,6 +9,7 @@ namespace TorroRex.Common.Configuration
         public GeneralSettings General { get; set; }
         public EncryptionSettings Encryption { get; set; }
         public DisabledServicesSettings DisabledServices { get; set; }
+        public BalanceTransferSettings BalanceTransfer { get; set; }
     }
 
     public partial class HuaweiSettings
@@ -39,6 +40,11 @@ namespace TorroRex.Common.Configuration
         public string Salt { get; set; }
         public string HyperPayKey { get; set; }
         public string HyperPayKeyProd { get; set; }
+    }
+
+    public class BalanceTransferSettings
+    {
+        public decimal TransferFees { get; set; }
     }
 
     public partial class DisabledServicesSettings

@@ -19,5 +19,11 @@ namespace TorroRex.Common.Extensions
             }
             return number.StartsWith("0") ? number.Substring(1) : number;
         }
+
+        // The number in its national form with the Saudi country code: 9665XXXXXXXX.
+        public static string ToSaudiNationalNumber(this string phoneNumber)
+        {
+            return "966" + phoneNumber.RemoveCountryCode();
+        }
     }
 }

@@ -7,9 +7,9 @@ namespace TorroRex.Common.Extensions
         private const decimal VAT_PERCENTAGE = 15m;
 
         // The BSS keeps amounts in its own unit: the price times the configured factor.
-        public static decimal ConvertToHuaweiPrice(this decimal price, string factor)
+        public static long ConvertToHuaweiPrice(this decimal price, string factor)
         {
-            return price * decimal.Parse(factor, CultureInfo.InvariantCulture);
+            return (long)(price * decimal.Parse(factor, CultureInfo.InvariantCulture));
         }
 
         public static decimal ApplyDiscount(this decimal price, decimal percentage)

@@ -85,3 +85,34 @@ CREATE TABLE IF NOT EXISTS `OtoOrder` (
     `PaymentStatus` INT NULL,
     `SelectedPlanId` INT NULL
 );
+
+CREATE TABLE IF NOT EXISTS `JuniorBlueLog` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `JuniorMsisdn` VARCHAR(20) NULL,
+    `ParentMsisdn` VARCHAR(20) NULL
+);
+
+CREATE TABLE IF NOT EXISTS `TransferDenomination` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Denomination` DECIMAL(18,4) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `BalanceTransfer` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `TransferorClientId` INT NOT NULL,
+    `TransferorMsisdn` VARCHAR(20) NULL,
+    `TransfereeClientId` INT NULL,
+    `TransfereeMsisdn` VARCHAR(20) NULL,
+    `Amount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `Fees` DECIMAL(18,4) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `SharedBenefitsHistory` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL,
+    `BenefitType` INT NOT NULL DEFAULT 0,
+    `SharedCount` INT NOT NULL DEFAULT 0,
+    `TransfereeNickName` VARCHAR(200) NULL,
+    `TransfereeMsisdn` VARCHAR(20) NULL,
+    `OfferingId` VARCHAR(50) NULL
+);

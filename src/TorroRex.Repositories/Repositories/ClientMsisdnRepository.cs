@@ -16,5 +16,10 @@ namespace TorroRex.Repositories.Repositories
         {
             return _dataStore.QueryFirstOrDefault<ClientMsisdn>("SELECT * FROM `ClientMsisdn` WHERE `ClientId` = @clientId ORDER BY `Id` LIMIT 1", new { clientId });
         }
+
+        public Task<ClientMsisdn> GetByBrireroNumber(string phoneNumber)
+        {
+            return _dataStore.QueryFirstOrDefault<ClientMsisdn>("SELECT * FROM `ClientMsisdn` WHERE `PhoneNumber` = @phoneNumber ORDER BY `Id` LIMIT 1", new { phoneNumber });
+        }
     }
 }

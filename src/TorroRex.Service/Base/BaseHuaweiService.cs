@@ -93,8 +93,10 @@ namespace TorroRex.Services.Base
 		protected readonly IPlanTagRepository _planTagRepository;
 		protected readonly IoutgoingLogEntryService _outgoingLogEntryService;
 		protected ConfigurationSettings Configurations => _config;
+		protected ConfigurationSettings _settings => _config;
 		protected IRandomGeneratorService RandomIdService => _randomGeneratorService;
 		protected IMemoryCache _memoryCache => _cache;
+		protected static HuaweiSettings Huawei => ConfigurationSettings.Current.Huawei;
 		protected static GeneralSettings General => ConfigurationSettings.Current.General;
 		protected static DisabledServicesSettings DisabledServices => ConfigurationSettings.Current.DisabledServices;
 

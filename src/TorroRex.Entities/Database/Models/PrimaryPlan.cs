@@ -10,5 +10,10 @@ namespace TorroRex.Entities.Database.Models
         public bool IsHybrid { get; set; }
         public bool SendInitialBalance { get; set; }
         public decimal CreditLimit { get; set; }
+        public bool IsBlue { get; set; }
+        public bool IsJuniorPlan { get; set; }
+        public bool IsDataPlan { get; set; }
+        public bool IsMultiSimPlan { get; set; }
+        public bool IsGuestPlan { get; set; }
     }
 }

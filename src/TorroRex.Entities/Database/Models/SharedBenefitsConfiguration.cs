@@ -2,5 +2,9 @@ namespace TorroRex.Entities.Database.Models
 {
     public class SharedBenefitsConfiguration
     {
+        public string SocialMedia { get; set; }
+        public string Data { get; set; }
+        public string LocalMinute { get; set; }
+        public string SMS { get; set; }
     }
 }

@@ -7,5 +7,6 @@ namespace TorroRex.Repositories.Repositories.Contracts
     public interface IClientMsisdnRepository : IBaseRepository<ClientMsisdn>
     {
         Task<ClientMsisdn> Get(int clientId);
+        Task<ClientMsisdn> GetByBrireroNumber(string phoneNumber);
     }
 }

@@ -9,7 +9,7 @@ namespace TorroRex.Services.Services.Contracts
 {
     public interface IAccountHuaweiService
     {
-        Task<AccountBalanceAndFreeUnitDTO> QueryBalanceAndFreeUnit(string phoneNumber, ServiceLanguage language);
+        Task<AccountBalanceAndFreeUnitDTO> QueryBalanceAndFreeUnit(string phoneNumber, ServiceLanguage language = ServiceLanguage.English);
 
         Task<AccountBalanceAndFreeUnitDTO> QueryPurchasedSupplementaryOfferings(
             string phoneNumber,

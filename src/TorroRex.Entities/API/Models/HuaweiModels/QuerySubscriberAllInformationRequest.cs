@@ -14,5 +14,6 @@ namespace TorroRex.Entities.API.Models.HuaweiModels
             PhoneNumber = phoneNumber;
             IncludeOfferFlag = includeOfferFlag;
         }
+        public bool IsBasicInfoOnly { get; set; }
     }
 }

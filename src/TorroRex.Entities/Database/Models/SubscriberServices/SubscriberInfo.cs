@@ -14,5 +14,6 @@ namespace TorroRex.Entities.Database.Models.SubscriberServices
         public string WrittenLanguage { get; set; }
         public string IMEI { get; set; }
         public string PrimaryOfferingId { get; set; }
+        public TorroRex.Entities.Database.Models.OfferingServices.PurchasedOffering PrimaryOffering { get; set; }
     }
 }

@@ -3,7 +3,7 @@ namespace TorroRex.Entities.Database.Models.XMLResponses.Common
     public class ResultHeader
     {
         public string Version { get; set; }
-        public string ResultCode { get; set; }
+        public int ResultCode { get; set; }
         public string ResultDesc { get; set; }
     }
 }

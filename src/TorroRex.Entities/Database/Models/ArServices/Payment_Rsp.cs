@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.Database.Models.ArServices
+{
+    public class Payment_Rsp
+    {
+        public PaymentResultMsg PaymentResultMsg { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.Database.Models.ArServices
+{
+    public class TransferBalance_Rsp
+    {
+        public TransferBalanceResultMsg TransferBalanceResultMsg { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace TorroRex.Entities.Database.Models
+{
+    public class JuniorBlueLog
+    {
+        public int Id { get; set; }
+        public string JuniorMsisdn { get; set; }
+        public string ParentMsisdn { get; set; }
+    }
+}

@@ -1,6 +1,0 @@
-namespace TorroRex.Entities.Database.Models.XMLResponses.AccountServices
-{
-    public class AccountBalanceAndFreeUnitDTO
-    {
-    }
-}

@@ -1,0 +1,20 @@
+using System.Threading.Tasks;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Repositories.Base;
+using TorroRex.Repositories.Base.Contracts;
+using TorroRex.Repositories.Repositories.Contracts;
+
+namespace TorroRex.Repositories.Repositories
+{
+    public class JuniorBlueLogRepository : BaseRepository<JuniorBlueLog>, IJuniorBlueLogRepository
+    {
+        public JuniorBlueLogRepository(IDataStore dataStore) : base(dataStore)
+        {
+        }
+
+        public Task<JuniorBlueLog> GetByJuniorMsisdn(string juniorMsisdn)
+        {
+            return _dataStore.QueryFirstOrDefault<JuniorBlueLog>("SELECT * FROM `JuniorBlueLog` WHERE `JuniorMsisdn` = @juniorMsisdn ORDER BY `Id` DESC LIMIT 1", new { juniorMsisdn });
+        }
+    }
+}
