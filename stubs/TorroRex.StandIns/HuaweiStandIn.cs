@@ -76,6 +76,9 @@ namespace TorroRex.StandIns
                     "RechargeByCashReqMsg" => RechargeByCash(request),
                     "RechargeByVoucherReqMsg" => RechargeByVoucher(request),
                     "QueryRechargeLogReqMsg" => QueryRechargeLog(request),
+                    "QueryBalanceAndFreeUnitReqMsg" => QueryBalance(request),
+                    "QueryUnbilledAmountReqMsg" => QueryUnbilled(request),
+                    "QueryAcctInfoReqMsg" => QueryAccount(request),
                     "AdjustmentRequestMsg" => Adjust(request),
                     "PaymentRequestMsg" => Pay(request),
                     "TransferBalanceRequestMsg" => Transfer(request),
@@ -365,6 +368,47 @@ namespace TorroRex.StandIns
                 .Skip(int.Parse(Value(paging, "BeginRowNum") ?? "0")).Take(int.Parse(Value(paging, "FetchRowNum") ?? "100"));
             return Reply("QueryRechargeLogRspMsg", string.Concat(entries.Select(r => E("RechargeLog",
                 E("TradeTime", r.TradeTime) + E("Amount", r.Amount) + E("RechargeType", r.RechargeType) + E("Channel", r.Channel)))));
+        }
+
+        // Accounts: balance, credit, free units (Subscriber.FreeUnits, type → amount), unbilled usage
+
+        private static string QueryBalance(XElement request)
+        {
+            var subscriber = Store.FindSubscriber(AccessNumber(request));
+            if (subscriber == null)
+            {
+                return Reply("QueryBalanceAndFreeUnitRspMsg", SUBSCRIBER_DOES_NOT_EXIST, "The subscriber does not exist.");
+            }
+            var primary = subscriber.Offerings.FirstOrDefault(o => o.Primary);
+            string credit = subscriber.CreditLimit > 0
+                ? E("AcctCreditAmt", E("CreditLimitType", "1") + E("CreditLimitAmt", (long)subscriber.CreditLimit) + E("TotalRemainCreditAmount", (long)(subscriber.CreditLimit - subscriber.Unbilled)) + E("TotalUsageAmount", (long)subscriber.Unbilled))
+                : "";
+            string units = string.Concat(subscriber.FreeUnits.Select(u => E("FreeUnits",
+                E("TypeId", u.Key) + E("TypeName", u.Key) + E("TotalInitialAmount", (long)u.Value) + E("TotalUnusedAmount", (long)u.Value) +
+                E("Detail", E("InitialAmount", (long)u.Value) + E("CurrentAmount", (long)u.Value) + E("ExpireTime", "20370101000000") +
+                    (primary == null ? "" : E("Origin", E("OfferingId", E("OfferingId", primary.OfferingId) + E("PurchaseSeq", primary.PurchaseSeq))))))));
+            return Reply("QueryBalanceAndFreeUnitRspMsg", E("Account", E("AcctId", subscriber.AcctId) + E("TotalBalance", (long)subscriber.Balance) + credit) + units);
+        }
+
+        private static string QueryUnbilled(XElement request)
+        {
+            var subscriber = Store.FindSubscriber(AccessNumber(request));
+            if (subscriber == null)
+            {
+                return Reply("QueryUnbilledAmountRspMsg", SUBSCRIBER_DOES_NOT_EXIST, "The subscriber does not exist.");
+            }
+            return Reply("QueryUnbilledAmountRspMsg", subscriber.Unbilled == 0 ? "" : E("UnbilledAmount", E("UnbilledInfo", E("UsageCharge", E("ChargeAmt", subscriber.Unbilled)))));
+        }
+
+        private static string QueryAccount(XElement request)
+        {
+            var subscriber = Store.FindSubscriber(AccessNumber(request));
+            if (subscriber == null)
+            {
+                return Reply("QueryAcctInfoRspMsg", SUBSCRIBER_DOES_NOT_EXIST, "The subscriber does not exist.");
+            }
+            return Reply("QueryAcctInfoRspMsg", E("Account", E("AcctId", subscriber.AcctId) + E("AcctCode", subscriber.AcctId) + E("PaymentType", subscriber.PaymentType) +
+                E("BillCycleType", "28") + E("Status", "1") + E("CreditLimit", (long)subscriber.CreditLimit)));
         }
 
         // Accounts receivable (CBS style: ResultHeader, result code 0): adjustments, payments, balance and benefit transfers
@@ -662,6 +706,7 @@ namespace TorroRex.StandIns
         public decimal CreditLimit { get; set; }
         public List<HuaweiOffering> Offerings { get; } = new List<HuaweiOffering>();
         public decimal Balance { get; set; }
+        public decimal Unbilled { get; set; }
         public Dictionary<string, decimal> FreeUnits { get; } = new Dictionary<string, decimal>();
         public List<HuaweiRecharge> RechargeLog { get; } = new List<HuaweiRecharge>();
     }

@@ -10,6 +10,7 @@ namespace TorroRex.Common.Configuration
         public EncryptionSettings Encryption { get; set; }
         public DisabledServicesSettings DisabledServices { get; set; }
         public BalanceTransferSettings BalanceTransfer { get; set; }
+        public GatewayPercentageAccessSettings GatewayPercentageAccess { get; set; }
     }
 
     public partial class HuaweiSettings
@@ -40,6 +41,11 @@ namespace TorroRex.Common.Configuration
         public string Salt { get; set; }
         public string HyperPayKey { get; set; }
         public string HyperPayKeyProd { get; set; }
+    }
+
+    public class GatewayPercentageAccessSettings
+    {
+        public int AccountBalanceAndFreeUnitAccess { get; set; }
     }
 
     public class BalanceTransferSettings

@@ -48,7 +48,15 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `IsNewUserPlan` TINYINT(1) NOT NULL DEFAULT 0,
     `IsHybrid` TINYINT(1) NOT NULL DEFAULT 0,
     `SendInitialBalance` TINYINT(1) NOT NULL DEFAULT 0,
-    `CreditLimit` DECIMAL(18,4) NOT NULL DEFAULT 0
+    `CreditLimit` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `IsBlue` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsJuniorPlan` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsDataPlan` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsMultiSimPlan` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsGuestPlan` TINYINT(1) NOT NULL DEFAULT 0,
+    `NameEN` VARCHAR(200) NULL,
+    `NameAR` VARCHAR(200) NULL,
+    `SecondaryPlanOfferingId` VARCHAR(50) NULL
 );
 
 CREATE TABLE IF NOT EXISTS `SecondaryPlan` (

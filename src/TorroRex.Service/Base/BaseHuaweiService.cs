@@ -94,6 +94,7 @@ namespace TorroRex.Services.Base
 		protected readonly IoutgoingLogEntryService _outgoingLogEntryService;
 		protected ConfigurationSettings Configurations => _config;
 		protected ConfigurationSettings _settings => _config;
+		protected ConfigurationSettings _appSettings => _config;
 		protected IRandomGeneratorService RandomIdService => _randomGeneratorService;
 		protected IMemoryCache _memoryCache => _cache;
 		protected static HuaweiSettings Huawei => ConfigurationSettings.Current.Huawei;

@@ -15,5 +15,8 @@ namespace TorroRex.Entities.Database.Models
         public bool IsDataPlan { get; set; }
         public bool IsMultiSimPlan { get; set; }
         public bool IsGuestPlan { get; set; }
+        public string NameEN { get; set; }
+        public string NameAR { get; set; }
+        public string SecondaryPlanOfferingId { get; set; }
     }
 }

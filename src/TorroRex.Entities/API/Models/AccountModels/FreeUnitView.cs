@@ -4,5 +4,6 @@ namespace TorroRex.Entities.API.Models.AccountModels
     {
         public string TypeId { get; set; }
         public long Division { get; set; }
+        public int OrderPosition { get; set; }
     }
 }

@@ -1,8 +1,30 @@
+using TorroRex.Entities.Enums;
+
 namespace TorroRex.Entities.API.Models.Adjust
 {
     public class AdjustEventParameters
     {
-        public TorroRex.Entities.Enums.AdjustEvent Event { get; set; }
+        public AdjustEvent Event { get; set; }
         public int ClientId { get; set; }
+        public PaymentType PaymentType { get; set; }
+        public bool IsHybrid { get; set; }
+        public int OrderId { get; set; }
+        public bool IsGuest { get; set; }
+        public string Msisdn { get; set; }
+
+        public AdjustEventParameters()
+        {
+        }
+
+        public AdjustEventParameters(AdjustEvent adjustEvent, PaymentType paymentType, bool isHybrid, int clientId, int orderId, bool isGuest, string msisdn)
+        {
+            Event = adjustEvent;
+            PaymentType = paymentType;
+            IsHybrid = isHybrid;
+            ClientId = clientId;
+            OrderId = orderId;
+            IsGuest = isGuest;
+            Msisdn = msisdn;
+        }
     }
 }

@@ -2,5 +2,6 @@ namespace TorroRex.Entities.API.Models.HuaweiModels
 {
     public class QueryBalanceRequest
     {
+        public string PhoneNumber { get; set; }
     }
 }

@@ -1,6 +1,7 @@
 namespace TorroRex.Entities.Database.Models.XMLResponses.AccountServices
 {
-    public class QueryAcctInfoRspMsg
+    public class QueryAcctInfoRspMsg : TorroRex.Entities.Database.Models.XMLResponses.Common.BaseResponseMessage
     {
+        public QueryAcctInfoAccount Account { get; set; }
     }
 }

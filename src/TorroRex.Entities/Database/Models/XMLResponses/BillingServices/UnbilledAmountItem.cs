@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.Database.Models.XMLResponses.BillingServices
+{
+    public class UnbilledAmountItem
+    {
+        public UnbilledInfo UnbilledInfo { get; set; }
+    }
+}
