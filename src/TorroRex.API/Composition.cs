@@ -60,6 +60,7 @@ namespace TorroRex.API
             services.AddScoped<ITransferDenominationRepository, TransferDenominationRepository>();
             services.AddScoped<IBalanceTransferRepository, BalanceTransferRepository>();
             services.AddScoped<ISharedBenefitsHistoryRepository, SharedBenefitsHistoryRepository>();
+            services.AddScoped<IServiceTypeRepository, ServiceTypeRepository>();
             return services;
         }
     }

@@ -27,6 +27,7 @@ namespace TorroRex.StandIns
         public const string UNSUPPORTED = "1211000215";
         public const int SUBSCRIBER_DOES_NOT_EXIST_CODE = 102010220;
         public const int ACCOUNT_DOES_NOT_EXIST_CODE = 102010221;
+        public const string ACCOUNT_IS_NOT_BELONGS_TO_CUSTOMER = "1211000273";
         public const string INVALID_PIN = "20000002";
         public const string VOUCHER_USED = "20000005";
         public const string NO_OFFERING_RELATION = "1211000952";
@@ -37,6 +38,8 @@ namespace TorroRex.StandIns
 
         public static void MapHuawei(this WebApplication app)
         {
+            app.MapGet("/huawei/bills/{**name}", (string name) =>
+                BillFiles.TryGetValue(System.IO.Path.GetFileName(name), out var file) ? Results.File(file, "application/pdf") : Results.NotFound());
             app.MapPost("/huawei/{**path}", async (HttpContext context) =>
             {
                 using var reader = new StreamReader(context.Request.Body);
@@ -47,6 +50,9 @@ namespace TorroRex.StandIns
                 await context.Response.WriteAsync(answer);
             });
         }
+
+        // Bill files (the BillHistoryFile client): the PDF bytes a test stores under a file name.
+        public static readonly ConcurrentDictionary<string, byte[]> BillFiles = new ConcurrentDictionary<string, byte[]>();
 
         private static string Answer(XElement request)
         {
@@ -79,6 +85,9 @@ namespace TorroRex.StandIns
                     "QueryBalanceAndFreeUnitReqMsg" => QueryBalance(request),
                     "QueryUnbilledAmountReqMsg" => QueryUnbilled(request),
                     "QueryAcctInfoReqMsg" => QueryAccount(request),
+                    "QueryInvoiceReqMsg" => QueryInvoices(request),
+                    "QueryCDRReqMsg" => QueryCdrs(request),
+                    "QueryHistoryBillFileReqMsg" => QueryBillFile(request),
                     "AdjustmentRequestMsg" => Adjust(request),
                     "PaymentRequestMsg" => Pay(request),
                     "TransferBalanceRequestMsg" => Transfer(request),
@@ -411,6 +420,51 @@ namespace TorroRex.StandIns
                 E("BillCycleType", "28") + E("Status", "1") + E("CreditLimit", (long)subscriber.CreditLimit)));
         }
 
+        // Billing: invoices, call records and bill files a test puts on a subscriber
+
+        private static string QueryInvoices(XElement request)
+        {
+            var subscriber = Store.FindSubscriber(AccessNumber(request));
+            if (subscriber == null)
+            {
+                return Reply("QueryInvoiceRspMsg", SUBSCRIBER_DOES_NOT_EXIST, "The subscriber does not exist.");
+            }
+            return Reply("QueryInvoiceRspMsg", string.Concat(subscriber.Invoices.Select(i => E("InvoiceInfo",
+                E("InvoiceNo", i.InvoiceNo) + E("BillCycleId", i.BillCycleId) + E("InvoiceAmount", (long)i.InvoiceAmount) + E("OpenAmount", (long)i.OpenAmount) +
+                E("InvoiceDate", i.InvoiceDate) + E("DueDate", i.DueDate) + E("SettleDate", i.SettleDate) + E("Status", i.OpenAmount > 0 ? "O" : "C")))));
+        }
+
+        private static string QueryCdrs(XElement request)
+        {
+            var subscriber = Store.FindSubscriber(AccessNumber(request));
+            if (subscriber == null)
+            {
+                return Reply("QueryCDRRspMsg", SUBSCRIBER_DOES_NOT_EXIST, "The subscriber does not exist.");
+            }
+            var period = Child(request, "TimePeriod");
+            string from = Value(period, "StartTime") ?? "";
+            string to = Value(period, "EndTime") ?? "99999999999999";
+            string cycle = Value(request, "BillCycleId");
+            var records = subscriber.Cdrs.Where(c => cycle != null ? c.BillCycleId == cycle : string.CompareOrdinal(c.StartTime, from) >= 0 && string.CompareOrdinal(c.StartTime, to) <= 0);
+            return Reply("QueryCDRRspMsg", string.Concat(records.Select(c => E("CDRInfo",
+                E("ServiceType", c.ServiceType) + E("OtherServiceNum", c.OtherServiceNum) + E("StartTime", c.StartTime) +
+                E("TotalChargeAmount", E("Amount", (long)c.Charge)) + E("VolumeInfo", E("ActualVolume", c.Volume) + E("MeasureUnit", c.MeasureUnit))))));
+        }
+
+        private static string QueryBillFile(XElement request)
+        {
+            string accountId = Value(request, "AccountId");
+            string cycle = Value(request, "BillCycleId");
+            var subscriber = Store.Subscribers.Values.FirstOrDefault(s => s.AcctId.ToString() == accountId);
+            if (subscriber == null)
+            {
+                return Reply("QueryHistoryBillFileRspMsg", ACCOUNT_IS_NOT_BELONGS_TO_CUSTOMER, "The account does not exist.");
+            }
+            var invoice = subscriber.Invoices.FirstOrDefault(i => i.BillCycleId == cycle && i.FileName != null);
+            return Reply("QueryHistoryBillFileRspMsg", invoice == null ? "" : E("HistoryBillFileList",
+                E("BillCycleId", invoice.BillCycleId) + E("OsmsFileName", invoice.FileName) + E("OsmsFilePath", "bills/" + invoice.FileName)));
+        }
+
         // Accounts receivable (CBS style: ResultHeader, result code 0): adjustments, payments, balance and benefit transfers
 
         private static string Adjust(XElement request)
@@ -707,6 +761,8 @@ namespace TorroRex.StandIns
         public List<HuaweiOffering> Offerings { get; } = new List<HuaweiOffering>();
         public decimal Balance { get; set; }
         public decimal Unbilled { get; set; }
+        public List<HuaweiInvoice> Invoices { get; } = new List<HuaweiInvoice>();
+        public List<HuaweiCdr> Cdrs { get; } = new List<HuaweiCdr>();
         public Dictionary<string, decimal> FreeUnits { get; } = new Dictionary<string, decimal>();
         public List<HuaweiRecharge> RechargeLog { get; } = new List<HuaweiRecharge>();
     }
@@ -717,6 +773,29 @@ namespace TorroRex.StandIns
         public decimal Amount { get; set; }
         public string RechargeType { get; set; }
         public string Channel { get; set; }
+    }
+
+    public class HuaweiInvoice
+    {
+        public string InvoiceNo { get; set; }
+        public string BillCycleId { get; set; }
+        public decimal InvoiceAmount { get; set; }
+        public decimal OpenAmount { get; set; }
+        public string InvoiceDate { get; set; }
+        public string DueDate { get; set; }
+        public string SettleDate { get; set; }
+        public string FileName { get; set; }
+    }
+
+    public class HuaweiCdr
+    {
+        public string BillCycleId { get; set; }
+        public string ServiceType { get; set; }
+        public string OtherServiceNum { get; set; }
+        public string StartTime { get; set; }
+        public decimal Charge { get; set; }
+        public long Volume { get; set; }
+        public int MeasureUnit { get; set; }
     }
 
     public class HuaweiVoucher

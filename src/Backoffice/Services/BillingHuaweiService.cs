@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.Logging;
-using TorroRex.Common.Enums;
 using TorroRex.Common.Exceptions;
 using TorroRex.Common.Extensions;
 using TorroRex.Common.Helpers;

@@ -12,6 +12,12 @@ namespace TorroRex.Common.Extensions
             return (long)(price * decimal.Parse(factor, CultureInfo.InvariantCulture));
         }
 
+        // Back from the BSS unit: the amount divided by the configured factor.
+        public static decimal ConvertHuaweiPrice(this decimal amount, string factor)
+        {
+            return amount / decimal.Parse(factor, CultureInfo.InvariantCulture);
+        }
+
         public static decimal ApplyDiscount(this decimal price, decimal percentage)
         {
             return price - price * percentage / 100m;

@@ -31,7 +31,8 @@ CREATE TABLE IF NOT EXISTS `Client` (
     `LastName` VARCHAR(200) NULL,
     `LastNameAR` VARCHAR(200) NULL,
     `Guid` VARCHAR(64) NULL,
-    `IsNewPool` TINYINT(1) NULL
+    `IsNewPool` TINYINT(1) NULL,
+    `HuaweiAccountId` VARCHAR(64) NULL
 );
 
 CREATE TABLE IF NOT EXISTS `ClientMsisdn` (
@@ -56,7 +57,8 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `IsGuestPlan` TINYINT(1) NOT NULL DEFAULT 0,
     `NameEN` VARCHAR(200) NULL,
     `NameAR` VARCHAR(200) NULL,
-    `SecondaryPlanOfferingId` VARCHAR(50) NULL
+    `SecondaryPlanOfferingId` VARCHAR(50) NULL,
+    `HasUnlimitedData` TINYINT(1) NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `SecondaryPlan` (
@@ -123,4 +125,12 @@ CREATE TABLE IF NOT EXISTS `SharedBenefitsHistory` (
     `TransfereeNickName` VARCHAR(200) NULL,
     `TransfereeMsisdn` VARCHAR(20) NULL,
     `OfferingId` VARCHAR(50) NULL
+);
+
+CREATE TABLE IF NOT EXISTS `ServiceType` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `TypeId` VARCHAR(20) NULL,
+    `NameEN` VARCHAR(200) NULL,
+    `NameAR` VARCHAR(200) NULL,
+    `Category` INT NOT NULL DEFAULT 0
 );

@@ -11,5 +11,6 @@ namespace TorroRex.Entities.Database.Models
         public string LastNameAR { get; set; }
         public string Guid { get; set; }
         public bool? IsNewPool { get; set; }
+        public string HuaweiAccountId { get; set; }
     }
 }

@@ -18,5 +18,6 @@ namespace TorroRex.Entities.Database.Models
         public string NameEN { get; set; }
         public string NameAR { get; set; }
         public string SecondaryPlanOfferingId { get; set; }
+        public bool HasUnlimitedData { get; set; }
     }
 }

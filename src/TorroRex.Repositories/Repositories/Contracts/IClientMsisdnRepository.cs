@@ -8,5 +8,6 @@ namespace TorroRex.Repositories.Repositories.Contracts
     {
         Task<ClientMsisdn> Get(int clientId);
         Task<ClientMsisdn> GetByBrireroNumber(string phoneNumber);
+        Task<Client> GetClientByPhoneNumber(string phoneNumber);
     }
 }

@@ -11,12 +11,14 @@ namespace TorroRex.Entities.API.Models.Adjust
         public int OrderId { get; set; }
         public bool IsGuest { get; set; }
         public string Msisdn { get; set; }
+        public string PlanName { get; set; }
+        public string OfferingId { get; set; }
 
         public AdjustEventParameters()
         {
         }
 
-        public AdjustEventParameters(AdjustEvent adjustEvent, PaymentType paymentType, bool isHybrid, int clientId, int orderId, bool isGuest, string msisdn)
+        public AdjustEventParameters(AdjustEvent adjustEvent, PaymentType paymentType, bool isHybrid, int clientId, int orderId, bool isGuest, string msisdn, string planName = null, string offeringId = null)
         {
             Event = adjustEvent;
             PaymentType = paymentType;
@@ -25,6 +27,8 @@ namespace TorroRex.Entities.API.Models.Adjust
             OrderId = orderId;
             IsGuest = isGuest;
             Msisdn = msisdn;
+            PlanName = planName;
+            OfferingId = offeringId;
         }
     }
 }

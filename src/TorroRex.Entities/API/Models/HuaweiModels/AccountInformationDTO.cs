@@ -1,4 +1,6 @@
-namespace TorroRex.Entities.Database.Models.XMLResponses.AccountServices
+using TorroRex.Entities.Database.Models.XMLResponses.AccountServices;
+
+namespace TorroRex.Entities.API.Models.HuaweiModels
 {
     public class AccountInformationDTO
     {
@@ -11,10 +13,12 @@ namespace TorroRex.Entities.Database.Models.XMLResponses.AccountServices
         public AccountInformationDTO(QueryAcctInfoRspMsg response)
         {
             AcctId = response?.Account?.AcctId;
+            AccountKey = response?.Account?.AcctId;
             AcctCode = response?.Account?.AcctCode;
             PaymentType = response?.Account?.PaymentType;
             BillCycleType = response?.Account?.BillCycleType;
             Status = response?.Account?.Status;
         }
+        public string AccountKey { get; set; }
     }
 }

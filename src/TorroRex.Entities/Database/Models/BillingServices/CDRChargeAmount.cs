@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.Database.Models.BillingServices
+{
+    public class CDRChargeAmount
+    {
+        public long Amount { get; set; }
+    }
+}
