@@ -61,6 +61,10 @@ namespace TorroRex.API
             services.AddScoped<IBalanceTransferRepository, BalanceTransferRepository>();
             services.AddScoped<ISharedBenefitsHistoryRepository, SharedBenefitsHistoryRepository>();
             services.AddScoped<IServiceTypeRepository, ServiceTypeRepository>();
+            services.AddScoped<ICommitmentRepository, CommitmentRepository>();
+            services.AddScoped<IMappingRepository, MappingRepository>();
+            services.AddScoped<IReferralCodeOffersRepository, ReferralCodeOffersRepository>();
+            services.AddScoped<IClientReferralCodeInfoRepository, ClientReferralCodeInfoRepository>();
             return services;
         }
     }

@@ -86,6 +86,7 @@ namespace TorroRex.StandIns
                     "QueryUnbilledAmountReqMsg" => QueryUnbilled(request),
                     "QueryAcctInfoReqMsg" => QueryAccount(request),
                     "QueryInvoiceReqMsg" => QueryInvoices(request),
+                    "CalOneOffFeeReqMsg" => CalculateOneOffFee(request),
                     "QueryCDRReqMsg" => QueryCdrs(request),
                     "QueryHistoryBillFileReqMsg" => QueryBillFile(request),
                     "AdjustmentRequestMsg" => Adjust(request),
@@ -420,6 +421,28 @@ namespace TorroRex.StandIns
                 E("BillCycleType", "28") + E("Status", "1") + E("CreditLimit", (long)subscriber.CreditLimit)));
         }
 
+        // Utility: one-off fees of an order, from the offering prices and number fees a test sets (Store.OfferingPrices, HuaweiNumber.Fee)
+
+        private static string CalculateOneOffFee(XElement request)
+        {
+            var fees = new List<(string Code, decimal Amount)>();
+            foreach (string name in new[] { "PrimaryOfferingId", "SuppOfferingId" })
+            {
+                string offeringId = Value(Child(request, name), "OfferingId");
+                if (offeringId != null && Store.OfferingPrices.TryGetValue(offeringId, out decimal price))
+                {
+                    fees.Add(("C_ONEOFF_OFFER", price));
+                }
+            }
+            var number = Store.Numbers.GetValueOrDefault(Value(request, "ServiceNum") ?? "");
+            if (number != null && number.Fee > 0)
+            {
+                fees.Add(("C_MSISND_PREMIUM_FEE", number.Fee));
+            }
+            return Reply("CalOneOffFeeRspMsg", E("OneOffFeeList", string.Concat(fees.Select(f => E("OneOffFee",
+                E("FeeItemCode", f.Code) + E("OriginalAmt", f.Amount) + E("TaxInfo", E("Amount", f.Amount * 0.15m) + E("TaxRate", 0.15m)))))));
+        }
+
         // Billing: invoices, call records and bill files a test puts on a subscriber
 
         private static string QueryInvoices(XElement request)
@@ -674,6 +697,7 @@ namespace TorroRex.StandIns
         public ConcurrentDictionary<string, HuaweiNumber> Numbers { get; } = new ConcurrentDictionary<string, HuaweiNumber>();
         public ConcurrentDictionary<string, HuaweiSim> Sims { get; } = new ConcurrentDictionary<string, HuaweiSim>();
         public ConcurrentDictionary<string, HuaweiVoucher> Vouchers { get; } = new ConcurrentDictionary<string, HuaweiVoucher>();
+        public ConcurrentDictionary<string, decimal> OfferingPrices { get; } = new ConcurrentDictionary<string, decimal>();
 
         // The AES-GCM key the back end encrypts voucher PINs with (Huawei:EncryptionKey); a test sets it.
         public string PinKey { get; set; }
@@ -828,6 +852,7 @@ namespace TorroRex.StandIns
         public string ServiceNumber { get; set; }
         public int Level { get; set; }
         public bool Picked { get; set; }
+        public decimal Fee { get; set; }
     }
 
     public class HuaweiSim

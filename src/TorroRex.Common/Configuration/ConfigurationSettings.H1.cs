@@ -11,6 +11,7 @@ namespace TorroRex.Common.Configuration
         public DisabledServicesSettings DisabledServices { get; set; }
         public BalanceTransferSettings BalanceTransfer { get; set; }
         public GatewayPercentageAccessSettings GatewayPercentageAccess { get; set; }
+        public DepositTextSettings DepositText { get; set; }
     }
 
     public partial class HuaweiSettings
@@ -41,6 +42,12 @@ namespace TorroRex.Common.Configuration
         public string Salt { get; set; }
         public string HyperPayKey { get; set; }
         public string HyperPayKeyProd { get; set; }
+    }
+
+    public class DepositTextSettings
+    {
+        public string EN { get; set; }
+        public string AR { get; set; }
     }
 
     public class GatewayPercentageAccessSettings

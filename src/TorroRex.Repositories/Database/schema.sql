@@ -58,7 +58,13 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `NameEN` VARCHAR(200) NULL,
     `NameAR` VARCHAR(200) NULL,
     `SecondaryPlanOfferingId` VARCHAR(50) NULL,
-    `HasUnlimitedData` TINYINT(1) NOT NULL DEFAULT 0
+    `HasUnlimitedData` TINYINT(1) NOT NULL DEFAULT 0,
+    `DisplayNameEN` VARCHAR(200) NULL,
+    `DisplayNameAR` VARCHAR(200) NULL,
+    `HasESim` TINYINT(1) NOT NULL DEFAULT 0,
+    `ESimPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `IsRealHybrid` TINYINT(1) NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `SecondaryPlan` (
@@ -67,7 +73,9 @@ CREATE TABLE IF NOT EXISTS `SecondaryPlan` (
     `OfferingName` VARCHAR(200) NULL,
     `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
     `PlanType` INT NOT NULL DEFAULT 0,
-    `SendInitialBalance` TINYINT(1) NOT NULL DEFAULT 0
+    `SendInitialBalance` TINYINT(1) NOT NULL DEFAULT 0,
+    `DisplayNameEN` VARCHAR(200) NULL,
+    `DisplayNameAR` VARCHAR(200) NULL
 );
 
 CREATE TABLE IF NOT EXISTS `PostpondedCreditLimit` (
@@ -133,4 +141,33 @@ CREATE TABLE IF NOT EXISTS `ServiceType` (
     `NameEN` VARCHAR(200) NULL,
     `NameAR` VARCHAR(200) NULL,
     `Category` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `Commitment` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `IsFree` TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `NumberCategoryMapping` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Category` INT NOT NULL DEFAULT 0,
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0,
+    `HasDiscount` TINYINT(1) NULL,
+    `AmountBeforeDiscount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `ReferralCodeOffers` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `PaymentType` INT NOT NULL DEFAULT 0,
+    `IsDefault` TINYINT(1) NOT NULL DEFAULT 0,
+    `OfferId` VARCHAR(50) NULL
+);
+
+CREATE TABLE IF NOT EXISTS `ClientReferralCodeInfo` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Msisdn` VARCHAR(20) NULL,
+    `DiscountPercentage` DECIMAL(18,4) NULL,
+    `DiscountOfferId` VARCHAR(50) NULL,
+    `PrimaryOfferingId` VARCHAR(50) NULL
 );

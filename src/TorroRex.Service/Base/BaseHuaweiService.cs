@@ -95,6 +95,7 @@ namespace TorroRex.Services.Base
 		protected ConfigurationSettings Configurations => _config;
 		protected ConfigurationSettings _settings => _config;
 		protected ConfigurationSettings _appSettings => _config;
+		protected ConfigurationSettings Config => _config;
 		protected IRandomGeneratorService RandomIdService => _randomGeneratorService;
 		protected IMemoryCache _memoryCache => _cache;
 		protected static HuaweiSettings Huawei => ConfigurationSettings.Current.Huawei;

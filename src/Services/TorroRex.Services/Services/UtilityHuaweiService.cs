@@ -7,12 +7,9 @@ using System.Threading.Tasks;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.AspNetCore.Http;
 using TorroRex.Common.Extensions;
-using TorroRex.Entities.API.JobModels;
 using TorroRex.Entities.API.Models.HuaweiModels;
 using TorroRex.Entities.API.Models.HuaweiModels.Common;
 using TorroRex.Entities.API.Models.OrderSummaryModels;
-using TorroRex.Entities.API.Models.ResponseModels;
-using TorroRex.Entities.API.Models.SwitchOfferingModels;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Database.Models.UtilityServices;
 using TorroRex.Entities.Enums;
@@ -24,9 +21,7 @@ using TorroRex.Common.Exceptions;
 using TorroRex.Entities.API.Models;
 using TorroRex.Entities.API.Models.ExtraSimModels;
 using TorroRex.Repositories.Repositories.Contracts.Plans;
-using TorroRex.Services.Common;
 using Microsoft.Extensions.Logging;
-using TorroRex.Entities.Settings;
 
 namespace TorroRex.Services.Services
 {

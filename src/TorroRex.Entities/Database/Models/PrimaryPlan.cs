@@ -19,5 +19,11 @@ namespace TorroRex.Entities.Database.Models
         public string NameAR { get; set; }
         public string SecondaryPlanOfferingId { get; set; }
         public bool HasUnlimitedData { get; set; }
+        public string DisplayNameEN { get; set; }
+        public string DisplayNameAR { get; set; }
+        public bool HasESim { get; set; }
+        public decimal ESimPrice { get; set; }
+        public decimal Price { get; set; }
+        public bool IsRealHybrid { get; set; }
     }
 }

@@ -8,5 +8,7 @@ namespace TorroRex.Entities.Database.Models
         public decimal Price { get; set; }
         public TorroRex.Entities.Enums.Plan.PlanType PlanType { get; set; }
         public bool SendInitialBalance { get; set; }
+        public string DisplayNameEN { get; set; }
+        public string DisplayNameAR { get; set; }
     }
 }
