@@ -114,6 +114,8 @@ namespace TorroRex.Tests
             Assert.Equal("356938035643809", info.Subscriber.IMEI);
             var all = await service.QuerySubscriberAllInfo(new QuerySubscriberAllInformationRequest(number, true));
             Assert.Equal(seeded.ICCID, all.Subscriber.ICCID);
+            seeded.MnpOrderStatus = "Completed";
+            Assert.Equal("Completed", (await service.QueryMNPOrder(number)).OrderStatus);
             await Assert.ThrowsAsync<KSAException>(() => service.QueryEntityIds(null));
         }
 
@@ -139,6 +141,30 @@ namespace TorroRex.Tests
             await service.ChangeSubSIMReq(new ChangeSubSIMRequest { MSISDN = "+966" + number, NewICCID = "89966019" + number, EsimFlag = "N" });
             Assert.Equal("89966019" + number, HuaweiStandIn.Store.FindSubscriber(number).ICCID);
             await Assert.ThrowsAsync<KSAException>(() => service.RetrieveOrder(""));
+        }
+
+        [Fact]
+        public async Task MultiSimOrderJoinsTheMainAccountAndOrdersGoThroughTheirPools()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetOrderHuaweiService();
+            string main = NewNumber();
+            string extra = NewNumber();
+            var created = await service.CreateSalesOrder(SaleOrder(main, "89966020" + main, Guid.NewGuid().ToString("N")));
+
+            var extraOrder = SaleOrder(extra, "89966021" + extra, Guid.NewGuid().ToString("N"));
+            extraOrder.Order.ExistingCustId = created.CustId.ToString();
+            await service.CreateMultiSimSalesOrder(extraOrder, created.AcctId.ToString(), false);
+            var extraLine = HuaweiStandIn.Store.FindSubscriber(extra);
+            Assert.Equal(created.AcctId, extraLine.AcctId);
+            Assert.Equal(created.CustId, extraLine.CustId);
+
+            var log = (await scope.ServiceProvider.GetRequiredService<IOutgoingLogEntryRepository>().GetAll()).Where(l => l.Request.Contains("CreateSaleOrderReqMsg")).ToList();
+            Assert.Contains(log, l => l.Request.Contains(main) && l.Request.Contains("<com:OperatorId>NewPoolOperator</com:OperatorId>") && l.Request.Contains("<com:Channel>APPNEW</com:Channel>"));
+            Assert.Contains(log, l => l.Request.Contains(extra) && !l.Request.Contains("OperatorId") && l.Request.Contains("<com:Channel>APP</com:Channel>"));
+
+            var inUse = await Assert.ThrowsAsync<KSAException>(() => service.ChangeSubSIMReq(new ChangeSubSIMRequest { MSISDN = main, NewICCID = "89966021" + extra, EsimFlag = "N" }));
+            Assert.Same(KSAExceptionCode.Huawei820178, inUse.Code);
         }
     }
 }

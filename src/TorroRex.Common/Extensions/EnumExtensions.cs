@@ -6,12 +6,11 @@ namespace TorroRex.Common.Extensions
 {
     public static class EnumExtensions
     {
-        // The enum value's [Description], or its name when it has none.
         public static string GetDescription(this Enum value)
         {
-            FieldInfo field = value.GetType().GetField(value.ToString());
-            DescriptionAttribute description = field?.GetCustomAttribute<DescriptionAttribute>();
-            return description?.Description ?? value.ToString();
+            var field = value.GetType().GetField(value.ToString());
+            var attribute = field?.GetCustomAttribute<DescriptionAttribute>();
+            return attribute?.Description ?? value.ToString();
         }
     }
 }
