@@ -10,6 +10,8 @@ using TorroRex.Repositories.Base;
 using TorroRex.Repositories.Base.Contracts;
 using TorroRex.Repositories.Repositories;
 using TorroRex.Repositories.Repositories.Contracts;
+using TorroRex.Repositories.Repositories.Contracts.Plans;
+using TorroRex.Repositories.Repositories.Plans;
 using TorroRex.Services.Base;
 using TorroRex.Services.Exporting;
 using TorroRex.Services.Exporting.Contracts;
@@ -26,6 +28,7 @@ namespace TorroRex.API
         public static IServiceCollection AddBackEnd(this IServiceCollection services, IConfigurationRoot config)
         {
             var settings = config.Get<ConfigurationSettings>();
+            ConfigurationSettings.Current = settings;
             services.AddSingleton(settings);
             services.Configure<ConfigurationSettings>(config);
             services.AddLogging();
@@ -124,6 +127,25 @@ namespace TorroRex.API
             services.AddScoped<IAdjustEventRepository, AdjustEventRepository>();
             services.AddScoped<IAdjustService, AdjustService>();
             services.AddScoped<TorroRex.Services.Services.Contracts.Semati.IIndividualService, TorroRex.Services.Services.Semati.IndividualService>();
+            // Area H1
+            services.AddScoped<IPlanTagRepository, PlanTagRepository>();
+            services.AddScoped<ICustomerHuaweiService, CustomerHuaweiService>();
+            services.AddScoped<ISubscriberHuaweiService, SubscriberHuaweiService>();
+            services.AddScoped<IHuaweiOrderService, HuaweiOrderService>();
+            services.AddScoped<IPrimaryPlanRepository, PrimaryPlanRepository>();
+            services.AddScoped<IPickedMsisdnLogRepository, PickedMsisdnLogRepository>();
+            services.AddScoped<ISecondaryPlanRepository, SecondaryPlanRepository>();
+            services.AddScoped<IPostpondedCreditLimitRepository, PostpondedCreditLimitRepository>();
+            services.AddScoped<IOtoOrderRepository, OtoOrderRepository>();
+            services.AddScoped<IJuniorBlueLogRepository, JuniorBlueLogRepository>();
+            services.AddScoped<ITransferDenominationRepository, TransferDenominationRepository>();
+            services.AddScoped<IBalanceTransferRepository, BalanceTransferRepository>();
+            services.AddScoped<ISharedBenefitsHistoryRepository, SharedBenefitsHistoryRepository>();
+            services.AddScoped<IServiceTypeRepository, ServiceTypeRepository>();
+            services.AddScoped<ICommitmentRepository, CommitmentRepository>();
+            services.AddScoped<IMappingRepository, MappingRepository>();
+            services.AddScoped<IReferralCodeOffersRepository, ReferralCodeOffersRepository>();
+            services.AddScoped<IClientReferralCodeInfoRepository, ClientReferralCodeInfoRepository>();
             return services;
         }
     }

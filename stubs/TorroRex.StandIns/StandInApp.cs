@@ -28,6 +28,7 @@ namespace TorroRex.StandIns
             app.MapT2();
             app.MapDTone();
             app.MapPrireno();
+            app.MapHuawei();
             return app;
         }
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System;
 
 namespace TorroRex.Common.Configuration
@@ -22,6 +23,27 @@ namespace TorroRex.Common.Configuration
         public EtisalTroubleTicketsSettings EtisalTroubleTicketsOld { get; set; }
         public AdjustSettings Adjust { get; set; }
         public PortalSettings Portal { get; set; }
+        public EmailSettings Email { get; set; }
+        public EncryptionSettings Encryption { get; set; }
+        public SmppSettings Smpp { get; set; }
+        public SmppSettings mobily_Smpp { get; set; }
+        public string[] Mobily_MSISDN_Ranges { get; set; }
+        public SessionTokenSettings SessionToken { get; set; }
+        public SecurityPINLockoutSettings SecurityPINLockout { get; set; }
+        public GeneralSettings General { get; set; }
+        public SftpSettings Sftp { get; set; }
+        public CareerConfigSettings CareerConfig { get; set; }
+        public VimeoConfigSettings VimeoConfig { get; set; }
+        public HuaweiSupportEmailSettings HuaweiSupportEmail { get; set; }
+        public LogsDirectorySettings LogsDirectory { get; set; }
+        public DisabledServicesSettings DisabledServices { get; set; }
+        // The settings the program was composed with, for the static views in TorroRex.Shared.ConfigModels.
+        public static ConfigurationSettings Current { get; set; }
+        public HuaweiNewPoolSettings HuaweiNewPool { get; set; }
+        public BalanceTransferSettings BalanceTransfer { get; set; }
+        public GatewayPercentageAccessSettings GatewayPercentageAccess { get; set; }
+        public DepositTextSettings DepositText { get; set; }
+        public MailChimpSettings MailChimpConfig { get; set; }
     }
 
     public class ConnectionStringsSettings
@@ -65,55 +87,95 @@ namespace TorroRex.Common.Configuration
         {
             return Environment == "Production";
         }
+        public bool ShowVanityNumbers { get; set; }
+        public int DelaySuppOfferSubscription { get; set; }
+        public int FUPInGBPerDay { get; set; }
+        public string GigaCoinTypeId { get; set; }
+        public decimal MinPartialBillAmount { get; set; }
+        public decimal OnboardingPostPaidVat { get; set; }
+        public decimal SIMReplacementFeesWithVat { get; set; }
+        public decimal SIMReplacementFeesWithoutVat { get; set; }
     }
 
     public class HuaweiSettings
     {
         public string URL { get; set; }
         public string BillHistoryFileURL { get; set; }
+        public int? Version { get; set; }
+        public string Channel { get; set; }
+        public string PartnerId { get; set; }
+        public string AccessUser { get; set; }
+        public string AccessPassword { get; set; }
+        public string BlueAccessPassword { get; set; }
+        public string HuaweiQueryNumberPool { get; set; }
+        public string ArServicesContractName { get; set; }
+        public string ArServicesURL { get; set; }
+        public string EncryptionKey { get; set; }
     }
 
-    public partial class SematiSettings
+    public class SematiSettings
     {
         public string BaseUrl { get; set; }
         public string SematiBaseUrl { get; set; }
         public string SematiGatewayBaseUrl { get; set; }
         public string ClientActivationToken { get; set; }
+        public string ApiKey { get; set; }
+        public string EmployeeId { get; set; }
+        public int LastVerification { get; set; }
+        public int CallBackExpirationPeriodInSeconds { get; set; }
+        public int CallBackExpirationMaxPeriodInSeconds { get; set; }
+        public List<string> CorporateMsisdnPrefixes { get; set; } = new List<string>();
+        public List<string> PostpaidDataMsisdnPrefixes { get; set; } = new List<string>();
+        public List<string> PostpaidMsisdnPrefixes { get; set; } = new List<string>();
     }
 
-    public partial class T2Config
+    public class T2Config
     {
         public string BaseUrl { get; set; }
+        public string ApiToken { get; set; }
     }
 
-    public partial class DToneSettings
+    public class DToneSettings
     {
         public string BaseUrl { get; set; }
+        public string ApiToken { get; set; }
+        public string Type { get; set; }
     }
 
-    public partial class DingSettings
+    public class DingSettings
     {
         public string BaseUrl { get; set; }
+        public string Api_key { get; set; }
     }
 
-    public partial class WBKSettings
+    public class WBKSettings
     {
         public string BaseUrl { get; set; }
+        public string BearerToken { get; set; }
+        public string token { get; set; }
+        public string booking_source { get; set; }
     }
 
-    public partial class PrireNoSettings
+    public class PrireNoSettings
     {
         public string BaseUrl { get; set; }
+        public string Api_key { get; set; }
     }
 
-    public partial class ITGSettings
+    public class ITGSettings
     {
         public string BaseUrl { get; set; }
+        public string ICT_QUAVORIAAuthToken { get; set; }
+        public string Offers_QUAVORIAAuthToken { get; set; }
+        public string QUAVORIA_Auth_Token { get; set; }
+        public string PushNotificationToken { get; set; }
     }
 
-    public partial class AbsherConfig
+    public class AbsherConfig
     {
         public string EndPointUrl { get; set; }
+        public string UserName { get; set; }
+        public string Password { get; set; }
     }
 
     public class OTOSettings
@@ -141,5 +203,115 @@ namespace TorroRex.Common.Configuration
     public class PortalSettings
     {
         public string ApiKey { get; set; }
+    }
+
+    public class EmailSettings
+    {
+        public string SmtpHost { get; set; }
+        public int SmtpPort { get; set; }
+        public string SmtpUsername { get; set; }
+        public string SmtpPassword { get; set; }
+        public string SenderAddress { get; set; }
+        public string DisplayUsername { get; set; }
+    }
+
+    public class EncryptionSettings
+    {
+        public string Key { get; set; }
+        public string Salt { get; set; }
+        public string HyperPayKey { get; set; }
+        public string HyperPayKeyProd { get; set; }
+    }
+
+    public class SmppSettings
+    {
+        public string IP { get; set; }
+        public int Port { get; set; }
+        public string SystemId { get; set; }
+        public string Password { get; set; }
+        public string SourceNumber { get; set; }
+    }
+
+    public class SessionTokenSettings
+    {
+        public int LifetimeMinutes { get; set; }
+        public int ByteCount { get; set; }
+    }
+
+    public class SecurityPINLockoutSettings
+    {
+        public int LockoutDurationInMinutes { get; set; }
+        public int LockoutTrialCount { get; set; }
+    }
+
+    public class SftpSettings
+    {
+        public string Username { get; set; }
+        public string Password { get; set; }
+    }
+
+    public class CareerConfigSettings
+    {
+        public string AllowedFileExtensons { get; set; }
+        public int MaxFileSizeMB { get; set; }
+        public string CareerVacancyEmail { get; set; }
+    }
+
+    public class VimeoConfigSettings
+    {
+        public string BaseUrl { get; set; }
+        public string token { get; set; }
+    }
+
+    public class HuaweiSupportEmailSettings
+    {
+        public string SupportEmails { get; set; }
+        public string CC { get; set; }
+    }
+
+    public class LogsDirectorySettings
+    {
+        public string FilePath { get; set; }
+    }
+
+    public class HuaweiNewPoolSettings
+    {
+        public bool UseNewPool { get; set; }
+        public string Channel { get; set; }
+        public string AccessUser { get; set; }
+        public string OperatorId { get; set; }
+    }
+
+    public class DepositTextSettings
+    {
+        public string EN { get; set; }
+        public string AR { get; set; }
+    }
+
+    public class GatewayPercentageAccessSettings
+    {
+        public int AccountBalanceAndFreeUnitAccess { get; set; }
+    }
+
+    public class BalanceTransferSettings
+    {
+        public decimal TransferFees { get; set; }
+    }
+
+    public class DisabledServicesSettings
+    {
+        public bool IsSendInitialBalanceDisabled { get; set; }
+        public bool BypassSematiEligibilityCheck { get; set; }
+        public bool IsCorrectNationalityDisabled { get; set; }
+        public bool IsInternationalTransferDisabled { get; set; }
+        public bool IsDeeplinkingLogDisabled { get; set; }
+    }
+
+    public class MailChimpSettings
+    {
+        public string ApiKey { get; set; }
+        public string RegisterationAudienceId { get; set; }
+        public string SimOrderAudienceId { get; set; }
+        public string SimActivationAudienceId { get; set; }
     }
 }

@@ -9,10 +9,6 @@ namespace TorroRex.Common.Extensions
             return value.ToString().PadLeft(length, '0');
         }
 
-        public static decimal ApplyDiscount(this decimal price, decimal discountPercentage)
-        {
-            return price - price * discountPercentage / 100;
-        }
 
         public static bool IsValidLatitude(this decimal latitude)
         {
@@ -24,10 +20,6 @@ namespace TorroRex.Common.Extensions
             return longitude >= -180 && longitude <= 180;
         }
 
-        public static string ToHexString(this byte[] bytes)
-        {
-            return Convert.ToHexString(bytes);
-        }
 
         public static ulong ToUInt64UnixTimeStamp(this DateTime dateTime)
         {

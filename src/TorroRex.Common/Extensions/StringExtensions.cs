@@ -28,10 +28,6 @@ namespace TorroRex.Common.Extensions
             return Enum.Parse<T>(value.Replace(" ", string.Empty), true);
         }
 
-        public static byte[] ToByteArray(this string hex)
-        {
-            return Convert.FromHexString(hex);
-        }
 
         public static bool InterpretBool(this string value)
         {

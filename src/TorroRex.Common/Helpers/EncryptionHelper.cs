@@ -1,3 +1,4 @@
+using System.Security.Cryptography;
 using System;
 using System.Text;
 
@@ -11,6 +12,13 @@ namespace TorroRex.Common.Helpers
             var payload = token.Split('.')[1].Replace('-', '+').Replace('_', '/');
             payload = payload.PadRight(payload.Length + (4 - payload.Length % 4) % 4, '=');
             return Encoding.UTF8.GetString(Convert.FromBase64String(payload));
+        }
+
+        // A keyed hash of the value (HMAC-SHA256 under the AES-GCM key), in Base64, as the BSS keeps ID numbers.
+        public static string ComputeAesGcmHash(string value, string key)
+        {
+            using HMACSHA256 hmac = new HMACSHA256(Encoding.UTF8.GetBytes(key ?? string.Empty));
+            return Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(value ?? string.Empty)));
         }
     }
 }

@@ -9,11 +9,11 @@ namespace TorroRex.Entities.Database
         public string Request { get; set; }
         public string Response { get; set; }
         public string ThirdParty { get; set; }
-        public bool IsFail { get; set; }
         public string EndPoint { get; set; }
         public string Url { get; set; }
         public string Method { get; set; }
         public int? StatusCode { get; set; }
         public DateTime CreationDate { get; set; }
+        public bool? IsFail { get; set; }
     }
 }

@@ -3,21 +3,21 @@
 CREATE TABLE IF NOT EXISTS `AbsherTokenProcess` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `ClientId` INT NULL,
-    `MSISDN` VARCHAR(500) NULL,
-    `ICCID` VARCHAR(500) NULL,
+    `MSISDN` TEXT NULL,
+    `ICCID` TEXT NULL,
     `ActionType` INT NOT NULL DEFAULT 0,
     `isExpired` TINYINT(1) NOT NULL DEFAULT 0,
-    `PersonId` VARCHAR(500) NULL,
+    `PersonId` TEXT NULL,
     `PersonType` INT NOT NULL DEFAULT 0,
-    `ServiceName` VARCHAR(500) NULL,
+    `ServiceName` TEXT NULL,
     `OrderId` INT NULL,
     `AbsherToken` TEXT NULL,
-    `TransactionId` VARCHAR(500) NULL,
-    `BorderId` VARCHAR(500) NULL,
-    `AbsherDeepLink` VARCHAR(500) NULL,
+    `TransactionId` TEXT NULL,
+    `BorderId` TEXT NULL,
+    `AbsherDeepLink` TEXT NULL,
     `AbsherVerficationStatus` INT NOT NULL DEFAULT 0,
-    `VerificatoinStatus` VARCHAR(500) NULL,
-    `RequestStatus` VARCHAR(500) NULL,
+    `VerificatoinStatus` TEXT NULL,
+    `RequestStatus` TEXT NULL,
     `AddedDate` DATETIME(6) NULL,
     `ModifiedDate` DATETIME(6) NULL,
     `CheckStatusDate` DATETIME(6) NULL
@@ -25,15 +25,15 @@ CREATE TABLE IF NOT EXISTS `AbsherTokenProcess` (
 
 CREATE TABLE IF NOT EXISTS `AdjustEventLog` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `Event` VARCHAR(500) NULL,
+    `Event` TEXT NULL,
     `ClientId` INT NOT NULL DEFAULT 0,
     `OrderId` INT NOT NULL DEFAULT 0,
-    `Msisdn` VARCHAR(500) NULL,
+    `Msisdn` TEXT NULL,
     `Revenue` DECIMAL(18,4) NULL,
-    `Parameters` VARCHAR(500) NULL,
+    `Parameters` TEXT NULL,
     `DeviceType` INT NULL,
-    `DeviceAdsId` VARCHAR(500) NULL,
-    `DeviceId` VARCHAR(500) NULL,
+    `DeviceAdsId` TEXT NULL,
+    `DeviceId` TEXT NULL,
     `IsDataResidency` TINYINT(1) NOT NULL DEFAULT 0,
     `IsPending` TINYINT(1) NOT NULL DEFAULT 0,
     `IsSubmitted` TINYINT(1) NOT NULL DEFAULT 0,
@@ -43,13 +43,23 @@ CREATE TABLE IF NOT EXISTS `AdjustEventLog` (
 
 CREATE TABLE IF NOT EXISTS `AppVersion` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `MinimumRequiredVersion` VARCHAR(500) NULL,
+    `MinimumRequiredVersion` TEXT NULL,
     `OperatingSystem` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `BalanceTransfer` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `TransferorClientId` INT NOT NULL DEFAULT 0,
+    `TransferorMsisdn` TEXT NULL,
+    `TransfereeClientId` INT NULL,
+    `TransfereeMsisdn` TEXT NULL,
+    `Amount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `Fees` DECIMAL(18,4) NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `BlacklistedNationalID` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `NationalId` VARCHAR(500) NULL,
+    `NationalId` TEXT NULL,
     `AddedBy` INT NULL,
     `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     `ModifiedBy` INT NULL,
@@ -60,68 +70,84 @@ CREATE TABLE IF NOT EXISTS `BlueIDsTickets` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `ClientId` INT NOT NULL DEFAULT 0,
     `CreationDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
-    `Email` VARCHAR(500) NULL,
-    `Msisdn` VARCHAR(500) NULL,
+    `Email` TEXT NULL,
+    `Msisdn` TEXT NULL,
     `gameId` INT NOT NULL DEFAULT 0,
-    `Gender` VARCHAR(500) NULL,
+    `Gender` TEXT NULL,
     `IsConfirmed` TINYINT(1) NOT NULL DEFAULT 0,
-    `NationalityId` VARCHAR(500) NULL,
-    `Name` VARCHAR(500) NULL
+    `NationalityId` TEXT NULL,
+    `Name` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `Client` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `Guid` CHAR(36) NULL,
-    `PhoneNumber` VARCHAR(500) NULL,
-    `Email` VARCHAR(500) NULL,
-    `FirstName` VARCHAR(500) NULL,
-    `LastName` VARCHAR(500) NULL,
-    `HuaweiCustomerId` VARCHAR(500) NULL,
-    `PaymentType` VARCHAR(500) NULL,
-    `IsNewPool` TINYINT(1) NOT NULL DEFAULT 0,
+    `PhoneNumber` TEXT NULL,
+    `Email` TEXT NULL,
+    `FirstName` TEXT NULL,
+    `LastName` TEXT NULL,
+    `HuaweiCustomerId` TEXT NULL,
+    `PaymentType` TEXT NULL,
     `IsNewUser` TINYINT(1) NOT NULL DEFAULT 0,
     `SubscriptionDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
-    `CommunicationEmail` VARCHAR(500) NULL,
+    `CommunicationEmail` TEXT NULL,
     `Nationality` INT NOT NULL DEFAULT 0,
-    `NationalityId` VARCHAR(500) NULL,
+    `NationalityId` TEXT NULL,
     `NationalityType` TINYINT UNSIGNED NULL,
-    `Eligibility` INT NOT NULL DEFAULT 0
+    `Eligibility` INT NOT NULL DEFAULT 0,
+    `FirstNameAR` TEXT NULL,
+    `LastNameAR` TEXT NULL,
+    `Guid` CHAR(36) NULL,
+    `IsNewPool` TINYINT(1) NULL,
+    `HuaweiAccountId` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `ClientMsisdn` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `ClientId` INT NOT NULL DEFAULT 0,
-    `PhoneNumber` VARCHAR(500) NULL,
-    `SubscriberStatus` VARCHAR(500) NULL,
-    `PaymentType` VARCHAR(500) NULL
+    `PhoneNumber` TEXT NULL,
+    `SubscriberStatus` TEXT NULL,
+    `PaymentType` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `ClientReferralCodeInfo` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Msisdn` TEXT NULL,
+    `DiscountPercentage` DECIMAL(18,4) NULL,
+    `DiscountOfferId` TEXT NULL,
+    `PrimaryOfferingId` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `Commitment` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `IsFree` TINYINT(1) NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `Country` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `NameAR` VARCHAR(500) NULL,
-    `NameEN` VARCHAR(500) NULL,
+    `NameAR` TEXT NULL,
+    `NameEN` TEXT NULL,
     `IsGCCCountry` TINYINT(1) NOT NULL DEFAULT 0,
     `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `CountryCode` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `Code` VARCHAR(500) NULL,
-    `NameEN` VARCHAR(500) NULL,
-    `NameAR` VARCHAR(500) NULL
+    `Code` TEXT NULL,
+    `NameEN` TEXT NULL,
+    `NameAR` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `DingInternationalTransfer` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `ClientId` INT NOT NULL DEFAULT 0,
-    `Msisdn` VARCHAR(500) NULL,
-    `SkuCode` VARCHAR(500) NULL,
-    `AccountNumber` VARCHAR(500) NULL,
+    `Msisdn` TEXT NULL,
+    `SkuCode` TEXT NULL,
+    `AccountNumber` TEXT NULL,
     `SendValue` DECIMAL(18,4) NOT NULL DEFAULT 0,
     `ReceiveValue` DECIMAL(18,4) NOT NULL DEFAULT 0,
-    `ReceiveCurrencyIso` VARCHAR(500) NULL,
-    `DistributorRef` VARCHAR(500) NULL,
-    `TransferRef` VARCHAR(500) NULL,
+    `ReceiveCurrencyIso` TEXT NULL,
+    `DistributorRef` TEXT NULL,
+    `TransferRef` TEXT NULL,
     `Status` INT NOT NULL DEFAULT 0,
     `Refunded` TINYINT(1) NOT NULL DEFAULT 0,
     `CreationDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
@@ -129,13 +155,13 @@ CREATE TABLE IF NOT EXISTS `DingInternationalTransfer` (
 
 CREATE TABLE IF NOT EXISTS `DisposableDomain` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `Domain` VARCHAR(500) NULL
+    `Domain` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `ESimInstallationInstruction` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `TextEN` VARCHAR(500) NULL,
-    `TextAR` VARCHAR(500) NULL,
+    `TextEN` TEXT NULL,
+    `TextAR` TEXT NULL,
     `DeviceType` INT NOT NULL DEFAULT 0,
     `AddedBy` INT NULL,
     `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
@@ -145,8 +171,8 @@ CREATE TABLE IF NOT EXISTS `ESimInstallationInstruction` (
 
 CREATE TABLE IF NOT EXISTS `EarlyAccessCode` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `PhoneNumber` VARCHAR(500) NULL,
-    `Passcode` VARCHAR(500) NULL,
+    `PhoneNumber` TEXT NULL,
+    `Passcode` TEXT NULL,
     `ExpiryDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     `RequestedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     `Status` INT NOT NULL DEFAULT 0,
@@ -156,9 +182,9 @@ CREATE TABLE IF NOT EXISTS `EarlyAccessCode` (
 CREATE TABLE IF NOT EXISTS `ErrorLogEntry` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `Device` INT NOT NULL DEFAULT 0,
-    `UserName` VARCHAR(500) NULL,
+    `UserName` TEXT NULL,
     `RequestUrl` TEXT NULL,
-    `RequestParameters` VARCHAR(500) NULL,
+    `RequestParameters` TEXT NULL,
     `ExceptionType` INT NOT NULL DEFAULT 0,
     `ExceptionMessage` TEXT NULL,
     `StackTrace` TEXT NULL,
@@ -167,10 +193,10 @@ CREATE TABLE IF NOT EXISTS `ErrorLogEntry` (
 
 CREATE TABLE IF NOT EXISTS `FAQ` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `QuestionEN` VARCHAR(500) NULL,
-    `QuestionAR` VARCHAR(500) NULL,
-    `AnswerEN` VARCHAR(500) NULL,
-    `AnswerAR` VARCHAR(500) NULL,
+    `QuestionEN` TEXT NULL,
+    `QuestionAR` TEXT NULL,
+    `AnswerEN` TEXT NULL,
+    `AnswerAR` TEXT NULL,
     `FAQTagId` INT NULL,
     `Status` TINYINT(1) NOT NULL DEFAULT 0,
     `TopXIndicator` TINYINT(1) NOT NULL DEFAULT 0
@@ -178,118 +204,216 @@ CREATE TABLE IF NOT EXISTS `FAQ` (
 
 CREATE TABLE IF NOT EXISTS `FAQTag` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `NameEN` VARCHAR(500) NULL,
-    `NameAR` VARCHAR(500) NULL
+    `NameEN` TEXT NULL,
+    `NameAR` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `JuniorBlueLog` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `JuniorMsisdn` TEXT NULL,
+    `ParentMsisdn` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `LineTerminationReason` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `ReasonEn` VARCHAR(500) NULL,
-    `ReasonAr` VARCHAR(500) NULL
+    `ReasonEn` TEXT NULL,
+    `ReasonAr` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `MeasureUnit` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `UnitCode` VARCHAR(500) NULL,
-    `NameEN` VARCHAR(500) NULL,
-    `NameAR` VARCHAR(500) NULL,
-    `HuaweiUnitName` VARCHAR(500) NULL
+    `UnitCode` TEXT NULL,
+    `NameEN` TEXT NULL,
+    `NameAR` TEXT NULL,
+    `HuaweiUnitName` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `MobileVerification` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
-    `NationalId` VARCHAR(500) NULL,
-    `PhoneNumber` VARCHAR(500) NULL,
+    `NationalId` TEXT NULL,
+    `PhoneNumber` TEXT NULL,
     `StatusCode` INT NULL,
     `StatusMessage` TEXT NULL,
-    `TransactionId` VARCHAR(500) NULL
+    `TransactionId` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `Nationality` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `NameEN` VARCHAR(500) NULL,
-    `NameAR` VARCHAR(500) NULL,
+    `NameEN` TEXT NULL,
+    `NameAR` TEXT NULL,
     `SematiNationalityId` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `NumberCategoryMapping` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0,
+    `HasDiscount` TINYINT(1) NULL,
+    `AmountBeforeDiscount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `Operator` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `NameAR` VARCHAR(500) NULL,
-    `NameEN` VARCHAR(500) NULL,
-    `HuaweiId` VARCHAR(500) NULL,
+    `NameAR` TEXT NULL,
+    `NameEN` TEXT NULL,
+    `HuaweiId` TEXT NULL,
     `IsRoaming` TINYINT(1) NOT NULL DEFAULT 0,
     `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `OtoOrder` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `MSISDN` VARCHAR(500) NULL,
-    `ICCID` VARCHAR(500) NULL
+    `MSISDN` TEXT NULL,
+    `ICCID` TEXT NULL,
+    `OtoOrderId` TEXT NULL,
+    `SelectedPlanId` INT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `OutgoingLogEntry` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `RequestUrl` TEXT NULL,
-    `Request` VARCHAR(500) NULL,
-    `Response` VARCHAR(500) NULL,
-    `ThirdParty` VARCHAR(500) NULL,
-    `IsFail` TINYINT(1) NOT NULL DEFAULT 0,
-    `EndPoint` VARCHAR(500) NULL,
+    `Request` TEXT NULL,
+    `Response` TEXT NULL,
+    `ThirdParty` TEXT NULL,
+    `EndPoint` TEXT NULL,
     `Url` TEXT NULL,
-    `Method` VARCHAR(500) NULL,
+    `Method` TEXT NULL,
     `StatusCode` INT NULL,
-    `CreationDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
+    `CreationDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `IsFail` TINYINT(1) NULL
+);
+
+CREATE TABLE IF NOT EXISTS `PickedMsisdnLog` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Msisdn` TEXT NULL,
+    `IsPick` TINYINT(1) NOT NULL DEFAULT 0,
+    `CreatedBy` TEXT NULL,
+    `CreatedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedDate` DATETIME(6) NULL
+);
+
+CREATE TABLE IF NOT EXISTS `PlanTag` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY
 );
 
 CREATE TABLE IF NOT EXISTS `PopUp` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `Key` VARCHAR(500) NULL,
-    `TitleEN` VARCHAR(500) NULL,
-    `TitleAR` VARCHAR(500) NULL,
-    `DescriptionEN` VARCHAR(500) NULL,
-    `DescriptionAR` VARCHAR(500) NULL,
+    `Key` TEXT NULL,
+    `TitleEN` TEXT NULL,
+    `TitleAR` TEXT NULL,
+    `DescriptionEN` TEXT NULL,
+    `DescriptionAR` TEXT NULL,
     `IsActive` TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `PostpondedCreditLimit` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Msisdn` TEXT NULL,
+    `NewCreditLimit` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `Status` INT NOT NULL DEFAULT 0,
+    `ReadyDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
+);
+
+CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `OfferingId` TEXT NULL,
+    `IsHybrid` TINYINT(1) NOT NULL DEFAULT 0,
+    `DisplayNameAR` TEXT NULL,
+    `DisplayNameEN` TEXT NULL,
+    `MonthlyValidity` TEXT NULL,
+    `ValidityPeriodTextAR` TEXT NULL,
+    `ValidityPeriodTextEN` TEXT NULL,
+    `ValidityPeriod` TEXT NULL,
+    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `IsNewUserPlan` TINYINT(1) NOT NULL DEFAULT 0,
+    `SendInitialBalance` TINYINT(1) NOT NULL DEFAULT 0,
+    `CreditLimit` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `IsBlue` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsJuniorPlan` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsDataPlan` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsMultiSimPlan` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsGuestPlan` TINYINT(1) NOT NULL DEFAULT 0,
+    `NameEN` TEXT NULL,
+    `NameAR` TEXT NULL,
+    `SecondaryPlanOfferingId` TEXT NULL,
+    `HasUnlimitedData` TINYINT(1) NOT NULL DEFAULT 0,
+    `HasESim` TINYINT(1) NOT NULL DEFAULT 0,
+    `ESimPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `IsRealHybrid` TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `ReferralCodeOffers` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `IsDefault` TINYINT(1) NOT NULL DEFAULT 0,
+    `OfferId` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `RoamingDetails` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `RoamingTipsAR` VARCHAR(500) NULL,
-    `RoamingTipsEN` VARCHAR(500) NULL,
-    `TermsAndConditionsAR` VARCHAR(500) NULL,
-    `TermsAndConditionsEN` VARCHAR(500) NULL,
-    `AutoPaymentAR` VARCHAR(500) NULL,
-    `AutoPaymentEN` VARCHAR(500) NULL
+    `RoamingTipsAR` TEXT NULL,
+    `RoamingTipsEN` TEXT NULL,
+    `TermsAndConditionsAR` TEXT NULL,
+    `TermsAndConditionsEN` TEXT NULL,
+    `AutoPaymentAR` TEXT NULL,
+    `AutoPaymentEN` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `RoamingTariff` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `CountryId` INT NULL,
     `OperatorId` INT NULL,
-    `CountryEN` VARCHAR(500) NULL,
-    `CountryAR` VARCHAR(500) NULL,
-    `OperatorEN` VARCHAR(500) NULL,
-    `OperatorAR` VARCHAR(500) NULL,
-    `ServiceEN` VARCHAR(500) NULL,
-    `ServiceAR` VARCHAR(500) NULL,
-    `PriceEN` VARCHAR(500) NULL,
-    `PriceAR` VARCHAR(500) NULL,
+    `CountryEN` TEXT NULL,
+    `CountryAR` TEXT NULL,
+    `OperatorEN` TEXT NULL,
+    `OperatorAR` TEXT NULL,
+    `ServiceEN` TEXT NULL,
+    `ServiceAR` TEXT NULL,
+    `PriceEN` TEXT NULL,
+    `PriceAR` TEXT NULL,
     `AddedBy` INT NULL,
     `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     `ModifiedBy` INT NULL,
     `ModifiedDate` DATETIME(6) NULL
 );
 
+CREATE TABLE IF NOT EXISTS `SecondaryPlan` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `OfferingId` TEXT NULL,
+    `Comment2EN` TEXT NULL,
+    `Comment1AR` TEXT NULL,
+    `Comment2AR` TEXT NULL,
+    `Comment1EN` TEXT NULL,
+    `DisplayNameAR` TEXT NULL,
+    `DisplayNameEN` TEXT NULL,
+    `ValidityPeriod` TEXT NULL,
+    `AdditionalBenefitAR` TEXT NULL,
+    `AdditionalBenefitEN` TEXT NULL,
+    `ValidityPeriodType` TEXT NULL,
+    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `OfferingName` TEXT NULL,
+    `SendInitialBalance` TINYINT(1) NOT NULL DEFAULT 0
+);
+
 CREATE TABLE IF NOT EXISTS `SecurityPIN` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `ClientId` INT NOT NULL DEFAULT 0,
-    `PIN` VARCHAR(500) NULL,
-    `LastTwoDigits` VARCHAR(500) NULL,
+    `PIN` TEXT NULL,
+    `LastTwoDigits` TEXT NULL,
     `RetryCount` INT NOT NULL DEFAULT 0,
     `IsLocked` TINYINT(1) NOT NULL DEFAULT 0,
     `LastLockDate` DATETIME(6) NULL,
     `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     `ModifiedDate` DATETIME(6) NULL
+);
+
+CREATE TABLE IF NOT EXISTS `ServiceType` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `TypeId` TEXT NULL,
+    `NameEN` TEXT NULL,
+    `NameAR` TEXT NULL,
+    `Category` INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `SessionToken` (
@@ -298,9 +422,9 @@ CREATE TABLE IF NOT EXISTS `SessionToken` (
     `TokenType` INT NOT NULL DEFAULT 0,
     `UserId` INT NULL,
     `ClientId` INT NULL,
-    `PhoneNumber` VARCHAR(500) NULL,
+    `PhoneNumber` TEXT NULL,
     `PrimaryClientId` INT NULL,
-    `PrimaryMSISDN` VARCHAR(500) NULL,
+    `PrimaryMSISDN` TEXT NULL,
     `GameConfigurationId` INT NULL,
     `Started` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     `Expires` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
@@ -309,28 +433,38 @@ CREATE TABLE IF NOT EXISTS `SessionToken` (
 CREATE TABLE IF NOT EXISTS `Settings` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `Key` INT NOT NULL DEFAULT 0,
-    `Value` VARCHAR(500) NULL
+    `Value` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `SharedBenefitsHistory` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `BenefitType` INT NOT NULL DEFAULT 0,
+    `SharedCount` INT NOT NULL DEFAULT 0,
+    `TransfereeNickName` TEXT NULL,
+    `TransfereeMsisdn` TEXT NULL,
+    `OfferingId` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `SmsMessage` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `Destination` VARCHAR(500) NULL,
+    `Destination` TEXT NULL,
     `MessageBody` TEXT NULL,
     `Timestamp` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
 );
 
 CREATE TABLE IF NOT EXISTS `SmsPhoneNumber` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `SerialNumber` VARCHAR(500) NULL,
-    `PhoneNumber` VARCHAR(500) NULL,
+    `SerialNumber` TEXT NULL,
+    `PhoneNumber` TEXT NULL,
     `Timestamp` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     `Status` INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `SocialMediaLookup` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `NameEN` VARCHAR(500) NULL,
-    `NameAR` VARCHAR(500) NULL,
+    `NameEN` TEXT NULL,
+    `NameAR` TEXT NULL,
     `Url` TEXT NULL,
     `IconUrl` TEXT NULL
 );
@@ -338,23 +472,23 @@ CREATE TABLE IF NOT EXISTS `SocialMediaLookup` (
 CREATE TABLE IF NOT EXISTS `Store` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `StoreTypeId` INT NOT NULL DEFAULT 0,
-    `NameEN` VARCHAR(500) NULL,
-    `NameAR` VARCHAR(500) NULL,
-    `Latitude` VARCHAR(500) NULL,
-    `Longitude` VARCHAR(500) NULL,
-    `CountryEN` VARCHAR(500) NULL,
-    `CountryAR` VARCHAR(500) NULL,
-    `RegionEN` VARCHAR(500) NULL,
-    `RegionAR` VARCHAR(500) NULL,
-    `CityEN` VARCHAR(500) NULL,
-    `CityAR` VARCHAR(500) NULL,
-    `AddressEN` VARCHAR(500) NULL,
-    `AddressAR` VARCHAR(500) NULL,
-    `OperatingTimeEN` VARCHAR(500) NULL,
-    `OperatingTimeAR` VARCHAR(500) NULL,
-    `PhoneNumber` VARCHAR(500) NULL,
-    `Email` VARCHAR(500) NULL,
-    `PickupLocationCode` VARCHAR(500) NULL,
+    `NameEN` TEXT NULL,
+    `NameAR` TEXT NULL,
+    `Latitude` TEXT NULL,
+    `Longitude` TEXT NULL,
+    `CountryEN` TEXT NULL,
+    `CountryAR` TEXT NULL,
+    `RegionEN` TEXT NULL,
+    `RegionAR` TEXT NULL,
+    `CityEN` TEXT NULL,
+    `CityAR` TEXT NULL,
+    `AddressEN` TEXT NULL,
+    `AddressAR` TEXT NULL,
+    `OperatingTimeEN` TEXT NULL,
+    `OperatingTimeAR` TEXT NULL,
+    `PhoneNumber` TEXT NULL,
+    `Email` TEXT NULL,
+    `PickupLocationCode` TEXT NULL,
     `Status` INT NOT NULL DEFAULT 0,
     `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0,
     `AddedBy` INT NULL,
@@ -365,8 +499,8 @@ CREATE TABLE IF NOT EXISTS `Store` (
 
 CREATE TABLE IF NOT EXISTS `StoreType` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `EnglishName` VARCHAR(500) NULL,
-    `ArabicName` VARCHAR(500) NULL,
+    `EnglishName` TEXT NULL,
+    `ArabicName` TEXT NULL,
     `Status` INT NOT NULL DEFAULT 0,
     `AddedBy` INT NULL,
     `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
@@ -376,20 +510,25 @@ CREATE TABLE IF NOT EXISTS `StoreType` (
 
 CREATE TABLE IF NOT EXISTS `ThirdPartyError` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `ThirdParty` VARCHAR(500) NULL,
-    `ErrorCode` VARCHAR(500) NULL,
-    `MessageEN` VARCHAR(500) NULL,
-    `MessageAR` VARCHAR(500) NULL
+    `ThirdParty` TEXT NULL,
+    `ErrorCode` TEXT NULL,
+    `MessageEN` TEXT NULL,
+    `MessageAR` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `TransferDenomination` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Denomination` DECIMAL(18,4) NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `User` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `Guid` CHAR(36) NULL,
-    `Email` VARCHAR(500) NULL,
-    `FirstName` VARCHAR(500) NULL,
-    `LastName` VARCHAR(500) NULL,
-    `PhoneNumber` VARCHAR(500) NULL,
-    `Password` VARCHAR(500) NULL,
+    `Email` TEXT NULL,
+    `FirstName` TEXT NULL,
+    `LastName` TEXT NULL,
+    `PhoneNumber` TEXT NULL,
+    `Password` TEXT NULL,
     `PasswordResetToken` TEXT NULL,
     `PasswordResetTokenExpiration` DATETIME(6) NULL,
     `Status` INT NOT NULL DEFAULT 0,
@@ -404,23 +543,23 @@ CREATE TABLE IF NOT EXISTS `UserClaim` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `UserId` INT NOT NULL DEFAULT 0,
     `ClaimType` INT NOT NULL DEFAULT 0,
-    `Value` VARCHAR(500) NULL,
+    `Value` TEXT NULL,
     `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `WebsiteMetadata` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `Page` VARCHAR(500) NULL,
-    `TitleEN` VARCHAR(500) NULL,
-    `TitleAR` VARCHAR(500) NULL,
-    `DescriptionEN` VARCHAR(500) NULL,
-    `DescriptionAR` VARCHAR(500) NULL,
-    `Keywords` VARCHAR(500) NULL
+    `Page` TEXT NULL,
+    `TitleEN` TEXT NULL,
+    `TitleAR` TEXT NULL,
+    `DescriptionEN` TEXT NULL,
+    `DescriptionAR` TEXT NULL,
+    `Keywords` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `SmsMessagePart` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `WholeMessageId` INT NOT NULL DEFAULT 0,
-    `MessageId` VARCHAR(500) NULL,
+    `MessageId` TEXT NULL,
     `Status` INT NOT NULL DEFAULT 0
 );

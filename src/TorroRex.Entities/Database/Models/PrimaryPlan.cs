@@ -13,5 +13,21 @@ namespace TorroRex.Entities.Database.Models
         public string ValidityPeriod { get; set; }
         public decimal Price { get; set; }
         public int Id { get; set; }
+        public TorroRex.Entities.Enums.NumberTiers DefaultVanityLevel { get; set; }
+        public bool IsNewUserPlan { get; set; }
+        public bool SendInitialBalance { get; set; }
+        public decimal CreditLimit { get; set; }
+        public bool IsBlue { get; set; }
+        public bool IsJuniorPlan { get; set; }
+        public bool IsDataPlan { get; set; }
+        public bool IsMultiSimPlan { get; set; }
+        public bool IsGuestPlan { get; set; }
+        public string NameEN { get; set; }
+        public string NameAR { get; set; }
+        public string SecondaryPlanOfferingId { get; set; }
+        public bool HasUnlimitedData { get; set; }
+        public bool HasESim { get; set; }
+        public decimal ESimPrice { get; set; }
+        public bool IsRealHybrid { get; set; }
     }
 }

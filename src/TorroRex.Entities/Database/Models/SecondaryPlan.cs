@@ -3,7 +3,6 @@ namespace TorroRex.Entities.Database.Models
     public class SecondaryPlan
     {
         public string OfferingId { get; set; }
-        public string PlanType { get; set; }
         public string Comment2EN { get; set; }
         public string Comment1AR { get; set; }
         public string Comment2AR { get; set; }
@@ -16,5 +15,8 @@ namespace TorroRex.Entities.Database.Models
         public string ValidityPeriodType { get; set; }
         public decimal Price { get; set; }
         public int Id { get; set; }
+        public string OfferingName { get; set; }
+        public TorroRex.Entities.Enums.Plan.PlanType PlanType { get; set; }
+        public bool SendInitialBalance { get; set; }
     }
 }

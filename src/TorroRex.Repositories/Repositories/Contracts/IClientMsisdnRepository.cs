@@ -6,6 +6,8 @@ namespace TorroRex.Repositories.Repositories.Contracts
 {
     public interface IClientMsisdnRepository : IBaseRepository<ClientMsisdn>
     {
-        Task<ClientMsisdn> GetByBrireroNumber(string msisdn);
+        Task<ClientMsisdn> Get(int clientId);
+        Task<ClientMsisdn> GetByBrireroNumber(string phoneNumber);
+        Task<Client> GetClientByPhoneNumber(string phoneNumber);
     }
 }

@@ -7,5 +7,6 @@ namespace TorroRex.Repositories.Repositories.Contracts
     public interface IOtoOrderRepository : IBaseRepository<OtoOrder>
     {
         Task<OtoOrder> GetOrder(int id);
+        Task<OtoOrder> GetByOtoOrderId(string otoOrderId);
     }
 }

@@ -11,6 +11,11 @@ namespace TorroRex.Entities.API.Models.Adjust
         public string Msisdn { get; set; }
         public float? Revenue { get; set; }
         public Dictionary<string, string> CallbackParameters { get; set; } = new Dictionary<string, string>();
+        public PaymentType PaymentType { get; set; }
+        public bool IsHybrid { get; set; }
+        public bool IsGuest { get; set; }
+        public string PlanName { get; set; }
+        public string OfferingId { get; set; }
 
         public AdjustEventParameters()
         {
@@ -39,6 +44,17 @@ namespace TorroRex.Entities.API.Models.Adjust
                 CallbackParameters["is_esim"] = isESIM.Value.ToString();
             if (!string.IsNullOrEmpty(details))
                 CallbackParameters["details"] = details;
+        }
+
+        public AdjustEventParameters(AdjustEvent adjustEvent, PaymentType paymentType, bool isHybrid, int clientId, int orderId, bool isGuest, string msisdn, string planName = null, string offeringId = null)
+            : this(adjustEvent, clientId, msisdn)
+        {
+            OrderId = orderId;
+            PaymentType = paymentType;
+            IsHybrid = isHybrid;
+            IsGuest = isGuest;
+            PlanName = planName;
+            OfferingId = offeringId;
         }
     }
 }

@@ -1,6 +1,8 @@
 namespace TorroRex.Entities.API.Models.HuaweiModels
 {
-    public class RechargeModel
+    public class RechargeModel : BaseRechargeModel
     {
+        public decimal Amount { get; set; }
+        public string AssociatedOrderId { get; set; }
     }
 }

@@ -1,6 +1,7 @@
 namespace TorroRex.Entities.API.Models.HuaweiModels
 {
-    public class RechargeVoucherModel
+    public class RechargeVoucherModel : BaseRechargeModel
     {
+        public string PIN { get; set; }
     }
 }
