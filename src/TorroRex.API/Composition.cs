@@ -146,6 +146,16 @@ namespace TorroRex.API
             services.AddScoped<IMappingRepository, MappingRepository>();
             services.AddScoped<IReferralCodeOffersRepository, ReferralCodeOffersRepository>();
             services.AddScoped<IClientReferralCodeInfoRepository, ClientReferralCodeInfoRepository>();
+            // Area P
+            services.AddScoped<IOfferingHuaweiService, OfferingHuaweiService>();
+            services.AddScoped<IAccountHuaweiService, AccountHuaweiService>();
+            services.AddScoped<IFreeUnitRepository, FreeUnitRepository>();
+            services.AddScoped<IFreeUnitService, FreeUnitService>();
+            services.AddScoped<IPlanCategoryRepository, PlanCategoryRepository>();
+            services.AddScoped<IPlanCategoryTagRepository, PlanCategoryTagRepository>();
+            services.AddScoped<IPlanTagService, PlanTagService>();
+            services.AddScoped<ICurrentClientPlanRepository, CurrentClientPlanRepository>();
+            services.AddScoped<IClientPlanService, ClientPlanService>();
             return services;
         }
     }

@@ -395,7 +395,7 @@ namespace TorroRex.StandIns
                 : "";
             string units = string.Concat(subscriber.FreeUnits.Select(u => E("FreeUnits",
                 E("TypeId", u.Key) + E("TypeName", u.Key) + E("TotalInitialAmount", (long)u.Value) + E("TotalUnusedAmount", (long)u.Value) +
-                E("Detail", E("InitialAmount", (long)u.Value) + E("CurrentAmount", (long)u.Value) + E("ExpireTime", "20370101000000") +
+                E("Detail", E("InitialAmount", (long)u.Value) + E("CurrentAmount", (long)u.Value) + E("EffectiveTime", primary?.EffectiveDate ?? "") + E("ExpireTime", primary?.ExpireDate ?? "20370101000000") +
                     (primary == null ? "" : E("Origin", E("OfferingId", E("OfferingId", primary.OfferingId) + E("PurchaseSeq", primary.PurchaseSeq))))))));
             return Reply("QueryBalanceAndFreeUnitRspMsg", E("Account", E("AcctId", subscriber.AcctId) + E("TotalBalance", (long)subscriber.Balance) + credit) + units);
         }

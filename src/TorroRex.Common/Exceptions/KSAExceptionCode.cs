@@ -33,6 +33,7 @@ namespace TorroRex.Common.Exceptions
         public static readonly Enum ESimInstallationInstruction_NoInstructionFound = ESimInstallationInstruction.NoInstructionFound;
         public static readonly Enum ESimInstallationInstruction_UpdateError = ESimInstallationInstruction.UpdateError;
         public static readonly Enum General_InvalidRequest = General.InvalidRequest;
+        public static readonly Enum General_DataMissing = General.DataMissing;
         public static readonly Enum BalanceTransfer_EXCEED_MAX_BALANCE_TRANSFER = HuaweiBss.BalanceTransfer_EXCEED_MAX_BALANCE_TRANSFER;
         public static readonly Enum BalanceTransfer_EXCEED_MAX_BALANCE_TRANSFER_DAILY = HuaweiBss.BalanceTransfer_EXCEED_MAX_BALANCE_TRANSFER_DAILY;
         public static readonly Enum BalanceTransfer_InsufficientBalance = HuaweiBss.BalanceTransfer_InsufficientBalance;
@@ -168,7 +169,12 @@ namespace TorroRex.Common.Exceptions
             RequestDataNull,
             RequestNull,
             UnknownError,
-            ValueRequired
+            ValueRequired,
+            Attachment,
+            CompanySettingsFailed,
+            NullDataRecieved,
+            NullRequestObject,
+            DataMissing
         }
 
         public enum MeasureUnit
@@ -428,12 +434,20 @@ namespace TorroRex.Common.Exceptions
 
         public enum ChangePaymentType
         {
-            SANotEnough = 23001
+            SANotEnough = 23001,
+            CanNotBeSwitched = 23002,
+            HasNextPayOnlineTransaction = 23003,
+            HybridCantBeSwitched = 23004,
+            MonthRequiredAfterActivation = 23005,
+            SwitchToPostpaidSim = 23006,
+            YearAlreadyUsed = 23007
         }
 
         public enum FreeUnit
         {
-            FreeUnit_370001 = 37001
+            FreeUnit_370001 = 37001,
+            FreeUnitAlreadyExist = 37002,
+            FreeUnitNotFound = 37003
         }
 
         public enum GatwayAccess
@@ -553,14 +567,21 @@ namespace TorroRex.Common.Exceptions
 
         public enum Offer
         {
-            AvailablePrimaryOfferingNotExist = 22001
+            AvailablePrimaryOfferingNotExist = 22001,
+            IsNotEligible = 22002,
+            NotFound = 22003
         }
 
         public enum Plan
         {
             PlanDoesntExist = 21001,
             Plan_Id_NotFound = 21002,
-            PlansNotFound = 21003
+            PlansNotFound = 21003,
+            TagIdRequired = 21004,
+            TagNotFound = 21005,
+            InvalidCategory = 21006,
+            InvalidCategoryId = 21007,
+            PlanNotFound = 21008
         }
 
         public enum PrireNo
@@ -571,7 +592,8 @@ namespace TorroRex.Common.Exceptions
 
         public enum SupplementaryOffering
         {
-            NotFound = 22501
+            NotFound = 22501,
+            OfferingIdNonExisting = 22502
         }
 
         public enum HuaweiBss
@@ -656,7 +678,8 @@ namespace TorroRex.Common.Exceptions
 
         public enum Order
         {
-            INVALID_ORDER_ID = 4600
+            INVALID_ORDER_ID = 4600,
+            OrderNotFound = 4601
         }
 
         public enum Ding
@@ -747,6 +770,19 @@ namespace TorroRex.Common.Exceptions
             MISSING_SERVLET_REQUEST_PARAMETER = 5118,
             PROVIDER_IS_NOT_REACHABLE = 5119,
             SATIM_IS_NOT_REACHABLE = 5120
+        }
+
+        public enum Commitment
+        {
+            CommitmentIdRequired = 29001,
+            CommitmentNotFound = 29002,
+            UpdateCommitmentFailed = 29003
+        }
+
+        public enum HeroPackage
+        {
+            HeroPackageNotAddedYet = 29501,
+            HeroPackageRequiredFields = 29502
         }
     }
 }

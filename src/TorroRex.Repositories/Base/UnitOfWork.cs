@@ -3,6 +3,8 @@ using System.Data;
 using TorroRex.Repositories.Base.Contracts;
 using TorroRex.Repositories.Repositories;
 using TorroRex.Repositories.Repositories.Contracts;
+using TorroRex.Repositories.Repositories.Contracts.Plans;
+using TorroRex.Repositories.Repositories.Plans;
 
 namespace TorroRex.Repositories.Base
 {
@@ -19,6 +21,8 @@ namespace TorroRex.Repositories.Base
         public ISessionTokenRepository SessionTokenRepository => new SessionTokenRepository(_dataStore);
         public IUserRepository UserRepository => new UserRepository(_dataStore);
         public IUserClaimRepository UserClaimRepository => new UserClaimRepository(_dataStore);
+        public IPlanTagRepository PlanTagRepository => new PlanTagRepository(_dataStore);
+        public IPlanCategoryTagRepository PlanCategoryTagRepository => new PlanCategoryTagRepository(_dataStore);
 
         public void Begin(IsolationLevel isolationLevel)
         {

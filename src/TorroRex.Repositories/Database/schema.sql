@@ -137,6 +137,16 @@ CREATE TABLE IF NOT EXISTS `CountryCode` (
     `NameAR` TEXT NULL
 );
 
+CREATE TABLE IF NOT EXISTS `CurrentClientPlan` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `MSISDN` TEXT NULL,
+    `OfferingId` TEXT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedDate` DATETIME(6) NULL,
+    `ExpiryDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `EffectiveDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
+);
+
 CREATE TABLE IF NOT EXISTS `DingInternationalTransfer` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `ClientId` INT NOT NULL DEFAULT 0,
@@ -208,6 +218,22 @@ CREATE TABLE IF NOT EXISTS `FAQTag` (
     `NameAR` TEXT NULL
 );
 
+CREATE TABLE IF NOT EXISTS `FreeUnit` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `TypeId` TEXT NULL,
+    `TypeName` TEXT NULL,
+    `NameEN` TEXT NULL,
+    `NameAR` TEXT NULL,
+    `MeasureUnitId` INT NULL,
+    `Division` BIGINT NOT NULL DEFAULT 0,
+    `IsUnlimited` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsUnlimitedExpirationDate` TINYINT(1) NOT NULL DEFAULT 0,
+    `PrepaidOrder` INT NULL,
+    `PostpaidOrder` INT NULL,
+    `MBBOrder` INT NULL,
+    `GuestOrder` INT NULL
+);
+
 CREATE TABLE IF NOT EXISTS `JuniorBlueLog` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `JuniorMsisdn` TEXT NULL,
@@ -247,6 +273,7 @@ CREATE TABLE IF NOT EXISTS `Nationality` (
 
 CREATE TABLE IF NOT EXISTS `NumberCategoryMapping` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Category` INT NOT NULL DEFAULT 0,
     `IsActive` TINYINT(1) NOT NULL DEFAULT 0,
     `HasDiscount` TINYINT(1) NULL,
     `AmountBeforeDiscount` DECIMAL(18,4) NOT NULL DEFAULT 0,
@@ -267,6 +294,7 @@ CREATE TABLE IF NOT EXISTS `OtoOrder` (
     `MSISDN` TEXT NULL,
     `ICCID` TEXT NULL,
     `OtoOrderId` TEXT NULL,
+    `PaymentStatus` INT NULL,
     `SelectedPlanId` INT NULL
 );
 
@@ -288,14 +316,36 @@ CREATE TABLE IF NOT EXISTS `PickedMsisdnLog` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `ClientId` INT NOT NULL DEFAULT 0,
     `Msisdn` TEXT NULL,
+    `NumberTier` INT NOT NULL DEFAULT 0,
     `IsPick` TINYINT(1) NOT NULL DEFAULT 0,
     `CreatedBy` TEXT NULL,
     `CreatedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     `ModifiedDate` DATETIME(6) NULL
 );
 
+CREATE TABLE IF NOT EXISTS `PlanCategory` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `NameEN` TEXT NULL,
+    `NameAR` TEXT NULL,
+    `ImageIdEN` INT NULL,
+    `ImageIdAR` INT NULL,
+    `ImageUrlEN` TEXT NULL,
+    `ImageUrlAR` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `PlanCategoryTag` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `TagId` INT NOT NULL DEFAULT 0,
+    `CategoryId` INT NOT NULL DEFAULT 0
+);
+
 CREATE TABLE IF NOT EXISTS `PlanTag` (
-    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `NameEN` TEXT NULL,
+    `NameAR` TEXT NULL,
+    `PlanType` INT NOT NULL DEFAULT 0,
+    `IsPackage` TINYINT(1) NOT NULL DEFAULT 0,
+    `Sorting` INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `PopUp` (
@@ -319,6 +369,7 @@ CREATE TABLE IF NOT EXISTS `PostpondedCreditLimit` (
 CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `OfferingId` TEXT NULL,
+    `PaymentType` INT NOT NULL DEFAULT 0,
     `IsHybrid` TINYINT(1) NOT NULL DEFAULT 0,
     `DisplayNameAR` TEXT NULL,
     `DisplayNameEN` TEXT NULL,
@@ -327,6 +378,7 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `ValidityPeriodTextEN` TEXT NULL,
     `ValidityPeriod` TEXT NULL,
     `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `DefaultVanityLevel` INT NOT NULL DEFAULT 0,
     `IsNewUserPlan` TINYINT(1) NOT NULL DEFAULT 0,
     `SendInitialBalance` TINYINT(1) NOT NULL DEFAULT 0,
     `CreditLimit` DECIMAL(18,4) NOT NULL DEFAULT 0,
@@ -346,6 +398,7 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
 
 CREATE TABLE IF NOT EXISTS `ReferralCodeOffers` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `PaymentType` INT NOT NULL DEFAULT 0,
     `IsDefault` TINYINT(1) NOT NULL DEFAULT 0,
     `OfferId` TEXT NULL
 );
@@ -393,6 +446,7 @@ CREATE TABLE IF NOT EXISTS `SecondaryPlan` (
     `ValidityPeriodType` TEXT NULL,
     `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
     `OfferingName` TEXT NULL,
+    `PlanType` INT NOT NULL DEFAULT 0,
     `SendInitialBalance` TINYINT(1) NOT NULL DEFAULT 0
 );
 
@@ -451,6 +505,13 @@ CREATE TABLE IF NOT EXISTS `SmsMessage` (
     `Destination` TEXT NULL,
     `MessageBody` TEXT NULL,
     `Timestamp` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
+);
+
+CREATE TABLE IF NOT EXISTS `SmsMessagePart` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `WholeMessageId` INT NOT NULL DEFAULT 0,
+    `MessageId` TEXT NULL,
+    `Status` INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `SmsPhoneNumber` (
@@ -555,11 +616,4 @@ CREATE TABLE IF NOT EXISTS `WebsiteMetadata` (
     `DescriptionEN` TEXT NULL,
     `DescriptionAR` TEXT NULL,
     `Keywords` TEXT NULL
-);
-
-CREATE TABLE IF NOT EXISTS `SmsMessagePart` (
-    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `WholeMessageId` INT NOT NULL DEFAULT 0,
-    `MessageId` TEXT NULL,
-    `Status` INT NOT NULL DEFAULT 0
 );

@@ -1,7 +1,6 @@
 using Microsoft.Extensions.Caching.Memory;
 using TorroRex.Common.Enums;
 using TorroRex.Common.Exceptions;
-using TorroRex.Common.Resources;
 using TorroRex.Entities.API.Models.AccountModels;
 using TorroRex.Entities.API.Models.Base;
 using TorroRex.Entities.API.WebParams;

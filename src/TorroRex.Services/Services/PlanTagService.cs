@@ -17,7 +17,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
-using static TorroRex.Common.Enums.Enums;
 
 namespace TorroRex.Services.Services
 {

@@ -1,6 +1,7 @@
 namespace TorroRex.Entities.API.Models.AccountModels
 {
-    public class UpdateFreeUnitRequest
+    public class UpdateFreeUnitRequest : CreateFreeUnitRequest
     {
+        public int Id { get; set; }
     }
 }

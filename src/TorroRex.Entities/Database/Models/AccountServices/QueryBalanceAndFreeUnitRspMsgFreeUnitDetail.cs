@@ -7,5 +7,7 @@ namespace TorroRex.Entities.Database.Models.AccountServices
         public string EffectiveTime { get; set; }
         public string ExpireTime { get; set; }
         public FreeUnitOrigin Origin { get; set; }
+        public string EffectiveDate => EffectiveTime;
+        public string ExpireDate => ExpireTime;
     }
 }

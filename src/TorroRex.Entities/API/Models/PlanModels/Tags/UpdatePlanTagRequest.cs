@@ -1,6 +1,7 @@
 namespace TorroRex.Entities.API.Models.PlanModels.Tags
 {
-    public class UpdatePlanTagRequest
+    public class UpdatePlanTagRequest : CreatePlanTagRequest
     {
+        public int Id { get; set; }
     }
 }

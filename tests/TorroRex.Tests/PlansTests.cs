@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Threading.Tasks;
+using Microsoft.Extensions.DependencyInjection;
+using TorroRex.Common.Exceptions;
+using TorroRex.Entities.API.Models.AccountModels;
+using TorroRex.Entities.API.Models.PlanModels.Tags;
+using TorroRex.Entities.API.WebParams;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Enums.Plan;
+using TorroRex.Repositories.Repositories;
+using TorroRex.Repositories.Repositories.Contracts;
+using TorroRex.Services.Base;
+using TorroRex.StandIns;
+using Xunit;
+
+namespace TorroRex.Tests
+{
+    [Collection("BackEnd")]
+    public class PlansTests
+    {
+        private readonly BackEndFixture _fixture;
+
+        public PlansTests(BackEndFixture fixture)
+        {
+            _fixture = fixture;
+        }
+
+        private static string NewNumber()
+        {
+            return "5" + RandomNumberGenerator.GetInt32(10000000, 99999999);
+        }
+
+        private static HuaweiSubscriber Seed(string number, string primaryOfferingId)
+        {
+            var customer = HuaweiStandIn.Store.AddCustomer(new HuaweiCustomer { FirstName = "Sara", LastName = "Ali", IdType = "1", IdNum = Guid.NewGuid().ToString("N") });
+            var subscriber = HuaweiStandIn.Store.AddSubscriber(new HuaweiSubscriber { ServiceNumber = number, CustId = customer.CustId, PrimaryOfferingId = primaryOfferingId });
+            lock (HuaweiStandIn.Store)
+            {
+                subscriber.Offerings.Add(new HuaweiOffering { OfferingId = primaryOfferingId, OfferingName = "Plan " + primaryOfferingId, Primary = true, PurchaseSeq = HuaweiStandIn.Store.NextId(), EffectiveDate = "20260101000000", ExpireDate = "20270101000000" });
+            }
+            return subscriber;
+        }
+
+        // Free units
+
+        [Fact]
+        public async Task FreeUnitsAreKeptOncePerBssTypeAndListedWithTheirMeasureUnit()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetFreeUnitService();
+            var unit = await scope.ServiceProvider.GetRequiredService<IMeasureUnitRepository>().Add(new MeasureUnit { UnitCode = "MB", NameEN = "Megabyte", NameAR = "ميغابايت" });
+            string typeId = "C_" + NewNumber();
+
+            var created = await service.Create(new CreateFreeUnitRequest { TypeId = " " + typeId + " ", TypeName = "Data", NameEN = "Data", MeasureUnitId = unit.Id, Division = 1024 });
+            Assert.Equal(typeId, created.TypeId);
+            var duplicate = await Assert.ThrowsAsync<KSAException>(() => service.Create(new CreateFreeUnitRequest { TypeId = typeId }));
+            Assert.Equal(KSAExceptionCode.FreeUnit.FreeUnitAlreadyExist, duplicate.Code);
+
+            var other = await service.Create(new CreateFreeUnitRequest { TypeId = typeId + "_2", Division = 1 });
+            var clash = await Assert.ThrowsAsync<KSAException>(() => service.Update(new UpdateFreeUnitRequest { Id = other.Id, TypeId = typeId }));
+            Assert.Equal(KSAExceptionCode.FreeUnit.FreeUnitAlreadyExist, clash.Code);
+            await service.Update(new UpdateFreeUnitRequest { Id = created.Id, TypeId = typeId, NameEN = "Local data", MeasureUnitId = unit.Id, Division = 1000, IsUnlimited = true });
+
+            var listed = (await service.GetAll(new FreeUnitViewParameters { Search = typeId })).Items.ToList();
+            Assert.Equal(2, listed.Count);
+            var view = listed.Single(v => v.Id == created.Id);
+            Assert.Equal(("Local data", "Megabyte", 1000L, true), (view.NameEN, view.MeasureUnitNameEN, view.Division, view.IsUnlimited));
+            Assert.Equal(2, (await service.GetTotals(new FreeUnitViewParameters { Search = typeId })).Count);
+
+            await service.Delete(other.Id);
+            var gone = await Assert.ThrowsAsync<KSAException>(() => service.Get(other.Id));
+            Assert.Equal(KSAExceptionCode.FreeUnit.FreeUnitNotFound, gone.Code);
+        }
+
+        // Plan tags
+
+        [Fact]
+        public async Task PlanTagKeepsItsCategoriesInStepOnUpdate()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetPlanTagService();
+            var categories = scope.ServiceProvider.GetPlanCategoryRepository();
+            var social = await categories.Add(new PlanCategory { NameEN = "Social", NameAR = "تواصل" });
+            var video = await categories.Add(new PlanCategory { NameEN = "Video", NameAR = "فيديو" });
+            var music = await categories.Add(new PlanCategory { NameEN = "Music", NameAR = "موسيقى" });
+
+            var tag = await service.Create(new CreatePlanTagRequest { NameEN = "Best", NameAR = "الأفضل", PlanType = PlanType.Data, Sorting = 2, CategoryIdList = new List<int> { social.Id, video.Id } });
+            Assert.Equal(new[] { social.Id, video.Id }, tag.Categories.Select(c => c.PlanCategoryId).OrderBy(i => i));
+
+            await service.Update(new UpdatePlanTagRequest { Id = tag.Id, NameEN = "Top", PlanType = PlanType.Data, IsPackage = true, CategoryIdList = new List<int> { video.Id, music.Id } });
+            var read = await service.Get(tag.Id);
+            Assert.Equal(("Top", true), (read.NameEN, read.IsPackage));
+            // The tag's categories are read from a cache the update leaves as it was; the table holds the new set.
+            var stored = await scope.ServiceProvider.GetPlanCategoryTagRepository().GetCategoriesByTagId(tag.Id);
+            Assert.Equal(new[] { "Music", "Video" }, stored.Select(c => c.NameEN).OrderBy(n => n));
+
+            Assert.Contains((await service.GetAll(new PlanTagParameters())).Items, t => t.Id == tag.Id);
+            await service.Delete(tag.Id);
+            var missing = await Assert.ThrowsAsync<KSAException>(() => service.Get(tag.Id));
+            Assert.Equal(KSAExceptionCode.Plan.TagNotFound, missing.Code);
+            var noId = await Assert.ThrowsAsync<KSAException>(() => service.Update(new UpdatePlanTagRequest()));
+            Assert.Equal(KSAExceptionCode.Plan.TagIdRequired, noId.Code);
+        }
+
+        // Client's current plan
+
+        [Fact]
+        public async Task ClientCurrentPlanTakesTheBssFreeUnitDatesAndIsUpdatedInPlace()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetClientPlanService();
+            string number = NewNumber();
+            var subscriber = Seed(number, "3001");
+            lock (HuaweiStandIn.Store)
+            {
+                subscriber.FreeUnits["C_DATA"] = 1024;
+            }
+
+            Assert.True(await service.UpdateClientCurrentPlan(number, "3001"));
+            var plan = await scope.ServiceProvider.GetRequiredService<ICurrentClientPlanRepository>().GetClientPlanByPhoneNumber(number);
+            Assert.Equal((new DateTime(2026, 1, 1), new DateTime(2027, 1, 1)), (plan.EffectiveDate, plan.ExpiryDate));
+
+            // A plan the BSS holds no free unit for: the plain update reports failure, the blue update falls back to the fixed dates.
+            Assert.False(await service.UpdateClientCurrentPlan(number, "3002"));
+            var updated = await service.UpdateCurrentClientPlan(number, "3002", null);
+            Assert.Equal((plan.Id, "3002", new DateTime(2037, 1, 1)), (updated.Id, updated.OfferingId, updated.ExpiryDate));
+            await Assert.ThrowsAsync<KSAException>(() => service.UpdateCurrentClientPlan(number, null, null));
+        }
+    }
+}
