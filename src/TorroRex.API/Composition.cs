@@ -156,6 +156,7 @@ namespace TorroRex.API
             services.AddScoped<IPlanTagService, PlanTagService>();
             services.AddScoped<ICurrentClientPlanRepository, CurrentClientPlanRepository>();
             services.AddScoped<IClientPlanService, ClientPlanService>();
+            services.AddScoped<IPrimaryPlanService, PrimaryPlanService>();
             return services;
         }
     }

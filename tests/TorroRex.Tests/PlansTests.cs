@@ -6,9 +6,12 @@ using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
 using TorroRex.Common.Exceptions;
 using TorroRex.Entities.API.Models.AccountModels;
+using TorroRex.Entities.API.Models.GlobalSettingsModels;
+using TorroRex.Entities.API.Models.PlanModels.PrimaryPlans;
 using TorroRex.Entities.API.Models.PlanModels.Tags;
 using TorroRex.Entities.API.WebParams;
 using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Enums;
 using TorroRex.Entities.Enums.Plan;
 using TorroRex.Repositories.Repositories;
 using TorroRex.Repositories.Repositories.Contracts;
@@ -42,6 +45,91 @@ namespace TorroRex.Tests
                 subscriber.Offerings.Add(new HuaweiOffering { OfferingId = primaryOfferingId, OfferingName = "Plan " + primaryOfferingId, Primary = true, PurchaseSeq = HuaweiStandIn.Store.NextId(), EffectiveDate = "20260101000000", ExpireDate = "20270101000000" });
             }
             return subscriber;
+        }
+
+        private static async Task EnsureSetting(IServiceProvider services, SettingsType key, string value)
+        {
+            var settings = services.GetGlobalSettingsService();
+            if (!(await settings.GetSettings()).ContainsKey(key))
+            {
+                await settings.Create(new CreateGlobalSettingsRequest { Key = key, Value = value });
+                settings.ClearCache();
+            }
+        }
+
+        private static CreatePrimaryPlanRequest Plan(string offeringId, PaymentType paymentType, decimal price, bool newUsers = false, bool data = false)
+        {
+            return new CreatePrimaryPlanRequest
+            {
+                OfferingId = offeringId, NameEN = "Plan " + offeringId, DisplayNameEN = "Plan " + offeringId, DisplayNameAR = "باقة " + offeringId,
+                PaymentType = paymentType, Price = price, IsActive = true, IsNewUserPlan = newUsers, IsDataPlan = data, PlanDetailsEN = "Only {price} a month"
+            };
+        }
+
+        // Primary plans
+
+        [Fact]
+        public async Task PrimaryPlanBackOfficeKeepsOneLivePlanPerOfferingAndDeletesSoftly()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetPrimaryPlanService();
+            string offeringId = NewNumber();
+
+            var created = await service.Create(Plan(offeringId, PaymentType.Prepaid, 50));
+            var duplicate = await Assert.ThrowsAsync<KSAException>(() => service.Create(Plan(offeringId, PaymentType.Postpaid, 60)));
+            Assert.Equal(KSAExceptionCode.Plan.PlanAlreadyExists, duplicate.Code);
+
+            var update = new UpdatePrimaryPlanRequest { Id = created.Id, OfferingId = offeringId, DisplayNameEN = "Smart", PaymentType = PaymentType.Postpaid, Price = 75, IsActive = true, PlanDetailsEN = "Now {price}" };
+            await service.Update(update);
+            Assert.Equal(("Smart", 75m, PaymentType.Postpaid), ((await service.GetPlanDetails(created.Id)).DisplayNameEN, (await service.GetPlanDetailsByOfferingId(offeringId)).Price, (await service.GetPlanDetails(created.Id, ServiceLanguage.English)).Plan.PaymentType));
+            Assert.Equal("Now SAR 75", (await service.GetPrimaryPlanDetails(created.Id, null, ServiceLanguage.English)).PrimaryPlanDetails);
+            Assert.Contains((await service.GetAll(new PrimaryPlanParameters { Search = offeringId })).Items, p => p.Id == created.Id);
+
+            await service.Delete(created.Id);
+            Assert.DoesNotContain((await service.GetAll(new PrimaryPlanParameters { Search = offeringId })).Items, p => p.Id == created.Id);
+            Assert.Equal(KSAExceptionCode.Plan.PlanNotFound, (await Assert.ThrowsAsync<KSAException>(() => service.GetPlanDetails(created.Id))).Code);
+            Assert.Equal(KSAExceptionCode.Plan.PlanNotFound, (await Assert.ThrowsAsync<KSAException>(() => service.Update(update))).Code);
+            // Once deleted, its offering may be taken by a new plan.
+            Assert.NotEqual(created.Id, (await service.Create(Plan(offeringId, PaymentType.Prepaid, 50))).Id);
+        }
+
+        [Fact]
+        public async Task PrimaryPlansForALineMarkItsOwnAndPriceItsChanges()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetPrimaryPlanService();
+            await EnsureSetting(scope.ServiceProvider, SettingsType.Huawei_Sar_To_Huawei_Point_Conversion_Factor, "10000");
+            string current = NewNumber(), prepaid = NewNumber(), postpaid = NewNumber(), data = NewNumber();
+            await service.Create(Plan(current, PaymentType.Prepaid, 30, newUsers: true));
+            await service.Create(Plan(prepaid, PaymentType.Prepaid, 20, newUsers: true));
+            await service.Create(Plan(postpaid, PaymentType.Postpaid, 120));
+            await service.Create(Plan(data, PaymentType.Prepaid, 40, newUsers: true, data: true));
+            string number = NewNumber();
+            var subscriber = Seed(number, current);
+            subscriber.Balance = 500000;
+
+            var mine = new[] { current, prepaid, postpaid, data };
+            var available = (await service.GetAvailablePrimaryPlans("966" + number, ServiceLanguage.English)).Items.Where(p => mine.Contains(p.OfferingId)).ToList();
+            Assert.Equal(4, available.Count);
+            Assert.Equal(current, available.Single(p => p.IsCurrent).OfferingId);
+
+            var onboarding = await service.GetOnboardingPrimaryPlans(new OnBoardingPrimaryPlanRequest { PaymentType = PaymentType.Prepaid }, ServiceLanguage.Arabic);
+            Assert.Equal(new[] { prepaid, current }, onboarding.Items.Where(p => mine.Contains(p.OfferingId)).Select(p => p.OfferingId));
+            Assert.Equal("باقة " + prepaid, onboarding.Items.First(p => p.OfferingId == prepaid).Name);
+
+            var opposite = (await service.GetOppositePaymentTypePrimaryPlans(number, ServiceLanguage.English)).Items;
+            Assert.All(opposite, p => Assert.Equal(PaymentType.Postpaid, p.PaymentType));
+            Assert.Contains(opposite, p => p.OfferingId == postpaid);
+
+            var subscription = await service.GetPrimaryPlanClientSubscribtion(number, ServiceLanguage.English);
+            Assert.Equal((current, 30m, "20270101000000"), (subscription.OfferingId, subscription.Price, subscription.ExpireDate));
+
+            var cheap = await service.GetClientBalanceDetail(number, prepaid, null, ServiceLanguage.English);
+            Assert.Equal((50m, false), (cheap.Balance, cheap.IsNeedRecharge));
+            var change = await service.GetChangePaymentTypeOrderDetails(number, postpaid, ServiceLanguage.English);
+            Assert.Equal((PaymentType.Prepaid, PaymentType.Postpaid, 70m, true), (change.CurrentPaymentType, change.NewPaymentType, change.AmountToRecharge, change.IsNeedRecharge));
+            var same = await Assert.ThrowsAsync<KSAException>(() => service.GetChangePaymentTypeOrderDetails(number, prepaid, ServiceLanguage.English));
+            Assert.Equal(KSAExceptionCode.ChangePaymentType.CanNotBeSwitched, same.Code);
         }
 
         // Free units

@@ -95,6 +95,8 @@ namespace TorroRex.Common.Configuration
         public decimal OnboardingPostPaidVat { get; set; }
         public decimal SIMReplacementFeesWithVat { get; set; }
         public decimal SIMReplacementFeesWithoutVat { get; set; }
+        public bool EnablePlansUpdateJob { get; set; }
+        public int RetentionOfferEligibilityDays { get; set; }
     }
 
     public class HuaweiSettings

@@ -581,7 +581,8 @@ namespace TorroRex.Common.Exceptions
             TagNotFound = 21005,
             InvalidCategory = 21006,
             InvalidCategoryId = 21007,
-            PlanNotFound = 21008
+            PlanNotFound = 21008,
+            PlanAlreadyExists = 21009
         }
 
         public enum PrireNo

@@ -3,6 +3,8 @@ namespace TorroRex.Entities.Enums
     public enum OfferingStatus
     {
         Promotion = 0,
-        Retention = 1
+        Retention = 1,
+        Active = 2,
+        Start = 3
     }
 }

@@ -393,7 +393,24 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `HasUnlimitedData` TINYINT(1) NOT NULL DEFAULT 0,
     `HasESim` TINYINT(1) NOT NULL DEFAULT 0,
     `ESimPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
-    `IsRealHybrid` TINYINT(1) NOT NULL DEFAULT 0
+    `IsRealHybrid` TINYINT(1) NOT NULL DEFAULT 0,
+    `OfferingName` TEXT NULL,
+    `OfferingStatus` INT NOT NULL DEFAULT 0,
+    `ExpirationDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsResidentPlan` TINYINT(1) NOT NULL DEFAULT 0,
+    `MainBenefitEN` TEXT NULL,
+    `MainBenefitAR` TEXT NULL,
+    `PlanDetailsEN` TEXT NULL,
+    `PlanDetailsAR` TEXT NULL,
+    `ImageUrlEN` TEXT NULL,
+    `ImageUrlAR` TEXT NULL,
+    `Sorting` INT NOT NULL DEFAULT 0,
+    `AddedBy` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedBy` INT NULL,
+    `ModifiedDate` DATETIME(6) NULL
 );
 
 CREATE TABLE IF NOT EXISTS `ReferralCodeOffers` (

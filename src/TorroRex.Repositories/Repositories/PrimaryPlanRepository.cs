@@ -1,4 +1,6 @@
+using System.Threading.Tasks;
 using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Enums;
 using TorroRex.Repositories.Base;
 using TorroRex.Repositories.Base.Contracts;
 using TorroRex.Repositories.Repositories.Contracts;
@@ -9,6 +11,17 @@ namespace TorroRex.Repositories.Repositories
     {
         public PrimaryPlanRepository(IDataStore dataStore) : base(dataStore)
         {
+        }
+
+        public Task<PrimaryPlan> GetByOfferingId(string offeringId)
+        {
+            return _dataStore.QueryFirstOrDefault<PrimaryPlan>("SELECT * FROM `PrimaryPlan` WHERE `OfferingId` = @offeringId AND `IsDeleted` = 0 LIMIT 1", new { offeringId });
+        }
+
+        // The active data plan of a payment type, the one onboarding data add-ons go with.
+        public Task<PrimaryPlan> GetDataPlan(PaymentType paymentType)
+        {
+            return _dataStore.QueryFirstOrDefault<PrimaryPlan>("SELECT * FROM `PrimaryPlan` WHERE `IsDataPlan` = 1 AND `PaymentType` = @paymentType AND `IsActive` = 1 AND `IsDeleted` = 0 ORDER BY `Sorting`, `Id` LIMIT 1", new { paymentType });
         }
     }
 }

@@ -1,3 +1,5 @@
+using System;
+
 namespace TorroRex.Entities.Database.Models
 {
     public class PrimaryPlan
@@ -29,5 +31,22 @@ namespace TorroRex.Entities.Database.Models
         public bool HasESim { get; set; }
         public decimal ESimPrice { get; set; }
         public bool IsRealHybrid { get; set; }
+        public string OfferingName { get; set; }
+        public TorroRex.Entities.Enums.OfferingStatus OfferingStatus { get; set; }
+        public DateTime ExpirationDate { get; set; }
+        public bool IsActive { get; set; }
+        public bool IsDeleted { get; set; }
+        public bool IsResidentPlan { get; set; }
+        public string MainBenefitEN { get; set; }
+        public string MainBenefitAR { get; set; }
+        public string PlanDetailsEN { get; set; }
+        public string PlanDetailsAR { get; set; }
+        public string ImageUrlEN { get; set; }
+        public string ImageUrlAR { get; set; }
+        public int Sorting { get; set; }
+        public int? AddedBy { get; set; }
+        public DateTime AddedDate { get; set; }
+        public int? ModifiedBy { get; set; }
+        public DateTime? ModifiedDate { get; set; }
     }
 }

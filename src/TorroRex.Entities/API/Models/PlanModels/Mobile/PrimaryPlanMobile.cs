@@ -1,6 +1,40 @@
+using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Enums;
+
 namespace TorroRex.Entities.API.Models.PlanModels.Mobile
 {
     public class PrimaryPlanMobile
     {
+        public int Id { get; set; }
+        public string OfferingId { get; set; }
+        public string Name { get; set; }
+        public string MainBenefit { get; set; }
+        public string Validity { get; set; }
+        public string ImageUrl { get; set; }
+        public decimal Price { get; set; }
+        public PaymentType PaymentType { get; set; }
+        public bool IsHybrid { get; set; }
+        public bool IsDataPlan { get; set; }
+        public bool HasESim { get; set; }
+        public decimal ESimPrice { get; set; }
+        public bool IsCurrent { get; set; }
+
+        public PrimaryPlanMobile(PrimaryPlan plan, ServiceLanguage language, bool isCurrent)
+        {
+            bool arabic = language == ServiceLanguage.Arabic;
+            Id = plan.Id;
+            OfferingId = plan.OfferingId;
+            Name = arabic ? plan.DisplayNameAR : plan.DisplayNameEN;
+            MainBenefit = arabic ? plan.MainBenefitAR : plan.MainBenefitEN;
+            Validity = arabic ? plan.ValidityPeriodTextAR : plan.ValidityPeriodTextEN;
+            ImageUrl = arabic ? plan.ImageUrlAR : plan.ImageUrlEN;
+            Price = plan.Price;
+            PaymentType = plan.PaymentType;
+            IsHybrid = plan.IsHybrid;
+            IsDataPlan = plan.IsDataPlan;
+            HasESim = plan.HasESim;
+            ESimPrice = plan.ESimPrice;
+            IsCurrent = isCurrent;
+        }
     }
 }

@@ -2,5 +2,6 @@ namespace TorroRex.Entities.API.Models.PlanModels.PrimaryPlans
 {
     public class PrimaryPlanDetailsDto
     {
+        public string PrimaryPlanDetails { get; set; }
     }
 }

@@ -12,6 +12,12 @@ namespace TorroRex.Entities.API.Models.PlanModels.PrimaryPlans
         public PaymentType PaymentType { get; set; }
         public bool IsHybrid { get; set; }
         public string SecondaryPlanOfferingId { get; set; }
+        public string DisplayNameEN { get; set; }
+        public string DisplayNameAR { get; set; }
+        public decimal Price { get; set; }
+        public bool IsActive { get; set; }
+        public bool IsBlue { get; set; }
+        public bool IsNewUserPlan { get; set; }
 
         public PrimaryPlanGridView(PrimaryPlan plan)
         {
@@ -22,6 +28,12 @@ namespace TorroRex.Entities.API.Models.PlanModels.PrimaryPlans
             PaymentType = plan?.PaymentType ?? PaymentType.Unknown;
             IsHybrid = plan?.IsHybrid ?? false;
             SecondaryPlanOfferingId = plan?.SecondaryPlanOfferingId;
+            DisplayNameEN = plan?.DisplayNameEN;
+            DisplayNameAR = plan?.DisplayNameAR;
+            Price = plan?.Price ?? 0;
+            IsActive = plan?.IsActive ?? false;
+            IsBlue = plan?.IsBlue ?? false;
+            IsNewUserPlan = plan?.IsNewUserPlan ?? false;
         }
     }
 }

@@ -1,6 +1,7 @@
 namespace TorroRex.Entities.API.Models.PlanModels.PrimaryPlans
 {
-    public class UpdatePrimaryPlanRequest
+    public class UpdatePrimaryPlanRequest : CreatePrimaryPlanRequest
     {
+        public int Id { get; set; }
     }
 }
