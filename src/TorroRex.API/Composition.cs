@@ -157,6 +157,9 @@ namespace TorroRex.API
             services.AddScoped<ICurrentClientPlanRepository, CurrentClientPlanRepository>();
             services.AddScoped<IClientPlanService, ClientPlanService>();
             services.AddScoped<IPrimaryPlanService, PrimaryPlanService>();
+            services.AddScoped<IPromotionRepository, PromotionRepository>();
+            services.AddScoped<IOffersPromoLogRepository, OffersPromoLogRepository>();
+            services.AddScoped<IPromoOffersService, PromoOffersService>();
             return services;
         }
     }

@@ -7,6 +7,9 @@ using Microsoft.Extensions.DependencyInjection;
 using TorroRex.Common.Exceptions;
 using TorroRex.Entities.API.Models.AccountModels;
 using TorroRex.Entities.API.Models.GlobalSettingsModels;
+using TorroRex.Entities.API.Models.HuaweiModels;
+using TorroRex.Entities.API.Models.OfferModels.Requests;
+using TorroRex.Entities.API.Models.PromoOffersModels;
 using TorroRex.Entities.API.Models.PlanModels.PrimaryPlans;
 using TorroRex.Entities.API.Models.PlanModels.Tags;
 using TorroRex.Entities.API.WebParams;
@@ -130,6 +133,82 @@ namespace TorroRex.Tests
             Assert.Equal((PaymentType.Prepaid, PaymentType.Postpaid, 70m, true), (change.CurrentPaymentType, change.NewPaymentType, change.AmountToRecharge, change.IsNeedRecharge));
             var same = await Assert.ThrowsAsync<KSAException>(() => service.GetChangePaymentTypeOrderDetails(number, prepaid, ServiceLanguage.English));
             Assert.Equal(KSAExceptionCode.ChangePaymentType.CanNotBeSwitched, same.Code);
+        }
+
+        // Promo offers
+
+        private static async Task<SecondaryPlan> AddOn(IServiceProvider services, decimal price)
+        {
+            string offeringId = NewNumber();
+            return await services.GetSecondaryPlanRepository().Add(new SecondaryPlan { OfferingId = offeringId, OfferingName = "Addon " + offeringId, DisplayNameEN = "Addon " + offeringId, Price = price, PlanType = PlanType.Data });
+        }
+
+        private static InsertPromotionRequest Promotion(string code, decimal discount, params string[] offeringIds)
+        {
+            return new InsertPromotionRequest { Code = code, OfferingIds = offeringIds.ToList(), DiscountPercentage = discount, Validity = 3, StartDate = DateTime.UtcNow.AddDays(-1), EndDate = DateTime.UtcNow.AddDays(30) };
+        }
+
+        [Fact]
+        public async Task PromoCodeIsAppliedRedeemedAndUsedOncePerLine()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetPromoOffersService();
+            var small = await AddOn(scope.ServiceProvider, 50);
+            var big = await AddOn(scope.ServiceProvider, 100);
+            string code = "SAVE" + NewNumber(), number = NewNumber();
+            await service.AddPromotions(Promotion(code.ToLowerInvariant(), 20, small.OfferingId, big.OfferingId));
+
+            var applied = await service.ApplyPromoCode(new RedeemPromoCodeRequest { PromoCode = code, PhoneNumber = number }, 1, ServiceLanguage.English);
+            Assert.Equal(new[] { 40m, 80m }, applied.Offers.Select(o => o.DiscountedPrice).OrderBy(p => p));
+            Assert.Equal(0, await service.GetPromoDiscount(number, small.OfferingId));
+
+            await service.RedeemCode(new RedeemPromoCodeRequest { PromoCode = code, PhoneNumber = "966" + number }, 1);
+            Assert.Equal(2, (await service.GetOffers(1, number, ServiceLanguage.English)).Offers.Count);
+            Assert.Equal(20, await service.GetPromoDiscount(number, small.OfferingId));
+            var again = await Assert.ThrowsAsync<KSAException>(() => service.RedeemCode(new RedeemPromoCodeRequest { PromoCode = code, PhoneNumber = number }, 1));
+            Assert.Equal(KSAExceptionCode.PromoOffers.PromoCodeAlreadyRedeemed, again.Code);
+
+            // Buying the small add-on without the code drops its redeemed offer; the code is then used on the big one.
+            await service.DeleteRedeemedPromo(1, number, small.OfferingId);
+            Assert.Equal(0, await service.GetPromoDiscount(number, small.OfferingId));
+            var log = await service.ValidatePromoForChangeOffering(1, number, code);
+            Assert.Equal(20, log.DiscountPercentage);
+            await service.CompleteChangeOfferingForPromo(new ChangeOfferingRequest { PhoneNumber = number, NewOfferId = big.OfferingId }, log);
+            Assert.Empty((await service.GetOffers(1, number, ServiceLanguage.English)).Offers);
+            var used = await Assert.ThrowsAsync<KSAException>(() => service.ValidatePromoForChangeOffering(1, number, code));
+            Assert.Equal(KSAExceptionCode.PromoOffers.PromoCodeAlreadyUsed, used.Code);
+
+            // Another line may still use the code straight away, without redeeming it first.
+            string other = NewNumber();
+            var direct = await service.ValidatePromoForChangeOffering(2, other, code);
+            await service.CompleteChangeOfferingForPromo(new ChangeOfferingRequest { PhoneNumber = other, NewOfferId = small.OfferingId }, direct);
+            Assert.Equal(KSAExceptionCode.PromoOffers.PromoCodeAlreadyUsed, (await Assert.ThrowsAsync<KSAException>(() => service.ValidatePromoForChangeOffering(2, other, code))).Code);
+        }
+
+        [Fact]
+        public async Task OfferForOneNumberIsUsedOnceAndPromotionsAreChecked()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetPromoOffersService();
+            var addOn = await AddOn(scope.ServiceProvider, 30);
+            string number = NewNumber();
+            var offer = Promotion(null, 50, addOn.OfferingId);
+            offer.Msisdns = new List<string> { "966" + number };
+            await service.AddPromotions(offer);
+
+            Assert.Equal(50, (await service.ValidateOfferForChangeOffering(1, number, addOn.OfferingId)).DiscountPercentage);
+            Assert.Equal(KSAExceptionCode.Offer.NotFound, (await Assert.ThrowsAsync<KSAException>(() => service.ValidateOfferForChangeOffering(1, NewNumber(), addOn.OfferingId))).Code);
+            await service.CompleteChangeSuppOfferingForOffer(new ChangeOfferingRequest { PhoneNumber = number, NewOfferId = addOn.OfferingId }, 1);
+            Assert.Equal(KSAExceptionCode.Offer.IsNotEligible, (await Assert.ThrowsAsync<KSAException>(() => service.ValidateOfferForChangeOffering(1, number, addOn.OfferingId))).Code);
+
+            Assert.Equal(KSAExceptionCode.General.InvalidDiscount, (await Assert.ThrowsAsync<KSAException>(() => service.AddPromotions(Promotion("X" + number, 150, addOn.OfferingId)))).Code);
+            Assert.Equal(KSAExceptionCode.SupplementaryOffering.OfferingIdNonExisting, (await Assert.ThrowsAsync<KSAException>(() => service.AddPromotions(Promotion("X" + number, 10, "missing")))).Code);
+            var expired = Promotion("OLD" + number, 10, addOn.OfferingId);
+            expired.EndDate = DateTime.UtcNow.AddMinutes(-1);
+            expired.StartDate = DateTime.UtcNow.AddDays(-10);
+            await service.AddPromotions(expired);
+            var invalid = await Assert.ThrowsAsync<KSAException>(() => service.ApplyPromoCode(new RedeemPromoCodeRequest { PromoCode = "OLD" + number, PhoneNumber = number }, 1, ServiceLanguage.English));
+            Assert.Equal(KSAExceptionCode.PromoOffers.PromoCodeNotValid, invalid.Code);
         }
 
         // Free units

@@ -785,5 +785,13 @@ namespace TorroRex.Common.Exceptions
             HeroPackageNotAddedYet = 29501,
             HeroPackageRequiredFields = 29502
         }
+
+        public enum PromoOffers
+        {
+            PromoCodeNotValid = 29701,
+            PromoCodeAlreadyUsed = 29702,
+            PromoCodeAlreadyRedeemed = 29703,
+            InvalidPromotion = 29704
+        }
     }
 }

@@ -280,6 +280,22 @@ CREATE TABLE IF NOT EXISTS `NumberCategoryMapping` (
     `Price` DECIMAL(18,4) NOT NULL DEFAULT 0
 );
 
+CREATE TABLE IF NOT EXISTS `OffersPromoLog` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `ClientMsisdn` TEXT NULL,
+    `PromotionId` INT NOT NULL DEFAULT 0,
+    `PromoCode` TEXT NULL,
+    `OfferingId` TEXT NULL,
+    `DiscountedOfferId` TEXT NULL,
+    `DiscountPercentage` DECIMAL(18,4) NULL,
+    `Validity` INT NULL,
+    `Name` TEXT NULL,
+    `IsUsed` TINYINT(1) NOT NULL DEFAULT 0,
+    `RedeemedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `UsedDate` DATETIME(6) NULL
+);
+
 CREATE TABLE IF NOT EXISTS `Operator` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `NameAR` TEXT NULL,
@@ -411,6 +427,20 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     `ModifiedBy` INT NULL,
     `ModifiedDate` DATETIME(6) NULL
+);
+
+CREATE TABLE IF NOT EXISTS `Promotion` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Code` TEXT NULL,
+    `Msisdn` TEXT NULL,
+    `OfferingId` TEXT NULL,
+    `SecondaryPlanId` INT NOT NULL DEFAULT 0,
+    `DiscountedOfferId` TEXT NULL,
+    `DiscountPercentage` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `Validity` INT NULL,
+    `StartDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `EndDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
 );
 
 CREATE TABLE IF NOT EXISTS `ReferralCodeOffers` (

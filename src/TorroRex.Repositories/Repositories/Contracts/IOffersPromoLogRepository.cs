@@ -1,6 +1,13 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Repositories.Base.Contracts;
+
 namespace TorroRex.Repositories.Repositories.Contracts
 {
-    public interface IOffersPromoLogRepository
+    public interface IOffersPromoLogRepository : IBaseRepository<OffersPromoLog>
     {
+        Task<IEnumerable<OffersPromoLog>> GetByMsisdn(string msisdn);
+        Task DeleteUnused(string msisdn, string offeringId);
     }
 }
