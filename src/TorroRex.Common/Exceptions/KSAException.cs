@@ -17,11 +17,11 @@ namespace TorroRex.Common.Exceptions
             Log = true;
         }
 
-        public KSAException(Enum code, string details, bool log = true) : base($"{code}: {details}")
+        public KSAException(Enum code, string details, bool logException = true) : base($"{code}: {details}")
         {
             Code = code;
             Details = details;
-            Log = log;
+            Log = logException;
         }
 
         public KSAException(Enum code, LogLevel logLevel) : base(code.ToString())

@@ -23,6 +23,8 @@ namespace TorroRex.Repositories.Base
         public IUserClaimRepository UserClaimRepository => new UserClaimRepository(_dataStore);
         public IPlanTagRepository PlanTagRepository => new PlanTagRepository(_dataStore);
         public IPlanCategoryTagRepository PlanCategoryTagRepository => new PlanCategoryTagRepository(_dataStore);
+        public ISecondaryPlanRepository SecondaryPlanRepository => new SecondaryPlanRepository(_dataStore);
+        public IAssignedSecondaryPlanTagRepository AssignedSecondaryPlanRepository => new AssignedSecondaryPlanTagRepository(_dataStore);
 
         public void Begin(IsolationLevel isolationLevel)
         {

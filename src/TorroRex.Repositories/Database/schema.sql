@@ -47,6 +47,12 @@ CREATE TABLE IF NOT EXISTS `AppVersion` (
     `OperatingSystem` INT NOT NULL DEFAULT 0
 );
 
+CREATE TABLE IF NOT EXISTS `AssignedSecondaryPlanTag` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `PlanId` INT NOT NULL DEFAULT 0,
+    `TagId` INT NOT NULL DEFAULT 0
+);
+
 CREATE TABLE IF NOT EXISTS `BalanceTransfer` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `TransferorClientId` INT NOT NULL DEFAULT 0,
@@ -234,6 +240,25 @@ CREATE TABLE IF NOT EXISTS `FreeUnit` (
     `GuestOrder` INT NULL
 );
 
+CREATE TABLE IF NOT EXISTS `HeroPackage` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `TitleEN` TEXT NULL,
+    `TitleAR` TEXT NULL,
+    `DescriptionEN` TEXT NULL,
+    `DescriptionAR` TEXT NULL,
+    `ButtonTitleEN` TEXT NULL,
+    `ButtonTitleAR` TEXT NULL,
+    `ImageIdEn` INT NULL,
+    `ImageIdAr` INT NULL,
+    `ImageUrlEn` TEXT NULL,
+    `ImageUrlAr` TEXT NULL,
+    `ButtonUrl` TEXT NULL,
+    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0
+);
+
 CREATE TABLE IF NOT EXISTS `JuniorBlueLog` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `JuniorMsisdn` TEXT NULL,
@@ -392,7 +417,7 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `MonthlyValidity` TEXT NULL,
     `ValidityPeriodTextAR` TEXT NULL,
     `ValidityPeriodTextEN` TEXT NULL,
-    `ValidityPeriod` TEXT NULL,
+    `ValidityPeriod` INT NULL,
     `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
     `DefaultVanityLevel` INT NOT NULL DEFAULT 0,
     `IsNewUserPlan` TINYINT(1) NOT NULL DEFAULT 0,
@@ -450,6 +475,15 @@ CREATE TABLE IF NOT EXISTS `ReferralCodeOffers` (
     `OfferId` TEXT NULL
 );
 
+CREATE TABLE IF NOT EXISTS `RetentionOfferSubscriptionLog` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `clientId` INT NOT NULL DEFAULT 0,
+    `Msisdn` TEXT NULL,
+    `SubscriptionDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `RetentionOfferId` TEXT NULL,
+    `SegmentOfferId` TEXT NULL
+);
+
 CREATE TABLE IF NOT EXISTS `RoamingDetails` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `RoamingTipsAR` TEXT NULL,
@@ -480,20 +514,74 @@ CREATE TABLE IF NOT EXISTS `RoamingTariff` (
 
 CREATE TABLE IF NOT EXISTS `SecondaryPlan` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `OfferingName` TEXT NULL,
     `OfferingId` TEXT NULL,
+    `PlanType` INT NOT NULL DEFAULT 0,
+    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `OfferingStatus` INT NOT NULL DEFAULT 0,
+    `ExpirationDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsNew` TINYINT(1) NOT NULL DEFAULT 0,
+    `NewEndDate` DATETIME(6) NULL,
+    `ActivationStartDate` DATETIME(6) NULL,
+    `MainBenefitEN` TEXT NULL,
+    `MainBenefitAR` TEXT NULL,
+    `AdditionalBenefitEN` TEXT NULL,
+    `AdditionalBenefitAR` TEXT NULL,
+    `Comment1EN` TEXT NULL,
     `Comment2EN` TEXT NULL,
     `Comment1AR` TEXT NULL,
     `Comment2AR` TEXT NULL,
-    `Comment1EN` TEXT NULL,
+    `AddedBy` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ValidityPeriod` INT NULL,
+    `ValidityPeriodType` INT NULL,
+    `ImageIdEN` INT NULL,
+    `ImageIdAR` INT NULL,
+    `ImageUrlEN` TEXT NULL,
+    `ImageUrlAR` TEXT NULL,
+    `CountryId` INT NULL,
+    `OperatorId` INT NULL,
+    `DataAllEN` TEXT NULL,
+    `DataAllAR` TEXT NULL,
+    `DataSocialEN` TEXT NULL,
+    `DataSocialAR` TEXT NULL,
+    `VoiceOnNetEN` TEXT NULL,
+    `VoiceOnNetAR` TEXT NULL,
+    `VoiceOffNetEN` TEXT NULL,
+    `VoiceOffNetAR` TEXT NULL,
+    `SMSAmountEN` TEXT NULL,
+    `SMSAmountAR` TEXT NULL,
+    `GigaCoinsEN` TEXT NULL,
+    `GigaCoinsAR` TEXT NULL,
+    `VoiceInternationalEN` TEXT NULL,
+    `VoiceInternationalAR` TEXT NULL,
+    `PlanDetailsEN` TEXT NULL,
+    `PlanDetailsAR` TEXT NULL,
+    `TariffInformationAR` TEXT NULL,
+    `TariffInformationEN` TEXT NULL,
+    `RoamingCountriesAR` TEXT NULL,
+    `RoamingCountriesEN` TEXT NULL,
+    `AutoPaymentAR` TEXT NULL,
+    `AutoPaymentEN` TEXT NULL,
+    `ProductCardUrl` TEXT NULL,
+    `MonthlyValidity` TEXT NULL,
     `DisplayNameAR` TEXT NULL,
     `DisplayNameEN` TEXT NULL,
-    `ValidityPeriod` TEXT NULL,
-    `AdditionalBenefitAR` TEXT NULL,
-    `AdditionalBenefitEN` TEXT NULL,
-    `ValidityPeriodType` TEXT NULL,
-    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
-    `OfferingName` TEXT NULL,
-    `PlanType` INT NOT NULL DEFAULT 0,
+    `ValidityPeriodTextAR` TEXT NULL,
+    `ValidityPeriodTextEN` TEXT NULL,
+    `HasDiscount` TINYINT(1) NOT NULL DEFAULT 0,
+    `OldPrice` DECIMAL(18,4) NULL,
+    `WithRouter` TINYINT(1) NOT NULL DEFAULT 0,
+    `RouterImageId` INT NULL,
+    `RouterImageUrl` TEXT NULL,
+    `RouterSpecification` TEXT NULL,
+    `PaymentType` INT NOT NULL DEFAULT 0,
+    `IsGCCPlan` TINYINT(1) NOT NULL DEFAULT 0,
+    `OptInCode` TEXT NULL,
+    `ModifiedBy` INT NULL,
+    `ModifiedDate` DATETIME(6) NULL,
+    `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0,
     `SendInitialBalance` TINYINT(1) NOT NULL DEFAULT 0
 );
 
@@ -507,6 +595,12 @@ CREATE TABLE IF NOT EXISTS `SecurityPIN` (
     `LastLockDate` DATETIME(6) NULL,
     `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     `ModifiedDate` DATETIME(6) NULL
+);
+
+CREATE TABLE IF NOT EXISTS `SegmentRetentionOffer` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `SegmentOfferId` TEXT NULL,
+    `RetentionOfferId` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `ServiceType` (

@@ -245,7 +245,7 @@ namespace TorroRex.Services.Services
         {
             //Validate parmeters
             if (plan == null)
-                throw new KSAException(KSAExceptionCode.General, 10706);
+                throw new KSAException((KSAExceptionCode.General)10706);
 
             //Get plan
             var dbPlan = await _planRepository.Find(plan.Id);
@@ -267,14 +267,14 @@ namespace TorroRex.Services.Services
                 {
                     var checkAttachment = await _attachmentRepository.GetAttachment(plan.ImageIdAR);
                     if (checkAttachment == null)
-                        throw new KSAException(KSAExceptionCode.General, 10710);
+                        throw new KSAException((KSAExceptionCode.General)10710);
 
                     await _attachmentService.DetachSecondaryPlanAttachments(dbPlan.Id, ServiceLanguage.Arabic,
                         AttachmentCategory.OfferImage, uow);
 
                     var arabicAttachment = await uow.AttachmentRepository.GetAttachment(plan.ImageIdAR);
                     if (arabicAttachment == null)
-                        throw new KSAException(KSAExceptionCode.General, 10710);
+                        throw new KSAException((KSAExceptionCode.General)10710);
 
                     arabicAttachment.FileLanguage = ServiceLanguage.Arabic;
                     arabicAttachment.SecondaryPlanId = dbPlan.Id;
@@ -289,14 +289,14 @@ namespace TorroRex.Services.Services
                 {
                     var checkAttachment = await _attachmentRepository.GetAttachment(plan.ImageIdEN);
                     if (checkAttachment == null)
-                        throw new KSAException(KSAExceptionCode.General, 10710);
+                        throw new KSAException((KSAExceptionCode.General)10710);
 
                     await _attachmentService.DetachSecondaryPlanAttachments(dbPlan.Id, ServiceLanguage.English,
                         AttachmentCategory.OfferImage, uow);
 
                     var englishAttachment = await uow.AttachmentRepository.GetAttachment(plan.ImageIdEN);
                     if (englishAttachment == null)
-                        throw new KSAException(KSAExceptionCode.General, 10710);
+                        throw new KSAException((KSAExceptionCode.General)10710);
 
                     englishAttachment.FileLanguage = ServiceLanguage.English;
                     englishAttachment.SecondaryPlanId = dbPlan.Id;
@@ -449,7 +449,7 @@ namespace TorroRex.Services.Services
 
                 if (planTypesToOmit.Any())
                 {
-                    throw new KSAException(KSAExceptionCode.Plan, 260006);
+                    throw new KSAException((KSAExceptionCode.Plan)260006);
                 }
             }
 
@@ -464,11 +464,11 @@ namespace TorroRex.Services.Services
         public async Task<SecondaryPlanDTO> GetPlanDetails(int id)
         {
             if (id == 0)
-                throw new KSAException(KSAExceptionCode.Plan, 260004);
+                throw new KSAException((KSAExceptionCode.Plan)260004);
 
             var plan = await _planRepository.Find(id);
             if (plan == null)
-                throw new KSAException(KSAExceptionCode.Plan, 260003);
+                throw new KSAException((KSAExceptionCode.Plan)260003);
 
             var tags = await _planRepository.GetTagsByPlanId(id);
 
@@ -484,15 +484,15 @@ namespace TorroRex.Services.Services
         public async Task<SecondaryPlanResponse> GetPlanDetails(int id, ServiceLanguage language)
         {
             if (id == 0)
-                throw new KSAException(KSAExceptionCode.Plan, 260004);
+                throw new KSAException((KSAExceptionCode.Plan)260004);
 
             var plan = await _planRepository.Find(id);
             if (plan == null)
-                throw new KSAException(KSAExceptionCode.Plan, 260003);
+                throw new KSAException((KSAExceptionCode.Plan)260003);
 
             var dbPlan = await _planRepository.GetByOfferingId(plan.OfferingId);
             if (dbPlan == null)
-                throw new KSAException(KSAExceptionCode.Plan, 260003);
+                throw new KSAException((KSAExceptionCode.Plan)260003);
 
             return new SecondaryPlanResponse(new AddonsMobile(dbPlan, null, language));
         }
@@ -975,7 +975,7 @@ namespace TorroRex.Services.Services
         {
             var offering = await _offeringHuaweiService.QuerySupplementaryOffering(offeringId);
             if (offering == null)
-                throw new KSAException(KSAExceptionCode.SupplementaryOffering, 270001);
+                throw new KSAException((KSAExceptionCode.SupplementaryOffering)270001);
 
             return offering;
         }
@@ -988,7 +988,7 @@ namespace TorroRex.Services.Services
         private async Task ValidatePlan(CreateSecondaryPlanRequest plan)
         {
             if (plan == null)
-                throw new KSAException(KSAExceptionCode.General, 10706);
+                throw new KSAException((KSAExceptionCode.General)10706);
         }
 
         #endregion
@@ -1021,7 +1021,7 @@ namespace TorroRex.Services.Services
         {
             var plan = await _planRepository.Find(id);
             if (plan == null)
-                throw new KSAException(KSAExceptionCode.Plan, 260003);
+                throw new KSAException((KSAExceptionCode.Plan)260003);
 
             await _planRepository.SoftDelete(plan);
 
@@ -1141,7 +1141,7 @@ namespace TorroRex.Services.Services
         {
             var dbPlan = (await GetCachedSecondaryPlans()).FirstOrDefault(p => p.Id == planId);
             if (dbPlan == null)
-                throw new KSAException(KSAExceptionCode.Plan, 260003);
+                throw new KSAException((KSAExceptionCode.Plan)260003);
 
             var oldPrice = string.Empty;
             var price = language == ServiceLanguage.English
@@ -1189,7 +1189,7 @@ namespace TorroRex.Services.Services
 
             var plan = await _planRepository.Find(planId.Value);
             if (plan == null)
-                throw new KSAException(KSAExceptionCode.Plan, 260003);
+                throw new KSAException((KSAExceptionCode.Plan)260003);
 
             return plan.OfferingId;
         }
@@ -1215,7 +1215,7 @@ namespace TorroRex.Services.Services
             {
                 var phoneNumberMatchingClientId = await _clientService.ValidateMsisdnWithClientId(clientId, phoneNumber);
                 if (!phoneNumberMatchingClientId)
-                    throw new KSAException(KSAExceptionCode.Client, 20032);
+                    throw new KSAException((KSAExceptionCode.Client)20032);
             }
 
             // Get client's balance details from BSS
@@ -1396,16 +1396,16 @@ namespace TorroRex.Services.Services
             {
                 var msisdnMatchingClientId = await _clientService.ValidateMsisdnWithClientId(clientId, msisdn);
                 if (!msisdnMatchingClientId)
-                    throw new KSAException(KSAExceptionCode.Client, 20032);
+                    throw new KSAException((KSAExceptionCode.Client)20032);
             }
             
             if(string.IsNullOrEmpty(msisdn))
-                throw new KSAException(KSAExceptionCode.Client, 20006);
+                throw new KSAException((KSAExceptionCode.Client)20006);
 
             // Validate the retention offer exists
             var retentionOffer = await _segmentRetentionOfferRepository.GetByRetntionOfferingIdAsync(retentionOfferId);
             if (retentionOffer == null)
-                throw new KSAException(KSAExceptionCode.SupplementaryOffering, 270003);
+                throw new KSAException((KSAExceptionCode.SupplementaryOffering)270003);
 
             // Get client's balance details from BSS
             var balanceDetail = !string.IsNullOrEmpty(msisdn)

@@ -28,6 +28,12 @@ namespace TorroRex.Entities.Database.Models
             Fill(plan?.OfferingId, language == ServiceLanguage.Arabic ? plan?.DisplayNameAR : plan?.DisplayNameEN, price, balance);
         }
 
+        public ClientBalanceDetail(decimal price, AccountDetailsDTO balance, SegmentRetentionOffer retentionOffer, SecondaryPlan plan, ServiceLanguage language)
+            : this(price, balance, plan, language)
+        {
+            OfferingId = retentionOffer?.RetentionOfferId ?? OfferingId;
+        }
+
         private void Fill(string offeringId, string planName, decimal price, AccountDetailsDTO balance)
         {
             OfferingId = offeringId;

@@ -12,7 +12,7 @@ namespace TorroRex.Entities.Database.Models
         public string MonthlyValidity { get; set; }
         public string ValidityPeriodTextAR { get; set; }
         public string ValidityPeriodTextEN { get; set; }
-        public string ValidityPeriod { get; set; }
+        public TorroRex.Entities.Enums.ValidityPeriodType? ValidityPeriod { get; set; }
         public decimal Price { get; set; }
         public int Id { get; set; }
         public TorroRex.Entities.Enums.NumberTiers DefaultVanityLevel { get; set; }

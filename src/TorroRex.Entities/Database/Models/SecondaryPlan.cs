@@ -1,22 +1,80 @@
+using System;
+using TorroRex.Entities.Enums;
+using TorroRex.Entities.Enums.Plan;
+
 namespace TorroRex.Entities.Database.Models
 {
     public class SecondaryPlan
     {
+        public int Id { get; set; }
+        public string OfferingName { get; set; }
         public string OfferingId { get; set; }
+        public PlanType PlanType { get; set; }
+        public decimal Price { get; set; }
+        public OfferingStatus OfferingStatus { get; set; }
+        public DateTime ExpirationDate { get; set; }
+        public bool IsActive { get; set; }
+        public bool IsNew { get; set; }
+        public DateTime? NewEndDate { get; set; }
+        public DateTime? ActivationStartDate { get; set; }
+        public string MainBenefitEN { get; set; }
+        public string MainBenefitAR { get; set; }
+        public string AdditionalBenefitEN { get; set; }
+        public string AdditionalBenefitAR { get; set; }
+        public string Comment1EN { get; set; }
         public string Comment2EN { get; set; }
         public string Comment1AR { get; set; }
         public string Comment2AR { get; set; }
-        public string Comment1EN { get; set; }
+        public int? AddedBy { get; set; }
+        public DateTime AddedDate { get; set; }
+        public int? ValidityPeriod { get; set; }
+        public ValidityPeriodType? ValidityPeriodType { get; set; }
+        public int? ImageIdEN { get; set; }
+        public int? ImageIdAR { get; set; }
+        public string ImageUrlEN { get; set; }
+        public string ImageUrlAR { get; set; }
+        public int? CountryId { get; set; }
+        public int? OperatorId { get; set; }
+        public string DataAllEN { get; set; }
+        public string DataAllAR { get; set; }
+        public string DataSocialEN { get; set; }
+        public string DataSocialAR { get; set; }
+        public string VoiceOnNetEN { get; set; }
+        public string VoiceOnNetAR { get; set; }
+        public string VoiceOffNetEN { get; set; }
+        public string VoiceOffNetAR { get; set; }
+        public string SMSAmountEN { get; set; }
+        public string SMSAmountAR { get; set; }
+        public string GigaCoinsEN { get; set; }
+        public string GigaCoinsAR { get; set; }
+        public string VoiceInternationalEN { get; set; }
+        public string VoiceInternationalAR { get; set; }
+        public string PlanDetailsEN { get; set; }
+        public string PlanDetailsAR { get; set; }
+        public string TariffInformationAR { get; set; }
+        public string TariffInformationEN { get; set; }
+        public string RoamingCountriesAR { get; set; }
+        public string RoamingCountriesEN { get; set; }
+        public string AutoPaymentAR { get; set; }
+        public string AutoPaymentEN { get; set; }
+        public string ProductCardUrl { get; set; }
+        public string MonthlyValidity { get; set; }
         public string DisplayNameAR { get; set; }
         public string DisplayNameEN { get; set; }
-        public string ValidityPeriod { get; set; }
-        public string AdditionalBenefitAR { get; set; }
-        public string AdditionalBenefitEN { get; set; }
-        public string ValidityPeriodType { get; set; }
-        public decimal Price { get; set; }
-        public int Id { get; set; }
-        public string OfferingName { get; set; }
-        public TorroRex.Entities.Enums.Plan.PlanType PlanType { get; set; }
+        public string ValidityPeriodTextAR { get; set; }
+        public string ValidityPeriodTextEN { get; set; }
+        public bool HasDiscount { get; set; }
+        public decimal? OldPrice { get; set; }
+        public bool WithRouter { get; set; }
+        public int? RouterImageId { get; set; }
+        public string RouterImageUrl { get; set; }
+        public string RouterSpecification { get; set; }
+        public PaymentType PaymentType { get; set; }
+        public bool IsGCCPlan { get; set; }
+        public string OptInCode { get; set; }
+        public int? ModifiedBy { get; set; }
+        public DateTime? ModifiedDate { get; set; }
+        public bool IsDeleted { get; set; }
         public bool SendInitialBalance { get; set; }
     }
 }

@@ -1,6 +1,9 @@
+using TorroRex.Entities.API.WebParams.Base;
+
 namespace TorroRex.Entities.API.Models.HeroPackageModels
 {
-    public class HeroPackageViewParameters
+    public class HeroPackageViewParameters : WebParameters
     {
+        public bool? IsActive { get; set; }
     }
 }

@@ -1,12 +1,15 @@
-using TorroRex.Entities.Enums.Plan;
+using TorroRex.Entities.Database.Models;
 
 namespace TorroRex.Entities.API.Models.PlanModels
 {
-    public class SecondaryPlanGridView
+    // A secondary plan with the tag assigned to it (one row per assigned tag).
+    public class SecondaryPlanGridView : SecondaryPlan
     {
-        public string OfferingId { get; set; }
-        public string OfferingName { get; set; }
-        public PlanType PlanType { get; set; }
-        public decimal Price { get; set; }
+        public int PlanTagId { get; set; }
+        public int AssignedSecondaryPlanTagId { get; set; }
+        public string PlanTagNameEN { get; set; }
+        public string PlanTagNameAR { get; set; }
+        public bool IsPackage { get; set; }
+        public int PlanTagSorting { get; set; }
     }
 }

@@ -1,6 +1,9 @@
+using TorroRex.Entities.Database;
+using TorroRex.Repositories.Base.Contracts;
+
 namespace TorroRex.Repositories.Repositories.Contracts.Plans
 {
-    public interface IAssignedSecondaryPlanTagRepository
+    public interface IAssignedSecondaryPlanTagRepository : IBaseRepository<AssignedSecondaryPlanTag>
     {
     }
 }

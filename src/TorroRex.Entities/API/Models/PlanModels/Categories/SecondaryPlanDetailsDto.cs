@@ -2,5 +2,6 @@ namespace TorroRex.Entities.API.Models.PlanModels.Categories
 {
     public class SecondaryPlanDetailsDto
     {
+        public string SecondaryPlanDetails { get; set; }
     }
 }

@@ -1,6 +1,7 @@
 namespace TorroRex.Entities.API.Models.PlanModels.Categories
 {
-    public class UpdateSecondaryPlanRequest
+    public class UpdateSecondaryPlanRequest : CreateSecondaryPlanRequest
     {
+        public int Id { get; set; }
     }
 }

@@ -14,7 +14,7 @@ namespace TorroRex.Entities.API.Models.PlanModels.PrimaryPlans
         public bool IsRealHybrid { get; set; }
         public decimal Price { get; set; }
         public decimal CreditLimit { get; set; }
-        public string ValidityPeriod { get; set; }
+        public ValidityPeriodType? ValidityPeriod { get; set; }
         public string ValidityPeriodTextEN { get; set; }
         public string ValidityPeriodTextAR { get; set; }
         public string MonthlyValidity { get; set; }

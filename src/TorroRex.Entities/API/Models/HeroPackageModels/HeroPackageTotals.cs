@@ -1,0 +1,8 @@
+using TorroRex.Entities.API.Models.Base;
+
+namespace TorroRex.Entities.API.Models.HeroPackageModels
+{
+    public class HeroPackageTotals : TotalsBase
+    {
+    }
+}
