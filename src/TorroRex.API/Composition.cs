@@ -132,6 +132,7 @@ namespace TorroRex.API
             services.AddScoped<ICustomerHuaweiService, CustomerHuaweiService>();
             services.AddScoped<ISubscriberHuaweiService, SubscriberHuaweiService>();
             services.AddScoped<IHuaweiOrderService, HuaweiOrderService>();
+            services.AddScoped<IOfferingHuaweiService, OfferingHuaweiService>();
             services.AddScoped<IPrimaryPlanRepository, PrimaryPlanRepository>();
             services.AddScoped<IPickedMsisdnLogRepository, PickedMsisdnLogRepository>();
             services.AddScoped<ISecondaryPlanRepository, SecondaryPlanRepository>();

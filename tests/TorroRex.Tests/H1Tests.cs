@@ -166,5 +166,26 @@ namespace TorroRex.Tests
             var inUse = await Assert.ThrowsAsync<KSAException>(() => service.ChangeSubSIMReq(new ChangeSubSIMRequest { MSISDN = main, NewICCID = "89966021" + extra, EsimFlag = "N" }));
             Assert.Same(KSAExceptionCode.Huawei820178, inUse.Code);
         }
+
+        [Fact]
+        public async Task SupplementaryOfferingsAreSubscribedListedAndCancelled()
+        {
+            using var scope = _fixture.Scope();
+            var offerings = scope.ServiceProvider.GetOfferingHuaweiService();
+            var number = NewNumber();
+            Seed(number).Offerings.Add(new HuaweiOffering { OfferingId = "1001", Primary = true, PurchaseSeq = 1 });
+            var offeringId = "77" + RandomNumberGenerator.GetInt32(100000, 999999);
+            await scope.ServiceProvider.GetSecondaryPlanRepository().Add(new SecondaryPlan { OfferingId = offeringId, OfferingName = "Blue Data 10GB", Price = 25 });
+
+            Assert.Equal("1001", (await offerings.QueryPurchasedPrimaryOffering("966" + number)).OfferingId);
+            var subscribed = await offerings.ChangeSupplementaryOffering(new ChangeSupplementaryOfferingRequest { PhoneNumber = number, NewOfferId = offeringId });
+            Assert.False(string.IsNullOrEmpty(subscribed.OrderId));
+            Assert.Contains(await offerings.QueryPurchasedSupplementaryOfferings(number), o => o.OfferingId == offeringId);
+            await Assert.ThrowsAsync<KSAException>(() => offerings.ChangeSupplementaryOffering(new ChangeSupplementaryOfferingRequest { PhoneNumber = number, NewOfferId = offeringId }));
+
+            await offerings.CancelSupplementaryOffering(new CancelOffering { PhoneNumber = number, OfferingId = offeringId });
+            Assert.DoesNotContain(await offerings.QueryPurchasedSupplementaryOfferings(number), o => o.OfferingId == offeringId);
+            Assert.Equal(KSAExceptionCode.Huawei.InvalidRequest, (await Assert.ThrowsAsync<KSAException>(() => offerings.ChangePrimaryOffering(null))).Code);
+        }
     }
 }

@@ -146,7 +146,7 @@ namespace TorroRex.Tests
         {
             using var scope = _fixture.Scope();
             var sms = scope.ServiceProvider.GetSmsService();
-            var number = "9665" + Random.Shared.Next(10000000, 99999999);
+            var number = "96655" + Random.Shared.Next(1000000, 9999999);
             await sms.Send(number, "Your code is 1234");
             Assert.Contains(SmscStandIn.Received, m => m.To == number && m.Text == "Your code is 1234" && m.SystemId == "torrorex");
 

@@ -247,6 +247,7 @@ CREATE TABLE IF NOT EXISTS `Nationality` (
 
 CREATE TABLE IF NOT EXISTS `NumberCategoryMapping` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Category` INT NOT NULL DEFAULT 0,
     `IsActive` TINYINT(1) NOT NULL DEFAULT 0,
     `HasDiscount` TINYINT(1) NULL,
     `AmountBeforeDiscount` DECIMAL(18,4) NOT NULL DEFAULT 0,
@@ -267,6 +268,7 @@ CREATE TABLE IF NOT EXISTS `OtoOrder` (
     `MSISDN` TEXT NULL,
     `ICCID` TEXT NULL,
     `OtoOrderId` TEXT NULL,
+    `PaymentStatus` INT NULL,
     `SelectedPlanId` INT NULL
 );
 
@@ -288,6 +290,7 @@ CREATE TABLE IF NOT EXISTS `PickedMsisdnLog` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `ClientId` INT NOT NULL DEFAULT 0,
     `Msisdn` TEXT NULL,
+    `NumberTier` INT NOT NULL DEFAULT 0,
     `IsPick` TINYINT(1) NOT NULL DEFAULT 0,
     `CreatedBy` TEXT NULL,
     `CreatedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
@@ -319,6 +322,7 @@ CREATE TABLE IF NOT EXISTS `PostpondedCreditLimit` (
 CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `OfferingId` TEXT NULL,
+    `PaymentType` INT NOT NULL DEFAULT 0,
     `IsHybrid` TINYINT(1) NOT NULL DEFAULT 0,
     `DisplayNameAR` TEXT NULL,
     `DisplayNameEN` TEXT NULL,
@@ -327,6 +331,7 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `ValidityPeriodTextEN` TEXT NULL,
     `ValidityPeriod` TEXT NULL,
     `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `DefaultVanityLevel` INT NOT NULL DEFAULT 0,
     `IsNewUserPlan` TINYINT(1) NOT NULL DEFAULT 0,
     `SendInitialBalance` TINYINT(1) NOT NULL DEFAULT 0,
     `CreditLimit` DECIMAL(18,4) NOT NULL DEFAULT 0,
@@ -346,6 +351,7 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
 
 CREATE TABLE IF NOT EXISTS `ReferralCodeOffers` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `PaymentType` INT NOT NULL DEFAULT 0,
     `IsDefault` TINYINT(1) NOT NULL DEFAULT 0,
     `OfferId` TEXT NULL
 );
@@ -393,6 +399,7 @@ CREATE TABLE IF NOT EXISTS `SecondaryPlan` (
     `ValidityPeriodType` TEXT NULL,
     `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
     `OfferingName` TEXT NULL,
+    `PlanType` INT NOT NULL DEFAULT 0,
     `SendInitialBalance` TINYINT(1) NOT NULL DEFAULT 0
 );
 
