@@ -5,6 +5,8 @@ using System.Security.Cryptography;
 using Microsoft.Extensions.DependencyInjection;
 using TorroRex.API.Attributes;
 using TorroRex.Common.Configuration;
+using TorroRex.Entities.API.Models.EmailModels;
+using TorroRex.Entities.Constants;
 using TorroRex.Repositories.Base;
 using TorroRex.Repositories.Base.Contracts;
 using TorroRex.Repositories.Repositories;
@@ -15,6 +17,7 @@ using TorroRex.Services.Exporting.Contracts;
 using TorroRex.Services.Services;
 using TorroRex.Services.Services.Contracts;
 using TorroRex.Services.Services.Semati;
+using TorroRex.Services.Strategies.Email;
 
 namespace TorroRex.API
 {
@@ -113,6 +116,27 @@ namespace TorroRex.API
             services.AddScoped<IRoamingTariffService, RoamingTariffService>();
             services.AddScoped<IoutgoingLogEntryService, OutgoingLogEntryService>();
             services.AddScoped<ISocialMediaLookupService, SocialMediaLookupService>();
+            services.AddScoped<IAttachmentRepository, AttachmentRepository>();
+            services.AddScoped<ITagRepository, TagRepository>();
+            services.AddScoped<IEntertainmentRepository, EntertainmentRepository>();
+            services.AddScoped<ICareerVacancyRepository, CareerVacancyRepository>();
+            services.AddScoped<IMappingRepository, MappingRepository>();
+            services.AddScoped<ICommitmentRepository, CommitmentRepository>();
+            services.AddScoped<INationalityRepository, NationalityRepository>();
+            services.AddScoped<IProductRepository, ProductRepository>();
+            services.AddScoped<IDeepLinkingUrlRepository, DeepLinkingUrlRepository>();
+            services.AddScoped<IDeepLinkingLogRepository, DeepLinkingLogRepository>();
+            services.AddScoped<IAttachmentService, AttachmentService>();
+            services.AddScoped<ITagService, TagService>();
+            services.AddScoped<IEntertainmentService, EntertainmentService>();
+            services.AddScoped<IVideoAPIService, VideoAPIService>();
+            services.AddScoped<ICareerVacancyService, CareerVacancyService>();
+            services.AddScoped<IEmailSendingStrategy<UnblockNIDEmailData>, UnblockNIDEmailStrategy>();
+            services.AddScoped<IPopUpService, PopUpService>();
+            services.AddScoped<IMappingService, MappingService>();
+            services.AddScoped<INationalityService, NationalityService>();
+            // DeepLinkingService waits for an IAdjustService, ProductService for the OTO delivery service.
+            VideoAPIPaths.BaseUrl = settings.VimeoConfig.BaseUrl;
             return services;
         }
     }

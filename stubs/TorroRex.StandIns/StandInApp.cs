@@ -21,6 +21,7 @@ namespace TorroRex.StandIns
             // Each system's file maps its endpoints here.
             app.MapSemati();
             app.MapITG();
+            app.MapVideoAPI();
             return app;
         }
 

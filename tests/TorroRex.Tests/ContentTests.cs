@@ -31,7 +31,7 @@ using Xunit;
 namespace TorroRex.Tests
 {
     [Collection("BackEnd")]
-    public class ContentTests
+    public partial class ContentTests
     {
         private readonly BackEndFixture _fixture;
 

@@ -180,16 +180,17 @@ namespace TorroRex.Services.Services
             await GetAttachmentRepository(uow).Update(attachmentToUpdate);
         }
 
-        public async Task DetachEntertainmentAttachments(int entityId, ServiceLanguage serviceLanguage, AttachmentCategory category, IUnitOfWork uow = null)
+        public async Task<Attachment> DetachEntertainmentAttachments(int entityId, ServiceLanguage serviceLanguage, AttachmentCategory category, IUnitOfWork uow = null)
         {
             var entityAttachments = await GetAttachmentRepository(uow).GetEntertainmentImages(entityId, category);
 
             var attachmentToUpdate = entityAttachments?.Where(x => x.FileLanguage == serviceLanguage).FirstOrDefault();
             if (attachmentToUpdate == null)
-                return;
+                return null;
 
             attachmentToUpdate.DetachIds();
             await GetAttachmentRepository(uow).Update(attachmentToUpdate);
+            return attachmentToUpdate;
         }
 
         public async Task DetachSecondaryPlanAttachments(int entityId, ServiceLanguage serviceLanguage, AttachmentCategory category, IUnitOfWork uow = null)

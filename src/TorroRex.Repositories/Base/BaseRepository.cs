@@ -95,7 +95,7 @@ namespace TorroRex.Repositories.Base
             }
             foreach (var property in typeof(TParameters).GetProperties().Where(p => p.DeclaringType != typeof(WebParameters)))
             {
-                var column = _columns.FirstOrDefault(c => c.Name == property.Name);
+                var column = _columns.FirstOrDefault(c => string.Equals(c.Name, property.Name, StringComparison.OrdinalIgnoreCase));
                 var value = property.GetValue(parameters);
                 if (column != null && value != null)
                 {

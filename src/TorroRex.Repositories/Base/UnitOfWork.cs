@@ -19,8 +19,11 @@ namespace TorroRex.Repositories.Base
         public ISessionTokenRepository SessionTokenRepository => new SessionTokenRepository(_dataStore);
         public IUserRepository UserRepository => new UserRepository(_dataStore);
         public IUserClaimRepository UserClaimRepository => new UserClaimRepository(_dataStore);
+        public ITagRepository TagRepository => new TagRepository(_dataStore);
+        public IAttachmentRepository AttachmentRepository => new AttachmentRepository(_dataStore);
+        public IEntertainmentRepository EntertainmentRepository => new EntertainmentRepository(_dataStore);
 
-        public void Begin(IsolationLevel isolationLevel)
+        public void Begin(IsolationLevel isolationLevel = IsolationLevel.ReadCommitted)
         {
             _dataStore.BeginTransaction(isolationLevel);
         }

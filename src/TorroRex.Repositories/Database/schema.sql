@@ -29,6 +29,27 @@ CREATE TABLE IF NOT EXISTS `AppVersion` (
     `OperatingSystem` INT NOT NULL DEFAULT 0
 );
 
+CREATE TABLE IF NOT EXISTS `Attachment` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `FileName` VARCHAR(500) NULL,
+    `Guid` CHAR(36) NULL,
+    `Extension` VARCHAR(500) NULL,
+    `FileUrl` TEXT NULL,
+    `Category` INT NOT NULL DEFAULT 0,
+    `FileLanguage` INT NOT NULL DEFAULT 0,
+    `Orientation` INT NULL,
+    `UploadedFileType` INT NOT NULL DEFAULT 0,
+    `ProductId` INT NULL,
+    `EntertainmenteId` INT NULL,
+    `InterestId` INT NULL,
+    `PrimaryPlanId` INT NULL,
+    `SecondaryPlanId` INT NULL,
+    `PlanCategoryId` INT NULL,
+    `CarouselEntityId` INT NULL,
+    `AddedBy` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
+);
+
 CREATE TABLE IF NOT EXISTS `BlacklistedNationalID` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `NationalId` VARCHAR(500) NULL,
@@ -49,6 +70,26 @@ CREATE TABLE IF NOT EXISTS `BlueIDsTickets` (
     `IsConfirmed` TINYINT(1) NOT NULL DEFAULT 0,
     `NationalityId` VARCHAR(500) NULL,
     `Name` VARCHAR(500) NULL
+);
+
+CREATE TABLE IF NOT EXISTS `CareerVacancy` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `TitleEN` VARCHAR(500) NULL,
+    `TitleAR` VARCHAR(500) NULL,
+    `SubtitleEN` VARCHAR(500) NULL,
+    `SubtitleAR` VARCHAR(500) NULL,
+    `RequirementsTitleEN` VARCHAR(500) NULL,
+    `RequirementsTitleAR` VARCHAR(500) NULL,
+    `RequirementsDescriptionEN` VARCHAR(500) NULL,
+    `RequirementsDescriptionAR` VARCHAR(500) NULL,
+    `ResponsibilitiesTitleEN` VARCHAR(500) NULL,
+    `ResponsibilitiesTitleAR` VARCHAR(500) NULL,
+    `ResponsibilitiesDescriptionEN` VARCHAR(500) NULL,
+    `ResponsibilitiesDescriptionAR` VARCHAR(500) NULL,
+    `AddedBy` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedBy` INT NULL,
+    `ModifiedDate` DATETIME(6) NULL
 );
 
 CREATE TABLE IF NOT EXISTS `Client` (
@@ -78,6 +119,15 @@ CREATE TABLE IF NOT EXISTS `ClientMsisdn` (
     `PaymentType` VARCHAR(500) NULL
 );
 
+CREATE TABLE IF NOT EXISTS `Commitment` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `PlanId` INT NOT NULL DEFAULT 0,
+    `NumberTier` INT NOT NULL DEFAULT 0,
+    `NameEN` VARCHAR(500) NULL,
+    `NameAR` VARCHAR(500) NULL,
+    `IsFree` TINYINT(1) NOT NULL DEFAULT 0
+);
+
 CREATE TABLE IF NOT EXISTS `Country` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `NameAR` VARCHAR(500) NULL,
@@ -91,6 +141,21 @@ CREATE TABLE IF NOT EXISTS `CountryCode` (
     `Code` VARCHAR(500) NULL,
     `NameEN` VARCHAR(500) NULL,
     `NameAR` VARCHAR(500) NULL
+);
+
+CREATE TABLE IF NOT EXISTS `DeepLinkingLog` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `CreationDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Msisdn` VARCHAR(500) NULL,
+    `URL` VARCHAR(500) NULL,
+    `Page` VARCHAR(500) NULL
+);
+
+CREATE TABLE IF NOT EXISTS `DeepLinkingUrl` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Page` VARCHAR(500) NULL,
+    `Url` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `DisposableDomain` (
@@ -117,6 +182,34 @@ CREATE TABLE IF NOT EXISTS `EarlyAccessCode` (
     `RequestedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     `Status` INT NOT NULL DEFAULT 0,
     `WasUsed` TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `Entertainment` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `NameEN` VARCHAR(500) NULL,
+    `NameAR` VARCHAR(500) NULL,
+    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `ValidityPeriodAR` VARCHAR(500) NULL,
+    `ValidityPeriodEN` VARCHAR(500) NULL,
+    `DetailsAR` VARCHAR(500) NULL,
+    `DetailsEN` VARCHAR(500) NULL,
+    `SubscribeURL` VARCHAR(500) NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedDate` DATETIME(6) NULL,
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0,
+    `ImageIdAr` INT NOT NULL DEFAULT 0,
+    `ImageIdEn` INT NOT NULL DEFAULT 0,
+    `DetailsImageIdAr` INT NOT NULL DEFAULT 0,
+    `DetailsImageIdEn` INT NOT NULL DEFAULT 0,
+    `HomeImageIdAr` INT NOT NULL DEFAULT 0,
+    `HomeImageIdEn` INT NOT NULL DEFAULT 0,
+    `ImageUrlAr` VARCHAR(500) NULL,
+    `ImageUrlEn` VARCHAR(500) NULL,
+    `DetailsImageUrlAr` VARCHAR(500) NULL,
+    `DetailsImageUrlEn` VARCHAR(500) NULL,
+    `HomeImageUrlAr` VARCHAR(500) NULL,
+    `HomeImageUrlEn` VARCHAR(500) NULL,
+    `EntertainmentType` INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `ErrorLogEntry` (
@@ -179,6 +272,18 @@ CREATE TABLE IF NOT EXISTS `Nationality` (
     `SematiNationalityId` INT NOT NULL DEFAULT 0
 );
 
+CREATE TABLE IF NOT EXISTS `NumberCategoryMapping` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Category` INT NOT NULL DEFAULT 0,
+    `DisplayNameEN` VARCHAR(500) NULL,
+    `DisplayNameAR` VARCHAR(500) NULL,
+    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `OldPrice` DECIMAL(18,4) NULL,
+    `AmountBeforeDiscount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `HasDiscount` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0
+);
+
 CREATE TABLE IF NOT EXISTS `Operator` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `NameAR` VARCHAR(500) NULL,
@@ -216,6 +321,21 @@ CREATE TABLE IF NOT EXISTS `PopUp` (
     `DescriptionEN` VARCHAR(500) NULL,
     `DescriptionAR` VARCHAR(500) NULL,
     `IsActive` TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `Product` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Name` VARCHAR(500) NULL,
+    `TitleEN` VARCHAR(500) NULL,
+    `TitleAR` VARCHAR(500) NULL,
+    `DescriptionEN` VARCHAR(500) NULL,
+    `DescriptionAR` VARCHAR(500) NULL,
+    `IsFeatured` TINYINT(1) NOT NULL DEFAULT 0,
+    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `Barcode` VARCHAR(500) NULL,
+    `SKU` VARCHAR(500) NULL,
+    `CoverPhotoUrl` TEXT NULL,
+    `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `RoamingDetails` (
@@ -334,6 +454,17 @@ CREATE TABLE IF NOT EXISTS `StoreType` (
     `EnglishName` VARCHAR(500) NULL,
     `ArabicName` VARCHAR(500) NULL,
     `Status` INT NOT NULL DEFAULT 0,
+    `AddedBy` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedBy` INT NULL,
+    `ModifiedDate` DATETIME(6) NULL
+);
+
+CREATE TABLE IF NOT EXISTS `Tag` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `NameEN` VARCHAR(500) NULL,
+    `NameAR` VARCHAR(500) NULL,
+    `OrderPosition` INT NOT NULL DEFAULT 0,
     `AddedBy` INT NULL,
     `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     `ModifiedBy` INT NULL,

@@ -18,5 +18,10 @@ namespace TorroRex.Repositories.Repositories
         {
             return _dataStore.QueryFirstOrDefault<Client>("SELECT * FROM `Client` WHERE `PhoneNumber` = @phoneNumber ORDER BY `Id` DESC LIMIT 1", new { phoneNumber = phoneNumber.RemoveCountryCode() });
         }
+
+        public Task<Client> GetClientByEmail(string email)
+        {
+            return _dataStore.QueryFirstOrDefault<Client>("SELECT * FROM `Client` WHERE `Email` = @email ORDER BY `Id` DESC LIMIT 1", new { email });
+        }
     }
 }

@@ -1,6 +1,10 @@
+using TorroRex.Entities.API.WebParams.Base;
+
 namespace TorroRex.Entities.API.WebParams
 {
-    public class NumberCategoryMappingParameters
+    public class NumberCategoryMappingParameters : WebParameters
     {
+        public bool? IsActive { get; set; }
+        public bool? hasDiscount { get; set; }
     }
 }

@@ -1,6 +1,9 @@
+using TorroRex.Entities.API.WebParams.Base;
+
 namespace TorroRex.Entities.API.WebParams
 {
-    public class ProductParameters
+    public class ProductParameters : WebParameters
     {
+        public bool? IsDeleted { get; set; }
     }
 }

@@ -1,6 +1,14 @@
+using TorroRex.Entities.Enums;
+
 namespace TorroRex.Entities.Database.Models
 {
     public class Commitment
     {
+        public int Id { get; set; }
+        public int PlanId { get; set; }
+        public NumberTiers NumberTier { get; set; }
+        public string NameEN { get; set; }
+        public string NameAR { get; set; }
+        public bool IsFree { get; set; }
     }
 }

@@ -3,6 +3,7 @@ namespace TorroRex.Entities.Database.Models
     public class PrimaryPlan
     {
         public string OfferingId { get; set; }
+        public TorroRex.Entities.Enums.NumberTiers DefaultVanityLevel { get; set; }
         public string PaymentType { get; set; }
         public bool IsHybrid { get; set; }
         public string DisplayNameAR { get; set; }

@@ -8,7 +8,10 @@ namespace TorroRex.Repositories.Base.Contracts
         ISessionTokenRepository SessionTokenRepository { get; }
         IUserRepository UserRepository { get; }
         IUserClaimRepository UserClaimRepository { get; }
-        void Begin(IsolationLevel isolationLevel);
+        ITagRepository TagRepository { get; }
+        IAttachmentRepository AttachmentRepository { get; }
+        IEntertainmentRepository EntertainmentRepository { get; }
+        void Begin(IsolationLevel isolationLevel = IsolationLevel.ReadCommitted);
         void Commit();
         void Rollback();
     }

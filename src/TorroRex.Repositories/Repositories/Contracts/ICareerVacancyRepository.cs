@@ -1,6 +1,13 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using TorroRex.Entities.API.WebParams;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Repositories.Base.Contracts;
+
 namespace TorroRex.Repositories.Repositories.Contracts
 {
-    public interface ICareerVacancyRepository
+    public interface ICareerVacancyRepository : IBaseRepository<CareerVacancy>
     {
+        Task<IEnumerable<CareerVacancy>> GetAll(CareerVacancyParameters parameters, bool newestFirst);
     }
 }

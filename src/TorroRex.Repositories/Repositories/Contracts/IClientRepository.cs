@@ -7,5 +7,6 @@ namespace TorroRex.Repositories.Repositories.Contracts
     public interface IClientRepository : IBaseRepository<Client>
     {
         Task<Client> GetByPhoneNumber(string phoneNumber);
+        Task<Client> GetClientByEmail(string email);
     }
 }

@@ -1,6 +1,16 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using TorroRex.Entities.API.Models.MappingModels;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Repositories.Base.Contracts;
+
 namespace TorroRex.Repositories.Repositories.Contracts
 {
-    public interface IMappingRepository
+    public interface IMappingRepository : IBaseRepository<NumberCategoryMapping>
     {
+        Task AddNumberCategoryMapping(List<NumberCategoryMappingDto> mappings);
+        Task UpdateNumberCategoryMapping(List<NumberCategoryMappingDto> mappings);
+        Task DeleteNumberCategoryMapping(int id);
+        Task<IEnumerable<NumberCategoryMapping>> GetActiveNumberCategories();
     }
 }

@@ -55,7 +55,7 @@ namespace TorroRex.Services.Services.Contracts
             AttachmentCategory category,
             IUnitOfWork uow = null);
         
-         Task DetachEntertainmentAttachments(
+         Task<Attachment> DetachEntertainmentAttachments(
             int entityId,
             ServiceLanguage serviceLanguage,
             AttachmentCategory category,

@@ -16,7 +16,7 @@ namespace TorroRex.Services.Services.Contracts
         Task UpdateOrder(UpdateOrderModel orderModel);
         Task<CheckCoverageDTO> CheckCoverage(CheckCoverageModel coverageModel);
         Task<BaseListResponse<CityDTO>> GetAvailableCities(OTOCitiesPaging paging);
-        Task<BaseListResponse<ProductDTO>> GetProducts(OTOProductsPaging paging);
+        Task<BaseListResponse<ProductDTO>> GetProducts(OTOProductsPaging paging = null);
         Task<OrderStatusView> GetOrderStatus(string orderId);
         Task PlaceDeliveryOrder(PlaceDeliveryOrderRequest request, OtoOrder order, IEnumerable<ExtraSimOtoOrder> extraSims, string backupPhoneNumber = "");
         Task PlaceShopDeliveryOrder(ShopPlaceDeliveryOrderRequest request, OtoOrder order);

@@ -1,6 +1,12 @@
+using TorroRex.Entities.Database.Models;
+
 namespace TorroRex.Entities.API.Models.EmailModels
 {
     public class UnblockNIDEmailData
     {
+        public string NationalId { get; set; }
+        public Client Client { get; set; }
+        public string Title { get; set; }
+        public string Direction { get; set; }
     }
 }

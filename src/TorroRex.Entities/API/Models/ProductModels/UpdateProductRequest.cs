@@ -1,6 +1,7 @@
 namespace TorroRex.Entities.API.Models.ProductModels
 {
-    public class UpdateProductRequest
+    public class UpdateProductRequest : CreateProductRequest
     {
+        public int Id { get; set; }
     }
 }

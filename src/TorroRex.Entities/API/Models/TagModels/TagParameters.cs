@@ -1,6 +1,8 @@
+using TorroRex.Entities.API.WebParams.Base;
+
 namespace TorroRex.Entities.API.Models.TagModels
 {
-    public class TagParameters
+    public class TagParameters : WebParameters
     {
     }
 }

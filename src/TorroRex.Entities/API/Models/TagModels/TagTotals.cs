@@ -1,6 +1,8 @@
+using TorroRex.Entities.API.Models.Base;
+
 namespace TorroRex.Entities.API.Models.TagModels
 {
-    public class TagTotals
+    public class TagTotals : TotalsBase
     {
     }
 }

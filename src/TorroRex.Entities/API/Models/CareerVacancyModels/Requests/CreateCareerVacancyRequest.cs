@@ -1,6 +1,6 @@
 namespace TorroRex.Entities.API.Models.CareerVacancyModels.Requests
 {
-    public class CreateCareerVacancyRequest
+    public class CreateCareerVacancyRequest : CareerVacancyBaseModel
     {
     }
 }

@@ -1,6 +1,7 @@
 namespace TorroRex.Entities.API.Models.CareerVacancyModels.Requests
 {
-    public class UpdateCareerVacancyRequest
+    public class UpdateCareerVacancyRequest : CareerVacancyBaseModel
     {
+        public int Id { get; set; }
     }
 }

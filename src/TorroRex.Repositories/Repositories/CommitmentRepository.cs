@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Repositories.Base;
+using TorroRex.Repositories.Base.Contracts;
+using TorroRex.Repositories.Repositories.Contracts;
+
+namespace TorroRex.Repositories.Repositories
+{
+    public class CommitmentRepository : BaseRepository<Commitment>, ICommitmentRepository
+    {
+        public CommitmentRepository(IDataStore dataStore) : base(dataStore)
+        {
+        }
+
+        public Task<IEnumerable<Commitment>> GetByPlan(int planId)
+        {
+            return _dataStore.Query<Commitment>("SELECT * FROM `Commitment` WHERE `PlanId` = @planId", new { planId });
+        }
+    }
+}
