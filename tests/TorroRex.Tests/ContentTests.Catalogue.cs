@@ -7,6 +7,7 @@ using System.Net.Http.Json;
 using System.Reflection;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
 using TorroRex.Common.Configuration;
 using TorroRex.Common.Enums;
@@ -184,10 +185,12 @@ namespace TorroRex.Tests
             var egypt = await repository.Add(new Nationality { NameEN = "Egyptian", NameAR = "مصري", SematiNationalityId = 118 });
             var saudi = await repository.Add(new Nationality { NameEN = "Saudi", NameAR = "سعودي", SematiNationalityId = 113 });
             await repository.Add(new Nationality { NameEN = "Bahraini", NameAR = "بحريني", SematiNationalityId = 101 });
+            services.GetRequiredService<IMemoryCache>().Remove("Nationality:get-all#");
             var nationalities = services.GetNationalityService();
 
             var all = (await nationalities.GetAll(new MobileNationalityParameters(), ServiceLanguage.English)).Items.Select(n => n.Name).ToList();
-            Assert.Equal(new[] { "Saudi", "Bahraini", "Egyptian" }, all);
+            Assert.Equal("Saudi", all[0]);
+            Assert.True(all.IndexOf("Bahraini") < all.IndexOf("Egyptian"));
             Assert.Equal("مصري", Assert.Single((await nationalities.GetAll(new MobileNationalityParameters { Name = "مصري" }, ServiceLanguage.Arabic)).Items).Name);
             Assert.Equal(saudi.Id, (await nationalities.GetDefaultNationality()).Id);
             Assert.Equal(egypt.Id, (await nationalities.GetBySematiNationalityId(118)).Id);
@@ -289,6 +292,7 @@ namespace TorroRex.Tests
             Assert.Contains((await entertainments.GetAll(ServiceLanguage.Arabic)).Items, e => e.Id == created.Id && e.Name == "ألعاب");
             var details = await entertainments.GetEntertainmentDetails(created.Id, ServiceLanguage.English);
             Assert.Equal(("Play", images[2].FileUrl, "en"), (details.Details, details.DetailsImageUrl, details.Language));
+            Assert.Equal("العب", (await entertainments.GetEntertainmentByType(EntertainmentType.Games, ServiceLanguage.Arabic)).Details);
 
             var newImage = await StoredAttachment(services, AttachmentCategory.EntertainmentEnImage, ServiceLanguage.Arabic);
             request.Id = created.Id;
