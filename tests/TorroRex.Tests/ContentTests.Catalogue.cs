@@ -361,20 +361,78 @@ namespace TorroRex.Tests
             Assert.Equal(KSAExceptionCode.Upload.UploadFailed, (await Assert.ThrowsAsync<KSAException>(() => attachments.CreateWebViewAttachment(notCarousel, 1))).Code);
         }
 
-        // Images and video thumbnails go through System.Drawing (Windows only) and ffmpeg.exe: on Linux the image checks
-        // find no JPEG or PNG, and a teaser video is saved but gets no thumbnail.
+        private static string LocalFolder(string folder)
+        {
+            var path = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "attachments", "English", folder);
+            Directory.CreateDirectory(path);
+            return path;
+        }
+
+        private static byte[] Image(System.Drawing.Imaging.ImageFormat format)
+        {
+            using var bitmap = new System.Drawing.Bitmap(40, 30);
+            using var stream = new MemoryStream();
+            bitmap.Save(stream, format);
+            return stream.ToArray();
+        }
+
         [Fact]
-        public async Task UploadsTakeOnlyImagesAndMp4TeaserVideos()
+        public async Task ImagesAreSavedHereAndCopiedToTheOtherServersBySftp()
         {
             using var scope = _fixture.Scope();
             var attachments = scope.ServiceProvider.GetAttachmentService();
+            var folder = LocalFolder("product");
+            var png = Image(System.Drawing.Imaging.ImageFormat.Png);
+            var image = await attachments.CreateAttachment(png, AttachmentCategory.Product, 1, ServiceLanguage.English);
+            Assert.Equal(image.Guid + ".png", image.FileName);
+            Assert.Equal(("Png", AttachmentFileType.Image, "http://127.0.0.1:5000/attachments/English/product/" + image.FileName), (image.Extension, image.UploadedFileType, image.FileUrl));
+            Assert.True(File.Exists(Path.Combine(folder, image.FileName)));
+            Assert.Equal(png, File.ReadAllBytes(Path.Combine("/srv/torrorex/English/product", image.FileName)));
+            Assert.Equal(image.Id, (await scope.ServiceProvider.GetAttachmentRepository().Find(image.Id)).Id);
+
+            var jpeg = await attachments.CreateAttachment(Image(System.Drawing.Imaging.ImageFormat.Jpeg), AttachmentCategory.Product, 1, ServiceLanguage.English);
+            Assert.Equal(jpeg.Guid + ".jpeg", jpeg.FileName);
+            Assert.True(File.Exists(Path.Combine("/srv/torrorex/English/product", jpeg.FileName)));
             var text = await Assert.ThrowsAsync<KSAException>(() => attachments.CreateAttachment(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 }, AttachmentCategory.Product, 1, ServiceLanguage.English));
             Assert.Equal(KSAExceptionCode.Upload.UploadFailed, text.Code);
+            await scope.ServiceProvider.GetAttachmentRepository().Delete(new[] { image, jpeg });
+        }
+
+        [Fact]
+        public async Task UploadsSkipThisMachineAndFailWhenAServerIsDown()
+        {
+            using var scope = _fixture.Scope();
+            var attachments = scope.ServiceProvider.GetAttachmentService();
+            LocalFolder("product");
+            var general = scope.ServiceProvider.GetRequiredService<Microsoft.Extensions.Options.IOptions<ConfigurationSettings>>().Value.General;
+            var servers = general.RemoteServers;
+            try
+            {
+                general.RemoteServers = TorroRex.Services.Helpers.IPAddressHelper.GetCurrentMachineIP() + ":2222";
+                var local = await attachments.CreateAttachment(Image(System.Drawing.Imaging.ImageFormat.Png), AttachmentCategory.Product, 1, ServiceLanguage.English);
+                Assert.False(File.Exists(Path.Combine("/srv/torrorex/English/product", local.FileName)));
+                await scope.ServiceProvider.GetAttachmentRepository().Delete(local);
+
+                general.RemoteServers = "127.0.0.2:2223";
+                var down = await Assert.ThrowsAsync<KSAException>(() => attachments.CreateAttachment(Image(System.Drawing.Imaging.ImageFormat.Png), AttachmentCategory.Product, 1, ServiceLanguage.English));
+                Assert.Equal(KSAExceptionCode.Attachment.SFTPUploadFailed, down.Code);
+            }
+            finally
+            {
+                general.RemoteServers = servers;
+            }
+        }
+
+        // A teaser video's thumbnail is cut by ffmpeg.exe, which the first commit looks for beside the program (Windows).
+        [Fact]
+        public async Task TeaserVideosMustBeMp4AndAreSavedBeforeTheirThumbnail()
+        {
+            using var scope = _fixture.Scope();
+            var attachments = scope.ServiceProvider.GetAttachmentService();
             Assert.Equal(KSAExceptionCode.Upload.FileNotProvided, (await Assert.ThrowsAsync<KSAException>(() => attachments.CreateTeaserVideoAttachments(null, 1, ServiceLanguage.English))).Code);
             Assert.Equal(KSAExceptionCode.Upload.FileTypeNotSupported, (await Assert.ThrowsAsync<KSAException>(() => attachments.CreateTeaserVideoAttachments(new byte[16], 1, ServiceLanguage.English))).Code);
 
-            var folder = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "attachments", "English", "benefit");
-            Directory.CreateDirectory(folder);
+            var folder = LocalFolder("benefit");
             var before = Directory.GetFiles(folder, "*.mp4").Length;
             var mp4 = new byte[] { 0, 0, 0, 24, 102, 116, 121, 112, 105, 115, 111, 109, 0, 0, 2, 0 };
             var noThumbnail = await Assert.ThrowsAsync<KSAException>(() => attachments.CreateTeaserVideoAttachments(mp4, 1, ServiceLanguage.English));
@@ -392,8 +450,7 @@ namespace TorroRex.Tests
             var kept = await StoredAttachment(services, AttachmentCategory.Product, ServiceLanguage.English);
             kept.ProductId = 5;
             await repository.Update(kept);
-            var folder = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "attachments", "English", "product");
-            Directory.CreateDirectory(folder);
+            var folder = LocalFolder("product");
             File.WriteAllBytes(Path.Combine(folder, detached.FileName), new byte[] { 1 });
 
             await services.GetAttachmentService().DeleteDetachedAttachments();
@@ -401,34 +458,6 @@ namespace TorroRex.Tests
             Assert.Null(await repository.Find(detached.Id));
             Assert.NotNull(await repository.Find(kept.Id));
             await repository.Delete(kept);
-        }
-
-        // The upload runs after System.Drawing has saved an image, which it cannot do on Linux: the test calls it directly.
-        [Fact]
-        public async Task AttachmentsAreUploadedToTheOtherServersBySftp()
-        {
-            using var scope = _fixture.Scope();
-            var attachments = scope.ServiceProvider.GetAttachmentService();
-            var upload = attachments.GetType().GetMethod("UploadToParallelServers", BindingFlags.NonPublic | BindingFlags.Instance);
-            var fileName = Guid.NewGuid() + ".png";
-            using var content = new MemoryStream(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
-            await (Task)upload.Invoke(attachments, new object[] { content, Path.Combine("English", "benefit"), fileName });
-            Assert.Equal(content.ToArray(), File.ReadAllBytes(Path.Combine("/srv/torrorex/English/benefit", fileName)));
-
-            var general = scope.ServiceProvider.GetRequiredService<Microsoft.Extensions.Options.IOptions<ConfigurationSettings>>().Value.General;
-            var servers = general.RemoteServers;
-            try
-            {
-                general.RemoteServers = "127.0.0.2:2222," + TorroRex.Services.Helpers.IPAddressHelper.GetCurrentMachineIP() + ":2222";
-                var missing = await Assert.ThrowsAsync<KSAException>(() => (Task)upload.Invoke(attachments, new object[] { content, "nowhere", fileName }));
-                Assert.Equal(KSAExceptionCode.Attachment.SFTPUploadFailed, missing.Code);
-                general.RemoteServers = TorroRex.Services.Helpers.IPAddressHelper.GetCurrentMachineIP() + ":2222";
-                await (Task)upload.Invoke(attachments, new object[] { content, "nowhere", fileName });
-            }
-            finally
-            {
-                general.RemoteServers = servers;
-            }
         }
     }
 }
