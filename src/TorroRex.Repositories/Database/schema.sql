@@ -47,6 +47,27 @@ CREATE TABLE IF NOT EXISTS `AppVersion` (
     `OperatingSystem` INT NOT NULL DEFAULT 0
 );
 
+CREATE TABLE IF NOT EXISTS `Attachment` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `FileName` TEXT NULL,
+    `Guid` CHAR(36) NULL,
+    `Extension` TEXT NULL,
+    `FileUrl` TEXT NULL,
+    `Category` INT NOT NULL DEFAULT 0,
+    `FileLanguage` INT NOT NULL DEFAULT 0,
+    `Orientation` INT NULL,
+    `UploadedFileType` INT NOT NULL DEFAULT 0,
+    `ProductId` INT NULL,
+    `EntertainmenteId` INT NULL,
+    `InterestId` INT NULL,
+    `PrimaryPlanId` INT NULL,
+    `SecondaryPlanId` INT NULL,
+    `PlanCategoryId` INT NULL,
+    `CarouselEntityId` INT NULL,
+    `AddedBy` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
+);
+
 CREATE TABLE IF NOT EXISTS `BalanceTransfer` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `TransferorClientId` INT NOT NULL DEFAULT 0,
@@ -77,6 +98,26 @@ CREATE TABLE IF NOT EXISTS `BlueIDsTickets` (
     `IsConfirmed` TINYINT(1) NOT NULL DEFAULT 0,
     `NationalityId` TEXT NULL,
     `Name` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `CareerVacancy` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `TitleEN` TEXT NULL,
+    `TitleAR` TEXT NULL,
+    `SubtitleEN` TEXT NULL,
+    `SubtitleAR` TEXT NULL,
+    `RequirementsTitleEN` TEXT NULL,
+    `RequirementsTitleAR` TEXT NULL,
+    `RequirementsDescriptionEN` TEXT NULL,
+    `RequirementsDescriptionAR` TEXT NULL,
+    `ResponsibilitiesTitleEN` TEXT NULL,
+    `ResponsibilitiesTitleAR` TEXT NULL,
+    `ResponsibilitiesDescriptionEN` TEXT NULL,
+    `ResponsibilitiesDescriptionAR` TEXT NULL,
+    `AddedBy` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedBy` INT NULL,
+    `ModifiedDate` DATETIME(6) NULL
 );
 
 CREATE TABLE IF NOT EXISTS `Client` (
@@ -119,7 +160,11 @@ CREATE TABLE IF NOT EXISTS `ClientReferralCodeInfo` (
 
 CREATE TABLE IF NOT EXISTS `Commitment` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `IsFree` TINYINT(1) NOT NULL DEFAULT 0
+    `IsFree` TINYINT(1) NOT NULL DEFAULT 0,
+    `PlanId` INT NOT NULL DEFAULT 0,
+    `NumberTier` INT NOT NULL DEFAULT 0,
+    `NameEN` TEXT NULL,
+    `NameAR` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `Country` (
@@ -135,6 +180,21 @@ CREATE TABLE IF NOT EXISTS `CountryCode` (
     `Code` TEXT NULL,
     `NameEN` TEXT NULL,
     `NameAR` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `DeepLinkingLog` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `CreationDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Msisdn` TEXT NULL,
+    `URL` TEXT NULL,
+    `Page` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `DeepLinkingUrl` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Page` TEXT NULL,
+    `Url` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `DingInternationalTransfer` (
@@ -177,6 +237,34 @@ CREATE TABLE IF NOT EXISTS `EarlyAccessCode` (
     `RequestedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     `Status` INT NOT NULL DEFAULT 0,
     `WasUsed` TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `Entertainment` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `NameEN` TEXT NULL,
+    `NameAR` TEXT NULL,
+    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `ValidityPeriodAR` TEXT NULL,
+    `ValidityPeriodEN` TEXT NULL,
+    `DetailsAR` TEXT NULL,
+    `DetailsEN` TEXT NULL,
+    `SubscribeURL` TEXT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedDate` DATETIME(6) NULL,
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0,
+    `ImageIdAr` INT NOT NULL DEFAULT 0,
+    `ImageIdEn` INT NOT NULL DEFAULT 0,
+    `DetailsImageIdAr` INT NOT NULL DEFAULT 0,
+    `DetailsImageIdEn` INT NOT NULL DEFAULT 0,
+    `HomeImageIdAr` INT NOT NULL DEFAULT 0,
+    `HomeImageIdEn` INT NOT NULL DEFAULT 0,
+    `ImageUrlAr` TEXT NULL,
+    `ImageUrlEn` TEXT NULL,
+    `DetailsImageUrlAr` TEXT NULL,
+    `DetailsImageUrlEn` TEXT NULL,
+    `HomeImageUrlAr` TEXT NULL,
+    `HomeImageUrlEn` TEXT NULL,
+    `EntertainmentType` INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `ErrorLogEntry` (
@@ -247,11 +335,14 @@ CREATE TABLE IF NOT EXISTS `Nationality` (
 
 CREATE TABLE IF NOT EXISTS `NumberCategoryMapping` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `Category` INT NOT NULL DEFAULT 0,
     `IsActive` TINYINT(1) NOT NULL DEFAULT 0,
-    `HasDiscount` TINYINT(1) NULL,
     `AmountBeforeDiscount` DECIMAL(18,4) NOT NULL DEFAULT 0,
-    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0
+    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `Category` INT NOT NULL DEFAULT 0,
+    `DisplayNameEN` TEXT NULL,
+    `DisplayNameAR` TEXT NULL,
+    `OldPrice` DECIMAL(18,4) NULL,
+    `HasDiscount` TINYINT(1) NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `Operator` (
@@ -347,6 +438,21 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `HasESim` TINYINT(1) NOT NULL DEFAULT 0,
     `ESimPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
     `IsRealHybrid` TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `Product` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Name` TEXT NULL,
+    `TitleEN` TEXT NULL,
+    `TitleAR` TEXT NULL,
+    `DescriptionEN` TEXT NULL,
+    `DescriptionAR` TEXT NULL,
+    `IsFeatured` TINYINT(1) NOT NULL DEFAULT 0,
+    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `Barcode` TEXT NULL,
+    `SKU` TEXT NULL,
+    `CoverPhotoUrl` TEXT NULL,
+    `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `ReferralCodeOffers` (
@@ -509,6 +615,17 @@ CREATE TABLE IF NOT EXISTS `StoreType` (
     `EnglishName` TEXT NULL,
     `ArabicName` TEXT NULL,
     `Status` INT NOT NULL DEFAULT 0,
+    `AddedBy` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedBy` INT NULL,
+    `ModifiedDate` DATETIME(6) NULL
+);
+
+CREATE TABLE IF NOT EXISTS `Tag` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `NameEN` TEXT NULL,
+    `NameAR` TEXT NULL,
+    `OrderPosition` INT NOT NULL DEFAULT 0,
     `AddedBy` INT NULL,
     `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     `ModifiedBy` INT NULL,

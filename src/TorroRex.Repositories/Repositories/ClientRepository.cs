@@ -23,5 +23,10 @@ namespace TorroRex.Repositories.Repositories
         {
             return Find(id);
         }
+
+        public Task<Client> GetClientByEmail(string email)
+        {
+            return _dataStore.QueryFirstOrDefault<Client>("SELECT * FROM `Client` WHERE `Email` = @email ORDER BY `Id` DESC LIMIT 1", new { email });
+        }
     }
 }

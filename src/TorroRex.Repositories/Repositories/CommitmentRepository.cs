@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Repositories.Base;
 using TorroRex.Repositories.Base.Contracts;
@@ -9,6 +11,11 @@ namespace TorroRex.Repositories.Repositories
     {
         public CommitmentRepository(IDataStore dataStore) : base(dataStore)
         {
+        }
+
+        public Task<IEnumerable<Commitment>> GetByPlan(int planId)
+        {
+            return _dataStore.Query<Commitment>("SELECT * FROM `Commitment` WHERE `PlanId` = @planId", new { planId });
         }
     }
 }

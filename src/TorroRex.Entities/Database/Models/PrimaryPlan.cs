@@ -29,5 +29,6 @@ namespace TorroRex.Entities.Database.Models
         public bool HasESim { get; set; }
         public decimal ESimPrice { get; set; }
         public bool IsRealHybrid { get; set; }
+
     }
 }

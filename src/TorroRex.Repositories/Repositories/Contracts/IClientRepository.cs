@@ -8,5 +8,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
     {
         Task<Client> GetByPhoneNumber(string phoneNumber);
         Task<Client> Get(int id);
+
+        Task<Client> GetClientByEmail(string email);
     }
 }
