@@ -166,7 +166,8 @@ namespace TorroRex.API
             services.AddScoped<IPopUpService, PopUpService>();
             services.AddScoped<IMappingService, MappingService>();
             services.AddScoped<INationalityService, NationalityService>();
-            // DeepLinkingService waits for an IAdjustService, ProductService for the OTO delivery service.
+            services.AddScoped<IDeepLinkingService, DeepLinkingService>();
+            // ProductService waits for the OTO delivery service.
             VideoAPIPaths.BaseUrl = settings.VimeoConfig.BaseUrl;
             return services;
         }

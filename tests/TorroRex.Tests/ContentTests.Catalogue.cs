@@ -459,5 +459,22 @@ namespace TorroRex.Tests
             Assert.NotNull(await repository.Find(kept.Id));
             await repository.Delete(kept);
         }
+
+        [Fact]
+        public async Task DeepLinksResolveTheirPageAndVisitsAreLogged()
+        {
+            using var scope = _fixture.Scope();
+            var page = "offers" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            await scope.ServiceProvider.GetDeepLinkingUrlRepository().Add(new DeepLinkingUrl { Page = page, Url = "https://app.torrorex.local/offers" });
+            var links = scope.ServiceProvider.GetRequiredService<Services.Services.Contracts.IDeepLinkingService>();
+
+            Assert.Equal("https://app.torrorex.local/offers/42", (await links.GetUrl(" " + page.ToUpper() + "/42")).Url);
+            Assert.Equal(KSAExceptionCode.DeepLinking.UrlNullOrEmpty, (await Assert.ThrowsAsync<KSAException>(() => links.GetUrl("nowhere"))).Code);
+            Assert.Equal(KSAExceptionCode.General.RequestNull, (await Assert.ThrowsAsync<KSAException>(() => links.GetUrl(null))).Code);
+
+            await links.DeepLinkingLog(new Entities.API.Models.DeepLinking.DeepLinkingLogRequest { Msisdn = "512345678", Page = page, Url = "https://app.torrorex.local/offers" }, 77);
+            Assert.Contains(await scope.ServiceProvider.GetDeepLinkingLogRepository().GetAll(), l => l.Page == page && l.ClientId == 77);
+            Assert.Contains(await scope.ServiceProvider.GetAdjustEventRepository().GetAll(), e => e.ClientId == 77 && e.Parameters.Contains(page));
+        }
     }
 }

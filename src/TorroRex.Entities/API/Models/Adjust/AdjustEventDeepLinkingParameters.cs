@@ -10,15 +10,5 @@ namespace TorroRex.Entities.API.Models.Adjust
             CallbackParameters["page"] = page;
             CallbackParameters["url"] = url;
         }
-
-        public AdjustEvent DeepLinkingEvent { get; set; }
-
-        public int DeepLinkingClientId { get; set; }
-
-        public string Msisdn { get; set; }
-
-        public string Page { get; set; }
-
-        public string Url { get; set; }
     }
 }
