@@ -146,6 +146,20 @@ namespace TorroRex.API
             services.AddScoped<IMappingRepository, MappingRepository>();
             services.AddScoped<IReferralCodeOffersRepository, ReferralCodeOffersRepository>();
             services.AddScoped<IClientReferralCodeInfoRepository, ClientReferralCodeInfoRepository>();
+            // Area CL
+            services.AddScoped<IClientAddressService, ClientAddressService>();
+            services.AddScoped<IClientInterestService, ClientInterestService>();
+            services.AddScoped<ISecondaryLineService, SecondaryLineService>();
+            services.AddScoped<ISimCardService, SimCardService>();
+            services.AddScoped<IClientDeviceDetailsService, ClientDeviceDetailsService>();
+            services.AddScoped<IClientAddressRepository, ClientAddressRepository>();
+            services.AddScoped<IInterestRepository, InterestRepository>();
+            services.AddScoped<IClientInterestRepository, ClientInterestRepository>();
+            services.AddScoped<IAttachmentRepository, AttachmentRepository>();
+            services.AddScoped<ISecondaryLineRepository, SecondaryLineRepository>();
+            services.AddScoped<ISimCardRepository, SimCardRepository>();
+            services.AddScoped<IClientDeviceDetailsRepository, ClientDeviceDetailsRepository>();
+            services.AddScoped<IPickedNumberValidatorService, PickedNumberValidatorService>();
             return services;
         }
     }

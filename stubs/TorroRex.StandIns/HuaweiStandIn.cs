@@ -757,7 +757,7 @@ namespace TorroRex.StandIns
     public class HuaweiCustomer
     {
         public long CustId { get; set; }
-        public string Status { get; set; } = "A";
+        public string Status { get; set; } = "2";
         public string FirstName { get; set; }
         public string MiddleName { get; set; }
         public string LastName { get; set; }

@@ -17,6 +17,7 @@ namespace TorroRex.Services.Base
         protected IMemoryCache _memoryCache => _cache;
         protected ConfigurationSettings _appSettings => _config;
         protected ConfigurationSettings _configuration => _config;
+        protected ILogger _log => _logger;
 
         public BaseService(IServiceProvider serviceProvider)
         {

@@ -15,15 +15,10 @@ using Microsoft.Extensions.Configuration;
 using ITHS = TorroRex.Services.Services.Contracts;
 using Microsoft.Extensions.Caching.Memory;
 using System.Net.Http;
-using TorroRex.Services.ExternalServices;
-using TorroRex.Entities.External.Integra.Models;
-using TorroRex.Common.Utilites;
 using TorroRex.Common.Enums;
-using HClient = TorroRex.Services.ExternalServices.Huawei;
 using Microsoft.Extensions.Logging.Abstractions;
 using TorroRex.Entities.API.Models.HuaweiModels;
 using TorroRex.Entities.Database.Models.SubscriberServices;
-using TorroRex.Entities.Database.Models.XMLResponses.SubsciberSchema;
 
 namespace TorroRex.Services.Services
 {

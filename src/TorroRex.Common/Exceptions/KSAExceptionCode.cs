@@ -168,7 +168,22 @@ namespace TorroRex.Common.Exceptions
             RequestDataNull,
             RequestNull,
             UnknownError,
-            ValueRequired
+            ValueRequired,
+            ClientIdNull,
+            EmptyCredentials,
+            General_10001,
+            General_10401,
+            InvalidCredentials,
+            InvalidMsisdnFormat,
+            LackOfInformation,
+            MissingClientId,
+            PasswordsDoNotMatch,
+            PhoneNotFound,
+            SamePassword,
+            ServiceNotAvailable,
+            Unauthenticated,
+            WeakPassword,
+            DataMissing
         }
 
         public enum MeasureUnit
@@ -343,7 +358,12 @@ namespace TorroRex.Common.Exceptions
             ClientNotFound_20009,
             Msisdn_20006,
             InvalidUserId,
-            ClientNationalityNotFound
+            ClientNationalityNotFound,
+            ClientIdRequired,
+            ClientProfileNotFound,
+            MSISDNCouldNotBeEmpty,
+            NationalityRequired,
+            WrongHeader
         }
 
         public enum Country
@@ -438,7 +458,9 @@ namespace TorroRex.Common.Exceptions
 
         public enum GatwayAccess
         {
-            GatwayAccess_909003 = 90901
+            GatwayAccess_909003 = 90901,
+            AccessDenied,
+            NoAccess
         }
 
         public enum Huawei
@@ -560,7 +582,8 @@ namespace TorroRex.Common.Exceptions
         {
             PlanDoesntExist = 21001,
             Plan_Id_NotFound = 21002,
-            PlansNotFound = 21003
+            PlansNotFound = 21003,
+            NotFound
         }
 
         public enum PrireNo
@@ -656,7 +679,8 @@ namespace TorroRex.Common.Exceptions
 
         public enum Order
         {
-            INVALID_ORDER_ID = 4600
+            INVALID_ORDER_ID = 4600,
+            MSISDN_Has_Not_Been_Verified
         }
 
         public enum Ding
@@ -748,5 +772,74 @@ namespace TorroRex.Common.Exceptions
             PROVIDER_IS_NOT_REACHABLE = 5119,
             SATIM_IS_NOT_REACHABLE = 5120
         }
+    
+
+        public enum ClientAddress
+        {
+            AddressIDNotFound = 5200,
+            DuplicatedName,
+            EmptyName,
+            FailedToCreate,
+            FailedToUpdate,
+            InvalidAddressLine1,
+            InvalidAddressLine2,
+            InvalidCity,
+            InvalidName,
+            InvalidProvince,
+            InvalidZipcode
+        }
+
+        public enum SecondaryLine
+        {
+            SecondaryLineNotFound = 5900,
+            SecondaryLineNotOwned,
+            SecondaryLineMaxLimitReached,
+            SecondaryLineDuplicate,
+            SecondaryLineSecondaryMsisdnMaxLimitReached,
+            SecondaryLineSameAsPrimaryMSISDN,
+            SecondaryLineInvalidLine,
+            SecondaryLineNotActive
+        }
+
+        public enum Interests
+        {
+            Interest = 5300,
+            InterestDuplicatedName = 5301,
+            InterestImagesRequired = 5302,
+            InterestNameRequired = 5303,
+            InterestNotFound = 5305
+        }
+
+        public enum SimCard
+        {
+            SimCardInfo = 5400
+        }
+
+        public enum Email
+        {
+            Email_470002 = 470002
+        }
+
+        public const Interests Interest = Interests.Interest;
+        public static readonly Enum SimCardInfo = SimCard.SimCardInfo;
+        public static readonly Enum General_DataMissing = General.DataMissing;
+        public static readonly Enum Order__MSISDN_Has_Not_Been_Verified = Order.MSISDN_Has_Not_Been_Verified;
+        public static readonly Enum Client_NotFound = Client.NotFound;
+        public static readonly Enum ClientIdRequired = Client.ClientIdRequired;
+        public static readonly Enum ClientProfileNotFound = Client.ClientProfileNotFound;
+        public static readonly Enum MSISDNCouldNotBeEmpty = Client.MSISDNCouldNotBeEmpty;
+        public static readonly Enum NationalityRequired = Client.NationalityRequired;
+        public static readonly Enum WrongHeader = Client.WrongHeader;
+        public static readonly Enum ClientAddress_AddressIDNotFound = ClientAddress.AddressIDNotFound;
+        public static readonly Enum ClientAddress_DuplicatedName = ClientAddress.DuplicatedName;
+        public static readonly Enum ClientAddress_EmptyName = ClientAddress.EmptyName;
+        public static readonly Enum ClientAddress_FailedToCreate = ClientAddress.FailedToCreate;
+        public static readonly Enum ClientAddress_FailedToUpdate = ClientAddress.FailedToUpdate;
+        public static readonly Enum ClientAddress_InvalidAddressLine1 = ClientAddress.InvalidAddressLine1;
+        public static readonly Enum ClientAddress_InvalidAddressLine2 = ClientAddress.InvalidAddressLine2;
+        public static readonly Enum ClientAddress_InvalidCity = ClientAddress.InvalidCity;
+        public static readonly Enum ClientAddress_InvalidName = ClientAddress.InvalidName;
+        public static readonly Enum ClientAddress_InvalidProvince = ClientAddress.InvalidProvince;
+        public static readonly Enum ClientAddress_InvalidZipcode = ClientAddress.InvalidZipcode;
     }
 }

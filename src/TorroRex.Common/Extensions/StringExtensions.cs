@@ -33,5 +33,11 @@ namespace TorroRex.Common.Extensions
         {
             return bool.TryParse(value, out var result) && result;
         }
+
+        // Letters of any script, digits, spaces and the punctuation an address or a name may hold.
+        public static bool IsValidCharacters(this string value)
+        {
+            return !string.IsNullOrWhiteSpace(value) && Regex.IsMatch(value, @"^[\p{L}\p{M}\p{N}\s\-,.'/#()&]+$");
+        }
     }
 }

@@ -20,5 +20,17 @@ namespace TorroRex.Common.Helpers
             using HMACSHA256 hmac = new HMACSHA256(Encoding.UTF8.GetBytes(key ?? string.Empty));
             return Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(value ?? string.Empty)));
         }
+
+        // The hash kept with a picked number: who picked it, which number and its tier.
+        public static string PickedNumberHash(int clientId, Guid clientGuid, string msisdn, string numberTier)
+        {
+            using SHA256 sha = SHA256.Create();
+            return Convert.ToBase64String(sha.ComputeHash(Encoding.UTF8.GetBytes($"{clientId}|{clientGuid}|{msisdn}|{numberTier}")));
+        }
+
+        public static bool ComparePickedNumberData(string hashValue, int clientId, Guid clientGuid, string msisdn, string numberTier)
+        {
+            return hashValue != null && hashValue == PickedNumberHash(clientId, clientGuid, msisdn, numberTier);
+        }
     }
 }

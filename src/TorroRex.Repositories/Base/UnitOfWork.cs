@@ -19,6 +19,15 @@ namespace TorroRex.Repositories.Base
         public ISessionTokenRepository SessionTokenRepository => new SessionTokenRepository(_dataStore);
         public IUserRepository UserRepository => new UserRepository(_dataStore);
         public IUserClaimRepository UserClaimRepository => new UserClaimRepository(_dataStore);
+        public IClientAddressRepository ClientAddressRepository => new ClientAddressRepository(_dataStore);
+        public IClientInterestRepository ClientInterestRepository => new ClientInterestRepository(_dataStore);
+        public IInterestRepository InterestRepository => new InterestRepository(_dataStore);
+        public IAttachmentRepository AttachmentRepository => new AttachmentRepository(_dataStore);
+
+        public void Begin()
+        {
+            Begin(IsolationLevel.ReadCommitted);
+        }
 
         public void Begin(IsolationLevel isolationLevel)
         {

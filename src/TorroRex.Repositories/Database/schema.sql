@@ -47,6 +47,27 @@ CREATE TABLE IF NOT EXISTS `AppVersion` (
     `OperatingSystem` INT NOT NULL DEFAULT 0
 );
 
+CREATE TABLE IF NOT EXISTS `Attachment` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `FileName` TEXT NULL,
+    `Guid` CHAR(36) NULL,
+    `Extension` TEXT NULL,
+    `FileUrl` TEXT NULL,
+    `Category` INT NOT NULL DEFAULT 0,
+    `FileLanguage` INT NOT NULL DEFAULT 0,
+    `Orientation` INT NULL,
+    `UploadedFileType` INT NOT NULL DEFAULT 0,
+    `ProductId` INT NULL,
+    `EntertainmenteId` INT NULL,
+    `InterestId` INT NULL,
+    `PrimaryPlanId` INT NULL,
+    `SecondaryPlanId` INT NULL,
+    `PlanCategoryId` INT NULL,
+    `CarouselEntityId` INT NULL,
+    `AddedBy` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
+);
+
 CREATE TABLE IF NOT EXISTS `BalanceTransfer` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `TransferorClientId` INT NOT NULL DEFAULT 0,
@@ -98,7 +119,38 @@ CREATE TABLE IF NOT EXISTS `Client` (
     `LastNameAR` TEXT NULL,
     `Guid` CHAR(36) NULL,
     `IsNewPool` TINYINT(1) NULL,
-    `HuaweiAccountId` TEXT NULL
+    `HuaweiAccountId` TEXT NULL,
+    `InterestsSelected` TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `ClientAddress` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Name` TEXT NULL,
+    `AddressType` TEXT NULL,
+    `City` TEXT NULL,
+    `Province` TEXT NULL,
+    `Street` TEXT NULL,
+    `AddressLine4` TEXT NULL,
+    `PostCode` TEXT NULL,
+    `IsDefault` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsNationalAddress` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `ClientDeviceDetails` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NULL,
+    `Token` TEXT NULL,
+    `DeviceType` INT NOT NULL DEFAULT 0,
+    `CurrentVersion` TEXT NULL,
+    `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `ClientInterest` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `InterestId` INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `ClientMsisdn` (
@@ -208,6 +260,18 @@ CREATE TABLE IF NOT EXISTS `FAQTag` (
     `NameAR` TEXT NULL
 );
 
+CREATE TABLE IF NOT EXISTS `Interest` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `NameEN` TEXT NULL,
+    `NameAR` TEXT NULL,
+    `ImageEN` TEXT NULL,
+    `ImageAR` TEXT NULL,
+    `AddedBy` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedBy` INT NULL,
+    `ModifiedDate` DATETIME(6) NULL
+);
+
 CREATE TABLE IF NOT EXISTS `JuniorBlueLog` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `JuniorMsisdn` TEXT NULL,
@@ -247,6 +311,7 @@ CREATE TABLE IF NOT EXISTS `Nationality` (
 
 CREATE TABLE IF NOT EXISTS `NumberCategoryMapping` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Category` INT NOT NULL DEFAULT 0,
     `IsActive` TINYINT(1) NOT NULL DEFAULT 0,
     `HasDiscount` TINYINT(1) NULL,
     `AmountBeforeDiscount` DECIMAL(18,4) NOT NULL DEFAULT 0,
@@ -267,6 +332,7 @@ CREATE TABLE IF NOT EXISTS `OtoOrder` (
     `MSISDN` TEXT NULL,
     `ICCID` TEXT NULL,
     `OtoOrderId` TEXT NULL,
+    `PaymentStatus` INT NULL,
     `SelectedPlanId` INT NULL
 );
 
@@ -288,10 +354,12 @@ CREATE TABLE IF NOT EXISTS `PickedMsisdnLog` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `ClientId` INT NOT NULL DEFAULT 0,
     `Msisdn` TEXT NULL,
+    `NumberTier` INT NOT NULL DEFAULT 0,
     `IsPick` TINYINT(1) NOT NULL DEFAULT 0,
     `CreatedBy` TEXT NULL,
     `CreatedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
-    `ModifiedDate` DATETIME(6) NULL
+    `ModifiedDate` DATETIME(6) NULL,
+    `HashValue` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `PlanTag` (
@@ -319,6 +387,7 @@ CREATE TABLE IF NOT EXISTS `PostpondedCreditLimit` (
 CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `OfferingId` TEXT NULL,
+    `PaymentType` INT NOT NULL DEFAULT 0,
     `IsHybrid` TINYINT(1) NOT NULL DEFAULT 0,
     `DisplayNameAR` TEXT NULL,
     `DisplayNameEN` TEXT NULL,
@@ -327,6 +396,7 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `ValidityPeriodTextEN` TEXT NULL,
     `ValidityPeriod` TEXT NULL,
     `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `DefaultVanityLevel` INT NOT NULL DEFAULT 0,
     `IsNewUserPlan` TINYINT(1) NOT NULL DEFAULT 0,
     `SendInitialBalance` TINYINT(1) NOT NULL DEFAULT 0,
     `CreditLimit` DECIMAL(18,4) NOT NULL DEFAULT 0,
@@ -346,6 +416,7 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
 
 CREATE TABLE IF NOT EXISTS `ReferralCodeOffers` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `PaymentType` INT NOT NULL DEFAULT 0,
     `IsDefault` TINYINT(1) NOT NULL DEFAULT 0,
     `OfferId` TEXT NULL
 );
@@ -378,6 +449,18 @@ CREATE TABLE IF NOT EXISTS `RoamingTariff` (
     `ModifiedDate` DATETIME(6) NULL
 );
 
+CREATE TABLE IF NOT EXISTS `SecondaryLine` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `SecondaryMSISDN` TEXT NULL,
+    `PrimaryClientId` INT NOT NULL DEFAULT 0,
+    `SecondaryClientId` INT NOT NULL DEFAULT 0,
+    `IsDefault` TINYINT(1) NOT NULL DEFAULT 0,
+    `PrimaryClientMsisdnId` INT NOT NULL DEFAULT 0,
+    `SecondaryClientMsisdnId` INT NOT NULL DEFAULT 0,
+    `NickName` TEXT NULL,
+    `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0
+);
+
 CREATE TABLE IF NOT EXISTS `SecondaryPlan` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `OfferingId` TEXT NULL,
@@ -393,6 +476,7 @@ CREATE TABLE IF NOT EXISTS `SecondaryPlan` (
     `ValidityPeriodType` TEXT NULL,
     `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
     `OfferingName` TEXT NULL,
+    `PlanType` INT NOT NULL DEFAULT 0,
     `SendInitialBalance` TINYINT(1) NOT NULL DEFAULT 0
 );
 
@@ -444,6 +528,12 @@ CREATE TABLE IF NOT EXISTS `SharedBenefitsHistory` (
     `TransfereeNickName` TEXT NULL,
     `TransfereeMsisdn` TEXT NULL,
     `OfferingId` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `SimCard` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ICCID` TEXT NULL,
+    `MSISDN` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `SmsMessage` (

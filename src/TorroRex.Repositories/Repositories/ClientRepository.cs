@@ -23,5 +23,10 @@ namespace TorroRex.Repositories.Repositories
         {
             return Find(id);
         }
+
+        public Task UpdateInterestsFlag(int clientId, bool interestsSelected)
+        {
+            return _dataStore.Execute("UPDATE `Client` SET `InterestsSelected` = @interestsSelected WHERE `Id` = @clientId", new { clientId, interestsSelected });
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using TorroRex.Common.Helpers;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Repositories.Base;
 using TorroRex.Repositories.Base.Contracts;
@@ -17,6 +18,7 @@ namespace TorroRex.Repositories.Repositories
         {
             entity.CreatedBy = createdBy.ToString();
             entity.CreatedDate = DateTime.UtcNow;
+            entity.HashValue = EncryptionHelper.PickedNumberHash(entity.ClientId, createdBy, entity.Msisdn, entity.NumberTier.ToString());
             return Add(entity);
         }
 

@@ -1,39 +1,23 @@
 using Hangfire;
-using HuaweiServiceReference;
 using Inetlab.SMPP;
 using Inetlab.SMPP.Common;
 using Inetlab.SMPP.PDU;
-using Inetlab.SMPP.PDU.Coding;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
-using TorroRex.Common.CommonObjects;
 using TorroRex.Common.Exceptions;
 using TorroRex.Common.Extensions;
 using TorroRex.Common.Helpers;
-using TorroRex.Common.Interfaces;
 using TorroRex.Entities.API.Models;
-using TorroRex.Entities.API.Models.ClientActivationModels.Offers;
 using TorroRex.Entities.API.Models.ClientModels;
 using TorroRex.Entities.API.Models.ClientModels.Mobile;
-using TorroRex.Entities.API.Models.DataMeterModels;
 using TorroRex.Entities.API.Models.EsimInformation;
 using TorroRex.Entities.API.Models.HuaweiModels;
-using TorroRex.Entities.API.Models.OTOModels.Authentication;
 using TorroRex.Entities.API.Models.OTOModels.DTO;
 using TorroRex.Entities.API.Models.SecurityPINModels;
-using TorroRex.Entities.API.Models.T24Models;
 using TorroRex.Entities.API.Models.T2Models;
-using TorroRex.Entities.API.Models.URPModels;
-using TorroRex.Entities.Common.CommonObjects;
-using TorroRex.Entities.CommonObjects;
-using TorroRex.Entities.Configuration;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Enums;
-using TorroRex.Entities.Enums.Client;
-using TorroRex.Entities.Enums.HuaweiEnum;
-using TorroRex.Entities.Enums.Reward;
-using TorroRex.Repositories.Contracts;
 using TorroRex.Services.Base;
 using TorroRex.Services.Services.Contracts;
 using RestSharp;
@@ -46,18 +30,15 @@ using System.Net.Http;
 using System.Net.Mail;
 using System.Threading.Tasks;
 using Wiry.Base32;
-using static TorroRex.Entities.Database.Models.RoamingReward;
 using static TorroRex.Entities.Enums.Customer.T2Enum;
-using static TorroRex.Entities.Enums.HuaweiEnum.HuaweiEnums;
 using static TorroRex.Repositories.Repositories.ClientRepository;
-using static TorroRex.Services.Common.Helper;
 
 namespace TorroRex.Services.Services
 {
     public partial class ClientService : BaseService, IClientService
     {
         #region Client Profile
-        public async Task<LightClientProfile> GetClientProfileAsync(int? clientId, int? primaryClientId = null)
+        public async Task<LightClientProfile> GetLightClientProfile(int? clientId, int? primaryClientId = null, ServiceLanguage language = ServiceLanguage.EN)
         {
             if (!GatewayValidationAccess(bnm.GatewayPercentageAccess.ProfileAccess))
                 throw new KSAException(KSAExceptionCode.GatwayAccess);
@@ -101,7 +82,7 @@ namespace TorroRex.Services.Services
         #endregion
 
         #region Extra Sims
-        public async Task<List<SimDTO>> GetClientESimsAsync(string msisdn, int? clientId)
+        public async Task<List<SimDTO>> GetActiveExtraSim(int? clientId, string msisdn)
         {
             var sims = new List<SimDTO>();
             try

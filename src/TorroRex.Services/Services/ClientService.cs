@@ -5,67 +5,32 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Primitives;
 using Newtonsoft.Json;
-using TorroRex.Common.Enums.YesPlus;
 using TorroRex.Common.Exceptions;
 using TorroRex.Common.Extensions;
-using TorroRex.Common.FirebaseMessaging;
 using TorroRex.Common.Helpers;
-using TorroRex.Common.YesPlus;
-using TorroRex.Entities.API.Models.Adjustment;
 using TorroRex.Entities.API.Models.ClientModels;
 using TorroRex.Entities.API.Models.ClientModels.Mobile;
-using TorroRex.Entities.API.Models.ClientModels.YesPlus;
-using TorroRex.Entities.API.Models.Common;
-using TorroRex.Entities.API.Models.CreditCardModels;
-using TorroRex.Entities.API.Models.CreditCardModels.YesPlus;
-using TorroRex.Entities.API.Models.ELifeServices.ResponseModels;
 using TorroRex.Entities.API.Models.EsimInformation;
 using TorroRex.Entities.API.Models.ExtraSimModels;
 using TorroRex.Entities.API.Models.HuaweiModels;
-using TorroRex.Entities.API.Models.HuaweiModels.MSISDN;
-using TorroRex.Entities.API.Models.HuaweiModels.MSISDN.Request;
-using TorroRex.Entities.API.Models.HuaweiModels.ModifyAccount.Responses;
-using TorroRex.Entities.API.Models.HuaweiModels.PurchaseOffering.Responses;
-using TorroRex.Entities.API.Models.LoungeKeyModels;
 using TorroRex.Entities.API.Models.OTOModels;
 using TorroRex.Entities.API.Models.OTOModels.DTO;
-using TorroRex.Entities.API.Models.OTOModels.Requests;
-using TorroRex.Entities.API.Models.OTOModels.Responses;
 using TorroRex.Entities.API.Models.PaymentModels;
 using TorroRex.Entities.API.Models.PaymentModels.Requests;
 using TorroRex.Entities.API.Models.PaymentModels.Responses;
 using TorroRex.Entities.API.Models.PlanModels.Mobile;
-using TorroRex.Entities.API.Models.PlanModels.Web;
-using TorroRex.Entities.API.Models.Request;
-using TorroRex.Entities.API.Models.Response;
-using TorroRex.Entities.API.Models.UsageConsumedModel;
-using TorroRex.Entities.API.Models.YesPlusModels;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Enums;
 using TorroRex.Entities.Enums.Customer;
-using TorroRex.Entities.Models.RabbitMqModels;
-using TorroRex.Entities.YesPlusModels;
 using TorroRex.Repositories.Repositories;
 using TorroRex.Repositories.Repositories.Contracts;
 using TorroRex.Services.Base;
-using TorroRex.Services.Extensions;
-using TorroRex.Services.Resources;
-using TorroRex.Services.Services.ComplementaryServices;
 using TorroRex.Services.Services.Contracts;
-using TorroRex.Services.Services.Contracts.Loy2;
-using TorroRex.Services.Services.Contracts.MobileApp;
-using TorroRex.Services.Services.Contracts.Qitaf;
 using TorroRex.Services.Services.Contracts.Semati;
-using TorroRex.Services.Services.Contracts.SimReplacement;
-using TorroRex.Services.Services.Contracts.Wallet;
-using TorroRex.Services.Services.Loy;
-using TorroRex.Services.YesPlus.Contracts;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using static TorroRex.Entities.API.Models.ClientModels.CustomerConfigurationDTO;
-using ConfigurationDTO = TorroRex.Entities.API.Models.HuaweiModels.QueryCustomer.UpdateCustomerInformation.ConfigurationDTO;
 
 namespace TorroRex.Services.Services
 {
@@ -124,7 +89,7 @@ namespace TorroRex.Services.Services
         /// <exception cref="KSAException"></exception>
         public async Task<GuestStatusDTO> GetGuestStatus(GuestStatusRequest guestStatusRequest, ServiceLanguage language, SessionTokenType sessionTokenType)
         {
-            if (bnm.General.IsPreproduction() == false && sessionTokenType != SessionTokenType.GuestOTOGeneratedToken)
+            if (_config.General.IsPreproduction() == false && sessionTokenType != SessionTokenType.GuestOTOGeneratedToken)
             {
                 await _mobileVerificationService.MobileValidity(guestStatusRequest.BackupPhoneNumber, guestStatusRequest.NationalId);
             }
@@ -353,7 +318,7 @@ namespace TorroRex.Services.Services
 
         public async Task<MultiSimDTO> GetAllowedExtraSimInfo(int? clientId, string msisdn, ServiceLanguage language)
         {
-            if (bnm.DisabledServices.IsExtraSimDisabled)
+            if (_config.DisabledServices.IsExtraSimDisabled)
             {
                 throw new KSAException(KSAExceptionCode.General.ServiceNotAvailable);
             }
@@ -403,7 +368,7 @@ namespace TorroRex.Services.Services
 
         public async Task<MultiSimDTO> GetAllowedJoniorSimInfo(int? clientId, string msisdn, ServiceLanguage language)
         {
-            if (bnm.DisabledServices.IsExtraSimDisabled)
+            if (_config.DisabledServices.IsExtraSimDisabled)
             {
                 throw new KSAException(KSAExceptionCode.General.ServiceNotAvailable);
             }
@@ -431,7 +396,7 @@ namespace TorroRex.Services.Services
         {
             _logger.LogTrace("Retry Extra-SIM Activation Recurring Job Started..");
 
-            var failedExtraSims = await _extraSimOtoOrder.GetFailedExtraSims(bnm.Huawei.MultiSIMCheckNumberOfDays);
+            var failedExtraSims = await _extraSimOtoOrder.GetFailedExtraSims(_config.Huawei.MultiSIMCheckNumberOfDays);
 
             _logger.LogTrace($"Found {failedExtraSims?.Count()} Extra-SIM Failed while activation.");
 

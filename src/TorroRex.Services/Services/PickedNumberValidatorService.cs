@@ -2,7 +2,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using TorroRex.Common.Exceptions;
 using TorroRex.Common.Helpers;
-using TorroRex.Common.Logging;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Enums;
 using TorroRex.Repositories.Repositories.Contracts;

@@ -7,7 +7,6 @@ using TorroRex.Entities.Enums;
 using TorroRex.Repositories.Base.Contracts;
 using TorroRex.Repositories.Repositories.Contracts;
 using TorroRex.Services.Base;
-using TorroRex.Services.Base.Contracts;
 using TorroRex.Services.Services.Contracts;
 using TorroRex.Services.Services.Contracts.Semati;
 using System;
@@ -132,7 +131,7 @@ namespace TorroRex.Services.Services
 
             if (secondaryLine.PrimaryClientId == currentPrimaryClientId)
             {
-                SoftDelete(secondaryLine);
+                await SoftDelete(secondaryLine);
             }
             else
             {
@@ -157,7 +156,7 @@ namespace TorroRex.Services.Services
 
             if (secondaryLine.SecondaryClientId == clientId.Value)
             {
-                SoftDelete(secondaryLine);
+                await SoftDelete(secondaryLine);
             }
             else
             {
@@ -326,7 +325,7 @@ namespace TorroRex.Services.Services
             }
         }
 
-        private async void SoftDelete(SecondaryLine secondaryLine)
+        private async Task SoftDelete(SecondaryLine secondaryLine)
         {
             secondaryLine.IsDeleted = true;
             await _secondaryLineRepository.Update(secondaryLine);

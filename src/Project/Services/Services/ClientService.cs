@@ -1,6 +1,4 @@
-using Firebase;
 
-using FirebaseAdmin;
 
 using Google.Apis;
 
@@ -10,14 +8,9 @@ using Microsoft.Extensions.Options;
 
 using Newtonsoft.Json;
 
-using TorroRex.Common.Enum;
 using TorroRex.Common.Exceptions;
 using TorroRex.Common.Extensions;
-using TorroRex.Entities.API.Models.ESIM;
-using TorroRex.Entities.API.Models.CaptchModels;
-using TorroRex.Entities.API.Models.ClientModels.ClientModels;
 using TorroRex.Entities.API.Models.ClientModels.Mobile;
-using TorroRex.Entities.API.Models.DataModels;
 using TorroRex.Entities.API.Models.EsimInformation;
 using TorroRex.Entities.API.Models.HuaweiModels;
 using TorroRex.Entities.API.Models.OTOModels.DTO;
@@ -38,9 +31,9 @@ namespace TorroRex.Services.Services
 {
     public partial class ClientService : BaseService, IClientService
     {
-        public async Task<ClientProfileMobile> GetProfileMobile(int? clientId, LanguageType language, int? primaryClientId)
+        public async Task<ClientProfileMobile> GetMobileProfile(int? clientId, int? primaryClientId, ServiceLanguage language)
         {
-            if (!GatewayValidationAccess(base.bnm.GatewayPercentageAccess.ProfileAccess))
+            if (!GatewayValidationAccess(base._config.GatewayPercentageAccess.ProfileAccess))
                 throw new KSAException(KSAExceptionCode.GatwayAccess.AccessDenied);
 
             if (!clientId.HasValue)
@@ -121,7 +114,7 @@ namespace TorroRex.Services.Services
 
             return new ClientProfileMobile(
                 client, primaryPlan, nationality, hasPassword?.PINCodeHint, extraSimDetail?.OrderId, simReplacementDetailId, language, simType, promissoryDetail != null, currentLineRelationship,
-                await GetPrimaryLineSummary(primaryClientId, clientId.Value), (byte)profileType, isOffline , isDataFound, isProfileLoaded, bnm.General.showClientPopup);
+                await GetPrimaryLineSummary(primaryClientId, clientId.Value), (byte)profileType, isOffline , isDataFound, isProfileLoaded, _config.General.showClientPopup);
         }
 
         public async Task<PrimaryLineSummary> GetPrimaryLineSummary(int? primaryClientId, int secondaryClientId)

@@ -1,6 +1,5 @@
 using Hangfire;
 using Microsoft.Extensions.Logging;
-using TorroRex.Common.ActionResults;
 using TorroRex.Common.Configuration;
 using TorroRex.Common.Exceptions;
 using TorroRex.Common.Extensions;
@@ -9,28 +8,16 @@ using TorroRex.Entities.API.Models;
 using TorroRex.Entities.API.Models.ClientModels;
 using TorroRex.Entities.API.Models.ClientModels.Mobile;
 using TorroRex.Entities.API.Models.EsimInformation;
-using TorroRex.Entities.API.Models.FileModels;
 using TorroRex.Entities.API.Models.HuaweiModels;
-using TorroRex.Entities.API.Models.INTOperation;
-using TorroRex.Entities.API.Models.NetworkModels;
 using TorroRex.Entities.API.Models.OrderModels;
-using TorroRex.Entities.API.Models.RequestModels.GenericSearch;
-using TorroRex.Entities.API.Models.RestApireamModels;
-using TorroRex.Entities.API.Models.SearchModels;
 using TorroRex.Entities.API.Models.SecurityPINModels;
 using TorroRex.Entities.API.Models.T2Models;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Enums;
 using TorroRex.Entities.Enums.Customer;
-using TorroRex.Entities.Enums.SharedPlan;
-using TorroRex.Entities.Enums.Subscriber;
 using TorroRex.Repositories.Base.Contracts;
-using TorroRex.Repositories.Base.Helpers;
-using TorroRex.Repositories.Helpers.DapperModels;
 using TorroRex.Services.Base;
 using TorroRex.Services.Services.Contracts;
-using TorroRex.Services.Services.EmailTemplate;
-using TorroRex.Services.Services.Operative;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
@@ -49,7 +36,7 @@ namespace TorroRex.Services.Services
         /// </summary>
         /// <param name="clientId">Client ID</param>
         /// <returns>Client Profile Information.</returns>
-        public async Task<ClientProfileMobile> GetInformation(int? clientId, int? primaryClientId, ServiceLanguage language)
+        public async Task<ClientProfileMobile> GetMobileClientProfile(int? clientId, int? primaryClientId, ServiceLanguage language)
         {
             if (!GatewayValidationAccess(_appSettings.GatewayPercentageAccess.ProfileAccess))
                 throw new KSAException(KSAExceptionCode.GatwayAccess.NoAccess);

@@ -2,5 +2,6 @@ namespace TorroRex.Entities.API.Models
 {
     public class SimCardStatus
     {
+        public bool IsExist { get; set; }
     }
 }

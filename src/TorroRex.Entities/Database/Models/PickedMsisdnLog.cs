@@ -12,5 +12,6 @@ namespace TorroRex.Entities.Database.Models
         public string CreatedBy { get; set; }
         public DateTime CreatedDate { get; set; }
         public DateTime? ModifiedDate { get; set; }
+        public string HashValue { get; set; }
     }
 }

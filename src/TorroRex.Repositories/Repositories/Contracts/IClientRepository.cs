@@ -8,5 +8,6 @@ namespace TorroRex.Repositories.Repositories.Contracts
     {
         Task<Client> GetByPhoneNumber(string phoneNumber);
         Task<Client> Get(int id);
+        Task UpdateInterestsFlag(int clientId, bool interestsSelected);
     }
 }

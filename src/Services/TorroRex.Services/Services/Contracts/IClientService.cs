@@ -36,7 +36,6 @@ namespace TorroRex.Services.Services.Contracts
         Task<Client> CloneClient(Client client, SimType simType, ClientStatus clientStatus);
         Task ChangeNationalityOrNationalId(ChangeSematiNationalityRequest request, int clientId);
         Task<PasswordResetToken> VerifyPasswordResetCode(VerifyPasswordResetModel request);
-        Task<BaseListResponse<Entities.API.Models.OTOModels.DTO.OrderListMobileView>> GetOrders(int? clientId, bool onlyPaid = false);
         Task UpdateClientData(int id, PersonResponseModel clientData);
         Task<string> GetPhoneNumber(int? id);
         Task<ClientDataDTO> GetDefaultPhoneNumber(int? clientId);

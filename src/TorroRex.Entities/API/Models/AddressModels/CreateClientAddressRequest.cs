@@ -1,6 +1,6 @@
 namespace TorroRex.Entities.API.Models.AddressModels
 {
-    public class CreateClientAddressRequest
+    public class CreateClientAddressRequest : BaseClientAddressRequest
     {
     }
 }

@@ -1,6 +1,7 @@
 namespace TorroRex.Entities.API.Models.AddressModels
 {
-    public class UpdateClientAddressRequest
+    public class UpdateClientAddressRequest : BaseClientAddressRequest
     {
+        public int Id { get; set; }
     }
 }

@@ -7,7 +7,7 @@ namespace TorroRex.Entities.API.Models.HuaweiModels
         public string Email { get; set; }
         public string Nationality { get; set; }
         public long CustId { get; set; }
-        public string Status { get; set; }
+        public int Status { get; set; }
         public CustInfoCertificate Certificate { get; set; }
         public CustInfoName Name { get; set; }
 
@@ -18,7 +18,7 @@ namespace TorroRex.Entities.API.Models.HuaweiModels
         public CustomerInformationDTO(QueryCustInfoRspMsg response)
         {
             CustId = response?.Customer?.CustId ?? 0;
-            Status = response?.Customer?.Status;
+            Status = int.TryParse(response?.Customer?.Status, out var status) ? status : 0;
             Nationality = response?.Customer?.Nationality;
             Certificate = response?.Customer?.Certificate;
             Name = response?.Customer?.Name;

@@ -2,5 +2,6 @@ namespace TorroRex.Entities.API.Models.SecondaryLineModels
 {
     public class BaseSecondaryLineRequest
     {
+        public string MSISDN { get; set; }
     }
 }

@@ -1,6 +1,7 @@
 namespace TorroRex.Entities.API.Models.SecondaryLineModels
 {
-    public class SecondaryLineRequest
+    public class SecondaryLineRequest : BaseSecondaryLineRequest
     {
+        public string NickName { get; set; }
     }
 }

@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.ClientModels.Mobile
+{
+    public class PrimaryLineSummary
+    {
+    }
+}

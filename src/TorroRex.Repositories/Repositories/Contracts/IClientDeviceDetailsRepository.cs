@@ -1,6 +1,0 @@
-namespace TorroRex.Repositories.Repositories.Contracts
-{
-    public interface IClientDeviceDetailsRepository
-    {
-    }
-}
