@@ -160,6 +160,7 @@ namespace TorroRex.API
             services.AddScoped<ISimCardRepository, SimCardRepository>();
             services.AddScoped<IClientDeviceDetailsRepository, ClientDeviceDetailsRepository>();
             services.AddScoped<IPickedNumberValidatorService, PickedNumberValidatorService>();
+            services.AddScoped<IExtraSimOtoOrderRepository, ExtraSimOtoOrderRepository>();
             return services;
         }
     }

@@ -8,6 +8,7 @@ using TorroRex.Entities.API.Models;
 using TorroRex.Entities.API.Models.AddressModels;
 using TorroRex.Entities.API.Models.ClientDeviceDetailsModels;
 using TorroRex.Entities.API.Models.SecondaryLineModels;
+using TorroRex.Entities.API.WebParams;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Enums;
 using TorroRex.Repositories.Repositories.Contracts;
@@ -234,6 +235,55 @@ namespace TorroRex.Tests
             Assert.True((await service.IsExistSimCardInfo(new SimCardInfoModel { ICCID = "8996601" + number, MSISDN = number })).IsExist);
             var ex = await Assert.ThrowsAsync<KSAException>(() => service.IsExistSimCardInfo(new SimCardInfoModel { ICCID = "8996601" + number, MSISDN = NewNumber() }));
             Assert.Equal(KSAExceptionCode.SimCardInfo, ex.Code);
+        }
+
+        // ClientService is not joined to the start yet (its constructor takes services of other areas); the queries its jobs read are.
+        [Fact]
+        public async Task ClientQueries_GiveTheProfileGridAndPurchasedSims()
+        {
+            using var scope = _fixture.Scope();
+            var clients = scope.ServiceProvider.GetRequiredService<IClientRepository>();
+            var marker = Guid.NewGuid().ToString("N");
+            var client = await clients.Add(new Client { FirstName = "Huda", Email = marker + "@example.com", CommunicationEmail = "c" + marker + "@example.com", NationalityId = marker.Substring(0, 10), Nationality = 3, Status = ClientStatus.Active, Guid = Guid.NewGuid() });
+            await clients.Add(new Client { FirstName = "Other", Email = "o" + marker + "@example.com", NationalityId = marker.Substring(0, 10), Status = ClientStatus.Registered });
+            var line = await scope.ServiceProvider.GetRequiredService<IClientMsisdnRepository>().Add(new ClientMsisdn { ClientId = client.Id, PhoneNumber = NewNumber(), SimType = SimType.Esim });
+            await scope.ServiceProvider.GetRequiredService<IClientMsisdnRepository>().Add(new ClientMsisdn { ClientId = client.Id, PhoneNumber = NewNumber() });
+
+            var profile = await clients.GetClientProfileInfo(client.Id);
+            Assert.Equal(line.PhoneNumber, profile.RdbPhoneNumber);
+            Assert.Equal(SimType.Esim, profile.ClientMsisdnSimType);
+            Assert.Equal(3, profile.Nationality);
+            Assert.Equal(line.PhoneNumber, (await clients.GetClientInfo(client.Id)).ActivePhoneNumber);
+            Assert.Equal(client.Id, (await clients.GetByEmail("c" + marker + "@example.com", true)).Id);
+            Assert.Null(await clients.GetByEmail("c" + marker + "@example.com", false));
+            Assert.Equal(new[] { client.Id }, (await clients.ActiveAccountsByNationalId(marker.Substring(0, 10))).Select(c => c.Id));
+
+            var parameters = new ClientParameters { Search = marker, Status = ClientStatus.Active, PerPage = 10 };
+            Assert.Equal(new[] { client.Id }, (await clients.GetGridView(parameters)).Select(c => c.Id));
+            var totals = await clients.GetTotalsViewReport<ClientParameters, TorroRex.Entities.API.Models.ClientModels.ClientGridView>(parameters, "Id");
+            Assert.Equal(1, totals.Count);
+            Assert.Equal("Huda", totals.Data.Single().FirstName);
+        }
+
+        [Fact]
+        public async Task PurchasedSims_JoinEachOrderWithItsExtraSims()
+        {
+            using var scope = _fixture.Scope();
+            var orders = scope.ServiceProvider.GetRequiredService<IOtoOrderRepository>();
+            var extraSims = scope.ServiceProvider.GetRequiredService<IExtraSimOtoOrderRepository>();
+            var clientId = NewClientId();
+            var paid = await orders.Add(new OtoOrder { ClientId = clientId, MSISDN = NewNumber(), BoughtItemName = "SIM", Type = OrderType.NewSim, PaymentStatus = DeliveryPaymentStatus.Paid });
+            await orders.Add(new OtoOrder { ClientId = clientId, MSISDN = NewNumber(), BoughtItemName = "SIM", Type = OrderType.NewSim });
+            var failed = await extraSims.Add(new ExtraSimOtoOrder { OtoOrderId = paid.Id, Msisdn = NewNumber(), SimType = SimType.Esim, ActivationStatus = SimActivationStatus.Failed, AddedDate = DateTime.UtcNow });
+            await extraSims.Add(new ExtraSimOtoOrder { OtoOrderId = paid.Id, Msisdn = NewNumber(), ActivationStatus = SimActivationStatus.Activated, AddedDate = DateTime.UtcNow });
+
+            Assert.Equal(3, (await orders.GetClientPurchasedSims(clientId, false)).Count());
+            var paidSims = (await orders.GetClientPurchasedSims(clientId, true)).ToList();
+            Assert.Equal(2, paidSims.Count);
+            Assert.All(paidSims, s => Assert.Equal(paid.Id, s.OrderId));
+            Assert.Equal(failed.Id, (await orders.GetClientsLatestInactiveExtraSimOrder(clientId)).ExtraSimId);
+            Assert.Contains(await extraSims.GetFailedExtraSims(1), e => e.Id == failed.Id);
+            Assert.Equal(new[] { paid.Id }, (await orders.GetExtraSimOrders(clientId)).Select(o => o.Id));
         }
     }
 }

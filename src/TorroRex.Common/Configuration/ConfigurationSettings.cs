@@ -95,6 +95,7 @@ namespace TorroRex.Common.Configuration
         public decimal OnboardingPostPaidVat { get; set; }
         public decimal SIMReplacementFeesWithVat { get; set; }
         public decimal SIMReplacementFeesWithoutVat { get; set; }
+        public bool showClientPopup { get; set; }
     }
 
     public class HuaweiSettings
@@ -111,6 +112,7 @@ namespace TorroRex.Common.Configuration
         public string ArServicesContractName { get; set; }
         public string ArServicesURL { get; set; }
         public string EncryptionKey { get; set; }
+        public int MultiSIMCheckNumberOfDays { get; set; }
     }
 
     public class SematiSettings
@@ -291,6 +293,7 @@ namespace TorroRex.Common.Configuration
     public class GatewayPercentageAccessSettings
     {
         public int AccountBalanceAndFreeUnitAccess { get; set; }
+        public int ProfileAccess { get; set; }
     }
 
     public class BalanceTransferSettings
@@ -305,6 +308,7 @@ namespace TorroRex.Common.Configuration
         public bool IsCorrectNationalityDisabled { get; set; }
         public bool IsInternationalTransferDisabled { get; set; }
         public bool IsDeeplinkingLogDisabled { get; set; }
+        public bool IsExtraSimDisabled { get; set; }
     }
 
     public class MailChimpSettings

@@ -21,6 +21,23 @@ namespace TorroRex.Common.Helpers
             return Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(value ?? string.Empty)));
         }
 
+        // An ID number as the BSS returns it: Base64 of a 12-byte nonce, the AES-GCM cipher text and its 16-byte tag, under the key;
+        // the clear text is cut to the ID's length.
+        public static string Decode(string value, string key, int length)
+        {
+            var bytes = Convert.FromBase64String(value);
+            var nonce = bytes.AsSpan(0, 12);
+            var tag = bytes.AsSpan(bytes.Length - 16, 16);
+            var cipher = bytes.AsSpan(12, bytes.Length - 28);
+            var plain = new byte[cipher.Length];
+            using (var aes = new AesGcm(Encoding.UTF8.GetBytes(key), 16))
+            {
+                aes.Decrypt(nonce, cipher, tag, plain);
+            }
+            var text = Encoding.UTF8.GetString(plain);
+            return text.Length > length ? text.Substring(0, length) : text;
+        }
+
         // The hash kept with a picked number: who picked it, which number and its tier.
         public static string PickedNumberHash(int clientId, Guid clientGuid, string msisdn, string numberTier)
         {

@@ -4,6 +4,8 @@ namespace TorroRex.Entities.Enums
     {
         None,
         Semati,
-        Both
+        Both,
+        Hybrid,
+        MultiSim
     }
 }

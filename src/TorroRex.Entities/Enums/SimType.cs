@@ -17,6 +17,7 @@ namespace TorroRex.Entities.Enums
         NewSIM,
         Sim,
         Prepaid,
-        Blue
+        Blue,
+        physical
     }
 }

@@ -23,6 +23,12 @@ CREATE TABLE IF NOT EXISTS `AbsherTokenProcess` (
     `CheckStatusDate` DATETIME(6) NULL
 );
 
+CREATE TABLE IF NOT EXISTS `ActivationTokenProcess` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `OrderId` INT NOT NULL DEFAULT 0,
+    `IsExpired` TINYINT(1) NOT NULL DEFAULT 0
+);
+
 CREATE TABLE IF NOT EXISTS `AdjustEventLog` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `Event` TEXT NULL,
@@ -107,7 +113,7 @@ CREATE TABLE IF NOT EXISTS `Client` (
     `FirstName` TEXT NULL,
     `LastName` TEXT NULL,
     `HuaweiCustomerId` TEXT NULL,
-    `PaymentType` TEXT NULL,
+    `PaymentType` INT NOT NULL DEFAULT 0,
     `IsNewUser` TINYINT(1) NOT NULL DEFAULT 0,
     `SubscriptionDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     `CommunicationEmail` TEXT NULL,
@@ -120,7 +126,20 @@ CREATE TABLE IF NOT EXISTS `Client` (
     `Guid` CHAR(36) NULL,
     `IsNewPool` TINYINT(1) NULL,
     `HuaweiAccountId` TEXT NULL,
-    `InterestsSelected` TINYINT(1) NOT NULL DEFAULT 0
+    `InterestsSelected` TINYINT(1) NOT NULL DEFAULT 0,
+    `Status` INT NOT NULL DEFAULT 0,
+    `SimType` INT NULL,
+    `Password` TEXT NULL,
+    `RegistrationDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `BirthDate` DATETIME(6) NULL,
+    `Gender` INT NULL,
+    `FatherName` TEXT NULL,
+    `FatherNameAR` TEXT NULL,
+    `GrandFatherName` TEXT NULL,
+    `GrandFatherNameAR` TEXT NULL,
+    `PasswordResetToken` TEXT NULL,
+    `PasswordResetTokenExpiration` DATETIME(6) NULL,
+    `Language` INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `ClientAddress` (
@@ -157,8 +176,9 @@ CREATE TABLE IF NOT EXISTS `ClientMsisdn` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `ClientId` INT NOT NULL DEFAULT 0,
     `PhoneNumber` TEXT NULL,
-    `SubscriberStatus` TEXT NULL,
-    `PaymentType` TEXT NULL
+    `SubscriberStatus` INT NOT NULL DEFAULT 0,
+    `PaymentType` INT NOT NULL DEFAULT 0,
+    `SimType` INT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `ClientReferralCodeInfo` (
@@ -243,6 +263,19 @@ CREATE TABLE IF NOT EXISTS `ErrorLogEntry` (
     `Timestamp` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
 );
 
+CREATE TABLE IF NOT EXISTS `ExtraSimOtoOrder` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `OtoOrderId` INT NOT NULL DEFAULT 0,
+    `SimType` INT NOT NULL DEFAULT 0,
+    `Msisdn` TEXT NULL,
+    `ICCID` TEXT NULL,
+    `ExternalOrderId` TEXT NULL,
+    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `ActivationStatus` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedDate` DATETIME(6) NULL
+);
+
 CREATE TABLE IF NOT EXISTS `FAQ` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `QuestionEN` TEXT NULL,
@@ -275,7 +308,8 @@ CREATE TABLE IF NOT EXISTS `Interest` (
 CREATE TABLE IF NOT EXISTS `JuniorBlueLog` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `JuniorMsisdn` TEXT NULL,
-    `ParentMsisdn` TEXT NULL
+    `ParentMsisdn` TEXT NULL,
+    `Status` INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `LineTerminationReason` (
@@ -333,7 +367,12 @@ CREATE TABLE IF NOT EXISTS `OtoOrder` (
     `ICCID` TEXT NULL,
     `OtoOrderId` TEXT NULL,
     `PaymentStatus` INT NULL,
-    `SelectedPlanId` INT NULL
+    `SelectedPlanId` INT NULL,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Type` INT NOT NULL DEFAULT 0,
+    `SimType` INT NOT NULL DEFAULT 0,
+    `BoughtItemName` TEXT NULL,
+    `SimReplacementActivationStatus` INT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `OutgoingLogEntry` (
@@ -411,7 +450,10 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `HasUnlimitedData` TINYINT(1) NOT NULL DEFAULT 0,
     `HasESim` TINYINT(1) NOT NULL DEFAULT 0,
     `ESimPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
-    `IsRealHybrid` TINYINT(1) NOT NULL DEFAULT 0
+    `IsRealHybrid` TINYINT(1) NOT NULL DEFAULT 0,
+    `CRMOfferingId` INT NOT NULL DEFAULT 0,
+    `FreeSimCount` INT NOT NULL DEFAULT 0,
+    `IsZeroPackage` TINYINT(1) NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `ReferralCodeOffers` (
@@ -477,7 +519,8 @@ CREATE TABLE IF NOT EXISTS `SecondaryPlan` (
     `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
     `OfferingName` TEXT NULL,
     `PlanType` INT NOT NULL DEFAULT 0,
-    `SendInitialBalance` TINYINT(1) NOT NULL DEFAULT 0
+    `SendInitialBalance` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsHilalPlan` TINYINT(1) NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `SecurityPIN` (

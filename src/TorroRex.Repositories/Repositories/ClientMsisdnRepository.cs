@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Repositories.Base;
@@ -20,6 +21,16 @@ namespace TorroRex.Repositories.Repositories
         public Task<Client> GetClientByPhoneNumber(string phoneNumber)
         {
             return _dataStore.QueryFirstOrDefault<Client>("SELECT c.* FROM `Client` c JOIN `ClientMsisdn` m ON m.`ClientId` = c.`Id` WHERE m.`PhoneNumber` = @phoneNumber ORDER BY m.`Id` LIMIT 1", new { phoneNumber });
+        }
+
+        public Task<ClientMsisdn> Get(int clientId, string phoneNumber)
+        {
+            return _dataStore.QueryFirstOrDefault<ClientMsisdn>("SELECT * FROM `ClientMsisdn` WHERE `ClientId` = @clientId AND `PhoneNumber` = @phoneNumber ORDER BY `Id` LIMIT 1", new { clientId, phoneNumber });
+        }
+
+        public Task<IEnumerable<ClientMsisdn>> GetAllClientMsisdns(int clientId)
+        {
+            return _dataStore.Query<ClientMsisdn>("SELECT * FROM `ClientMsisdn` WHERE `ClientId` = @clientId ORDER BY `Id`", new { clientId });
         }
 
         public Task<ClientMsisdn> GetByBrireroNumber(string phoneNumber)

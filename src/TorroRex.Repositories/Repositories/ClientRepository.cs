@@ -1,6 +1,13 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using TorroRex.Common.Extensions;
+using TorroRex.Entities.API.Models.Base;
+using TorroRex.Entities.API.Models.ClientModels;
+using TorroRex.Entities.API.WebParams;
+using TorroRex.Entities.API.WebParams.Base;
 using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Enums;
 using TorroRex.Repositories.Base;
 using TorroRex.Repositories.Base.Contracts;
 using TorroRex.Repositories.Repositories.Contracts;
@@ -27,6 +34,80 @@ namespace TorroRex.Repositories.Repositories
         public Task UpdateInterestsFlag(int clientId, bool interestsSelected)
         {
             return _dataStore.Execute("UPDATE `Client` SET `InterestsSelected` = @interestsSelected WHERE `Id` = @clientId", new { clientId, interestsSelected });
+        }
+
+        public Task<Client> GetByEmail(string email, bool includeCommunicationEmail)
+        {
+            return _dataStore.QueryFirstOrDefault<Client>("SELECT * FROM `Client` WHERE `Email` = @email OR (@includeCommunicationEmail AND `CommunicationEmail` = @email) ORDER BY `Email` = @email DESC, `Id` LIMIT 1", new { email, includeCommunicationEmail });
+        }
+
+        public Task<Client> GetClientByEmail(string email)
+        {
+            return _dataStore.QueryFirstOrDefault<Client>("SELECT * FROM `Client` WHERE `Email` = @email ORDER BY `Id` LIMIT 1", new { email });
+        }
+
+        public Task<Client> GetByResetToken(string resetToken)
+        {
+            return _dataStore.QueryFirstOrDefault<Client>("SELECT * FROM `Client` WHERE `PasswordResetToken` = @resetToken LIMIT 1", new { resetToken });
+        }
+
+        public Task<Client> GetByNationality(string nationalityId, int clientId)
+        {
+            return _dataStore.QueryFirstOrDefault<Client>("SELECT * FROM `Client` WHERE `NationalityId` = @nationalityId AND `Id` = @clientId", new { nationalityId, clientId });
+        }
+
+        public Task<IEnumerable<Client>> ActiveAccountsByNationalId(string nationalityId)
+        {
+            return _dataStore.Query<Client>("SELECT * FROM `Client` WHERE `NationalityId` = @nationalityId AND `Status` = @active", new { nationalityId, active = ClientStatus.Active });
+        }
+
+        public Task<IEnumerable<Client>> GetClientsWithoutNID()
+        {
+            return _dataStore.Query<Client>("SELECT * FROM `Client` WHERE `NationalityId` IS NULL OR `NationalityId` = ''");
+        }
+
+        public Task UpdateStatus(int clientId, ClientStatus status)
+        {
+            return _dataStore.Execute("UPDATE `Client` SET `Status` = @status WHERE `Id` = @clientId", new { clientId, status });
+        }
+
+        // The client with the number of its line (the first in ClientMsisdn, else the one on the client).
+        public Task<ClientInfo> GetClientInfo(int clientId)
+        {
+            return _dataStore.QueryFirstOrDefault<ClientInfo>("SELECT c.`Id`, c.`FirstName`, c.`LastName`, c.`Email`, c.`CommunicationEmail`, c.`Status`, COALESCE((SELECT m.`PhoneNumber` FROM `ClientMsisdn` m WHERE m.`ClientId` = c.`Id` ORDER BY m.`Id` LIMIT 1), c.`PhoneNumber`) AS `ActivePhoneNumber` FROM `Client` c WHERE c.`Id` = @clientId", new { clientId });
+        }
+
+        // The client with its line, the line's SIM type, the SIM type of its latest order and its security PIN's last digits.
+        public Task<ClientProfileInfo> GetClientProfileInfo(int clientId)
+        {
+            return _dataStore.QueryFirstOrDefault<ClientProfileInfo>("SELECT c.`Id`, c.`FirstName`, c.`LastName`, c.`FirstNameAR`, c.`LastNameAR`, c.`Email`, c.`CommunicationEmail`, NULLIF(c.`Nationality`, 0) AS `Nationality`, c.`NationalityId`, c.`Status`, m.`PhoneNumber` AS `RdbPhoneNumber`, m.`SimType` AS `ClientMsisdnSimType`, (SELECT o.`SimType` FROM `OtoOrder` o WHERE o.`ClientId` = c.`Id` ORDER BY o.`Id` DESC LIMIT 1) AS `LatestSIMOrder`, (SELECT p.`LastTwoDigits` FROM `SecurityPIN` p WHERE p.`ClientId` = c.`Id` ORDER BY p.`Id` DESC LIMIT 1) AS `SecurityPINLastTwoDigits` FROM `Client` c LEFT JOIN `ClientMsisdn` m ON m.`Id` = (SELECT MIN(x.`Id`) FROM `ClientMsisdn` x WHERE x.`ClientId` = c.`Id`) WHERE c.`Id` = @clientId", new { clientId });
+        }
+
+        public async Task<IEnumerable<ClientGridView>> GetGridView(ClientParameters parameters)
+        {
+            return (await GetAll(parameters)).Select(GridRow).ToList();
+        }
+
+        public async Task<TotalsBase<TView>> GetTotalsViewReport<TParameters, TView>(TParameters parameters, string countColumn) where TParameters : WebParameters
+        {
+            var totals = await GetTotals<TParameters, TotalsBase<TView>>(parameters, countColumn);
+            totals.Data = (await GetAll(parameters)).Select(c => (TView)(object)GridRow(c)).ToList();
+            return totals;
+        }
+
+        private static ClientGridView GridRow(Client client)
+        {
+            return new ClientGridView
+            {
+                Id = client.Id,
+                FirstName = client.FirstName,
+                LastName = client.LastName,
+                Email = client.Email,
+                PhoneNumber = client.PhoneNumber,
+                NationalityId = client.NationalityId,
+                Status = client.Status,
+                RegistrationDate = client.RegistrationDate
+            };
         }
     }
 }

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Threading.Tasks;
+using TorroRex.Entities.Enums;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Repositories.Base;
 using TorroRex.Repositories.Base.Contracts;
@@ -15,6 +17,16 @@ namespace TorroRex.Repositories.Repositories
         public Task<JuniorBlueLog> GetByJuniorMsisdn(string juniorMsisdn)
         {
             return _dataStore.QueryFirstOrDefault<JuniorBlueLog>("SELECT * FROM `JuniorBlueLog` WHERE `JuniorMsisdn` = @juniorMsisdn ORDER BY `Id` DESC LIMIT 1", new { juniorMsisdn });
+        }
+
+        public Task<JuniorBlueLog> GetByParentMSDIDN(string parentMsisdn, BlueFlowStatus status)
+        {
+            return _dataStore.QueryFirstOrDefault<JuniorBlueLog>("SELECT * FROM `JuniorBlueLog` WHERE `ParentMsisdn` = @parentMsisdn AND `Status` = @status ORDER BY `Id` DESC LIMIT 1", new { parentMsisdn, status });
+        }
+
+        public Task<IEnumerable<JuniorBlueLog>> GetJuniorListNotStatus(string parentMsisdn, BlueFlowStatus status)
+        {
+            return _dataStore.Query<JuniorBlueLog>("SELECT * FROM `JuniorBlueLog` WHERE `ParentMsisdn` = @parentMsisdn AND `Status` <> @status", new { parentMsisdn, status });
         }
     }
 }

@@ -1,4 +1,6 @@
+using System.Threading.Tasks;
 using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Enums;
 using TorroRex.Repositories.Base;
 using TorroRex.Repositories.Base.Contracts;
 using TorroRex.Repositories.Repositories.Contracts;
@@ -9,6 +11,17 @@ namespace TorroRex.Repositories.Repositories
     {
         public PrimaryPlanRepository(IDataStore dataStore) : base(dataStore)
         {
+        }
+
+        public Task<PrimaryPlan> GetJuniorSimPlan()
+        {
+            return _dataStore.QueryFirstOrDefault<PrimaryPlan>("SELECT * FROM `PrimaryPlan` WHERE `IsJuniorPlan` = 1 ORDER BY `Id` LIMIT 1");
+        }
+
+        // The cheapest multi-SIM plan of the payment type; a free one only when the client may still use it.
+        public Task<PrimaryPlan> GetMultiSimPlan(PaymentType paymentType, bool canUseFreeSimPlan = false)
+        {
+            return _dataStore.QueryFirstOrDefault<PrimaryPlan>("SELECT * FROM `PrimaryPlan` WHERE `IsMultiSimPlan` = 1 AND `PaymentType` = @paymentType AND (@canUseFreeSimPlan OR `Price` > 0) ORDER BY `Price`, `Id` LIMIT 1", new { paymentType, canUseFreeSimPlan });
         }
     }
 }

@@ -40,8 +40,8 @@ namespace TorroRex.Services.Services
         #region Client Profile
         public async Task<LightClientProfile> GetLightClientProfile(int? clientId, int? primaryClientId = null, ServiceLanguage language = ServiceLanguage.EN)
         {
-            if (!GatewayValidationAccess(bnm.GatewayPercentageAccess.ProfileAccess))
-                throw new KSAException(KSAExceptionCode.GatwayAccess);
+            if (!GatewayValidationAccess(_config.GatewayPercentageAccess.ProfileAccess))
+                throw new KSAException(KSAExceptionCode.GatwayAccess.GatwayAccess_909003);
             if (clientId == null)
                 throw new KSAException(KSAExceptionCode.WrongHeader);
 

@@ -1,6 +1,11 @@
+using TorroRex.Entities.API.WebParams.Base;
+using TorroRex.Entities.Enums;
+
 namespace TorroRex.Entities.API.WebParams
 {
-    public class ClientParameters
+    public class ClientParameters : WebParameters
     {
+        public ClientStatus? Status { get; set; }
+        public string NationalityId { get; set; }
     }
 }

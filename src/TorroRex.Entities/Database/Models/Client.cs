@@ -1,4 +1,5 @@
 using System;
+using TorroRex.Entities.API.Models.HuaweiModels;
 using TorroRex.Entities.Enums;
 
 namespace TorroRex.Entities.Database.Models
@@ -11,7 +12,7 @@ namespace TorroRex.Entities.Database.Models
         public string FirstName { get; set; }
         public string LastName { get; set; }
         public string HuaweiCustomerId { get; set; }
-        public string PaymentType { get; set; }
+        public PaymentType PaymentType { get; set; }
         public bool IsNewUser { get; set; }
         public DateTime SubscriptionDate { get; set; }
         public string CommunicationEmail { get; set; }
@@ -25,5 +26,40 @@ namespace TorroRex.Entities.Database.Models
         public bool? IsNewPool { get; set; }
         public string HuaweiAccountId { get; set; }
         public bool InterestsSelected { get; set; }
+        public ClientStatus Status { get; set; }
+        public SimType? SimType { get; set; }
+        public string Password { get; set; }
+        public DateTime RegistrationDate { get; set; }
+        public DateTime? BirthDate { get; set; }
+        public Gender? Gender { get; set; }
+        public string FatherName { get; set; }
+        public string FatherNameAR { get; set; }
+        public string GrandFatherName { get; set; }
+        public string GrandFatherNameAR { get; set; }
+        public string PasswordResetToken { get; set; }
+        public DateTime? PasswordResetTokenExpiration { get; set; }
+        public ServiceLanguage Language { get; set; }
+
+        public object Clone()
+        {
+            return MemberwiseClone();
+        }
+
+        // A client made from the BSS customer that owns the number; the e-mail stays "NOT SET" until the BSS gives one.
+        public static Client FromHuaweiCustomerInfo(CustomerInformationDTO customer, string phoneNumber)
+        {
+            return new Client
+            {
+                PhoneNumber = phoneNumber,
+                Email = string.IsNullOrWhiteSpace(customer.Email) ? "NOT SET" : customer.Email,
+                FirstName = customer.Name?.FirstName,
+                LastName = customer.Name?.LastName,
+                Guid = Guid.NewGuid(),
+                Password = "NOT SET",
+                Status = ClientStatus.Active,
+                RegistrationDate = DateTime.UtcNow,
+                SubscriptionDate = DateTime.UtcNow
+            };
+        }
     }
 }

@@ -5,5 +5,6 @@ namespace TorroRex.Entities.Database.Models
         public int Id { get; set; }
         public string JuniorMsisdn { get; set; }
         public string ParentMsisdn { get; set; }
+        public TorroRex.Entities.Enums.BlueFlowStatus Status { get; set; }
     }
 }

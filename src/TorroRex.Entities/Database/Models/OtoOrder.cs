@@ -8,5 +8,10 @@ namespace TorroRex.Entities.Database.Models
         public string OtoOrderId { get; set; }
         public TorroRex.Entities.Enums.DeliveryPaymentStatus? PaymentStatus { get; set; }
         public int? SelectedPlanId { get; set; }
+        public int ClientId { get; set; }
+        public TorroRex.Entities.Enums.OrderType Type { get; set; }
+        public TorroRex.Entities.Enums.SimType SimType { get; set; }
+        public string BoughtItemName { get; set; }
+        public TorroRex.Entities.Enums.SimActivationStatus? SimReplacementActivationStatus { get; set; }
     }
 }

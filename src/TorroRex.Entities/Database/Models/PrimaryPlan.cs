@@ -29,5 +29,8 @@ namespace TorroRex.Entities.Database.Models
         public bool HasESim { get; set; }
         public decimal ESimPrice { get; set; }
         public bool IsRealHybrid { get; set; }
+        public int CRMOfferingId { get; set; }
+        public int FreeSimCount { get; set; }
+        public bool IsZeroPackage { get; set; }
     }
 }

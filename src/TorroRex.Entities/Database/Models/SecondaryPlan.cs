@@ -18,5 +18,6 @@ namespace TorroRex.Entities.Database.Models
         public string OfferingName { get; set; }
         public TorroRex.Entities.Enums.Plan.PlanType PlanType { get; set; }
         public bool SendInitialBalance { get; set; }
+        public bool IsHilalPlan { get; set; }
     }
 }

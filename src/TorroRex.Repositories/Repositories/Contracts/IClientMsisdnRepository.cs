@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Repositories.Base.Contracts;
@@ -9,5 +10,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task<ClientMsisdn> Get(int clientId);
         Task<ClientMsisdn> GetByBrireroNumber(string phoneNumber);
         Task<Client> GetClientByPhoneNumber(string phoneNumber);
+        Task<ClientMsisdn> Get(int clientId, string phoneNumber);
+        Task<IEnumerable<ClientMsisdn>> GetAllClientMsisdns(int clientId);
     }
 }

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Threading.Tasks;
+using TorroRex.Entities.Enums;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Repositories.Base.Contracts;
 
@@ -7,5 +9,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
     public interface IJuniorBlueLogRepository : IBaseRepository<JuniorBlueLog>
     {
         Task<JuniorBlueLog> GetByJuniorMsisdn(string juniorMsisdn);
+        Task<JuniorBlueLog> GetByParentMSDIDN(string parentMsisdn, BlueFlowStatus status);
+        Task<IEnumerable<JuniorBlueLog>> GetJuniorListNotStatus(string parentMsisdn, BlueFlowStatus status);
     }
 }

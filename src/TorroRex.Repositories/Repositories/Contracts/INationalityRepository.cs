@@ -7,5 +7,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
     public interface INationalityRepository : IBaseRepository<Nationality>
     {
         Task<Nationality> GetNationality(int id);
+        Task<Nationality> GetBySematiNationalityId(int sematiNationalityId);
+        Task<Nationality> GetBySematiNationalityId(string sematiNationalityId);
     }
 }

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Threading.Tasks;
+using TorroRex.Entities.Enums;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Repositories.Base.Contracts;
 
@@ -8,5 +10,12 @@ namespace TorroRex.Repositories.Repositories.Contracts
     {
         Task<OtoOrder> GetOrder(int id);
         Task<OtoOrder> GetByOtoOrderId(string otoOrderId);
+        Task<IEnumerable<PurchasedSim>> GetClientPurchasedSims(int clientId, bool onlyPaid);
+        Task<OtoOrder> GetClientsLatestSIMOrder(int clientId, string msisdn, OrderType? type = null);
+        Task<OtoOrder> GetClientLastSimReplacementOrderID(int clientId);
+        Task<IEnumerable<OtoOrder>> GetSimReplacementOrders(int clientId);
+        Task<PurchasedSim> GetClientsLatestInactiveExtraSimOrder(int clientId);
+        Task<OtoOrder> GetClientsLatestOrder(int clientId);
+        Task<IEnumerable<OtoOrder>> GetExtraSimOrders(int clientId);
     }
 }

@@ -1,9 +1,13 @@
+using System.Threading.Tasks;
 using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Enums;
 using TorroRex.Repositories.Base.Contracts;
 
 namespace TorroRex.Repositories.Repositories.Contracts
 {
     public interface IPrimaryPlanRepository : IBaseRepository<PrimaryPlan>
     {
+        Task<PrimaryPlan> GetJuniorSimPlan();
+        Task<PrimaryPlan> GetMultiSimPlan(PaymentType paymentType, bool canUseFreeSimPlan = false);
     }
 }

@@ -1,6 +1,9 @@
+using TorroRex.Entities.API.Models.Base;
+
 namespace TorroRex.Entities.API.Models.ClientModels
 {
-    public class ClientTotals
+    public class ClientTotals : TotalsBase
     {
+
     }
 }

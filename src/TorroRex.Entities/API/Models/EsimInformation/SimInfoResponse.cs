@@ -1,7 +1,10 @@
+using System.Collections.Generic;
+
 namespace TorroRex.Entities.API.Models.EsimInformation
 {
     public class SimInfoResponse
     {
-        public bool IsESIM { get; set; }
+        public int IsESIM { get; set; }
+        public List<ExtraSIMInfo> extraSIMs { get; set; }
     }
 }

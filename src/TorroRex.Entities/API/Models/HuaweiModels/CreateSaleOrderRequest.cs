@@ -1,3 +1,5 @@
+using TorroRex.Common.Configuration;
+using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Enums;
 
 namespace TorroRex.Entities.API.Models.HuaweiModels
@@ -7,6 +9,41 @@ namespace TorroRex.Entities.API.Models.HuaweiModels
         public SaleOrder Order { get; set; }
         public SaleCustomer Customer { get; set; }
         public SaleOrderItem OrderItem { get; set; }
+
+        public CreateSaleOrderRequest()
+        {
+        }
+
+        // The sale order that activates an extra SIM of the client on the multi-SIM plan, under the client's BSS customer.
+        public CreateSaleOrderRequest(Client client, Nationality nationality, string iccid, ExtraSimOtoOrder extraSim, OtoOrder mainOrder, PrimaryPlan multiSimPrimaryPlan, ConfigurationSettings settings, string esimEmail = null)
+        {
+            var name = new PersonName { FirstName = client.FirstName, LastName = client.LastName };
+            Order = new SaleOrder { ExternalOrderId = extraSim.ExternalOrderId, ExistingCustId = client.HuaweiCustomerId, ServiceNumber = extraSim.Msisdn, EsimEmail = esimEmail };
+            Customer = new SaleCustomer
+            {
+                CustLevel = CustomerLevel.Normal,
+                Name = name,
+                Nationality = nationality.SematiNationalityId.ToString(),
+                Certificate = new SaleCertificate { IdType = nationality.SematiNationalityId == 113 ? IdType.Id : IdType.Iqama, IdNum = client.NationalityId },
+                Contact = new SaleContact { ContactType = ContactType.Primary, Name = name, Email = string.IsNullOrWhiteSpace(client.CommunicationEmail) ? client.Email : client.CommunicationEmail }
+            };
+            OrderItem = new SaleOrderItem
+            {
+                Subscriber = new SaleSubscriber
+                {
+                    Information = new SubscriberInformation { ServiceNum = extraSim.Msisdn, ICCID = iccid, Language = "2", WrittenLanguage = "2", EsimFlag = extraSim.SimType == SimType.ESIM || extraSim.SimType == SimType.Esim ? "Y" : "N" },
+                    Account = new SaleAccount { IsDefaultAcct = 1, NewAccount = new SaleNewAccount { PaymentType = multiSimPrimaryPlan?.PaymentType ?? PaymentType.Prepaid, Name = name, CreditLimit = multiSimPrimaryPlan?.CreditLimit ?? 0 } },
+                    PrimaryOffering = new SalePrimaryOffering { OfferingId = new OfferingIdInfo { OfferingId = multiSimPrimaryPlan?.OfferingId }, Price = multiSimPrimaryPlan?.Price ?? 0 }
+                }
+            };
+        }
+
+        // The same order for a number ported in from another operator.
+        public CreateSaleOrderRequest(Client client, Nationality nationality, ExtraSimOtoOrder extraSim, string iccid, Operator currentOperator, OtoOrder mainOrder, PrimaryPlan multiSimPrimaryPlan, ConfigurationSettings settings)
+            : this(client, nationality, iccid, extraSim, mainOrder, multiSimPrimaryPlan, settings)
+        {
+            OrderItem.Subscriber.MNPPortIn = new SaleMNPPortIn { MNPFlag = true, DonorId = currentOperator?.HuaweiId };
+        }
 
         public class SaleOrder
         {

@@ -2,5 +2,6 @@ namespace TorroRex.Entities.API.Models.NationalityModels
 {
     public class EmailModel
     {
+        public string Email { get; set; }
     }
 }

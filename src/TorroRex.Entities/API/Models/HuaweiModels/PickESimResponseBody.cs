@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.API.Models.HuaweiModels
+{
+    public class PickESimResponseBody
+    {
+        public string ICCID { get; set; }
+    }
+}

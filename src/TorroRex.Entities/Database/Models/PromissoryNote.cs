@@ -1,0 +1,11 @@
+using TorroRex.Entities.Enums;
+
+namespace TorroRex.Entities.Database.Models
+{
+    public class PromissoryNote
+    {
+        public int Id { get; set; }
+        public int ClientId { get; set; }
+        public PromissoryNoteStatus Status { get; set; }
+    }
+}

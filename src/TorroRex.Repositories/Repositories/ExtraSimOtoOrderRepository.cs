@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Enums;
+using TorroRex.Repositories.Base;
+using TorroRex.Repositories.Base.Contracts;
+using TorroRex.Repositories.Repositories.Contracts;
+
+namespace TorroRex.Repositories.Repositories
+{
+    public class ExtraSimOtoOrderRepository : BaseRepository<ExtraSimOtoOrder>, IExtraSimOtoOrderRepository
+    {
+        public ExtraSimOtoOrderRepository(IDataStore dataStore) : base(dataStore)
+        {
+        }
+
+        // Extra SIMs whose activation failed within the last days.
+        public Task<IEnumerable<ExtraSimOtoOrder>> GetFailedExtraSims(int numberOfDays)
+        {
+            return _dataStore.Query<ExtraSimOtoOrder>("SELECT * FROM `ExtraSimOtoOrder` WHERE `ActivationStatus` = @failed AND COALESCE(`ModifiedDate`, `AddedDate`) >= UTC_TIMESTAMP() - INTERVAL @numberOfDays DAY", new { failed = SimActivationStatus.Failed, numberOfDays });
+        }
+
+        public Task DeleteExtraSimOrder(int otoOrderId)
+        {
+            return _dataStore.Execute("DELETE FROM `ExtraSimOtoOrder` WHERE `OtoOrderId` = @otoOrderId", new { otoOrderId });
+        }
+    }
+}
