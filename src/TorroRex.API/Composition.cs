@@ -169,6 +169,20 @@ namespace TorroRex.API
             services.AddScoped<IDeepLinkingService, DeepLinkingService>();
             // ProductService waits for the OTO delivery service.
             VideoAPIPaths.BaseUrl = settings.VimeoConfig.BaseUrl;
+            // Area CL
+            services.AddScoped<IClientAddressService, ClientAddressService>();
+            services.AddScoped<IClientInterestService, ClientInterestService>();
+            services.AddScoped<ISecondaryLineService, SecondaryLineService>();
+            services.AddScoped<ISimCardService, SimCardService>();
+            services.AddScoped<IClientDeviceDetailsService, ClientDeviceDetailsService>();
+            services.AddScoped<IClientAddressRepository, ClientAddressRepository>();
+            services.AddScoped<IInterestRepository, InterestRepository>();
+            services.AddScoped<IClientInterestRepository, ClientInterestRepository>();
+            services.AddScoped<ISecondaryLineRepository, SecondaryLineRepository>();
+            services.AddScoped<ISimCardRepository, SimCardRepository>();
+            services.AddScoped<IClientDeviceDetailsRepository, ClientDeviceDetailsRepository>();
+            services.AddScoped<IPickedNumberValidatorService, PickedNumberValidatorService>();
+            services.AddScoped<IExtraSimOtoOrderRepository, ExtraSimOtoOrderRepository>();
             return services;
         }
     }

@@ -42,5 +42,16 @@ namespace TorroRex.Repositories.Base
         {
             _dataStore.Dispose();
         }
+
+        public IClientAddressRepository ClientAddressRepository => new ClientAddressRepository(_dataStore);
+
+        public IClientInterestRepository ClientInterestRepository => new ClientInterestRepository(_dataStore);
+
+        public IInterestRepository InterestRepository => new InterestRepository(_dataStore);
+
+        public void Begin()
+        {
+            Begin(IsolationLevel.ReadCommitted);
+        }
     }
 }

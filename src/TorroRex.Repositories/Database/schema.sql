@@ -23,6 +23,12 @@ CREATE TABLE IF NOT EXISTS `AbsherTokenProcess` (
     `CheckStatusDate` DATETIME(6) NULL
 );
 
+CREATE TABLE IF NOT EXISTS `ActivationTokenProcess` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `OrderId` INT NOT NULL DEFAULT 0,
+    `IsExpired` TINYINT(1) NOT NULL DEFAULT 0
+);
+
 CREATE TABLE IF NOT EXISTS `AdjustEventLog` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `Event` TEXT NULL,
@@ -127,7 +133,7 @@ CREATE TABLE IF NOT EXISTS `Client` (
     `FirstName` TEXT NULL,
     `LastName` TEXT NULL,
     `HuaweiCustomerId` TEXT NULL,
-    `PaymentType` TEXT NULL,
+    `PaymentType` INT NOT NULL DEFAULT 0,
     `IsNewUser` TINYINT(1) NOT NULL DEFAULT 0,
     `SubscriptionDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     `CommunicationEmail` TEXT NULL,
@@ -139,15 +145,60 @@ CREATE TABLE IF NOT EXISTS `Client` (
     `LastNameAR` TEXT NULL,
     `Guid` CHAR(36) NULL,
     `IsNewPool` TINYINT(1) NULL,
-    `HuaweiAccountId` TEXT NULL
+    `HuaweiAccountId` TEXT NULL,
+    `InterestsSelected` TINYINT(1) NOT NULL DEFAULT 0,
+    `Status` INT NOT NULL DEFAULT 0,
+    `SimType` INT NULL,
+    `Password` TEXT NULL,
+    `RegistrationDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `BirthDate` DATETIME(6) NULL,
+    `Gender` INT NULL,
+    `FatherName` TEXT NULL,
+    `FatherNameAR` TEXT NULL,
+    `GrandFatherName` TEXT NULL,
+    `GrandFatherNameAR` TEXT NULL,
+    `PasswordResetToken` TEXT NULL,
+    `PasswordResetTokenExpiration` DATETIME(6) NULL,
+    `Language` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `ClientAddress` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Name` TEXT NULL,
+    `AddressType` TEXT NULL,
+    `City` TEXT NULL,
+    `Province` TEXT NULL,
+    `Street` TEXT NULL,
+    `AddressLine4` TEXT NULL,
+    `PostCode` TEXT NULL,
+    `IsDefault` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsNationalAddress` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `ClientDeviceDetails` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NULL,
+    `Token` TEXT NULL,
+    `DeviceType` INT NOT NULL DEFAULT 0,
+    `CurrentVersion` TEXT NULL,
+    `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `ClientInterest` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `InterestId` INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `ClientMsisdn` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `ClientId` INT NOT NULL DEFAULT 0,
     `PhoneNumber` TEXT NULL,
-    `SubscriberStatus` TEXT NULL,
-    `PaymentType` TEXT NULL
+    `SubscriberStatus` INT NOT NULL DEFAULT 0,
+    `PaymentType` INT NOT NULL DEFAULT 0,
+    `SimType` INT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `ClientReferralCodeInfo` (
@@ -279,6 +330,19 @@ CREATE TABLE IF NOT EXISTS `ErrorLogEntry` (
     `Timestamp` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
 );
 
+CREATE TABLE IF NOT EXISTS `ExtraSimOtoOrder` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `OtoOrderId` INT NOT NULL DEFAULT 0,
+    `SimType` INT NOT NULL DEFAULT 0,
+    `Msisdn` TEXT NULL,
+    `ICCID` TEXT NULL,
+    `ExternalOrderId` TEXT NULL,
+    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `ActivationStatus` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedDate` DATETIME(6) NULL
+);
+
 CREATE TABLE IF NOT EXISTS `FAQ` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `QuestionEN` TEXT NULL,
@@ -296,10 +360,23 @@ CREATE TABLE IF NOT EXISTS `FAQTag` (
     `NameAR` TEXT NULL
 );
 
+CREATE TABLE IF NOT EXISTS `Interest` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `NameEN` TEXT NULL,
+    `NameAR` TEXT NULL,
+    `ImageEN` TEXT NULL,
+    `ImageAR` TEXT NULL,
+    `AddedBy` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedBy` INT NULL,
+    `ModifiedDate` DATETIME(6) NULL
+);
+
 CREATE TABLE IF NOT EXISTS `JuniorBlueLog` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `JuniorMsisdn` TEXT NULL,
-    `ParentMsisdn` TEXT NULL
+    `ParentMsisdn` TEXT NULL,
+    `Status` INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `LineTerminationReason` (
@@ -360,7 +437,12 @@ CREATE TABLE IF NOT EXISTS `OtoOrder` (
     `ICCID` TEXT NULL,
     `OtoOrderId` TEXT NULL,
     `PaymentStatus` INT NULL,
-    `SelectedPlanId` INT NULL
+    `SelectedPlanId` INT NULL,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Type` INT NOT NULL DEFAULT 0,
+    `SimType` INT NOT NULL DEFAULT 0,
+    `BoughtItemName` TEXT NULL,
+    `SimReplacementActivationStatus` INT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `OutgoingLogEntry` (
@@ -385,7 +467,8 @@ CREATE TABLE IF NOT EXISTS `PickedMsisdnLog` (
     `IsPick` TINYINT(1) NOT NULL DEFAULT 0,
     `CreatedBy` TEXT NULL,
     `CreatedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
-    `ModifiedDate` DATETIME(6) NULL
+    `ModifiedDate` DATETIME(6) NULL,
+    `HashValue` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `PlanTag` (
@@ -437,7 +520,10 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `HasUnlimitedData` TINYINT(1) NOT NULL DEFAULT 0,
     `HasESim` TINYINT(1) NOT NULL DEFAULT 0,
     `ESimPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
-    `IsRealHybrid` TINYINT(1) NOT NULL DEFAULT 0
+    `IsRealHybrid` TINYINT(1) NOT NULL DEFAULT 0,
+    `CRMOfferingId` INT NOT NULL DEFAULT 0,
+    `FreeSimCount` INT NOT NULL DEFAULT 0,
+    `IsZeroPackage` TINYINT(1) NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `Product` (
@@ -490,6 +576,18 @@ CREATE TABLE IF NOT EXISTS `RoamingTariff` (
     `ModifiedDate` DATETIME(6) NULL
 );
 
+CREATE TABLE IF NOT EXISTS `SecondaryLine` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `SecondaryMSISDN` TEXT NULL,
+    `PrimaryClientId` INT NOT NULL DEFAULT 0,
+    `SecondaryClientId` INT NOT NULL DEFAULT 0,
+    `IsDefault` TINYINT(1) NOT NULL DEFAULT 0,
+    `PrimaryClientMsisdnId` INT NOT NULL DEFAULT 0,
+    `SecondaryClientMsisdnId` INT NOT NULL DEFAULT 0,
+    `NickName` TEXT NULL,
+    `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0
+);
+
 CREATE TABLE IF NOT EXISTS `SecondaryPlan` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `OfferingId` TEXT NULL,
@@ -506,7 +604,8 @@ CREATE TABLE IF NOT EXISTS `SecondaryPlan` (
     `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
     `OfferingName` TEXT NULL,
     `PlanType` INT NOT NULL DEFAULT 0,
-    `SendInitialBalance` TINYINT(1) NOT NULL DEFAULT 0
+    `SendInitialBalance` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsHilalPlan` TINYINT(1) NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `SecurityPIN` (
@@ -557,6 +656,12 @@ CREATE TABLE IF NOT EXISTS `SharedBenefitsHistory` (
     `TransfereeNickName` TEXT NULL,
     `TransfereeMsisdn` TEXT NULL,
     `OfferingId` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `SimCard` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ICCID` TEXT NULL,
+    `MSISDN` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `SmsMessage` (

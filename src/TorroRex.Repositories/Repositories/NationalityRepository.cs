@@ -16,5 +16,15 @@ namespace TorroRex.Repositories.Repositories
         {
             return Find(id);
         }
+
+        public Task<Nationality> GetBySematiNationalityId(int sematiNationalityId)
+        {
+            return _dataStore.QueryFirstOrDefault<Nationality>("SELECT * FROM `Nationality` WHERE `SematiNationalityId` = @sematiNationalityId LIMIT 1", new { sematiNationalityId });
+        }
+
+        public Task<Nationality> GetBySematiNationalityId(string sematiNationalityId)
+        {
+            return int.TryParse(sematiNationalityId, out var id) ? GetBySematiNationalityId(id) : Task.FromResult<Nationality>(null);
+        }
     }
 }

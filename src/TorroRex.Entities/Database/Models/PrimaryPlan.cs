@@ -30,5 +30,10 @@ namespace TorroRex.Entities.Database.Models
         public decimal ESimPrice { get; set; }
         public bool IsRealHybrid { get; set; }
 
+        public int CRMOfferingId { get; set; }
+
+        public int FreeSimCount { get; set; }
+
+        public bool IsZeroPackage { get; set; }
     }
 }
