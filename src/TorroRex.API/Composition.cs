@@ -6,6 +6,7 @@ using Microsoft.Extensions.DependencyInjection;
 using TorroRex.API.Attributes;
 using TorroRex.Common.Configuration;
 using TorroRex.Entities.API.Models.EmailModels;
+using TorroRex.Entities.Constants;
 using TorroRex.Repositories.Base;
 using TorroRex.Repositories.Base.Contracts;
 using TorroRex.Repositories.Repositories;
@@ -19,6 +20,7 @@ using TorroRex.Services.Services;
 using TorroRex.Services.Services.Contracts;
 using TorroRex.Services.Strategies.Email;
 using TorroRex.Services.Services.Semati;
+using TorroRex.Services.Strategies.Email;
 
 namespace TorroRex.API
 {
@@ -132,6 +134,7 @@ namespace TorroRex.API
             services.AddScoped<ICustomerHuaweiService, CustomerHuaweiService>();
             services.AddScoped<ISubscriberHuaweiService, SubscriberHuaweiService>();
             services.AddScoped<IHuaweiOrderService, HuaweiOrderService>();
+            services.AddScoped<IOfferingHuaweiService, OfferingHuaweiService>();
             services.AddScoped<IPrimaryPlanRepository, PrimaryPlanRepository>();
             services.AddScoped<IPickedMsisdnLogRepository, PickedMsisdnLogRepository>();
             services.AddScoped<ISecondaryPlanRepository, SecondaryPlanRepository>();
@@ -147,7 +150,6 @@ namespace TorroRex.API
             services.AddScoped<IReferralCodeOffersRepository, ReferralCodeOffersRepository>();
             services.AddScoped<IClientReferralCodeInfoRepository, ClientReferralCodeInfoRepository>();
             // Area P
-            services.AddScoped<IOfferingHuaweiService, OfferingHuaweiService>();
             services.AddScoped<IAccountHuaweiService, AccountHuaweiService>();
             services.AddScoped<IFreeUnitRepository, FreeUnitRepository>();
             services.AddScoped<IFreeUnitService, FreeUnitService>();
@@ -160,6 +162,40 @@ namespace TorroRex.API
             services.AddScoped<IPromotionRepository, PromotionRepository>();
             services.AddScoped<IOffersPromoLogRepository, OffersPromoLogRepository>();
             services.AddScoped<IPromoOffersService, PromoOffersService>();
+            services.AddScoped<IAttachmentRepository, AttachmentRepository>();
+            services.AddScoped<ITagRepository, TagRepository>();
+            services.AddScoped<IEntertainmentRepository, EntertainmentRepository>();
+            services.AddScoped<ICareerVacancyRepository, CareerVacancyRepository>();
+            services.AddScoped<INationalityRepository, NationalityRepository>();
+            services.AddScoped<IProductRepository, ProductRepository>();
+            services.AddScoped<IDeepLinkingUrlRepository, DeepLinkingUrlRepository>();
+            services.AddScoped<IDeepLinkingLogRepository, DeepLinkingLogRepository>();
+            services.AddScoped<IAttachmentService, AttachmentService>();
+            services.AddScoped<ITagService, TagService>();
+            services.AddScoped<IEntertainmentService, EntertainmentService>();
+            services.AddScoped<IVideoAPIService, VideoAPIService>();
+            services.AddScoped<ICareerVacancyService, CareerVacancyService>();
+            services.AddScoped<IEmailSendingStrategy<UnblockNIDEmailData>, UnblockNIDEmailStrategy>();
+            services.AddScoped<IPopUpService, PopUpService>();
+            services.AddScoped<IMappingService, MappingService>();
+            services.AddScoped<INationalityService, NationalityService>();
+            services.AddScoped<IDeepLinkingService, DeepLinkingService>();
+            // ProductService waits for the OTO delivery service.
+            VideoAPIPaths.BaseUrl = settings.VimeoConfig.BaseUrl;
+            // Area CL
+            services.AddScoped<IClientAddressService, ClientAddressService>();
+            services.AddScoped<IClientInterestService, ClientInterestService>();
+            services.AddScoped<ISecondaryLineService, SecondaryLineService>();
+            services.AddScoped<ISimCardService, SimCardService>();
+            services.AddScoped<IClientDeviceDetailsService, ClientDeviceDetailsService>();
+            services.AddScoped<IClientAddressRepository, ClientAddressRepository>();
+            services.AddScoped<IInterestRepository, InterestRepository>();
+            services.AddScoped<IClientInterestRepository, ClientInterestRepository>();
+            services.AddScoped<ISecondaryLineRepository, SecondaryLineRepository>();
+            services.AddScoped<ISimCardRepository, SimCardRepository>();
+            services.AddScoped<IClientDeviceDetailsRepository, ClientDeviceDetailsRepository>();
+            services.AddScoped<IPickedNumberValidatorService, PickedNumberValidatorService>();
+            services.AddScoped<IExtraSimOtoOrderRepository, ExtraSimOtoOrderRepository>();
             return services;
         }
     }

@@ -114,11 +114,11 @@ namespace TorroRex.Tests
             var mine = new[] { current, prepaid, postpaid, data };
             var available = (await service.GetAvailablePrimaryPlans("966" + number, ServiceLanguage.English)).Items.Where(p => mine.Contains(p.OfferingId)).ToList();
             Assert.Equal(4, available.Count);
-            Assert.Equal(current, available.Single(p => p.IsCurrent).OfferingId);
+            Assert.Equal(current, available.Single(p => p.IsCurrentPlan).OfferingId);
 
             var onboarding = await service.GetOnboardingPrimaryPlans(new OnBoardingPrimaryPlanRequest { PaymentType = PaymentType.Prepaid }, ServiceLanguage.Arabic);
             Assert.Equal(new[] { prepaid, current }, onboarding.Items.Where(p => mine.Contains(p.OfferingId)).Select(p => p.OfferingId));
-            Assert.Equal("باقة " + prepaid, onboarding.Items.First(p => p.OfferingId == prepaid).Name);
+            Assert.Equal("باقة " + prepaid, onboarding.Items.First(p => p.OfferingId == prepaid).DisplayName);
 
             var opposite = (await service.GetOppositePaymentTypePrimaryPlans(number, ServiceLanguage.English)).Items;
             Assert.All(opposite, p => Assert.Equal(PaymentType.Postpaid, p.PaymentType));

@@ -97,6 +97,7 @@ namespace TorroRex.Common.Configuration
         public decimal SIMReplacementFeesWithoutVat { get; set; }
         public bool EnablePlansUpdateJob { get; set; }
         public int RetentionOfferEligibilityDays { get; set; }
+        public bool showClientPopup { get; set; }
     }
 
     public class HuaweiSettings
@@ -113,6 +114,7 @@ namespace TorroRex.Common.Configuration
         public string ArServicesContractName { get; set; }
         public string ArServicesURL { get; set; }
         public string EncryptionKey { get; set; }
+        public int MultiSIMCheckNumberOfDays { get; set; }
     }
 
     public class SematiSettings
@@ -293,6 +295,7 @@ namespace TorroRex.Common.Configuration
     public class GatewayPercentageAccessSettings
     {
         public int AccountBalanceAndFreeUnitAccess { get; set; }
+        public int ProfileAccess { get; set; }
     }
 
     public class BalanceTransferSettings
@@ -307,6 +310,7 @@ namespace TorroRex.Common.Configuration
         public bool IsCorrectNationalityDisabled { get; set; }
         public bool IsInternationalTransferDisabled { get; set; }
         public bool IsDeeplinkingLogDisabled { get; set; }
+        public bool IsExtraSimDisabled { get; set; }
     }
 
     public class MailChimpSettings

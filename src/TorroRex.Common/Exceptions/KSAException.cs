@@ -17,11 +17,12 @@ namespace TorroRex.Common.Exceptions
             Log = true;
         }
 
-        public KSAException(Enum code, string details, bool logException = true) : base($"{code}: {details}")
+        // Callers name the flag either log or logException.
+        public KSAException(Enum code, string details, bool log = true, bool? logException = null) : base($"{code}: {details}")
         {
             Code = code;
             Details = details;
-            Log = logException;
+            Log = logException ?? log;
         }
 
         public KSAException(Enum code, LogLevel logLevel) : base(code.ToString())

@@ -33,7 +33,6 @@ namespace TorroRex.Common.Exceptions
         public static readonly Enum ESimInstallationInstruction_NoInstructionFound = ESimInstallationInstruction.NoInstructionFound;
         public static readonly Enum ESimInstallationInstruction_UpdateError = ESimInstallationInstruction.UpdateError;
         public static readonly Enum General_InvalidRequest = General.InvalidRequest;
-        public static readonly Enum General_DataMissing = General.DataMissing;
         public static readonly Enum BalanceTransfer_EXCEED_MAX_BALANCE_TRANSFER = HuaweiBss.BalanceTransfer_EXCEED_MAX_BALANCE_TRANSFER;
         public static readonly Enum BalanceTransfer_EXCEED_MAX_BALANCE_TRANSFER_DAILY = HuaweiBss.BalanceTransfer_EXCEED_MAX_BALANCE_TRANSFER_DAILY;
         public static readonly Enum BalanceTransfer_InsufficientBalance = HuaweiBss.BalanceTransfer_InsufficientBalance;
@@ -174,6 +173,20 @@ namespace TorroRex.Common.Exceptions
             CompanySettingsFailed,
             NullDataRecieved,
             NullRequestObject,
+            ClientIdNull,
+            EmptyCredentials,
+            General_10001,
+            General_10401,
+            InvalidCredentials,
+            InvalidMsisdnFormat,
+            LackOfInformation,
+            MissingClientId,
+            PasswordsDoNotMatch,
+            PhoneNotFound,
+            SamePassword,
+            ServiceNotAvailable,
+            Unauthenticated,
+            WeakPassword,
             DataMissing
         }
 
@@ -349,7 +362,12 @@ namespace TorroRex.Common.Exceptions
             ClientNotFound_20009,
             Msisdn_20006,
             InvalidUserId,
-            ClientNationalityNotFound
+            ClientNationalityNotFound,
+            ClientIdRequired,
+            ClientProfileNotFound,
+            MSISDNCouldNotBeEmpty,
+            NationalityRequired,
+            WrongHeader
         }
 
         public enum Country
@@ -452,7 +470,9 @@ namespace TorroRex.Common.Exceptions
 
         public enum GatwayAccess
         {
-            GatwayAccess_909003 = 90901
+            GatwayAccess_909003 = 90901,
+            AccessDenied,
+            NoAccess
         }
 
         public enum Huawei
@@ -582,7 +602,8 @@ namespace TorroRex.Common.Exceptions
             InvalidCategory = 21006,
             InvalidCategoryId = 21007,
             PlanNotFound = 21008,
-            PlanAlreadyExists = 21009
+            PlanAlreadyExists = 21009,
+            NotFound
         }
 
         public enum PrireNo
@@ -680,7 +701,8 @@ namespace TorroRex.Common.Exceptions
         public enum Order
         {
             INVALID_ORDER_ID = 4600,
-            OrderNotFound = 4601
+            OrderNotFound = 4601,
+            MSISDN_Has_Not_Been_Verified
         }
 
         public enum Ding
@@ -793,5 +815,74 @@ namespace TorroRex.Common.Exceptions
             PromoCodeAlreadyRedeemed = 29703,
             InvalidPromotion = 29704
         }
+    
+
+        public enum ClientAddress
+        {
+            AddressIDNotFound = 5200,
+            DuplicatedName,
+            EmptyName,
+            FailedToCreate,
+            FailedToUpdate,
+            InvalidAddressLine1,
+            InvalidAddressLine2,
+            InvalidCity,
+            InvalidName,
+            InvalidProvince,
+            InvalidZipcode
+        }
+
+        public enum SecondaryLine
+        {
+            SecondaryLineNotFound = 5900,
+            SecondaryLineNotOwned,
+            SecondaryLineMaxLimitReached,
+            SecondaryLineDuplicate,
+            SecondaryLineSecondaryMsisdnMaxLimitReached,
+            SecondaryLineSameAsPrimaryMSISDN,
+            SecondaryLineInvalidLine,
+            SecondaryLineNotActive
+        }
+
+        public enum Interests
+        {
+            Interest = 5300,
+            InterestDuplicatedName = 5301,
+            InterestImagesRequired = 5302,
+            InterestNameRequired = 5303,
+            InterestNotFound = 5305
+        }
+
+        public enum SimCard
+        {
+            SimCardInfo = 5400
+        }
+
+        public enum Email
+        {
+            Email_470002 = 470002
+        }
+
+        public const Interests Interest = Interests.Interest;
+        public static readonly Enum SimCardInfo = SimCard.SimCardInfo;
+        public static readonly Enum General_DataMissing = General.DataMissing;
+        public static readonly Enum Order__MSISDN_Has_Not_Been_Verified = Order.MSISDN_Has_Not_Been_Verified;
+        public static readonly Enum Client_NotFound = Client.NotFound;
+        public static readonly Enum ClientIdRequired = Client.ClientIdRequired;
+        public static readonly Enum ClientProfileNotFound = Client.ClientProfileNotFound;
+        public static readonly Enum MSISDNCouldNotBeEmpty = Client.MSISDNCouldNotBeEmpty;
+        public static readonly Enum NationalityRequired = Client.NationalityRequired;
+        public static readonly Enum WrongHeader = Client.WrongHeader;
+        public static readonly Enum ClientAddress_AddressIDNotFound = ClientAddress.AddressIDNotFound;
+        public static readonly Enum ClientAddress_DuplicatedName = ClientAddress.DuplicatedName;
+        public static readonly Enum ClientAddress_EmptyName = ClientAddress.EmptyName;
+        public static readonly Enum ClientAddress_FailedToCreate = ClientAddress.FailedToCreate;
+        public static readonly Enum ClientAddress_FailedToUpdate = ClientAddress.FailedToUpdate;
+        public static readonly Enum ClientAddress_InvalidAddressLine1 = ClientAddress.InvalidAddressLine1;
+        public static readonly Enum ClientAddress_InvalidAddressLine2 = ClientAddress.InvalidAddressLine2;
+        public static readonly Enum ClientAddress_InvalidCity = ClientAddress.InvalidCity;
+        public static readonly Enum ClientAddress_InvalidName = ClientAddress.InvalidName;
+        public static readonly Enum ClientAddress_InvalidProvince = ClientAddress.InvalidProvince;
+        public static readonly Enum ClientAddress_InvalidZipcode = ClientAddress.InvalidZipcode;
     }
 }

@@ -25,8 +25,11 @@ namespace TorroRex.Repositories.Base
         public IPlanCategoryTagRepository PlanCategoryTagRepository => new PlanCategoryTagRepository(_dataStore);
         public ISecondaryPlanRepository SecondaryPlanRepository => new SecondaryPlanRepository(_dataStore);
         public IAssignedSecondaryPlanTagRepository AssignedSecondaryPlanRepository => new AssignedSecondaryPlanTagRepository(_dataStore);
+        public ITagRepository TagRepository => new TagRepository(_dataStore);
+        public IAttachmentRepository AttachmentRepository => new AttachmentRepository(_dataStore);
+        public IEntertainmentRepository EntertainmentRepository => new EntertainmentRepository(_dataStore);
 
-        public void Begin(IsolationLevel isolationLevel)
+        public void Begin(IsolationLevel isolationLevel = IsolationLevel.ReadCommitted)
         {
             _dataStore.BeginTransaction(isolationLevel);
         }
@@ -44,6 +47,17 @@ namespace TorroRex.Repositories.Base
         public void Dispose()
         {
             _dataStore.Dispose();
+        }
+
+        public IClientAddressRepository ClientAddressRepository => new ClientAddressRepository(_dataStore);
+
+        public IClientInterestRepository ClientInterestRepository => new ClientInterestRepository(_dataStore);
+
+        public IInterestRepository InterestRepository => new InterestRepository(_dataStore);
+
+        public void Begin()
+        {
+            Begin(IsolationLevel.ReadCommitted);
         }
     }
 }

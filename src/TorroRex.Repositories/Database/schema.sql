@@ -23,6 +23,12 @@ CREATE TABLE IF NOT EXISTS `AbsherTokenProcess` (
     `CheckStatusDate` DATETIME(6) NULL
 );
 
+CREATE TABLE IF NOT EXISTS `ActivationTokenProcess` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `OrderId` INT NOT NULL DEFAULT 0,
+    `IsExpired` TINYINT(1) NOT NULL DEFAULT 0
+);
+
 CREATE TABLE IF NOT EXISTS `AdjustEventLog` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `Event` TEXT NULL,
@@ -51,6 +57,27 @@ CREATE TABLE IF NOT EXISTS `AssignedSecondaryPlanTag` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `PlanId` INT NOT NULL DEFAULT 0,
     `TagId` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `Attachment` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `FileName` TEXT NULL,
+    `Guid` CHAR(36) NULL,
+    `Extension` TEXT NULL,
+    `FileUrl` TEXT NULL,
+    `Category` INT NOT NULL DEFAULT 0,
+    `FileLanguage` INT NOT NULL DEFAULT 0,
+    `Orientation` INT NULL,
+    `UploadedFileType` INT NOT NULL DEFAULT 0,
+    `ProductId` INT NULL,
+    `EntertainmenteId` INT NULL,
+    `InterestId` INT NULL,
+    `PrimaryPlanId` INT NULL,
+    `SecondaryPlanId` INT NULL,
+    `PlanCategoryId` INT NULL,
+    `CarouselEntityId` INT NULL,
+    `AddedBy` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
 );
 
 CREATE TABLE IF NOT EXISTS `BalanceTransfer` (
@@ -85,6 +112,26 @@ CREATE TABLE IF NOT EXISTS `BlueIDsTickets` (
     `Name` TEXT NULL
 );
 
+CREATE TABLE IF NOT EXISTS `CareerVacancy` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `TitleEN` TEXT NULL,
+    `TitleAR` TEXT NULL,
+    `SubtitleEN` TEXT NULL,
+    `SubtitleAR` TEXT NULL,
+    `RequirementsTitleEN` TEXT NULL,
+    `RequirementsTitleAR` TEXT NULL,
+    `RequirementsDescriptionEN` TEXT NULL,
+    `RequirementsDescriptionAR` TEXT NULL,
+    `ResponsibilitiesTitleEN` TEXT NULL,
+    `ResponsibilitiesTitleAR` TEXT NULL,
+    `ResponsibilitiesDescriptionEN` TEXT NULL,
+    `ResponsibilitiesDescriptionAR` TEXT NULL,
+    `AddedBy` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedBy` INT NULL,
+    `ModifiedDate` DATETIME(6) NULL
+);
+
 CREATE TABLE IF NOT EXISTS `Client` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `PhoneNumber` TEXT NULL,
@@ -92,7 +139,7 @@ CREATE TABLE IF NOT EXISTS `Client` (
     `FirstName` TEXT NULL,
     `LastName` TEXT NULL,
     `HuaweiCustomerId` TEXT NULL,
-    `PaymentType` TEXT NULL,
+    `PaymentType` INT NOT NULL DEFAULT 0,
     `IsNewUser` TINYINT(1) NOT NULL DEFAULT 0,
     `SubscriptionDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     `CommunicationEmail` TEXT NULL,
@@ -104,15 +151,60 @@ CREATE TABLE IF NOT EXISTS `Client` (
     `LastNameAR` TEXT NULL,
     `Guid` CHAR(36) NULL,
     `IsNewPool` TINYINT(1) NULL,
-    `HuaweiAccountId` TEXT NULL
+    `HuaweiAccountId` TEXT NULL,
+    `InterestsSelected` TINYINT(1) NOT NULL DEFAULT 0,
+    `Status` INT NOT NULL DEFAULT 0,
+    `SimType` INT NULL,
+    `Password` TEXT NULL,
+    `RegistrationDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `BirthDate` DATETIME(6) NULL,
+    `Gender` INT NULL,
+    `FatherName` TEXT NULL,
+    `FatherNameAR` TEXT NULL,
+    `GrandFatherName` TEXT NULL,
+    `GrandFatherNameAR` TEXT NULL,
+    `PasswordResetToken` TEXT NULL,
+    `PasswordResetTokenExpiration` DATETIME(6) NULL,
+    `Language` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `ClientAddress` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Name` TEXT NULL,
+    `AddressType` TEXT NULL,
+    `City` TEXT NULL,
+    `Province` TEXT NULL,
+    `Street` TEXT NULL,
+    `AddressLine4` TEXT NULL,
+    `PostCode` TEXT NULL,
+    `IsDefault` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsNationalAddress` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `ClientDeviceDetails` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NULL,
+    `Token` TEXT NULL,
+    `DeviceType` INT NOT NULL DEFAULT 0,
+    `CurrentVersion` TEXT NULL,
+    `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `ClientInterest` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `InterestId` INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `ClientMsisdn` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `ClientId` INT NOT NULL DEFAULT 0,
     `PhoneNumber` TEXT NULL,
-    `SubscriberStatus` TEXT NULL,
-    `PaymentType` TEXT NULL
+    `SubscriberStatus` INT NOT NULL DEFAULT 0,
+    `PaymentType` INT NOT NULL DEFAULT 0,
+    `SimType` INT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `ClientReferralCodeInfo` (
@@ -125,7 +217,11 @@ CREATE TABLE IF NOT EXISTS `ClientReferralCodeInfo` (
 
 CREATE TABLE IF NOT EXISTS `Commitment` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `IsFree` TINYINT(1) NOT NULL DEFAULT 0
+    `IsFree` TINYINT(1) NOT NULL DEFAULT 0,
+    `PlanId` INT NOT NULL DEFAULT 0,
+    `NumberTier` INT NOT NULL DEFAULT 0,
+    `NameEN` TEXT NULL,
+    `NameAR` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `Country` (
@@ -151,6 +247,21 @@ CREATE TABLE IF NOT EXISTS `CurrentClientPlan` (
     `ModifiedDate` DATETIME(6) NULL,
     `ExpiryDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     `EffectiveDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
+);
+
+CREATE TABLE IF NOT EXISTS `DeepLinkingLog` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `CreationDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Msisdn` TEXT NULL,
+    `URL` TEXT NULL,
+    `Page` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `DeepLinkingUrl` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Page` TEXT NULL,
+    `Url` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `DingInternationalTransfer` (
@@ -195,6 +306,34 @@ CREATE TABLE IF NOT EXISTS `EarlyAccessCode` (
     `WasUsed` TINYINT(1) NOT NULL DEFAULT 0
 );
 
+CREATE TABLE IF NOT EXISTS `Entertainment` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `NameEN` TEXT NULL,
+    `NameAR` TEXT NULL,
+    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `ValidityPeriodAR` TEXT NULL,
+    `ValidityPeriodEN` TEXT NULL,
+    `DetailsAR` TEXT NULL,
+    `DetailsEN` TEXT NULL,
+    `SubscribeURL` TEXT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedDate` DATETIME(6) NULL,
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0,
+    `ImageIdAr` INT NOT NULL DEFAULT 0,
+    `ImageIdEn` INT NOT NULL DEFAULT 0,
+    `DetailsImageIdAr` INT NOT NULL DEFAULT 0,
+    `DetailsImageIdEn` INT NOT NULL DEFAULT 0,
+    `HomeImageIdAr` INT NOT NULL DEFAULT 0,
+    `HomeImageIdEn` INT NOT NULL DEFAULT 0,
+    `ImageUrlAr` TEXT NULL,
+    `ImageUrlEn` TEXT NULL,
+    `DetailsImageUrlAr` TEXT NULL,
+    `DetailsImageUrlEn` TEXT NULL,
+    `HomeImageUrlAr` TEXT NULL,
+    `HomeImageUrlEn` TEXT NULL,
+    `EntertainmentType` INT NOT NULL DEFAULT 0
+);
+
 CREATE TABLE IF NOT EXISTS `ErrorLogEntry` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `Device` INT NOT NULL DEFAULT 0,
@@ -205,6 +344,19 @@ CREATE TABLE IF NOT EXISTS `ErrorLogEntry` (
     `ExceptionMessage` TEXT NULL,
     `StackTrace` TEXT NULL,
     `Timestamp` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
+);
+
+CREATE TABLE IF NOT EXISTS `ExtraSimOtoOrder` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `OtoOrderId` INT NOT NULL DEFAULT 0,
+    `SimType` INT NOT NULL DEFAULT 0,
+    `Msisdn` TEXT NULL,
+    `ICCID` TEXT NULL,
+    `ExternalOrderId` TEXT NULL,
+    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `ActivationStatus` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedDate` DATETIME(6) NULL
 );
 
 CREATE TABLE IF NOT EXISTS `FAQ` (
@@ -259,10 +411,23 @@ CREATE TABLE IF NOT EXISTS `HeroPackage` (
     `IsActive` TINYINT(1) NOT NULL DEFAULT 0
 );
 
+CREATE TABLE IF NOT EXISTS `Interest` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `NameEN` TEXT NULL,
+    `NameAR` TEXT NULL,
+    `ImageEN` TEXT NULL,
+    `ImageAR` TEXT NULL,
+    `AddedBy` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedBy` INT NULL,
+    `ModifiedDate` DATETIME(6) NULL
+);
+
 CREATE TABLE IF NOT EXISTS `JuniorBlueLog` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `JuniorMsisdn` TEXT NULL,
-    `ParentMsisdn` TEXT NULL
+    `ParentMsisdn` TEXT NULL,
+    `Status` INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `LineTerminationReason` (
@@ -298,11 +463,14 @@ CREATE TABLE IF NOT EXISTS `Nationality` (
 
 CREATE TABLE IF NOT EXISTS `NumberCategoryMapping` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `Category` INT NOT NULL DEFAULT 0,
     `IsActive` TINYINT(1) NOT NULL DEFAULT 0,
-    `HasDiscount` TINYINT(1) NULL,
     `AmountBeforeDiscount` DECIMAL(18,4) NOT NULL DEFAULT 0,
-    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0
+    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `Category` INT NOT NULL DEFAULT 0,
+    `DisplayNameEN` TEXT NULL,
+    `DisplayNameAR` TEXT NULL,
+    `OldPrice` DECIMAL(18,4) NULL,
+    `HasDiscount` TINYINT(1) NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `OffersPromoLog` (
@@ -336,7 +504,12 @@ CREATE TABLE IF NOT EXISTS `OtoOrder` (
     `ICCID` TEXT NULL,
     `OtoOrderId` TEXT NULL,
     `PaymentStatus` INT NULL,
-    `SelectedPlanId` INT NULL
+    `SelectedPlanId` INT NULL,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Type` INT NOT NULL DEFAULT 0,
+    `SimType` INT NOT NULL DEFAULT 0,
+    `BoughtItemName` TEXT NULL,
+    `SimReplacementActivationStatus` INT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `OutgoingLogEntry` (
@@ -361,7 +534,8 @@ CREATE TABLE IF NOT EXISTS `PickedMsisdnLog` (
     `IsPick` TINYINT(1) NOT NULL DEFAULT 0,
     `CreatedBy` TEXT NULL,
     `CreatedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
-    `ModifiedDate` DATETIME(6) NULL
+    `ModifiedDate` DATETIME(6) NULL,
+    `HashValue` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `PlanCategory` (
@@ -451,7 +625,25 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `AddedBy` INT NULL,
     `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     `ModifiedBy` INT NULL,
-    `ModifiedDate` DATETIME(6) NULL
+    `ModifiedDate` DATETIME(6) NULL,
+    `CRMOfferingId` INT NOT NULL DEFAULT 0,
+    `FreeSimCount` INT NOT NULL DEFAULT 0,
+    `IsZeroPackage` TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `Product` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Name` TEXT NULL,
+    `TitleEN` TEXT NULL,
+    `TitleAR` TEXT NULL,
+    `DescriptionEN` TEXT NULL,
+    `DescriptionAR` TEXT NULL,
+    `IsFeatured` TINYINT(1) NOT NULL DEFAULT 0,
+    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `Barcode` TEXT NULL,
+    `SKU` TEXT NULL,
+    `CoverPhotoUrl` TEXT NULL,
+    `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `Promotion` (
@@ -510,6 +702,18 @@ CREATE TABLE IF NOT EXISTS `RoamingTariff` (
     `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     `ModifiedBy` INT NULL,
     `ModifiedDate` DATETIME(6) NULL
+);
+
+CREATE TABLE IF NOT EXISTS `SecondaryLine` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `SecondaryMSISDN` TEXT NULL,
+    `PrimaryClientId` INT NOT NULL DEFAULT 0,
+    `SecondaryClientId` INT NOT NULL DEFAULT 0,
+    `IsDefault` TINYINT(1) NOT NULL DEFAULT 0,
+    `PrimaryClientMsisdnId` INT NOT NULL DEFAULT 0,
+    `SecondaryClientMsisdnId` INT NOT NULL DEFAULT 0,
+    `NickName` TEXT NULL,
+    `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `SecondaryPlan` (
@@ -582,7 +786,8 @@ CREATE TABLE IF NOT EXISTS `SecondaryPlan` (
     `ModifiedBy` INT NULL,
     `ModifiedDate` DATETIME(6) NULL,
     `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0,
-    `SendInitialBalance` TINYINT(1) NOT NULL DEFAULT 0
+    `SendInitialBalance` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsHilalPlan` TINYINT(1) NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `SecurityPIN` (
@@ -639,6 +844,12 @@ CREATE TABLE IF NOT EXISTS `SharedBenefitsHistory` (
     `TransfereeNickName` TEXT NULL,
     `TransfereeMsisdn` TEXT NULL,
     `OfferingId` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `SimCard` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ICCID` TEXT NULL,
+    `MSISDN` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `SmsMessage` (
@@ -704,6 +915,17 @@ CREATE TABLE IF NOT EXISTS `StoreType` (
     `EnglishName` TEXT NULL,
     `ArabicName` TEXT NULL,
     `Status` INT NOT NULL DEFAULT 0,
+    `AddedBy` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedBy` INT NULL,
+    `ModifiedDate` DATETIME(6) NULL
+);
+
+CREATE TABLE IF NOT EXISTS `Tag` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `NameEN` TEXT NULL,
+    `NameAR` TEXT NULL,
+    `OrderPosition` INT NOT NULL DEFAULT 0,
     `AddedBy` INT NULL,
     `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     `ModifiedBy` INT NULL,

@@ -23,5 +23,16 @@ namespace TorroRex.Repositories.Repositories
         {
             return _dataStore.QueryFirstOrDefault<PrimaryPlan>("SELECT * FROM `PrimaryPlan` WHERE `IsDataPlan` = 1 AND `PaymentType` = @paymentType AND `IsActive` = 1 AND `IsDeleted` = 0 ORDER BY `Sorting`, `Id` LIMIT 1", new { paymentType });
         }
+
+        public Task<PrimaryPlan> GetJuniorSimPlan()
+        {
+            return _dataStore.QueryFirstOrDefault<PrimaryPlan>("SELECT * FROM `PrimaryPlan` WHERE `IsJuniorPlan` = 1 ORDER BY `Id` LIMIT 1");
+        }
+
+        // The cheapest multi-SIM plan of the payment type; a free one only when the client may still use it.
+        public Task<PrimaryPlan> GetMultiSimPlan(PaymentType paymentType, bool canUseFreeSimPlan = false)
+        {
+            return _dataStore.QueryFirstOrDefault<PrimaryPlan>("SELECT * FROM `PrimaryPlan` WHERE `IsMultiSimPlan` = 1 AND `PaymentType` = @paymentType AND (@canUseFreeSimPlan OR `Price` > 0) ORDER BY `Price`, `Id` LIMIT 1", new { paymentType, canUseFreeSimPlan });
+        }
     }
 }

@@ -48,5 +48,11 @@ namespace TorroRex.Entities.Database.Models
         public DateTime AddedDate { get; set; }
         public int? ModifiedBy { get; set; }
         public DateTime? ModifiedDate { get; set; }
+
+        public int CRMOfferingId { get; set; }
+
+        public int FreeSimCount { get; set; }
+
+        public bool IsZeroPackage { get; set; }
     }
 }

@@ -76,5 +76,6 @@ namespace TorroRex.Entities.Database.Models
         public DateTime? ModifiedDate { get; set; }
         public bool IsDeleted { get; set; }
         public bool SendInitialBalance { get; set; }
+        public bool IsHilalPlan { get; set; }
     }
 }

@@ -9,5 +9,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
     {
         Task<PrimaryPlan> GetByOfferingId(string offeringId);
         Task<PrimaryPlan> GetDataPlan(PaymentType paymentType);
+        Task<PrimaryPlan> GetJuniorSimPlan();
+        Task<PrimaryPlan> GetMultiSimPlan(PaymentType paymentType, bool canUseFreeSimPlan = false);
     }
 }

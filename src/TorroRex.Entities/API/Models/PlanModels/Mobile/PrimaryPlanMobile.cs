@@ -8,6 +8,7 @@ namespace TorroRex.Entities.API.Models.PlanModels.Mobile
         public int Id { get; set; }
         public string OfferingId { get; set; }
         public string Name { get; set; }
+        public string DisplayName { get; set; }
         public string MainBenefit { get; set; }
         public string Validity { get; set; }
         public string ImageUrl { get; set; }
@@ -17,24 +18,29 @@ namespace TorroRex.Entities.API.Models.PlanModels.Mobile
         public bool IsDataPlan { get; set; }
         public bool HasESim { get; set; }
         public decimal ESimPrice { get; set; }
-        public bool IsCurrent { get; set; }
+        public bool IsCurrentPlan { get; set; }
 
-        public PrimaryPlanMobile(PrimaryPlan plan, ServiceLanguage language, bool isCurrent)
+        public PrimaryPlanMobile()
+        {
+        }
+
+        public PrimaryPlanMobile(PrimaryPlan plan, ServiceLanguage language, bool isCurrentPlan)
         {
             bool arabic = language == ServiceLanguage.Arabic;
-            Id = plan.Id;
-            OfferingId = plan.OfferingId;
-            Name = arabic ? plan.DisplayNameAR : plan.DisplayNameEN;
-            MainBenefit = arabic ? plan.MainBenefitAR : plan.MainBenefitEN;
-            Validity = arabic ? plan.ValidityPeriodTextAR : plan.ValidityPeriodTextEN;
-            ImageUrl = arabic ? plan.ImageUrlAR : plan.ImageUrlEN;
-            Price = plan.Price;
-            PaymentType = plan.PaymentType;
-            IsHybrid = plan.IsHybrid;
-            IsDataPlan = plan.IsDataPlan;
-            HasESim = plan.HasESim;
-            ESimPrice = plan.ESimPrice;
-            IsCurrent = isCurrent;
+            Id = plan?.Id ?? 0;
+            OfferingId = plan?.OfferingId;
+            Name = arabic ? plan?.NameAR : plan?.NameEN;
+            DisplayName = arabic ? plan?.DisplayNameAR : plan?.DisplayNameEN;
+            MainBenefit = arabic ? plan?.MainBenefitAR : plan?.MainBenefitEN;
+            Validity = arabic ? plan?.ValidityPeriodTextAR : plan?.ValidityPeriodTextEN;
+            ImageUrl = arabic ? plan?.ImageUrlAR : plan?.ImageUrlEN;
+            Price = plan?.Price ?? 0;
+            PaymentType = plan?.PaymentType ?? PaymentType.Prepaid;
+            IsHybrid = plan?.IsHybrid ?? false;
+            IsDataPlan = plan?.IsDataPlan ?? false;
+            HasESim = plan?.HasESim ?? false;
+            ESimPrice = plan?.ESimPrice ?? 0;
+            IsCurrentPlan = isCurrentPlan;
         }
     }
 }
