@@ -162,6 +162,9 @@ namespace TorroRex.API
             services.AddScoped<IPromotionRepository, PromotionRepository>();
             services.AddScoped<IOffersPromoLogRepository, OffersPromoLogRepository>();
             services.AddScoped<IPromoOffersService, PromoOffersService>();
+            services.AddScoped<IPlanCategoryService, PlanCategoryService>();
+            services.AddScoped<IHeroPackageRepository, HeroPackageRepository>();
+            services.AddScoped<IHeroPackageService, HeroPackageService>();
             services.AddScoped<IAttachmentRepository, AttachmentRepository>();
             services.AddScoped<ITagRepository, TagRepository>();
             services.AddScoped<IEntertainmentRepository, EntertainmentRepository>();

@@ -7,6 +7,8 @@ using Microsoft.Extensions.DependencyInjection;
 using TorroRex.Common.Exceptions;
 using TorroRex.Entities.API.Models.AccountModels;
 using TorroRex.Entities.API.Models.GlobalSettingsModels;
+using TorroRex.Entities.API.Models.HeroPackageModels;
+using TorroRex.Entities.API.Models.PlanModels.Categories;
 using TorroRex.Entities.API.Models.HuaweiModels;
 using TorroRex.Entities.API.Models.OfferModels.Requests;
 using TorroRex.Entities.API.Models.PromoOffersModels;
@@ -209,6 +211,71 @@ namespace TorroRex.Tests
             await service.AddPromotions(expired);
             var invalid = await Assert.ThrowsAsync<KSAException>(() => service.ApplyPromoCode(new RedeemPromoCodeRequest { PromoCode = "OLD" + number, PhoneNumber = number }, 1, ServiceLanguage.English));
             Assert.Equal(KSAExceptionCode.PromoOffers.PromoCodeNotValid, invalid.Code);
+        }
+
+        // Plan categories and hero packages
+
+        private static async Task<Attachment> Image(IServiceProvider services, AttachmentCategory category, ServiceLanguage language)
+        {
+            var guid = Guid.NewGuid();
+            return await services.GetAttachmentRepository().Add(new Attachment(guid + ".png", guid, ".png", "http://127.0.0.1/" + guid + ".png", category, language), 1);
+        }
+
+        [Fact]
+        public async Task PlanCategoryTakesItsImagesAndSwapsThemInOneTransaction()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetPlanCategoryService();
+            var attachments = scope.ServiceProvider.GetAttachmentRepository();
+            var english = await Image(scope.ServiceProvider, AttachmentCategory.CreateCategory, ServiceLanguage.English);
+            var arabic = await Image(scope.ServiceProvider, AttachmentCategory.CreateCategory, ServiceLanguage.Arabic);
+
+            var category = await service.Create(new CreatePlanCategoryRequest { NameEN = "Social", NameAR = "تواصل", ImageIdEN = english.Id, ImageIdAR = arabic.Id });
+            Assert.Equal((english.FileUrl, arabic.FileUrl), (category.ImageUrlEN, category.ImageUrlAR));
+            Assert.Equal(category.Id, (await attachments.Find(english.Id)).PlanCategoryId);
+
+            var newArabic = await Image(scope.ServiceProvider, AttachmentCategory.CreateCategory, ServiceLanguage.Arabic);
+            await service.Update(new UpdatePlanCategoryRequest { Id = category.Id, NameEN = "Social media", ImageIdEN = english.Id, ImageIdAR = newArabic.Id });
+            var read = await service.Get(category.Id);
+            Assert.Equal(("Social media", newArabic.FileUrl, english.FileUrl), (read.NameEN, read.ImageUrlAR, read.ImageUrlEN));
+            Assert.Null((await attachments.Find(arabic.Id)).PlanCategoryId);
+            Assert.Equal(category.Id, (await attachments.Find(newArabic.Id)).PlanCategoryId);
+
+            var missingImage = await Assert.ThrowsAsync<KSAException>(() => service.Update(new UpdatePlanCategoryRequest { Id = category.Id, NameEN = "Lost", ImageIdAR = int.MaxValue }));
+            Assert.Equal(KSAExceptionCode.Attachment.InvalidId, missingImage.Code);
+            Assert.Equal("Social media", (await service.Get(category.Id)).NameEN);
+
+            Assert.Contains((await service.GetAll(new PlanCategoryParameters { Search = "Social media" })).Items, c => c.Id == category.Id);
+            await service.Delete(category.Id);
+            Assert.Equal(KSAExceptionCode.Plan.InvalidCategoryId, (await Assert.ThrowsAsync<KSAException>(() => service.Get(category.Id))).Code);
+            Assert.Equal(KSAExceptionCode.Plan.InvalidCategory, (await Assert.ThrowsAsync<KSAException>(() => service.Get(0))).Code);
+        }
+
+        [Fact]
+        public async Task HeroPackagesNeedBothTitlesAndOnlyActiveOnesReachTheApp()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetHeroPackageService();
+            var image = await Image(scope.ServiceProvider, AttachmentCategory.HeroPackage, ServiceLanguage.English);
+
+            var untitled = await Assert.ThrowsAsync<KSAException>(() => service.Create(new CreateHeroPackageRequest { TitleEN = "Summer" }));
+            Assert.Equal(KSAExceptionCode.HeroPackage.HeroPackageRequiredFields, untitled.Code);
+            var shown = await service.Create(new CreateHeroPackageRequest { TitleEN = "Summer", TitleAR = "الصيف", ImageIdEn = image.Id, Price = 99 });
+            Assert.Equal(image.FileUrl, shown.HeroPackage.ImageUrlEn);
+            Assert.Equal(shown.HeroPackage.Id, (await scope.ServiceProvider.GetAttachmentRepository().Find(image.Id)).HeroPackageId);
+            var hidden = await service.Create(new CreateHeroPackageRequest { TitleEN = "Winter", TitleAR = "الشتاء", Price = 49 });
+
+            // An update keeps the titles it is not given and may switch the package off.
+            await service.Update(new UpdateHeroPackageRequest { Id = hidden.HeroPackage.Id, DescriptionEN = "Cold deals", Price = 39, IsActive = false });
+            var stored = (await service.Get(hidden.HeroPackage.Id)).HeroPackage;
+            Assert.Equal(("Winter", "Cold deals", 39m, false), (stored.TitleEN, stored.DescriptionEN, stored.Price, stored.IsActive));
+
+            var active = (await service.GetActive(ServiceLanguage.Arabic)).Items.ToList();
+            Assert.Contains(active, p => p.Id == shown.HeroPackage.Id && p.Title == "الصيف");
+            Assert.DoesNotContain(active, p => p.Id == hidden.HeroPackage.Id);
+
+            await service.Delete(hidden.HeroPackage.Id);
+            Assert.Equal(KSAExceptionCode.HeroPackage.HeroPackageNotAddedYet, (await Assert.ThrowsAsync<KSAException>(() => service.Get(hidden.HeroPackage.Id))).Code);
         }
 
         // Free units

@@ -169,7 +169,6 @@ namespace TorroRex.Common.Exceptions
             RequestNull,
             UnknownError,
             ValueRequired,
-            Attachment,
             CompanySettingsFailed,
             NullDataRecieved,
             NullRequestObject,
@@ -290,7 +289,8 @@ namespace TorroRex.Common.Exceptions
         public enum Attachment
         {
             InvalidIds = 4000,
-            SFTPUploadFailed = 4001
+            SFTPUploadFailed = 4001,
+            InvalidId = 4002
         }
 
         public enum BlacklistedNationalID

@@ -25,6 +25,7 @@ namespace TorroRex.Repositories.Base
         public IPlanCategoryTagRepository PlanCategoryTagRepository => new PlanCategoryTagRepository(_dataStore);
         public ISecondaryPlanRepository SecondaryPlanRepository => new SecondaryPlanRepository(_dataStore);
         public IAssignedSecondaryPlanTagRepository AssignedSecondaryPlanRepository => new AssignedSecondaryPlanTagRepository(_dataStore);
+        public IHeroPackageRepository HeroPackageRepository => new HeroPackageRepository(_dataStore);
         public ITagRepository TagRepository => new TagRepository(_dataStore);
         public IAttachmentRepository AttachmentRepository => new AttachmentRepository(_dataStore);
         public IEntertainmentRepository EntertainmentRepository => new EntertainmentRepository(_dataStore);

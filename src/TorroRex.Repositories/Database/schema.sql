@@ -76,6 +76,7 @@ CREATE TABLE IF NOT EXISTS `Attachment` (
     `SecondaryPlanId` INT NULL,
     `PlanCategoryId` INT NULL,
     `CarouselEntityId` INT NULL,
+    `HeroPackageId` INT NULL,
     `AddedBy` INT NULL,
     `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
 );
@@ -400,8 +401,8 @@ CREATE TABLE IF NOT EXISTS `HeroPackage` (
     `DescriptionAR` TEXT NULL,
     `ButtonTitleEN` TEXT NULL,
     `ButtonTitleAR` TEXT NULL,
-    `ImageIdEn` INT NULL,
-    `ImageIdAr` INT NULL,
+    `ImageIdEn` INT NOT NULL DEFAULT 0,
+    `ImageIdAr` INT NOT NULL DEFAULT 0,
     `ImageUrlEn` TEXT NULL,
     `ImageUrlAr` TEXT NULL,
     `ButtonUrl` TEXT NULL,

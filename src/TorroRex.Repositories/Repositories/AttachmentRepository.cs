@@ -15,9 +15,9 @@ namespace TorroRex.Repositories.Repositories
         {
         }
 
-        public Task<Attachment> GetAttachment(int id)
+        public Task<Attachment> GetAttachment(int? id)
         {
-            return Find(id);
+            return Find(id.GetValueOrDefault());
         }
 
         public Task<IEnumerable<Attachment>> Get(IEnumerable<int> ids, ServiceLanguage language, AttachmentCategory category)

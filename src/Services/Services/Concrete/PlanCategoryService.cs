@@ -94,7 +94,7 @@ namespace TorroRex.Services.Services
                     {
                         if (await _attachmentRepository.GetAttachment((int)category.ImageIdAR) == null)
                         {
-                            throw new KSAException(KSAExceptionCode.General.Attachment.InvalidId);
+                            throw new KSAException(KSAExceptionCode.Attachment.InvalidId);
                         }
 
                         await _attachmentService.DetachPlanCategoryAttachments(dbCategory.Id, ServiceLanguage.Arabic, AttachmentCategory.CreateCategory, uow);
@@ -103,7 +103,7 @@ namespace TorroRex.Services.Services
 
                         if (arabicAttachment == null)
                         {
-                            throw new KSAException(KSAExceptionCode.General.Attachment.InvalidId);
+                            throw new KSAException(KSAExceptionCode.Attachment.InvalidId);
                         }
 
                         arabicAttachment.FileLanguage = ServiceLanguage.Arabic;
@@ -120,7 +120,7 @@ namespace TorroRex.Services.Services
 
                         if (await _attachmentRepository.GetAttachment((int)category.ImageIdEN) == null)
                         {
-                            throw new KSAException(KSAExceptionCode.General.Attachment.InvalidId);
+                            throw new KSAException(KSAExceptionCode.Attachment.InvalidId);
                         }
 
                         await _attachmentService.DetachPlanCategoryAttachments(dbCategory.Id, ServiceLanguage.English, AttachmentCategory.CreateCategory, uow);
@@ -129,7 +129,7 @@ namespace TorroRex.Services.Services
 
                         if (englishAttachment == null)
                         {
-                            throw new KSAException(KSAExceptionCode.General.Attachment.InvalidId);
+                            throw new KSAException(KSAExceptionCode.Attachment.InvalidId);
                         }
 
                         englishAttachment.FileLanguage = ServiceLanguage.English;

@@ -21,6 +21,7 @@ namespace TorroRex.Entities.Database.Models
         public int? SecondaryPlanId { get; set; }
         public int? PlanCategoryId { get; set; }
         public int? CarouselEntityId { get; set; }
+        public int? HeroPackageId { get; set; }
         public int? AddedBy { get; set; }
         public DateTime AddedDate { get; set; }
 

@@ -11,8 +11,8 @@ namespace TorroRex.Entities.Database.Models
         public string DescriptionAR { get; set; }
         public string ButtonTitleEN { get; set; }
         public string ButtonTitleAR { get; set; }
-        public int? ImageIdEn { get; set; }
-        public int? ImageIdAr { get; set; }
+        public int ImageIdEn { get; set; }
+        public int ImageIdAr { get; set; }
         public string ImageUrlEn { get; set; }
         public string ImageUrlAr { get; set; }
         public string ButtonUrl { get; set; }

@@ -8,7 +8,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
 {
     public interface IAttachmentRepository : IBaseRepository<Attachment>
     {
-        Task<Attachment> GetAttachment(int id);
+        Task<Attachment> GetAttachment(int? id);
         Task<IEnumerable<Attachment>> Get(IEnumerable<int> ids, ServiceLanguage language, AttachmentCategory category);
         Task<IEnumerable<Attachment>> GetDetachedAttachments();
         Task<IEnumerable<Attachment>> GetInterestImages(int interestId);

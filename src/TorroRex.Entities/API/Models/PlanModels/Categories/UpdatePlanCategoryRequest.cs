@@ -1,6 +1,7 @@
 namespace TorroRex.Entities.API.Models.PlanModels.Categories
 {
-    public class UpdatePlanCategoryRequest
+    public class UpdatePlanCategoryRequest : CreatePlanCategoryRequest
     {
+        public int Id { get; set; }
     }
 }
