@@ -249,6 +249,9 @@ namespace TorroRex.Tests
             await service.Delete(category.Id);
             Assert.Equal(KSAExceptionCode.Plan.InvalidCategoryId, (await Assert.ThrowsAsync<KSAException>(() => service.Get(category.Id))).Code);
             Assert.Equal(KSAExceptionCode.Plan.InvalidCategory, (await Assert.ThrowsAsync<KSAException>(() => service.Get(0))).Code);
+            // The detached-attachments job reads the whole table: leave none behind.
+            foreach (var attachment in new[] { english, arabic, newArabic })
+                await attachments.Delete(attachment);
         }
 
         [Fact]
@@ -263,6 +266,7 @@ namespace TorroRex.Tests
             var shown = await service.Create(new CreateHeroPackageRequest { TitleEN = "Summer", TitleAR = "الصيف", ImageIdEn = image.Id, Price = 99 });
             Assert.Equal(image.FileUrl, shown.HeroPackage.ImageUrlEn);
             Assert.Equal(shown.HeroPackage.Id, (await scope.ServiceProvider.GetAttachmentRepository().Find(image.Id)).HeroPackageId);
+            Assert.DoesNotContain(await scope.ServiceProvider.GetAttachmentRepository().GetDetachedAttachments(), a => a.Id == image.Id);
             var hidden = await service.Create(new CreateHeroPackageRequest { TitleEN = "Winter", TitleAR = "الشتاء", Price = 49 });
 
             // An update keeps the titles it is not given and may switch the package off.
@@ -276,6 +280,7 @@ namespace TorroRex.Tests
 
             await service.Delete(hidden.HeroPackage.Id);
             Assert.Equal(KSAExceptionCode.HeroPackage.HeroPackageNotAddedYet, (await Assert.ThrowsAsync<KSAException>(() => service.Get(hidden.HeroPackage.Id))).Code);
+            await scope.ServiceProvider.GetAttachmentRepository().Delete(image);
         }
 
         // Free units

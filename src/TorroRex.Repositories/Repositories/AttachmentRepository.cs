@@ -30,7 +30,7 @@ namespace TorroRex.Repositories.Repositories
         public Task<IEnumerable<Attachment>> GetDetachedAttachments()
         {
             return _dataStore.Query<Attachment>("SELECT * FROM `Attachment` WHERE `ProductId` IS NULL AND `EntertainmenteId` IS NULL AND `InterestId` IS NULL"
-                + " AND `PrimaryPlanId` IS NULL AND `SecondaryPlanId` IS NULL AND `PlanCategoryId` IS NULL AND `CarouselEntityId` IS NULL");
+                + " AND `PrimaryPlanId` IS NULL AND `SecondaryPlanId` IS NULL AND `PlanCategoryId` IS NULL AND `CarouselEntityId` IS NULL AND `HeroPackageId` IS NULL");
         }
 
         public Task<IEnumerable<Attachment>> GetInterestImages(int interestId)
