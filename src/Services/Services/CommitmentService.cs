@@ -153,7 +153,7 @@ namespace TorroRex.Services.Services
                     {
                         var promissoryNoteStatusResponse =  await _promissoryNoteService.CheckPromissoryNoteStatus(new PromissoryNoteStatusRequest(promissoryNote.ReferenceId));
 
-                        if (promissoryNoteStatusResponse.Status != PromissoryNoteStatusResponse.UserSuccess)
+                        if (promissoryNoteStatusResponse.Status != PromissoryNoteStatus.UserSuccess)
                         {
                             throw new KSAException(KSAExceptionCode.PromissoryNote.PreOrderPromissoryNoteStatusChanged);
                         }
@@ -198,7 +198,7 @@ namespace TorroRex.Services.Services
                     {
                         var promissoryNoteStatusResponse = await _promissoryNoteService.CheckPromissoryNoteStatus(new PromissoryNoteStatusRequest(promissoryNote.ReferenceId));
 
-                        if (promissoryNoteStatusResponse.Status != PromissoryNoteStatusResponse.UserSuccess)
+                        if (promissoryNoteStatusResponse.Status != PromissoryNoteStatus.UserSuccess)
                         {
                             throw new KSAException(KSAExceptionCode.PromissoryNote.PreOrderPromissoryNoteStatusChanged);
                         }

@@ -884,5 +884,10 @@ namespace TorroRex.Common.Exceptions
         public static readonly Enum ClientAddress_InvalidName = ClientAddress.InvalidName;
         public static readonly Enum ClientAddress_InvalidProvince = ClientAddress.InvalidProvince;
         public static readonly Enum ClientAddress_InvalidZipcode = ClientAddress.InvalidZipcode;
+
+        public enum PromissoryNote
+        {
+            PreOrderPromissoryNoteStatusChanged = 6101
+        }
     }
 }

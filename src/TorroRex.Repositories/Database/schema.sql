@@ -222,7 +222,14 @@ CREATE TABLE IF NOT EXISTS `Commitment` (
     `PlanId` INT NOT NULL DEFAULT 0,
     `NumberTier` INT NOT NULL DEFAULT 0,
     `NameEN` TEXT NULL,
-    `NameAR` TEXT NULL
+    `NameAR` TEXT NULL,
+    `CommitmentId` TEXT NULL,
+    `CommitmentPeriod` INT NOT NULL DEFAULT 0,
+    `AdditionalFees` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `CommitmentDetails` TEXT NULL,
+    `CommitmentDetailsAR` TEXT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedDate` DATETIME(6) NULL
 );
 
 CREATE TABLE IF NOT EXISTS `Country` (

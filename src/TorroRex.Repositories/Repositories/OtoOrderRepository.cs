@@ -24,6 +24,13 @@ namespace TorroRex.Repositories.Repositories
             return _dataStore.QueryFirstOrDefault<OtoOrder>("SELECT * FROM `OtoOrder` WHERE `OtoOrderId` = @otoOrderId LIMIT 1", new { otoOrderId });
         }
 
+        // The client's latest paid SIM order (one with a selected plan) for the number.
+        public Task<OtoOrder> GetLastPaidSimOrder(string msisdn, int clientId)
+        {
+            return _dataStore.QueryFirstOrDefault<OtoOrder>("SELECT * FROM `OtoOrder` WHERE `MSISDN` = @msisdn AND `ClientId` = @clientId AND `SelectedPlanId` IS NOT NULL AND `PaymentStatus` IN @paid ORDER BY `Id` DESC LIMIT 1",
+                new { msisdn, clientId, paid = Paid });
+        }
+
         private const string PurchasedSims = "SELECT o.`Id` AS `OrderId`, o.`MSISDN`, o.`ICCID`, o.`SimType`, o.`BoughtItemName`, COALESCE(e.`Id`, 0) AS `ExtraSimId`, e.`Msisdn` AS `ExtraSimMSISDN`, e.`ICCID` AS `ExtraSimICCID`, e.`SimType` AS `ExtraSimType`, e.`ActivationStatus` AS `ExtraSimActivationStatus` FROM `OtoOrder` o LEFT JOIN `ExtraSimOtoOrder` e ON e.`OtoOrderId` = o.`Id` WHERE o.`ClientId` = @clientId";
         private static readonly DeliveryPaymentStatus[] Paid = { DeliveryPaymentStatus.Paid, DeliveryPaymentStatus.PAID, DeliveryPaymentStatus.Completed, DeliveryPaymentStatus.COMPLETED };
 

@@ -7,5 +7,9 @@ namespace TorroRex.Entities.Database.Models
         public int Id { get; set; }
         public int ClientId { get; set; }
         public PromissoryNoteStatus Status { get; set; }
+        public string ReferenceId { get; set; }
+        public int CommitmentId { get; set; }
+        public string Msisdn { get; set; }
+        public string OtoOrderId { get; set; }
     }
 }

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using TorroRex.Entities.API.Models.CommitmentModels;
 using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Enums;
 using TorroRex.Repositories.Base.Contracts;
 
 namespace TorroRex.Repositories.Repositories.Contracts
@@ -9,5 +11,8 @@ namespace TorroRex.Repositories.Repositories.Contracts
     {
 
         Task<IEnumerable<Commitment>> GetByPlan(int planId);
+        Task<CommitmentGridView> FindCommitmentView(int id);
+        Task<IEnumerable<CommitmentGridView>> GetAll(CommitmentParameters parameters);
+        Task<CommitmentGridView> GetClientPlan(int planId, NumberTiers numberTier);
     }
 }

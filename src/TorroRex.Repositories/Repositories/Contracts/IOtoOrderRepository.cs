@@ -10,6 +10,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
     {
         Task<OtoOrder> GetOrder(int id);
         Task<OtoOrder> GetByOtoOrderId(string otoOrderId);
+        Task<OtoOrder> GetLastPaidSimOrder(string msisdn, int clientId);
         Task<IEnumerable<PurchasedSim>> GetClientPurchasedSims(int clientId, bool onlyPaid);
         Task<OtoOrder> GetClientsLatestSIMOrder(int clientId, string msisdn, OrderType? type = null);
         Task<OtoOrder> GetClientLastSimReplacementOrderID(int clientId);

@@ -7,5 +7,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
     public interface IPromissoryNoteRepository
     {
         Task<PromissoryNote> GetByClientId(int clientId, PromissoryNoteStatus status);
+        Task<PromissoryNote> GetPromissoryByMsisdnClientIdAndOrderId(string msisdn, int clientId, string otoOrderId);
+        Task<PromissoryNote> GetPromissoryByMsisdnAndClientId(string msisdn, int clientId);
     }
 }

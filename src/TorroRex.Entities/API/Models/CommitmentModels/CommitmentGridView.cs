@@ -1,6 +1,12 @@
+using TorroRex.Entities.Database.Models;
+
 namespace TorroRex.Entities.API.Models.CommitmentModels
 {
-    public class CommitmentGridView
+    // A commitment with the names of its primary plan.
+    public class CommitmentGridView : Commitment
     {
+        public string PlanNameEN { get; set; }
+        public string PlanNameAR { get; set; }
+        public string PlanOfferingId { get; set; }
     }
 }

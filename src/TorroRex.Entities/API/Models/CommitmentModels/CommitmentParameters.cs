@@ -1,6 +1,9 @@
+using TorroRex.Entities.API.WebParams.Base;
+
 namespace TorroRex.Entities.API.Models.CommitmentModels
 {
-    public class CommitmentParameters
+    public class CommitmentParameters : WebParameters
     {
+        public int? PlanId { get; set; }
     }
 }

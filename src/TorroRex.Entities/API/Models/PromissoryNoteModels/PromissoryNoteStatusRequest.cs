@@ -2,5 +2,16 @@ namespace TorroRex.Entities.API.Models.PromissoryNoteModels
 {
     public class PromissoryNoteStatusRequest
     {
+        public string ReferenceId { get; set; }
+        public int IsTest { get; set; }
+
+        public PromissoryNoteStatusRequest()
+        {
+        }
+
+        public PromissoryNoteStatusRequest(string referenceId)
+        {
+            ReferenceId = referenceId;
+        }
     }
 }
