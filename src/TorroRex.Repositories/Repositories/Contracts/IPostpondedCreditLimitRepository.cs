@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Database.Models.OfferingServices;
 using TorroRex.Repositories.Base.Contracts;
 

@@ -1,6 +1,7 @@
+using TorroRex.Entities.Database.Models.OfferingServices;
 using System;
 
-namespace TorroRex.Entities.Database.Models.OfferingServices
+namespace TorroRex.Entities.Database.Models
 {
     public class PostpondedCreditLimit
     {

@@ -1,0 +1,8 @@
+namespace TorroRex.Entities.Database.Models
+{
+    public class CancelPlanSubscribtion
+    {
+        public int Id { get; set; }
+        public string OfferingId { get; set; }
+    }
+}
