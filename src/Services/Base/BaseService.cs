@@ -18,6 +18,7 @@ namespace TorroRex.Services.Base
         protected ConfigurationSettings _appSettings => _config;
         protected ConfigurationSettings _configuration => _config;
         protected ILogger _log => _logger;
+        protected ILogger Logger => _logger;
         protected static GeneralSettings General => ConfigurationSettings.Current.General;
         protected ConfigurationSettings AppSettings => _config;
 

@@ -44,6 +44,8 @@ namespace TorroRex.Common.Configuration
         public GatewayPercentageAccessSettings GatewayPercentageAccess { get; set; }
         public DepositTextSettings DepositText { get; set; }
         public MailChimpSettings MailChimpConfig { get; set; }
+        public ChangePaymentTypeSettings ChangePaymentType { get; set; }
+        public UpgradeMessagesSettings UpgradeMessages { get; set; }
     }
 
     public class ConnectionStringsSettings
@@ -319,5 +321,22 @@ namespace TorroRex.Common.Configuration
         public string RegisterationAudienceId { get; set; }
         public string SimOrderAudienceId { get; set; }
         public string SimActivationAudienceId { get; set; }
+    }
+
+    public class ChangePaymentTypeSettings
+    {
+        public bool EnableValidateMonthsBetweenRequests { get; set; }
+        public int AllowedMonthsBetweenRequests { get; set; }
+        public bool EnableValidateMonthsAfterActivation { get; set; }
+        public int AllowedMonthsAfterActivation { get; set; }
+        public bool EnablePostpaidCheck { get; set; }
+    }
+
+    public class UpgradeMessagesSettings
+    {
+        public string FreeSimEn { get; set; }
+        public string FreeSimAr { get; set; }
+        public string PaidSimEn { get; set; }
+        public string PaidSimAR { get; set; }
     }
 }

@@ -113,6 +113,12 @@ CREATE TABLE IF NOT EXISTS `BlueIDsTickets` (
     `Name` TEXT NULL
 );
 
+CREATE TABLE IF NOT EXISTS `CancelPlanSubscribtion` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `OfferingId` TEXT NULL,
+    `CancelOfferingId` TEXT NULL
+);
+
 CREATE TABLE IF NOT EXISTS `CareerVacancy` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `TitleEN` TEXT NULL,
@@ -133,6 +139,20 @@ CREATE TABLE IF NOT EXISTS `CareerVacancy` (
     `ModifiedDate` DATETIME(6) NULL
 );
 
+CREATE TABLE IF NOT EXISTS `ChangePaymentTypeHistory` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `PhoneNumber` TEXT NULL,
+    `OldOfferingId` TEXT NULL,
+    `NewOfferingId` TEXT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
+);
+
+CREATE TABLE IF NOT EXISTS `ChangePlanEligibility` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `OfferingId` TEXT NULL,
+    `NotEligibleOfferingId` TEXT NULL
+);
+
 CREATE TABLE IF NOT EXISTS `Client` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `PhoneNumber` TEXT NULL,
@@ -142,7 +162,7 @@ CREATE TABLE IF NOT EXISTS `Client` (
     `HuaweiCustomerId` TEXT NULL,
     `PaymentType` INT NOT NULL DEFAULT 0,
     `IsNewUser` TINYINT(1) NOT NULL DEFAULT 0,
-    `SubscriptionDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `SubscriptionDate` DATETIME(6) NULL,
     `CommunicationEmail` TEXT NULL,
     `Nationality` INT NOT NULL DEFAULT 0,
     `NationalityId` TEXT NULL,
@@ -481,6 +501,22 @@ CREATE TABLE IF NOT EXISTS `NumberCategoryMapping` (
     `HasDiscount` TINYINT(1) NOT NULL DEFAULT 0
 );
 
+CREATE TABLE IF NOT EXISTS `Offer` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `TitleEN` TEXT NULL,
+    `TitleAR` TEXT NULL,
+    `DescriptionEN` TEXT NULL,
+    `DescriptionAR` TEXT NULL,
+    `ContentEN` TEXT NULL,
+    `ContentAR` TEXT NULL,
+    `ActiveStatus` TINYINT(1) NOT NULL DEFAULT 0,
+    `TeaserImageId` INT NOT NULL DEFAULT 0,
+    `AddedBy` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedBy` INT NULL,
+    `ModifiedDate` DATETIME(6) NULL
+);
+
 CREATE TABLE IF NOT EXISTS `OffersPromoLog` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `ClientId` INT NOT NULL DEFAULT 0,
@@ -636,6 +672,7 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `ModifiedDate` DATETIME(6) NULL,
     `CRMOfferingId` INT NOT NULL DEFAULT 0,
     `FreeSimCount` INT NOT NULL DEFAULT 0,
+    `PaidSimCount` INT NOT NULL DEFAULT 0,
     `IsZeroPackage` TINYINT(1) NOT NULL DEFAULT 0
 );
 

@@ -18,6 +18,11 @@ namespace TorroRex.Repositories.Repositories
             return _dataStore.QueryFirstOrDefault<PrimaryPlan>("SELECT * FROM `PrimaryPlan` WHERE `OfferingId` = @offeringId AND `IsDeleted` = 0 LIMIT 1", new { offeringId });
         }
 
+        public Task<PrimaryPlan> Get(string offeringId)
+        {
+            return GetByOfferingId(offeringId);
+        }
+
         // The active data plan of a payment type, the one onboarding data add-ons go with.
         public Task<PrimaryPlan> GetDataPlan(PaymentType paymentType)
         {

@@ -1,6 +1,9 @@
+using TorroRex.Entities.API.WebParams.Base;
+
 namespace TorroRex.Entities.API.WebParams
 {
-    public class OfferParameters
+    public class OfferParameters : WebParameters
     {
+        public bool? ActiveStatus { get; set; }
     }
 }

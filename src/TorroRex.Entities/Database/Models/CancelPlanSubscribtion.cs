@@ -4,5 +4,6 @@ namespace TorroRex.Entities.Database.Models
     {
         public int Id { get; set; }
         public string OfferingId { get; set; }
+        public string CancelOfferingId { get; set; }
     }
 }

@@ -14,7 +14,7 @@ namespace TorroRex.Entities.Database.Models
         public string HuaweiCustomerId { get; set; }
         public PaymentType PaymentType { get; set; }
         public bool IsNewUser { get; set; }
-        public DateTime SubscriptionDate { get; set; }
+        public DateTime? SubscriptionDate { get; set; }
         public string CommunicationEmail { get; set; }
         public int Nationality { get; set; }
         public string NationalityId { get; set; }

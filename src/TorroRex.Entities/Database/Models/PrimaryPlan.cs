@@ -52,6 +52,7 @@ namespace TorroRex.Entities.Database.Models
         public int CRMOfferingId { get; set; }
 
         public int FreeSimCount { get; set; }
+        public int PaidSimCount { get; set; }
 
         public bool IsZeroPackage { get; set; }
     }

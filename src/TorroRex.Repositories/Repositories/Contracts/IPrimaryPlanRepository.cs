@@ -8,6 +8,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
     public interface IPrimaryPlanRepository : IBaseRepository<PrimaryPlan>
     {
         Task<PrimaryPlan> GetByOfferingId(string offeringId);
+        Task<PrimaryPlan> Get(string offeringId);
         Task<PrimaryPlan> GetDataPlan(PaymentType paymentType);
         Task<PrimaryPlan> GetJuniorSimPlan();
         Task<PrimaryPlan> GetMultiSimPlan(PaymentType paymentType, bool canUseFreeSimPlan = false);

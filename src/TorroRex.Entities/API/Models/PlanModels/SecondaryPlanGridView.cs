@@ -11,5 +11,7 @@ namespace TorroRex.Entities.API.Models.PlanModels
         public string PlanTagNameAR { get; set; }
         public bool IsPackage { get; set; }
         public int PlanTagSorting { get; set; }
+        public string CountryEN { get; set; }
+        public string OperatorNameEN { get; set; }
     }
 }

@@ -1,6 +1,8 @@
+using TorroRex.Entities.API.WebParams.Base;
+
 namespace TorroRex.Entities.API.WebParams.Mobile
 {
-    public class MobileOfferParameters
+    public class MobileOfferParameters : WebParameters
     {
     }
 }

@@ -9,7 +9,7 @@ namespace TorroRex.Entities.API.Models.OfferModels.Requests
         public string PromoCode { get; set; }
         public bool? IsOfferForYou { get; set; }
         public bool? IsRetentionOffer { get; set; }
-        public bool IsRenewPrimaryPlan { get; set; }
+        public bool? IsRenewPrimaryPlan { get; set; }
         public decimal? OfferDiscountedPrice { get; set; }
         public List<string> ToBeDeactivatedExtraSimNumbers { get; set; }
     }

@@ -2,5 +2,6 @@ namespace TorroRex.Entities.API.Models.OfferModels.Requests
 {
     public class ValidateChangePaymentTypeRequest
     {
+        public string PhoneNumber { get; set; }
     }
 }

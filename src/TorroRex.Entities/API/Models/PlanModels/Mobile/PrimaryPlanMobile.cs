@@ -19,6 +19,10 @@ namespace TorroRex.Entities.API.Models.PlanModels.Mobile
         public bool HasESim { get; set; }
         public decimal ESimPrice { get; set; }
         public bool IsCurrentPlan { get; set; }
+        public int FreeSimCount { get; set; }
+        public int PaidSimCount { get; set; }
+        public int SimCount { get; set; }
+        public bool HasActivePromoDiscount { get; set; }
 
         public PrimaryPlanMobile()
         {
@@ -41,6 +45,9 @@ namespace TorroRex.Entities.API.Models.PlanModels.Mobile
             HasESim = plan?.HasESim ?? false;
             ESimPrice = plan?.ESimPrice ?? 0;
             IsCurrentPlan = isCurrentPlan;
+            FreeSimCount = plan?.FreeSimCount ?? 0;
+            PaidSimCount = plan?.PaidSimCount ?? 0;
+            SimCount = FreeSimCount + PaidSimCount;
         }
     }
 }

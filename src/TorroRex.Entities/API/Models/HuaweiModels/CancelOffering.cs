@@ -1,4 +1,4 @@
-namespace TorroRex.Entities.Database.Models
+namespace TorroRex.Entities.API.Models.HuaweiModels
 {
     public class CancelOffering
     {
