@@ -673,6 +673,7 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `CRMOfferingId` INT NOT NULL DEFAULT 0,
     `FreeSimCount` INT NOT NULL DEFAULT 0,
     `PaidSimCount` INT NOT NULL DEFAULT 0,
+    `AllowedJuniorCount` INT NOT NULL DEFAULT 0,
     `IsZeroPackage` TINYINT(1) NOT NULL DEFAULT 0
 );
 

@@ -53,6 +53,7 @@ namespace TorroRex.Entities.Database.Models
 
         public int FreeSimCount { get; set; }
         public int PaidSimCount { get; set; }
+        public int AllowedJuniorCount { get; set; }
 
         public bool IsZeroPackage { get; set; }
     }
