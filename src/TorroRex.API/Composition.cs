@@ -146,6 +146,12 @@ namespace TorroRex.API
             services.AddScoped<IMappingRepository, MappingRepository>();
             services.AddScoped<IReferralCodeOffersRepository, ReferralCodeOffersRepository>();
             services.AddScoped<IClientReferralCodeInfoRepository, ClientReferralCodeInfoRepository>();
+            // Area PAY
+            services.AddScoped<IRechargeDenominationService, RechargeDenominationService>();
+            services.AddScoped<ITransferDenominationService, TransferDenominationService>();
+            services.AddScoped<IRefundRequestService, RefundRequestService>();
+            services.AddScoped<IRechargeDenominationRepository, RechargeDenominationRepository>();
+            services.AddScoped<IRefundRequestRepository, RefundRequestRepository>();
             return services;
         }
     }

@@ -17,6 +17,8 @@ namespace TorroRex.Services.Base
         protected IMemoryCache _memoryCache => _cache;
         protected ConfigurationSettings _appSettings => _config;
         protected ConfigurationSettings _configuration => _config;
+        protected ILogger Logger => _logger;
+        protected ILogger _Logger => _logger;
 
         public BaseService(IServiceProvider serviceProvider)
         {

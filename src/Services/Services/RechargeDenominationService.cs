@@ -1,5 +1,4 @@
 using Microsoft.Extensions.Caching.Memory;
-using TorroRex.Common.Budget;
 using TorroRex.Common.Exceptions;
 using TorroRex.Entities.API.Models.Base;
 using TorroRex.Entities.API.Models.RechargeDenominationModels.DTO;
@@ -149,8 +148,8 @@ namespace TorroRex.Services.Services
             string cacheKey = RECHARGE_DENOMINATIONS_KEY;
             var rechargeDenominations = await _memoryCache.GetOrCreateAsync(cacheKey, async entry =>
             {
-                entry.AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(BudgetManager.General.cachingAbsoluteExpirationRelativeToNowDays);
-                entry.SetSlidingExpiration(TimeSpan.FromDays(BudgetManager.General.cachingSlidingExpirationDays));
+                entry.AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(_config.General.cachingAbsoluteExpirationRelativeToNowDays);
+                entry.SetSlidingExpiration(TimeSpan.FromDays(_config.General.cachingSlidingExpirationDays));
                 return await _rechargeDenominationRepository.GetAll();
             });
             return rechargeDenominations;

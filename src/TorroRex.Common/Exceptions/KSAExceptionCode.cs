@@ -168,7 +168,8 @@ namespace TorroRex.Common.Exceptions
             RequestDataNull,
             RequestNull,
             UnknownError,
-            ValueRequired
+            ValueRequired,
+            NullModel
         }
 
         public enum MeasureUnit
@@ -747,6 +748,17 @@ namespace TorroRex.Common.Exceptions
             MISSING_SERVLET_REQUEST_PARAMETER = 5118,
             PROVIDER_IS_NOT_REACHABLE = 5119,
             SATIM_IS_NOT_REACHABLE = 5120
+        }
+
+        public enum RechargeDenomination
+        {
+            DenominationNotFound = 6000,
+            InvalidSearchParams = 6001
+        }
+
+        public enum RefundRequest
+        {
+            RefundRequest01 = 6100
         }
     }
 }

@@ -563,3 +563,23 @@ CREATE TABLE IF NOT EXISTS `SmsMessagePart` (
     `MessageId` TEXT NULL,
     `Status` INT NOT NULL DEFAULT 0
 );
+
+CREATE TABLE IF NOT EXISTS `RechargeDenomination` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Denomination` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `ValidityEN` TEXT NULL,
+    `ValidityAR` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `RefundRequest` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Msisdn` TEXT NULL,
+    `Amount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `Reason` TEXT NULL,
+    `IsValid` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsApproved` TINYINT(1) NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedDate` DATETIME(6) NULL,
+    `ModifiedBy` INT NULL
+);

@@ -8,7 +8,6 @@ using TorroRex.Entities.Database.Models;
 using TorroRex.Repositories.Base;
 using TorroRex.Repositories.Repositories.Contracts;
 using TorroRex.Services.Base;
-using TorroRex.Services.Common;
 using TorroRex.Services.Services.Contracts;
 using System;
 using System.Collections.Concurrent;
@@ -39,20 +38,20 @@ namespace TorroRex.Services.Services
 
             var TransferDenominations = await _memoryCache.GetOrCreateAsync(cacheKey, async entry =>
             {
-                entry.AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(BrireroConfigurations.General.cachingAbsoluteExpirationRelativeToNowDays);
-                entry.SetSlidingExpiration(TimeSpan.FromDays(BrireroConfigurations.General.cachingSlidingExpirationDays));
+                entry.AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(_config.General.cachingAbsoluteExpirationRelativeToNowDays);
+                entry.SetSlidingExpiration(TimeSpan.FromDays(_config.General.cachingSlidingExpirationDays));
 
                 return await _transferDenominationRepository.GetAll();
             });
 
             if (TransferDenominations == null || !TransferDenominations.Any())
             {
-                return new TransferDenominationResponse(BrireroConfigurations.BalanceTransfer, null);
+                return new TransferDenominationResponse(_config.BalanceTransfer, null);
             }
 
             var serviceModel = TransferDenominations.OrderBy(d => d.Denomination).Select(d => new TransferDenominationDTO(d));
             
-            return new TransferDenominationResponse(BrireroConfigurations.BalanceTransfer, serviceModel);
+            return new TransferDenominationResponse(_config.BalanceTransfer, serviceModel);
         }
         #endregion
     }

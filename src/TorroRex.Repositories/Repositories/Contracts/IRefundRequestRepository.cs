@@ -1,6 +1,13 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using TorroRex.Entities.API.WebParams;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Repositories.Base.Contracts;
+
 namespace TorroRex.Repositories.Repositories.Contracts
 {
-    public interface IRefundRequestRepository
+    public interface IRefundRequestRepository : IBaseRepository<RefundRequest>
     {
+        Task<IEnumerable<RefundRequest>> GetAll(RefundRequestParameters parameters, bool? getValidOnly);
     }
 }

@@ -1,6 +1,8 @@
+using TorroRex.Entities.API.Models.Base;
+
 namespace TorroRex.Entities.API.Models.RechargeDenominationModels.DTO
 {
-    public class RechargeDenominationTotals
+    public class RechargeDenominationTotals : TotalsBase
     {
     }
 }

@@ -2,5 +2,8 @@ namespace TorroRex.Entities.API.Models.RechargeDenominationModels.Requests
 {
     public class CreateRechargeDenominationRequest
     {
+        public decimal Denomination { get; set; }
+        public string ValidityEN { get; set; }
+        public string ValidityAR { get; set; }
     }
 }
