@@ -44,6 +44,8 @@ namespace TorroRex.Common.Configuration
         public GatewayPercentageAccessSettings GatewayPercentageAccess { get; set; }
         public DepositTextSettings DepositText { get; set; }
         public MailChimpSettings MailChimpConfig { get; set; }
+        public HyperPayConfig HyperPayConfig { get; set; }
+        public PaymentsBackgroundConfig PaymentsBackgroundConfig { get; set; }
     }
 
     public class ConnectionStringsSettings
@@ -95,6 +97,11 @@ namespace TorroRex.Common.Configuration
         public decimal OnboardingPostPaidVat { get; set; }
         public decimal SIMReplacementFeesWithVat { get; set; }
         public decimal SIMReplacementFeesWithoutVat { get; set; }
+        public TimeSpan ActivationSimReminderDelay { get; set; }
+        public bool IsSimReplacementfree { get; set; }
+        public int RefundMoneyAfterReminderDelay { get; set; }
+        public int MaxAutoPaymentRecordsPerUser { get; set; }
+        public decimal Vat { get; set; }
     }
 
     public class HuaweiSettings
@@ -186,6 +193,11 @@ namespace TorroRex.Common.Configuration
     public class PayFortConfig
     {
         public string ApiUrl { get; set; }
+        public string AccessCode { get; set; }
+        public string MerchantIdentifier { get; set; }
+        public string ShaRequestPhrase { get; set; }
+        public string ShaResponsePhrase { get; set; }
+        public TimeSpan CheckStatusDelay { get; set; }
     }
 
     public class EtisalTroubleTicketsSettings
@@ -305,6 +317,9 @@ namespace TorroRex.Common.Configuration
         public bool IsCorrectNationalityDisabled { get; set; }
         public bool IsInternationalTransferDisabled { get; set; }
         public bool IsDeeplinkingLogDisabled { get; set; }
+        public bool IsExtraSimDisabled { get; set; }
+        public bool IsSimReplacementDisabled { get; set; }
+        public bool IsAutoPaymentDisabled { get; set; }
     }
 
     public class MailChimpSettings
@@ -313,5 +328,22 @@ namespace TorroRex.Common.Configuration
         public string RegisterationAudienceId { get; set; }
         public string SimOrderAudienceId { get; set; }
         public string SimActivationAudienceId { get; set; }
+    }
+
+    public class HyperPayConfig
+    {
+        public string BaseUrl { get; set; }
+        public string BearerToken { get; set; }
+        public string EntityId { get; set; }
+        public string ApplePayEntityId { get; set; }
+        public string RecurringEntityId { get; set; }
+        public string Currency { get; set; }
+        public TimeSpan CheckStatusDelay { get; set; }
+        public int PendingTransactionDurationInMin { get; set; }
+    }
+
+    public class PaymentsBackgroundConfig
+    {
+        public TimeSpan RetryCheckStatusInterval { get; set; }
     }
 }

@@ -169,7 +169,12 @@ namespace TorroRex.Common.Exceptions
             RequestNull,
             UnknownError,
             ValueRequired,
-            NullModel
+            NullModel,
+            AutoPaymentDisabled,
+            OrderCreationFailed,
+            ReqiredParameters,
+            Servicer_Error,
+            UnAuthorizedAccess
         }
 
         public enum MeasureUnit
@@ -561,7 +566,8 @@ namespace TorroRex.Common.Exceptions
         {
             PlanDoesntExist = 21001,
             Plan_Id_NotFound = 21002,
-            PlansNotFound = 21003
+            PlansNotFound = 21003,
+            MissingPlanId_Payment
         }
 
         public enum PrireNo
@@ -657,7 +663,10 @@ namespace TorroRex.Common.Exceptions
 
         public enum Order
         {
-            INVALID_ORDER_ID = 4600
+            INVALID_ORDER_ID = 4600,
+            InvalidOrderType,
+            Invalid_Order_Type,
+            OrderNotFound
         }
 
         public enum Ding
@@ -759,6 +768,65 @@ namespace TorroRex.Common.Exceptions
         public enum RefundRequest
         {
             RefundRequest01 = 6100
+        }
+
+        public enum Payment
+        {
+            AlreadySuccessPayment = 6200,
+            ClientMessageNotFound = 6201,
+            FailedToRefund = 6202,
+            HyperPayPaymentNotFoundError = 6203,
+            InvalidRecurringDateRangeDefinition = 6204,
+            InvalidRecurringPaymentAmount = 6205,
+            MaximumPaymentCharLength = 6206,
+            MerchantReferrence_Missing = 6207,
+            MonthlyDateNull = 6208,
+            Not_Found = 6209,
+            PaymentClientMismatch = 6210,
+            PaymentNotExist = 6211,
+            PrimaryPlanDoesNotSupportRecurringPayment = 6212,
+            RecurringPaymentCanNotHaveDuplicateNames = 6213,
+            RecurringPaymentCanNotHaveEmptyName = 6214,
+            RecurringPaymentGotCancelled = 6215,
+            RecurringPaymentIsAlreadyRegistered = 6216,
+            RecurringPaymentMustHaveStartAndEndDate = 6217,
+            RecurringPaymentNoOutstandingInvoice = 6218,
+            RecurringPaymentNotFound = 6219,
+            RecurringPaymentNotFoundOrAlreadyExist = 6220,
+            RecurringPaymentRecordFound = 6221,
+            RecurringPaymentRecordFoundCompleted = 6222,
+            Signature_Mismatch = 6223,
+            TooManyActiveRecurringPayments = 6224,
+            UnableToRegisterOnMSISDN = 6225
+        }
+
+        public enum HyperPay
+        {
+            EmptyTransactionMessage = 6300,
+            ExceedTransactions = 6301,
+            FailedToCheckout = 6302,
+            FreeOrder = 6303,
+            HyperPayFailedCheckout = 6304,
+            HyperpayGetStatusError = 6305,
+            InsufficientFunds = 6306,
+            InternalError = 6307,
+            InternalError_106 = 6308,
+            InvalidAuthTag = 6309,
+            InvalidCardBrandSelectsForThisCountry = 6310,
+            PaymentAmountNotCorrect = 6311,
+            PaymentMethodNotEnabled = 6312,
+            UnprocessableEntity = 6313,
+            WrongAmount = 6314
+        }
+
+        public enum ClientMSISDN
+        {
+            ClientMSISDNNotFound = 6400
+        }
+
+        public enum Commitment
+        {
+            ValueInvalid = 6500
         }
     }
 }

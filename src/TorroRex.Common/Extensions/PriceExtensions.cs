@@ -33,5 +33,11 @@ namespace TorroRex.Common.Extensions
         {
             return amount * VAT_PERCENTAGE / (100m + VAT_PERCENTAGE);
         }
+
+        // The VAT to add on an amount without VAT.
+        public static decimal getAmountVAT(this decimal amount)
+        {
+            return amount * VAT_PERCENTAGE / 100m;
+        }
     }
 }

@@ -33,5 +33,15 @@ namespace TorroRex.Common.Extensions
         {
             return bool.TryParse(value, out var result) && result;
         }
+
+        public static bool IsArabicText(this string text)
+        {
+            return !string.IsNullOrEmpty(text) && text.Any(c => c >= '\u0600' && c <= '\u06FF');
+        }
+
+        public static string Base64ToHex(this string base64)
+        {
+            return Convert.ToHexString(Convert.FromBase64String(base64));
+        }
     }
 }

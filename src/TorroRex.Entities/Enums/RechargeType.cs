@@ -8,6 +8,7 @@ namespace TorroRex.Entities.Enums
         Payment = 4,
         Forward = 5,
         FIXED = 6,
-        BBuSkyData = 7
+        BBuSkyData = 7,
+        Forward_Query = 8
     }
 }

@@ -23,6 +23,22 @@ CREATE TABLE IF NOT EXISTS `AbsherTokenProcess` (
     `CheckStatusDate` DATETIME(6) NULL
 );
 
+CREATE TABLE IF NOT EXISTS `AcquisitionPromoCodeLog` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Msisdn` TEXT NULL,
+    `PromoCode` TEXT NULL,
+    `OfferId` TEXT NULL,
+    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `DiscountAmount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `Status` INT NOT NULL DEFAULT 0,
+    `Validity` INT NOT NULL DEFAULT 0,
+    `OrderId` INT NOT NULL DEFAULT 0,
+    `DiscountValidityMonths` INT NOT NULL DEFAULT 0
+);
+
 CREATE TABLE IF NOT EXISTS `AdjustEventLog` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `Event` TEXT NULL,
@@ -86,7 +102,7 @@ CREATE TABLE IF NOT EXISTS `Client` (
     `FirstName` TEXT NULL,
     `LastName` TEXT NULL,
     `HuaweiCustomerId` TEXT NULL,
-    `PaymentType` TEXT NULL,
+    `PaymentType` INT NOT NULL DEFAULT 0,
     `IsNewUser` TINYINT(1) NOT NULL DEFAULT 0,
     `SubscriptionDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     `CommunicationEmail` TEXT NULL,
@@ -98,7 +114,17 @@ CREATE TABLE IF NOT EXISTS `Client` (
     `LastNameAR` TEXT NULL,
     `Guid` CHAR(36) NULL,
     `IsNewPool` TINYINT(1) NULL,
-    `HuaweiAccountId` TEXT NULL
+    `HuaweiAccountId` TEXT NULL,
+    `Language` INT NOT NULL DEFAULT 0,
+    `Status` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `ClientAddress` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Street` TEXT NULL,
+    `City` TEXT NULL,
+    `PostCode` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `ClientMsisdn` (
@@ -119,7 +145,9 @@ CREATE TABLE IF NOT EXISTS `ClientReferralCodeInfo` (
 
 CREATE TABLE IF NOT EXISTS `Commitment` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `IsFree` TINYINT(1) NOT NULL DEFAULT 0
+    `IsFree` TINYINT(1) NOT NULL DEFAULT 0,
+    `PrimaryPlanId` INT NOT NULL DEFAULT 0,
+    `NumberTier` INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `Country` (
@@ -191,6 +219,12 @@ CREATE TABLE IF NOT EXISTS `ErrorLogEntry` (
     `Timestamp` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
 );
 
+CREATE TABLE IF NOT EXISTS `ExtraSimOtoOrder` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `OtoOrderId` INT NOT NULL DEFAULT 0,
+    `Price` DECIMAL(18,4) NULL
+);
+
 CREATE TABLE IF NOT EXISTS `FAQ` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `QuestionEN` TEXT NULL,
@@ -247,6 +281,7 @@ CREATE TABLE IF NOT EXISTS `Nationality` (
 
 CREATE TABLE IF NOT EXISTS `NumberCategoryMapping` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Category` INT NOT NULL DEFAULT 0,
     `IsActive` TINYINT(1) NOT NULL DEFAULT 0,
     `HasDiscount` TINYINT(1) NULL,
     `AmountBeforeDiscount` DECIMAL(18,4) NOT NULL DEFAULT 0,
@@ -267,7 +302,16 @@ CREATE TABLE IF NOT EXISTS `OtoOrder` (
     `MSISDN` TEXT NULL,
     `ICCID` TEXT NULL,
     `OtoOrderId` TEXT NULL,
-    `SelectedPlanId` INT NULL
+    `PaymentStatus` INT NULL,
+    `SelectedPlanId` INT NULL,
+    `Type` INT NOT NULL DEFAULT 0,
+    `BoughtItemName` TEXT NULL,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `NumberTier` INT NOT NULL DEFAULT 0,
+    `SecondaryPlanId` INT NULL,
+    `DeliveryType` INT NOT NULL DEFAULT 0,
+    `ExtraSimCount` INT NOT NULL DEFAULT 0,
+    `SimType` INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `OutgoingLogEntry` (
@@ -284,10 +328,38 @@ CREATE TABLE IF NOT EXISTS `OutgoingLogEntry` (
     `IsFail` TINYINT(1) NULL
 );
 
+CREATE TABLE IF NOT EXISTS `Payment` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Email` TEXT NULL,
+    `Msisdn` TEXT NULL,
+    `CreatedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedDate` DATETIME(6) NULL,
+    `Status` INT NOT NULL DEFAULT 0,
+    `MerchantReference` TEXT NULL,
+    `AssociatedOrderId` TEXT NULL,
+    `Amount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `PaymentMethod` INT NOT NULL DEFAULT 0,
+    `PaymentSystemType` INT NOT NULL DEFAULT 0,
+    `EntityType` INT NOT NULL DEFAULT 0,
+    `CheckoutId` TEXT NULL,
+    `PaymentId` TEXT NULL,
+    `JobId` TEXT NULL,
+    `CheckStatusTrialCount` INT NOT NULL DEFAULT 0,
+    `RequestStatus` TEXT NULL,
+    `RequestMessage` TEXT NULL,
+    `TransactionStatus` TEXT NULL,
+    `TransactionMessage` TEXT NULL,
+    `ParentPaymentId` INT NULL,
+    `PaymentFlowStatus` INT NOT NULL DEFAULT 0,
+    `RecurringPaymentId` INT NULL
+);
+
 CREATE TABLE IF NOT EXISTS `PickedMsisdnLog` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `ClientId` INT NOT NULL DEFAULT 0,
     `Msisdn` TEXT NULL,
+    `NumberTier` INT NOT NULL DEFAULT 0,
     `IsPick` TINYINT(1) NOT NULL DEFAULT 0,
     `CreatedBy` TEXT NULL,
     `CreatedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
@@ -319,6 +391,7 @@ CREATE TABLE IF NOT EXISTS `PostpondedCreditLimit` (
 CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `OfferingId` TEXT NULL,
+    `PaymentType` INT NOT NULL DEFAULT 0,
     `IsHybrid` TINYINT(1) NOT NULL DEFAULT 0,
     `DisplayNameAR` TEXT NULL,
     `DisplayNameEN` TEXT NULL,
@@ -327,6 +400,7 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `ValidityPeriodTextEN` TEXT NULL,
     `ValidityPeriod` TEXT NULL,
     `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `DefaultVanityLevel` INT NOT NULL DEFAULT 0,
     `IsNewUserPlan` TINYINT(1) NOT NULL DEFAULT 0,
     `SendInitialBalance` TINYINT(1) NOT NULL DEFAULT 0,
     `CreditLimit` DECIMAL(18,4) NOT NULL DEFAULT 0,
@@ -341,13 +415,79 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `HasUnlimitedData` TINYINT(1) NOT NULL DEFAULT 0,
     `HasESim` TINYINT(1) NOT NULL DEFAULT 0,
     `ESimPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
-    `IsRealHybrid` TINYINT(1) NOT NULL DEFAULT 0
+    `IsRealHybrid` TINYINT(1) NOT NULL DEFAULT 0,
+    `OldPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `HasDiscount` TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `RechargeDenomination` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Denomination` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `ValidityEN` TEXT NULL,
+    `ValidityAR` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `RecurringPayment` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Name` TEXT NULL,
+    `Msisdn` TEXT NULL,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `CreatorId` INT NOT NULL DEFAULT 0,
+    `AddedBy` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `Email` TEXT NULL,
+    `Amount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `StartDate` DATETIME(6) NULL,
+    `EndDate` DATETIME(6) NULL,
+    `MonthlyDate` DATETIME(6) NULL,
+    `ExpectedMonthlyDate` DATETIME(6) NULL,
+    `LastApprovalDate` DATETIME(6) NULL,
+    `Status` INT NOT NULL DEFAULT 0,
+    `IsEnabled` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0,
+    `AccountType` TEXT NULL,
+    `OfferingId` TEXT NULL,
+    `EntityType` INT NOT NULL DEFAULT 0,
+    `InstrumentPaymentMethod` INT NOT NULL DEFAULT 0,
+    `RegistrationId` TEXT NULL,
+    `CardholderInitiatedTransactionID` TEXT NULL,
+    `LastTransactionPaymentId` INT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `ReferralCodeLog` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Msisdn` TEXT NULL,
+    `RefferalCode` TEXT NULL,
+    `OfferId` TEXT NULL,
+    `Status` INT NOT NULL DEFAULT 0,
+    `OrderId` INT NOT NULL DEFAULT 0,
+    `ReferredClientId` INT NULL,
+    `ReferredClientMsisdn` TEXT NULL,
+    `ReferredDiscountAmount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `ReferredPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `BonusBalance` DECIMAL(18,4) NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `ReferralCodeOffers` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `PaymentType` INT NOT NULL DEFAULT 0,
     `IsDefault` TINYINT(1) NOT NULL DEFAULT 0,
     `OfferId` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `RefundRequest` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Msisdn` TEXT NULL,
+    `Amount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `Reason` TEXT NULL,
+    `IsValid` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsApproved` TINYINT(1) NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedDate` DATETIME(6) NULL,
+    `ModifiedBy` INT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `RoamingDetails` (
@@ -393,7 +533,11 @@ CREATE TABLE IF NOT EXISTS `SecondaryPlan` (
     `ValidityPeriodType` TEXT NULL,
     `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
     `OfferingName` TEXT NULL,
-    `SendInitialBalance` TINYINT(1) NOT NULL DEFAULT 0
+    `PlanType` INT NOT NULL DEFAULT 0,
+    `SendInitialBalance` TINYINT(1) NOT NULL DEFAULT 0,
+    `OldPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `HasDiscount` TINYINT(1) NOT NULL DEFAULT 0,
+    `PaymentType` INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `SecurityPIN` (
@@ -562,24 +706,4 @@ CREATE TABLE IF NOT EXISTS `SmsMessagePart` (
     `WholeMessageId` INT NOT NULL DEFAULT 0,
     `MessageId` TEXT NULL,
     `Status` INT NOT NULL DEFAULT 0
-);
-
-CREATE TABLE IF NOT EXISTS `RechargeDenomination` (
-    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `Denomination` DECIMAL(18,4) NOT NULL DEFAULT 0,
-    `ValidityEN` TEXT NULL,
-    `ValidityAR` TEXT NULL
-);
-
-CREATE TABLE IF NOT EXISTS `RefundRequest` (
-    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `ClientId` INT NOT NULL DEFAULT 0,
-    `Msisdn` TEXT NULL,
-    `Amount` DECIMAL(18,4) NOT NULL DEFAULT 0,
-    `Reason` TEXT NULL,
-    `IsValid` TINYINT(1) NOT NULL DEFAULT 0,
-    `IsApproved` TINYINT(1) NULL,
-    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
-    `ModifiedDate` DATETIME(6) NULL,
-    `ModifiedBy` INT NULL
 );

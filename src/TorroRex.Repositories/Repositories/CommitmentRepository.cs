@@ -1,3 +1,5 @@
+using TorroRex.Entities.Enums;
+using System.Threading.Tasks;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Repositories.Base;
 using TorroRex.Repositories.Base.Contracts;
@@ -9,6 +11,11 @@ namespace TorroRex.Repositories.Repositories
     {
         public CommitmentRepository(IDataStore dataStore) : base(dataStore)
         {
+        }
+
+        public Task<Commitment> GetClientPlan(int primaryPlanId, NumberTiers numberTier)
+        {
+            return _dataStore.QueryFirstOrDefault<Commitment>("SELECT * FROM `Commitment` WHERE `PrimaryPlanId` = @primaryPlanId AND `NumberTier` = @numberTier ORDER BY `Id` LIMIT 1", new { primaryPlanId, numberTier });
         }
     }
 }

@@ -1,3 +1,4 @@
+using TorroRex.Entities.Enums;
 using System.Threading.Tasks;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Repositories.Base;
@@ -20,6 +21,11 @@ namespace TorroRex.Repositories.Repositories
         public Task<OtoOrder> GetByOtoOrderId(string otoOrderId)
         {
             return _dataStore.QueryFirstOrDefault<OtoOrder>("SELECT * FROM `OtoOrder` WHERE `OtoOrderId` = @otoOrderId LIMIT 1", new { otoOrderId });
+        }
+
+        public Task UpdateOrderPaymentStatus(string otoOrderId, DeliveryPaymentStatus paymentStatus)
+        {
+            return _dataStore.Execute("UPDATE `OtoOrder` SET `PaymentStatus` = @paymentStatus WHERE `OtoOrderId` = @otoOrderId", new { otoOrderId, paymentStatus });
         }
     }
 }

@@ -14,8 +14,6 @@ using TorroRex.Entities.Constants;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Enums;
 using TorroRex.Repositories.Base.Contracts;
-using TorroRex.Repositories.Base.Models;
-using TorroRex.Services.Base.Extensions;
 using TorroRex.Services.Services.Contracts;
 
 #endregion

@@ -1,13 +1,9 @@
-using TorroRex.Common.Enums.PaymentProvider;
-using TorroRex.Common.Enums.PaymentProvider.HyperPayEnums;
-using TorroRex.Entities.API.Models.CoreModels.Requests;
+using Microsoft.Extensions.Logging;
 using TorroRex.Entities.API.Models.HuaweiModels;
 using TorroRex.Entities.API.Models.HyperPayModels;
 using TorroRex.Entities.API.Models.PaymentModels.Requests;
-using TorroRex.Entities.API.Models.PaymentModels.Response;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Enums;
-using TorroRex.Services.Services.Base;
 using System;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -15,7 +11,6 @@ using System.Threading.Tasks;
 using TorroRex.Common.Extensions;
 using TorroRex.Common.Enums;
 using TorroRex.Common.Exceptions;
-using TorroRex.Entities.API.Models.CoreModels.Responses;
 using TorroRex.Services.Services.Contracts;
 
 namespace TorroRex.Services.Services
@@ -52,7 +47,7 @@ namespace TorroRex.Services.Services
             Client user = await _clientRepository.Get((int)recurringPayment.AddedBy);
             ClientMsisdn userMsisdn = await _clientMsisdnRepository.Get((int)recurringPayment.AddedBy);
 
-            if (_backofficeConfiguration.General.SMSSendingEnable && userMsisdn != null)
+            if (_config.General.SMSSendingEnable && userMsisdn != null)
             {
                 string message;
                 if (user.Language == ServiceLanguage.English)
@@ -66,7 +61,7 @@ namespace TorroRex.Services.Services
 
                 await _smsService.Send(userMsisdn.PhoneNumber.ToSaudiNationalNumber(), message);
             }
-            throw new KSAException(KSAExceptionCode.HyperPay + 200000103);
+            throw new KSAException((KSAExceptionCode.HyperPay)200000103);
         }
         #endregion
     }

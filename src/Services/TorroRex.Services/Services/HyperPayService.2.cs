@@ -65,12 +65,12 @@ namespace TorroRex.Services.Services
             }
         }
 
-        private decimal GetAmountWithoutVat(decimal amount) => (amount / (1 + (_settings.General.Vat / 100)));
+        private decimal GetAmountWithoutVat(decimal amount) => (amount / (1 + (_config.General.Vat / 100)));
 
         public async Task<InitialPaymentResponse> InitializeRecurringPayment(
             RecurringPaymentRequest request, int clientId)
         {
-            if (_settings.DisabledServices.IsAutoPaymentDisabled)
+            if (_config.DisabledServices.IsAutoPaymentDisabled)
             {
                 throw new KSAException(KSAExceptionCode.General.AutoPaymentDisabled);
             }
@@ -113,7 +113,7 @@ namespace TorroRex.Services.Services
                 AssociatedOrderId = INITIALIZE_RECURRING_PAYMENT_ORDERID
             });
 
-            BackgroundJob.Schedule(() => RetryCheckStatus(paymentEntity.Id), _settings.PaymentsBackgroundConfig.RetryCheckStatusInterval);
+            BackgroundJob.Schedule(() => RetryCheckStatus(paymentEntity.Id), _config.PaymentsBackgroundConfig.RetryCheckStatusInterval);
 
             var monthlyDate = await GetMonthlyDateOfNextPayment(request.StartDate, request.EndDate, request.Msisdn);
             if (monthlyDate == DateTime.MinValue)
@@ -142,75 +142,6 @@ namespace TorroRex.Services.Services
             var email = !string.IsNullOrWhiteSpace(creator.CommunicationEmail) ? creator.CommunicationEmail : creator.Email;
 
             return new InitialPaymentResponse(paymentEntity.Id, paymentEntity.MerchantReference, email, response?.Id, recurringPayment.Id);
-        }
-
-        public async Task<ConfirmHyperPayResponse> CompleteInitializeRecurringPayment(CompleteInitialPaymentRequest request, int clientId)
-        {
-            var payment = await _paymentRepository.GetPaymentByMerchantReference(request.MerchantTransactionId);
-            
-            if (payment is null)
-            {
-                throw new KSAException(KSAExceptionCode.Payment.PaymentNotFound);
-            }
-
-            var recurringPayment = await _recurringPaymentRepository.GetByClientId(clientId);
-            
-            if (recurringPayment is null)
-            {
-                throw new KSAException(KSAExceptionCode.Payment.RecurringPaymentNotFound);
-            }
-
-            if (recurringPayment.CreatorId != clientId)
-            {
-                throw new KSAException(KSAExceptionCode.General.UnAuthorizedAccess);
-            }
-
-            var status = await _paymentRepository.GetPaymentStatus(payment.MerchantReference);
-
-            if (status != payment.Status)
-            {
-                if (status == PaymentStatus.Pending)
-                    payment.Status = PaymentStatus.Failed;
-                else
-                    payment.Status = status;
-
-                await _paymentRepository.Update(payment);
-            }
-
-            if (payment.Status == PaymentStatus.Pending)
-            {
-                payment.Status = PaymentStatus.Failed;
-            }
-
-            await _paymentRepository.Update(payment);
-
-            if (payment.Status != PaymentStatus.Completed)
-            {
-                throw new KSAException(KSAExceptionCode.HyperPay.HyperPayPaymentFailure);
-            }
-
-            return new ConfirmHyperPayResponse();
-        }
-
-        public async Task RetryCompleteInitializeRecurringPayment(Payment payment, RecurringPayment recurringPayment)
-        {
-            var result = payment.GetCheckoutResult();
-            var response = this.GetRequest<ConfirmInitializeRecurringPaymentResponse>(ConstructGetPaymentStatusUrl(payment.CheckoutId), ConstructStatusParams());
-
-            if (!result.CheckIfResultIsSuccess())
-            {
-                _logger.LogError($"Result didn't match any success code. for payment id: {payment.Id}");
-                throw new KSAException(KSAExceptionCode.HyperPay.HyperPayPaymentFailure);
-            }
-            else if (response.Result.Code != HyperPayStatus.InitializeRecurringPaymentSuccessCode)
-            {
-                throw new KSAException(KSAExceptionCode.HyperPay.HyperPayPaymentFailure);
-            }
-
-            await _paymentRepository.Update(payment);
-
-            recurringPayment.HyperPayRegistrationId = response.RegistrationId;
-            await _recurringPaymentRepository.Update(recurringPayment);
         }
 
         [DisableConcurrentExecution(82800)]
@@ -641,7 +572,7 @@ namespace TorroRex.Services.Services
                     {
                         if (HyperPayStatus.IsPending(response.Result.Code))
                         {
-                            BackgroundJob.Schedule(() => RetryCheckStatus(paymentEntity.Id), _settings.PaymentsBackgroundConfig.RetryCheckStatusInterval);
+                            BackgroundJob.Schedule(() => RetryCheckStatus(paymentEntity.Id), _config.PaymentsBackgroundConfig.RetryCheckStatusInterval);
                         }
                         else
                         {
@@ -712,12 +643,12 @@ namespace TorroRex.Services.Services
             {
                 throw new KSAException(KSAExceptionCode.Payment.RecurringPaymentIsAlreadyRegistered);
             }
-            if (existingRecurringPayments is not null && existingRecurringPayments.Count() == _settings.General.MaxAutoPaymentRecordsPerUser)
+            if (existingRecurringPayments is not null && existingRecurringPayments.Count() == _config.General.MaxAutoPaymentRecordsPerUser)
             {
                 throw new KSAException(KSAExceptionCode.Payment.TooManyActiveRecurringPayments);
             }
 
-            if (request.Amount < _settings.General.MinPartialBillAmount && request.Amount != 0)
+            if (request.Amount < _config.General.MinPartialBillAmount && request.Amount != 0)
             {
                 throw new KSAException(KSAExceptionCode.Payment.InvalidRecurringPaymentAmount);
             }
@@ -750,15 +681,15 @@ namespace TorroRex.Services.Services
         {
             var key = CLIENT_PRIMARY_PLANS_KEY;
 
-            if (_settings.General.CachingEnableFreeCache)
+            if (_config.General.CachingEnableFreeCache)
             {
                 _memoryCache.Remove(key);
             }
 
             var allPrimaryPlans = await _memoryCache.GetOrCreateAsync(key, async entry =>
             {
-                entry.AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(_settings.General.cachingAbsoluteExpirationRelativeToNowDays);
-                entry.SetSlidingExpiration(TimeSpan.FromDays(_settings.General.cachingSlidingExpirationDays));
+                entry.AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(_config.General.cachingAbsoluteExpirationRelativeToNowDays);
+                entry.SetSlidingExpiration(TimeSpan.FromDays(_config.General.cachingSlidingExpirationDays));
                 return await _primaryPlanRepository.GetAll();
             });
 

@@ -2,16 +2,12 @@ using Microsoft.Extensions.Logging;
 using TorroRex.Common.Exceptions;
 using TorroRex.Common.Extensions;
 using TorroRex.Entities.API.Models.Adjust;
-using TorroRex.Entities.API.Models.ClientModels.DTO;
-using TorroRex.Entities.API.Models.CommitmentModels.DTO;
 using TorroRex.Entities.API.Models.HyperPayModels;
-using TorroRex.Entities.API.Models.Import;
 using TorroRex.Entities.API.Models.PaymentModels.DTO;
 using TorroRex.Entities.API.WebParams;
 using TorroRex.Entities.Constants;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Enums;
-using TorroRex.Entities.Mapping;
 using TorroRex.Repositories.Repositories.Contracts;
 using TorroRex.Repositories.Repositories.Contracts.Plans;
 using TorroRex.Services.Helpers;
@@ -30,17 +26,13 @@ using TorroRex.Entities.API.Models.HyperPayModels;
 using TorroRex.Entities.API.Models.OrderSummaryModels;
 using TorroRex.Entities.API.Models.Base;
 using TorroRex.Entities.API.Models.CommitmentModels;
-using TorroRex.Entities.API.Models.OTO_Data.Migration;
 using TorroRex.Entities.API.Models.OTOModels.DTO;
 using TorroRex.Entities.API.Models.PaymentModels.DTO;
 using TorroRex.Entities.API.Models.PaymentModels.Requests;
 using TorroRex.Entities.API.Models.PlanModels;
 using TorroRex.Entities.API.Models.PlanModels.PrimaryPlans;
-using TorroRex.Entities.API.Models.PlanModels.SecondaryPlans;
 using TorroRex.Entities.API.Models.RechargeDenominationModels.DTO;
 using TorroRex.Entities.API.Models.RechargeDenominationModels.Requests;
-using TorroRex.Entities.API.Models.ServiceModels;
-using TorroRex.Entities.API.Models.ServiceModels.Requests;
 using TorroRex.Entities.API.Models.UserModels;
 using TorroRex.Entities.API.WebParams;
 using TorroRex.Entities.API.WebParams.Base;
@@ -48,19 +40,11 @@ using TorroRex.Entities.Constants;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Enums;
 using TorroRex.Entities.Extensions;
-using TorroRex.Entities.HttpRequest;
-using TorroRex.Entities.Jobs;
-using TorroRex.Entities.Mapping;
 using TorroRex.Repositories.Base;
 using TorroRex.Repositories.Base.Contracts;
 using TorroRex.Repositories.Repositories.Contracts;
 using TorroRex.Repositories.Repositories.Contracts.Plans;
-using TorroRex.Services.Extensions;
-using TorroRex.Services.HttpRequester;
 using TorroRex.Services.Services.Contracts;
-using TorroRex.Services.Services.DTO_s;
-using TorroRex.Services.Wso2ServiceProxies;
-using TorroRex.Services.XmlSchema;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -71,18 +55,14 @@ using System.Threading;
 using System.Threading.Tasks;
 using RestSharp;
 using TorroRex.Entities.API.Models.HyperPayModels;
-using TorroRex.Entities.HttpRequest;
-using TorroRex.Entities.HttpRequest;
 using TorroRex.Entities.API.WebParams.Base;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Enums;
-using TorroRex.Entities.HttpRequest;
 using Hangfire;
 using TorroRex.Entities.API.WebParams.Base;
 using TorroRex.Entities.API.Models.Base;
 using TorroRex.Entities.API.Models.PaymentModels;
 using TorroRex.Entities.API.Models.PaymentModels.DTO;
-using TorroRex.Entities.API.Models.ServiceModels;
 using TorroRex.Entities.API.WebParams.Base;
 using Rest = RestSharp;
 
@@ -126,15 +106,6 @@ namespace TorroRex.Services.Services
 
         #region GetPaymentDetails
 
-        private async Task<PaymentDetailsResponse> GetPaymentDetailsBase(Payment paymentRecord)
-        {
-            var body = new GetPaymentDetailsRequest(paymentRecord);
-            var encrypted = await RequestEncrypit(body);
-
-            var paymetDetailsResult = await SendToGet<PaymentDetailsResponse>(_hyperPayConfig.GetPaymentDetailsUrl + encrypted.Data);
-            return paymetDetailsResult;
-        }
-
         public async Task<ConfirmHyperPayResponse> GetPaymentDetails(Payment paymentRecord, int clientId, ServiceLanguage serviceLanguage= ServiceLanguage.English)
         {
             PaymentDetailsResponse response = await GetPaymentDetailsBase(paymentRecord);
@@ -157,10 +128,10 @@ namespace TorroRex.Services.Services
 
             if (pendingPayments == null || !pendingPayments.Any()) return;
             // check the pending transaction duration
-            if (_hyperPayConfig.PendingTransactionDurationInMin > 0)
+            if (_config.HyperPayConfig.PendingTransactionDurationInMin > 0)
             {
                 pendingPayments = pendingPayments
-                    .Where(p => p.CreatedDate > DateTime.UtcNow.AddMinutes(-_hyperPayConfig.PendingTransactionDurationInMin))
+                    .Where(p => p.CreatedDate > DateTime.UtcNow.AddMinutes(-_config.HyperPayConfig.PendingTransactionDurationInMin))
                     .ToList();
             }
             if (pendingPayments == null || !pendingPayments.Any()) return;
@@ -212,12 +183,6 @@ namespace TorroRex.Services.Services
 
         #endregion GetAllByClient
 
-        public async Task RetryCheckStatus(int paymentId)
-        {
-            Payment payment = null;
-            payment = await _paymentRepository.Get(paymentId);
-            await UpdateStatusForAllPending();
-        }
         public async Task Refund(Payment payment)
         {
             RecurringPaymentData recurringPaymentData = null;

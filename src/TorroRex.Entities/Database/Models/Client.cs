@@ -11,7 +11,7 @@ namespace TorroRex.Entities.Database.Models
         public string FirstName { get; set; }
         public string LastName { get; set; }
         public string HuaweiCustomerId { get; set; }
-        public string PaymentType { get; set; }
+        public PaymentType PaymentType { get; set; }
         public bool IsNewUser { get; set; }
         public DateTime SubscriptionDate { get; set; }
         public string CommunicationEmail { get; set; }
@@ -24,5 +24,7 @@ namespace TorroRex.Entities.Database.Models
         public Guid Guid { get; set; }
         public bool? IsNewPool { get; set; }
         public string HuaweiAccountId { get; set; }
+        public ServiceLanguage Language { get; set; }
+        public ClientStatus Status { get; set; }
     }
 }

@@ -1,8 +1,12 @@
+using TorroRex.Entities.Enums;
+
 namespace TorroRex.Entities.Database.Models
 {
     public class Commitment
     {
         public int Id { get; set; }
         public bool IsFree { get; set; }
+        public int PrimaryPlanId { get; set; }
+        public NumberTiers NumberTier { get; set; }
     }
 }

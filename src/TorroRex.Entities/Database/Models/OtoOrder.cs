@@ -1,3 +1,5 @@
+using TorroRex.Entities.Enums;
+
 namespace TorroRex.Entities.Database.Models
 {
     public class OtoOrder
@@ -8,5 +10,13 @@ namespace TorroRex.Entities.Database.Models
         public string OtoOrderId { get; set; }
         public TorroRex.Entities.Enums.DeliveryPaymentStatus? PaymentStatus { get; set; }
         public int? SelectedPlanId { get; set; }
+        public OrderType Type { get; set; }
+        public string BoughtItemName { get; set; }
+        public int ClientId { get; set; }
+        public NumberTiers NumberTier { get; set; }
+        public int? SecondaryPlanId { get; set; }
+        public PickupType DeliveryType { get; set; }
+        public int ExtraSimCount { get; set; }
+        public SimType SimType { get; set; }
     }
 }

@@ -29,5 +29,7 @@ namespace TorroRex.Entities.Database.Models
         public bool HasESim { get; set; }
         public decimal ESimPrice { get; set; }
         public bool IsRealHybrid { get; set; }
+        public decimal OldPrice { get; set; }
+        public bool HasDiscount { get; set; }
     }
 }

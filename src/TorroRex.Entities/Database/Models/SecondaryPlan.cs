@@ -18,5 +18,8 @@ namespace TorroRex.Entities.Database.Models
         public string OfferingName { get; set; }
         public TorroRex.Entities.Enums.Plan.PlanType PlanType { get; set; }
         public bool SendInitialBalance { get; set; }
+        public decimal OldPrice { get; set; }
+        public bool HasDiscount { get; set; }
+        public TorroRex.Entities.Enums.PaymentType PaymentType { get; set; }
     }
 }

@@ -1,3 +1,5 @@
+using System.Linq.Expressions;
+using System;
 using System.Threading.Tasks;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Repositories.Base.Contracts;
@@ -8,5 +10,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
     {
         Task<Client> GetByPhoneNumber(string phoneNumber);
         Task<Client> Get(int id);
+
+        Task<Client> FindWhere(Expression<Func<Client, bool>> predicate);
     }
 }

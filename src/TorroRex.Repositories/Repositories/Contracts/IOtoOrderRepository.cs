@@ -1,3 +1,4 @@
+using TorroRex.Entities.Enums;
 using System.Threading.Tasks;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Repositories.Base.Contracts;
@@ -8,5 +9,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
     {
         Task<OtoOrder> GetOrder(int id);
         Task<OtoOrder> GetByOtoOrderId(string otoOrderId);
+
+        Task UpdateOrderPaymentStatus(string otoOrderId, DeliveryPaymentStatus paymentStatus);
     }
 }

@@ -16,5 +16,10 @@ namespace TorroRex.Repositories.Repositories.Plans
         {
             return _dataStore.QueryFirstOrDefault<SecondaryPlan>("SELECT * FROM `SecondaryPlan` WHERE `OfferingId` = @offeringId LIMIT 1", new { offeringId });
         }
+
+        public Task<SecondaryPlan> GetById(int id)
+        {
+            return Find(id);
+        }
     }
 }

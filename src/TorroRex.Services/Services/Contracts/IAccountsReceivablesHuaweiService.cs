@@ -24,5 +24,7 @@ namespace TorroRex.Services.Services.Contracts
         Task TransferBenefit(Entities.API.Models.BenefitsSharing.ShareRequest request, ClientMsisdn transferor, SharedBenefitsConfiguration config, string offeringId, ServiceLanguage language);
 
         PaymentType GetPaymentType(PrimaryPlan primaryPlan);
+
+        Task<(decimal TotalNetAmount, decimal BillAmount, decimal DueAmount)> QueryTotalNetAmount(string msisdn);
     }
 }

@@ -1,3 +1,5 @@
+using TorroRex.Entities.API.Models.OTOModels.DTO;
+using TorroRex.Common.Exceptions;
 using TorroRex.Entities.API.Models.PaymentModels.DTO;
 using TorroRex.Entities.API.Models.PaymentModels.Requests;
 using TorroRex.Entities.Database.Models;
@@ -12,5 +14,11 @@ namespace TorroRex.Services.Services.Contracts
         Task<R> CreateOrder(T order, int? clientId, ServiceLanguage language);
         Task CompleteOrder(ConfirmPaymentRequest request, int clientId, Payment paymentRecord, UnitOfWork uow,
             Entities.API.Models.OTOModels.DTO.FullOrderDTO order, PaymentDetailsDTO paymentDetails, ServiceLanguage language);
+
+        // Only a creator of recurring (auto-payment) orders builds their model.
+        Task<FullOrderDTO> FetchRecurringOrderModel(Payment paymentRecord, Client creator, ClientAddress creatorAddress, bool isRetry, Payment previousPayment)
+        {
+            throw new KSAException(KSAExceptionCode.Order.InvalidOrderType);
+        }
     }
 }

@@ -1,3 +1,5 @@
+using TorroRex.Entities.Enums;
+using System;
 using TorroRex.Entities.API.Models.PaymentModels;
 
 namespace TorroRex.Services.Services.Contracts
@@ -5,5 +7,11 @@ namespace TorroRex.Services.Services.Contracts
     public interface IOrderFactory
     {
         IOrderCreator<T, R> GetOrderCreator<T, R>() where T : class where R : class;
+
+        // The order type a recurring order model names.
+        OrderType GetOrderType(string orderType)
+        {
+            return Enum.Parse<OrderType>(orderType, true);
+        }
     }
 }

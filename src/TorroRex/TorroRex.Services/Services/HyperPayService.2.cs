@@ -31,12 +31,12 @@ namespace TorroRex.Services.Services
             }
 
 
-            (Payment paymentRecord, StatusResponse resultDetails) = await base.GetStatusBase(request);
+            (Payment paymentRecord, StatusResponse resultDetails) = await GetStatusBase(request);
             ValidatePaymentRecord(paymentRecord, clientId);
 
             if (resultDetails.RegistrationId is null)
             {
-                PaymentDetailsResponse paymentDetailsResponse = await base.GetPaymentDetailsBase(paymentRecord);
+                PaymentDetailsResponse paymentDetailsResponse = await GetPaymentDetailsBase(paymentRecord);
                 resultDetails.RegistrationId = paymentDetailsResponse?.Payments?.FirstOrDefault()?.RegistrationId;
                 resultDetails.ResultDetails = new ResultDetails() { CardholderInitiatedTransactionID = paymentDetailsResponse?.Payments?.FirstOrDefault()?.ResultDetails?.CardholderInitiatedTransactionID };
             }
@@ -99,7 +99,7 @@ namespace TorroRex.Services.Services
                 {
                     BackgroundJob.Schedule(() =>
                        RetryCompleteInitializeRecurringPayment(paymentRecord, recurringPayment),
-                        _bgConfig.PaymentsBackgroundConfig.RetryCheckStatusInterval);
+                        _config.PaymentsBackgroundConfig.RetryCheckStatusInterval);
                 }
             }
             return new ConfirmHyperPayResponse()

@@ -16,7 +16,7 @@ namespace TorroRex.Entities.API.Models.HuaweiModels
             AccountKey = response?.Account?.AcctId;
             AcctCode = response?.Account?.AcctCode;
             PaymentType = response?.Account?.PaymentType;
-            BillCycleType = response?.Account?.BillCycleType;
+            BillCycleType = response?.Account?.BillCycleType?.ToString();
             Status = response?.Account?.Status;
         }
         public string AccountKey { get; set; }

@@ -18,5 +18,7 @@ namespace TorroRex.Entities.API.Models.HuaweiModels
             ExpireDate = expireDate;
             PaymentType = paymentType;
         }
+
+        public string Id => OfferingId;
     }
 }

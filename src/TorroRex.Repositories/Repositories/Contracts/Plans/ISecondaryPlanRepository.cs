@@ -7,5 +7,7 @@ namespace TorroRex.Repositories.Repositories.Contracts.Plans
     public interface ISecondaryPlanRepository : IBaseRepository<SecondaryPlan>
     {
         Task<SecondaryPlan> Get(string offeringId);
+
+        Task<SecondaryPlan> GetById(int id);
     }
 }

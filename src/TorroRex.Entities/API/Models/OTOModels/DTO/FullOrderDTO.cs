@@ -1,6 +1,10 @@
+using TorroRex.Entities.Database.Models;
+
 namespace TorroRex.Entities.API.Models.OTOModels.DTO
 {
     public class FullOrderDTO
     {
+        public OtoOrder Base { get; set; }
+        public string OrderType { get; set; }
     }
 }

@@ -2,5 +2,7 @@ namespace TorroRex.Entities.API.Models.PaymentModels.DTO
 {
     public class ConfirmPaymentRequest
     {
+        public int PaymentId { get; set; }
+        public string MerchantTransactionId { get; set; }
     }
 }

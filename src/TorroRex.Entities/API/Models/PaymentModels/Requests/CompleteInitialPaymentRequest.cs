@@ -1,6 +1,9 @@
+using TorroRex.Entities.API.Models.HyperPayModels;
+
 namespace TorroRex.Entities.API.Models.PaymentModels.Requests
 {
-    public class CompleteInitialPaymentRequest
+    public class CompleteInitialPaymentRequest : ConfirmHyperPayRequest
     {
+        public int RecurringPaymentId { get; set; }
     }
 }

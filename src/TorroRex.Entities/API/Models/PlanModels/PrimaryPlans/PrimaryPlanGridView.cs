@@ -22,6 +22,10 @@ namespace TorroRex.Entities.API.Models.PlanModels.PrimaryPlans
             PaymentType = plan?.PaymentType ?? PaymentType.Unknown;
             IsHybrid = plan?.IsHybrid ?? false;
             SecondaryPlanOfferingId = plan?.SecondaryPlanOfferingId;
+            Price = plan?.Price ?? 0;
         }
+
+        public decimal Price { get; set; }
+        public bool IsZeroPackage => Price == decimal.Zero;
     }
 }

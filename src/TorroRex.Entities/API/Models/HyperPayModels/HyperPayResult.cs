@@ -1,0 +1,8 @@
+namespace TorroRex.Entities.API.Models.HyperPayModels
+{
+    public class HyperPayResult
+    {
+        public string Code { get; set; }
+        public string Description { get; set; }
+    }
+}

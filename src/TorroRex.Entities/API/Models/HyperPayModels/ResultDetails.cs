@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.API.Models.HyperPayModels
+{
+    public class ResultDetails
+    {
+        public string CardholderInitiatedTransactionID { get; set; }
+    }
+}

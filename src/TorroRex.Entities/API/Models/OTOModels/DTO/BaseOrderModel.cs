@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.OTOModels.DTO
+{
+    public class BaseOrderModel
+    {
+    }
+}

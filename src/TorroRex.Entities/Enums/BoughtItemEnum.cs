@@ -1,0 +1,11 @@
+namespace TorroRex.Entities.Enums
+{
+    public enum BoughtItemEnum
+    {
+        SIM,
+        ExtraSIM,
+        BlueJunior,
+        SimReplacement,
+        RechargeAmount
+    }
+}

@@ -1,0 +1,9 @@
+namespace TorroRex.Entities.Enums
+{
+    public enum HyperPayEntityType
+    {
+        Web = 0,
+        ApplePay = 1,
+        RECURRING_MADA = 2
+    }
+}

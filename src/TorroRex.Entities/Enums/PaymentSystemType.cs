@@ -1,0 +1,10 @@
+namespace TorroRex.Entities.Enums
+{
+    public enum PaymentSystemType
+    {
+        Payfort = 0,
+        HyperPay = 1,
+        Hyperpay = HyperPay,
+        Prepaid = 2
+    }
+}

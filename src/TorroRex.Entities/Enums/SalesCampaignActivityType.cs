@@ -1,0 +1,8 @@
+namespace TorroRex.Entities.Enums
+{
+    public enum SalesCampaignActivityType
+    {
+        ReferralCode = 1,
+        AcquisitionPromoCode = 2
+    }
+}
