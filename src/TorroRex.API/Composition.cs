@@ -152,6 +152,8 @@ namespace TorroRex.API
             services.AddScoped<IRefundRequestService, RefundRequestService>();
             services.AddScoped<IRechargeDenominationRepository, RechargeDenominationRepository>();
             services.AddScoped<IRefundRequestRepository, RefundRequestRepository>();
+            services.AddScoped<IPaymentRepository, PaymentRepository>();
+            services.AddScoped<IRecurringPaymentRepository, RecurringPaymentRepository>();
             return services;
         }
     }

@@ -29,6 +29,8 @@ namespace TorroRex.StandIns
             app.MapDTone();
             app.MapPrireno();
             app.MapHuawei();
+            app.MapHyperPay();
+            app.MapPayfort();
             return app;
         }
 
