@@ -1,3 +1,6 @@
+using System;
+using System.Text.RegularExpressions;
+
 namespace TorroRex.Entities.API.Models.HyperPayModels
 {
     public class CheckStatusRequest
@@ -17,9 +20,10 @@ namespace TorroRex.Entities.API.Models.HyperPayModels
             ClientId = clientId;
         }
 
+        // HyperPay sends the notification body in hex; a body sent in Base64 is turned into hex.
         public string HexEncode()
         {
-            return EncryptedBody;
+            return Regex.IsMatch(EncryptedBody ?? "", "^([0-9A-Fa-f]{2})*$") ? EncryptedBody : Convert.ToHexString(Convert.FromBase64String(EncryptedBody));
         }
     }
 }
