@@ -183,6 +183,14 @@ namespace TorroRex.API
             services.AddScoped<IClientDeviceDetailsRepository, ClientDeviceDetailsRepository>();
             services.AddScoped<IPickedNumberValidatorService, PickedNumberValidatorService>();
             services.AddScoped<IExtraSimOtoOrderRepository, ExtraSimOtoOrderRepository>();
+            // Area PAY
+            services.AddScoped<IRechargeDenominationService, RechargeDenominationService>();
+            services.AddScoped<ITransferDenominationService, TransferDenominationService>();
+            services.AddScoped<IRefundRequestService, RefundRequestService>();
+            services.AddScoped<IRechargeDenominationRepository, RechargeDenominationRepository>();
+            services.AddScoped<IRefundRequestRepository, RefundRequestRepository>();
+            services.AddScoped<IPaymentRepository, PaymentRepository>();
+            services.AddScoped<IRecurringPaymentRepository, RecurringPaymentRepository>();
             return services;
         }
     }

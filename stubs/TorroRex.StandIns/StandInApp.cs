@@ -30,6 +30,8 @@ namespace TorroRex.StandIns
             app.MapPrireno();
             app.MapHuawei();
             app.MapVideoAPI();
+            app.MapHyperPay();
+            app.MapPayfort();
             return app;
         }
 

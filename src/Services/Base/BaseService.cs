@@ -59,5 +59,9 @@ namespace TorroRex.Services.Base
             return gatewayPercentageAccess < 0 || gatewayPercentageAccess > 9 ||
                    gatewayAccessCheck <= gatewayPercentageAccess;
         }
+
+        protected ILogger Logger => _logger;
+
+        protected ILogger _Logger => _logger;
     }
 }

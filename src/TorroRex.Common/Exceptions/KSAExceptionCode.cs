@@ -4,6 +4,7 @@ namespace TorroRex.Common.Exceptions
 {
     public static partial class KSAExceptionCode
     {
+        public const Interests Interest = Interests.Interest;
         public static readonly Enum AdjustEventApiKeyInvalid = ApiKey.AdjustEventApiKeyInvalid;
         public static readonly Enum AdjustEventApiKeyMissing = ApiKey.AdjustEventApiKeyMissing;
         public static readonly Enum GeneralStoreNameError = FlatA.GeneralStoreNameError;
@@ -125,6 +126,26 @@ namespace TorroRex.Common.Exceptions
         public static readonly Enum WBK950002 = WBK.WBK950002;
         public static readonly Enum WBK950003 = WBK.WBK950003;
         public static readonly Enum WBK950004 = WBK.WBK950004;
+        public static readonly Enum SimCardInfo = SimCard.SimCardInfo;
+        public static readonly Enum General_DataMissing = General.DataMissing;
+        public static readonly Enum Order__MSISDN_Has_Not_Been_Verified = Order.MSISDN_Has_Not_Been_Verified;
+        public static readonly Enum Client_NotFound = Client.NotFound;
+        public static readonly Enum ClientIdRequired = Client.ClientIdRequired;
+        public static readonly Enum ClientProfileNotFound = Client.ClientProfileNotFound;
+        public static readonly Enum MSISDNCouldNotBeEmpty = Client.MSISDNCouldNotBeEmpty;
+        public static readonly Enum NationalityRequired = Client.NationalityRequired;
+        public static readonly Enum WrongHeader = Client.WrongHeader;
+        public static readonly Enum ClientAddress_AddressIDNotFound = ClientAddress.AddressIDNotFound;
+        public static readonly Enum ClientAddress_DuplicatedName = ClientAddress.DuplicatedName;
+        public static readonly Enum ClientAddress_EmptyName = ClientAddress.EmptyName;
+        public static readonly Enum ClientAddress_FailedToCreate = ClientAddress.FailedToCreate;
+        public static readonly Enum ClientAddress_FailedToUpdate = ClientAddress.FailedToUpdate;
+        public static readonly Enum ClientAddress_InvalidAddressLine1 = ClientAddress.InvalidAddressLine1;
+        public static readonly Enum ClientAddress_InvalidAddressLine2 = ClientAddress.InvalidAddressLine2;
+        public static readonly Enum ClientAddress_InvalidCity = ClientAddress.InvalidCity;
+        public static readonly Enum ClientAddress_InvalidName = ClientAddress.InvalidName;
+        public static readonly Enum ClientAddress_InvalidProvince = ClientAddress.InvalidProvince;
+        public static readonly Enum ClientAddress_InvalidZipcode = ClientAddress.InvalidZipcode;
 
         public enum ApiKey
         {
@@ -183,7 +204,13 @@ namespace TorroRex.Common.Exceptions
             ServiceNotAvailable,
             Unauthenticated,
             WeakPassword,
-            DataMissing
+            DataMissing,
+            NullModel,
+            AutoPaymentDisabled,
+            OrderCreationFailed,
+            ReqiredParameters,
+            Servicer_Error,
+            UnAuthorizedAccess
         }
 
         public enum MeasureUnit
@@ -583,7 +610,8 @@ namespace TorroRex.Common.Exceptions
             PlanDoesntExist = 21001,
             Plan_Id_NotFound = 21002,
             PlansNotFound = 21003,
-            NotFound
+            NotFound,
+            MissingPlanId_Payment
         }
 
         public enum PrireNo
@@ -680,7 +708,10 @@ namespace TorroRex.Common.Exceptions
         public enum Order
         {
             INVALID_ORDER_ID = 4600,
-            MSISDN_Has_Not_Been_Verified
+            MSISDN_Has_Not_Been_Verified,
+            InvalidOrderType,
+            Invalid_Order_Type,
+            OrderNotFound
         }
 
         public enum Ding
@@ -772,7 +803,6 @@ namespace TorroRex.Common.Exceptions
             PROVIDER_IS_NOT_REACHABLE = 5119,
             SATIM_IS_NOT_REACHABLE = 5120
         }
-    
 
         public enum ClientAddress
         {
@@ -820,26 +850,74 @@ namespace TorroRex.Common.Exceptions
             Email_470002 = 470002
         }
 
-        public const Interests Interest = Interests.Interest;
-        public static readonly Enum SimCardInfo = SimCard.SimCardInfo;
-        public static readonly Enum General_DataMissing = General.DataMissing;
-        public static readonly Enum Order__MSISDN_Has_Not_Been_Verified = Order.MSISDN_Has_Not_Been_Verified;
-        public static readonly Enum Client_NotFound = Client.NotFound;
-        public static readonly Enum ClientIdRequired = Client.ClientIdRequired;
-        public static readonly Enum ClientProfileNotFound = Client.ClientProfileNotFound;
-        public static readonly Enum MSISDNCouldNotBeEmpty = Client.MSISDNCouldNotBeEmpty;
-        public static readonly Enum NationalityRequired = Client.NationalityRequired;
-        public static readonly Enum WrongHeader = Client.WrongHeader;
-        public static readonly Enum ClientAddress_AddressIDNotFound = ClientAddress.AddressIDNotFound;
-        public static readonly Enum ClientAddress_DuplicatedName = ClientAddress.DuplicatedName;
-        public static readonly Enum ClientAddress_EmptyName = ClientAddress.EmptyName;
-        public static readonly Enum ClientAddress_FailedToCreate = ClientAddress.FailedToCreate;
-        public static readonly Enum ClientAddress_FailedToUpdate = ClientAddress.FailedToUpdate;
-        public static readonly Enum ClientAddress_InvalidAddressLine1 = ClientAddress.InvalidAddressLine1;
-        public static readonly Enum ClientAddress_InvalidAddressLine2 = ClientAddress.InvalidAddressLine2;
-        public static readonly Enum ClientAddress_InvalidCity = ClientAddress.InvalidCity;
-        public static readonly Enum ClientAddress_InvalidName = ClientAddress.InvalidName;
-        public static readonly Enum ClientAddress_InvalidProvince = ClientAddress.InvalidProvince;
-        public static readonly Enum ClientAddress_InvalidZipcode = ClientAddress.InvalidZipcode;
+        public enum RechargeDenomination
+        {
+            DenominationNotFound = 6000,
+            InvalidSearchParams = 6001
+        }
+
+        public enum RefundRequest
+        {
+            RefundRequest01 = 6100
+        }
+
+        public enum Payment
+        {
+            AlreadySuccessPayment = 6200,
+            ClientMessageNotFound = 6201,
+            FailedToRefund = 6202,
+            HyperPayPaymentNotFoundError = 6203,
+            InvalidRecurringDateRangeDefinition = 6204,
+            InvalidRecurringPaymentAmount = 6205,
+            MaximumPaymentCharLength = 6206,
+            MerchantReferrence_Missing = 6207,
+            MonthlyDateNull = 6208,
+            Not_Found = 6209,
+            PaymentClientMismatch = 6210,
+            PaymentNotExist = 6211,
+            PrimaryPlanDoesNotSupportRecurringPayment = 6212,
+            RecurringPaymentCanNotHaveDuplicateNames = 6213,
+            RecurringPaymentCanNotHaveEmptyName = 6214,
+            RecurringPaymentGotCancelled = 6215,
+            RecurringPaymentIsAlreadyRegistered = 6216,
+            RecurringPaymentMustHaveStartAndEndDate = 6217,
+            RecurringPaymentNoOutstandingInvoice = 6218,
+            RecurringPaymentNotFound = 6219,
+            RecurringPaymentNotFoundOrAlreadyExist = 6220,
+            RecurringPaymentRecordFound = 6221,
+            RecurringPaymentRecordFoundCompleted = 6222,
+            Signature_Mismatch = 6223,
+            TooManyActiveRecurringPayments = 6224,
+            UnableToRegisterOnMSISDN = 6225
+        }
+
+        public enum HyperPay
+        {
+            EmptyTransactionMessage = 6300,
+            ExceedTransactions = 6301,
+            FailedToCheckout = 6302,
+            FreeOrder = 6303,
+            HyperPayFailedCheckout = 6304,
+            HyperpayGetStatusError = 6305,
+            InsufficientFunds = 6306,
+            InternalError = 6307,
+            InternalError_106 = 6308,
+            InvalidAuthTag = 6309,
+            InvalidCardBrandSelectsForThisCountry = 6310,
+            PaymentAmountNotCorrect = 6311,
+            PaymentMethodNotEnabled = 6312,
+            UnprocessableEntity = 6313,
+            WrongAmount = 6314
+        }
+
+        public enum ClientMSISDN
+        {
+            ClientMSISDNNotFound = 6400
+        }
+
+        public enum Commitment
+        {
+            ValueInvalid = 6500
+        }
     }
 }

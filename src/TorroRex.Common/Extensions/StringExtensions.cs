@@ -39,5 +39,15 @@ namespace TorroRex.Common.Extensions
         {
             return !string.IsNullOrWhiteSpace(value) && Regex.IsMatch(value, @"^[\p{L}\p{M}\p{N}\s\-,.'/#()&]+$");
         }
+
+        public static bool IsArabicText(this string text)
+        {
+            return !string.IsNullOrEmpty(text) && text.Any(c => c >= '\u0600' && c <= '\u06FF');
+        }
+
+        public static string Base64ToHex(this string base64)
+        {
+            return Convert.ToHexString(Convert.FromBase64String(base64));
+        }
     }
 }

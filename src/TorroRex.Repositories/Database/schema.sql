@@ -23,6 +23,22 @@ CREATE TABLE IF NOT EXISTS `AbsherTokenProcess` (
     `CheckStatusDate` DATETIME(6) NULL
 );
 
+CREATE TABLE IF NOT EXISTS `AcquisitionPromoCodeLog` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Msisdn` TEXT NULL,
+    `PromoCode` TEXT NULL,
+    `OfferId` TEXT NULL,
+    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `DiscountAmount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `Status` INT NOT NULL DEFAULT 0,
+    `Validity` INT NOT NULL DEFAULT 0,
+    `OrderId` INT NOT NULL DEFAULT 0,
+    `DiscountValidityMonths` INT NOT NULL DEFAULT 0
+);
+
 CREATE TABLE IF NOT EXISTS `ActivationTokenProcess` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `OrderId` INT NOT NULL DEFAULT 0,
@@ -215,7 +231,8 @@ CREATE TABLE IF NOT EXISTS `Commitment` (
     `PlanId` INT NOT NULL DEFAULT 0,
     `NumberTier` INT NOT NULL DEFAULT 0,
     `NameEN` TEXT NULL,
-    `NameAR` TEXT NULL
+    `NameAR` TEXT NULL,
+    `PrimaryPlanId` INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `Country` (
@@ -337,7 +354,7 @@ CREATE TABLE IF NOT EXISTS `ExtraSimOtoOrder` (
     `Msisdn` TEXT NULL,
     `ICCID` TEXT NULL,
     `ExternalOrderId` TEXT NULL,
-    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `Price` DECIMAL(18,4) NULL,
     `ActivationStatus` INT NULL,
     `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     `ModifiedDate` DATETIME(6) NULL
@@ -442,7 +459,11 @@ CREATE TABLE IF NOT EXISTS `OtoOrder` (
     `Type` INT NOT NULL DEFAULT 0,
     `SimType` INT NOT NULL DEFAULT 0,
     `BoughtItemName` TEXT NULL,
-    `SimReplacementActivationStatus` INT NULL
+    `SimReplacementActivationStatus` INT NULL,
+    `NumberTier` INT NOT NULL DEFAULT 0,
+    `SecondaryPlanId` INT NULL,
+    `DeliveryType` INT NOT NULL DEFAULT 0,
+    `ExtraSimCount` INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `OutgoingLogEntry` (
@@ -457,6 +478,33 @@ CREATE TABLE IF NOT EXISTS `OutgoingLogEntry` (
     `StatusCode` INT NULL,
     `CreationDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     `IsFail` TINYINT(1) NULL
+);
+
+CREATE TABLE IF NOT EXISTS `Payment` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Email` TEXT NULL,
+    `Msisdn` TEXT NULL,
+    `CreatedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedDate` DATETIME(6) NULL,
+    `Status` INT NOT NULL DEFAULT 0,
+    `MerchantReference` TEXT NULL,
+    `AssociatedOrderId` TEXT NULL,
+    `Amount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `PaymentMethod` INT NOT NULL DEFAULT 0,
+    `PaymentSystemType` INT NOT NULL DEFAULT 0,
+    `EntityType` INT NOT NULL DEFAULT 0,
+    `CheckoutId` TEXT NULL,
+    `PaymentId` TEXT NULL,
+    `JobId` TEXT NULL,
+    `CheckStatusTrialCount` INT NOT NULL DEFAULT 0,
+    `RequestStatus` TEXT NULL,
+    `RequestMessage` TEXT NULL,
+    `TransactionStatus` TEXT NULL,
+    `TransactionMessage` TEXT NULL,
+    `ParentPaymentId` INT NULL,
+    `PaymentFlowStatus` INT NOT NULL DEFAULT 0,
+    `RecurringPaymentId` INT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `PickedMsisdnLog` (
@@ -523,7 +571,9 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `IsRealHybrid` TINYINT(1) NOT NULL DEFAULT 0,
     `CRMOfferingId` INT NOT NULL DEFAULT 0,
     `FreeSimCount` INT NOT NULL DEFAULT 0,
-    `IsZeroPackage` TINYINT(1) NOT NULL DEFAULT 0
+    `IsZeroPackage` TINYINT(1) NOT NULL DEFAULT 0,
+    `OldPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `HasDiscount` TINYINT(1) NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `Product` (
@@ -541,11 +591,74 @@ CREATE TABLE IF NOT EXISTS `Product` (
     `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0
 );
 
+CREATE TABLE IF NOT EXISTS `RechargeDenomination` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Denomination` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `ValidityEN` TEXT NULL,
+    `ValidityAR` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `RecurringPayment` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Name` TEXT NULL,
+    `Msisdn` TEXT NULL,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `CreatorId` INT NOT NULL DEFAULT 0,
+    `AddedBy` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `Email` TEXT NULL,
+    `Amount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `StartDate` DATETIME(6) NULL,
+    `EndDate` DATETIME(6) NULL,
+    `MonthlyDate` DATETIME(6) NULL,
+    `ExpectedMonthlyDate` DATETIME(6) NULL,
+    `LastApprovalDate` DATETIME(6) NULL,
+    `Status` INT NOT NULL DEFAULT 0,
+    `IsEnabled` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0,
+    `AccountType` TEXT NULL,
+    `OfferingId` TEXT NULL,
+    `EntityType` INT NOT NULL DEFAULT 0,
+    `InstrumentPaymentMethod` INT NOT NULL DEFAULT 0,
+    `RegistrationId` TEXT NULL,
+    `CardholderInitiatedTransactionID` TEXT NULL,
+    `LastTransactionPaymentId` INT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `ReferralCodeLog` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Msisdn` TEXT NULL,
+    `RefferalCode` TEXT NULL,
+    `OfferId` TEXT NULL,
+    `Status` INT NOT NULL DEFAULT 0,
+    `OrderId` INT NOT NULL DEFAULT 0,
+    `ReferredClientId` INT NULL,
+    `ReferredClientMsisdn` TEXT NULL,
+    `ReferredDiscountAmount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `ReferredPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `BonusBalance` DECIMAL(18,4) NOT NULL DEFAULT 0
+);
+
 CREATE TABLE IF NOT EXISTS `ReferralCodeOffers` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `PaymentType` INT NOT NULL DEFAULT 0,
     `IsDefault` TINYINT(1) NOT NULL DEFAULT 0,
     `OfferId` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `RefundRequest` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Msisdn` TEXT NULL,
+    `Amount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `Reason` TEXT NULL,
+    `IsValid` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsApproved` TINYINT(1) NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedDate` DATETIME(6) NULL,
+    `ModifiedBy` INT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `RoamingDetails` (
@@ -605,7 +718,10 @@ CREATE TABLE IF NOT EXISTS `SecondaryPlan` (
     `OfferingName` TEXT NULL,
     `PlanType` INT NOT NULL DEFAULT 0,
     `SendInitialBalance` TINYINT(1) NOT NULL DEFAULT 0,
-    `IsHilalPlan` TINYINT(1) NOT NULL DEFAULT 0
+    `IsHilalPlan` TINYINT(1) NOT NULL DEFAULT 0,
+    `OldPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `HasDiscount` TINYINT(1) NOT NULL DEFAULT 0,
+    `PaymentType` INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `SecurityPIN` (

@@ -48,5 +48,10 @@ namespace TorroRex.Repositories.Repositories
         {
             return _dataStore.Execute("UPDATE `ClientAddress` SET `IsDefault` = 0 WHERE `Id` IN @ids", new { ids = addresses.Select(a => a.Id).ToList() });
         }
+
+        public Task<ClientAddress> GetLatestAddress(int clientId)
+        {
+            return _dataStore.QueryFirstOrDefault<ClientAddress>("SELECT * FROM `ClientAddress` WHERE `ClientId` = @clientId ORDER BY `Id` DESC LIMIT 1", new { clientId });
+        }
     }
 }

@@ -1,3 +1,4 @@
+using TorroRex.Entities.Enums;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using TorroRex.Entities.Database.Models;
@@ -16,6 +17,11 @@ namespace TorroRex.Repositories.Repositories
         public Task<IEnumerable<Commitment>> GetByPlan(int planId)
         {
             return _dataStore.Query<Commitment>("SELECT * FROM `Commitment` WHERE `PlanId` = @planId", new { planId });
+        }
+
+        public Task<Commitment> GetClientPlan(int primaryPlanId, NumberTiers numberTier)
+        {
+            return _dataStore.QueryFirstOrDefault<Commitment>("SELECT * FROM `Commitment` WHERE `PrimaryPlanId` = @primaryPlanId AND `NumberTier` = @numberTier ORDER BY `Id` LIMIT 1", new { primaryPlanId, numberTier });
         }
     }
 }

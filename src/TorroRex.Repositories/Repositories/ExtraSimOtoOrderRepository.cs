@@ -24,5 +24,10 @@ namespace TorroRex.Repositories.Repositories
         {
             return _dataStore.Execute("DELETE FROM `ExtraSimOtoOrder` WHERE `OtoOrderId` = @otoOrderId", new { otoOrderId });
         }
+
+        public Task<IEnumerable<ExtraSimOtoOrder>> FindByOtoOrderId(int otoOrderId)
+        {
+            return _dataStore.Query<ExtraSimOtoOrder>("SELECT * FROM `ExtraSimOtoOrder` WHERE `OtoOrderId` = @otoOrderId ORDER BY `Id`", new { otoOrderId });
+        }
     }
 }

@@ -62,5 +62,10 @@ namespace TorroRex.Repositories.Repositories
         {
             return _dataStore.Query<OtoOrder>("SELECT o.* FROM `OtoOrder` o WHERE o.`ClientId` = @clientId AND EXISTS (SELECT 1 FROM `ExtraSimOtoOrder` e WHERE e.`OtoOrderId` = o.`Id`)", new { clientId });
         }
+
+        public Task UpdateOrderPaymentStatus(string otoOrderId, DeliveryPaymentStatus paymentStatus)
+        {
+            return _dataStore.Execute("UPDATE `OtoOrder` SET `PaymentStatus` = @paymentStatus WHERE `OtoOrderId` = @otoOrderId", new { otoOrderId, paymentStatus });
+        }
     }
 }

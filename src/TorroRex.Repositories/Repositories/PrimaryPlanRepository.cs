@@ -23,5 +23,10 @@ namespace TorroRex.Repositories.Repositories
         {
             return _dataStore.QueryFirstOrDefault<PrimaryPlan>("SELECT * FROM `PrimaryPlan` WHERE `IsMultiSimPlan` = 1 AND `PaymentType` = @paymentType AND (@canUseFreeSimPlan OR `Price` > 0) ORDER BY `Price`, `Id` LIMIT 1", new { paymentType, canUseFreeSimPlan });
         }
+
+        public Task<PrimaryPlan> GetById(int id)
+        {
+            return Find(id);
+        }
     }
 }

@@ -13,5 +13,7 @@ namespace TorroRex.Entities.Database.Models
         public string NameEN { get; set; }
 
         public string NameAR { get; set; }
+
+        public int PrimaryPlanId { get; set; }
     }
 }

@@ -1,3 +1,4 @@
+using TorroRex.Entities.Enums;
 namespace TorroRex.Entities.Database.Models
 {
     public class OtoOrder
@@ -13,5 +14,13 @@ namespace TorroRex.Entities.Database.Models
         public TorroRex.Entities.Enums.SimType SimType { get; set; }
         public string BoughtItemName { get; set; }
         public TorroRex.Entities.Enums.SimActivationStatus? SimReplacementActivationStatus { get; set; }
+
+        public NumberTiers NumberTier { get; set; }
+
+        public int? SecondaryPlanId { get; set; }
+
+        public PickupType DeliveryType { get; set; }
+
+        public int ExtraSimCount { get; set; }
     }
 }

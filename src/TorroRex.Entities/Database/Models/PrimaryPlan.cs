@@ -35,5 +35,9 @@ namespace TorroRex.Entities.Database.Models
         public int FreeSimCount { get; set; }
 
         public bool IsZeroPackage { get; set; }
+
+        public decimal OldPrice { get; set; }
+
+        public bool HasDiscount { get; set; }
     }
 }

@@ -19,5 +19,11 @@ namespace TorroRex.Entities.Database.Models
         public TorroRex.Entities.Enums.Plan.PlanType PlanType { get; set; }
         public bool SendInitialBalance { get; set; }
         public bool IsHilalPlan { get; set; }
+
+        public decimal OldPrice { get; set; }
+
+        public bool HasDiscount { get; set; }
+
+        public TorroRex.Entities.Enums.PaymentType PaymentType { get; set; }
     }
 }

@@ -14,5 +14,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task<IEnumerable<ClientAddress>> GetShippingAddresses(int clientId);
         Task<IEnumerable<ClientAddress>> GetNationalAddresses(int clientId);
         Task ResetShippingAddress(IEnumerable<ClientAddress> addresses);
+
+        Task<ClientAddress> GetLatestAddress(int clientId);
     }
 }

@@ -1,3 +1,5 @@
+using System.Linq.Expressions;
+using System;
 using System.Collections.Generic;
 using TorroRex.Entities.API.Models.Base;
 using TorroRex.Entities.API.Models.ClientModels;
@@ -38,5 +40,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task<IEnumerable<ClientGridView>> GetGridView(ClientParameters parameters);
 
         Task<TotalsBase<TView>> GetTotalsViewReport<TParameters, TView>(TParameters parameters, string countColumn) where TParameters : WebParameters;
+
+        Task<Client> FindWhere(Expression<Func<Client, bool>> predicate);
     }
 }

@@ -1,3 +1,4 @@
+using TorroRex.Entities.Enums;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using TorroRex.Entities.Database.Models;
@@ -9,5 +10,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
     {
 
         Task<IEnumerable<Commitment>> GetByPlan(int planId);
+
+        Task<Commitment> GetClientPlan(int primaryPlanId, NumberTiers numberTier);
     }
 }

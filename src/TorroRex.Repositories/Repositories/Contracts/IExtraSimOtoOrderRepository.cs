@@ -9,5 +9,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
     {
         Task<IEnumerable<ExtraSimOtoOrder>> GetFailedExtraSims(int numberOfDays);
         Task DeleteExtraSimOrder(int otoOrderId);
+
+        Task<IEnumerable<ExtraSimOtoOrder>> FindByOtoOrderId(int otoOrderId);
     }
 }

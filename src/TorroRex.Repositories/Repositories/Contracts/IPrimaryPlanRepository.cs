@@ -9,5 +9,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
     {
         Task<PrimaryPlan> GetJuniorSimPlan();
         Task<PrimaryPlan> GetMultiSimPlan(PaymentType paymentType, bool canUseFreeSimPlan = false);
+
+        Task<PrimaryPlan> GetById(int id);
     }
 }

@@ -19,5 +19,7 @@ namespace TorroRex.Entities.API.Models.HuaweiModels
             ExpireDate = expireDate;
             PaymentType = paymentType;
         }
+
+        public string Id => OfferingId;
     }
 }
