@@ -167,6 +167,23 @@ namespace TorroRex.API
             services.AddScoped<IMappingService, MappingService>();
             services.AddScoped<INationalityService, NationalityService>();
             services.AddScoped<IDeepLinkingService, DeepLinkingService>();
+            // Area PR
+            services.AddScoped<IOffersPromoLogRepository, OffersPromoLogRepository>();
+            services.AddScoped<IReferralCodeLogRepository, ReferralCodeLogRepository>();
+            services.AddScoped<IReferralCodeBonusRepository, ReferralCodeBonusRepository>();
+            services.AddScoped<IReferralCodeTermsRepository, ReferralCodeTermsRepository>();
+            services.AddScoped<IAcquisitionPromoCodeRepository, AcquisitionPromoCodeRepository>();
+            services.AddScoped<IAcquisitionPromoCodeLogRepository, AcquisitionPromoCodeLogRepository>();
+            services.AddScoped<IAcquisitionPromoCodeOffersRepository, AcquisitionPromoCodeOffersRepository>();
+            services.AddScoped<IPromoCodeBatchRepository, PromoCodeBatchRepository>();
+            services.AddScoped<IPromoCodeBatchPlanRepository, PromoCodeBatchPlanRepository>();
+            services.AddScoped<IPromoCodeRepository, PromoCodeRepository>();
+            services.AddScoped<IPromoCodePoolRepository, PromoCodePoolRepository>();
+            services.AddScoped<IPromoCodePoolPlanRepository, PromoCodePoolPlanRepository>();
+            services.AddScoped<IReferralCodeTermsService, ReferralCodeTermsService>();
+            services.AddScoped<IClientReferralCodeInfoService, ClientReferralCodeInfoService>();
+            // PromoCodeService, AcquisitionPromoCodeLogService and ReferralCodeLogService wait for UtilityHuaweiService (it needs ClientService),
+            // PromoCodeService also for PrimaryPlanService and SecondaryPlanService, ReferralCodeLogService also for CommitmentService.
             // ProductService waits for the OTO delivery service.
             VideoAPIPaths.BaseUrl = settings.VimeoConfig.BaseUrl;
             return services;

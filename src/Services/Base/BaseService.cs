@@ -17,6 +17,7 @@ namespace TorroRex.Services.Base
         protected IMemoryCache _memoryCache => _cache;
         protected ConfigurationSettings _appSettings => _config;
         protected ConfigurationSettings _configuration => _config;
+        protected GeneralSettings General => _config.General;
 
         public BaseService(IServiceProvider serviceProvider)
         {

@@ -95,6 +95,9 @@ namespace TorroRex.Common.Configuration
         public decimal OnboardingPostPaidVat { get; set; }
         public decimal SIMReplacementFeesWithVat { get; set; }
         public decimal SIMReplacementFeesWithoutVat { get; set; }
+        public List<string> PromoCodePrefixes { get; set; }
+        public string ReferralCodePrefix { get; set; }
+        public string ReleaseDate { get; set; }
     }
 
     public class HuaweiSettings

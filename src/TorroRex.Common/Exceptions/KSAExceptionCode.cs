@@ -553,14 +553,18 @@ namespace TorroRex.Common.Exceptions
 
         public enum Offer
         {
-            AvailablePrimaryOfferingNotExist = 22001
+            AvailablePrimaryOfferingNotExist = 22001,
+            NotFound = 22002,
+            Service_NumberHasNoPrimaryOffer = 22003
         }
 
         public enum Plan
         {
             PlanDoesntExist = 21001,
             Plan_Id_NotFound = 21002,
-            PlansNotFound = 21003
+            PlansNotFound = 21003,
+            NotFound = 21004,
+            PlanNotFound = 21005
         }
 
         public enum PrireNo
@@ -748,5 +752,65 @@ namespace TorroRex.Common.Exceptions
             PROVIDER_IS_NOT_REACHABLE = 5119,
             SATIM_IS_NOT_REACHABLE = 5120
         }
+
+        public enum ClientMSISDN
+        {
+            NotFound = 61001
+        }
+
+        public enum PromoCode
+        {
+            InvalidPrefix = 62001,
+            BatchNotFound = 62002,
+            BatchInactive = 62003,
+            InvalidCodeCount = 62004,
+            CodeCountExceedsLimit = 62005,
+            InvalidUsageContext = 62006,
+            MobilityNumberNotAllowed = 62007,
+            CodeNotFound = 62008,
+            CodeExpired = 62009,
+            CodeAlreadyUsed = 62010,
+            BatchPlanNotFound = 62011,
+            PaymentTypeMismatch = 62012,
+            PoolInactive = 62013,
+            PoolExpired = 62014,
+            PromoCodeNotValidForPlan = 62015,
+            PoolUsageLimitReached = 62016,
+            PoolCodeAlreadyUsedByUser = 62017,
+            PoolNotFound = 62018,
+            PoolCodeAlreadyExists = 62019,
+            InvalidMaxUsageCount = 62020,
+            InvalidDefaultDiscount = 62021,
+            InvalidExpiryDate = 62022,
+            PoolPlanNotFound = 62023
+        }
+
+        public enum ReferralCode
+        {
+            NumberNotEligible = 63001,
+            Invalid = 63002,
+            OfferNotEligible = 63003,
+            LimitReached = 63004,
+            NotGenerated = 63005,
+            NotValidMSISDN = 63006
+        }
+
+        public enum AcquisitionPromoCode
+        {
+            NotFound = 64001,
+            NotApplicable = 64002,
+            ExpirePromoCode = 64003,
+            AlreadyRedeemed = 64004,
+            WrongFile = 64005
+        }
+
+        public static readonly Enum Plan_NotFound = Plan.NotFound;
+        public static readonly Enum Offer_Service_NumberHasNoPrimaryOffer = Offer.Service_NumberHasNoPrimaryOffer;
+        public static readonly Enum ReferralCode_NotValidMSISDN = ReferralCode.NotValidMSISDN;
+        public static readonly Enum AcquisitionPromoCode_NotFound = AcquisitionPromoCode.NotFound;
+        public static readonly Enum AcquisitionPromoCode_NotApplicable = AcquisitionPromoCode.NotApplicable;
+        public static readonly Enum AcquisitionPromoCode_ExpirePromoCode = AcquisitionPromoCode.ExpirePromoCode;
+        public static readonly Enum AcquisitionPromoCode_AlreadyRedeemed = AcquisitionPromoCode.AlreadyRedeemed;
+        public static readonly Enum AcquisitionPromoCode_WrongFile = AcquisitionPromoCode.WrongFile;
     }
 }

@@ -12,5 +12,11 @@ namespace TorroRex.Common.Extensions
             var attribute = field?.GetCustomAttribute<DescriptionAttribute>();
             return attribute?.Description ?? value.ToString();
         }
+
+        public static DescriptionDTO GetDescriptionDTO(this Enum value)
+        {
+            var description = value.GetDescription();
+            return new DescriptionDTO { English = description, Arabic = description };
+        }
     }
 }

@@ -12,7 +12,7 @@ namespace TorroRex.Common.Helpers
             return date.ToString(HUAWEI_DATE_FORMAT, CultureInfo.InvariantCulture);
         }
 
-        public static DateTime ConvertHuaweiDateToDateTime(string date)
+        public static DateTime ConvertHuaweiDateToDateTime(this string date)
         {
             return DateTime.ParseExact(date, HUAWEI_DATE_FORMAT, CultureInfo.InvariantCulture);
         }

@@ -1,9 +1,12 @@
+using System;
+
 namespace TorroRex.Entities.Enums
 {
+    [Flags]
     public enum PromoCodeUsageContext
     {
-        Acquisition,
-        Offers,
-        Both
+        Acquisition = 1,
+        Offers = 2,
+        Both = 3
     }
 }

@@ -23,6 +23,35 @@ CREATE TABLE IF NOT EXISTS `AbsherTokenProcess` (
     `CheckStatusDate` DATETIME(6) NULL
 );
 
+CREATE TABLE IF NOT EXISTS `AcquisitionPromoCode` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `PromoCode` TEXT NULL,
+    `CreationDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ExpiryDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `DiscountPercentage` INT NOT NULL DEFAULT 0,
+    `PaymentType` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `AcquisitionPromoCodeLog` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `PromoCode` TEXT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Msisdn` TEXT NULL,
+    `OrderId` INT NOT NULL DEFAULT 0,
+    `OfferId` TEXT NULL,
+    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `DiscountAmount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `Status` INT NOT NULL DEFAULT 0,
+    `Validity` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `DiscountValidityMonths` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `AcquisitionPromoCodeOffers` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY
+);
+
 CREATE TABLE IF NOT EXISTS `AdjustEventLog` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `Event` TEXT NULL,
@@ -139,13 +168,15 @@ CREATE TABLE IF NOT EXISTS `Client` (
     `LastNameAR` TEXT NULL,
     `Guid` CHAR(36) NULL,
     `IsNewPool` TINYINT(1) NULL,
-    `HuaweiAccountId` TEXT NULL
+    `HuaweiAccountId` TEXT NULL,
+    `Language` INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `ClientMsisdn` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `ClientId` INT NOT NULL DEFAULT 0,
     `PhoneNumber` TEXT NULL,
+    `referralcode` TEXT NULL,
     `SubscriberStatus` TEXT NULL,
     `PaymentType` TEXT NULL
 );
@@ -153,9 +184,13 @@ CREATE TABLE IF NOT EXISTS `ClientMsisdn` (
 CREATE TABLE IF NOT EXISTS `ClientReferralCodeInfo` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `Msisdn` TEXT NULL,
-    `DiscountPercentage` DECIMAL(18,4) NULL,
+    `DiscountPercentage` INT NOT NULL DEFAULT 0,
     `DiscountOfferId` TEXT NULL,
-    `PrimaryOfferingId` TEXT NULL
+    `PrimaryOfferingId` TEXT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `MsisdnId` INT NOT NULL DEFAULT 0,
+    `PrimaryPlanId` INT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `Commitment` (
@@ -345,6 +380,23 @@ CREATE TABLE IF NOT EXISTS `NumberCategoryMapping` (
     `HasDiscount` TINYINT(1) NOT NULL DEFAULT 0
 );
 
+CREATE TABLE IF NOT EXISTS `OffersPromoLog` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `ClientMsisdn` TEXT NULL,
+    `PromoCode` TEXT NULL,
+    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `DiscountPercentage` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `SecondaryOfferingId` TEXT NULL,
+    `PrimaryOfferingId` TEXT NULL,
+    `ToBeDeletedSecondaryOfferId` TEXT NULL,
+    `DiscountedOfferId` TEXT NULL,
+    `Validity` INT NOT NULL DEFAULT 0,
+    `Status` INT NOT NULL DEFAULT 0
+);
+
 CREATE TABLE IF NOT EXISTS `Operator` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `NameAR` TEXT NULL,
@@ -455,11 +507,99 @@ CREATE TABLE IF NOT EXISTS `Product` (
     `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0
 );
 
+CREATE TABLE IF NOT EXISTS `PromoCode` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `BatchId` INT NOT NULL DEFAULT 0,
+    `Code` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `PromoCodeBatch` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `BatchName` TEXT NULL,
+    `Prefix` TEXT NULL,
+    `UsageContext` INT NOT NULL DEFAULT 0,
+    `CreationDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ExpiryDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `TotalCodesCount` INT NOT NULL DEFAULT 0,
+    `DefaultDiscountPercentage` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `PaymentType` INT NULL,
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0,
+    `CreatedBy` TEXT NULL,
+    `DiscountValidityMonths` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `PromoCodeBatchPlan` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `BatchId` INT NOT NULL DEFAULT 0,
+    `PlanOfferingId` TEXT NULL,
+    `DiscountedOfferId` TEXT NULL,
+    `ToBeDeletedSecondaryOfferId` TEXT NULL,
+    `PlanType` INT NOT NULL DEFAULT 0,
+    `DiscountPercentage` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `PromoCodePool` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `PoolName` TEXT NULL,
+    `Code` TEXT NULL,
+    `UsageContext` INT NOT NULL DEFAULT 0,
+    `MaxUsageCount` INT NOT NULL DEFAULT 0,
+    `CurrentUsageCount` INT NOT NULL DEFAULT 0,
+    `DefaultDiscountPercentage` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `ValidPackagePrefix` TEXT NULL,
+    `PaymentType` INT NULL,
+    `CreationDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ExpiryDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0,
+    `CreatedBy` TEXT NULL,
+    `DiscountValidityMonths` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `PromoCodePoolPlan` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `PoolId` INT NOT NULL DEFAULT 0,
+    `OfferingId` TEXT NULL,
+    `DiscountedOfferId` TEXT NULL,
+    `ToBeDeletedSecondaryOfferId` TEXT NULL,
+    `PlanType` INT NOT NULL DEFAULT 0,
+    `DiscountPercentage` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `ReferralCodeBonus` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `BonusAmount` DECIMAL(18,4) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `ReferralCodeLog` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Msisdn` TEXT NULL,
+    `RefferalCode` TEXT NULL,
+    `OfferId` TEXT NULL,
+    `ReferredPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `ReferredDiscountAmount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `Status` INT NOT NULL DEFAULT 0,
+    `ReferredClientId` INT NOT NULL DEFAULT 0,
+    `ReferredClientMsisdn` TEXT NULL,
+    `BonusBalance` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `OrderId` INT NOT NULL DEFAULT 0
+);
+
 CREATE TABLE IF NOT EXISTS `ReferralCodeOffers` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `PaymentType` INT NOT NULL DEFAULT 0,
     `IsDefault` TINYINT(1) NOT NULL DEFAULT 0,
-    `OfferId` TEXT NULL
+    `OfferId` TEXT NULL,
+    `DiscountPercentage` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `ReferralCodeTerms` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `TermsEn` TEXT NULL,
+    `TermsAr` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `RoamingDetails` (
@@ -502,11 +642,24 @@ CREATE TABLE IF NOT EXISTS `SecondaryPlan` (
     `ValidityPeriod` TEXT NULL,
     `AdditionalBenefitAR` TEXT NULL,
     `AdditionalBenefitEN` TEXT NULL,
-    `ValidityPeriodType` TEXT NULL,
+    `ValidityPeriodType` INT NULL,
     `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
     `OfferingName` TEXT NULL,
     `PlanType` INT NOT NULL DEFAULT 0,
-    `SendInitialBalance` TINYINT(1) NOT NULL DEFAULT 0
+    `SendInitialBalance` TINYINT(1) NOT NULL DEFAULT 0,
+    `DataAllEN` TEXT NULL,
+    `DataAllAR` TEXT NULL,
+    `DataSocialEN` TEXT NULL,
+    `DataSocialAR` TEXT NULL,
+    `VoiceOnNetEN` TEXT NULL,
+    `VoiceOnNetAR` TEXT NULL,
+    `SMSAmountEN` TEXT NULL,
+    `SMSAmountAR` TEXT NULL,
+    `GigaCoinsEN` TEXT NULL,
+    `GigaCoinsAR` TEXT NULL,
+    `VoiceInternationalEN` TEXT NULL,
+    `VoiceInternationalAR` TEXT NULL,
+    `PaymentType` INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `SecurityPIN` (

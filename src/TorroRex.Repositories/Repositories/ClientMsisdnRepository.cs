@@ -26,5 +26,15 @@ namespace TorroRex.Repositories.Repositories
         {
             return _dataStore.QueryFirstOrDefault<ClientMsisdn>("SELECT * FROM `ClientMsisdn` WHERE `PhoneNumber` = @phoneNumber ORDER BY `Id` LIMIT 1", new { phoneNumber });
         }
+
+        public Task<ClientMsisdn> GetClientByReferralCode(string referralCode)
+        {
+            return _dataStore.QueryFirstOrDefault<ClientMsisdn>("SELECT * FROM `ClientMsisdn` WHERE `referralcode` = @referralCode ORDER BY `Id` LIMIT 1", new { referralCode });
+        }
+
+        public Task<ClientMsisdn> Get(int clientId, string phoneNumber)
+        {
+            return _dataStore.QueryFirstOrDefault<ClientMsisdn>("SELECT * FROM `ClientMsisdn` WHERE `ClientId` = @clientId AND `PhoneNumber` = @phoneNumber ORDER BY `Id` LIMIT 1", new { clientId, phoneNumber });
+        }
     }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Repositories.Base;
 using TorroRex.Repositories.Base.Contracts;
@@ -9,6 +11,11 @@ namespace TorroRex.Repositories.Repositories
     {
         public ClientReferralCodeInfoRepository(IDataStore dataStore) : base(dataStore)
         {
+        }
+
+        public Task<IEnumerable<ClientReferralCodeInfo>> Get(string msisdn)
+        {
+            return _dataStore.Query<ClientReferralCodeInfo>("SELECT * FROM `ClientReferralCodeInfo` WHERE `Msisdn` = @msisdn ORDER BY `Id`", new { msisdn });
         }
     }
 }

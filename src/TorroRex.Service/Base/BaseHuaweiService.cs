@@ -96,6 +96,8 @@ namespace TorroRex.Services.Base
 		protected ConfigurationSettings _settings => _config;
 		protected ConfigurationSettings _appSettings => _config;
 		protected ConfigurationSettings Config => _config;
+		protected ConfigurationSettings Settings => _config;
+		protected ILogger Logger => _logger;
 		protected IRandomGeneratorService RandomIdService => _randomGeneratorService;
 		protected IMemoryCache _memoryCache => _cache;
 		protected static HuaweiSettings Huawei => ConfigurationSettings.Current.Huawei;

@@ -120,7 +120,7 @@ namespace TorroRex.Services.Services
                 }
                 catch (Exception ex)
                 {
-                    _log.LogError(ex, "Error while Appling Promo Code");
+                    _logger.LogError(ex, "Error while Appling Promo Code");
                     throw;
                 }
             }
@@ -179,7 +179,7 @@ namespace TorroRex.Services.Services
             }
             catch (Exception ex)
             {
-                _log.LogError(ex, "Error while Canceling Referral Code");
+                _logger.LogError(ex, "Error while Canceling Referral Code");
                 throw;
             }
         }
@@ -335,7 +335,7 @@ namespace TorroRex.Services.Services
 
         public List<string> GetAvailablePrefixes()
         {
-            return _Configuration.General.PromoCodePrefixes ?? new List<string>();
+            return _config.General.PromoCodePrefixes ?? new List<string>();
         }
 
         private string GenerateRandomCode(string prefix, int length, Random random)

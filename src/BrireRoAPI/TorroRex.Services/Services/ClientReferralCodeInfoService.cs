@@ -153,15 +153,15 @@ namespace TorroRex.Services.Services
         private async Task<IEnumerable<PrimaryPlan>> GetCachedPrimaryPlans()
         {
             var key = CLIENT_PRIMARY_PLANS_KEY;
-            if (bnm.General.CachingEnableFreeCache)
+            if (_config.General.CachingEnableFreeCache)
             {
                 _memoryCache.Remove(key);
             }
 
             return await _memoryCache.GetOrCreateAsync(key, async entry =>
             {
-                entry.AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(bnm.General.cachingAbsoluteExpirationRelativeToNowDays);
-                entry.SetSlidingExpiration(TimeSpan.FromDays(bnm.General.cachingSlidingExpirationDays));
+                entry.AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(_config.General.cachingAbsoluteExpirationRelativeToNowDays);
+                entry.SetSlidingExpiration(TimeSpan.FromDays(_config.General.cachingSlidingExpirationDays));
                 return await _primaryPlanRepository.GetAll();
             });
         }
@@ -170,8 +170,8 @@ namespace TorroRex.Services.Services
             var key = MGM_CLIENT_INFO_KEY;
             return await _memoryCache.GetOrCreateAsync(key, async entry =>
             {
-                entry.AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(bnm.General.cachingAbsoluteExpirationRelativeToNowDays);
-                entry.SetSlidingExpiration(TimeSpan.FromDays(bnm.General.cachingSlidingExpirationDays));
+                entry.AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(_config.General.cachingAbsoluteExpirationRelativeToNowDays);
+                entry.SetSlidingExpiration(TimeSpan.FromDays(_config.General.cachingSlidingExpirationDays));
                 return await _clientReferralCode.GetAll();
             });
         }

@@ -24,5 +24,6 @@ namespace TorroRex.Entities.Database.Models
         public Guid Guid { get; set; }
         public bool? IsNewPool { get; set; }
         public string HuaweiAccountId { get; set; }
+        public TorroRex.Entities.Enums.ServiceLanguage Language { get; set; }
     }
 }

@@ -6,5 +6,6 @@ namespace TorroRex.Entities.Database.Models
         public TorroRex.Entities.Enums.PaymentType PaymentType { get; set; }
         public bool IsDefault { get; set; }
         public string OfferId { get; set; }
+        public int DiscountPercentage { get; set; }
     }
 }

@@ -1,6 +1,17 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Enums;
+using TorroRex.Repositories.Base.Contracts;
+
 namespace TorroRex.Repositories.Repositories.Contracts
 {
-    public interface IAcquisitionPromoCodeLogRepository
+    public interface IAcquisitionPromoCodeLogRepository : IBaseRepository<AcquisitionPromoCodeLog>
     {
+        Task<AcquisitionPromoCodeLog> GetLastLog(string promoCode, string msisdn);
+        Task<AcquisitionPromoCodeLog> GetLastLog(string promoCode, int clientId, string msisdn);
+        Task<AcquisitionPromoCodeLog> GetPromoLogByOrderAndPromo(int orderId, string promoCode);
+        Task<IEnumerable<AcquisitionPromoCodeLog>> GetPromoLogs(string promoCode);
+        Task<AcquisitionPromoCodeLog> GetLastLogByPromoCodeAndStatus(string promoCode, int status);
     }
 }

@@ -9,5 +9,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task<ClientMsisdn> Get(int clientId);
         Task<ClientMsisdn> GetByBrireroNumber(string phoneNumber);
         Task<Client> GetClientByPhoneNumber(string phoneNumber);
+        Task<ClientMsisdn> GetClientByReferralCode(string referralCode);
+        Task<ClientMsisdn> Get(int clientId, string phoneNumber);
     }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Repositories.Base.Contracts;
 
@@ -5,5 +7,6 @@ namespace TorroRex.Repositories.Repositories.Contracts
 {
     public interface IClientReferralCodeInfoRepository : IBaseRepository<ClientReferralCodeInfo>
     {
+        Task<IEnumerable<ClientReferralCodeInfo>> Get(string msisdn);
     }
 }

@@ -1,6 +1,14 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Enums;
+using TorroRex.Repositories.Base.Contracts;
+
 namespace TorroRex.Repositories.Repositories.Contracts
 {
-    public interface IPromoCodeBatchPlanRepository
+    public interface IPromoCodeBatchPlanRepository : IBaseRepository<PromoCodeBatchPlan>
     {
+        Task<IEnumerable<PromoCodeBatchPlan>> GetByBatchId(int batchId);
+        Task<PromoCodeBatchPlan> GetByBatchAndPlan(int batchId, string offeringId, PromoCodePlanType planType);
     }
 }

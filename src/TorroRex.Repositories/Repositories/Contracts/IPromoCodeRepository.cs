@@ -1,6 +1,14 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Enums;
+using TorroRex.Repositories.Base.Contracts;
+
 namespace TorroRex.Repositories.Repositories.Contracts
 {
-    public interface IPromoCodeRepository
+    public interface IPromoCodeRepository : IBaseRepository<PromoCode>
     {
+        Task<PromoCode> GetByCode(string code);
+        Task<bool> CodeExists(string code);
     }
 }

@@ -1,6 +1,15 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Enums;
+using TorroRex.Repositories.Base.Contracts;
+
 namespace TorroRex.Repositories.Repositories.Contracts
 {
-    public interface IReferralCodeLogRepository
+    public interface IReferralCodeLogRepository : IBaseRepository<ReferralCodeLog>
     {
+        Task<IEnumerable<ReferralCodeLog>> Get(string code, int status);
+        Task<ReferralCodeLog> GetLastByCode(string code, string referredMsisdn);
+        Task<ReferralCodeLog> GetLogByOrderAndPromo(int orderId, string code);
     }
 }

@@ -15,5 +15,6 @@ namespace TorroRex.Entities.Database.Models.SubscriberServices
         public string IMEI { get; set; }
         public string PrimaryOfferingId { get; set; }
         public TorroRex.Entities.Database.Models.OfferingServices.PurchasedOffering PrimaryOffering { get; set; }
+        public string EffectiveDate { get; set; }
     }
 }

@@ -2,5 +2,6 @@ namespace TorroRex.Entities.API.Models.ReferralCode.RequestModels
 {
     public class ReferralEligibiltyRsp
     {
+        public bool Eligible { get; set; }
     }
 }

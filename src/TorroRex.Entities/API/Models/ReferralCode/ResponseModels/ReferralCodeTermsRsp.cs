@@ -2,5 +2,6 @@ namespace TorroRex.Entities.API.Models.ReferralCode.ResponseModels
 {
     public class ReferralCodeTermsRsp
     {
+        public string terms { get; set; }
     }
 }

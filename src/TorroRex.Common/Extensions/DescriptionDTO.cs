@@ -1,0 +1,8 @@
+namespace TorroRex.Common.Extensions
+{
+    public class DescriptionDTO
+    {
+        public string English { get; set; }
+        public string Arabic { get; set; }
+    }
+}

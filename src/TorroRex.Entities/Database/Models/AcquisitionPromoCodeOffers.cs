@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.Database.Models
+{
+    public class AcquisitionPromoCodeOffers
+    {
+        public int Id { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace TorroRex.Entities.Enums
+{
+    public enum OfferPromoStatus
+    {
+        Redeemed,
+        Added,
+        Cancelled,
+        Used
+    }
+}

@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Enums;
+using TorroRex.Repositories.Base;
+using TorroRex.Repositories.Base.Contracts;
+using TorroRex.Repositories.Repositories.Contracts;
+
+namespace TorroRex.Repositories.Repositories
+{
+    public class ReferralCodeLogRepository : BaseRepository<ReferralCodeLog>, IReferralCodeLogRepository
+    {
+        public ReferralCodeLogRepository(IDataStore dataStore) : base(dataStore)
+        {
+        }
+
+        public Task<IEnumerable<ReferralCodeLog>> Get(string code, int status)
+        {
+            return _dataStore.Query<ReferralCodeLog>("SELECT * FROM `ReferralCodeLog` WHERE `RefferalCode` = @code AND `Status` = @status ORDER BY `Id`", new { code, status });
+        }
+
+        public Task<ReferralCodeLog> GetLastByCode(string code, string referredMsisdn)
+        {
+            return _dataStore.QueryFirstOrDefault<ReferralCodeLog>("SELECT * FROM `ReferralCodeLog` WHERE `RefferalCode` = @code AND `ReferredClientMsisdn` = @referredMsisdn ORDER BY `Id` DESC LIMIT 1", new { code, referredMsisdn });
+        }
+
+        public Task<ReferralCodeLog> GetLogByOrderAndPromo(int orderId, string code)
+        {
+            return _dataStore.QueryFirstOrDefault<ReferralCodeLog>("SELECT * FROM `ReferralCodeLog` WHERE `OrderId` = @orderId AND `RefferalCode` = @code ORDER BY `Id` DESC LIMIT 1", new { orderId, code });
+        }
+    }
+}
