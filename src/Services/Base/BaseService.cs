@@ -63,5 +63,7 @@ namespace TorroRex.Services.Base
         protected ILogger Logger => _logger;
 
         protected ILogger _Logger => _logger;
+
+        protected GeneralSettings General => _config.General;
     }
 }

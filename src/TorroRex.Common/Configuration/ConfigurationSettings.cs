@@ -103,6 +103,9 @@ namespace TorroRex.Common.Configuration
         public int RefundMoneyAfterReminderDelay { get; set; }
         public int MaxAutoPaymentRecordsPerUser { get; set; }
         public decimal Vat { get; set; }
+        public List<string> PromoCodePrefixes { get; set; }
+        public string ReferralCodePrefix { get; set; }
+        public string ReleaseDate { get; set; }
     }
 
     public class HuaweiSettings

@@ -23,6 +23,15 @@ CREATE TABLE IF NOT EXISTS `AbsherTokenProcess` (
     `CheckStatusDate` DATETIME(6) NULL
 );
 
+CREATE TABLE IF NOT EXISTS `AcquisitionPromoCode` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `PromoCode` TEXT NULL,
+    `CreationDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ExpiryDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `DiscountPercentage` INT NOT NULL DEFAULT 0,
+    `PaymentType` INT NOT NULL DEFAULT 0
+);
+
 CREATE TABLE IF NOT EXISTS `AcquisitionPromoCodeLog` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
@@ -34,9 +43,13 @@ CREATE TABLE IF NOT EXISTS `AcquisitionPromoCodeLog` (
     `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
     `DiscountAmount` DECIMAL(18,4) NOT NULL DEFAULT 0,
     `Status` INT NOT NULL DEFAULT 0,
-    `Validity` INT NOT NULL DEFAULT 0,
+    `Validity` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     `OrderId` INT NOT NULL DEFAULT 0,
     `DiscountValidityMonths` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `AcquisitionPromoCodeOffers` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY
 );
 
 CREATE TABLE IF NOT EXISTS `ActivationTokenProcess` (
@@ -214,15 +227,20 @@ CREATE TABLE IF NOT EXISTS `ClientMsisdn` (
     `PhoneNumber` TEXT NULL,
     `SubscriberStatus` INT NOT NULL DEFAULT 0,
     `PaymentType` INT NOT NULL DEFAULT 0,
-    `SimType` INT NULL
+    `SimType` INT NULL,
+    `referralcode` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `ClientReferralCodeInfo` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `Msisdn` TEXT NULL,
-    `DiscountPercentage` DECIMAL(18,4) NULL,
+    `DiscountPercentage` INT NOT NULL DEFAULT 0,
     `DiscountOfferId` TEXT NULL,
-    `PrimaryOfferingId` TEXT NULL
+    `PrimaryOfferingId` TEXT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `MsisdnId` INT NOT NULL DEFAULT 0,
+    `PrimaryPlanId` INT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `Commitment` (
@@ -439,6 +457,23 @@ CREATE TABLE IF NOT EXISTS `NumberCategoryMapping` (
     `HasDiscount` TINYINT(1) NOT NULL DEFAULT 0
 );
 
+CREATE TABLE IF NOT EXISTS `OffersPromoLog` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `ClientMsisdn` TEXT NULL,
+    `PromoCode` TEXT NULL,
+    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `DiscountPercentage` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `SecondaryOfferingId` TEXT NULL,
+    `PrimaryOfferingId` TEXT NULL,
+    `ToBeDeletedSecondaryOfferId` TEXT NULL,
+    `DiscountedOfferId` TEXT NULL,
+    `Validity` INT NOT NULL DEFAULT 0,
+    `Status` INT NOT NULL DEFAULT 0
+);
+
 CREATE TABLE IF NOT EXISTS `Operator` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `NameAR` TEXT NULL,
@@ -591,6 +626,66 @@ CREATE TABLE IF NOT EXISTS `Product` (
     `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0
 );
 
+CREATE TABLE IF NOT EXISTS `PromoCode` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `BatchId` INT NOT NULL DEFAULT 0,
+    `Code` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `PromoCodeBatch` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `BatchName` TEXT NULL,
+    `Prefix` TEXT NULL,
+    `UsageContext` INT NOT NULL DEFAULT 0,
+    `CreationDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ExpiryDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `TotalCodesCount` INT NOT NULL DEFAULT 0,
+    `DefaultDiscountPercentage` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `PaymentType` INT NULL,
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0,
+    `CreatedBy` TEXT NULL,
+    `DiscountValidityMonths` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `PromoCodeBatchPlan` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `BatchId` INT NOT NULL DEFAULT 0,
+    `PlanOfferingId` TEXT NULL,
+    `DiscountedOfferId` TEXT NULL,
+    `ToBeDeletedSecondaryOfferId` TEXT NULL,
+    `PlanType` INT NOT NULL DEFAULT 0,
+    `DiscountPercentage` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `PromoCodePool` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `PoolName` TEXT NULL,
+    `Code` TEXT NULL,
+    `UsageContext` INT NOT NULL DEFAULT 0,
+    `MaxUsageCount` INT NOT NULL DEFAULT 0,
+    `CurrentUsageCount` INT NOT NULL DEFAULT 0,
+    `DefaultDiscountPercentage` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `ValidPackagePrefix` TEXT NULL,
+    `PaymentType` INT NULL,
+    `CreationDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ExpiryDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0,
+    `CreatedBy` TEXT NULL,
+    `DiscountValidityMonths` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `PromoCodePoolPlan` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `PoolId` INT NOT NULL DEFAULT 0,
+    `OfferingId` TEXT NULL,
+    `DiscountedOfferId` TEXT NULL,
+    `ToBeDeletedSecondaryOfferId` TEXT NULL,
+    `PlanType` INT NOT NULL DEFAULT 0,
+    `DiscountPercentage` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0
+);
+
 CREATE TABLE IF NOT EXISTS `RechargeDenomination` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `Denomination` DECIMAL(18,4) NOT NULL DEFAULT 0,
@@ -625,6 +720,11 @@ CREATE TABLE IF NOT EXISTS `RecurringPayment` (
     `LastTransactionPaymentId` INT NULL
 );
 
+CREATE TABLE IF NOT EXISTS `ReferralCodeBonus` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `BonusAmount` DECIMAL(18,4) NOT NULL DEFAULT 0
+);
+
 CREATE TABLE IF NOT EXISTS `ReferralCodeLog` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
@@ -645,7 +745,14 @@ CREATE TABLE IF NOT EXISTS `ReferralCodeOffers` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `PaymentType` INT NOT NULL DEFAULT 0,
     `IsDefault` TINYINT(1) NOT NULL DEFAULT 0,
-    `OfferId` TEXT NULL
+    `OfferId` TEXT NULL,
+    `DiscountPercentage` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `ReferralCodeTerms` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `TermsEn` TEXT NULL,
+    `TermsAr` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `RefundRequest` (
@@ -713,7 +820,7 @@ CREATE TABLE IF NOT EXISTS `SecondaryPlan` (
     `ValidityPeriod` TEXT NULL,
     `AdditionalBenefitAR` TEXT NULL,
     `AdditionalBenefitEN` TEXT NULL,
-    `ValidityPeriodType` TEXT NULL,
+    `ValidityPeriodType` INT NULL,
     `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
     `OfferingName` TEXT NULL,
     `PlanType` INT NOT NULL DEFAULT 0,
@@ -721,7 +828,19 @@ CREATE TABLE IF NOT EXISTS `SecondaryPlan` (
     `IsHilalPlan` TINYINT(1) NOT NULL DEFAULT 0,
     `OldPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
     `HasDiscount` TINYINT(1) NOT NULL DEFAULT 0,
-    `PaymentType` INT NOT NULL DEFAULT 0
+    `PaymentType` INT NOT NULL DEFAULT 0,
+    `DataAllEN` TEXT NULL,
+    `DataAllAR` TEXT NULL,
+    `DataSocialEN` TEXT NULL,
+    `DataSocialAR` TEXT NULL,
+    `VoiceOnNetEN` TEXT NULL,
+    `VoiceOnNetAR` TEXT NULL,
+    `SMSAmountEN` TEXT NULL,
+    `SMSAmountAR` TEXT NULL,
+    `GigaCoinsEN` TEXT NULL,
+    `GigaCoinsAR` TEXT NULL,
+    `VoiceInternationalEN` TEXT NULL,
+    `VoiceInternationalAR` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `SecurityPIN` (

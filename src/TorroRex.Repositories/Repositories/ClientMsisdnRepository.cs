@@ -37,5 +37,10 @@ namespace TorroRex.Repositories.Repositories
         {
             return _dataStore.QueryFirstOrDefault<ClientMsisdn>("SELECT * FROM `ClientMsisdn` WHERE `PhoneNumber` = @phoneNumber ORDER BY `Id` LIMIT 1", new { phoneNumber });
         }
+
+        public Task<ClientMsisdn> GetClientByReferralCode(string referralCode)
+        {
+            return _dataStore.QueryFirstOrDefault<ClientMsisdn>("SELECT * FROM `ClientMsisdn` WHERE `referralcode` = @referralCode ORDER BY `Id` LIMIT 1", new { referralCode });
+        }
     }
 }

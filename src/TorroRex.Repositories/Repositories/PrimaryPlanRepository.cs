@@ -28,5 +28,15 @@ namespace TorroRex.Repositories.Repositories
         {
             return Find(id);
         }
+
+        public Task<PrimaryPlan> Get(string offeringId)
+        {
+            return _dataStore.QueryFirstOrDefault<PrimaryPlan>("SELECT * FROM `PrimaryPlan` WHERE `OfferingId` = @offeringId ORDER BY `Id` LIMIT 1", new { offeringId });
+        }
+
+        public Task<PrimaryPlan> GetByOfferingId(string offeringId, bool isBlue)
+        {
+            return _dataStore.QueryFirstOrDefault<PrimaryPlan>("SELECT * FROM `PrimaryPlan` WHERE `OfferingId` = @offeringId AND `IsBlue` = @isBlue ORDER BY `Id` LIMIT 1", new { offeringId, isBlue });
+        }
     }
 }

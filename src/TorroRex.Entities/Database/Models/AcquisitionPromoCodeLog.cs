@@ -15,7 +15,7 @@ namespace TorroRex.Entities.Database.Models
         public decimal Price { get; set; }
         public decimal DiscountAmount { get; set; }
         public AcquisitionPromoCodeStatus Status { get; set; }
-        public int Validity { get; set; }
+        public DateTime Validity { get; set; }
         public int OrderId { get; set; }
         public int DiscountValidityMonths { get; set; }
     }

@@ -12,5 +12,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task<Client> GetClientByPhoneNumber(string phoneNumber);
         Task<ClientMsisdn> Get(int clientId, string phoneNumber);
         Task<IEnumerable<ClientMsisdn>> GetAllClientMsisdns(int clientId);
+
+        Task<ClientMsisdn> GetClientByReferralCode(string referralCode);
     }
 }

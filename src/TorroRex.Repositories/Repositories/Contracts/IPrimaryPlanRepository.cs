@@ -11,5 +11,9 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task<PrimaryPlan> GetMultiSimPlan(PaymentType paymentType, bool canUseFreeSimPlan = false);
 
         Task<PrimaryPlan> GetById(int id);
+
+        Task<PrimaryPlan> Get(string offeringId);
+
+        Task<PrimaryPlan> GetByOfferingId(string offeringId, bool isBlue);
     }
 }
