@@ -4,6 +4,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Polly;
 using Polly.Extensions.Http;
+using TorroRex.Common.Configuration;
 using TorroRex.Common.Exceptions;
 using TorroRex.Entities.API.Models.EtisalModels;
 using TorroRex.Entities.Database;
@@ -31,6 +32,9 @@ namespace TorroRex.Services.Base
         private readonly IHttpClientFactory _httpClientFactory;
         private readonly ILogger<BaseEtisalService> _logger;
         protected readonly IoutgoingLogEntryService _outgoingLogEntryService;
+        protected IMemoryCache memoryCache => _cache;
+        protected ConfigurationSettings appSettings => _config;
+        protected ConfigurationSettings _general => _config;
 
         protected BaseEtisalService(IServiceProvider serviceProvider, IHttpContextAccessor httpContextAccessor) : base(serviceProvider, httpContextAccessor)
         {

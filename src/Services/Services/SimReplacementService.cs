@@ -3,14 +3,12 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using TorroRex.Common.Exceptions;
 using TorroRex.Common.Extensions;
+using TorroRex.Entities.Enums;
 using TorroRex.Entities.API.Models.HuaweiModels;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Database.Models.InventoryServices;
-using TorroRex.Entities.Database.Models.SaleServices;
 using TorroRex.Entities.Database.Models.SubscriberServices;
 using TorroRex.Entities.Database.Models.XMLResponses.Common;
-using TorroRex.Entities.External.Huawei;
-using TorroRex.Entities.Huawei.Models;
 using TorroRex.Repositories.Repositories.Contracts;
 using TorroRex.Services.Base;
 using TorroRex.Services.Helpers;
@@ -93,7 +91,7 @@ namespace TorroRex.Services.Services
             else
                 Operator = "";
             var version = _settings.Huawei.Version;
-            var transactionId = await _randomizer.RandomId();
+            var transactionId = await _randomGeneratorService.RandomId();
             string requestHeader =
                 string.Format(@"<com:ReqHeader>
                         <com:Version>{0}</com:Version>

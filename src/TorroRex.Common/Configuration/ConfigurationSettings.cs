@@ -44,6 +44,9 @@ namespace TorroRex.Common.Configuration
         public GatewayPercentageAccessSettings GatewayPercentageAccess { get; set; }
         public DepositTextSettings DepositText { get; set; }
         public MailChimpSettings MailChimpConfig { get; set; }
+        public HuaweiTroubleTicketsSettings HuaweiTroubleTickets { get; set; }
+        public TCCConfigSettings TCCConfig { get; set; }
+        public BlueConfigSettings BlueConfig { get; set; }
     }
 
     public class ConnectionStringsSettings
@@ -95,6 +98,9 @@ namespace TorroRex.Common.Configuration
         public decimal OnboardingPostPaidVat { get; set; }
         public decimal SIMReplacementFeesWithVat { get; set; }
         public decimal SIMReplacementFeesWithoutVat { get; set; }
+        public string TempSuspensionOfferId { get; set; }
+        public decimal ActivateSuspensionFees { get; set; }
+        public decimal SuspensionFeesPerDay { get; set; }
     }
 
     public class HuaweiSettings
@@ -111,6 +117,13 @@ namespace TorroRex.Common.Configuration
         public string ArServicesContractName { get; set; }
         public string ArServicesURL { get; set; }
         public string EncryptionKey { get; set; }
+        public string FNFGroupId { get; set; }
+        public string FNFOfferId { get; set; }
+        public string FNFOfferingId { get; set; }
+        public string JuniorSubOfferId { get; set; }
+        public int PickESimNumberOfTries { get; set; }
+        public string CallScreenNumberOfferId { get; set; }
+        public string CallScreenCountryOfferId { get; set; }
     }
 
     public class SematiSettings
@@ -191,6 +204,9 @@ namespace TorroRex.Common.Configuration
     public class EtisalTroubleTicketsSettings
     {
         public string URL { get; set; }
+        public string GrantType { get; set; }
+        public string UserName { get; set; }
+        public string Password { get; set; }
     }
 
     public class AdjustSettings
@@ -291,6 +307,7 @@ namespace TorroRex.Common.Configuration
     public class GatewayPercentageAccessSettings
     {
         public int AccountBalanceAndFreeUnitAccess { get; set; }
+        public int CarouselAccess { get; set; }
     }
 
     public class BalanceTransferSettings
@@ -313,5 +330,26 @@ namespace TorroRex.Common.Configuration
         public string RegisterationAudienceId { get; set; }
         public string SimOrderAudienceId { get; set; }
         public string SimActivationAudienceId { get; set; }
+    }
+
+    public class HuaweiTroubleTicketsSettings
+    {
+        public string URL { get; set; }
+        public string Channel { get; set; }
+        public string OperatorId { get; set; }
+        public string TenantId { get; set; }
+        public string UserName { get; set; }
+        public string Password { get; set; }
+    }
+
+    public class TCCConfigSettings
+    {
+        public string EndPoint { get; set; }
+        public string Token { get; set; }
+    }
+
+    public class BlueConfigSettings
+    {
+        public string BlueUnitMeasure { get; set; }
     }
 }

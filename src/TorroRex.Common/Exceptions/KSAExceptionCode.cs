@@ -125,6 +125,31 @@ namespace TorroRex.Common.Exceptions
         public static readonly Enum WBK950002 = WBK.WBK950002;
         public static readonly Enum WBK950003 = WBK.WBK950003;
         public static readonly Enum WBK950004 = WBK.WBK950004;
+        public static readonly Enum Etisal530001 = EtisalFlat.Etisal530001;
+        public static readonly Enum Etisal530002 = EtisalFlat.Etisal530002;
+        public static readonly Enum Etisal530003 = EtisalFlat.Etisal530003;
+        public static readonly Enum Etisal530005 = EtisalFlat.Etisal530005;
+        public static readonly Enum Client20004 = EtisalFlat.Client20004;
+        public static readonly Enum Client20033 = EtisalFlat.Client20033;
+        public static readonly Enum General10714 = EtisalFlat.General10714;
+        public static readonly Enum TCC99100 = TCC.TCC99100;
+        public static readonly Enum TCC99104 = TCC.TCC99104;
+        public static readonly Enum TCC99105 = TCC.TCC99105;
+        public static readonly Enum TCC99106 = TCC.TCC99106;
+        public static readonly Enum TCC99108 = TCC.TCC99108;
+        public static readonly Enum TCC99110 = TCC.TCC99110;
+        public static readonly Enum TCC99111 = TCC.TCC99111;
+        public static readonly Enum TCC99113 = TCC.TCC99113;
+        public static readonly Enum TCC99141 = TCC.TCC99141;
+        public static readonly Enum TCC99160 = TCC.TCC99160;
+        public static readonly Enum TCC99161 = TCC.TCC99161;
+        public static readonly Enum TCC99162 = TCC.TCC99162;
+        public static readonly Enum TCC99169 = TCC.TCC99169;
+        public static readonly Enum TroubleTicket560001 = TroubleTicket.TroubleTicket560001;
+        public static readonly Enum Huawei_ActivateSimReplacementError = SimReplacement.Huawei_ActivateSimReplacementError;
+        public static readonly Enum Huawei_SIMInfoEmpty = SimReplacement.Huawei_SIMInfoEmpty;
+        public static readonly Enum Huawei_SIM_HAS_BEEN_SOLD = SimReplacement.Huawei_SIM_HAS_BEEN_SOLD;
+        public static readonly Enum Huawei_SIM_PRODUCT_TYPE_NOT_MATCH = SimReplacement.Huawei_SIM_PRODUCT_TYPE_NOT_MATCH;
 
         public enum ApiKey
         {
@@ -168,7 +193,8 @@ namespace TorroRex.Common.Exceptions
             RequestDataNull,
             RequestNull,
             UnknownError,
-            ValueRequired
+            ValueRequired,
+            InvalidParameters_MissingData
         }
 
         public enum MeasureUnit
@@ -438,7 +464,8 @@ namespace TorroRex.Common.Exceptions
 
         public enum GatwayAccess
         {
-            GatwayAccess_909003 = 90901
+            GatwayAccess_909003 = 90901,
+            NOT_Allow_Access = 90902
         }
 
         public enum Huawei
@@ -721,7 +748,10 @@ namespace TorroRex.Common.Exceptions
             SemattiIndividualrNotFoundException = 5025,
             Semati_Nationality_Is_Not_Supported = 5026,
             Semati_CanTransferNumberModelIsEmpty = 5027,
-            Semati_UnPickedNumber_Error = 5028
+            Semati_UnPickedNumber_Error = 5028,
+            UriMissed = 5029,
+            BodyMissed = 5030,
+            HostKnown = 5031
         }
 
         public enum SematiActivationProcess
@@ -747,6 +777,95 @@ namespace TorroRex.Common.Exceptions
             MISSING_SERVLET_REQUEST_PARAMETER = 5118,
             PROVIDER_IS_NOT_REACHABLE = 5119,
             SATIM_IS_NOT_REACHABLE = 5120
+        }
+
+        public enum Etisal
+        {
+            InternalServerError = 530010,
+            SameData = 530011,
+            WrongMobileNumber = 530012,
+            NotFound = 530013
+        }
+
+        public enum EtisalFlat
+        {
+            Etisal530001 = 530001,
+            Etisal530002 = 530002,
+            Etisal530003 = 530003,
+            Etisal530005 = 530005,
+            Client20004 = 20004,
+            Client20033 = 20033,
+            General10714 = 10714
+        }
+
+        public enum TCC
+        {
+            TCC99100 = 99100,
+            TCC99104 = 99104,
+            TCC99105 = 99105,
+            TCC99106 = 99106,
+            TCC99108 = 99108,
+            TCC99110 = 99110,
+            TCC99111 = 99111,
+            TCC99113 = 99113,
+            TCC99141 = 99141,
+            TCC99160 = 99160,
+            TCC99161 = 99161,
+            TCC99162 = 99162,
+            TCC99169 = 99169
+        }
+
+        public enum TroubleTicket
+        {
+            TroubleTicket560001 = 560001
+        }
+
+        public enum SimReplacement
+        {
+            Huawei_ActivateSimReplacementError = 231001,
+            Huawei_SIMInfoEmpty = 231002,
+            Huawei_SIM_HAS_BEEN_SOLD = 231003,
+            Huawei_SIM_PRODUCT_TYPE_NOT_MATCH = 231004
+        }
+
+        public enum LineTempSuspension
+        {
+            LinePlanDoseNotSupportTemporarySuspension = 610001,
+            JuniorPlanDoesNotSupportTemporarySuspension = 610002,
+            TemporarySuspensionDoesNotSupport = 610003,
+            LineIsAlreadyCompletlySuspended = 610004,
+            ClientNotBelongToPostPaid = 610005,
+            LineReachedActivationLimitPerYear = 610006
+        }
+
+        public enum LineTermination
+        {
+            CannotCancelPhoneNumber = 620001,
+            CannotCancelLawyePhoneNumber = 620002
+        }
+
+        public enum ValueAdded
+        {
+            ValueAddedDoesNotExist = 630001,
+            UpdateValueAddedFailed = 630002,
+            ValueAddedCreation = 630003
+        }
+
+        public enum CarouselEntity
+        {
+            InvalidImageId = 640001,
+            CreateOnly = 640002,
+            NotFound = 640003,
+            ImageNotFound = 640004,
+            ErrorUpdateCarouselEntity = 640005
+        }
+
+        public enum CallScreen
+        {
+            NumberAlreadyBlocked = 650001,
+            BlockedNumberNotFound = 650002,
+            CountryNotFound = 650003,
+            MsisdnDoesNotMatch = 650004
         }
     }
 }

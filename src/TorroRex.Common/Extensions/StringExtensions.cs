@@ -33,5 +33,11 @@ namespace TorroRex.Common.Extensions
         {
             return bool.TryParse(value, out var result) && result;
         }
+
+        // Letters (any script), digits, white space and common punctuation only.
+        public static bool IsValidCharacters(this string text)
+        {
+            return text != null && Regex.IsMatch(text, @"^[\p{L}\p{M}\p{N}\s.,'""\-_/#()&@:;!?%+]*$");
+        }
     }
 }

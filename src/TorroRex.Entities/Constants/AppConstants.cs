@@ -15,5 +15,11 @@ namespace TorroRex.Entities.Constants
             "Entertainment:entertainment-all#",
             "Mapping:mapping-all"
         };
+
+        public static readonly System.Collections.Generic.List<string> ALL_Carousel_CACHE_KEY = new System.Collections.Generic.List<string>
+        {
+            "Carousel:carousel-mobile-entity#" + Enums.CarouselType.MobileCampaign,
+            "Carousel:carousel-mobile-entity#" + Enums.CarouselType.Benefits_Banners
+        };
     }
 }

@@ -24,6 +24,7 @@ namespace TorroRex.Entities.Enums
         OfferImage,
         Benefit_Attachment_Redeem,
         Benefit_NQR_Image,
-        Benefit_Attachment_HomePage
+        Benefit_Attachment_HomePage,
+        bannerImage
     }
 }

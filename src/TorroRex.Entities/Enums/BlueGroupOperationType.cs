@@ -2,7 +2,7 @@ namespace TorroRex.Entities.Enums
 {
     public enum BlueGroupOperationType
     {
-        Subscription,
-        Cancellation
+        Subscription = 1,
+        Cancellation = 3
     }
 }

@@ -1,6 +1,6 @@
 namespace TorroRex.Entities.Enums
 {
-    public enum CarouselType
+    public enum CarouselType : short
     {
         MobileCampaign,
         Benefits_Banners

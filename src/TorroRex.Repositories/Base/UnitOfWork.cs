@@ -19,6 +19,8 @@ namespace TorroRex.Repositories.Base
         public ISessionTokenRepository SessionTokenRepository => new SessionTokenRepository(_dataStore);
         public IUserRepository UserRepository => new UserRepository(_dataStore);
         public IUserClaimRepository UserClaimRepository => new UserClaimRepository(_dataStore);
+        public ICarouselEntityRepository CarouselEntityRepository => new CarouselEntityRepository(_dataStore);
+        public IAttachmentRepository AttachmentRepository => new AttachmentRepository(_dataStore);
 
         public void Begin(IsolationLevel isolationLevel)
         {

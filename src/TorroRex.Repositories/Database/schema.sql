@@ -47,6 +47,27 @@ CREATE TABLE IF NOT EXISTS `AppVersion` (
     `OperatingSystem` INT NOT NULL DEFAULT 0
 );
 
+CREATE TABLE IF NOT EXISTS `Attachment` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `FileName` TEXT NULL,
+    `Guid` CHAR(36) NULL,
+    `Extension` TEXT NULL,
+    `FileUrl` TEXT NULL,
+    `Category` INT NOT NULL DEFAULT 0,
+    `FileLanguage` INT NOT NULL DEFAULT 0,
+    `Orientation` INT NULL,
+    `UploadedFileType` INT NOT NULL DEFAULT 0,
+    `ProductId` INT NULL,
+    `EntertainmenteId` INT NULL,
+    `InterestId` INT NULL,
+    `PrimaryPlanId` INT NULL,
+    `SecondaryPlanId` INT NULL,
+    `PlanCategoryId` INT NULL,
+    `CarouselEntityId` INT NULL,
+    `AddedBy` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
+);
+
 CREATE TABLE IF NOT EXISTS `BalanceTransfer` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `TransferorClientId` INT NOT NULL DEFAULT 0,
@@ -55,6 +76,13 @@ CREATE TABLE IF NOT EXISTS `BalanceTransfer` (
     `TransfereeMsisdn` TEXT NULL,
     `Amount` DECIMAL(18,4) NOT NULL DEFAULT 0,
     `Fees` DECIMAL(18,4) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `Benefit` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `NameEN` TEXT NULL,
+    `NameAR` TEXT NULL,
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `BlacklistedNationalID` (
@@ -77,6 +105,45 @@ CREATE TABLE IF NOT EXISTS `BlueIDsTickets` (
     `IsConfirmed` TINYINT(1) NOT NULL DEFAULT 0,
     `NationalityId` TEXT NULL,
     `Name` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `CallScreen` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `CountryCode` TEXT NULL,
+    `OfferingId` TEXT NULL,
+    `NameEN` TEXT NULL,
+    `NameAR` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `CallScreenDetails` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Msisdn` TEXT NULL,
+    `BlockedNumber` TEXT NULL,
+    `CountryCode` TEXT NULL,
+    `IsBlockedPermanently` TINYINT(1) NOT NULL DEFAULT 0,
+    `StartTime` TEXT NULL,
+    `EndTime` TEXT NULL,
+    `BlockedDays` TEXT NULL,
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
+);
+
+CREATE TABLE IF NOT EXISTS `CarouselEntity` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Type` INT NOT NULL DEFAULT 0,
+    `TitleEn` TEXT NULL,
+    `TitleAr` TEXT NULL,
+    `ReferencedObjectId` INT NULL,
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0,
+    `ImageIdEn` INT NOT NULL DEFAULT 0,
+    `ImageIdAr` INT NOT NULL DEFAULT 0,
+    `ImageUrlEn` TEXT NULL,
+    `ImageUrlAr` TEXT NULL,
+    `AddedBy` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedBy` INT NULL,
+    `ModifiedDate` DATETIME(6) NULL
 );
 
 CREATE TABLE IF NOT EXISTS `Client` (
@@ -105,7 +172,7 @@ CREATE TABLE IF NOT EXISTS `ClientMsisdn` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `ClientId` INT NOT NULL DEFAULT 0,
     `PhoneNumber` TEXT NULL,
-    `SubscriberStatus` TEXT NULL,
+    `SubscriberStatus` INT NOT NULL DEFAULT 0,
     `PaymentType` TEXT NULL
 );
 
@@ -191,6 +258,15 @@ CREATE TABLE IF NOT EXISTS `ErrorLogEntry` (
     `Timestamp` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
 );
 
+CREATE TABLE IF NOT EXISTS `ExtraSimOtoOrder` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `OtoOrderId` INT NOT NULL DEFAULT 0,
+    `MSISDN` TEXT NULL,
+    `ICCID` TEXT NULL,
+    `SimType` INT NOT NULL DEFAULT 0,
+    `ActivationStatus` INT NOT NULL DEFAULT 0
+);
+
 CREATE TABLE IF NOT EXISTS `FAQ` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `QuestionEN` TEXT NULL,
@@ -211,7 +287,30 @@ CREATE TABLE IF NOT EXISTS `FAQTag` (
 CREATE TABLE IF NOT EXISTS `JuniorBlueLog` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `JuniorMsisdn` TEXT NULL,
-    `ParentMsisdn` TEXT NULL
+    `ParentMsisdn` TEXT NULL,
+    `JuniorClienId` INT NOT NULL DEFAULT 0,
+    `Step` INT NOT NULL DEFAULT 0,
+    `Status` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `LineTempSuspension` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `clientId` INT NOT NULL DEFAULT 0,
+    `PhoneNumber` TEXT NULL,
+    `OperateType` INT NOT NULL DEFAULT 0,
+    `RequestDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `SuspensionDays` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `LineTermination` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `clientId` INT NOT NULL DEFAULT 0,
+    `PhoneNumber` TEXT NULL,
+    `Reason` INT NULL,
+    `Status` INT NOT NULL DEFAULT 0,
+    `TerminationType` INT NOT NULL DEFAULT 0,
+    `RequestDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedDate` DATETIME(6) NULL
 );
 
 CREATE TABLE IF NOT EXISTS `LineTerminationReason` (
@@ -247,6 +346,7 @@ CREATE TABLE IF NOT EXISTS `Nationality` (
 
 CREATE TABLE IF NOT EXISTS `NumberCategoryMapping` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Category` INT NOT NULL DEFAULT 0,
     `IsActive` TINYINT(1) NOT NULL DEFAULT 0,
     `HasDiscount` TINYINT(1) NULL,
     `AmountBeforeDiscount` DECIMAL(18,4) NOT NULL DEFAULT 0,
@@ -267,7 +367,9 @@ CREATE TABLE IF NOT EXISTS `OtoOrder` (
     `MSISDN` TEXT NULL,
     `ICCID` TEXT NULL,
     `OtoOrderId` TEXT NULL,
-    `SelectedPlanId` INT NULL
+    `PaymentStatus` INT NULL,
+    `SelectedPlanId` INT NULL,
+    `SimType` INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `OutgoingLogEntry` (
@@ -288,6 +390,7 @@ CREATE TABLE IF NOT EXISTS `PickedMsisdnLog` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `ClientId` INT NOT NULL DEFAULT 0,
     `Msisdn` TEXT NULL,
+    `NumberTier` INT NOT NULL DEFAULT 0,
     `IsPick` TINYINT(1) NOT NULL DEFAULT 0,
     `CreatedBy` TEXT NULL,
     `CreatedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
@@ -319,6 +422,7 @@ CREATE TABLE IF NOT EXISTS `PostpondedCreditLimit` (
 CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `OfferingId` TEXT NULL,
+    `PaymentType` INT NOT NULL DEFAULT 0,
     `IsHybrid` TINYINT(1) NOT NULL DEFAULT 0,
     `DisplayNameAR` TEXT NULL,
     `DisplayNameEN` TEXT NULL,
@@ -327,10 +431,12 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `ValidityPeriodTextEN` TEXT NULL,
     `ValidityPeriod` TEXT NULL,
     `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `DefaultVanityLevel` INT NOT NULL DEFAULT 0,
     `IsNewUserPlan` TINYINT(1) NOT NULL DEFAULT 0,
     `SendInitialBalance` TINYINT(1) NOT NULL DEFAULT 0,
     `CreditLimit` DECIMAL(18,4) NOT NULL DEFAULT 0,
     `IsBlue` TINYINT(1) NOT NULL DEFAULT 0,
+    `AllowedJuniorCount` INT NOT NULL DEFAULT 0,
     `IsJuniorPlan` TINYINT(1) NOT NULL DEFAULT 0,
     `IsDataPlan` TINYINT(1) NOT NULL DEFAULT 0,
     `IsMultiSimPlan` TINYINT(1) NOT NULL DEFAULT 0,
@@ -344,8 +450,28 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `IsRealHybrid` TINYINT(1) NOT NULL DEFAULT 0
 );
 
+CREATE TABLE IF NOT EXISTS `PrirenoCustomerLog` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Msisdn` TEXT NULL,
+    `ExternalId` BIGINT NOT NULL DEFAULT 0,
+    `ActionType` INT NOT NULL DEFAULT 0,
+    `RegisterType` INT NOT NULL DEFAULT 0,
+    `NewOfferId` TEXT NULL,
+    `OldOfferId` TEXT NULL,
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
+);
+
+CREATE TABLE IF NOT EXISTS `PromissoryNote` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientMsisdn` TEXT NULL,
+    `Status` INT NOT NULL DEFAULT 0
+);
+
 CREATE TABLE IF NOT EXISTS `ReferralCodeOffers` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `PaymentType` INT NOT NULL DEFAULT 0,
     `IsDefault` TINYINT(1) NOT NULL DEFAULT 0,
     `OfferId` TEXT NULL
 );
@@ -393,6 +519,7 @@ CREATE TABLE IF NOT EXISTS `SecondaryPlan` (
     `ValidityPeriodType` TEXT NULL,
     `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
     `OfferingName` TEXT NULL,
+    `PlanType` INT NOT NULL DEFAULT 0,
     `SendInitialBalance` TINYINT(1) NOT NULL DEFAULT 0
 );
 
@@ -545,6 +672,17 @@ CREATE TABLE IF NOT EXISTS `UserClaim` (
     `ClaimType` INT NOT NULL DEFAULT 0,
     `Value` TEXT NULL,
     `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `ValueAddedServices` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ServiceType` INT NOT NULL DEFAULT 0,
+    `InformationEn` TEXT NULL,
+    `InformationAr` TEXT NULL,
+    `AddedBy` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedBy` INT NULL,
+    `ModifiedDate` DATETIME(6) NULL
 );
 
 CREATE TABLE IF NOT EXISTS `WebsiteMetadata` (

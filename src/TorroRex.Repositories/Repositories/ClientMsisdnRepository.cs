@@ -17,6 +17,11 @@ namespace TorroRex.Repositories.Repositories
             return _dataStore.QueryFirstOrDefault<ClientMsisdn>("SELECT * FROM `ClientMsisdn` WHERE `ClientId` = @clientId ORDER BY `Id` LIMIT 1", new { clientId });
         }
 
+        public Task<ClientMsisdn> Get(int clientId, string phoneNumber)
+        {
+            return _dataStore.QueryFirstOrDefault<ClientMsisdn>("SELECT * FROM `ClientMsisdn` WHERE `ClientId` = @clientId AND `PhoneNumber` = @phoneNumber ORDER BY `Id` LIMIT 1", new { clientId, phoneNumber });
+        }
+
         public Task<Client> GetClientByPhoneNumber(string phoneNumber)
         {
             return _dataStore.QueryFirstOrDefault<Client>("SELECT c.* FROM `Client` c JOIN `ClientMsisdn` m ON m.`ClientId` = c.`Id` WHERE m.`PhoneNumber` = @phoneNumber ORDER BY m.`Id` LIMIT 1", new { phoneNumber });

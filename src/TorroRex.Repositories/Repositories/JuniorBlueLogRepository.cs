@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Enums;
 using TorroRex.Repositories.Base;
 using TorroRex.Repositories.Base.Contracts;
 using TorroRex.Repositories.Repositories.Contracts;
@@ -15,6 +17,16 @@ namespace TorroRex.Repositories.Repositories
         public Task<JuniorBlueLog> GetByJuniorMsisdn(string juniorMsisdn)
         {
             return _dataStore.QueryFirstOrDefault<JuniorBlueLog>("SELECT * FROM `JuniorBlueLog` WHERE `JuniorMsisdn` = @juniorMsisdn ORDER BY `Id` DESC LIMIT 1", new { juniorMsisdn });
+        }
+
+        public Task<IEnumerable<JuniorBlueLog>> ExcludeStatus(BlueFlowStatus status)
+        {
+            return _dataStore.Query<JuniorBlueLog>("SELECT * FROM `JuniorBlueLog` WHERE `Status` <> @status ORDER BY `Id`", new { status });
+        }
+
+        public Task<IEnumerable<JuniorBlueLog>> GetByParentMsisdn(string parentMsisdn)
+        {
+            return _dataStore.Query<JuniorBlueLog>("SELECT * FROM `JuniorBlueLog` WHERE `ParentMsisdn` = @parentMsisdn ORDER BY `Id`", new { parentMsisdn });
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using TorroRex.Common.Exceptions;
 using TorroRex.Common.Extensions;
-using TorroRex.Entities.API.Models.AddOnModels.Requests;
 using TorroRex.Entities.API.Models.HuaweiModels;
 using TorroRex.Entities.API.Models.OfferModels.Requests;
 using TorroRex.Entities.Database.Models.XMLResponses.BlueServices;
@@ -71,7 +70,7 @@ namespace TorroRex.Services.Services
             string response = await PostBlue<RscRelation_Rsp, RscRelationRspMsg>(
                             "services/BcServices",
                             HuaweiMessageBuilder.ModifyRscRelationMessage(msisdn, desMsisdn, freeUnitOfferId, freeUnitType, measureUnit),
-                            "1", contentType: false, false, false);
+                            "1", cdr: false, false, false);
 
             if (response == null)
             {
@@ -94,7 +93,7 @@ namespace TorroRex.Services.Services
             string response = await PostBlue<DeleteRscRelation_Rsp, DeleteRscRelationRspMsg>(
                             "services/BcServices",
                             HuaweiMessageBuilder.DeleteRscRelationMessage(parentMsisdn, jouniorMsisdn, freeUnitType),
-                            "1", contentType: false, false, false);
+                            "1", cdr: false, false, false);
 
             if (response == null)
             {
@@ -116,7 +115,7 @@ namespace TorroRex.Services.Services
             }
 
             string response = await SendPostRequestWithJsonRsp<FNFGroup_Rsp, FNFGroupRspMsg>("apiaccess/FNFServices/FNFServices", HuaweiMessageBuilder.ChangeFNFNumMessage(parentMsisdn, jouniorMsisdn, _config.Huawei.FNFGroupId, _config.Huawei.FNFOfferingId, (int)operationType),
-                 "2", contentType: false, false, false);
+                 "2", cdr: false, false, false);
 
             if (response == null)
             {
@@ -140,7 +139,7 @@ namespace TorroRex.Services.Services
             var subInfo = await _subscriberHuaweiService.QuerySubInfo(parentMsisdn);
 
             string response = await SendPostRequestWithJsonRsp<PaymentRelation_Rsp, PaymentRelationRspMsg>("apiaccess/SubscriberServices/SubscriberServices", HuaweiMessageBuilder.ChangePaymentRelationMessage(subInfo.Subscriber.AcctId, jouniorMsisdn, (int)actionype),
-                 "2", contentType: false, false, false);
+                 "2", cdr: false, false, false);
 
             if (response == null)
             {

@@ -109,7 +109,7 @@ namespace TorroRex.Services.Services
 
             var operatorId = " <com:OperatorId>" + _settings.HuaweiNewPool.OperatorId + "</com:OperatorId>";
             var version = _settings.Huawei.Version;
-            var id = await _requestIdService.RandomId();
+            var id = await _randomGeneratorService.RandomId();
 
             return string.Format(@"<com:ReqHeader>
                     <com:Version>{0}</com:Version>
@@ -131,7 +131,7 @@ namespace TorroRex.Services.Services
 
             var operatorId = _settings.General.IsPreproduction() ? "<com:OperatorId>TestOperator</com:OperatorId>" : isRequestedFromQueryAvailableNumbers ? " <com:OperatorId>" + _settings.Huawei.HuaweiQueryNumberPool + "</com:OperatorId>" : "";
             var version = _settings.Huawei.Version;
-            var id = await _requestIdService.RandomId();
+            var id = await _randomGeneratorService.RandomId();
 
 
             return string.Format(@"<com:ReqHeader>

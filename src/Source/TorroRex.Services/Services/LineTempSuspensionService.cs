@@ -1,10 +1,10 @@
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Logging;
 using System;
 using TorroRex.Repositories.Repositories.Contracts;
 using TorroRex.Services.Base;
 using TorroRex.Common;
-using TorroRex.Common.Settings;
 using System.Threading.Tasks;
 using TorroRex.Entities.API.Models.LineTempSuspension;
 using TorroRex.Common.Exceptions;

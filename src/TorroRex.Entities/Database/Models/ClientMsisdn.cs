@@ -5,7 +5,7 @@ namespace TorroRex.Entities.Database.Models
         public int Id { get; set; }
         public int ClientId { get; set; }
         public string PhoneNumber { get; set; }
-        public string SubscriberStatus { get; set; }
+        public TorroRex.Entities.Enums.SubscriberStatus SubscriberStatus { get; set; }
         public string PaymentType { get; set; }
     }
 }

@@ -5,5 +5,8 @@ namespace TorroRex.Entities.Database.Models
         public int Id { get; set; }
         public string JuniorMsisdn { get; set; }
         public string ParentMsisdn { get; set; }
+        public int JuniorClienId { get; set; }
+        public TorroRex.Entities.Enums.BlueAccountStep Step { get; set; }
+        public TorroRex.Entities.Enums.BlueFlowStatus Status { get; set; }
     }
 }

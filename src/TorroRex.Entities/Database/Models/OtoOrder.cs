@@ -8,5 +8,6 @@ namespace TorroRex.Entities.Database.Models
         public string OtoOrderId { get; set; }
         public TorroRex.Entities.Enums.DeliveryPaymentStatus? PaymentStatus { get; set; }
         public int? SelectedPlanId { get; set; }
+        public TorroRex.Entities.Enums.SimType SimType { get; set; }
     }
 }

@@ -18,6 +18,7 @@ namespace TorroRex.Entities.Database.Models
         public bool SendInitialBalance { get; set; }
         public decimal CreditLimit { get; set; }
         public bool IsBlue { get; set; }
+        public int AllowedJuniorCount { get; set; }
         public bool IsJuniorPlan { get; set; }
         public bool IsDataPlan { get; set; }
         public bool IsMultiSimPlan { get; set; }

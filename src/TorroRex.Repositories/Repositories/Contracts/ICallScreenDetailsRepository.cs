@@ -1,6 +1,14 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Enums;
+using TorroRex.Repositories.Base.Contracts;
+
 namespace TorroRex.Repositories.Repositories.Contracts
 {
-    public interface ICallScreenDetailsRepository
+    public interface ICallScreenDetailsRepository : IBaseRepository<CallScreenDetails>
     {
+        Task<IEnumerable<CallScreenDetails>> GetByMsisdn(string msisdn);
+        Task<CallScreenDetails> Get(string msisdn, string blockedNumber);
     }
 }

@@ -1,6 +1,17 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using TorroRex.Entities.API.Models.Base;
+using TorroRex.Entities.API.WebParams;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Enums;
+using TorroRex.Repositories.Base.Contracts;
+
 namespace TorroRex.Repositories.Repositories.Contracts
 {
-    public interface ICarouselEntityRepository
+    public interface ICarouselEntityRepository : IBaseRepository<CarouselEntity>
     {
+        Task<IEnumerable<CarouselEntity>> GetAllFiltered(CarouselParameters parameters);
+        Task<IEnumerable<CarouselEntity>> GetActive(CarouselType type);
+        Task<TotalsBase> GetCarouselTotals(CarouselParameters parameters);
     }
 }

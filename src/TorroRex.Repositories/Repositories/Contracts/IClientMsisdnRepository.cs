@@ -7,6 +7,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
     public interface IClientMsisdnRepository : IBaseRepository<ClientMsisdn>
     {
         Task<ClientMsisdn> Get(int clientId);
+        Task<ClientMsisdn> Get(int clientId, string phoneNumber);
         Task<ClientMsisdn> GetByBrireroNumber(string phoneNumber);
         Task<Client> GetClientByPhoneNumber(string phoneNumber);
     }

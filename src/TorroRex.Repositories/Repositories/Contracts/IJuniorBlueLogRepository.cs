@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Enums;
 using TorroRex.Repositories.Base.Contracts;
 
 namespace TorroRex.Repositories.Repositories.Contracts
@@ -7,5 +9,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
     public interface IJuniorBlueLogRepository : IBaseRepository<JuniorBlueLog>
     {
         Task<JuniorBlueLog> GetByJuniorMsisdn(string juniorMsisdn);
+        Task<IEnumerable<JuniorBlueLog>> ExcludeStatus(BlueFlowStatus status);
+        Task<IEnumerable<JuniorBlueLog>> GetByParentMsisdn(string parentMsisdn);
     }
 }

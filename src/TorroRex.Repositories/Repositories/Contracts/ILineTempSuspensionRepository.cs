@@ -1,6 +1,14 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Enums;
+using TorroRex.Repositories.Base.Contracts;
+
 namespace TorroRex.Repositories.Repositories.Contracts
 {
-    public interface ILineTempSuspensionRepository
+    public interface ILineTempSuspensionRepository : IBaseRepository<LineTempSuspension>
     {
+        Task<LineTempSuspension> GetLastSuspension(string phoneNumber);
+        Task<LineTempSuspension> GetLastStatus(string msisdn);
     }
 }

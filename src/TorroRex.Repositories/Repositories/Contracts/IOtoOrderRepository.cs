@@ -8,5 +8,6 @@ namespace TorroRex.Repositories.Repositories.Contracts
     {
         Task<OtoOrder> GetOrder(int id);
         Task<OtoOrder> GetByOtoOrderId(string otoOrderId);
+        Task<OtoOrder> GetOrder(int clientId, string msisdn);
     }
 }

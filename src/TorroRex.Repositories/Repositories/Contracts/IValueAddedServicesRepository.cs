@@ -1,6 +1,13 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Enums;
+using TorroRex.Repositories.Base.Contracts;
+
 namespace TorroRex.Repositories.Repositories.Contracts
 {
-    public interface IValueAddedServicesRepository
+    public interface IValueAddedServicesRepository : IBaseRepository<ValueAddedServices>
     {
+        Task<ValueAddedServices> GetValueAdded(ValueAddedType serviceType);
     }
 }

@@ -15,7 +15,6 @@ using TorroRex.Entities.Database.Models.Huawei;
 using TorroRex.Entities.Database.Models.SubscriberServices;
 using TorroRex.Entities.Enums;
 using TorroRex.Repositories.Repositories;
-using TorroRex.Repositories.Repositories.BSS;
 using TorroRex.Repositories.Repositories.Contracts;
 using TorroRex.Services.Base;
 using TorroRex.Services.Helpers;

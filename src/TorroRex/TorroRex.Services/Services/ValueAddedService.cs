@@ -121,8 +121,8 @@ namespace TorroRex.Services.Services
 
             return new ValueAddedResponse(await _memoryCache.GetOrCreateAsync(key, async entry =>
                              {
-                                 entry.AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(Settings.General.cachingAbsoluteExpirationRelativeToNowDays);
-                                 entry.SetSlidingExpiration(TimeSpan.FromDays(Settings.General.cachingSlidingExpirationDays));
+                                 entry.AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(_config.General.cachingAbsoluteExpirationRelativeToNowDays);
+                                 entry.SetSlidingExpiration(TimeSpan.FromDays(_config.General.cachingSlidingExpirationDays));
 
                                  return await _valueAddedRepository.GetValueAdded(ServiceType);
                              }));

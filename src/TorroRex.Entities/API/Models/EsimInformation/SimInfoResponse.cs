@@ -2,6 +2,7 @@ namespace TorroRex.Entities.API.Models.EsimInformation
 {
     public class SimInfoResponse
     {
-        public bool IsESIM { get; set; }
+        public int IsESIM { get; set; }
+        public string ICCID { get; set; }
     }
 }

@@ -11,5 +11,20 @@ namespace TorroRex.Entities.API.Models.HuaweiModels
         public decimal DiscountedOfferPrice { get; set; }
         public decimal? PromoDiscountPercentage { get; set; }
         public bool? CallScreenCheckEligibility { get; set; }
+
+        public ChangeSupplementaryOfferingRequest()
+        {
+        }
+
+        public ChangeSupplementaryOfferingRequest(TorroRex.Entities.API.Models.OfferModels.Requests.ChangeOfferingRequest request, bool? callScreenCheckEligibility, decimal? promoDiscountPercentage, decimal discountedOfferPrice = 0, bool isPromo = false, string discountOfferingId = null)
+        {
+            PhoneNumber = request.PhoneNumber;
+            NewOfferId = request.NewOfferId;
+            CallScreenCheckEligibility = callScreenCheckEligibility;
+            PromoDiscountPercentage = promoDiscountPercentage;
+            DiscountedOfferPrice = discountedOfferPrice;
+            IsPromo = isPromo;
+            DiscountOfferingId = discountOfferingId;
+        }
     }
 }

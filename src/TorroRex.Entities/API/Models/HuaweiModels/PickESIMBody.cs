@@ -2,6 +2,6 @@ namespace TorroRex.Entities.API.Models.HuaweiModels
 {
     public class PickESIMBody
     {
-        public string ProfileType { get; set; }
+        public int ProfileType { get; set; }
     }
 }

@@ -1,6 +1,7 @@
 namespace TorroRex.Entities.API.Models.ValueAddedInfo
 {
-    public class UpdateValueAddedRequest
+    public class UpdateValueAddedRequest : CreateValueAdded
     {
+        public int Id { get; set; }
     }
 }

@@ -2,5 +2,6 @@ namespace TorroRex.Entities.API.WebParams.Mobile
 {
     public class MobileTroubleTicketPathsParameters
     {
+        public string Name { get; set; }
     }
 }

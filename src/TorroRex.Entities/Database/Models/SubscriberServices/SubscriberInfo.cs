@@ -7,6 +7,7 @@ namespace TorroRex.Entities.Database.Models.SubscriberServices
         public string ICCID { get; set; }
         public string IMSI { get; set; }
         public string Status { get; set; }
+        public int? SubStatus { get; set; }
         public long AcctId { get; set; }
         public long CustId { get; set; }
         public int PaymentType { get; set; }

@@ -2,5 +2,9 @@ namespace TorroRex.Entities.API.Models.EtisalModels.CreateTT
 {
     public class CreateRefundTroubleTicket
     {
+        public decimal AmountToBeReturned { get; set; }
+        public string RefundType { get; set; }
+        public string BankName { get; set; }
+        public string IBAN { get; set; }
     }
 }

@@ -2,5 +2,7 @@ namespace TorroRex.Entities.API.Models.OfferModels.Requests
 {
     public class ChangeOfferingRequest
     {
+        public string PhoneNumber { get; set; }
+        public string NewOfferId { get; set; }
     }
 }

@@ -1,6 +1,6 @@
 namespace TorroRex.Entities.Database.Models.XMLResponses.CustomerServices
 {
-    public class ChangeCustProfileRspMsg
+    public class ChangeCustProfileRspMsg : TorroRex.Entities.Database.Models.XMLResponses.Common.BaseResponseMessage
     {
     }
 }

@@ -1,0 +1,9 @@
+using TorroRex.Common.Configuration;
+
+namespace TorroRex.Common
+{
+    public static class AppSettings
+    {
+        public static GeneralSettings General => ConfigurationSettings.Current.General;
+    }
+}

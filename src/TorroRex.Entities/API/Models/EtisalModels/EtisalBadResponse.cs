@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.API.Models.EtisalModels
+{
+    public class EtisalBadResponse
+    {
+        public string Message { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.API.Models.EtisalModels.GetAllTTByNumber
+{
+    public class GetAllTTByNumberRequest
+    {
+        public string MobileNumber { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.EtisalModels.GetAllTTPaths
+{
+    public class GetAllTTPathsRequest
+    {
+    }
+}

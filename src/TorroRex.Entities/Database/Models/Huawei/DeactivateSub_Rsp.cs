@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.Database.Models.Huawei
+{
+    public class DeactivateSub_Rsp
+    {
+        public DeactivateSubRspMsg DeactivateSubRspMsg { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.Database.Models.SubscriberServices
+{
+    public class ChangeSubStatus_Rsp
+    {
+        public ChangeSubStatusRspMsg ChangeSubStatusRspMsg { get; set; }
+    }
+}

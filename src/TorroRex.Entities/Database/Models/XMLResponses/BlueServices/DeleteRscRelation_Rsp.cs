@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.Database.Models.XMLResponses.BlueServices
+{
+    public class DeleteRscRelation_Rsp
+    {
+        public DeleteRscRelationRspMsg DeleteRscRelationRspMsg { get; set; }
+    }
+}

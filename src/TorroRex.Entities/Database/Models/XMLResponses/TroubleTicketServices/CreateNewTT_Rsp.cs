@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.Database.Models.XMLResponses.TroubleTicketServices
+{
+    public class CreateNewTT_Rsp
+    {
+    }
+}

@@ -1,0 +1,16 @@
+namespace TorroRex.Entities.Enums
+{
+    public enum BlueAccountStep
+    {
+        OrderActivated,
+        AccountCreated,
+        GroupCreated,
+        PaymentRelationCreated,
+        BenifitSharedCreated,
+        Completed,
+        CancelRequest,
+        BenifitSharedCanceled,
+        PaymentRelationCanceled,
+        GroupCanceled
+    }
+}

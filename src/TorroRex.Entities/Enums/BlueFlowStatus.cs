@@ -1,0 +1,12 @@
+namespace TorroRex.Entities.Enums
+{
+    public enum BlueFlowStatus
+    {
+        Finished,
+        Pending,
+        Success,
+        Processing,
+        Failure,
+        JuniorApprovalStatus
+    }
+}

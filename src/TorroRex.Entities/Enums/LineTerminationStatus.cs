@@ -1,0 +1,10 @@
+namespace TorroRex.Entities.Enums
+{
+    public enum LineTerminationStatus
+    {
+        ChooseNewOffer,
+        Waiting,
+        Failed,
+        Complete
+    }
+}

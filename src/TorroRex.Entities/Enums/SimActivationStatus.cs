@@ -1,0 +1,13 @@
+namespace TorroRex.Entities.Enums
+{
+    public enum SimActivationStatus
+    {
+        Succeeded,
+        Failed,
+        Activated,
+        Cancelled,
+        Open,
+        Completed,
+        Deactivated
+    }
+}

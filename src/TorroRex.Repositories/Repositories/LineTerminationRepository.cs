@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Enums;
+using TorroRex.Repositories.Base;
+using TorroRex.Repositories.Base.Contracts;
+using TorroRex.Repositories.Repositories.Contracts;
+
+namespace TorroRex.Repositories.Repositories
+{
+    public class LineTerminationRepository : BaseRepository<LineTermination>, ILineTerminationRepository
+    {
+        public LineTerminationRepository(IDataStore dataStore) : base(dataStore)
+        {
+        }
+    }
+}
