@@ -146,6 +146,20 @@ namespace TorroRex.API
             services.AddScoped<IMappingRepository, MappingRepository>();
             services.AddScoped<IReferralCodeOffersRepository, ReferralCodeOffersRepository>();
             services.AddScoped<IClientReferralCodeInfoRepository, ClientReferralCodeInfoRepository>();
+            // Area H2
+            services.AddScoped<IOfferingHuaweiService, OfferingHuaweiService>();
+            services.AddScoped<IBlueHuaweiService, BlueHuaweiService>();
+            services.AddScoped<IPickEsimService, PickEsimService>();
+            services.AddScoped<IChangeCustomerProfileService, ChangeCustomerProfileService>();
+            services.AddScoped<ISimReplacementService, SimReplacementService>();
+            services.AddScoped<IValueAddedService, ValueAddedService>();
+            services.AddScoped<ICallScreenService, CallScreenService>();
+            services.AddScoped<IValueAddedServicesRepository, ValueAddedServicesRepository>();
+            services.AddScoped<ICallScreenRepository, CallScreenRepository>();
+            services.AddScoped<ICallScreenDetailsRepository, CallScreenDetailsRepository>();
+            services.AddScoped<ILineTerminationRepository, LineTerminationRepository>();
+            services.AddScoped<ILineTempSuspensionRepository, LineTempSuspensionRepository>();
+            services.AddScoped<ICarouselEntityRepository, CarouselEntityRepository>();
             return services;
         }
     }

@@ -33,6 +33,14 @@ namespace TorroRex.StandIns
         public const string NO_OFFERING_RELATION = "1211000952";
         public const string ALREADY_SUBSCRIBED = "1221080076";
         public const string NOT_SUBSCRIBED_OFFERING = "1219081813";
+        public const string RELATIONSHIP_ALREADY_SET = "1211000012";
+        public const string INVALID_PAYMENT_RELATION = "1211992089";
+        public const string FNF_NUMBER_REPEATED = "1212000101";
+        public const string NO_DATA_MODIFIED = "1211000215";
+        public const string NO_AVAILABLE_ESIM = "1219999605";
+        public const string BLACKLIST_NAME_EXISTS = "1211002053";
+        public const string NUMBER_IN_BLACKLIST = "1211002059";
+        public const int RELATION_DOES_NOT_EXIST_CODE = 102010230;
 
         public static readonly HuaweiStore Store = new HuaweiStore();
 
@@ -92,6 +100,14 @@ namespace TorroRex.StandIns
                     "AdjustmentRequestMsg" => Adjust(request),
                     "PaymentRequestMsg" => Pay(request),
                     "TransferBalanceRequestMsg" => Transfer(request),
+                    "ChangeRscRelationRequestMsg" => ChangeSharedBenefits(request),
+                    "ChangeFNFNumReqMsg" => ChangeFnfNumber(request),
+                    "ChangePaymentRelationReqMsg" => ChangePaymentRelation(request),
+                    "ChangeCustProfileReqMsg" => ChangeCustomerProfile(request),
+                    "PickESimRequest" => PickEsim(request),
+                    "ManageCallScreenReqMsg" => ManageCallScreen(request),
+                    "ChangeSubStatusReqMsg" => ChangeSubscriberStatus(request),
+                    "DeactivateSubReqMsg" => DeactivateSubscriber(request),
                     _ => Reply(root.Replace("ReqMsg", "RspMsg"), UNSUPPORTED, "operation not supported by the stand-in")
                 };
             }
@@ -140,7 +156,7 @@ namespace TorroRex.StandIns
             return E("SubId", s.SubId) + E("ServiceNumber", s.ServiceNumber) + E("ICCID", s.ICCID) + E("IMSI", s.IMSI) +
                    E("Status", s.Status) + E("AcctId", s.AcctId) + E("CustId", s.CustId) + E("PaymentType", s.PaymentType) +
                    E("Language", s.Language) + E("WrittenLanguage", s.WrittenLanguage) + E("IMEI", s.IMEI) +
-                   E("PrimaryOfferingId", s.PrimaryOfferingId);
+                   E("PrimaryOfferingId", s.PrimaryOfferingId) + E("SubStatus", s.Status);
         }
 
         private static string QueryEntityIds(XElement request)
@@ -167,6 +183,30 @@ namespace TorroRex.StandIns
             return Reply("ChangeSubInfoRspMsg", "");
         }
 
+        // Suspension and resume (OperateType 0: two-way barred, 1: active again) and line cancellation
+
+        private static string ChangeSubscriberStatus(XElement request)
+        {
+            var subscriber = Store.FindSubscriber(AccessNumber(request));
+            if (subscriber == null)
+            {
+                return Reply("ChangeSubStatusRspMsg", SUBSCRIBER_DOES_NOT_EXIST, "The subscriber does not exist.");
+            }
+            subscriber.Status = Value(request, "OperateType") == "0" ? "4" : "2";
+            return Reply("ChangeSubStatusRspMsg", "");
+        }
+
+        private static string DeactivateSubscriber(XElement request)
+        {
+            var subscriber = Store.FindSubscriber(AccessNumber(request));
+            if (subscriber == null)
+            {
+                return Reply("DeactivateSubRspMsg", SUBSCRIBER_DOES_NOT_EXIST, "The subscriber does not exist.");
+            }
+            Store.Subscribers.TryRemove(subscriber.SubId, out _);
+            return Reply("DeactivateSubRspMsg", E("OrderId", Store.AddOrder(null, subscriber.ServiceNumber, "DeactivateSub").OrderId));
+        }
+
         private static string QueryMnpOrder(XElement request)
         {
             var subscriber = Store.FindSubscriber(Value(request, "ServiceNumber"));
@@ -175,6 +215,163 @@ namespace TorroRex.StandIns
                 return Reply("QueryMNPOrderRspMsg", SUBSCRIBER_DOES_NOT_EXIST, "The subscriber does not exist.");
             }
             return Reply("QueryMNPOrderRspMsg", E("ServiceNumber", subscriber.ServiceNumber) + E("OrderStatus", subscriber.MnpOrderStatus));
+        }
+
+        // Customer profile: additional properties (esim_email); an unchanged value answers "no data modified"
+
+        private static string ChangeCustomerProfile(XElement request)
+        {
+            var changes = Child(request, "Customer");
+            var customer = long.TryParse(Value(changes, "CustId"), out long custId) ? Store.Customers.GetValueOrDefault(custId) : null;
+            if (customer == null)
+            {
+                return Reply("ChangeCustProfileRspMsg", CUSTOMER_DOES_NOT_EXIST, "The customer does not exist.");
+            }
+            bool modified = false;
+            foreach (var property in changes.Elements().Where(e => e.Name.LocalName == "AdditionalProperty"))
+            {
+                string code = Value(property, "Code");
+                string value = Value(property, "Value");
+                modified |= customer.Properties.GetValueOrDefault(code) != value;
+                customer.Properties[code] = value;
+            }
+            return modified ? Reply("ChangeCustProfileRspMsg", "") : Reply("ChangeCustProfileRspMsg", NO_DATA_MODIFIED, "No data is modified.");
+        }
+
+        // Blue family: FNF groups and payment relations (the parent's account pays for the junior's line)
+
+        private static string ChangeFnfNumber(XElement request)
+        {
+            var subscriber = Store.FindSubscriber(AccessNumber(request));
+            if (subscriber == null)
+            {
+                return Reply("ChangeFNFNumRspMsg", SUBSCRIBER_DOES_NOT_EXIST, "The subscriber does not exist.");
+            }
+            var offering = Child(request, "FNFOffering");
+            var add = Child(offering, "AddFNFNum");
+            var delete = Child(offering, "DeleteFNFNum");
+            var operation = add ?? delete;
+            if (operation == null)
+            {
+                return Reply("ChangeFNFNumRspMsg", UNSUPPORTED, "operation not supported by the stand-in");
+            }
+            string group = Value(operation, "FNFGroupId");
+            string number = Value(operation, "FNFNum");
+            if (!subscriber.FnfGroups.TryGetValue(group, out var members))
+            {
+                members = subscriber.FnfGroups[group] = new HashSet<string>();
+            }
+            if (add != null && !members.Add(number))
+            {
+                return Reply("ChangeFNFNumRspMsg", FNF_NUMBER_REPEATED, "The FNF number cannot be repeated.");
+            }
+            if (delete != null && !members.Remove(number))
+            {
+                return Reply("ChangeFNFNumRspMsg", NO_DATA_MODIFIED, "The number is not in the FNF group.");
+            }
+            return Reply("ChangeFNFNumRspMsg", "");
+        }
+
+        private static string ChangePaymentRelation(XElement request)
+        {
+            var payer = long.TryParse(Value(request, "acctId"), out long acctId) ? Store.Subscribers.Values.FirstOrDefault(s => s.AcctId == acctId) : null;
+            var junior = Store.FindSubscriber(Value(request, "ServiceNo"));
+            if (payer == null || junior == null)
+            {
+                return Reply("ChangePaymentRelationRspMsg", SUBSCRIBER_DOES_NOT_EXIST, "The subscriber does not exist.");
+            }
+            bool create = Value(Child(request, "PaymentRelation"), "ActionType") == "0";
+            if (create && !payer.PaidServiceNumbers.Add(junior.ServiceNumber))
+            {
+                return Reply("ChangePaymentRelationRspMsg", RELATIONSHIP_ALREADY_SET, "The payment relation is already set.");
+            }
+            if (!create && !payer.PaidServiceNumbers.Remove(junior.ServiceNumber))
+            {
+                return Reply("ChangePaymentRelationRspMsg", INVALID_PAYMENT_RELATION, "The payment relation does not exist.");
+            }
+            return Reply("ChangePaymentRelationRspMsg", "");
+        }
+
+        // Shared benefits (BC services): the free units of one type a subscriber shares with another
+
+        private static string ChangeSharedBenefits(XElement request)
+        {
+            var body = Child(request, "ChangeRscRelationRequest");
+            var owner = Store.FindSubscriber(Value(Child(body, "SubAccessCode"), "PrimaryIdentity"));
+            var relation = Child(body, "RscRelation");
+            var add = Child(relation, "AddRelation");
+            var operation = add ?? Child(relation, "DelRelation");
+            var destination = Store.FindSubscriber(Value(Child(operation, "RelationDestIdentify"), "PrimaryIdentity"));
+            if (owner == null || destination == null)
+            {
+                return BcReply("ChangeRscRelationResultMsg", SUBSCRIBER_DOES_NOT_EXIST_CODE, "The subscriber does not exist.");
+            }
+            string share = destination.ServiceNumber + "|" + Value(operation, "FreeUnitType");
+            if (add != null && !owner.SharedBenefits.Add(share))
+            {
+                return BcReply("ChangeRscRelationResultMsg", int.Parse(RELATIONSHIP_ALREADY_SET), "The sharing relation is already set.");
+            }
+            if (add == null && !owner.SharedBenefits.Remove(share))
+            {
+                return BcReply("ChangeRscRelationResultMsg", RELATION_DOES_NOT_EXIST_CODE, "The sharing relation does not exist.");
+            }
+            return BcReply("ChangeRscRelationResultMsg", 0, "Operation successfully.");
+        }
+
+        private static string BcReply(string root, int code, string message)
+        {
+            return "<soapenv:Envelope xmlns:soapenv=\"http://schemas.xmlsoap.org/soap/envelope/\"><soapenv:Body>" +
+                   $"<bcs:{root} xmlns:bcs=\"http://www.huawei.com/bme/cbsinterface/bcservices\" xmlns:cbs=\"http://www.huawei.com/bme/cbsinterface/cbscommon\">" +
+                   $"<ResultHeader><cbs:Version>1</cbs:Version><cbs:ResultCode>{code}</cbs:ResultCode><cbs:ResultDesc>{SecurityElement.Escape(message)}</cbs:ResultDesc></ResultHeader></bcs:{root}></soapenv:Body></soapenv:Envelope>";
+        }
+
+        // Call screening: the subscriber's incoming black lists, by list name
+
+        private static string ManageCallScreen(XElement request)
+        {
+            var subscriber = Store.FindSubscriber(AccessNumber(request));
+            if (subscriber == null)
+            {
+                return Reply("ManageCallScreenRspMsg", SUBSCRIBER_DOES_NOT_EXIST, "The subscriber does not exist.");
+            }
+            foreach (var info in request.Elements().Where(e => e.Name.LocalName == "CallScreenInfo"))
+            {
+                string name = Value(info, "CallScreenListName");
+                string action = Child(info, "ActionType")?.Value.Trim();
+                subscriber.CallScreenLists.TryGetValue(name, out var list);
+                if (action == "0")
+                {
+                    if (list != null)
+                    {
+                        return Reply("ManageCallScreenRspMsg", BLACKLIST_NAME_EXISTS, "The black list name already exists.");
+                    }
+                    var numbers = info.Elements().Where(e => e.Name.LocalName == "CallScreenNumberInfo")
+                        .Select(n => (Value(n, "CountryCode") ?? "") + (Value(n, "ScreenNumber") ?? "")).ToList();
+                    if (numbers.Any(n => subscriber.CallScreenLists.Values.Any(l => l.Numbers.Contains(n))))
+                    {
+                        return Reply("ManageCallScreenRspMsg", NUMBER_IN_BLACKLIST, "The number already exists in a black list.");
+                    }
+                    subscriber.CallScreenLists[name] = new HuaweiCallScreenList
+                    {
+                        Numbers = numbers,
+                        TimeSegments = info.Elements().Count(e => e.Name.LocalName == "CallScreenTimeSegInfo")
+                    };
+                    continue;
+                }
+                if (list == null)
+                {
+                    return Reply("ManageCallScreenRspMsg", NO_DATA_MODIFIED, "The black list does not exist.");
+                }
+                if (action == "1")
+                {
+                    subscriber.CallScreenLists.Remove(name);
+                }
+                else
+                {
+                    list.Active = action == "3";
+                }
+            }
+            return Reply("ManageCallScreenRspMsg", "");
         }
 
         private static string ChangeSim(XElement request)
@@ -220,6 +417,21 @@ namespace TorroRex.StandIns
             return Reply("QuerySIMStatusRspMsg", E("SIMExists", exists ? "true" : "false") + (exists
                 ? E("SIMDetails", E("ICCID", sim.ICCID) + E("IMSI", sim.IMSI) + E("SIMStatus", subscriber == null ? sim.Status : 2) + E("ServiceNumber", subscriber?.ServiceNumber))
                 : ""));
+        }
+
+        // eSIM profiles a test puts in stock (Store.Sims with IsEsim): each is picked once
+
+        private static string PickEsim(XElement request)
+        {
+            var sim = Store.Sims.Values
+                .Where(s => s.IsEsim && !s.Picked && !Store.Subscribers.Values.Any(u => u.ICCID == s.ICCID))
+                .OrderBy(s => s.ICCID).FirstOrDefault();
+            if (sim == null)
+            {
+                return Reply("PickESimResponse", NO_AVAILABLE_ESIM, "No eSIM is available.");
+            }
+            sim.Picked = true;
+            return Reply("PickESimResponse", E("PickESimResponseBody", E("ICCID", sim.ICCID) + E("IMSI", sim.IMSI)));
         }
 
         private static string OperateMsisdn(XElement request)
@@ -764,6 +976,7 @@ namespace TorroRex.StandIns
         public string Nationality { get; set; }
         public string IdType { get; set; }
         public string IdNum { get; set; }
+        public Dictionary<string, string> Properties { get; } = new Dictionary<string, string>();
     }
 
     public class HuaweiSubscriber
@@ -789,6 +1002,10 @@ namespace TorroRex.StandIns
         public List<HuaweiCdr> Cdrs { get; } = new List<HuaweiCdr>();
         public Dictionary<string, decimal> FreeUnits { get; } = new Dictionary<string, decimal>();
         public List<HuaweiRecharge> RechargeLog { get; } = new List<HuaweiRecharge>();
+        public Dictionary<string, HashSet<string>> FnfGroups { get; } = new Dictionary<string, HashSet<string>>();
+        public HashSet<string> PaidServiceNumbers { get; } = new HashSet<string>();
+        public HashSet<string> SharedBenefits { get; } = new HashSet<string>();
+        public Dictionary<string, HuaweiCallScreenList> CallScreenLists { get; } = new Dictionary<string, HuaweiCallScreenList>();
     }
 
     public class HuaweiRecharge
@@ -861,5 +1078,14 @@ namespace TorroRex.StandIns
         public string IMSI { get; set; }
         public string PUK { get; set; }
         public int Status { get; set; } = 1;
+        public bool IsEsim { get; set; }
+        public bool Picked { get; set; }
+    }
+
+    public class HuaweiCallScreenList
+    {
+        public List<string> Numbers { get; set; } = new List<string>();
+        public int TimeSegments { get; set; }
+        public bool Active { get; set; } = true;
     }
 }

@@ -29,6 +29,7 @@ namespace TorroRex.StandIns
             app.MapDTone();
             app.MapPrireno();
             app.MapHuawei();
+            app.MapEtisal();
             return app;
         }
 

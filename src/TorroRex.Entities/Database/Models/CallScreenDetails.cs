@@ -5,7 +5,6 @@ namespace TorroRex.Entities.Database.Models
     public class CallScreenDetails
     {
         public int Id { get; set; }
-        public int ClientId { get; set; }
         public string Msisdn { get; set; }
         public string BlockedNumber { get; set; }
         public string CountryCode { get; set; }

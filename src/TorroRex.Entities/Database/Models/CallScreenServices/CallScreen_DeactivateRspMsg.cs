@@ -1,6 +1,6 @@
 namespace TorroRex.Entities.Database.Models.CallScreenServices
 {
-    public class CallScreen_DeactivateRspMsg
+    public class CallScreen_DeactivateRspMsg : TorroRex.Entities.Database.Models.XMLResponses.Common.BaseResponseMessage
     {
     }
 }

@@ -1,6 +1,6 @@
 namespace TorroRex.Entities.Database.Models.CallScreenServices
 {
-    public class ManageCallScreenRspMsg
+    public class ManageCallScreenRspMsg : TorroRex.Entities.Database.Models.XMLResponses.Common.BaseResponseMessage
     {
     }
 }

@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.Database.Models.CallScreenServices
+{
+    public class ManageCallScreen_Rsp
+    {
+        public ManageCallScreenRspMsg ManageCallScreenRspMsg { get; set; }
+    }
+}

@@ -1,0 +1,302 @@
+using System;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Threading.Tasks;
+using Microsoft.Extensions.DependencyInjection;
+using TorroRex.Common.Exceptions;
+using TorroRex.Entities.API.Models.CallScreen;
+using TorroRex.Entities.API.Models.HuaweiModels;
+using TorroRex.Entities.API.Models.HuaweiModels.Common;
+using TorroRex.Entities.API.Models.ValueAddedInfo;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Enums;
+using TorroRex.Services.Base;
+using TorroRex.Services.Services.Contracts;
+using TorroRex.StandIns;
+using Xunit;
+using static TorroRex.Entities.API.Models.HuaweiModels.CreateSaleOrderRequest;
+
+namespace TorroRex.Tests
+{
+    [Collection("BackEnd")]
+    public class H2Tests
+    {
+        private readonly BackEndFixture _fixture;
+
+        public H2Tests(BackEndFixture fixture)
+        {
+            _fixture = fixture;
+        }
+
+        private static string NewNumber()
+        {
+            return "5" + RandomNumberGenerator.GetInt32(10000000, 99999999);
+        }
+
+        private static HuaweiSubscriber Seed(string number)
+        {
+            var customer = HuaweiStandIn.Store.AddCustomer(new HuaweiCustomer { FirstName = "Huda", LastName = "Saad", IdType = "1", IdNum = Guid.NewGuid().ToString("N") });
+            return HuaweiStandIn.Store.AddSubscriber(new HuaweiSubscriber { ServiceNumber = number, CustId = customer.CustId, ICCID = "8996602" + number, PrimaryOfferingId = "1001" });
+        }
+
+        private static string StockEsim()
+        {
+            string iccid = "8996609" + RandomNumberGenerator.GetInt32(100000000, 999999999);
+            HuaweiStandIn.Store.Sims[iccid] = new HuaweiSim { ICCID = iccid, IMSI = "42005" + iccid.Substring(9), IsEsim = true };
+            return iccid;
+        }
+
+        private static async Task<JuniorBlueLog> Junior(IServiceProvider services, string parent, string junior, BlueAccountStep step, BlueFlowStatus status)
+        {
+            return await services.GetJuniorBlueLogRepository().Add(new JuniorBlueLog { ParentMsisdn = parent, JuniorMsisdn = junior, Step = step, Status = status });
+        }
+
+        [Fact]
+        public async Task BlueJuniorIsJoinedToItsParentAndLaterRemoved()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            string parentNumber = NewNumber();
+            string juniorNumber = NewNumber();
+            var parent = Seed(parentNumber);
+            var junior = Seed(juniorNumber);
+            var log = await Junior(services, "966" + parentNumber, juniorNumber, BlueAccountStep.AccountCreated, BlueFlowStatus.Processing);
+
+            await services.GetBlueHuaweiService().SubscribeToJunior();
+            var joined = await services.GetJuniorBlueLogRepository().Find(log.Id);
+            Assert.Equal((BlueAccountStep.Completed, BlueFlowStatus.Success), (joined.Step, joined.Status));
+            Assert.Contains(juniorNumber, parent.FnfGroups[_fixture.Configuration["Huawei:FNFGroupId"]]);
+            Assert.Contains(juniorNumber, parent.PaidServiceNumbers);
+            Assert.Contains(juniorNumber + "|" + _fixture.Configuration["General:GigaCoinTypeId"], parent.SharedBenefits);
+            Assert.Contains(junior.Offerings, o => o.OfferingId == _fixture.Configuration["Huawei:JuniorSubOfferId"]);
+
+            joined.Step = BlueAccountStep.CancelRequest;
+            joined.Status = BlueFlowStatus.Pending;
+            await services.GetJuniorBlueLogRepository().Update(joined);
+            await services.GetBlueHuaweiService().UnSubscribeFromJunior();
+            var removed = await services.GetJuniorBlueLogRepository().Find(log.Id);
+            Assert.Equal((BlueAccountStep.GroupCanceled, BlueFlowStatus.Success), (removed.Step, removed.Status));
+            Assert.Empty(parent.FnfGroups[_fixture.Configuration["Huawei:FNFGroupId"]]);
+            Assert.Empty(parent.PaidServiceNumbers);
+            Assert.Empty(parent.SharedBenefits);
+        }
+
+        [Fact]
+        public async Task BlueJuniorStepThatFailsIsKeptForRetryOnlyWhileTheAccountIsBeingCreated()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            string parentNumber = NewNumber();
+            Seed(parentNumber);
+            var noParent = await Junior(services, NewNumber(), NewNumber(), BlueAccountStep.AccountCreated, BlueFlowStatus.Processing);
+            var noJunior = await Junior(services, parentNumber, NewNumber(), BlueAccountStep.AccountCreated, BlueFlowStatus.Processing);
+
+            await services.GetBlueHuaweiService().SubscribeToJunior();
+            var retried = await services.GetJuniorBlueLogRepository().Find(noParent.Id);
+            Assert.Equal((BlueAccountStep.AccountCreated, BlueFlowStatus.Processing), (retried.Step, retried.Status));
+            var failed = await services.GetJuniorBlueLogRepository().Find(noJunior.Id);
+            Assert.Equal((BlueAccountStep.GroupCreated, BlueFlowStatus.Failure), (failed.Step, failed.Status));
+
+            var repeated = await Assert.ThrowsAsync<KSAException>(() => services.GetBlueHuaweiService().AddFNFNum(parentNumber, failed.JuniorMsisdn, BlueGroupOperationType.Subscription));
+            Assert.Same(KSAExceptionCode.Huawei1212000101, repeated.Code);
+        }
+
+        [Fact]
+        public async Task CustomerProfileChangeToleratesAnUnchangedValue()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetChangeCustomerProfileService();
+            var subscriber = Seed(NewNumber());
+            var change = new CustomerInfo { CustomerId = subscriber.CustId.ToString(), additionalProperty = new SimpleProperty { Value = "huda@example.com" } };
+
+            Assert.Equal(BaseHuaweiService.SUCCESS_CODE, (await service.ChangeCustomerInfo(change)).RspHeader.ReturnCode);
+            Assert.Equal("huda@example.com", HuaweiStandIn.Store.Customers[subscriber.CustId].Properties["esim_email"]);
+            Assert.Equal(HuaweiStandIn.NO_DATA_MODIFIED, (await service.ChangeCustomerInfo(change)).RspHeader.ReturnCode);
+
+            change.CustomerId = "1";
+            var unknown = await Assert.ThrowsAsync<KSAException>(() => service.ChangeCustomerInfo(change));
+            Assert.Same(KSAExceptionCode.Huawei230015, unknown.Code);
+        }
+
+        [Fact]
+        public async Task EachEsimIsPickedOnceUntilThePoolIsEmpty()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetPickEsimService();
+            string stocked = StockEsim();
+
+            var picked = new System.Collections.Generic.List<string>();
+            var empty = await Assert.ThrowsAsync<KSAException>(async () =>
+            {
+                while (true)
+                {
+                    picked.Add((await service.PickEsim(new PickESIMBody { ProfileType = (int)ProfileType.Base }, true)).PickESimResponseBody.ICCID);
+                }
+            });
+            Assert.Equal(KSAExceptionCode.Huawei.NoAvlEsimNumber, empty.Code);
+            Assert.Single(picked, stocked);
+        }
+
+        [Fact]
+        public async Task EsimSalesOrderPassesSoldNumbersBackAndRefusesRepeatedOrders()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetPickEsimService();
+            string number = NewNumber();
+            string orderId = Guid.NewGuid().ToString("N");
+            var request = new CreateSaleOrderRequest
+            {
+                Order = new SaleOrder { ExternalOrderId = orderId, ServiceNumber = number },
+                Customer = new SaleCustomer { Name = new PersonName { FirstName = "Huda" }, Nationality = "SA", Certificate = new SaleCertificate { IdType = IdType.Id, IdNum = "1" + number } },
+                OrderItem = new SaleOrderItem
+                {
+                    Subscriber = new SaleSubscriber
+                    {
+                        Information = new SubscriberInformation { ServiceNum = number, ICCID = StockEsim(), Language = "2", EsimFlag = "Y" },
+                        Account = new SaleAccount { IsDefaultAcct = 1, NewAccount = new SaleNewAccount { PaymentType = PaymentType.Prepaid, Currency = "1125", Name = new PersonName { FirstName = "Huda" } } },
+                        PrimaryOffering = new SalePrimaryOffering { OfferingId = new OfferingIdInfo { OfferingId = "2001" } }
+                    }
+                }
+            };
+
+            var created = await service.CreateSalesOrder(request);
+            Assert.Equal(created.SubId, HuaweiStandIn.Store.FindSubscriber(number).SubId);
+
+            request.Order.ExternalOrderId = Guid.NewGuid().ToString("N");
+            var sold = await service.CreateSalesOrder(request);
+            Assert.Equal(BaseHuaweiService.RESOURCE_SOLD, sold.RspHeader.ReturnCode);
+
+            request.Order.ExternalOrderId = orderId;
+            var repeated = await Assert.ThrowsAsync<KSAException>(() => service.CreateSalesOrder(request));
+            Assert.Equal(KSAExceptionCode.Huawei.ApiFailed, repeated.Code);
+        }
+
+        [Fact]
+        public async Task SimReplacementMovesTheLineToTheNewSimAndPicksAnotherEsimWhenItsSimIsTaken()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var orders = services.GetOtoOrderRepository();
+            string number = NewNumber();
+            var subscriber = Seed(number);
+
+            var physical = await orders.Add(new OtoOrder { MSISDN = number, ICCID = "8996603" + number, SimType = SimType.Physical });
+            await services.GetSimReplacementService().ActivateSimReplacement(physical);
+            Assert.Equal(physical.ICCID, subscriber.ICCID);
+
+            StockEsim();
+            string taken = Seed(NewNumber()).ICCID;
+            var esim = await orders.Add(new OtoOrder { MSISDN = number, ICCID = taken, SimType = SimType.Esim });
+            await services.GetSimReplacementService().ActivateSimReplacement(esim);
+            var stored = await orders.Find(esim.Id);
+            Assert.NotEqual(taken, stored.ICCID);
+            Assert.Equal(stored.ICCID, subscriber.ICCID);
+            Assert.True(HuaweiStandIn.Store.Sims[stored.ICCID].IsEsim);
+
+            var missing = await Assert.ThrowsAsync<KSAException>(() => services.GetSimReplacementService().ChangeSubSIMReq(null));
+            Assert.Same(KSAExceptionCode.Huawei_SIMInfoEmpty, missing.Code);
+        }
+
+        [Fact]
+        public async Task ValueAddedInformationIsKeptAndItsCachedCopyRenewedOnChange()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetRequiredService<IValueAddedService>();
+
+            var created = await service.Create(new CreateValueAdded { ServiceType = ValueAddedType.CallWaiting, InformationEn = "Dial *43#", InformationAr = "اطلب *43#" }, 7);
+            Assert.Equal("Dial *43#", (await service.GetValueAdded(ValueAddedType.CallWaiting)).InformationEn);
+
+            await service.Update(new UpdateValueAddedRequest { Id = created.Id, ServiceType = ValueAddedType.CallWaiting, InformationEn = "Dial *43# to start", InformationAr = "اطلب *43#" }, 8);
+            Assert.Equal("Dial *43# to start", (await service.GetValueAdded(ValueAddedType.CallWaiting)).InformationEn);
+            var listed = await service.GetAll(new ValueAddedParameters { ServiceType = ValueAddedType.CallWaiting });
+            Assert.Equal(created.Id, listed.Items.Single().Id);
+            Assert.Equal(1, (await service.GetValueAddedTotals(new ValueAddedParameters { ServiceType = ValueAddedType.CallWaiting })).Count);
+
+            await service.Delete(created.Id);
+            Assert.Null((await service.GetValueAdded(ValueAddedType.CallWaiting)).InformationEn);
+            var missing = await Assert.ThrowsAsync<KSAException>(() => service.Update(new UpdateValueAddedRequest { Id = created.Id }, 8));
+            Assert.Equal(KSAExceptionCode.ValueAdded.ValueAddedDoesNotExist, missing.Code);
+            await Assert.ThrowsAsync<KSAException>(() => service.Delete(created.Id));
+        }
+
+        private async Task<(ICallScreenService Service, string Number, HuaweiSubscriber Subscriber)> CallScreenLine(IServiceProvider services, int clientId)
+        {
+            string number = NewNumber();
+            await services.GetClientMsisdnRepository().Add(new ClientMsisdn { ClientId = clientId, PhoneNumber = number });
+            return (services.GetCallScreenService(), number, Seed(number));
+        }
+
+        [Fact]
+        public async Task BlockedNumberGoesThroughItsBlackListLife()
+        {
+            using var scope = _fixture.Scope();
+            var (service, number, subscriber) = await CallScreenLine(scope.ServiceProvider, 501);
+            var blocked = new CallScreenDetailsDto { msisdn = "966" + number, BlackList = new CallScreenBlackList { BlockedNumber = "501234567", CountryCode = "966", IsBlockedPermanently = true } };
+
+            await service.BlockNumber(blocked);
+            var entry = (await service.GetAllBlacklist(501, number)).Items.Single();
+            var list = subscriber.CallScreenLists["Incoming_blackList_" + entry.Id];
+            Assert.Equal(new[] { "966501234567" }, list.Numbers);
+
+            await service.DeactivateNumber(501, new BlockRequest { Msisdn = number, BlockedNumber = "501234567" });
+            Assert.False(list.Active);
+            Assert.False((await service.GetAllBlacklist(501, number)).Items.Single().IsActive);
+            await service.ActivateNumber(501, new BlockRequest { Msisdn = number, BlockedNumber = "501234567" });
+            Assert.True(list.Active);
+
+            await service.UnBlockNumber("501234567", number, 501);
+            Assert.Empty(subscriber.CallScreenLists);
+            Assert.Empty((await service.GetAllBlacklist(501, number)).Items);
+        }
+
+        [Fact]
+        public async Task BlockingRefusesRepeatsOtherClientsLinesAndUndoesWhatTheBssRejects()
+        {
+            using var scope = _fixture.Scope();
+            var (service, number, subscriber) = await CallScreenLine(scope.ServiceProvider, 502);
+            var blocked = new CallScreenDetailsDto { msisdn = number, BlackList = new CallScreenBlackList { BlockedNumber = "0123456789", StartTime = "22:00", EndTime = "06:00", BlockedDays = new() { DayOfWeek.Friday } } };
+            await service.BlockNumber(blocked);
+
+            var repeated = await Assert.ThrowsAsync<KSAException>(() => service.BlockNumber(blocked));
+            Assert.Equal(KSAExceptionCode.CallScreen.NumberAlreadyBlocked, repeated.Code);
+            var otherClient = await Assert.ThrowsAsync<KSAException>(() => service.GetAllBlacklist(503, number));
+            Assert.Equal(KSAExceptionCode.CallScreen.MsisdnDoesNotMatch, otherClient.Code);
+            var notBlocked = await Assert.ThrowsAsync<KSAException>(() => service.UnBlockNumber("0500000000", number, 502));
+            Assert.Equal(KSAExceptionCode.CallScreen.BlockedNumberNotFound, notBlocked.Code);
+
+            string offline = NewNumber();
+            await Assert.ThrowsAsync<KSAException>(() => service.BlockNumber(new CallScreenDetailsDto { msisdn = offline, BlackList = new CallScreenBlackList { BlockedNumber = "0123456789", IsBlockedPermanently = true } }));
+            Assert.Null(await scope.ServiceProvider.GetCallScreenDetailsRepository().Get(offline, "0123456789"));
+            Assert.Single(subscriber.CallScreenLists);
+        }
+
+        [Fact]
+        public async Task ScreeningAndCountryBlockingAreSupplementaryOfferings()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var (service, number, subscriber) = await CallScreenLine(services, 504);
+            string numberScreening = _fixture.Configuration["Huawei:CallScreenNumberOfferId"];
+            string countryOffer = "73" + RandomNumberGenerator.GetInt32(100000, 999999);
+            await services.GetSecondaryPlanRepository().Add(new SecondaryPlan { OfferingId = numberScreening, OfferingName = "Call screening", Price = 5 });
+            await services.GetSecondaryPlanRepository().Add(new SecondaryPlan { OfferingId = countryOffer, OfferingName = "Block Egypt", Price = 3 });
+            await services.GetCallScreenRepository().Add(new CallScreen { CountryCode = "20", OfferingId = countryOffer, NameEN = "Egypt", NameAR = "مصر" });
+
+            await service.SubscribeScreening(504, ScreeningType.Number, number);
+            var status = (await service.GetBlockingStatus(504, ServiceLanguage.English, number)).Items.ToDictionary(o => o.Type, o => o.IsSubscribed);
+            Assert.True(status[ScreeningType.Number]);
+            Assert.False(status[ScreeningType.Country]);
+
+            Assert.Contains((await service.GetCountries(ServiceLanguage.Arabic)).Items, c => c.OfferingId == countryOffer && c.Name == "مصر");
+            await service.BlockCountry(504, countryOffer, number);
+            Assert.Equal("Egypt", (await service.GetBlockedCountries(504, number, ServiceLanguage.English)).Items.Single().Name);
+            var unknown = await Assert.ThrowsAsync<KSAException>(() => service.BlockCountry(504, "1", number));
+            Assert.Equal(KSAExceptionCode.CallScreen.CountryNotFound, unknown.Code);
+
+            await service.UnBlockCountry(504, countryOffer, number);
+            await service.UnSubscribeScreening(504, ScreeningType.Number, number);
+            Assert.Empty((await service.GetBlockedCountries(504, number, ServiceLanguage.English)).Items);
+            Assert.DoesNotContain(subscriber.Offerings, o => o.OfferingId == numberScreening || o.OfferingId == countryOffer);
+        }
+    }
+}
