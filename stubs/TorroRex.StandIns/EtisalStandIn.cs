@@ -46,53 +46,62 @@ namespace TorroRex.StandIns
                 });
             });
 
-            app.MapPost("/etisal/CreateTT", (HttpContext context) => Authorized(context, body =>
-            {
-                var ticket = JsonSerializer.Deserialize<EtisalTicket>(body, Json);
-                if (string.IsNullOrEmpty(ticket?.MobileNumber) || string.IsNullOrEmpty(ticket.RequestType) || string.IsNullOrEmpty(ticket.MainRequest))
-                {
-                    return Results.Json(new { Message = "Wrong Mobile Number or missing ticket path" }, Json, statusCode: 400);
-                }
-                ticket.Id = "RBM" + Interlocked.Increment(ref _lastTicket).ToString().PadLeft(10, '0');
-                ticket.Status = "Open";
-                ticket.StatusAr = "مفتوحة";
-                ticket.CreationDateTime = DateTime.UtcNow;
-                Tickets[ticket.Id] = ticket;
-                return Results.Json(new { Response = "Ticket created successfully", TicketID = ticket.Id }, Json);
-            }));
-
-            app.MapGet("/etisal/GetAllTTByNumber", (HttpContext context) => Authorized(context, body =>
-            {
-                string number = JsonDocument.Parse(body).RootElement.GetProperty("MobileNumber").GetString();
-                var tickets = Tickets.Values.Where(t => t.MobileNumber == number).OrderBy(t => t.Id).ToList();
-                return tickets.Count == 0
-                    ? Results.Content(JsonSerializer.Serialize(new { Message = WRONG_TICKET }), "application/json", null, 400)
-                    : Results.Json(tickets, Json);
-            }));
-
-            app.MapGet("/etisal/GetTTByID", (HttpContext context) => Authorized(context, body =>
-            {
-                var query = JsonDocument.Parse(body).RootElement;
-                var ticket = Tickets.GetValueOrDefault(query.GetProperty("TicketID").GetString() ?? "");
-                return ticket == null || ticket.MobileNumber != query.GetProperty("MobileNumber").GetString()
-                    ? Results.Content(JsonSerializer.Serialize(new { Message = WRONG_TICKET }), "application/json", null, 400)
-                    : Results.Json(ticket, Json);
-            }));
-
-            app.MapGet("/etisal/GetAllTTPaths", (HttpContext context) => Authorized(context, body =>
-                Results.Json(Paths.OrderBy(p => p.Id).ToList(), Json)));
+            app.MapPost("/etisal/CreateTT", context => Authorized(context, CreateTicket));
+            app.MapGet("/etisal/GetAllTTByNumber", context => Authorized(context, TicketsByNumber));
+            app.MapGet("/etisal/GetTTByID", context => Authorized(context, TicketById));
+            app.MapGet("/etisal/GetAllTTPaths", context => Authorized(context, body => Results.Json(Paths.OrderBy(p => p.Id).ToList(), Json)));
         }
 
-        private static async Task<IResult> Authorized(HttpContext context, Func<string, IResult> answer)
+        private static IResult CreateTicket(string body)
+        {
+            var ticket = JsonSerializer.Deserialize<EtisalTicket>(body, Json);
+            if (string.IsNullOrEmpty(ticket?.MobileNumber) || string.IsNullOrEmpty(ticket.RequestType) || string.IsNullOrEmpty(ticket.MainRequest))
+            {
+                return Results.Json(new { Message = "Wrong Mobile Number or missing ticket path" }, Json, statusCode: 400);
+            }
+            ticket.Id = "RBM" + Interlocked.Increment(ref _lastTicket).ToString().PadLeft(10, '0');
+            ticket.Status = "Open";
+            ticket.StatusAr = "مفتوحة";
+            ticket.CreationDateTime = DateTime.UtcNow;
+            Tickets[ticket.Id] = ticket;
+            return Results.Json(new { Response = "Ticket created successfully", TicketID = ticket.Id }, Json);
+        }
+
+        private static IResult TicketsByNumber(string body)
+        {
+            string number = JsonDocument.Parse(body).RootElement.GetProperty("MobileNumber").GetString();
+            var tickets = Tickets.Values.Where(t => t.MobileNumber == number).OrderBy(t => t.Id).ToList();
+            return tickets.Count == 0 ? WrongTicket() : Results.Json(tickets, Json);
+        }
+
+        private static IResult TicketById(string body)
+        {
+            var query = JsonDocument.Parse(body).RootElement;
+            var ticket = Tickets.GetValueOrDefault(query.GetProperty("TicketID").GetString() ?? "");
+            return ticket == null || ticket.MobileNumber != query.GetProperty("MobileNumber").GetString() ? WrongTicket() : Results.Json(ticket, Json);
+        }
+
+        // Etisal's own answer for an unknown ticket or number, which the back end reads as "no tickets".
+        private static IResult WrongTicket()
+        {
+            return Results.Content(JsonSerializer.Serialize(new { Message = WRONG_TICKET }), "application/json", null, 400);
+        }
+
+        private static async Task Authorized(HttpContext context, Func<string, IResult> answer)
         {
             string header = context.Request.Headers.Authorization.ToString();
             string token = header.StartsWith("Bearer ") ? header.Substring("Bearer ".Length) : null;
+            IResult result;
             if (token == null || !Tokens.TryGetValue(token, out var expires) || expires <= DateTime.UtcNow)
             {
-                return Results.Json(new { Message = "Authorization has been denied for this request." }, Json, statusCode: 401);
+                result = Results.Json(new { Message = "Authorization has been denied for this request." }, Json, statusCode: 401);
             }
-            using var reader = new StreamReader(context.Request.Body);
-            return answer(await reader.ReadToEndAsync());
+            else
+            {
+                using var reader = new StreamReader(context.Request.Body);
+                result = answer(await reader.ReadToEndAsync());
+            }
+            await result.ExecuteAsync(context);
         }
     }
 

@@ -2,6 +2,8 @@
 // SOAP body, keeps in memory the customers, subscribers, offerings, balances and orders that requests create (or a
 // test seeds through HuaweiStandIn.Store), and answers in the shape the back end's response models parse, with the
 // BSS result codes: 0000 on success, the BSS error code where the request is wrong.
+// Also the Huawei CSP trouble-ticket interface (SOAP 1.2, base URL HuaweiTroubleTickets:URL, /huawei-tt/…): createNewTT,
+// queryTTDetail and queryTTList against the tickets created (HuaweiStandIn.TroubleTickets), result code 0 on success.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -57,6 +59,82 @@ namespace TorroRex.StandIns
                 context.Response.ContentType = "text/xml; charset=utf-8";
                 await context.Response.WriteAsync(answer);
             });
+        }
+
+        // Trouble tickets (CSP): serial number → ticket
+        public static readonly ConcurrentDictionary<string, HuaweiTroubleTicket> TroubleTickets = new ConcurrentDictionary<string, HuaweiTroubleTicket>();
+
+        public static void MapHuaweiTroubleTickets(this WebApplication app)
+        {
+            app.MapPost("/huawei-tt/{**path}", async (HttpContext context) =>
+            {
+                using var reader = new StreamReader(context.Request.Body);
+                var envelope = XDocument.Parse(await reader.ReadToEndAsync());
+                var message = envelope.Root.Elements().First(e => e.Name.LocalName == "Body").Elements().First();
+                var request = Child(message, "arg0");
+                string answer = message.Name.LocalName switch
+                {
+                    "createNewTT" => CreateTroubleTicket(Child(Child(request, "CreateTroubleTicketRequest"), "TTInfo")),
+                    "queryTTDetail" => QueryTroubleTicket(Value(request, "serialNumber")),
+                    "queryTTList" => QueryTroubleTickets(Child(request, "QueryTTListRequest")),
+                    _ => TicketReply("faultResponse", "1", "operation not supported by the stand-in", "")
+                };
+                context.Response.ContentType = "application/soap+xml; charset=utf-8";
+                await context.Response.WriteAsync(answer);
+            });
+        }
+
+        private static string CreateTroubleTicket(XElement info)
+        {
+            string number = Value(info, "handleNumber");
+            if (string.IsNullOrEmpty(number) || string.IsNullOrEmpty(Value(info, "troubleTitle")))
+            {
+                return TicketReply("createNewTTResponse", "1", "The handle number and the title are mandatory.", "");
+            }
+            var ticket = new HuaweiTroubleTicket
+            {
+                SerialNumber = "TT" + Store.NextId(),
+                ServiceNumber = number,
+                Title = Value(info, "troubleTitle"),
+                Description = Value(info, "ttDescription"),
+                AcceptTime = DateTime.Now
+            };
+            TroubleTickets[ticket.SerialNumber] = ticket;
+            return TicketReply("createNewTTResponse", "0", "success", E("SerialNumber", ticket.SerialNumber));
+        }
+
+        private static string QueryTroubleTicket(string serialNumber)
+        {
+            var ticket = TroubleTickets.GetValueOrDefault(serialNumber ?? "");
+            return ticket == null
+                ? TicketReply("queryTTDetailResponse", "1", "The trouble ticket does not exist.", "")
+                : TicketReply("queryTTDetailResponse", "0", "success", E("Message", TicketFields(ticket)));
+        }
+
+        private static string QueryTroubleTickets(XElement query)
+        {
+            var from = DateTime.Parse(Value(query, "beginAcceptTime"), System.Globalization.CultureInfo.InvariantCulture);
+            var to = DateTime.Parse(Value(query, "endAcceptTime"), System.Globalization.CultureInfo.InvariantCulture);
+            int size = int.Parse(Value(query, "pageLength"));
+            int page = Math.Max(int.Parse(Value(query, "beginPage")), 1);
+            var tickets = TroubleTickets.Values
+                .Where(t => t.ServiceNumber == Value(query, "subsNumber") && t.AcceptTime >= from && t.AcceptTime <= to)
+                .OrderBy(t => t.AcceptTime).ToList();
+            return TicketReply("queryTTListResponse", "0", "success", E("Message", E("TotalCount", tickets.Count) +
+                string.Concat(tickets.Skip((page - 1) * size).Take(size).Select(t => E("TTInfo", E("SerialNumber", t.SerialNumber) + E("Status", t.Status) + E("AcceptTime", t.AcceptTime.ToString("yyyy-MM-dd HH:mm:ss")))))));
+        }
+
+        private static string TicketFields(HuaweiTroubleTicket ticket)
+        {
+            return E("SerialNumber", ticket.SerialNumber) + E("Title", ticket.Title) + E("Description", ticket.Description) +
+                   E("Status", ticket.Status) + E("AcceptTime", ticket.AcceptTime.ToString("yyyy-MM-dd HH:mm:ss"));
+        }
+
+        private static string TicketReply(string root, string code, string message, string body)
+        {
+            return "<soap:Envelope xmlns:soap=\"http://www.w3.org/2003/05/soap-envelope\"><soap:Body>" +
+                   $"<ns:{root} xmlns:ns=\"http://service.csp.huawei.com\"><Return><ResponseHeader><ResultCode>{code}</ResultCode>" +
+                   $"<ResultDesc>{SecurityElement.Escape(message)}</ResultDesc></ResponseHeader>{body}</Return></ns:{root}></soap:Body></soap:Envelope>";
         }
 
         // Bill files (the BillHistoryFile client): the PDF bytes a test stores under a file name.
@@ -1087,5 +1165,15 @@ namespace TorroRex.StandIns
         public List<string> Numbers { get; set; } = new List<string>();
         public int TimeSegments { get; set; }
         public bool Active { get; set; } = true;
+    }
+
+    public class HuaweiTroubleTicket
+    {
+        public string SerialNumber { get; set; }
+        public string ServiceNumber { get; set; }
+        public string Title { get; set; }
+        public string Description { get; set; }
+        public string Status { get; set; } = "Open";
+        public DateTime AcceptTime { get; set; }
     }
 }

@@ -29,7 +29,9 @@ namespace TorroRex.StandIns
             app.MapDTone();
             app.MapPrireno();
             app.MapHuawei();
+            app.MapHuaweiTroubleTickets();
             app.MapEtisal();
+            app.MapTCC();
             return app;
         }
 
