@@ -244,6 +244,12 @@ namespace TorroRex.Tests
             await service.ActivateNumber(501, new BlockRequest { Msisdn = number, BlockedNumber = "501234567" });
             Assert.True(list.Active);
 
+            blocked.BlackList = new CallScreenBlackList { BlockedNumber = "501234567", CountryCode = "966", StartTime = "08:00", EndTime = "17:00" };
+            await service.ManageBlockedNumber(blocked);
+            var rescheduled = (await service.GetAllBlacklist(501, number)).Items.Single();
+            Assert.Equal("08:00", rescheduled.StartTime);
+            Assert.Equal(new[] { "Incoming_blackList_" + rescheduled.Id }, subscriber.CallScreenLists.Keys);
+
             await service.UnBlockNumber("501234567", number, 501);
             Assert.Empty(subscriber.CallScreenLists);
             Assert.Empty((await service.GetAllBlacklist(501, number)).Items);
