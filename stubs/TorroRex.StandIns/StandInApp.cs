@@ -32,6 +32,9 @@ namespace TorroRex.StandIns
             app.MapVideoAPI();
             app.MapHyperPay();
             app.MapPayfort();
+            app.MapHuaweiTroubleTickets();
+            app.MapEtisal();
+            app.MapTCC();
             return app;
         }
 

@@ -46,6 +46,9 @@ namespace TorroRex.Common.Configuration
         public MailChimpSettings MailChimpConfig { get; set; }
         public HyperPayConfig HyperPayConfig { get; set; }
         public PaymentsBackgroundConfig PaymentsBackgroundConfig { get; set; }
+        public HuaweiTroubleTicketsSettings HuaweiTroubleTickets { get; set; }
+        public TCCConfigSettings TCCConfig { get; set; }
+        public BlueConfigSettings BlueConfig { get; set; }
     }
 
     public class ConnectionStringsSettings
@@ -106,6 +109,9 @@ namespace TorroRex.Common.Configuration
         public List<string> PromoCodePrefixes { get; set; }
         public string ReferralCodePrefix { get; set; }
         public string ReleaseDate { get; set; }
+        public string TempSuspensionOfferId { get; set; }
+        public decimal ActivateSuspensionFees { get; set; }
+        public decimal SuspensionFeesPerDay { get; set; }
     }
 
     public class HuaweiSettings
@@ -123,6 +129,13 @@ namespace TorroRex.Common.Configuration
         public string ArServicesURL { get; set; }
         public string EncryptionKey { get; set; }
         public int MultiSIMCheckNumberOfDays { get; set; }
+        public string FNFGroupId { get; set; }
+        public string FNFOfferId { get; set; }
+        public string FNFOfferingId { get; set; }
+        public string JuniorSubOfferId { get; set; }
+        public int PickESimNumberOfTries { get; set; }
+        public string CallScreenNumberOfferId { get; set; }
+        public string CallScreenCountryOfferId { get; set; }
     }
 
     public class SematiSettings
@@ -208,6 +221,9 @@ namespace TorroRex.Common.Configuration
     public class EtisalTroubleTicketsSettings
     {
         public string URL { get; set; }
+        public string GrantType { get; set; }
+        public string UserName { get; set; }
+        public string Password { get; set; }
     }
 
     public class AdjustSettings
@@ -309,6 +325,7 @@ namespace TorroRex.Common.Configuration
     {
         public int AccountBalanceAndFreeUnitAccess { get; set; }
         public int ProfileAccess { get; set; }
+        public int CarouselAccess { get; set; }
     }
 
     public class BalanceTransferSettings
@@ -351,5 +368,26 @@ namespace TorroRex.Common.Configuration
     public class PaymentsBackgroundConfig
     {
         public TimeSpan RetryCheckStatusInterval { get; set; }
+    }
+
+    public class HuaweiTroubleTicketsSettings
+    {
+        public string URL { get; set; }
+        public string Channel { get; set; }
+        public string OperatorId { get; set; }
+        public string TenantId { get; set; }
+        public string UserName { get; set; }
+        public string Password { get; set; }
+    }
+
+    public class TCCConfigSettings
+    {
+        public string EndPoint { get; set; }
+        public string Token { get; set; }
+    }
+
+    public class BlueConfigSettings
+    {
+        public string BlueUnitMeasure { get; set; }
     }
 }

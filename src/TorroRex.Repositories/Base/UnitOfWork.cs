@@ -53,5 +53,7 @@ namespace TorroRex.Repositories.Base
         {
             Begin(IsolationLevel.ReadCommitted);
         }
+
+        public ICarouselEntityRepository CarouselEntityRepository => new CarouselEntityRepository(_dataStore);
     }
 }

@@ -113,6 +113,13 @@ CREATE TABLE IF NOT EXISTS `BalanceTransfer` (
     `Fees` DECIMAL(18,4) NOT NULL DEFAULT 0
 );
 
+CREATE TABLE IF NOT EXISTS `Benefit` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `NameEN` TEXT NULL,
+    `NameAR` TEXT NULL,
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0
+);
+
 CREATE TABLE IF NOT EXISTS `BlacklistedNationalID` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `NationalId` TEXT NULL,
@@ -135,6 +142,27 @@ CREATE TABLE IF NOT EXISTS `BlueIDsTickets` (
     `Name` TEXT NULL
 );
 
+CREATE TABLE IF NOT EXISTS `CallScreen` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `CountryCode` TEXT NULL,
+    `OfferingId` TEXT NULL,
+    `NameEN` TEXT NULL,
+    `NameAR` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `CallScreenDetails` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Msisdn` TEXT NULL,
+    `BlockedNumber` TEXT NULL,
+    `CountryCode` TEXT NULL,
+    `IsBlockedPermanently` TINYINT(1) NOT NULL DEFAULT 0,
+    `StartTime` TEXT NULL,
+    `EndTime` TEXT NULL,
+    `BlockedDays` TEXT NULL,
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
+);
+
 CREATE TABLE IF NOT EXISTS `CareerVacancy` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `TitleEN` TEXT NULL,
@@ -149,6 +177,23 @@ CREATE TABLE IF NOT EXISTS `CareerVacancy` (
     `ResponsibilitiesTitleAR` TEXT NULL,
     `ResponsibilitiesDescriptionEN` TEXT NULL,
     `ResponsibilitiesDescriptionAR` TEXT NULL,
+    `AddedBy` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedBy` INT NULL,
+    `ModifiedDate` DATETIME(6) NULL
+);
+
+CREATE TABLE IF NOT EXISTS `CarouselEntity` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Type` INT NOT NULL DEFAULT 0,
+    `TitleEn` TEXT NULL,
+    `TitleAr` TEXT NULL,
+    `ReferencedObjectId` INT NULL,
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0,
+    `ImageIdEn` INT NOT NULL DEFAULT 0,
+    `ImageIdAr` INT NOT NULL DEFAULT 0,
+    `ImageUrlEn` TEXT NULL,
+    `ImageUrlAr` TEXT NULL,
     `AddedBy` INT NULL,
     `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     `ModifiedBy` INT NULL,
@@ -411,7 +456,29 @@ CREATE TABLE IF NOT EXISTS `JuniorBlueLog` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `JuniorMsisdn` TEXT NULL,
     `ParentMsisdn` TEXT NULL,
-    `Status` INT NOT NULL DEFAULT 0
+    `Status` INT NOT NULL DEFAULT 0,
+    `JuniorClienId` INT NOT NULL DEFAULT 0,
+    `Step` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `LineTempSuspension` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `clientId` INT NOT NULL DEFAULT 0,
+    `PhoneNumber` TEXT NULL,
+    `OperateType` INT NOT NULL DEFAULT 0,
+    `RequestDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `SuspensionDays` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `LineTermination` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `clientId` INT NOT NULL DEFAULT 0,
+    `PhoneNumber` TEXT NULL,
+    `Reason` INT NULL,
+    `Status` INT NOT NULL DEFAULT 0,
+    `TerminationType` INT NOT NULL DEFAULT 0,
+    `RequestDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedDate` DATETIME(6) NULL
 );
 
 CREATE TABLE IF NOT EXISTS `LineTerminationReason` (
@@ -593,6 +660,7 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `SendInitialBalance` TINYINT(1) NOT NULL DEFAULT 0,
     `CreditLimit` DECIMAL(18,4) NOT NULL DEFAULT 0,
     `IsBlue` TINYINT(1) NOT NULL DEFAULT 0,
+    `AllowedJuniorCount` INT NOT NULL DEFAULT 0,
     `IsJuniorPlan` TINYINT(1) NOT NULL DEFAULT 0,
     `IsDataPlan` TINYINT(1) NOT NULL DEFAULT 0,
     `IsMultiSimPlan` TINYINT(1) NOT NULL DEFAULT 0,
@@ -609,6 +677,19 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `IsZeroPackage` TINYINT(1) NOT NULL DEFAULT 0,
     `OldPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
     `HasDiscount` TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `PrirenoCustomerLog` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Msisdn` TEXT NULL,
+    `ExternalId` BIGINT NOT NULL DEFAULT 0,
+    `ActionType` INT NOT NULL DEFAULT 0,
+    `RegisterType` INT NOT NULL DEFAULT 0,
+    `NewOfferId` TEXT NULL,
+    `OldOfferId` TEXT NULL,
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
 );
 
 CREATE TABLE IF NOT EXISTS `Product` (
@@ -1009,6 +1090,17 @@ CREATE TABLE IF NOT EXISTS `UserClaim` (
     `ClaimType` INT NOT NULL DEFAULT 0,
     `Value` TEXT NULL,
     `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `ValueAddedServices` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ServiceType` INT NOT NULL DEFAULT 0,
+    `InformationEn` TEXT NULL,
+    `InformationAr` TEXT NULL,
+    `AddedBy` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedBy` INT NULL,
+    `ModifiedDate` DATETIME(6) NULL
 );
 
 CREATE TABLE IF NOT EXISTS `WebsiteMetadata` (

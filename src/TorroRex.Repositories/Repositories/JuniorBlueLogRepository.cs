@@ -28,5 +28,15 @@ namespace TorroRex.Repositories.Repositories
         {
             return _dataStore.Query<JuniorBlueLog>("SELECT * FROM `JuniorBlueLog` WHERE `ParentMsisdn` = @parentMsisdn AND `Status` <> @status", new { parentMsisdn, status });
         }
+
+        public Task<IEnumerable<JuniorBlueLog>> ExcludeStatus(BlueFlowStatus status)
+        {
+            return _dataStore.Query<JuniorBlueLog>("SELECT * FROM `JuniorBlueLog` WHERE `Status` <> @status ORDER BY `Id`", new { status });
+        }
+
+        public Task<IEnumerable<JuniorBlueLog>> GetByParentMsisdn(string parentMsisdn)
+        {
+            return _dataStore.Query<JuniorBlueLog>("SELECT * FROM `JuniorBlueLog` WHERE `ParentMsisdn` = @parentMsisdn ORDER BY `Id`", new { parentMsisdn });
+        }
     }
 }

@@ -15,5 +15,7 @@ namespace TorroRex.Entities.Database.Models
         public SimActivationStatus? ActivationStatus { get; set; }
         public DateTime AddedDate { get; set; }
         public DateTime? ModifiedDate { get; set; }
+
+        public string MSISDN { get => Msisdn; set => Msisdn = value; }
     }
 }

@@ -6,5 +6,9 @@ namespace TorroRex.Entities.Database.Models
         public string JuniorMsisdn { get; set; }
         public string ParentMsisdn { get; set; }
         public TorroRex.Entities.Enums.BlueFlowStatus Status { get; set; }
+
+        public int JuniorClienId { get; set; }
+
+        public TorroRex.Entities.Enums.BlueAccountStep Step { get; set; }
     }
 }

@@ -7,5 +7,7 @@ namespace TorroRex.Entities.Database.Models
         public int Id { get; set; }
         public int ClientId { get; set; }
         public PromissoryNoteStatus Status { get; set; }
+
+        public string ClientMsisdn { get; set; }
     }
 }

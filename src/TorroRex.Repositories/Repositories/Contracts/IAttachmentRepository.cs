@@ -1,3 +1,5 @@
+using TorroRex.Entities.API.Models.Base;
+using TorroRex.Entities.API.WebParams;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using TorroRex.Entities.Database.Models;

@@ -1,3 +1,4 @@
+using TorroRex.Entities.Enums;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using TorroRex.Entities.Database.Models;
@@ -11,5 +12,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task DeleteExtraSimOrder(int otoOrderId);
 
         Task<IEnumerable<ExtraSimOtoOrder>> FindByOtoOrderId(int otoOrderId);
+
+        Task<ExtraSimOtoOrder> Get(string msisdn);
     }
 }

@@ -11,5 +11,9 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task<JuniorBlueLog> GetByJuniorMsisdn(string juniorMsisdn);
         Task<JuniorBlueLog> GetByParentMSDIDN(string parentMsisdn, BlueFlowStatus status);
         Task<IEnumerable<JuniorBlueLog>> GetJuniorListNotStatus(string parentMsisdn, BlueFlowStatus status);
+
+        Task<IEnumerable<JuniorBlueLog>> ExcludeStatus(BlueFlowStatus status);
+
+        Task<IEnumerable<JuniorBlueLog>> GetByParentMsisdn(string parentMsisdn);
     }
 }

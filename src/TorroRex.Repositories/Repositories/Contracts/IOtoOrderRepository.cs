@@ -19,5 +19,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task<IEnumerable<OtoOrder>> GetExtraSimOrders(int clientId);
 
         Task UpdateOrderPaymentStatus(string otoOrderId, DeliveryPaymentStatus paymentStatus);
+
+        Task<OtoOrder> GetOrder(int clientId, string msisdn);
     }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using TorroRex.Repositories.Base.Contracts;
 using System.Threading.Tasks;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Enums;
@@ -7,5 +9,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
     public interface IPromissoryNoteRepository
     {
         Task<PromissoryNote> GetByClientId(int clientId, PromissoryNoteStatus status);
+
+        Task<PromissoryNote> GetPromissoryByClientMsisdn(string msisdn);
     }
 }
