@@ -56,6 +56,12 @@ namespace TorroRex.API
             services.AddScoped<IITGService, ITGService>();
             services.AddScoped<IClientRepository, ClientRepository>();
             services.AddScoped<IRandomGeneratorService, RandomGeneratorService>();
+            services.AddScoped<TorroRex.Services.Services.Contracts.Semati.IEligibilityService, TorroRex.Services.Services.Semati.EligibilityService>();
+            services.AddScoped<IT2Service, T2Service>();
+            services.AddScoped<IAlhilaService, PrirenoService>();
+            services.AddScoped<IPrirenoCustomerLogRepository, PrirenoCustomerLogRepository>();
+            services.AddScoped<IInternatationalTransferRepository, InternatationalTransferRepository>();
+            // InternationalTransferService (DT One) waits for the Huawei account service.
             // Area A
             services.AddScoped<ISessionTokenService, SessionTokenService>();
             services.AddScoped<IRngService, RngService>();

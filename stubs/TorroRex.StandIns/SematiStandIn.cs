@@ -23,6 +23,8 @@ namespace TorroRex.StandIns
         public static readonly ConcurrentDictionary<string, Person> Persons = new ConcurrentDictionary<string, Person>();
         // mobile number (with country code) -> the line registered to a person
         public static readonly ConcurrentDictionary<string, Line> Lines = new ConcurrentDictionary<string, Line>();
+        // person IDs eligible for prepaid lines only
+        public static readonly ConcurrentDictionary<string, bool> PrepaidOnly = new ConcurrentDictionary<string, bool>();
         public static int NumbersPerPerson = 20;
 
         public class Person
@@ -87,7 +89,9 @@ namespace TorroRex.StandIns
             semati.MapPost("/api/eligibility", (JsonElement body) =>
             {
                 var tcn = Text(body, "OperatorTCN");
-                return People.ContainsKey(Text(body, "PersonId") ?? "")
+                var personId = Text(body, "PersonId") ?? "";
+                var postpaid = body.TryGetProperty("Mobile", out var mobile) && mobile.TryGetProperty("SubscriptionType", out var type) && type.GetInt32() == 11;
+                return People.ContainsKey(personId) && !(postpaid && PrepaidOnly.ContainsKey(personId))
                     ? Answer(new { Code = 600, Message = "Eligible", TCN = tcn })
                     : Answer(new { Code = 605, Message = "Not eligible", TCN = tcn });
             });

@@ -159,7 +159,7 @@ namespace TorroRex.Tests
             Assert.Equal(created.AcctId, extraLine.AcctId);
             Assert.Equal(created.CustId, extraLine.CustId);
 
-            var log = (await scope.ServiceProvider.GetRequiredService<IOutgoingLogEntryRepository>().GetAll()).Where(l => l.Request.Contains("CreateSaleOrderReqMsg")).ToList();
+            var log = (await scope.ServiceProvider.GetRequiredService<IOutgoingLogEntryRepository>().GetAll()).Where(l => l.Request?.Contains("CreateSaleOrderReqMsg") == true).ToList();
             Assert.Contains(log, l => l.Request.Contains(main) && l.Request.Contains("<com:OperatorId>NewPoolOperator</com:OperatorId>") && l.Request.Contains("<com:Channel>APPNEW</com:Channel>"));
             Assert.Contains(log, l => l.Request.Contains(extra) && !l.Request.Contains("OperatorId") && l.Request.Contains("<com:Channel>APP</com:Channel>"));
 

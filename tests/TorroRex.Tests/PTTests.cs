@@ -3,20 +3,29 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using MailChimp.Net;
+using Microsoft.Extensions.Caching.Memory;
+using Microsoft.Extensions.DependencyInjection;
 using TorroRex.Common.Exceptions;
 using TorroRex.Entities.API.Models.Adjust;
 using TorroRex.Entities.API.Models.ClientModels.Mobile;
 using TorroRex.Entities.API.Models.DingModels;
+using TorroRex.Entities.API.Models.HuaweiModels;
 using TorroRex.Entities.API.Models.ITGModels;
 using TorroRex.Entities.API.Models.MailChimpModel;
 using TorroRex.Entities.API.Models.PlanModels;
+using TorroRex.Entities.API.Models.Prireno;
 using TorroRex.Entities.API.Models.PromoOffersModels;
+using TorroRex.Entities.API.Models.SematiModels.CheckEligibilityService;
 using TorroRex.Entities.API.Models.SematiModels.IndividualService;
 using TorroRex.Entities.API.Models.SematiModels.LoginService;
+using TorroRex.Entities.API.Models.T2Models;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Enums;
+using TorroRex.Entities.Enums.AbsherSettings;
 using TorroRex.Entities.Enums.Plan;
+using TorroRex.Repositories.Repositories.Contracts;
 using TorroRex.Services.Base;
+using TorroRex.Services.Services.Contracts;
 using TorroRex.StandIns;
 using Xunit;
 
@@ -329,6 +338,165 @@ namespace TorroRex.Tests
             Assert.Equal(IndividualServiceMsisdnType.PostpaidData, service.GetMsisdnType("0598012345"));
             Assert.Equal(IndividualServiceMsisdnType.Postpaid, service.GetMsisdnType("597012345"));
             Assert.Equal(IndividualServiceMsisdnType.Prepaid, service.GetMsisdnType("550012345"));
+        }
+
+        private static async Task<Client> EligibilityClient(IServiceProvider services, bool known)
+        {
+            var nationality = await services.GetNationalityRepository().Add(new Nationality { NameEN = "Jordanian", SematiNationalityId = 106 });
+            services.GetRequiredService<IMemoryCache>().Remove("Nationality:get-all#");
+            var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), Nationality = nationality.Id, NationalityId = Unique("2", 9), NationalityType = 2 });
+            if (known)
+            {
+                SematiStandIn.People[client.NationalityId] = Unique("9665", 8);
+            }
+            return client;
+        }
+
+        [Fact]
+        public async Task EligibilityAsksSematiAndKeepsTheAnswerOnTheClient()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var service = services.GetRequiredService<TorroRex.Services.Services.Contracts.Semati.IEligibilityService>();
+            var client = await EligibilityClient(services, true);
+
+            var answer = await service.CheckEligibility(new CheckEligibilityServiceRequestModel { ActionType = ActionType.New, SubscriptionType = PaymentType.Prepaid }, client.Id);
+            Assert.True(answer.IsEligible);
+            Assert.Equal(PaymentType.Prepaid, answer.SubscriptionType);
+            Assert.Equal(Eligibility.Semati, (await services.GetClientRepository().Find(client.Id)).Eligibility);
+        }
+
+        [Fact]
+        public async Task EligibilityFallsBackToPrepaidAndRecordsRefusals()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var service = services.GetRequiredService<TorroRex.Services.Services.Contracts.Semati.IEligibilityService>();
+            var clients = services.GetClientRepository();
+            CheckEligibilityServiceRequestModel Request(PaymentType type) => new CheckEligibilityServiceRequestModel { ActionType = ActionType.New, SubscriptionType = type };
+            async Task<Enum> Code(Func<Task> call) => (await Assert.ThrowsAsync<KSAException>(call)).Code;
+
+            // Postpaid asks for the default (Saudi) nationality first.
+            var saudi = await services.GetNationalityRepository().Add(new Nationality { NameEN = "Saudi", SematiNationalityId = 113 });
+            try
+            {
+                var both = await EligibilityClient(services, true);
+                Assert.Equal(PaymentType.Postpaid, (await service.CheckEligibility(Request(PaymentType.Postpaid), both.Id)).SubscriptionType);
+                Assert.Equal(Eligibility.Both, (await clients.Find(both.Id)).Eligibility);
+
+                // Refused postpaid is asked again as prepaid.
+                var prepaidOnly = await EligibilityClient(services, true);
+                SematiStandIn.PrepaidOnly[prepaidOnly.NationalityId] = true;
+                var answer = await service.CheckEligibility(Request(PaymentType.Postpaid), prepaidOnly.Id);
+                Assert.Equal((true, PaymentType.Prepaid), (answer.IsEligible, answer.SubscriptionType));
+            }
+            finally
+            {
+                await services.GetNationalityRepository().Delete(saudi);
+                services.GetRequiredService<IMemoryCache>().Remove("Nationality:get-all#");
+            }
+
+            var unknown = await EligibilityClient(services, false);
+            unknown.Eligibility = Eligibility.Semati;
+            await clients.Update(unknown);
+            Assert.Equal(KSAExceptionCode.Semati.NotEligible, await Code(() => service.CheckEligibility(Request(PaymentType.Prepaid), unknown.Id)));
+            Assert.Equal(Eligibility.None, (await clients.Find(unknown.Id)).Eligibility);
+
+            var stateless = await clients.Add(new Client { Guid = Guid.NewGuid(), Nationality = -1, NationalityId = Unique("2", 9) });
+            Assert.Equal(KSAExceptionCode.Client.NationalityNull, await Code(() => service.CheckEligibility(Request(PaymentType.Prepaid), stateless.Id)));
+            Assert.Equal(KSAExceptionCode.Client.Null, await Code(() => service.CheckEligibility(Request(PaymentType.Prepaid))));
+            Assert.Equal(KSAExceptionCode.General.EligibilityNull, await Code(() => service.CheckEligibility(null, unknown.Id)));
+
+            // Gifts, and changes for visitors and pilgrims, need no client.
+            Assert.True((await service.CheckEligibility(new CheckEligibilityServiceRequestModel { ActionType = ActionType.Gift })).IsEligible);
+            var visitor = await service.CheckEligibility(new CheckEligibilityServiceRequestModel { ActionType = ActionType.Change, PersonTypeId = (int)AbsherPersonType.Visitor });
+            Assert.Equal((true, PaymentType.Prepaid), (visitor.IsEligible, visitor.SubscriptionType));
+        }
+
+        [Fact]
+        public async Task T2KeepsTheAdsConsentAndLogsEachCall()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetT2Service();
+            var number = Unique("5", 8);
+
+            Assert.False((await service.CheckEnableAds("0" + number)).IsEnabled);
+            Assert.True((await service.EnableAds(new EnableAdsRequest { PhoneNumber = "+966" + number, Allow = true }, 1)).IsEnabled);
+            Assert.True(T2StandIn.Registry["966" + number]);
+            Assert.True((await service.CheckEnableAds(number)).IsEnabled);
+            await service.EnableAds(new EnableAdsRequest { PhoneNumber = number, Allow = false }, 1);
+            Assert.False((await service.CheckEnableAds(number)).IsEnabled);
+
+            var log = (await scope.ServiceProvider.GetRequiredService<IOutgoingLogEntryRepository>().GetAll()).Where(l => l.ThirdParty == "T2" && l.RequestUrl.Contains(number) || l.Request?.Contains(number) == true).ToList();
+            Assert.Equal(5, log.Count);
+            Assert.All(log, l => Assert.False(l.IsFail));
+        }
+
+        [Fact]
+        public async Task PrirenoCustomersAreCreatedCheckedDeactivatedActivatedAndUpdated()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetRequiredService<IAlhilaService>();
+            var number = Unique("5", 8);
+            var request = new CreateCustomerRequest { Name = "Sara Ali", ArabicName = "سارة علي", Email = "sara@example.com", Phone = "966" + number, OfferingName = "RBM160" };
+
+            var created = await service.Create(request);
+            Assert.True(created.CustomerId > 0);
+            // Any form of the number finds the customer.
+            Assert.Equal(("active", created.CustomerId.Value), ((await service.Check("+966" + number)).Status, (await service.Check(number)).CustomerId));
+            await service.Deactivate(request);
+            Assert.Equal("inactive", (await service.Check(number)).Status);
+            await service.Activate(request);
+            request.OfferingName = "RBM300";
+            Assert.Equal(created.CustomerId, (await service.Update(request)).CustomerId);
+            Assert.Equal(("active", "RBM300"), (PrirenoStandIn.Customers["966" + number].Status, PrirenoStandIn.Customers["966" + number].OfferingName));
+            Assert.Equal("not_found", (await service.Check(Unique("5", 8))).Status);
+        }
+
+        [Fact]
+        public async Task PrirenoBlueCustomersFollowTheirPlanAndAreLogged()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var service = services.GetRequiredService<IAlhilaService>();
+            var logs = services.GetRequiredService<IPrirenoCustomerLogRepository>();
+            var blue = await services.GetPrimaryPlanRepository().Add(new PrimaryPlan { OfferingId = Unique("88", 6), IsBlue = true, Price = 300 });
+            var other = await services.GetPrimaryPlanRepository().Add(new PrimaryPlan { OfferingId = Unique("89", 6), IsBlue = true, Price = 160 });
+            var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), FirstName = "Sara", LastName = "Ali", FirstNameAR = "سارة", LastNameAR = "علي", Email = "sara@example.com" });
+            async Task<List<PrirenoCustomerLog>> Logged(string msisdn) => (await logs.GetAll()).Where(l => l.Msisdn == msisdn).OrderBy(l => l.Id).ToList();
+
+            // A Blue order registers its customer.
+            var ordered = "966" + Unique("5", 8);
+            await service.CreateBlueCustomer(new CreateSaleOrderRequest
+            {
+                Customer = new CreateSaleOrderRequest.SaleCustomer { Name = new CreateSaleOrderRequest.PersonName { FirstName = "Sara", LastName = "Ali" }, Contact = new CreateSaleOrderRequest.SaleContact { Email = "sara@example.com" } },
+                OrderItem = new CreateSaleOrderRequest.SaleOrderItem { Subscriber = new CreateSaleOrderRequest.SaleSubscriber { Information = new CreateSaleOrderRequest.SubscriberInformation { ServiceNum = ordered } } }
+            }, blue, client.Id);
+            var registered = Assert.Single(await Logged(ordered));
+            Assert.Equal((PrirenoActionType.Add, PrirenoRegisterType.Automatic, true, PrirenoStandIn.Customers[ordered].CustomerId), (registered.ActionType, registered.RegisterType, registered.IsActive, registered.ExternalId));
+            Assert.Equal("RBM300", PrirenoStandIn.Customers[ordered].OfferingName);
+
+            // A line that moves to, between and off Blue plans.
+            var number = Unique("5", 8);
+            var subscriber = HuaweiStandIn.Store.AddSubscriber(new HuaweiSubscriber { ServiceNumber = number, CustId = HuaweiStandIn.Store.AddCustomer(new HuaweiCustomer { FirstName = "Sara", LastName = "Ali", IdType = "1", IdNum = Guid.NewGuid().ToString("N") }).CustId, ICCID = "8996601" + number, PrimaryOfferingId = other.OfferingId });
+            subscriber.Offerings.Add(new HuaweiOffering { OfferingId = other.OfferingId, Primary = true, PurchaseSeq = 1 });
+            var msisdn = "966" + number;
+            await service.ChangeBlueCustomer(msisdn, other.OfferingId, null, client.Id, PrirenoActionType.Add);
+            Assert.Equal(("Sara   Ali", "RBM160"), (PrirenoStandIn.Customers[msisdn].Name, PrirenoStandIn.Customers[msisdn].OfferingName));
+            await service.ChangeBlueCustomer(msisdn, blue.OfferingId, other.OfferingId, client.Id, PrirenoActionType.Change);
+            Assert.Equal("RBM300", PrirenoStandIn.Customers[msisdn].OfferingName);
+            await service.ChangeBlueCustomer(msisdn, blue.OfferingId, null, client.Id, PrirenoActionType.Remove);
+            Assert.Equal("inactive", PrirenoStandIn.Customers[msisdn].Status);
+            // An inactive customer is neither removed nor changed again.
+            await service.ChangeBlueCustomer(msisdn, blue.OfferingId, null, client.Id, PrirenoActionType.Remove);
+
+            var changes = await Logged(msisdn);
+            Assert.Equal(new[] { PrirenoActionType.Add, PrirenoActionType.Change, PrirenoActionType.Remove }, changes.Select(l => l.ActionType));
+            Assert.Equal(new[] { true, true, false }, changes.Select(l => l.IsActive));
+            Assert.Equal(other.OfferingId, changes[1].OldOfferId);
+            Assert.All(changes, l => Assert.Equal((PrirenoRegisterType.Manual, PrirenoStandIn.Customers[msisdn].CustomerId), (l.RegisterType, l.ExternalId)));
+
+            Assert.Equal(KSAExceptionCode.Client.ClientNotFound, (await Assert.ThrowsAsync<KSAException>(() => service.ChangeBlueCustomer(msisdn, blue.OfferingId, null, -1, PrirenoActionType.Change))).Code);
         }
     }
 }

@@ -28,5 +28,10 @@ namespace TorroRex.Repositories.Repositories
         {
             return _dataStore.QueryFirstOrDefault<Client>("SELECT * FROM `Client` WHERE `Email` = @email ORDER BY `Id` DESC LIMIT 1", new { email });
         }
+
+        public Task<Client> GetClientProfileInfo(int clientId)
+        {
+            return Find(clientId);
+        }
     }
 }

@@ -10,5 +10,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task<Client> Get(int id);
 
         Task<Client> GetClientByEmail(string email);
+
+        Task<Client> GetClientProfileInfo(int clientId);
     }
 }

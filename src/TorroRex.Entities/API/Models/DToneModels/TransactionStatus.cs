@@ -2,7 +2,12 @@ namespace TorroRex.Entities.API.Models.DToneModels
 {
     public enum TransactionStatus
     {
+        CREATED,
         CONFIRMED,
-        Length
+        REJECTED,
+        CANCELLED,
+        SUBMITTED,
+        COMPLETED,
+        DECLINED
     }
 }

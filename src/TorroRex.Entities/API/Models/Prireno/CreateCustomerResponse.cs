@@ -2,7 +2,7 @@ namespace TorroRex.Entities.API.Models.Prireno
 {
     public class CreateCustomerResponse
     {
-        public int CustomerId { get; set; }
+        public int? CustomerId { get; set; }
         public string Message { get; set; }
     }
 }

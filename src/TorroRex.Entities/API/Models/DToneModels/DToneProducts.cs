@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace TorroRex.Entities.Database.Models.Dtone
+namespace TorroRex.Entities.API.Models.DToneModels
 {
     public class DToneProducts
     {

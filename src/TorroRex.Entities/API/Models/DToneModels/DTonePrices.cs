@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.API.Models.DToneModels
+{
+    public class DTonePrices
+    {
+        public DToneAmount retail { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.API.Models.DToneModels
+{
+    public class DToneStatus
+    {
+        public string message { get; set; }
+    }
+}
