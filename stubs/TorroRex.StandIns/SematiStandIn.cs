@@ -90,6 +90,10 @@ namespace TorroRex.StandIns
             {
                 var tcn = Text(body, "OperatorTCN");
                 var personId = Text(body, "PersonId") ?? "";
+                if (Persons.TryGetValue(personId, out var person) && (!body.TryGetProperty("NationalityCode", out var nationality) || nationality.GetInt32() != person.NationalityCode))
+                {
+                    return Answer(new { Code = 718, Message = "Invalid nationality", TCN = tcn });
+                }
                 var postpaid = body.TryGetProperty("Mobile", out var mobile) && mobile.TryGetProperty("SubscriptionType", out var type) && type.GetInt32() == 11;
                 return People.ContainsKey(personId) && !(postpaid && PrepaidOnly.ContainsKey(personId))
                     ? Answer(new { Code = 600, Message = "Eligible", TCN = tcn })

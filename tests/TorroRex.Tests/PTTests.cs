@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using MailChimp.Net;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
+using TorroRex.Common.Configuration;
 using TorroRex.Common.Exceptions;
 using TorroRex.Entities.API.Models.Adjust;
 using TorroRex.Entities.API.Models.ClientModels.Mobile;
@@ -406,6 +407,29 @@ namespace TorroRex.Tests
             Assert.Equal(KSAExceptionCode.Client.NationalityNull, await Code(() => service.CheckEligibility(Request(PaymentType.Prepaid), stateless.Id)));
             Assert.Equal(KSAExceptionCode.Client.Null, await Code(() => service.CheckEligibility(Request(PaymentType.Prepaid))));
             Assert.Equal(KSAExceptionCode.General.EligibilityNull, await Code(() => service.CheckEligibility(null, unknown.Id)));
+
+            var foreign = await EligibilityClient(services, true);
+            SematiStandIn.Persons[foreign.NationalityId] = new SematiStandIn.Person { NationalityCode = 118 };
+            Assert.Equal(KSAExceptionCode.Semati.InvalidNationality, await Code(() => service.CheckEligibility(Request(PaymentType.Prepaid), foreign.Id)));
+
+            // Preproduction may skip Semati; maintenance refuses before anything.
+            var settings = services.GetRequiredService<ConfigurationSettings>();
+            try
+            {
+                settings.General.Environment = "Preproduction";
+                settings.DisabledServices.BypassSematiEligibilityCheck = true;
+                var bypassed = await EligibilityClient(services, false);
+                Assert.Equal(PaymentType.Postpaid, (await service.CheckEligibility(Request(PaymentType.Postpaid), bypassed.Id)).SubscriptionType);
+                Assert.Equal(Eligibility.Both, (await clients.Find(bypassed.Id)).Eligibility);
+                settings.General.EnableMaintenaceModeForActivation = true;
+                Assert.Equal(KSAExceptionCode.Semati.MaintenanceMode, await Code(() => service.CheckEligibility(Request(PaymentType.Prepaid), bypassed.Id)));
+            }
+            finally
+            {
+                settings.General.Environment = "Development";
+                settings.DisabledServices.BypassSematiEligibilityCheck = false;
+                settings.General.EnableMaintenaceModeForActivation = false;
+            }
 
             // Gifts, and changes for visitors and pilgrims, need no client.
             Assert.True((await service.CheckEligibility(new CheckEligibilityServiceRequestModel { ActionType = ActionType.Gift })).IsEligible);
