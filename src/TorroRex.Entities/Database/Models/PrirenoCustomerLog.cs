@@ -1,3 +1,4 @@
+using TorroRex.Entities.Enums;
 using System;
 
 namespace TorroRex.Entities.Database.Models
