@@ -168,6 +168,19 @@ namespace TorroRex.API
             services.AddScoped<INationalityService, NationalityService>();
             services.AddScoped<IDeepLinkingService, DeepLinkingService>();
             // ProductService waits for the OTO delivery service.
+            // Area O1
+            services.AddScoped<IDeliveryOrderDetailsRepository, DeliveryOrderDetailsRepository>();
+            services.AddScoped<IThirdPartyAccessTokenRepository, ThirdPartyAccessTokenRepository>();
+            services.AddScoped<IOtoOrderService, OtoOrderService>();
+            services.AddScoped<IReportService, TorroRex.Services.Services.Reports.ReportService>();
+            services.AddScoped<IOrderFactory, OrderCreator>();
+            services.AddScoped<IEmailSendingStrategy<PortingNumberEmailData>, NumberPortingEmailStrategy>();
+            services.AddScoped<IEmailSendingStrategy<SIMOrderSummaryEmailData>, SIMOrderSummaryEmailStrategy>();
+            services.AddScoped<IEmailSendingStrategy<ShopOrderSummaryEmailData>, ShopOrderSummaryEmailStrategy>();
+            services.AddScoped<IEmailSendingStrategy<OrderReminderEmailData>, OrderReminderEmailStrategy>();
+            services.AddScoped<IEmailSendingStrategy<OrderCancellationEmailData>, OrderCancellationEmailStrategy>();
+            services.AddScoped<IEmailSendingStrategy<SimOrderReportEmailData>, SimOrderReportEmailStrategy>();
+            services.AddScoped<TorroRex.Services.Strategies.Base.Contracts.IOrderSmsStrategy, TorroRex.Services.Strategies.Sms.OrderSmsStrategy>();
             VideoAPIPaths.BaseUrl = settings.VimeoConfig.BaseUrl;
             return services;
         }

@@ -30,6 +30,7 @@ namespace TorroRex.StandIns
             app.MapPrireno();
             app.MapHuawei();
             app.MapVideoAPI();
+            app.MapOTO();
             return app;
         }
 

@@ -1,11 +1,8 @@
 using Microsoft.Extensions.DependencyInjection;
 using TorroRex.Entities.API.Models.OTOModels.DTO;
-using TorroRex.Entities.API.Models.OTOModels.Response;
-using TorroRex.Entities.Common;
 using TorroRex.Entities.Enums;
 using TorroRex.Services.Base;
 using TorroRex.Services.Services.Contracts;
-using TorroRex.Services.Services.OrderCreators;
 using System;
 
 using TorroRex.Common.Exceptions;

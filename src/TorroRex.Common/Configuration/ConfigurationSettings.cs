@@ -181,6 +181,7 @@ namespace TorroRex.Common.Configuration
     public class OTOSettings
     {
         public string Url { get; set; }
+        public string RefreshToken { get; set; }
     }
 
     public class PayFortConfig

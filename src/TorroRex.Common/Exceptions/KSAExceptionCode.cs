@@ -125,6 +125,8 @@ namespace TorroRex.Common.Exceptions
         public static readonly Enum WBK950002 = WBK.WBK950002;
         public static readonly Enum WBK950003 = WBK.WBK950003;
         public static readonly Enum WBK950004 = WBK.WBK950004;
+        public static readonly Enum Order320001 = Order.Order320001;
+        public static readonly Enum Order320002 = Order.Order320002;
 
         public enum ApiKey
         {
@@ -168,7 +170,8 @@ namespace TorroRex.Common.Exceptions
             RequestDataNull,
             RequestNull,
             UnknownError,
-            ValueRequired
+            ValueRequired,
+            UnblockNIDEmailIsNull
         }
 
         public enum MeasureUnit
@@ -656,7 +659,11 @@ namespace TorroRex.Common.Exceptions
 
         public enum Order
         {
-            INVALID_ORDER_ID = 4600
+            INVALID_ORDER_ID = 4600,
+            OrderNotFound = 4601,
+            OrderIsNotCorrect = 4602,
+            Order320001 = 320001,
+            Order320002 = 320002
         }
 
         public enum Ding

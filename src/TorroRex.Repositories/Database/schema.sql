@@ -197,6 +197,14 @@ CREATE TABLE IF NOT EXISTS `DeepLinkingUrl` (
     `Url` TEXT NULL
 );
 
+CREATE TABLE IF NOT EXISTS `DeliveryOrderDetails` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `OrderId` INT NOT NULL DEFAULT 0,
+    `ShippingNotes` TEXT NULL,
+    `DeliverySlotFrom` DATETIME(6) NULL,
+    `DeliverySlotTo` DATETIME(6) NULL
+);
+
 CREATE TABLE IF NOT EXISTS `DingInternationalTransfer` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `ClientId` INT NOT NULL DEFAULT 0,
@@ -360,7 +368,23 @@ CREATE TABLE IF NOT EXISTS `OtoOrder` (
     `ICCID` TEXT NULL,
     `OtoOrderId` TEXT NULL,
     `PaymentStatus` INT NULL,
-    `SelectedPlanId` INT NULL
+    `SelectedPlanId` INT NULL,
+    `Type` INT NOT NULL DEFAULT 0,
+    `BoughtItemName` TEXT NULL,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `NumberTier` INT NOT NULL DEFAULT 0,
+    `SecondaryPlanId` INT NULL,
+    `DeliveryType` INT NOT NULL DEFAULT 0,
+    `ExtraSimCount` INT NOT NULL DEFAULT 0,
+    `SimType` INT NOT NULL DEFAULT 0,
+    `Status` INT NOT NULL DEFAULT 0,
+    `ClientAddressId` INT NULL,
+    `StoreId` INT NULL,
+    `Email` TEXT NULL,
+    `Note` TEXT NULL,
+    `IndividualCheckComplete` TINYINT(1) NOT NULL DEFAULT 0,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ActivationDateTime` DATETIME(6) NULL
 );
 
 CREATE TABLE IF NOT EXISTS `OutgoingLogEntry` (
@@ -630,6 +654,13 @@ CREATE TABLE IF NOT EXISTS `Tag` (
     `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     `ModifiedBy` INT NULL,
     `ModifiedDate` DATETIME(6) NULL
+);
+
+CREATE TABLE IF NOT EXISTS `ThirdPartyAccessToken` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Category` INT NOT NULL DEFAULT 0,
+    `Value` TEXT NULL,
+    `ModifiedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
 );
 
 CREATE TABLE IF NOT EXISTS `ThirdPartyError` (

@@ -1,5 +1,13 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
+using TorroRex.Entities.API.Models.Base;
+using TorroRex.Entities.API.Models.OrderModels;
+using TorroRex.Entities.API.Models.OTOModels.DTO;
+using TorroRex.Entities.API.WebParams.Base;
 using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Enums;
 using TorroRex.Repositories.Base;
 using TorroRex.Repositories.Base.Contracts;
 using TorroRex.Repositories.Repositories.Contracts;
@@ -8,6 +16,13 @@ namespace TorroRex.Repositories.Repositories
 {
     public class OtoOrderRepository : BaseRepository<OtoOrder>, IOtoOrderRepository
     {
+        // Each order with the client who placed it, as the SIM order report shows it.
+        private const string REPORT_VIEW = "SELECT o.`Id`, o.`OtoOrderId`, o.`MSISDN`, o.`ICCID`, o.`ClientId`, c.`FirstName`, c.`LastName`, "
+            + "COALESCE(NULLIF(c.`CommunicationEmail`, ''), c.`Email`) AS `Email`, c.`PhoneNumber`, o.`SimType`, o.`DeliveryType`, o.`PaymentStatus`, "
+            + "o.`AddedDate`, o.`ActivationDateTime` FROM `OtoOrder` o LEFT JOIN `Client` c ON c.`Id` = o.`ClientId`";
+
+        private static readonly string[] ReportColumns = { "Id", "OtoOrderId", "MSISDN", "ICCID", "ClientId", "AddedDate", "ActivationDateTime" };
+
         public OtoOrderRepository(IDataStore dataStore) : base(dataStore)
         {
         }
@@ -20,6 +35,72 @@ namespace TorroRex.Repositories.Repositories
         public Task<OtoOrder> GetByOtoOrderId(string otoOrderId)
         {
             return _dataStore.QueryFirstOrDefault<OtoOrder>("SELECT * FROM `OtoOrder` WHERE `OtoOrderId` = @otoOrderId LIMIT 1", new { otoOrderId });
+        }
+
+        public Task<OtoOrder> GetOtoOrder(int? clientId, DeliveryPaymentStatus paymentStatus, string boughtItemName)
+        {
+            return _dataStore.QueryFirstOrDefault<OtoOrder>(
+                "SELECT * FROM `OtoOrder` WHERE `ClientId` = @clientId AND `PaymentStatus` = @paymentStatus AND `BoughtItemName` = @boughtItemName ORDER BY `Id` DESC LIMIT 1",
+                new { clientId, paymentStatus, boughtItemName });
+        }
+
+        // The same SIM order of the same client (number, plans, SIM and delivery) that is not paid yet.
+        public Task<OtoOrder> FilterDuplicatedOrder(int clientId, CreateDeliveryOrderModel order)
+        {
+            return _dataStore.QueryFirstOrDefault<OtoOrder>(
+                "SELECT * FROM `OtoOrder` WHERE `ClientId` = @clientId AND `MSISDN` = @msisdn AND `SelectedPlanId` = @primaryPlanId "
+                + "AND `SecondaryPlanId` <=> @secondaryPlanId AND `SimType` = @simType AND `DeliveryType` = @deliveryType "
+                + "AND (`PaymentStatus` IS NULL OR `PaymentStatus` = @unpaid) ORDER BY `Id` DESC LIMIT 1",
+                new
+                {
+                    clientId,
+                    msisdn = order.MSISDN,
+                    primaryPlanId = order.PrimaryPlanId,
+                    secondaryPlanId = order.SecondaryPlanId,
+                    simType = order.SimType,
+                    deliveryType = order.DeliveryType,
+                    unpaid = DeliveryPaymentStatus.Unpaid
+                });
+        }
+
+        public async Task<TTotals> GetTotalsWithData<TParameters, TTotals>(TParameters parameters, string countColumn) where TParameters : WebParameters where TTotals : TotalsBase<OtoOrder>, new()
+        {
+            var totals = await GetTotals<TParameters, TTotals>(parameters, countColumn);
+            totals.Data = (await GetAll(parameters)).ToList();
+            return totals;
+        }
+
+        // Orders that have the date the column names (activated ones for ActivationDateTime), newest first, a page at a time.
+        public async Task<TotalsBase<SimOrderReportView>> GetTotalsViewReport<TParameters, TView>(TParameters parameters, string dateColumn) where TParameters : WebParameters where TView : SimOrderReportView
+        {
+            var column = ReportColumns.First(c => string.Equals(c, dateColumn, StringComparison.OrdinalIgnoreCase));
+            var where = $" WHERE o.`{column}` IS NOT NULL";
+            var args = new Dapper.DynamicParameters();
+            if (!string.IsNullOrWhiteSpace(parameters?.Search))
+            {
+                where += " AND (o.`OtoOrderId` LIKE @search OR o.`MSISDN` LIKE @search OR o.`ICCID` LIKE @search)";
+                args.Add("search", $"%{parameters.Search}%");
+            }
+            var count = await _dataStore.ExecuteScalar<int>($"SELECT COUNT(*) FROM `OtoOrder` o{where}", args);
+            var sql = $"{REPORT_VIEW}{where} ORDER BY o.`{column}` DESC";
+            var perPage = parameters?.PerPage ?? 0;
+            if (perPage > 0)
+            {
+                args.Add("limit", perPage);
+                args.Add("offset", (Math.Max(parameters.Page, 1) - 1) * perPage);
+                sql += " LIMIT @limit OFFSET @offset";
+            }
+            return new TotalsBase<SimOrderReportView>
+            {
+                Count = count,
+                PageCount = perPage > 0 ? (count + perPage - 1) / perPage : (count > 0 ? 1 : 0),
+                Data = (await _dataStore.Query<SimOrderReportView>(sql, args)).ToList()
+            };
+        }
+
+        public Task<IEnumerable<SimOrderReportView>> GetSimOrderReportView()
+        {
+            return _dataStore.Query<SimOrderReportView>($"{REPORT_VIEW} WHERE o.`MSISDN` IS NOT NULL ORDER BY o.`AddedDate`");
         }
     }
 }

@@ -1,6 +1,8 @@
+using TorroRex.Entities.API.Models.OTOModels.ResponseModels;
+
 namespace TorroRex.Entities.Database.Models
 {
-    public class HealthCheckResponse
+    public class HealthCheckResponse : BaseOTOResponse
     {
     }
 }

@@ -1,3 +1,6 @@
+using System;
+using TorroRex.Entities.Enums;
+
 namespace TorroRex.Entities.Database.Models
 {
     public class OtoOrder
@@ -8,5 +11,21 @@ namespace TorroRex.Entities.Database.Models
         public string OtoOrderId { get; set; }
         public TorroRex.Entities.Enums.DeliveryPaymentStatus? PaymentStatus { get; set; }
         public int? SelectedPlanId { get; set; }
+        public OrderType Type { get; set; }
+        public string BoughtItemName { get; set; }
+        public int ClientId { get; set; }
+        public NumberTiers NumberTier { get; set; }
+        public int? SecondaryPlanId { get; set; }
+        public PickupType DeliveryType { get; set; }
+        public int ExtraSimCount { get; set; }
+        public SimType SimType { get; set; }
+        public OrderOtoStatus Status { get; set; }
+        public int? ClientAddressId { get; set; }
+        public int? StoreId { get; set; }
+        public string Email { get; set; }
+        public string Note { get; set; }
+        public bool IndividualCheckComplete { get; set; }
+        public DateTime AddedDate { get; set; }
+        public DateTime? ActivationDateTime { get; set; }
     }
 }

@@ -1,6 +1,11 @@
+using System.Threading.Tasks;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Repositories.Base.Contracts;
+
 namespace TorroRex.Repositories.Repositories.Contracts
 {
-    public interface IDeliveryOrderDetailsRepository
+    public interface IDeliveryOrderDetailsRepository : IBaseRepository<DeliveryOrderDetails>
     {
+        Task<DeliveryOrderDetails> GetByOrderId(int orderId);
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using TorroRex.Entities.API.Models.OTOModels.ResponseModels;
 using TorroRex.Entities.API.Models.ProductModels;
 using TorroRex.Entities.Database.Models;
 
@@ -37,6 +38,13 @@ namespace TorroRex.Entities.API.Models.Base
             Barcode = product.Barcode;
             SKU = product.SKU;
             CoverPhotoUrl = product.CoverPhotoUrl;
+        }
+
+        public ProductDTO(OTOProduct product)
+        {
+            Name = product.Name;
+            SKU = product.Sku;
+            Price = product.Price;
         }
     }
 }

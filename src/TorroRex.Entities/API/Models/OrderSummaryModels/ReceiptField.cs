@@ -4,6 +4,7 @@ namespace TorroRex.Entities.API.Models.OrderSummaryModels
     {
         public string Name { get; set; }
         public decimal Price { get; set; }
+        public string Title => Name;
 
         public ReceiptField(string name, decimal price)
         {

@@ -1,6 +1,7 @@
 namespace TorroRex.Entities.API.Models.OTOModels.ResponseModels
 {
-    public class CheckCoverageModel
+    public class CheckCoverageModel : CoordinatesModel
     {
+        public string City { get; set; }
     }
 }

@@ -1,6 +1,10 @@
+using TorroRex.Entities.API.Models.OTOModels.RequestModels;
+
 namespace TorroRex.Entities.API.Models.OTOModels.ResponseModels
 {
-    public class OTOCitiesPaging
+    public class OTOCitiesPaging : BaseOTORequest
     {
+        public int Page { get; set; } = 1;
+        public int PerPage { get; set; } = 100;
     }
 }

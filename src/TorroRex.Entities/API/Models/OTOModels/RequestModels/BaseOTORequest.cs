@@ -1,0 +1,6 @@
+namespace TorroRex.Entities.API.Models.OTOModels.RequestModels
+{
+    public class BaseOTORequest
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.API.Models.OTOModels.ResponseModels
+{
+    public class BaseOTOResponse
+    {
+        public bool Success { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.API.Models.OTOModels.ResponseModels
+{
+    public class TimeSlotResponse : BaseOTOResponse
+    {
+        public AvailableSlot[] AvailableSlots { get; set; }
+    }
+}

@@ -1,0 +1,265 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using ClosedXML.Excel;
+using Microsoft.Extensions.DependencyInjection;
+using TorroRex.Common.Exceptions;
+using TorroRex.Entities.API.Models.EmailModels;
+using TorroRex.Entities.API.Models.GlobalSettingsModels;
+using TorroRex.Entities.API.Models.OrderSummaryModels;
+using TorroRex.Entities.API.Models.OTOModels.DTO;
+using TorroRex.Entities.API.Models.OTOModels.RequestModels;
+using TorroRex.Entities.API.Models.SmsModels;
+using TorroRex.Entities.API.WebParams;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Enums;
+using TorroRex.Repositories.Repositories.Contracts;
+using TorroRex.Services.Base;
+using TorroRex.Services.Services.Contracts;
+using TorroRex.StandIns;
+using Xunit;
+
+namespace TorroRex.Tests
+{
+    [Collection("BackEnd")]
+    public class OrdersTests
+    {
+        private const string MailDir = "/tmp/torrorex-mail/new";
+        private readonly BackEndFixture _fixture;
+
+        public OrdersTests(BackEndFixture fixture)
+        {
+            _fixture = fixture;
+        }
+
+        private static string NewNumber()
+        {
+            return "5" + RandomNumberGenerator.GetInt32(10000000, 99999999);
+        }
+
+        private static string NewAddress()
+        {
+            return $"o1-{Guid.NewGuid():N}@example.com";
+        }
+
+        private static async Task<Client> AddClient(IServiceProvider services, string email = null, string communicationEmail = null)
+        {
+            return await services.GetClientRepository().Add(new Client
+            {
+                Guid = Guid.NewGuid(), PhoneNumber = NewNumber(), FirstName = "Sara", LastName = "Ali", FirstNameAR = "سارة",
+                Email = email ?? NewAddress(), CommunicationEmail = communicationEmail
+            });
+        }
+
+        private static async Task<OtoOrder> AddOrder(IServiceProvider services, int clientId, Action<OtoOrder> set = null)
+        {
+            var order = new OtoOrder
+            {
+                OtoOrderId = Guid.NewGuid().ToString("N").Substring(0, 12), MSISDN = NewNumber(), ClientId = clientId, SelectedPlanId = 7,
+                SimType = SimType.Physical, DeliveryType = PickupType.HomeDelivery, Type = OrderType.NewLine, BoughtItemName = "SIM", AddedDate = DateTime.UtcNow
+            };
+            set?.Invoke(order);
+            return await services.GetOtoOrderRepository().Add(order);
+        }
+
+        // The message sent to the address, its headers and its decoded text parts.
+        private static string ReceivedMail(string address)
+        {
+            for (var i = 0; i < 50; i++)
+            {
+                var found = Directory.Exists(MailDir) ? Directory.GetFiles(MailDir).Select(File.ReadAllText).FirstOrDefault(m => m.Contains("X-RcptTo: " + address)) : null;
+                if (found != null)
+                {
+                    return found + Decoded(found);
+                }
+                Task.Delay(100).Wait();
+            }
+            return null;
+        }
+
+        private static string Decoded(string mail)
+        {
+            var text = new StringBuilder();
+            foreach (Match part in Regex.Matches(mail, @"Content-Transfer-Encoding: (base64|quoted-printable)\r?\n(?:[^\r\n]+\r?\n)*\r?\n(.*?)(?=\r?\n--|\z)", RegexOptions.Singleline))
+            {
+                var body = part.Groups[2].Value;
+                if (part.Groups[1].Value == "base64")
+                {
+                    text.Append(Encoding.UTF8.GetString(Convert.FromBase64String(Regex.Replace(body, @"\s", ""))));
+                }
+                else
+                {
+                    var bytes = Regex.Replace(body, @"=\r?\n", "");
+                    text.Append(Encoding.UTF8.GetString(Regex.Split(bytes, "(=[0-9A-F]{2})").SelectMany(s => s.Length == 3 && s[0] == '=' ? new[] { Convert.ToByte(s.Substring(1), 16) } : Encoding.UTF8.GetBytes(s)).ToArray()));
+                }
+            }
+            return text.ToString();
+        }
+
+        [Fact]
+        public async Task ReminderCancellationAndPortingMailsAndTheReminderSmsReachTheClient()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var inbox = NewAddress();
+            var client = await AddClient(services, communicationEmail: inbox);
+
+            await services.GetOrderReminderStrategy().Send(ServiceLanguage.English, new OrderReminderEmailData(client, "512340001", 3));
+            var reminder = ReceivedMail(inbox);
+            Assert.Contains("Subject: Collect Your Red Bull MOBILE Number", reminder);
+            Assert.Contains("Hello Sara, hurry up!", reminder);
+            Assert.Contains("(512340001)", reminder);
+
+            var arabic = await AddClient(services);
+            await services.GetOrderCancellationStrategy().Send(ServiceLanguage.Arabic, new OrderCancellationEmailData(arabic));
+            var cancellation = ReceivedMail(arabic.Email);
+            Assert.Contains("dir=\"rtl\"", cancellation);
+            Assert.Contains("مرحبًا سارة", cancellation);
+
+            var porting = await AddClient(services);
+            await services.GetNumberPortingEmailStrategy().Send(ServiceLanguage.English, new PortingNumberEmailData { Client = porting, PhoneNumber = "512340002" });
+            Assert.Contains("move your number 512340002", ReceivedMail(porting.Email));
+
+            await services.GetOrderSmsStrategy().SendOrderReminder(new SendSmsOrderReminderRequest(client.PhoneNumber, "512340001", "Sara", 3), ServiceLanguage.English);
+            var sms = string.Concat(SmscStandIn.Received.Where(m => m.To == "966" + client.PhoneNumber).Select(m => m.Text));
+            Assert.StartsWith("Hello Sara, hurry up! Collect your Red Bull MOBILE number (512340001). If it is not collected within 3 days", sms);
+        }
+
+        [Fact]
+        public async Task SimAndShopSummaryMailsShowHowTheOrderArrivesAndWhatItCosts()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var summary = new OrderSummaryResponse
+            {
+                ReceiptFields = { new ReceiptField("Plan 100", 100m), new ReceiptField("VAT", 15m) },
+                Totals = { new ReceiptField("Total", 115m) }
+            };
+
+            var delivered = await AddClient(services);
+            await services.GetSIMOrderSummaryEmailStrategy().Send(ServiceLanguage.English, new SIMOrderSummaryEmailData(new OtoOrder { OtoOrderId = "ORD-1" }, summary, delivered, null, ServiceLanguage.English));
+            var deliveryMail = ReceivedMail(delivered.Email);
+            Assert.Contains("Your order ID is ORD-1 and will be shortly delivered to you.", deliveryMail);
+            Assert.Contains("115 SAR", deliveryMail);
+            Assert.Contains("Plan 100", deliveryMail);
+
+            var collecting = await AddClient(services);
+            await services.GetSIMOrderSummaryEmailStrategy().Send(ServiceLanguage.English, new SIMOrderSummaryEmailData(new OtoOrder { OtoOrderId = "ORD-2" }, summary, collecting, new Store(), ServiceLanguage.English));
+            Assert.Contains("Please visit the store you have selected", ReceivedMail(collecting.Email));
+
+            var shopper = await AddClient(services);
+            var purchases = new[] { new PurchaseDetailsDTO { Title = "Cap", Quantity = 2, SubTotalPrice = 30m, CoverPhotoUrl = "http://127.0.0.1/cap.png" } };
+            var customer = new OTOCustomer { Address = "King Fahd Road <5>", District = "Olaya", City = "Riyadh", ZipCode = "12211" };
+            await services.GetShopOrderSummaryEmailStrategy().Send(ServiceLanguage.English, new ShopOrderSummaryEmailData("SHOP-1", 30.456m, purchases, customer, shopper));
+            var shopMail = ReceivedMail(shopper.Email);
+            Assert.Contains("SHOP-1", shopMail);
+            Assert.Contains("Qty 2", shopMail);
+            Assert.Contains("King Fahd Road &lt;5&gt;", shopMail);
+            Assert.Contains("30.46 GigaCoin", shopMail);
+        }
+
+        [Fact]
+        public async Task SimOrderReportIsMailedWithTheOrdersToEachReportAddressOnlyWhenOneIsSet()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var report = services.GetRequiredService<IReportService>();
+            var client = await AddClient(services);
+            var order = await AddOrder(services, client.Id, o => o.ActivationDateTime = DateTime.UtcNow);
+
+            await report.SendSimOrderReportEmail();
+
+            var (first, second) = (NewAddress(), NewAddress());
+            var settings = services.GetGlobalSettingsService();
+            var setting = await settings.Create(new CreateGlobalSettingsRequest { Key = SettingsType.SimOrderReportEmail, Value = $"{first},{second}" });
+            try
+            {
+                await report.SendSimOrderReportEmail();
+            }
+            finally
+            {
+                await settings.Delete(setting.Id);
+            }
+
+            var mail = ReceivedMail(first);
+            Assert.Contains("Subject: Weekly pick, unpick numbers", mail);
+            Assert.NotNull(ReceivedMail(second));
+            var attachment = Regex.Match(mail, @"name=""?SIM ORDERS\.xlsx""?.*?\r?\n\r?\n(.*?)\r?\n--", RegexOptions.Singleline).Groups[1].Value;
+            using var book = new XLWorkbook(new MemoryStream(Convert.FromBase64String(Regex.Replace(attachment, @"\s", ""))));
+            var rows = book.Worksheet(1).RowsUsed().Select(r => Enumerable.Range(1, 6).Select(c => r.Cell(c).GetString()).ToList()).ToList();
+            Assert.Equal("Order ID", rows[0][0]);
+            Assert.Contains(rows, r => r[0] == order.OtoOrderId && r[1] == order.MSISDN && r[3] == "Sara Ali" && r[5] == client.Email);
+        }
+
+        [Fact]
+        public async Task OtoOrdersAreListedCountedFollowedAndCheckedByTheBackOffice()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var orders = services.GetOtoOrderService();
+            var client = await AddClient(services);
+            var unpaid = await AddOrder(services, client.Id, o => o.PaymentStatus = DeliveryPaymentStatus.Unpaid);
+            var activated = await AddOrder(services, client.Id, o => { o.PaymentStatus = DeliveryPaymentStatus.Paid; o.ActivationDateTime = DateTime.UtcNow.AddMinutes(1); });
+            await services.GetDeliveryOrderDetailsRepository().Add(new DeliveryOrderDetails { OrderId = activated.Id, ShippingNotes = "Ring twice" });
+
+            var mine = new OtoOrderParameters { ClientId = client.Id };
+            Assert.Equal(new[] { unpaid.Id, activated.Id }, (await orders.GetAll(mine)).Items.Select(o => o.Id).OrderBy(i => i));
+            Assert.Equal(2, (await orders.GetTotals(mine)).Count);
+            var page = await orders.GetTotalsWithData(new OtoOrderParameters { ClientId = client.Id, PaymentStatus = DeliveryPaymentStatus.Paid, PerPage = 1 });
+            Assert.Equal((1, 1, activated.OtoOrderId), (page.Count, page.PageCount, page.Data.Single().OtoOrderId));
+            var active = await orders.GetTotalsWithActiveData(new SimOrderReportViewParameters { Search = activated.MSISDN });
+            Assert.Equal((1, "Sara"), (active.Count, active.Data.Single().FirstName));
+            Assert.Equal(0, (await orders.GetTotalsWithActiveData(new SimOrderReportViewParameters { Search = unpaid.MSISDN })).Count);
+
+            Assert.Equal(unpaid.Id, (await orders.GetOtoOrder(client.Id, DeliveryPaymentStatus.Unpaid, "SIM")).Id);
+            await orders.UpdateOrderPaymentStatus(unpaid.OtoOrderId, DeliveryPaymentStatus.Paid);
+            await orders.SetIndividualCheck(unpaid.Id, true);
+            var updated = await orders.Get(unpaid.Id);
+            Assert.Equal((DeliveryPaymentStatus.Paid, true), (updated.PaymentStatus, updated.IndividualCheckComplete));
+            Assert.Equal("Ring twice", (await orders.GetFullOrder(activated.OtoOrderId)).Details.ShippingNotes);
+            Assert.Null((await orders.GetFullOrder(unpaid.Id)).Details);
+
+            Assert.Equal(KSAExceptionCode.Order.OrderNotFound, (await Assert.ThrowsAsync<KSAException>(() => orders.GetOtoOrder(client.Id, DeliveryPaymentStatus.Unpaid, "SIM"))).Code);
+            Assert.Equal(KSAExceptionCode.Order.OrderNotFound, (await Assert.ThrowsAsync<KSAException>(() => orders.UpdateOrderPaymentStatus("missing", DeliveryPaymentStatus.Paid))).Code);
+            Assert.Equal(KSAExceptionCode.Order.OrderNotFound, (await Assert.ThrowsAsync<KSAException>(() => orders.SetIndividualCheck(-1, true))).Code);
+            Assert.Equal(KSAExceptionCode.Order.OrderNotFound, (await Assert.ThrowsAsync<KSAException>(() => orders.GetFullOrder(-1))).Code);
+        }
+
+        [Fact]
+        public async Task ARepeatedSimOrderIsTheSameOrderOnlyWhileItIsUnpaid()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var orders = services.GetOtoOrderService();
+            var client = await AddClient(services);
+            var placed = await AddOrder(services, client.Id);
+            var again = new CreateDeliveryOrderModel
+            {
+                MSISDN = placed.MSISDN, PrimaryPlanId = 7, SimType = SimType.Physical, DeliveryType = PickupType.HomeDelivery,
+                Customer = new RequestCustomer { City = "Riyadh", District = "Olaya" }
+            };
+
+            var duplicate = await orders.CheckOrderDuplication(client.Id, again);
+            Assert.Equal((placed.OtoOrderId, "Riyadh", "Sara Ali", client.Email), (duplicate.OrderId, duplicate.Customer.City, duplicate.Customer.Name, duplicate.Customer.Email));
+            again.SecondaryPlanId = 3;
+            Assert.Null(await orders.CheckOrderDuplication(client.Id, again));
+            again.SecondaryPlanId = null;
+            Assert.Null(await orders.CheckOrderDuplication((await AddClient(services)).Id, again));
+            await orders.UpdateOrderPaymentStatus(placed.OtoOrderId, DeliveryPaymentStatus.Paid);
+            Assert.Null(await orders.CheckOrderDuplication(client.Id, again));
+        }
+
+        [Fact]
+        public void TheOrderFactoryRefusesAnOrderOfNoKnownKind()
+        {
+            using var scope = _fixture.Scope();
+            var factory = scope.ServiceProvider.GetOrderFactory();
+            Assert.Equal(KSAExceptionCode.Order.OrderIsNotCorrect, Assert.Throws<KSAException>(() => factory.GetOrderCreator<OtoOrder, SimOrderView>()).Code);
+        }
+    }
+}
