@@ -660,8 +660,19 @@ namespace TorroRex.Common.Exceptions
         public enum Order
         {
             INVALID_ORDER_ID = 4600,
-            OrderNotFound = 4601,
-            OrderIsNotCorrect = 4602,
+            OrderNotFound,
+            OrderIsNotCorrect,
+            InavlidOrderId,
+            NoOfSimsNotValid,
+            ItemNameNotFound,
+            OrderIdOrClientIdRequired,
+            TimeSlotFormatFailed,
+            YouHaveReachedTheMaximumAllowedSIM,
+            OneSimOrderPerAccount,
+            EXTRA_SIM_SIM_COUNT_NOT_FOUND,
+            EXTRA_SIM_EXCEED_COUNT_LIMIT,
+            ExistingOrder,
+            HasActiveOrder,
             Order320001 = 320001,
             Order320002 = 320002
         }

@@ -6,6 +6,13 @@ namespace TorroRex.Entities.Enums
         RECHARGED_SUCCESSFULLY,
         Processing,
         Completed,
-        Created
+        Created,
+        Paid,
+        PickedUp,
+        OutForDelivery,
+        Delivered,
+        Returned,
+        Canceled,
+        Failed
     }
 }

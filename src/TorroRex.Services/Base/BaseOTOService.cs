@@ -50,7 +50,7 @@ namespace TorroRex.Services.Base
                     HttpResponseMessage response;
                     if (method == RequestMethod.Post)
                     {
-                        response = await client.PostAsJsonAsync(path, requestBody);
+                        response = await client.PostAsJsonAsync(path, (object)requestBody);
                     }
                     else
                     {
@@ -69,7 +69,7 @@ namespace TorroRex.Services.Base
 
                         if (method == RequestMethod.Post)
                         {
-                            response = await client.PostAsJsonAsync(path, requestBody);
+                            response = await client.PostAsJsonAsync(path, (object)requestBody);
                         }
                         else
                         {

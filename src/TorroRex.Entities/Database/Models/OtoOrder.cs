@@ -1,4 +1,5 @@
 using System;
+using TorroRex.Entities.API.Models.OrderModels;
 using TorroRex.Entities.Enums;
 
 namespace TorroRex.Entities.Database.Models
@@ -27,5 +28,10 @@ namespace TorroRex.Entities.Database.Models
         public bool IndividualCheckComplete { get; set; }
         public DateTime AddedDate { get; set; }
         public DateTime? ActivationDateTime { get; set; }
+
+        public void Update(UpdateOrderModel model)
+        {
+            Status = model.Status;
+        }
     }
 }

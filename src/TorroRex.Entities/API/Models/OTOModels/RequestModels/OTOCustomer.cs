@@ -1,3 +1,5 @@
+using TorroRex.Entities.Database.Models;
+
 namespace TorroRex.Entities.API.Models.OTOModels.RequestModels
 {
     public class OTOCustomer
@@ -6,5 +8,19 @@ namespace TorroRex.Entities.API.Models.OTOModels.RequestModels
         public string District { get; set; }
         public string City { get; set; }
         public string ZipCode { get; set; }
+        public string Latitude { get; set; }
+        public string Longitude { get; set; }
+
+        public static OTOCustomer FromStore(Store store)
+        {
+            return new OTOCustomer
+            {
+                Address = store?.AddressEN,
+                District = store?.RegionEN,
+                City = store?.CityEN,
+                Latitude = store?.Latitude,
+                Longitude = store?.Longitude
+            };
+        }
     }
 }
