@@ -35,6 +35,7 @@ namespace TorroRex.StandIns
             app.MapHuaweiTroubleTickets();
             app.MapEtisal();
             app.MapTCC();
+            app.MapOTO();
             return app;
         }
 

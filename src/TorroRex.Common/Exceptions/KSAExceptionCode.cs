@@ -179,6 +179,8 @@ namespace TorroRex.Common.Exceptions
         public static readonly Enum Huawei_SIMInfoEmpty = SimReplacement.Huawei_SIMInfoEmpty;
         public static readonly Enum Huawei_SIM_HAS_BEEN_SOLD = SimReplacement.Huawei_SIM_HAS_BEEN_SOLD;
         public static readonly Enum Huawei_SIM_PRODUCT_TYPE_NOT_MATCH = SimReplacement.Huawei_SIM_PRODUCT_TYPE_NOT_MATCH;
+        public static readonly Enum Order320001 = Order.Order320001;
+        public static readonly Enum Order320002 = Order.Order320002;
 
         public enum ApiKey
         {
@@ -244,7 +246,8 @@ namespace TorroRex.Common.Exceptions
             ReqiredParameters,
             Servicer_Error,
             UnAuthorizedAccess,
-            InvalidParameters_MissingData
+            InvalidParameters_MissingData,
+            UnblockNIDEmailIsNull
         }
 
         public enum MeasureUnit
@@ -749,7 +752,21 @@ namespace TorroRex.Common.Exceptions
             MSISDN_Has_Not_Been_Verified,
             InvalidOrderType,
             Invalid_Order_Type,
-            OrderNotFound
+            OrderNotFound,
+            OrderIsNotCorrect,
+            InavlidOrderId,
+            NoOfSimsNotValid,
+            ItemNameNotFound,
+            OrderIdOrClientIdRequired,
+            TimeSlotFormatFailed,
+            YouHaveReachedTheMaximumAllowedSIM,
+            OneSimOrderPerAccount,
+            EXTRA_SIM_SIM_COUNT_NOT_FOUND,
+            EXTRA_SIM_EXCEED_COUNT_LIMIT,
+            ExistingOrder,
+            HasActiveOrder,
+            Order320001 = 320001,
+            Order320002 = 320002
         }
 
         public enum Ding

@@ -1,3 +1,5 @@
+using System;
+using TorroRex.Entities.API.Models.OrderModels;
 using TorroRex.Entities.Enums;
 namespace TorroRex.Entities.Database.Models
 {
@@ -22,5 +24,26 @@ namespace TorroRex.Entities.Database.Models
         public PickupType DeliveryType { get; set; }
 
         public int ExtraSimCount { get; set; }
+
+        public OrderOtoStatus Status { get; set; }
+
+        public int? ClientAddressId { get; set; }
+
+        public int? StoreId { get; set; }
+
+        public string Email { get; set; }
+
+        public string Note { get; set; }
+
+        public bool IndividualCheckComplete { get; set; }
+
+        public DateTime AddedDate { get; set; }
+
+        public DateTime? ActivationDateTime { get; set; }
+
+        public void Update(UpdateOrderModel model)
+        {
+            Status = model.Status;
+        }
     }
 }

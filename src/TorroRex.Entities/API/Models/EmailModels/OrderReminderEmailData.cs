@@ -14,5 +14,7 @@ namespace TorroRex.Entities.API.Models.EmailModels
             PhoneNumber = phoneNumber;
             RefundDelay = refundDelay;
         }
+
+        public int RefundMoneyAfterReminderDelay { get; set; }
     }
 }

@@ -5,14 +5,14 @@ namespace TorroRex.Entities.API.Models.SmsModels
         public string PhoneNumber { get; set; }
         public string Msisdn { get; set; }
         public string FirstName { get; set; }
-        public int RefundDelay { get; set; }
+        public int RefundMoneyAfterReminderDelay { get; set; }
 
-        public SendSmsOrderReminderRequest(string phoneNumber, string msisdn, string firstName, int refundDelay)
+        public SendSmsOrderReminderRequest(string phoneNumber, string msisdn, string firstName, int refundMoneyAfterReminderDelay)
         {
             PhoneNumber = phoneNumber;
             Msisdn = msisdn;
             FirstName = firstName;
-            RefundDelay = refundDelay;
+            RefundMoneyAfterReminderDelay = refundMoneyAfterReminderDelay;
         }
     }
 }

@@ -6,5 +6,7 @@ namespace TorroRex.Entities.API.Models.OTOModels.DTO
     {
         public OtoOrder Base { get; set; }
         public string OrderType { get; set; }
+
+        public DeliveryOrderDetails Details { get; set; }
     }
 }

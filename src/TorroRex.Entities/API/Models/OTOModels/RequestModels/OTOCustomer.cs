@@ -1,0 +1,26 @@
+using TorroRex.Entities.Database.Models;
+
+namespace TorroRex.Entities.API.Models.OTOModels.RequestModels
+{
+    public class OTOCustomer
+    {
+        public string Address { get; set; }
+        public string District { get; set; }
+        public string City { get; set; }
+        public string ZipCode { get; set; }
+        public string Latitude { get; set; }
+        public string Longitude { get; set; }
+
+        public static OTOCustomer FromStore(Store store)
+        {
+            return new OTOCustomer
+            {
+                Address = store?.AddressEN,
+                District = store?.RegionEN,
+                City = store?.CityEN,
+                Latitude = store?.Latitude,
+                Longitude = store?.Longitude
+            };
+        }
+    }
+}
