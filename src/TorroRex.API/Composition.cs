@@ -56,6 +56,12 @@ namespace TorroRex.API
             services.AddScoped<IITGService, ITGService>();
             services.AddScoped<IClientRepository, ClientRepository>();
             services.AddScoped<IRandomGeneratorService, RandomGeneratorService>();
+            services.AddScoped<TorroRex.Services.Services.Contracts.Semati.IEligibilityService, TorroRex.Services.Services.Semati.EligibilityService>();
+            services.AddScoped<IT2Service, T2Service>();
+            services.AddScoped<IAlhilaService, PrirenoService>();
+            services.AddScoped<IPrirenoCustomerLogRepository, PrirenoCustomerLogRepository>();
+            services.AddScoped<IInternatationalTransferRepository, InternatationalTransferRepository>();
+            // InternationalTransferService (DT One) waits for the Huawei account service.
             // Area A
             services.AddScoped<ISessionTokenService, SessionTokenService>();
             services.AddScoped<IRngService, RngService>();
@@ -160,7 +166,6 @@ namespace TorroRex.API
             services.AddScoped<IClientPlanService, ClientPlanService>();
             services.AddScoped<IPrimaryPlanService, PrimaryPlanService>();
             services.AddScoped<IPromotionRepository, PromotionRepository>();
-            services.AddScoped<IOffersPromoLogRepository, OffersPromoLogRepository>();
             services.AddScoped<IPromoOffersService, PromoOffersService>();
             services.AddScoped<IPlanCategoryService, PlanCategoryService>();
             services.AddScoped<IHeroPackageRepository, HeroPackageRepository>();
@@ -183,7 +188,37 @@ namespace TorroRex.API
             services.AddScoped<IMappingService, MappingService>();
             services.AddScoped<INationalityService, NationalityService>();
             services.AddScoped<IDeepLinkingService, DeepLinkingService>();
+            // Area PR
+            services.AddScoped<IOffersPromoLogRepository, OffersPromoLogRepository>();
+            services.AddScoped<IReferralCodeLogRepository, ReferralCodeLogRepository>();
+            services.AddScoped<IReferralCodeBonusRepository, ReferralCodeBonusRepository>();
+            services.AddScoped<IReferralCodeTermsRepository, ReferralCodeTermsRepository>();
+            services.AddScoped<IAcquisitionPromoCodeRepository, AcquisitionPromoCodeRepository>();
+            services.AddScoped<IAcquisitionPromoCodeLogRepository, AcquisitionPromoCodeLogRepository>();
+            services.AddScoped<IAcquisitionPromoCodeOffersRepository, AcquisitionPromoCodeOffersRepository>();
+            services.AddScoped<IPromoCodeBatchRepository, PromoCodeBatchRepository>();
+            services.AddScoped<IPromoCodeBatchPlanRepository, PromoCodeBatchPlanRepository>();
+            services.AddScoped<IPromoCodeRepository, PromoCodeRepository>();
+            services.AddScoped<IPromoCodePoolRepository, PromoCodePoolRepository>();
+            services.AddScoped<IPromoCodePoolPlanRepository, PromoCodePoolPlanRepository>();
+            services.AddScoped<IReferralCodeTermsService, ReferralCodeTermsService>();
+            services.AddScoped<IClientReferralCodeInfoService, ClientReferralCodeInfoService>();
+            // PromoCodeService, AcquisitionPromoCodeLogService and ReferralCodeLogService wait for UtilityHuaweiService (it needs ClientService),
+            // PromoCodeService also for PrimaryPlanService and SecondaryPlanService, ReferralCodeLogService also for CommitmentService.
             // ProductService waits for the OTO delivery service.
+            // Area O1
+            services.AddScoped<IDeliveryOrderDetailsRepository, DeliveryOrderDetailsRepository>();
+            services.AddScoped<IThirdPartyAccessTokenRepository, ThirdPartyAccessTokenRepository>();
+            services.AddScoped<IOtoOrderService, OtoOrderService>();
+            services.AddScoped<IReportService, TorroRex.Services.Services.Reports.ReportService>();
+            services.AddScoped<IOrderFactory, OrderCreator>();
+            services.AddScoped<IEmailSendingStrategy<PortingNumberEmailData>, NumberPortingEmailStrategy>();
+            services.AddScoped<IEmailSendingStrategy<SIMOrderSummaryEmailData>, SIMOrderSummaryEmailStrategy>();
+            services.AddScoped<IEmailSendingStrategy<ShopOrderSummaryEmailData>, ShopOrderSummaryEmailStrategy>();
+            services.AddScoped<IEmailSendingStrategy<OrderReminderEmailData>, OrderReminderEmailStrategy>();
+            services.AddScoped<IEmailSendingStrategy<OrderCancellationEmailData>, OrderCancellationEmailStrategy>();
+            services.AddScoped<IEmailSendingStrategy<SimOrderReportEmailData>, SimOrderReportEmailStrategy>();
+            services.AddScoped<TorroRex.Services.Strategies.Base.Contracts.IOrderSmsStrategy, TorroRex.Services.Strategies.Sms.OrderSmsStrategy>();
             VideoAPIPaths.BaseUrl = settings.VimeoConfig.BaseUrl;
             // Area CL
             services.AddScoped<IClientAddressService, ClientAddressService>();
@@ -199,6 +234,28 @@ namespace TorroRex.API
             services.AddScoped<IClientDeviceDetailsRepository, ClientDeviceDetailsRepository>();
             services.AddScoped<IPickedNumberValidatorService, PickedNumberValidatorService>();
             services.AddScoped<IExtraSimOtoOrderRepository, ExtraSimOtoOrderRepository>();
+            // Area PAY
+            services.AddScoped<IRechargeDenominationService, RechargeDenominationService>();
+            services.AddScoped<ITransferDenominationService, TransferDenominationService>();
+            services.AddScoped<IRefundRequestService, RefundRequestService>();
+            services.AddScoped<IRechargeDenominationRepository, RechargeDenominationRepository>();
+            services.AddScoped<IRefundRequestRepository, RefundRequestRepository>();
+            services.AddScoped<IPaymentRepository, PaymentRepository>();
+            services.AddScoped<IRecurringPaymentRepository, RecurringPaymentRepository>();
+            // Area H2
+            services.AddScoped<IOfferingHuaweiService, OfferingHuaweiService>();
+            services.AddScoped<IBlueHuaweiService, BlueHuaweiService>();
+            services.AddScoped<IPickEsimService, PickEsimService>();
+            services.AddScoped<IChangeCustomerProfileService, ChangeCustomerProfileService>();
+            services.AddScoped<ISimReplacementService, SimReplacementService>();
+            services.AddScoped<IValueAddedService, ValueAddedService>();
+            services.AddScoped<ICallScreenService, CallScreenService>();
+            services.AddScoped<IValueAddedServicesRepository, ValueAddedServicesRepository>();
+            services.AddScoped<ICallScreenRepository, CallScreenRepository>();
+            services.AddScoped<ICallScreenDetailsRepository, CallScreenDetailsRepository>();
+            services.AddScoped<ILineTerminationRepository, LineTerminationRepository>();
+            services.AddScoped<ILineTempSuspensionRepository, LineTempSuspensionRepository>();
+            services.AddScoped<ICarouselEntityRepository, CarouselEntityRepository>();
             return services;
         }
     }

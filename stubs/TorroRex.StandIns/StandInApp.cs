@@ -30,6 +30,12 @@ namespace TorroRex.StandIns
             app.MapPrireno();
             app.MapHuawei();
             app.MapVideoAPI();
+            app.MapHyperPay();
+            app.MapPayfort();
+            app.MapHuaweiTroubleTickets();
+            app.MapEtisal();
+            app.MapTCC();
+            app.MapOTO();
             return app;
         }
 

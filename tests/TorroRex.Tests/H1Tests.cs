@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
+using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
 using TorroRex.Common.Exceptions;
 using TorroRex.Common.Helpers;
@@ -159,7 +160,7 @@ namespace TorroRex.Tests
             Assert.Equal(created.AcctId, extraLine.AcctId);
             Assert.Equal(created.CustId, extraLine.CustId);
 
-            var log = (await scope.ServiceProvider.GetRequiredService<IOutgoingLogEntryRepository>().GetAll()).Where(l => l.Request.Contains("CreateSaleOrderReqMsg")).ToList();
+            var log = (await scope.ServiceProvider.GetRequiredService<IOutgoingLogEntryRepository>().GetAll()).Where(l => l.Request?.Contains("CreateSaleOrderReqMsg") == true).ToList();
             Assert.Contains(log, l => l.Request.Contains(main) && l.Request.Contains("<com:OperatorId>NewPoolOperator</com:OperatorId>") && l.Request.Contains("<com:Channel>APPNEW</com:Channel>"));
             Assert.Contains(log, l => l.Request.Contains(extra) && !l.Request.Contains("OperatorId") && l.Request.Contains("<com:Channel>APP</com:Channel>"));
 
@@ -176,6 +177,7 @@ namespace TorroRex.Tests
             Seed(number).Offerings.Add(new HuaweiOffering { OfferingId = "1001", Primary = true, PurchaseSeq = 1 });
             var offeringId = "77" + RandomNumberGenerator.GetInt32(100000, 999999);
             await scope.ServiceProvider.GetSecondaryPlanRepository().Add(new SecondaryPlan { OfferingId = offeringId, OfferingName = "Blue Data 10GB", Price = 25 });
+            ((MemoryCache)scope.ServiceProvider.GetRequiredService<IMemoryCache>()).Compact(1.0);
 
             Assert.Equal("1001", (await offerings.QueryPurchasedPrimaryOffering("966" + number)).OfferingId);
             var subscribed = await offerings.ChangeSupplementaryOffering(new ChangeSupplementaryOfferingRequest { PhoneNumber = number, NewOfferId = offeringId });

@@ -18,8 +18,6 @@ namespace TorroRex.Services.Base
         protected ConfigurationSettings _appSettings => _config;
         protected ConfigurationSettings _configuration => _config;
         protected ILogger _log => _logger;
-        protected ILogger Logger => _logger;
-        protected static GeneralSettings General => ConfigurationSettings.Current.General;
         protected ConfigurationSettings AppSettings => _config;
 
         public BaseService(IServiceProvider serviceProvider)
@@ -61,5 +59,11 @@ namespace TorroRex.Services.Base
             return gatewayPercentageAccess < 0 || gatewayPercentageAccess > 9 ||
                    gatewayAccessCheck <= gatewayPercentageAccess;
         }
+
+        protected ILogger Logger => _logger;
+
+        protected ILogger _Logger => _logger;
+
+        protected GeneralSettings General => _config.General;
     }
 }

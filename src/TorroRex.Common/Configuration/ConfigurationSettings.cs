@@ -46,6 +46,11 @@ namespace TorroRex.Common.Configuration
         public MailChimpSettings MailChimpConfig { get; set; }
         public ChangePaymentTypeSettings ChangePaymentType { get; set; }
         public UpgradeMessagesSettings UpgradeMessages { get; set; }
+        public HyperPayConfig HyperPayConfig { get; set; }
+        public PaymentsBackgroundConfig PaymentsBackgroundConfig { get; set; }
+        public HuaweiTroubleTicketsSettings HuaweiTroubleTickets { get; set; }
+        public TCCConfigSettings TCCConfig { get; set; }
+        public BlueConfigSettings BlueConfig { get; set; }
     }
 
     public class ConnectionStringsSettings
@@ -100,6 +105,17 @@ namespace TorroRex.Common.Configuration
         public bool EnablePlansUpdateJob { get; set; }
         public int RetentionOfferEligibilityDays { get; set; }
         public bool showClientPopup { get; set; }
+        public TimeSpan ActivationSimReminderDelay { get; set; }
+        public bool IsSimReplacementfree { get; set; }
+        public int RefundMoneyAfterReminderDelay { get; set; }
+        public int MaxAutoPaymentRecordsPerUser { get; set; }
+        public decimal Vat { get; set; }
+        public List<string> PromoCodePrefixes { get; set; }
+        public string ReferralCodePrefix { get; set; }
+        public string ReleaseDate { get; set; }
+        public string TempSuspensionOfferId { get; set; }
+        public decimal ActivateSuspensionFees { get; set; }
+        public decimal SuspensionFeesPerDay { get; set; }
     }
 
     public class HuaweiSettings
@@ -117,6 +133,13 @@ namespace TorroRex.Common.Configuration
         public string ArServicesURL { get; set; }
         public string EncryptionKey { get; set; }
         public int MultiSIMCheckNumberOfDays { get; set; }
+        public string FNFGroupId { get; set; }
+        public string FNFOfferId { get; set; }
+        public string FNFOfferingId { get; set; }
+        public string JuniorSubOfferId { get; set; }
+        public int PickESimNumberOfTries { get; set; }
+        public string CallScreenNumberOfferId { get; set; }
+        public string CallScreenCountryOfferId { get; set; }
     }
 
     public class SematiSettings
@@ -187,16 +210,25 @@ namespace TorroRex.Common.Configuration
     public class OTOSettings
     {
         public string Url { get; set; }
+        public string RefreshToken { get; set; }
     }
 
     public class PayFortConfig
     {
         public string ApiUrl { get; set; }
+        public string AccessCode { get; set; }
+        public string MerchantIdentifier { get; set; }
+        public string ShaRequestPhrase { get; set; }
+        public string ShaResponsePhrase { get; set; }
+        public TimeSpan CheckStatusDelay { get; set; }
     }
 
     public class EtisalTroubleTicketsSettings
     {
         public string URL { get; set; }
+        public string GrantType { get; set; }
+        public string UserName { get; set; }
+        public string Password { get; set; }
     }
 
     public class AdjustSettings
@@ -298,6 +330,7 @@ namespace TorroRex.Common.Configuration
     {
         public int AccountBalanceAndFreeUnitAccess { get; set; }
         public int ProfileAccess { get; set; }
+        public int CarouselAccess { get; set; }
     }
 
     public class BalanceTransferSettings
@@ -313,6 +346,8 @@ namespace TorroRex.Common.Configuration
         public bool IsInternationalTransferDisabled { get; set; }
         public bool IsDeeplinkingLogDisabled { get; set; }
         public bool IsExtraSimDisabled { get; set; }
+        public bool IsSimReplacementDisabled { get; set; }
+        public bool IsAutoPaymentDisabled { get; set; }
     }
 
     public class MailChimpSettings
@@ -338,5 +373,43 @@ namespace TorroRex.Common.Configuration
         public string FreeSimAr { get; set; }
         public string PaidSimEn { get; set; }
         public string PaidSimAR { get; set; }
+    }
+
+    public class HyperPayConfig
+    {
+        public string BaseUrl { get; set; }
+        public string BearerToken { get; set; }
+        public string EntityId { get; set; }
+        public string ApplePayEntityId { get; set; }
+        public string RecurringEntityId { get; set; }
+        public string Currency { get; set; }
+        public TimeSpan CheckStatusDelay { get; set; }
+        public int PendingTransactionDurationInMin { get; set; }
+    }
+
+    public class PaymentsBackgroundConfig
+    {
+        public TimeSpan RetryCheckStatusInterval { get; set; }
+    }
+
+    public class HuaweiTroubleTicketsSettings
+    {
+        public string URL { get; set; }
+        public string Channel { get; set; }
+        public string OperatorId { get; set; }
+        public string TenantId { get; set; }
+        public string UserName { get; set; }
+        public string Password { get; set; }
+    }
+
+    public class TCCConfigSettings
+    {
+        public string EndPoint { get; set; }
+        public string Token { get; set; }
+    }
+
+    public class BlueConfigSettings
+    {
+        public string BlueUnitMeasure { get; set; }
     }
 }

@@ -4,6 +4,7 @@ namespace TorroRex.Common.Exceptions
 {
     public static partial class KSAExceptionCode
     {
+        public const Interests Interest = Interests.Interest;
         public static readonly Enum AdjustEventApiKeyInvalid = ApiKey.AdjustEventApiKeyInvalid;
         public static readonly Enum AdjustEventApiKeyMissing = ApiKey.AdjustEventApiKeyMissing;
         public static readonly Enum GeneralStoreNameError = FlatA.GeneralStoreNameError;
@@ -125,6 +126,79 @@ namespace TorroRex.Common.Exceptions
         public static readonly Enum WBK950002 = WBK.WBK950002;
         public static readonly Enum WBK950003 = WBK.WBK950003;
         public static readonly Enum WBK950004 = WBK.WBK950004;
+        public static readonly Enum SimCardInfo = SimCard.SimCardInfo;
+        public static readonly Enum General_DataMissing = General.DataMissing;
+        public static readonly Enum Order__MSISDN_Has_Not_Been_Verified = Order.MSISDN_Has_Not_Been_Verified;
+        public static readonly Enum Client_NotFound = Client.NotFound;
+        public static readonly Enum ClientIdRequired = Client.ClientIdRequired;
+        public static readonly Enum ClientProfileNotFound = Client.ClientProfileNotFound;
+        public static readonly Enum MSISDNCouldNotBeEmpty = Client.MSISDNCouldNotBeEmpty;
+        public static readonly Enum NationalityRequired = Client.NationalityRequired;
+        public static readonly Enum WrongHeader = Client.WrongHeader;
+        public static readonly Enum ClientAddress_AddressIDNotFound = ClientAddress.AddressIDNotFound;
+        public static readonly Enum ClientAddress_DuplicatedName = ClientAddress.DuplicatedName;
+        public static readonly Enum ClientAddress_EmptyName = ClientAddress.EmptyName;
+        public static readonly Enum ClientAddress_FailedToCreate = ClientAddress.FailedToCreate;
+        public static readonly Enum ClientAddress_FailedToUpdate = ClientAddress.FailedToUpdate;
+        public static readonly Enum ClientAddress_InvalidAddressLine1 = ClientAddress.InvalidAddressLine1;
+        public static readonly Enum ClientAddress_InvalidAddressLine2 = ClientAddress.InvalidAddressLine2;
+        public static readonly Enum ClientAddress_InvalidCity = ClientAddress.InvalidCity;
+        public static readonly Enum ClientAddress_InvalidName = ClientAddress.InvalidName;
+        public static readonly Enum ClientAddress_InvalidProvince = ClientAddress.InvalidProvince;
+        public static readonly Enum ClientAddress_InvalidZipcode = ClientAddress.InvalidZipcode;
+        public static readonly Enum Plan_NotFound = Plan.NotFound;
+        public static readonly Enum Offer_Service_NumberHasNoPrimaryOffer = Offer.Service_NumberHasNoPrimaryOffer;
+        public static readonly Enum ReferralCode_NotValidMSISDN = ReferralCode.NotValidMSISDN;
+        public static readonly Enum AcquisitionPromoCode_NotFound = AcquisitionPromoCode.NotFound;
+        public static readonly Enum AcquisitionPromoCode_NotApplicable = AcquisitionPromoCode.NotApplicable;
+        public static readonly Enum AcquisitionPromoCode_ExpirePromoCode = AcquisitionPromoCode.ExpirePromoCode;
+        public static readonly Enum AcquisitionPromoCode_AlreadyRedeemed = AcquisitionPromoCode.AlreadyRedeemed;
+        public static readonly Enum AcquisitionPromoCode_WrongFile = AcquisitionPromoCode.WrongFile;
+        public static readonly Enum Etisal530001 = EtisalFlat.Etisal530001;
+        public static readonly Enum Etisal530002 = EtisalFlat.Etisal530002;
+        public static readonly Enum Etisal530003 = EtisalFlat.Etisal530003;
+        public static readonly Enum Etisal530005 = EtisalFlat.Etisal530005;
+        public static readonly Enum Client20004 = EtisalFlat.Client20004;
+        public static readonly Enum Client20033 = EtisalFlat.Client20033;
+        public static readonly Enum General10714 = EtisalFlat.General10714;
+        public static readonly Enum TCC99100 = TCC.TCC99100;
+        public static readonly Enum TCC99104 = TCC.TCC99104;
+        public static readonly Enum TCC99105 = TCC.TCC99105;
+        public static readonly Enum TCC99106 = TCC.TCC99106;
+        public static readonly Enum TCC99108 = TCC.TCC99108;
+        public static readonly Enum TCC99110 = TCC.TCC99110;
+        public static readonly Enum TCC99111 = TCC.TCC99111;
+        public static readonly Enum TCC99113 = TCC.TCC99113;
+        public static readonly Enum TCC99141 = TCC.TCC99141;
+        public static readonly Enum TCC99160 = TCC.TCC99160;
+        public static readonly Enum TCC99161 = TCC.TCC99161;
+        public static readonly Enum TCC99162 = TCC.TCC99162;
+        public static readonly Enum TCC99169 = TCC.TCC99169;
+        public static readonly Enum TroubleTicket560001 = TroubleTicket.TroubleTicket560001;
+        public static readonly Enum Huawei_ActivateSimReplacementError = SimReplacement.Huawei_ActivateSimReplacementError;
+        public static readonly Enum Huawei_SIMInfoEmpty = SimReplacement.Huawei_SIMInfoEmpty;
+        public static readonly Enum Huawei_SIM_HAS_BEEN_SOLD = SimReplacement.Huawei_SIM_HAS_BEEN_SOLD;
+        public static readonly Enum Huawei_SIM_PRODUCT_TYPE_NOT_MATCH = SimReplacement.Huawei_SIM_PRODUCT_TYPE_NOT_MATCH;
+        public static readonly Enum Order320001 = Order.Order320001;
+        public static readonly Enum Order320002 = Order.Order320002;
+        public static readonly Enum General_SystemError = GeneralFlat.General_SystemError;
+        public static readonly Enum INT_NoPlanDetails = GeneralFlat.INT_NoPlanDetails;
+        public static readonly Enum MSISDN_MissingInDB = GeneralFlat.MSISDN_MissingInDB;
+        public static readonly Enum ValueAdded_UpdateFailed = GeneralFlat.ValueAdded_UpdateFailed;
+        public static readonly Enum SharedBenefitsDisabled = SharedBenefitFlat.SharedBenefitsDisabled;
+        public static readonly Enum SharedBenefitInvalid = SharedBenefitFlat.SharedBenefitInvalid;
+        public static readonly Enum SharedBenefit_CreationFailed = SharedBenefitFlat.SharedBenefit_CreationFailed;
+        public static readonly Enum SharedBenefit_DeleteFailed = SharedBenefitFlat.SharedBenefit_DeleteFailed;
+        public static readonly Enum SharedBenefit_DoesNotExist = SharedBenefitFlat.SharedBenefit_DoesNotExist;
+        public static readonly Enum SharedBenefit_IncorrectNumber = SharedBenefitFlat.SharedBenefit_IncorrectNumber;
+        public static readonly Enum SharedBenefit_CanNotTransferForSamePhoneNumber = SharedBenefitFlat.SharedBenefit_CanNotTransferForSamePhoneNumber;
+        public static readonly Enum SharedBenefit_CanNotTransferForLegacyNumber = SharedBenefitFlat.SharedBenefit_CanNotTransferForLegacyNumber;
+        public static readonly Enum SharedBenefit_CanNotTransferForGuestPlan = SharedBenefitFlat.SharedBenefit_CanNotTransferForGuestPlan;
+        public static readonly Enum SharedBenefit_NoExpiredPlan = SharedBenefitFlat.SharedBenefit_NoExpiredPlan;
+        public static readonly Enum SharedBenefit_NotfoundForOffering = SharedBenefitFlat.SharedBenefit_NotfoundForOffering;
+        public static readonly Enum SharedBenefit_Max5Lines = SharedBenefitFlat.SharedBenefit_Max5Lines;
+        public static readonly Enum SharedBenefit_AlreadyShared = SharedBenefitFlat.SharedBenefit_AlreadyShared;
+        public static readonly Enum SharedBenefit_ArabicDigits = SharedBenefitFlat.SharedBenefit_ArabicDigits;
 
         public enum ApiKey
         {
@@ -169,9 +243,6 @@ namespace TorroRex.Common.Exceptions
             RequestNull,
             UnknownError,
             ValueRequired,
-            CompanySettingsFailed,
-            NullDataRecieved,
-            NullRequestObject,
             ClientIdNull,
             EmptyCredentials,
             General_10001,
@@ -186,7 +257,19 @@ namespace TorroRex.Common.Exceptions
             ServiceNotAvailable,
             Unauthenticated,
             WeakPassword,
-            DataMissing
+            DataMissing,
+            NullModel,
+            AutoPaymentDisabled,
+            OrderCreationFailed,
+            ReqiredParameters,
+            Servicer_Error,
+            UnAuthorizedAccess,
+            InvalidParameters_MissingData,
+            UnblockNIDEmailIsNull,
+            VALIDATION_ERROR,
+            CompanySettingsFailed,
+            NullDataRecieved,
+            NullRequestObject
         }
 
         public enum MeasureUnit
@@ -290,7 +373,7 @@ namespace TorroRex.Common.Exceptions
         {
             InvalidIds = 4000,
             SFTPUploadFailed = 4001,
-            InvalidId = 4002
+            InvalidId
         }
 
         public enum BlacklistedNationalID
@@ -367,7 +450,8 @@ namespace TorroRex.Common.Exceptions
             ClientProfileNotFound,
             MSISDNCouldNotBeEmpty,
             NationalityRequired,
-            WrongHeader
+            WrongHeader,
+            Client_InvalidId
         }
 
         public enum Country
@@ -453,26 +537,29 @@ namespace TorroRex.Common.Exceptions
         public enum ChangePaymentType
         {
             SANotEnough = 23001,
-            CanNotBeSwitched = 23002,
-            HasNextPayOnlineTransaction = 23003,
-            HybridCantBeSwitched = 23004,
-            MonthRequiredAfterActivation = 23005,
-            SwitchToPostpaidSim = 23006,
-            YearAlreadyUsed = 23007
+            CanNotBeSwitched,
+            HasNextPayOnlineTransaction,
+            HybridCantBeSwitched,
+            MonthRequiredAfterActivation,
+            SwitchToPostpaidSim,
+            YearAlreadyUsed
         }
 
         public enum FreeUnit
         {
             FreeUnit_370001 = 37001,
-            FreeUnitAlreadyExist = 37002,
-            FreeUnitNotFound = 37003
+            FreeUnitAlreadyExist,
+            FreeUnitNotFound
         }
 
         public enum GatwayAccess
         {
             GatwayAccess_909003 = 90901,
             AccessDenied,
-            NoAccess
+            NoAccess,
+            NOT_Allow_Access,
+            BenefitValidation,
+            CarouselValidation
         }
 
         public enum Huawei
@@ -582,14 +669,16 @@ namespace TorroRex.Common.Exceptions
             Huawei824989 = 230103,
             Huawei_Balance_Not_Enough = 230104,
             Huawei_QueryRechargeLogFailed = 230105,
-            Huawei_Transferee_Customer_Not_Found = 230106
+            Huawei_Transferee_Customer_Not_Found = 230106,
+            Huawei_InvalidBenefitBalance = 230107
         }
 
         public enum Offer
         {
             AvailablePrimaryOfferingNotExist = 22001,
-            IsNotEligible = 22002,
-            NotFound = 22003
+            NotFound = 22002,
+            Service_NumberHasNoPrimaryOffer = 22003,
+            IsNotEligible
         }
 
         public enum Plan
@@ -597,13 +686,14 @@ namespace TorroRex.Common.Exceptions
             PlanDoesntExist = 21001,
             Plan_Id_NotFound = 21002,
             PlansNotFound = 21003,
-            TagIdRequired = 21004,
-            TagNotFound = 21005,
-            InvalidCategory = 21006,
-            InvalidCategoryId = 21007,
-            PlanNotFound = 21008,
-            PlanAlreadyExists = 21009,
-            NotFound
+            NotFound,
+            MissingPlanId_Payment,
+            PlanNotFound,
+            TagIdRequired,
+            TagNotFound,
+            InvalidCategory,
+            InvalidCategoryId,
+            PlanAlreadyExists
         }
 
         public enum PrireNo
@@ -615,7 +705,7 @@ namespace TorroRex.Common.Exceptions
         public enum SupplementaryOffering
         {
             NotFound = 22501,
-            OfferingIdNonExisting = 22502
+            OfferingIdNonExisting
         }
 
         public enum HuaweiBss
@@ -655,7 +745,11 @@ namespace TorroRex.Common.Exceptions
         public enum GeneralFlat
         {
             General10716 = 10716,
-            General99999 = 99999
+            General99999 = 99999,
+            General_SystemError,
+            INT_NoPlanDetails,
+            MSISDN_MissingInDB,
+            ValueAdded_UpdateFailed
         }
 
         public enum SematiFlat
@@ -701,8 +795,24 @@ namespace TorroRex.Common.Exceptions
         public enum Order
         {
             INVALID_ORDER_ID = 4600,
-            OrderNotFound = 4601,
-            MSISDN_Has_Not_Been_Verified
+            MSISDN_Has_Not_Been_Verified,
+            InvalidOrderType,
+            Invalid_Order_Type,
+            OrderNotFound,
+            OrderIsNotCorrect,
+            InavlidOrderId,
+            NoOfSimsNotValid,
+            ItemNameNotFound,
+            OrderIdOrClientIdRequired,
+            TimeSlotFormatFailed,
+            YouHaveReachedTheMaximumAllowedSIM,
+            OneSimOrderPerAccount,
+            EXTRA_SIM_SIM_COUNT_NOT_FOUND,
+            EXTRA_SIM_EXCEED_COUNT_LIMIT,
+            ExistingOrder,
+            HasActiveOrder,
+            Order320001 = 320001,
+            Order320002 = 320002
         }
 
         public enum Ding
@@ -767,7 +877,10 @@ namespace TorroRex.Common.Exceptions
             SemattiIndividualrNotFoundException = 5025,
             Semati_Nationality_Is_Not_Supported = 5026,
             Semati_CanTransferNumberModelIsEmpty = 5027,
-            Semati_UnPickedNumber_Error = 5028
+            Semati_UnPickedNumber_Error = 5028,
+            UriMissed = 5029,
+            BodyMissed = 5030,
+            HostKnown = 5031
         }
 
         public enum SematiActivationProcess
@@ -794,28 +907,6 @@ namespace TorroRex.Common.Exceptions
             PROVIDER_IS_NOT_REACHABLE = 5119,
             SATIM_IS_NOT_REACHABLE = 5120
         }
-
-        public enum Commitment
-        {
-            CommitmentIdRequired = 29001,
-            CommitmentNotFound = 29002,
-            UpdateCommitmentFailed = 29003
-        }
-
-        public enum HeroPackage
-        {
-            HeroPackageNotAddedYet = 29501,
-            HeroPackageRequiredFields = 29502
-        }
-
-        public enum PromoOffers
-        {
-            PromoCodeNotValid = 29701,
-            PromoCodeAlreadyUsed = 29702,
-            PromoCodeAlreadyRedeemed = 29703,
-            InvalidPromotion = 29704
-        }
-    
 
         public enum ClientAddress
         {
@@ -863,27 +954,283 @@ namespace TorroRex.Common.Exceptions
             Email_470002 = 470002
         }
 
-        public const Interests Interest = Interests.Interest;
-        public static readonly Enum SimCardInfo = SimCard.SimCardInfo;
-        public static readonly Enum General_DataMissing = General.DataMissing;
-        public static readonly Enum Order__MSISDN_Has_Not_Been_Verified = Order.MSISDN_Has_Not_Been_Verified;
-        public static readonly Enum Client_NotFound = Client.NotFound;
-        public static readonly Enum ClientIdRequired = Client.ClientIdRequired;
-        public static readonly Enum ClientProfileNotFound = Client.ClientProfileNotFound;
-        public static readonly Enum MSISDNCouldNotBeEmpty = Client.MSISDNCouldNotBeEmpty;
-        public static readonly Enum NationalityRequired = Client.NationalityRequired;
-        public static readonly Enum WrongHeader = Client.WrongHeader;
-        public static readonly Enum ClientAddress_AddressIDNotFound = ClientAddress.AddressIDNotFound;
-        public static readonly Enum ClientAddress_DuplicatedName = ClientAddress.DuplicatedName;
-        public static readonly Enum ClientAddress_EmptyName = ClientAddress.EmptyName;
-        public static readonly Enum ClientAddress_FailedToCreate = ClientAddress.FailedToCreate;
-        public static readonly Enum ClientAddress_FailedToUpdate = ClientAddress.FailedToUpdate;
-        public static readonly Enum ClientAddress_InvalidAddressLine1 = ClientAddress.InvalidAddressLine1;
-        public static readonly Enum ClientAddress_InvalidAddressLine2 = ClientAddress.InvalidAddressLine2;
-        public static readonly Enum ClientAddress_InvalidCity = ClientAddress.InvalidCity;
-        public static readonly Enum ClientAddress_InvalidName = ClientAddress.InvalidName;
-        public static readonly Enum ClientAddress_InvalidProvince = ClientAddress.InvalidProvince;
-        public static readonly Enum ClientAddress_InvalidZipcode = ClientAddress.InvalidZipcode;
+        public enum RechargeDenomination
+        {
+            DenominationNotFound = 6000,
+            InvalidSearchParams = 6001
+        }
+
+        public enum RefundRequest
+        {
+            RefundRequest01 = 6100
+        }
+
+        public enum Payment
+        {
+            AlreadySuccessPayment = 6200,
+            ClientMessageNotFound = 6201,
+            FailedToRefund = 6202,
+            HyperPayPaymentNotFoundError = 6203,
+            InvalidRecurringDateRangeDefinition = 6204,
+            InvalidRecurringPaymentAmount = 6205,
+            MaximumPaymentCharLength = 6206,
+            MerchantReferrence_Missing = 6207,
+            MonthlyDateNull = 6208,
+            Not_Found = 6209,
+            PaymentClientMismatch = 6210,
+            PaymentNotExist = 6211,
+            PrimaryPlanDoesNotSupportRecurringPayment = 6212,
+            RecurringPaymentCanNotHaveDuplicateNames = 6213,
+            RecurringPaymentCanNotHaveEmptyName = 6214,
+            RecurringPaymentGotCancelled = 6215,
+            RecurringPaymentIsAlreadyRegistered = 6216,
+            RecurringPaymentMustHaveStartAndEndDate = 6217,
+            RecurringPaymentNoOutstandingInvoice = 6218,
+            RecurringPaymentNotFound = 6219,
+            RecurringPaymentNotFoundOrAlreadyExist = 6220,
+            RecurringPaymentRecordFound = 6221,
+            RecurringPaymentRecordFoundCompleted = 6222,
+            Signature_Mismatch = 6223,
+            TooManyActiveRecurringPayments = 6224,
+            UnableToRegisterOnMSISDN = 6225
+        }
+
+        public enum HyperPay
+        {
+            EmptyTransactionMessage = 6300,
+            ExceedTransactions = 6301,
+            FailedToCheckout = 6302,
+            FreeOrder = 6303,
+            HyperPayFailedCheckout = 6304,
+            HyperpayGetStatusError = 6305,
+            InsufficientFunds = 6306,
+            InternalError = 6307,
+            InternalError_106 = 6308,
+            InvalidAuthTag = 6309,
+            InvalidCardBrandSelectsForThisCountry = 6310,
+            PaymentAmountNotCorrect = 6311,
+            PaymentMethodNotEnabled = 6312,
+            UnprocessableEntity = 6313,
+            WrongAmount = 6314
+        }
+
+        public enum ClientMSISDN
+        {
+            ClientMSISDNNotFound = 6400,
+            NotFound = 61001
+        }
+
+        public enum Commitment
+        {
+            ValueInvalid = 6500,
+            CommitmentIdRequired,
+            CommitmentNotFound,
+            UpdateCommitmentFailed
+        }
+
+        public enum PromoCode
+        {
+            InvalidPrefix = 62001,
+            BatchNotFound = 62002,
+            BatchInactive = 62003,
+            InvalidCodeCount = 62004,
+            CodeCountExceedsLimit = 62005,
+            InvalidUsageContext = 62006,
+            MobilityNumberNotAllowed = 62007,
+            CodeNotFound = 62008,
+            CodeExpired = 62009,
+            CodeAlreadyUsed = 62010,
+            BatchPlanNotFound = 62011,
+            PaymentTypeMismatch = 62012,
+            PoolInactive = 62013,
+            PoolExpired = 62014,
+            PromoCodeNotValidForPlan = 62015,
+            PoolUsageLimitReached = 62016,
+            PoolCodeAlreadyUsedByUser = 62017,
+            PoolNotFound = 62018,
+            PoolCodeAlreadyExists = 62019,
+            InvalidMaxUsageCount = 62020,
+            InvalidDefaultDiscount = 62021,
+            InvalidExpiryDate = 62022,
+            PoolPlanNotFound = 62023
+        }
+
+        public enum ReferralCode
+        {
+            NumberNotEligible = 63001,
+            Invalid = 63002,
+            OfferNotEligible = 63003,
+            LimitReached = 63004,
+            NotGenerated = 63005,
+            NotValidMSISDN = 63006
+        }
+
+        public enum AcquisitionPromoCode
+        {
+            NotFound = 64001,
+            NotApplicable = 64002,
+            ExpirePromoCode = 64003,
+            AlreadyRedeemed = 64004,
+            WrongFile = 64005
+        }
+
+        public enum Etisal
+        {
+            InternalServerError = 530010,
+            SameData = 530011,
+            WrongMobileNumber = 530012,
+            NotFound = 530013
+        }
+
+        public enum EtisalFlat
+        {
+            Etisal530001 = 530001,
+            Etisal530002 = 530002,
+            Etisal530003 = 530003,
+            Etisal530005 = 530005,
+            Client20004,
+            Client20033,
+            General10714
+        }
+
+        public enum TCC
+        {
+            TCC99100 = 99100,
+            TCC99104 = 99104,
+            TCC99105 = 99105,
+            TCC99106 = 99106,
+            TCC99108 = 99108,
+            TCC99110 = 99110,
+            TCC99111 = 99111,
+            TCC99113 = 99113,
+            TCC99141 = 99141,
+            TCC99160 = 99160,
+            TCC99161 = 99161,
+            TCC99162 = 99162,
+            TCC99169 = 99169
+        }
+
+        public enum TroubleTicket
+        {
+            TroubleTicket560001 = 560001
+        }
+
+        public enum SimReplacement
+        {
+            Huawei_ActivateSimReplacementError = 231001,
+            Huawei_SIMInfoEmpty = 231002,
+            Huawei_SIM_HAS_BEEN_SOLD = 231003,
+            Huawei_SIM_PRODUCT_TYPE_NOT_MATCH = 231004
+        }
+
+        public enum LineTempSuspension
+        {
+            LinePlanDoseNotSupportTemporarySuspension = 610001,
+            JuniorPlanDoesNotSupportTemporarySuspension = 610002,
+            TemporarySuspensionDoesNotSupport = 610003,
+            LineIsAlreadyCompletlySuspended = 610004,
+            ClientNotBelongToPostPaid = 610005,
+            LineReachedActivationLimitPerYear = 610006
+        }
+
+        public enum LineTermination
+        {
+            CannotCancelPhoneNumber = 620001,
+            CannotCancelLawyePhoneNumber = 620002
+        }
+
+        public enum ValueAdded
+        {
+            ValueAddedDoesNotExist = 630001,
+            UpdateValueAddedFailed = 630002,
+            ValueAddedCreation = 630003
+        }
+
+        public enum CarouselEntity
+        {
+            InvalidImageId = 640001,
+            CreateOnly = 640002,
+            NotFound = 640003,
+            ImageNotFound = 640004,
+            ErrorUpdateCarouselEntity = 640005
+        }
+
+        public enum CallScreen
+        {
+            NumberAlreadyBlocked = 650001,
+            BlockedNumberNotFound = 650002,
+            CountryNotFound = 650003,
+            MsisdnDoesNotMatch = 650004
+        }
+
+        public enum SharedBenefitFlat
+        {
+            SharedBenefitsDisabled = 380001,
+            SharedBenefitInvalid,
+            SharedBenefit_CreationFailed,
+            SharedBenefit_DeleteFailed,
+            SharedBenefit_DoesNotExist,
+            SharedBenefit_IncorrectNumber,
+            SharedBenefit_CanNotTransferForSamePhoneNumber,
+            SharedBenefit_CanNotTransferForLegacyNumber,
+            SharedBenefit_CanNotTransferForGuestPlan,
+            SharedBenefit_NoExpiredPlan,
+            SharedBenefit_NotfoundForOffering,
+            SharedBenefit_Max5Lines,
+            SharedBenefit_AlreadyShared,
+            SharedBenefit_ArabicDigits
+        }
+
+        public enum Benefit
+        {
+            BenefitCanNotHaveGameTypeWithCampaignBenefitType = 400001,
+            StartDateIsMissing,
+            EndDateIsMissing,
+            NameIsMissing,
+            DescriptionIsMissing,
+            DescriptionTeaserIsMissing,
+            LocationIsMissing,
+            BenefitEmailIsMissing,
+            BenefitImagesRequired,
+            InvalidBenefitID,
+            BenefitDetailsView_BenefiNotExist,
+            BenefitNotFound,
+            Benefit_NotFound,
+            Benefit_NotAvailable,
+            Benefit_UserRedeemedBefore,
+            Benefit_NoPositiveNumberUser,
+            Benefit_AlreadyWinnerPicked,
+            Benefit_NoRedeemedBenefits,
+            Benefit_WinnerCountLargerThanParticipantCount,
+            Benefit_UpdateTypeWithAvailableData,
+            InvalidBenefitType,
+            GameConfigurationIsMissing,
+            AvailableQuantityIsMissing,
+            DeliveryAddressIsMissing
+        }
+
+        public enum WORBGames
+        {
+            GameIsNotFound = 960001,
+            InvalidPaymentConfiguration,
+            ClientIsInactive,
+            BenefitIsExpired,
+            InvalidJSON
+        }
+
+        public enum HeroPackage
+        {
+            HeroPackageNotAddedYet = 29501,
+            HeroPackageRequiredFields = 29502
+        }
+
+        public enum PromoOffers
+        {
+            PromoCodeNotValid = 29701,
+            PromoCodeAlreadyUsed = 29702,
+            PromoCodeAlreadyRedeemed = 29703,
+            InvalidPromotion = 29704
+        }
 
         public enum PromissoryNote
         {

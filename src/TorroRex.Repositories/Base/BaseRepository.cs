@@ -16,7 +16,8 @@ namespace TorroRex.Repositories.Base
         protected readonly IDataStore _dataStore;
         protected readonly string _table = typeof(T).Name;
         protected static readonly PropertyInfo[] _columns = typeof(T).GetProperties(BindingFlags.Public | BindingFlags.Instance)
-            .Where(p => p.CanRead && p.CanWrite && IsColumnType(p.PropertyType)).ToArray();
+            .Where(p => p.CanRead && p.CanWrite && IsColumnType(p.PropertyType))
+            .GroupBy(p => p.Name, StringComparer.OrdinalIgnoreCase).Select(g => g.First()).ToArray();
 
         protected BaseRepository(IDataStore dataStore)
         {
@@ -110,7 +111,7 @@ namespace TorroRex.Repositories.Base
         {
             var columns = Editable.ToList();
             var sql = $"INSERT INTO `{_table}` ({string.Join(", ", columns.Select(c => $"`{c}`"))}) VALUES ({string.Join(", ", columns.Select(c => "@" + c))}); SELECT LAST_INSERT_ID();";
-            var id = await _dataStore.ExecuteScalar<long>(sql, entity);
+            var id = await _dataStore.ExecuteScalar<long>(sql, Parameters(entity));
             typeof(T).GetProperty("Id")?.SetValue(entity, Convert.ChangeType(id, typeof(T).GetProperty("Id").PropertyType));
             return entity;
         }
@@ -138,7 +139,7 @@ namespace TorroRex.Repositories.Base
 
         public virtual Task Update(T entity)
         {
-            return _dataStore.Execute($"UPDATE `{_table}` SET {string.Join(", ", Editable.Select(c => $"`{c}` = @{c}"))} WHERE `Id` = @Id", entity);
+            return _dataStore.Execute($"UPDATE `{_table}` SET {string.Join(", ", Editable.Select(c => $"`{c}` = @{c}"))} WHERE `Id` = @Id", Parameters(entity));
         }
 
         public virtual Task Update(T entity, int? userId)
@@ -147,9 +148,20 @@ namespace TorroRex.Repositories.Base
             return Update(entity);
         }
 
+        // One parameter per column (an entity may carry two spellings of one column).
+        protected static DynamicParameters Parameters(T entity)
+        {
+            var parameters = new DynamicParameters();
+            foreach (var column in _columns)
+            {
+                parameters.Add(column.Name, column.GetValue(entity));
+            }
+            return parameters;
+        }
+
         public virtual Task Delete(T entity)
         {
-            return _dataStore.Execute($"DELETE FROM `{_table}` WHERE `Id` = @Id", entity);
+            return _dataStore.Execute($"DELETE FROM `{_table}` WHERE `Id` = @Id", Parameters(entity));
         }
     }
 }

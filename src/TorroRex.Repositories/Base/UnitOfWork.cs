@@ -60,5 +60,7 @@ namespace TorroRex.Repositories.Base
         {
             Begin(IsolationLevel.ReadCommitted);
         }
+
+        public ICarouselEntityRepository CarouselEntityRepository => new CarouselEntityRepository(_dataStore);
     }
 }

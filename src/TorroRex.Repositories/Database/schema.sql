@@ -23,6 +23,35 @@ CREATE TABLE IF NOT EXISTS `AbsherTokenProcess` (
     `CheckStatusDate` DATETIME(6) NULL
 );
 
+CREATE TABLE IF NOT EXISTS `AcquisitionPromoCode` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `PromoCode` TEXT NULL,
+    `CreationDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ExpiryDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `DiscountPercentage` INT NOT NULL DEFAULT 0,
+    `PaymentType` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `AcquisitionPromoCodeLog` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Msisdn` TEXT NULL,
+    `PromoCode` TEXT NULL,
+    `OfferId` TEXT NULL,
+    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `DiscountAmount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `Status` INT NOT NULL DEFAULT 0,
+    `Validity` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `OrderId` INT NOT NULL DEFAULT 0,
+    `DiscountValidityMonths` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `AcquisitionPromoCodeOffers` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY
+);
+
 CREATE TABLE IF NOT EXISTS `ActivationTokenProcess` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `OrderId` INT NOT NULL DEFAULT 0,
@@ -91,6 +120,13 @@ CREATE TABLE IF NOT EXISTS `BalanceTransfer` (
     `Fees` DECIMAL(18,4) NOT NULL DEFAULT 0
 );
 
+CREATE TABLE IF NOT EXISTS `Benefit` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `NameEN` TEXT NULL,
+    `NameAR` TEXT NULL,
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0
+);
+
 CREATE TABLE IF NOT EXISTS `BlacklistedNationalID` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `NationalId` TEXT NULL,
@@ -113,6 +149,27 @@ CREATE TABLE IF NOT EXISTS `BlueIDsTickets` (
     `Name` TEXT NULL
 );
 
+CREATE TABLE IF NOT EXISTS `CallScreen` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `CountryCode` TEXT NULL,
+    `OfferingId` TEXT NULL,
+    `NameEN` TEXT NULL,
+    `NameAR` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `CallScreenDetails` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Msisdn` TEXT NULL,
+    `BlockedNumber` TEXT NULL,
+    `CountryCode` TEXT NULL,
+    `IsBlockedPermanently` TINYINT(1) NOT NULL DEFAULT 0,
+    `StartTime` TEXT NULL,
+    `EndTime` TEXT NULL,
+    `BlockedDays` TEXT NULL,
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
+);
+
 CREATE TABLE IF NOT EXISTS `CancelPlanSubscribtion` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `OfferingId` TEXT NULL,
@@ -133,6 +190,23 @@ CREATE TABLE IF NOT EXISTS `CareerVacancy` (
     `ResponsibilitiesTitleAR` TEXT NULL,
     `ResponsibilitiesDescriptionEN` TEXT NULL,
     `ResponsibilitiesDescriptionAR` TEXT NULL,
+    `AddedBy` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedBy` INT NULL,
+    `ModifiedDate` DATETIME(6) NULL
+);
+
+CREATE TABLE IF NOT EXISTS `CarouselEntity` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Type` INT NOT NULL DEFAULT 0,
+    `TitleEn` TEXT NULL,
+    `TitleAr` TEXT NULL,
+    `ReferencedObjectId` INT NULL,
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0,
+    `ImageIdEn` INT NOT NULL DEFAULT 0,
+    `ImageIdAr` INT NOT NULL DEFAULT 0,
+    `ImageUrlEn` TEXT NULL,
+    `ImageUrlAr` TEXT NULL,
     `AddedBy` INT NULL,
     `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     `ModifiedBy` INT NULL,
@@ -225,15 +299,20 @@ CREATE TABLE IF NOT EXISTS `ClientMsisdn` (
     `PhoneNumber` TEXT NULL,
     `SubscriberStatus` INT NOT NULL DEFAULT 0,
     `PaymentType` INT NOT NULL DEFAULT 0,
-    `SimType` INT NULL
+    `SimType` INT NULL,
+    `referralcode` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `ClientReferralCodeInfo` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `Msisdn` TEXT NULL,
-    `DiscountPercentage` DECIMAL(18,4) NULL,
+    `DiscountPercentage` INT NOT NULL DEFAULT 0,
     `DiscountOfferId` TEXT NULL,
-    `PrimaryOfferingId` TEXT NULL
+    `PrimaryOfferingId` TEXT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `MsisdnId` INT NOT NULL DEFAULT 0,
+    `PrimaryPlanId` INT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `Commitment` (
@@ -290,6 +369,14 @@ CREATE TABLE IF NOT EXISTS `DeepLinkingUrl` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `Page` TEXT NULL,
     `Url` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `DeliveryOrderDetails` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `OrderId` INT NOT NULL DEFAULT 0,
+    `ShippingNotes` TEXT NULL,
+    `DeliverySlotFrom` DATETIME(6) NULL,
+    `DeliverySlotTo` DATETIME(6) NULL
 );
 
 CREATE TABLE IF NOT EXISTS `DingInternationalTransfer` (
@@ -381,7 +468,7 @@ CREATE TABLE IF NOT EXISTS `ExtraSimOtoOrder` (
     `Msisdn` TEXT NULL,
     `ICCID` TEXT NULL,
     `ExternalOrderId` TEXT NULL,
-    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `Price` DECIMAL(18,4) NULL,
     `ActivationStatus` INT NULL,
     `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     `ModifiedDate` DATETIME(6) NULL
@@ -451,11 +538,46 @@ CREATE TABLE IF NOT EXISTS `Interest` (
     `ModifiedDate` DATETIME(6) NULL
 );
 
+CREATE TABLE IF NOT EXISTS `InternationalTransfer` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `TransactionId` BIGINT NOT NULL DEFAULT 0,
+    `ExternalId` TEXT NULL,
+    `ProductId` BIGINT NOT NULL DEFAULT 0,
+    `MobileNumber` TEXT NULL,
+    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `Status` INT NOT NULL DEFAULT 0,
+    `ChargeStatus` INT NOT NULL DEFAULT 0,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
+);
+
 CREATE TABLE IF NOT EXISTS `JuniorBlueLog` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `JuniorMsisdn` TEXT NULL,
     `ParentMsisdn` TEXT NULL,
-    `Status` INT NOT NULL DEFAULT 0
+    `Status` INT NOT NULL DEFAULT 0,
+    `JuniorClienId` INT NOT NULL DEFAULT 0,
+    `Step` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `LineTempSuspension` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `clientId` INT NOT NULL DEFAULT 0,
+    `PhoneNumber` TEXT NULL,
+    `OperateType` INT NOT NULL DEFAULT 0,
+    `RequestDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `SuspensionDays` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `LineTermination` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `clientId` INT NOT NULL DEFAULT 0,
+    `PhoneNumber` TEXT NULL,
+    `Reason` INT NULL,
+    `Status` INT NOT NULL DEFAULT 0,
+    `TerminationType` INT NOT NULL DEFAULT 0,
+    `RequestDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedDate` DATETIME(6) NULL
 );
 
 CREATE TABLE IF NOT EXISTS `LineTerminationReason` (
@@ -519,18 +641,21 @@ CREATE TABLE IF NOT EXISTS `Offer` (
 
 CREATE TABLE IF NOT EXISTS `OffersPromoLog` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     `ClientId` INT NOT NULL DEFAULT 0,
     `ClientMsisdn` TEXT NULL,
-    `PromotionId` INT NOT NULL DEFAULT 0,
     `PromoCode` TEXT NULL,
-    `OfferingId` TEXT NULL,
-    `DiscountedOfferId` TEXT NULL,
+    `Price` DECIMAL(18,4) NOT NULL DEFAULT 0,
     `DiscountPercentage` DECIMAL(18,4) NULL,
+    `SecondaryOfferingId` TEXT NULL,
+    `PrimaryOfferingId` TEXT NULL,
+    `ToBeDeletedSecondaryOfferId` TEXT NULL,
+    `DiscountedOfferId` TEXT NULL,
     `Validity` INT NULL,
-    `Name` TEXT NULL,
-    `IsUsed` TINYINT(1) NOT NULL DEFAULT 0,
-    `RedeemedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
-    `UsedDate` DATETIME(6) NULL
+    `Status` INT NOT NULL DEFAULT 0,
+    `PromotionId` INT NOT NULL DEFAULT 0,
+    `Name` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `Operator` (
@@ -553,7 +678,19 @@ CREATE TABLE IF NOT EXISTS `OtoOrder` (
     `Type` INT NOT NULL DEFAULT 0,
     `SimType` INT NOT NULL DEFAULT 0,
     `BoughtItemName` TEXT NULL,
-    `SimReplacementActivationStatus` INT NULL
+    `SimReplacementActivationStatus` INT NULL,
+    `NumberTier` INT NOT NULL DEFAULT 0,
+    `SecondaryPlanId` INT NULL,
+    `DeliveryType` INT NOT NULL DEFAULT 0,
+    `ExtraSimCount` INT NOT NULL DEFAULT 0,
+    `Status` INT NOT NULL DEFAULT 0,
+    `ClientAddressId` INT NULL,
+    `StoreId` INT NULL,
+    `Email` TEXT NULL,
+    `Note` TEXT NULL,
+    `IndividualCheckComplete` TINYINT(1) NOT NULL DEFAULT 0,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ActivationDateTime` DATETIME(6) NULL
 );
 
 CREATE TABLE IF NOT EXISTS `OutgoingLogEntry` (
@@ -568,6 +705,33 @@ CREATE TABLE IF NOT EXISTS `OutgoingLogEntry` (
     `StatusCode` INT NULL,
     `CreationDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     `IsFail` TINYINT(1) NULL
+);
+
+CREATE TABLE IF NOT EXISTS `Payment` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Email` TEXT NULL,
+    `Msisdn` TEXT NULL,
+    `CreatedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedDate` DATETIME(6) NULL,
+    `Status` INT NOT NULL DEFAULT 0,
+    `MerchantReference` TEXT NULL,
+    `AssociatedOrderId` TEXT NULL,
+    `Amount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `PaymentMethod` INT NOT NULL DEFAULT 0,
+    `PaymentSystemType` INT NOT NULL DEFAULT 0,
+    `EntityType` INT NOT NULL DEFAULT 0,
+    `CheckoutId` TEXT NULL,
+    `PaymentId` TEXT NULL,
+    `JobId` TEXT NULL,
+    `CheckStatusTrialCount` INT NOT NULL DEFAULT 0,
+    `RequestStatus` TEXT NULL,
+    `RequestMessage` TEXT NULL,
+    `TransactionStatus` TEXT NULL,
+    `TransactionMessage` TEXT NULL,
+    `ParentPaymentId` INT NULL,
+    `PaymentFlowStatus` INT NOT NULL DEFAULT 0,
+    `RecurringPaymentId` INT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `PickedMsisdnLog` (
@@ -642,6 +806,7 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `SendInitialBalance` TINYINT(1) NOT NULL DEFAULT 0,
     `CreditLimit` DECIMAL(18,4) NOT NULL DEFAULT 0,
     `IsBlue` TINYINT(1) NOT NULL DEFAULT 0,
+    `AllowedJuniorCount` INT NOT NULL DEFAULT 0,
     `IsJuniorPlan` TINYINT(1) NOT NULL DEFAULT 0,
     `IsDataPlan` TINYINT(1) NOT NULL DEFAULT 0,
     `IsMultiSimPlan` TINYINT(1) NOT NULL DEFAULT 0,
@@ -673,8 +838,22 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `CRMOfferingId` INT NOT NULL DEFAULT 0,
     `FreeSimCount` INT NOT NULL DEFAULT 0,
     `PaidSimCount` INT NOT NULL DEFAULT 0,
-    `AllowedJuniorCount` INT NOT NULL DEFAULT 0,
-    `IsZeroPackage` TINYINT(1) NOT NULL DEFAULT 0
+    `IsZeroPackage` TINYINT(1) NOT NULL DEFAULT 0,
+    `OldPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `HasDiscount` TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `PrirenoCustomerLog` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Msisdn` TEXT NULL,
+    `ExternalId` BIGINT NOT NULL DEFAULT 0,
+    `ActionType` INT NOT NULL DEFAULT 0,
+    `RegisterType` INT NOT NULL DEFAULT 0,
+    `NewOfferId` TEXT NULL,
+    `OldOfferId` TEXT NULL,
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
 );
 
 CREATE TABLE IF NOT EXISTS `Product` (
@@ -692,6 +871,66 @@ CREATE TABLE IF NOT EXISTS `Product` (
     `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0
 );
 
+CREATE TABLE IF NOT EXISTS `PromoCode` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `BatchId` INT NOT NULL DEFAULT 0,
+    `Code` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `PromoCodeBatch` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `BatchName` TEXT NULL,
+    `Prefix` TEXT NULL,
+    `UsageContext` INT NOT NULL DEFAULT 0,
+    `CreationDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ExpiryDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `TotalCodesCount` INT NOT NULL DEFAULT 0,
+    `DefaultDiscountPercentage` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `PaymentType` INT NULL,
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0,
+    `CreatedBy` TEXT NULL,
+    `DiscountValidityMonths` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `PromoCodeBatchPlan` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `BatchId` INT NOT NULL DEFAULT 0,
+    `PlanOfferingId` TEXT NULL,
+    `DiscountedOfferId` TEXT NULL,
+    `ToBeDeletedSecondaryOfferId` TEXT NULL,
+    `PlanType` INT NOT NULL DEFAULT 0,
+    `DiscountPercentage` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `PromoCodePool` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `PoolName` TEXT NULL,
+    `Code` TEXT NULL,
+    `UsageContext` INT NOT NULL DEFAULT 0,
+    `MaxUsageCount` INT NOT NULL DEFAULT 0,
+    `CurrentUsageCount` INT NOT NULL DEFAULT 0,
+    `DefaultDiscountPercentage` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `ValidPackagePrefix` TEXT NULL,
+    `PaymentType` INT NULL,
+    `CreationDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ExpiryDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0,
+    `CreatedBy` TEXT NULL,
+    `DiscountValidityMonths` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `PromoCodePoolPlan` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `PoolId` INT NOT NULL DEFAULT 0,
+    `OfferingId` TEXT NULL,
+    `DiscountedOfferId` TEXT NULL,
+    `ToBeDeletedSecondaryOfferId` TEXT NULL,
+    `PlanType` INT NOT NULL DEFAULT 0,
+    `DiscountPercentage` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0
+);
+
 CREATE TABLE IF NOT EXISTS `Promotion` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `Code` TEXT NULL,
@@ -706,11 +945,86 @@ CREATE TABLE IF NOT EXISTS `Promotion` (
     `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
 );
 
+CREATE TABLE IF NOT EXISTS `RechargeDenomination` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Denomination` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `ValidityEN` TEXT NULL,
+    `ValidityAR` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `RecurringPayment` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Name` TEXT NULL,
+    `Msisdn` TEXT NULL,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `CreatorId` INT NOT NULL DEFAULT 0,
+    `AddedBy` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `Email` TEXT NULL,
+    `Amount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `StartDate` DATETIME(6) NULL,
+    `EndDate` DATETIME(6) NULL,
+    `MonthlyDate` DATETIME(6) NULL,
+    `ExpectedMonthlyDate` DATETIME(6) NULL,
+    `LastApprovalDate` DATETIME(6) NULL,
+    `Status` INT NOT NULL DEFAULT 0,
+    `IsEnabled` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0,
+    `AccountType` TEXT NULL,
+    `OfferingId` TEXT NULL,
+    `EntityType` INT NOT NULL DEFAULT 0,
+    `InstrumentPaymentMethod` INT NOT NULL DEFAULT 0,
+    `RegistrationId` TEXT NULL,
+    `CardholderInitiatedTransactionID` TEXT NULL,
+    `LastTransactionPaymentId` INT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `ReferralCodeBonus` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `BonusAmount` DECIMAL(18,4) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `ReferralCodeLog` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Msisdn` TEXT NULL,
+    `RefferalCode` TEXT NULL,
+    `OfferId` TEXT NULL,
+    `Status` INT NOT NULL DEFAULT 0,
+    `OrderId` INT NOT NULL DEFAULT 0,
+    `ReferredClientId` INT NULL,
+    `ReferredClientMsisdn` TEXT NULL,
+    `ReferredDiscountAmount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `ReferredPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `BonusBalance` DECIMAL(18,4) NOT NULL DEFAULT 0
+);
+
 CREATE TABLE IF NOT EXISTS `ReferralCodeOffers` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `PaymentType` INT NOT NULL DEFAULT 0,
     `IsDefault` TINYINT(1) NOT NULL DEFAULT 0,
-    `OfferId` TEXT NULL
+    `OfferId` TEXT NULL,
+    `DiscountPercentage` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `ReferralCodeTerms` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `TermsEn` TEXT NULL,
+    `TermsAr` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `RefundRequest` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Msisdn` TEXT NULL,
+    `Amount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `Reason` TEXT NULL,
+    `IsValid` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsApproved` TINYINT(1) NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedDate` DATETIME(6) NULL,
+    `ModifiedBy` INT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `RetentionOfferSubscriptionLog` (
@@ -821,7 +1135,7 @@ CREATE TABLE IF NOT EXISTS `SecondaryPlan` (
     `ValidityPeriodTextAR` TEXT NULL,
     `ValidityPeriodTextEN` TEXT NULL,
     `HasDiscount` TINYINT(1) NOT NULL DEFAULT 0,
-    `OldPrice` DECIMAL(18,4) NULL,
+    `OldPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
     `WithRouter` TINYINT(1) NOT NULL DEFAULT 0,
     `RouterImageId` INT NULL,
     `RouterImageUrl` TEXT NULL,
@@ -832,8 +1146,8 @@ CREATE TABLE IF NOT EXISTS `SecondaryPlan` (
     `ModifiedBy` INT NULL,
     `ModifiedDate` DATETIME(6) NULL,
     `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0,
-    `SendInitialBalance` TINYINT(1) NOT NULL DEFAULT 0,
-    `IsHilalPlan` TINYINT(1) NOT NULL DEFAULT 0
+    `IsHilalPlan` TINYINT(1) NOT NULL DEFAULT 0,
+    `SendInitialBalance` TINYINT(1) NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `SecurityPIN` (
@@ -978,6 +1292,13 @@ CREATE TABLE IF NOT EXISTS `Tag` (
     `ModifiedDate` DATETIME(6) NULL
 );
 
+CREATE TABLE IF NOT EXISTS `ThirdPartyAccessToken` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Category` INT NOT NULL DEFAULT 0,
+    `Value` TEXT NULL,
+    `ModifiedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
+);
+
 CREATE TABLE IF NOT EXISTS `ThirdPartyError` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `ThirdParty` TEXT NULL,
@@ -1015,6 +1336,17 @@ CREATE TABLE IF NOT EXISTS `UserClaim` (
     `ClaimType` INT NOT NULL DEFAULT 0,
     `Value` TEXT NULL,
     `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `ValueAddedServices` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ServiceType` INT NOT NULL DEFAULT 0,
+    `InformationEn` TEXT NULL,
+    `InformationAr` TEXT NULL,
+    `AddedBy` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedBy` INT NULL,
+    `ModifiedDate` DATETIME(6) NULL
 );
 
 CREATE TABLE IF NOT EXISTS `WebsiteMetadata` (

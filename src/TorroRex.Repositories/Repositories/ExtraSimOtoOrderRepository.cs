@@ -24,5 +24,15 @@ namespace TorroRex.Repositories.Repositories
         {
             return _dataStore.Execute("DELETE FROM `ExtraSimOtoOrder` WHERE `OtoOrderId` = @otoOrderId", new { otoOrderId });
         }
+
+        public Task<IEnumerable<ExtraSimOtoOrder>> FindByOtoOrderId(int otoOrderId)
+        {
+            return _dataStore.Query<ExtraSimOtoOrder>("SELECT * FROM `ExtraSimOtoOrder` WHERE `OtoOrderId` = @otoOrderId ORDER BY `Id`", new { otoOrderId });
+        }
+
+        public Task<ExtraSimOtoOrder> Get(string msisdn)
+        {
+            return _dataStore.QueryFirstOrDefault<ExtraSimOtoOrder>("SELECT * FROM `ExtraSimOtoOrder` WHERE `MSISDN` = @msisdn ORDER BY `Id` DESC LIMIT 1", new { msisdn });
+        }
     }
 }

@@ -18,11 +18,6 @@ namespace TorroRex.Repositories.Repositories
             return _dataStore.QueryFirstOrDefault<PrimaryPlan>("SELECT * FROM `PrimaryPlan` WHERE `OfferingId` = @offeringId AND `IsDeleted` = 0 LIMIT 1", new { offeringId });
         }
 
-        public Task<PrimaryPlan> Get(string offeringId)
-        {
-            return GetByOfferingId(offeringId);
-        }
-
         // The active data plan of a payment type, the one onboarding data add-ons go with.
         public Task<PrimaryPlan> GetDataPlan(PaymentType paymentType)
         {
@@ -38,6 +33,21 @@ namespace TorroRex.Repositories.Repositories
         public Task<PrimaryPlan> GetMultiSimPlan(PaymentType paymentType, bool canUseFreeSimPlan = false)
         {
             return _dataStore.QueryFirstOrDefault<PrimaryPlan>("SELECT * FROM `PrimaryPlan` WHERE `IsMultiSimPlan` = 1 AND `PaymentType` = @paymentType AND (@canUseFreeSimPlan OR `Price` > 0) ORDER BY `Price`, `Id` LIMIT 1", new { paymentType, canUseFreeSimPlan });
+        }
+
+        public Task<PrimaryPlan> GetById(int id)
+        {
+            return Find(id);
+        }
+
+        public Task<PrimaryPlan> Get(string offeringId)
+        {
+            return _dataStore.QueryFirstOrDefault<PrimaryPlan>("SELECT * FROM `PrimaryPlan` WHERE `OfferingId` = @offeringId AND `IsDeleted` = 0 ORDER BY `Id` LIMIT 1", new { offeringId });
+        }
+
+        public Task<PrimaryPlan> GetByOfferingId(string offeringId, bool isBlue)
+        {
+            return _dataStore.QueryFirstOrDefault<PrimaryPlan>("SELECT * FROM `PrimaryPlan` WHERE `OfferingId` = @offeringId AND `IsBlue` = @isBlue ORDER BY `Id` LIMIT 1", new { offeringId, isBlue });
         }
     }
 }

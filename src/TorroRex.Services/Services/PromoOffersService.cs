@@ -111,13 +111,13 @@ namespace TorroRex.Services.Services
         {
             msisdn = msisdn.RemoveCountryCode();
             var offers = new List<PromoOfferDTO>();
-            foreach (var log in (await _promoLogRepository.GetByMsisdn(msisdn)).Where(l => !l.IsUsed))
+            foreach (var log in (await _promoLogRepository.GetByMsisdn(msisdn)).Where(l => l.Status == OfferPromoStatus.Redeemed))
             {
                 var promotion = await _promotionRepository.Find(log.PromotionId);
                 if (promotion == null || promotion.EndDate < DateTime.UtcNow)
                     continue;
 
-                var offer = await ToOffer(promotion.Id, log.OfferingId, log.PromoCode, log.DiscountPercentage ?? 0, log.Validity, promotion.EndDate, language);
+                var offer = await ToOffer(promotion.Id, log.SecondaryOfferingId, log.PromoCode, log.DiscountPercentage ?? 0, log.Validity, promotion.EndDate, language);
                 if (offer != null)
                     offers.Add(offer);
             }
@@ -129,7 +129,7 @@ namespace TorroRex.Services.Services
             msisdn = msisdn.RemoveCountryCode();
             var promotions = await GetCodePromotions(promoCode, msisdn);
             var logs = (await _promoLogRepository.GetByMsisdn(msisdn)).Where(l => l.PromoCode == promotions.First().Code).ToList();
-            if (logs.Any(l => l.IsUsed))
+            if (logs.Any(l => l.Status == OfferPromoStatus.Used))
                 throw new KSAException(KSAExceptionCode.PromoOffers.PromoCodeAlreadyUsed);
 
             return logs.FirstOrDefault() ?? await NewLog(promotions.First(), clientId, msisdn);
@@ -143,11 +143,11 @@ namespace TorroRex.Services.Services
 
             var msisdn = request.PhoneNumber.RemoveCountryCode();
             var redeemed = (await _promoLogRepository.GetByMsisdn(msisdn))
-                .FirstOrDefault(l => l.PromoCode == log.PromoCode && !l.IsUsed && l.OfferingId == request.NewOfferId);
+                .FirstOrDefault(l => l.PromoCode == log.PromoCode && l.Status == OfferPromoStatus.Redeemed && l.SecondaryOfferingId == request.NewOfferId);
             var used = redeemed ?? log;
-            used.OfferingId = request.NewOfferId ?? used.OfferingId;
-            used.IsUsed = true;
-            used.UsedDate = DateTime.UtcNow;
+            used.SecondaryOfferingId = request.NewOfferId ?? used.SecondaryOfferingId;
+            used.Status = OfferPromoStatus.Used;
+            used.ModifiedDate = DateTime.UtcNow;
             if (used.Id == 0)
                 await _promoLogRepository.Add(used);
             else
@@ -163,7 +163,7 @@ namespace TorroRex.Services.Services
         public async Task<decimal> GetPromoDiscount(string msisdn, string secondaryOfferingId)
         {
             var log = (await _promoLogRepository.GetByMsisdn(msisdn.RemoveCountryCode()))
-                .FirstOrDefault(l => !l.IsUsed && l.OfferingId == secondaryOfferingId);
+                .FirstOrDefault(l => l.Status == OfferPromoStatus.Redeemed && l.SecondaryOfferingId == secondaryOfferingId);
             if (log == null)
                 return 0;
 
@@ -181,7 +181,7 @@ namespace TorroRex.Services.Services
             var promotion = await _promotionRepository.GetActiveOffer(msisdn, offerId, DateTime.UtcNow);
             if (promotion == null)
                 throw new KSAException(KSAExceptionCode.Offer.NotFound);
-            if ((await _promoLogRepository.GetByMsisdn(msisdn)).Any(l => l.PromotionId == promotion.Id && l.IsUsed))
+            if ((await _promoLogRepository.GetByMsisdn(msisdn)).Any(l => l.PromotionId == promotion.Id && l.Status == OfferPromoStatus.Used))
                 throw new KSAException(KSAExceptionCode.Offer.IsNotEligible);
 
             return await NewLog(promotion, clientId, msisdn);
@@ -190,8 +190,8 @@ namespace TorroRex.Services.Services
         public async Task CompleteChangeSuppOfferingForOffer(ChangeOfferingRequest supplementaryOffering, int clientId)
         {
             var log = await ValidateOfferForChangeOffering(clientId, supplementaryOffering.PhoneNumber, supplementaryOffering.NewOfferId);
-            log.IsUsed = true;
-            log.UsedDate = DateTime.UtcNow;
+            log.Status = OfferPromoStatus.Used;
+            log.ModifiedDate = DateTime.UtcNow;
             await _promoLogRepository.Add(log);
         }
 
@@ -220,12 +220,15 @@ namespace TorroRex.Services.Services
                 ClientMsisdn = msisdn,
                 PromotionId = promotion.Id,
                 PromoCode = promotion.Code,
-                OfferingId = promotion.OfferingId,
+                SecondaryOfferingId = promotion.OfferingId,
                 DiscountedOfferId = promotion.DiscountedOfferId,
+                Price = plan?.Price ?? 0,
+                Status = OfferPromoStatus.Redeemed,
                 DiscountPercentage = promotion.DiscountPercentage,
                 Validity = promotion.Validity,
                 Name = plan?.DisplayNameEN,
-                RedeemedDate = DateTime.UtcNow
+                AddedDate = DateTime.UtcNow,
+                ModifiedDate = DateTime.UtcNow
             };
         }
 

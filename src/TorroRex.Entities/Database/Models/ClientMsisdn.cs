@@ -10,5 +10,7 @@ namespace TorroRex.Entities.Database.Models
         public SubscriberStatus SubscriberStatus { get; set; }
         public PaymentType PaymentType { get; set; }
         public SimType? SimType { get; set; }
+
+        public string referralcode { get; set; }
     }
 }

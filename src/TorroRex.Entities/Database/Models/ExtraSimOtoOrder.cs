@@ -11,9 +11,11 @@ namespace TorroRex.Entities.Database.Models
         public string Msisdn { get; set; }
         public string ICCID { get; set; }
         public string ExternalOrderId { get; set; }
-        public decimal Price { get; set; }
+        public decimal? Price { get; set; }
         public SimActivationStatus? ActivationStatus { get; set; }
         public DateTime AddedDate { get; set; }
         public DateTime? ModifiedDate { get; set; }
+
+        public string MSISDN { get => Msisdn; set => Msisdn = value; }
     }
 }

@@ -1,3 +1,6 @@
+using System;
+using TorroRex.Entities.API.Models.OrderModels;
+using TorroRex.Entities.Enums;
 namespace TorroRex.Entities.Database.Models
 {
     public class OtoOrder
@@ -13,5 +16,34 @@ namespace TorroRex.Entities.Database.Models
         public TorroRex.Entities.Enums.SimType SimType { get; set; }
         public string BoughtItemName { get; set; }
         public TorroRex.Entities.Enums.SimActivationStatus? SimReplacementActivationStatus { get; set; }
+
+        public NumberTiers NumberTier { get; set; }
+
+        public int? SecondaryPlanId { get; set; }
+
+        public PickupType DeliveryType { get; set; }
+
+        public int ExtraSimCount { get; set; }
+
+        public OrderOtoStatus Status { get; set; }
+
+        public int? ClientAddressId { get; set; }
+
+        public int? StoreId { get; set; }
+
+        public string Email { get; set; }
+
+        public string Note { get; set; }
+
+        public bool IndividualCheckComplete { get; set; }
+
+        public DateTime AddedDate { get; set; }
+
+        public DateTime? ActivationDateTime { get; set; }
+
+        public void Update(UpdateOrderModel model)
+        {
+            Status = model.Status;
+        }
     }
 }

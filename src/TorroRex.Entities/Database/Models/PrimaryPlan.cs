@@ -20,6 +20,7 @@ namespace TorroRex.Entities.Database.Models
         public bool SendInitialBalance { get; set; }
         public decimal CreditLimit { get; set; }
         public bool IsBlue { get; set; }
+        public int AllowedJuniorCount { get; set; }
         public bool IsJuniorPlan { get; set; }
         public bool IsDataPlan { get; set; }
         public bool IsMultiSimPlan { get; set; }
@@ -53,8 +54,11 @@ namespace TorroRex.Entities.Database.Models
 
         public int FreeSimCount { get; set; }
         public int PaidSimCount { get; set; }
-        public int AllowedJuniorCount { get; set; }
 
         public bool IsZeroPackage { get; set; }
+
+        public decimal OldPrice { get; set; }
+
+        public bool HasDiscount { get; set; }
     }
 }

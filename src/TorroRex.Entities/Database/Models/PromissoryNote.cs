@@ -9,7 +9,8 @@ namespace TorroRex.Entities.Database.Models
         public PromissoryNoteStatus Status { get; set; }
         public string ReferenceId { get; set; }
         public int CommitmentId { get; set; }
-        public string Msisdn { get; set; }
         public string OtoOrderId { get; set; }
+
+        public string ClientMsisdn { get; set; }
     }
 }

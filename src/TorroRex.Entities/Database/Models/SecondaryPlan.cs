@@ -64,7 +64,7 @@ namespace TorroRex.Entities.Database.Models
         public string ValidityPeriodTextAR { get; set; }
         public string ValidityPeriodTextEN { get; set; }
         public bool HasDiscount { get; set; }
-        public decimal? OldPrice { get; set; }
+        public decimal OldPrice { get; set; }
         public bool WithRouter { get; set; }
         public int? RouterImageId { get; set; }
         public string RouterImageUrl { get; set; }
@@ -75,7 +75,7 @@ namespace TorroRex.Entities.Database.Models
         public int? ModifiedBy { get; set; }
         public DateTime? ModifiedDate { get; set; }
         public bool IsDeleted { get; set; }
-        public bool SendInitialBalance { get; set; }
         public bool IsHilalPlan { get; set; }
+        public bool SendInitialBalance { get; set; }
     }
 }

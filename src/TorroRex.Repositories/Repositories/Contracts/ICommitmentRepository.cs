@@ -1,3 +1,4 @@
+using TorroRex.Entities.Enums;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using TorroRex.Entities.API.Models.CommitmentModels;

@@ -1,9 +1,13 @@
+using TorroRex.Entities.Database.Models;
+using TorroRex.Repositories.Base.Contracts;
 using System.Threading.Tasks;
 
 namespace TorroRex.Repositories.Repositories.Contracts
 {
-    public interface IDeliveryOrderDetailsRepository
+    public interface IDeliveryOrderDetailsRepository : IBaseRepository<DeliveryOrderDetails>
     {
         Task DeleteByOrderId(int orderId);
+
+        Task<DeliveryOrderDetails> GetByOrderId(int orderId);
     }
 }

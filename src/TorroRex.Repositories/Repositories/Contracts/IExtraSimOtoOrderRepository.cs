@@ -1,3 +1,4 @@
+using TorroRex.Entities.Enums;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using TorroRex.Entities.Database.Models;
@@ -9,5 +10,9 @@ namespace TorroRex.Repositories.Repositories.Contracts
     {
         Task<IEnumerable<ExtraSimOtoOrder>> GetFailedExtraSims(int numberOfDays);
         Task DeleteExtraSimOrder(int otoOrderId);
+
+        Task<IEnumerable<ExtraSimOtoOrder>> FindByOtoOrderId(int otoOrderId);
+
+        Task<ExtraSimOtoOrder> Get(string msisdn);
     }
 }

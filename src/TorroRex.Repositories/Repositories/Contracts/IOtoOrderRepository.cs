@@ -1,3 +1,7 @@
+using TorroRex.Entities.API.Models.Base;
+using TorroRex.Entities.API.Models.OrderModels;
+using TorroRex.Entities.API.Models.OTOModels.DTO;
+using TorroRex.Entities.API.WebParams.Base;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using TorroRex.Entities.Enums;
@@ -18,5 +22,19 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task<PurchasedSim> GetClientsLatestInactiveExtraSimOrder(int clientId);
         Task<OtoOrder> GetClientsLatestOrder(int clientId);
         Task<IEnumerable<OtoOrder>> GetExtraSimOrders(int clientId);
+
+        Task UpdateOrderPaymentStatus(string otoOrderId, DeliveryPaymentStatus paymentStatus);
+
+        Task<OtoOrder> GetOrder(int clientId, string msisdn);
+
+        Task<OtoOrder> GetOtoOrder(int? clientId, DeliveryPaymentStatus paymentStatus, string boughtItemName);
+
+        Task<OtoOrder> FilterDuplicatedOrder(int clientId, CreateDeliveryOrderModel order);
+
+        Task<TTotals> GetTotalsWithData<TParameters, TTotals>(TParameters parameters, string countColumn) where TParameters : WebParameters where TTotals : TotalsBase<OtoOrder>, new();
+
+        Task<TotalsBase<SimOrderReportView>> GetTotalsViewReport<TParameters, TView>(TParameters parameters, string dateColumn) where TParameters : WebParameters where TView : SimOrderReportView;
+
+        Task<IEnumerable<SimOrderReportView>> GetSimOrderReportView();
     }
 }

@@ -98,5 +98,10 @@ namespace TorroRex.Repositories.Repositories.Plans
         {
             return _dataStore.QueryFirstOrDefault<SecondaryPlan>("SELECT * FROM `SecondaryPlan` WHERE `OfferingId` = @offerId AND `IsDeleted` = 0 LIMIT 1", new { offerId });
         }
+
+        public Task<SecondaryPlan> GetById(int id)
+        {
+            return Find(id);
+        }
     }
 }

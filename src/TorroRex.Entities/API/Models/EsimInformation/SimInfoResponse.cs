@@ -6,5 +6,7 @@ namespace TorroRex.Entities.API.Models.EsimInformation
     {
         public int IsESIM { get; set; }
         public List<ExtraSIMInfo> extraSIMs { get; set; }
+
+        public string ICCID { get; set; }
     }
 }

@@ -7,7 +7,6 @@ namespace TorroRex.Entities.Database.Models.SubscriberServices
         public string ICCID { get; set; }
         public string IMSI { get; set; }
         public string Status { get; set; }
-        public int SubStatus => int.TryParse(Status, out var status) ? status : 0;
         public long AcctId { get; set; }
         public long CustId { get; set; }
         public int PaymentType { get; set; }
@@ -16,5 +15,8 @@ namespace TorroRex.Entities.Database.Models.SubscriberServices
         public string IMEI { get; set; }
         public string PrimaryOfferingId { get; set; }
         public TorroRex.Entities.Database.Models.OfferingServices.PurchasedOffering PrimaryOffering { get; set; }
+        public string EffectiveDate { get; set; }
+
+        public int? SubStatus { get; set; }
     }
 }

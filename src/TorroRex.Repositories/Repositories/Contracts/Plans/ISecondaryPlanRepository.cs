@@ -22,5 +22,7 @@ namespace TorroRex.Repositories.Repositories.Contracts.Plans
         Task SoftDelete(SecondaryPlan plan);
         Task<IEnumerable<SecondaryPlan>> GetPlanByType(PlanType planType);
         Task<SecondaryPlan> GetPlanByOfferId(string offerId);
+
+        Task<SecondaryPlan> GetById(int id);
     }
 }

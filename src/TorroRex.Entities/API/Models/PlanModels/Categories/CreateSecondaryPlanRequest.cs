@@ -55,7 +55,7 @@ namespace TorroRex.Entities.API.Models.PlanModels.Categories
         public string ValidityPeriodTextAR { get; set; }
         public string ValidityPeriodTextEN { get; set; }
         public bool HasDiscount { get; set; }
-        public decimal? OldPrice { get; set; }
+        public decimal OldPrice { get; set; }
         public bool WithRouter { get; set; }
         public int? RouterImageId { get; set; }
         public string RouterImageUrl { get; set; }

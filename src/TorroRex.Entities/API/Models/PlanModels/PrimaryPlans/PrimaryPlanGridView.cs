@@ -15,6 +15,7 @@ namespace TorroRex.Entities.API.Models.PlanModels.PrimaryPlans
         public string DisplayNameEN { get; set; }
         public string DisplayNameAR { get; set; }
         public decimal Price { get; set; }
+        public bool IsZeroPackage => Price == decimal.Zero;
         public bool IsActive { get; set; }
         public bool IsBlue { get; set; }
         public bool IsNewUserPlan { get; set; }
