@@ -170,6 +170,15 @@ namespace TorroRex.API
             services.AddScoped<IPlanCategoryService, PlanCategoryService>();
             services.AddScoped<IHeroPackageRepository, HeroPackageRepository>();
             services.AddScoped<IHeroPackageService, HeroPackageService>();
+            services.AddScoped<IAssignedSecondaryPlanTagRepository, AssignedSecondaryPlanTagRepository>();
+            services.AddScoped<ISegmentRetentionOfferRepository, SegmentRetentionOfferRepository>();
+            services.AddScoped<IRetentionOfferSubscriptionRepository, RetentionOfferSubscriptionLogRepository>();
+            services.AddScoped<IOfferRepository, OfferRepository>();
+            services.AddScoped<IChangePaymentTypeRepository, ChangePaymentTypeRepository>();
+            services.AddScoped<ICancelPlanSubscribtionRepository, CancelPlanSubscribtionRepository>();
+            services.AddScoped<IChangePlanEligibilityRepository, ChangePlanEligibilityRepository>();
+            // SecondaryPlanService (CL's ClientService), CommitmentService (O2's PromissoryNoteService) and OfferService
+            // (eSIM information, Etisal trouble tickets, line termination, billing, Alhila) wait for what their constructors take.
             services.AddScoped<IAttachmentRepository, AttachmentRepository>();
             services.AddScoped<ITagRepository, TagRepository>();
             services.AddScoped<IEntertainmentRepository, EntertainmentRepository>();

@@ -786,7 +786,10 @@ CREATE TABLE IF NOT EXISTS `PostpondedCreditLimit` (
     `Msisdn` TEXT NULL,
     `NewCreditLimit` DECIMAL(18,4) NOT NULL DEFAULT 0,
     `Status` INT NOT NULL DEFAULT 0,
-    `ReadyDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
+    `ReadyDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `OldOfferingId` TEXT NULL,
+    `NewOfferingId` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `PrimaryPlan` (

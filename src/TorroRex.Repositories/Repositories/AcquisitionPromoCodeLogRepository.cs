@@ -34,6 +34,12 @@ namespace TorroRex.Repositories.Repositories
             return _dataStore.QueryFirstOrDefault<AcquisitionPromoCodeLog>("SELECT * FROM `AcquisitionPromoCodeLog` WHERE `OrderId` = @orderId AND `PromoCode` = @promoCode ORDER BY `Id` DESC LIMIT 1", new { orderId, promoCode });
         }
 
+        // The number's acquisition promo-code logs, latest first.
+        public Task<IEnumerable<AcquisitionPromoCodeLog>> Get(string msisdn)
+        {
+            return _dataStore.Query<AcquisitionPromoCodeLog>("SELECT * FROM `AcquisitionPromoCodeLog` WHERE `Msisdn` = @msisdn ORDER BY `Id` DESC", new { msisdn });
+        }
+
         public Task<IEnumerable<AcquisitionPromoCodeLog>> GetPromoLogs(string promoCode)
         {
             return _dataStore.Query<AcquisitionPromoCodeLog>("SELECT * FROM `AcquisitionPromoCodeLog` WHERE `PromoCode` = @promoCode ORDER BY `Id`", new { promoCode });

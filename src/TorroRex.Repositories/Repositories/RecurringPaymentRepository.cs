@@ -24,6 +24,11 @@ namespace TorroRex.Repositories.Repositories
                 new { now, statuses = new[] { (int)RecurringPaymentStatus.Active, (int)RecurringPaymentStatus.Completed, (int)RecurringPaymentStatus.Failed } });
         }
 
+        public Task SoftDeleteByClientId(int clientId)
+        {
+            return _dataStore.Execute("UPDATE `RecurringPayment` SET `IsDeleted` = 1 WHERE `ClientId` = @clientId", new { clientId });
+        }
+
         public Task<IEnumerable<RecurringPayment>> GetAllByClientId(int clientId)
         {
             return _dataStore.Query<RecurringPayment>($"SELECT * FROM `RecurringPayment` WHERE {LIVE} AND (`ClientId` = @clientId OR `CreatorId` = @clientId) ORDER BY `Id`", new { clientId });

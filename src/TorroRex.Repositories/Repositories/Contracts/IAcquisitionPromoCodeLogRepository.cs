@@ -18,6 +18,8 @@ namespace TorroRex.Repositories.Repositories.Contracts
 
         Task<IEnumerable<AcquisitionPromoCodeLog>> GetPromoLogs(string promoCode);
 
+        Task<IEnumerable<AcquisitionPromoCodeLog>> Get(string msisdn);
+
         Task<AcquisitionPromoCodeLog> GetLastLogByPromoCodeAndStatus(string promoCode, int status);
     }
 }

@@ -13,5 +13,6 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task<IEnumerable<RecurringPayment>> GetAllByCreatorId(int creatorId);
         Task<RecurringPayment> GetByClientId(int clientId);
         Task<RecurringPayment> GetByMsisdn(string msisdn);
+        Task SoftDeleteByClientId(int clientId);
     }
 }

@@ -5,5 +5,6 @@ namespace TorroRex.Entities.API.Models.EsimInformation
         public string MSISDN { get; set; }
         public string ICCID { get; set; }
         public int IsESIM { get; set; }
+        public string ExtraSIM => MSISDN;
     }
 }
