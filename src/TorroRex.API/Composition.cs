@@ -17,6 +17,7 @@ using TorroRex.Services.Base;
 using TorroRex.Services.Exporting;
 using TorroRex.Services.Exporting.Contracts;
 using TorroRex.Services.Services;
+using TorroRex.Services.Services.Benefits;
 using TorroRex.Services.Services.Contracts;
 using TorroRex.Services.Strategies.Email;
 using TorroRex.Services.Services.Semati;
@@ -167,6 +168,16 @@ namespace TorroRex.API
             services.AddScoped<IMappingService, MappingService>();
             services.AddScoped<INationalityService, NationalityService>();
             services.AddScoped<IDeepLinkingService, DeepLinkingService>();
+            // Area B
+            services.AddScoped<IBenefitRepository, BenefitRepository>();
+            services.AddScoped<INotificationRepository, NotificationRepository>();
+            services.AddScoped<INotificationService, NotificationService>();
+            services.AddScoped<IBenefitValidationPickupStrategy, BenefitValidationPickupStrategy>();
+            services.AddScoped<IBenefitAttachmentService, BenefitAttachmentService>();
+            services.AddScoped<BenefitExperienceValidationStrategy>();
+            services.AddScoped<BenefitExploreValidationStrategy>();
+            services.AddScoped<BenefitVoucherValidationStrategy>();
+            services.AddScoped<IEmailSendingStrategy<RedeemBenefitEmailData>, RedeemBenefitEmailStrategy>();
             // ProductService waits for the OTO delivery service.
             VideoAPIPaths.BaseUrl = settings.VimeoConfig.BaseUrl;
             return services;

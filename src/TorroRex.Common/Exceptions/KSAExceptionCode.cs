@@ -125,6 +125,24 @@ namespace TorroRex.Common.Exceptions
         public static readonly Enum WBK950002 = WBK.WBK950002;
         public static readonly Enum WBK950003 = WBK.WBK950003;
         public static readonly Enum WBK950004 = WBK.WBK950004;
+        public static readonly Enum General_SystemError = GeneralFlat.General_SystemError;
+        public static readonly Enum INT_NoPlanDetails = GeneralFlat.INT_NoPlanDetails;
+        public static readonly Enum MSISDN_MissingInDB = GeneralFlat.MSISDN_MissingInDB;
+        public static readonly Enum ValueAdded_UpdateFailed = GeneralFlat.ValueAdded_UpdateFailed;
+        public static readonly Enum SharedBenefitsDisabled = SharedBenefitFlat.SharedBenefitsDisabled;
+        public static readonly Enum SharedBenefitInvalid = SharedBenefitFlat.SharedBenefitInvalid;
+        public static readonly Enum SharedBenefit_CreationFailed = SharedBenefitFlat.SharedBenefit_CreationFailed;
+        public static readonly Enum SharedBenefit_DeleteFailed = SharedBenefitFlat.SharedBenefit_DeleteFailed;
+        public static readonly Enum SharedBenefit_DoesNotExist = SharedBenefitFlat.SharedBenefit_DoesNotExist;
+        public static readonly Enum SharedBenefit_IncorrectNumber = SharedBenefitFlat.SharedBenefit_IncorrectNumber;
+        public static readonly Enum SharedBenefit_CanNotTransferForSamePhoneNumber = SharedBenefitFlat.SharedBenefit_CanNotTransferForSamePhoneNumber;
+        public static readonly Enum SharedBenefit_CanNotTransferForLegacyNumber = SharedBenefitFlat.SharedBenefit_CanNotTransferForLegacyNumber;
+        public static readonly Enum SharedBenefit_CanNotTransferForGuestPlan = SharedBenefitFlat.SharedBenefit_CanNotTransferForGuestPlan;
+        public static readonly Enum SharedBenefit_NoExpiredPlan = SharedBenefitFlat.SharedBenefit_NoExpiredPlan;
+        public static readonly Enum SharedBenefit_NotfoundForOffering = SharedBenefitFlat.SharedBenefit_NotfoundForOffering;
+        public static readonly Enum SharedBenefit_Max5Lines = SharedBenefitFlat.SharedBenefit_Max5Lines;
+        public static readonly Enum SharedBenefit_AlreadyShared = SharedBenefitFlat.SharedBenefit_AlreadyShared;
+        public static readonly Enum SharedBenefit_ArabicDigits = SharedBenefitFlat.SharedBenefit_ArabicDigits;
 
         public enum ApiKey
         {
@@ -168,7 +186,8 @@ namespace TorroRex.Common.Exceptions
             RequestDataNull,
             RequestNull,
             UnknownError,
-            ValueRequired
+            ValueRequired,
+            VALIDATION_ERROR
         }
 
         public enum MeasureUnit
@@ -343,7 +362,8 @@ namespace TorroRex.Common.Exceptions
             ClientNotFound_20009,
             Msisdn_20006,
             InvalidUserId,
-            ClientNationalityNotFound
+            ClientNationalityNotFound,
+            Client_InvalidId
         }
 
         public enum Country
@@ -438,7 +458,9 @@ namespace TorroRex.Common.Exceptions
 
         public enum GatwayAccess
         {
-            GatwayAccess_909003 = 90901
+            GatwayAccess_909003 = 90901,
+            BenefitValidation = 90902,
+            CarouselValidation = 90903
         }
 
         public enum Huawei
@@ -548,7 +570,8 @@ namespace TorroRex.Common.Exceptions
             Huawei824989 = 230103,
             Huawei_Balance_Not_Enough = 230104,
             Huawei_QueryRechargeLogFailed = 230105,
-            Huawei_Transferee_Customer_Not_Found = 230106
+            Huawei_Transferee_Customer_Not_Found = 230106,
+            Huawei_InvalidBenefitBalance = 230107
         }
 
         public enum Offer
@@ -611,7 +634,11 @@ namespace TorroRex.Common.Exceptions
         public enum GeneralFlat
         {
             General10716 = 10716,
-            General99999 = 99999
+            General99999 = 99999,
+            General_SystemError = 10001,
+            INT_NoPlanDetails = 10002,
+            MSISDN_MissingInDB = 10003,
+            ValueAdded_UpdateFailed = 10004
         }
 
         public enum SematiFlat
@@ -747,6 +774,60 @@ namespace TorroRex.Common.Exceptions
             MISSING_SERVLET_REQUEST_PARAMETER = 5118,
             PROVIDER_IS_NOT_REACHABLE = 5119,
             SATIM_IS_NOT_REACHABLE = 5120
+        }
+
+        public enum SharedBenefitFlat
+        {
+            SharedBenefitsDisabled = 380001,
+            SharedBenefitInvalid,
+            SharedBenefit_CreationFailed,
+            SharedBenefit_DeleteFailed,
+            SharedBenefit_DoesNotExist,
+            SharedBenefit_IncorrectNumber,
+            SharedBenefit_CanNotTransferForSamePhoneNumber,
+            SharedBenefit_CanNotTransferForLegacyNumber,
+            SharedBenefit_CanNotTransferForGuestPlan,
+            SharedBenefit_NoExpiredPlan,
+            SharedBenefit_NotfoundForOffering,
+            SharedBenefit_Max5Lines,
+            SharedBenefit_AlreadyShared,
+            SharedBenefit_ArabicDigits
+        }
+
+        public enum Benefit
+        {
+            BenefitCanNotHaveGameTypeWithCampaignBenefitType = 400001,
+            StartDateIsMissing,
+            EndDateIsMissing,
+            NameIsMissing,
+            DescriptionIsMissing,
+            DescriptionTeaserIsMissing,
+            LocationIsMissing,
+            BenefitEmailIsMissing,
+            BenefitImagesRequired,
+            InvalidBenefitID,
+            BenefitDetailsView_BenefiNotExist,
+            BenefitNotFound,
+            Benefit_NotFound,
+            Benefit_NotAvailable,
+            Benefit_UserRedeemedBefore,
+            Benefit_NoPositiveNumberUser,
+            Benefit_AlreadyWinnerPicked,
+            Benefit_NoRedeemedBenefits,
+            Benefit_WinnerCountLargerThanParticipantCount,
+            Benefit_UpdateTypeWithAvailableData,
+            InvalidBenefitType,
+            GameConfigurationIsMissing,
+            AvailableQuantityIsMissing
+        }
+
+        public enum WORBGames
+        {
+            GameIsNotFound = 960001,
+            InvalidPaymentConfiguration,
+            ClientIsInactive,
+            BenefitIsExpired,
+            InvalidJSON
         }
     }
 }

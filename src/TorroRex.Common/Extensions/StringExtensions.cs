@@ -33,5 +33,10 @@ namespace TorroRex.Common.Extensions
         {
             return bool.TryParse(value, out var result) && result;
         }
+
+        public static string ToFirstLowerCase(this string value)
+        {
+            return string.IsNullOrEmpty(value) ? value : char.ToLowerInvariant(value[0]) + value.Substring(1);
+        }
     }
 }

@@ -65,6 +65,7 @@ CREATE TABLE IF NOT EXISTS `Attachment` (
     `PlanCategoryId` INT NULL,
     `CarouselEntityId` INT NULL,
     `AddedBy` INT NULL,
+    `BenefitId` INT NULL,
     `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
 );
 
@@ -76,6 +77,15 @@ CREATE TABLE IF NOT EXISTS `BalanceTransfer` (
     `TransfereeMsisdn` TEXT NULL,
     `Amount` DECIMAL(18,4) NOT NULL DEFAULT 0,
     `Fees` DECIMAL(18,4) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `Benefit` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Type` INT NOT NULL DEFAULT 0,
+    `NameEN` TEXT NULL,
+    `NameAR` TEXT NULL,
+    `DescriptionEN` TEXT NULL,
+    `DescriptionAR` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `BlacklistedNationalID` (
@@ -331,6 +341,20 @@ CREATE TABLE IF NOT EXISTS `Nationality` (
     `NameEN` TEXT NULL,
     `NameAR` TEXT NULL,
     `SematiNationalityId` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `Notification` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Token` TEXT NULL,
+    `Purpose` INT NOT NULL DEFAULT 0,
+    `Title` TEXT NULL,
+    `Body` TEXT NULL,
+    `MessageId` TEXT NULL,
+    `Error` TEXT NULL,
+    `Status` INT NOT NULL DEFAULT 0,
+    `BenefitId` INT NULL,
+    `Created` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
 );
 
 CREATE TABLE IF NOT EXISTS `NumberCategoryMapping` (
@@ -679,6 +703,14 @@ CREATE TABLE IF NOT EXISTS `WebsiteMetadata` (
     `DescriptionEN` TEXT NULL,
     `DescriptionAR` TEXT NULL,
     `Keywords` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `ClientDeviceDetails` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Token` TEXT NULL,
+    `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0,
+    `Language` INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `SmsMessagePart` (

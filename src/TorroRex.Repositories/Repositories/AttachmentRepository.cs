@@ -30,7 +30,8 @@ namespace TorroRex.Repositories.Repositories
         public Task<IEnumerable<Attachment>> GetDetachedAttachments()
         {
             return _dataStore.Query<Attachment>("SELECT * FROM `Attachment` WHERE `ProductId` IS NULL AND `EntertainmenteId` IS NULL AND `InterestId` IS NULL"
-                + " AND `PrimaryPlanId` IS NULL AND `SecondaryPlanId` IS NULL AND `PlanCategoryId` IS NULL AND `CarouselEntityId` IS NULL");
+                + " AND `PrimaryPlanId` IS NULL AND `SecondaryPlanId` IS NULL AND `PlanCategoryId` IS NULL AND `CarouselEntityId` IS NULL"
+                + " AND `BenefitId` IS NULL");
         }
 
         public Task<IEnumerable<Attachment>> GetInterestImages(int interestId)
@@ -79,6 +80,17 @@ namespace TorroRex.Repositories.Repositories
             {
                 await Delete(attachment);
             }
+        }
+
+        public Task<IEnumerable<Attachment>> Get(IEnumerable<int> ids)
+        {
+            return _dataStore.Query<Attachment>("SELECT * FROM `Attachment` WHERE `Id` IN @ids", new { ids });
+        }
+
+        public Task<IEnumerable<Attachment>> GetBenefitImages(int benefitId, AttachmentCategory category, ServiceLanguage language)
+        {
+            return _dataStore.Query<Attachment>("SELECT * FROM `Attachment` WHERE `BenefitId` = @benefitId AND `Category` = @category AND `FileLanguage` = @language",
+                new { benefitId, category, language });
         }
 
         private Task<IEnumerable<Attachment>> ByParent(string column, int parentId, AttachmentCategory category)

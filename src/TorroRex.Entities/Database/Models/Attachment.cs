@@ -22,6 +22,7 @@ namespace TorroRex.Entities.Database.Models
         public int? PlanCategoryId { get; set; }
         public int? CarouselEntityId { get; set; }
         public int? AddedBy { get; set; }
+        public int? BenefitId { get; set; }
         public DateTime AddedDate { get; set; }
 
         public Attachment()
@@ -48,6 +49,7 @@ namespace TorroRex.Entities.Database.Models
             SecondaryPlanId = null;
             PlanCategoryId = null;
             CarouselEntityId = null;
+            BenefitId = null;
         }
     }
 }

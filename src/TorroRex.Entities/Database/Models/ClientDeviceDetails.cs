@@ -1,6 +1,13 @@
+using TorroRex.Entities.Enums;
+
 namespace TorroRex.Entities.Database.Models
 {
     public class ClientDeviceDetails
     {
+        public int Id { get; set; }
+        public int ClientId { get; set; }
+        public string Token { get; set; }
+        public bool IsDeleted { get; set; }
+        public ServiceLanguage Language { get; set; }
     }
 }

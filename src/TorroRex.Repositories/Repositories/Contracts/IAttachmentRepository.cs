@@ -20,5 +20,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task<IEnumerable<Attachment>> GetProductsAttachments(int productId);
         Task<IEnumerable<Attachment>> GetProductsAttachments(int productId, ServiceLanguage language);
         Task Delete(IEnumerable<Attachment> attachments);
+        Task<IEnumerable<Attachment>> Get(IEnumerable<int> ids);
+        Task<IEnumerable<Attachment>> GetBenefitImages(int benefitId, AttachmentCategory category, ServiceLanguage language);
     }
 }

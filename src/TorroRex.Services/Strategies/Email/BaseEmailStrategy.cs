@@ -22,10 +22,29 @@ namespace TorroRex.Services.Strategies.Email
 
         protected IEmailService _emailService => _services.GetEmailService();
 
+        protected Uri _baseUri => new Uri(_config.General.BackendUrl);
+
+        protected const string TEMPLATE_B = @"<html dir=""{direction}""><body>
+<img src=""{discountImg}"" alt="""" />
+<h1>{benefitTitle}</h1>
+<p>{benefitDescription}</p>
+<p>{contentText}</p>
+</body></html>";
+
+        protected string GetBaseContent(ServiceLanguage language, T emailData, string template)
+        {
+            return template.Replace("{direction}", language == ServiceLanguage.English ? "ltr" : "rtl");
+        }
+
         public abstract string GetContent(ServiceLanguage language, T emailData);
 
         public abstract string Subject(ServiceLanguage language, T emailData);
 
         public abstract Task Send(ServiceLanguage language, T emailData);
+
+        public virtual async Task Send(ServiceLanguage language, T emailData, string[] emails)
+        {
+            await _emailService.SendHtmlViaSmtp(emails, Subject(language, emailData), GetContent(language, emailData));
+        }
     }
 }

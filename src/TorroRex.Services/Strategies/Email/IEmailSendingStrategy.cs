@@ -8,5 +8,6 @@ namespace TorroRex.Services.Strategies.Email
         string GetContent(ServiceLanguage language, T emailData);
         string Subject(ServiceLanguage language, T emailData);
         Task Send(ServiceLanguage language, T emailData);
+        Task Send(ServiceLanguage language, T emailData, string[] emails);
     }
 }

@@ -22,6 +22,7 @@ using TorroRex.Services.Comparers;
 using Firebase.Database;
 using Firebase.Database.Query;
 using static Newtonsoft.Json.JsonConvert;
+using Notification = TorroRex.Entities.Database.Models.Notification;
 
 namespace TorroRex.Services.Services
 {

@@ -1,6 +1,7 @@
 using TorroRex.Entities.API.Models.EmailModels;
 using TorroRex.Entities.Enums;
 using System;
+using System.Threading.Tasks;
 
 namespace TorroRex.Services.Strategies.Email
 {
@@ -36,6 +37,11 @@ namespace TorroRex.Services.Strategies.Email
             content = content.Replace("{discountImg}", emailData.BenefitHeaderImageUrl ?? new Uri(_baseUri, $"/wwwroot/Images/discount.jpg").ToString());
 
             return content;
+        }
+
+        public override async Task Send(ServiceLanguage language, RedeemBenefitEmailData emailData)
+        {
+            await Send(language, emailData, new[] { emailData.Client.Email });
         }
 
         public override string Subject(ServiceLanguage language, RedeemBenefitEmailData emailData)

@@ -1,8 +1,26 @@
+using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Enums;
+
 namespace TorroRex.Entities.API.Models.AttachmentModels
 {
     public class AttachmentModel
     {
         public int Id { get; set; }
         public string FileUrl { get; set; }
+        public AttachmentCategory Category { get; set; }
+        public int? ThumbnailId { get; set; }
+        public int? OldId { get; set; }
+        public int? OldThumbnailId { get; set; }
+
+        public AttachmentModel()
+        {
+        }
+
+        public AttachmentModel(Attachment attachment)
+        {
+            Id = attachment.Id;
+            FileUrl = attachment.FileUrl;
+            Category = attachment.Category;
+        }
     }
 }

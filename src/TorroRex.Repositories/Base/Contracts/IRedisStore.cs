@@ -1,0 +1,6 @@
+namespace TorroRex.Repositories.Base.Contracts
+{
+    public interface IRedisStore
+    {
+    }
+}

@@ -1,0 +1,227 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using FirebaseAdmin.Messaging;
+using Microsoft.Extensions.DependencyInjection;
+using TorroRex.Common.Exceptions;
+using TorroRex.Entities.API.Models.AttachmentModels;
+using TorroRex.Entities.API.Models.BenefitModels;
+using TorroRex.Entities.API.Models.EmailModels;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Enums;
+using TorroRex.Repositories.Base;
+using TorroRex.Repositories.Base.Contracts;
+using TorroRex.Services.Base;
+using TorroRex.Services.Services.Benefits;
+using TorroRex.Services.Services.Contracts;
+using TorroRex.Services.Strategies.Email;
+using Xunit;
+using Attachment = TorroRex.Entities.Database.Models.Attachment;
+
+namespace TorroRex.Tests
+{
+    [Collection("BackEnd")]
+    public class BenefitTests
+    {
+        private const string MailDir = "/tmp/torrorex-mail/new";
+        private readonly BackEndFixture _fixture;
+
+        public BenefitTests(BackEndFixture fixture)
+        {
+            _fixture = fixture;
+        }
+
+        private static string Unique(string prefix) => prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+        private static string ReceivedMail(string marker)
+        {
+            for (var i = 0; i < 50; i++)
+            {
+                var found = Directory.Exists(MailDir) ? Directory.GetFiles(MailDir).Select(File.ReadAllText).FirstOrDefault(m => m.Contains(marker)) : null;
+                if (found != null)
+                {
+                    return found;
+                }
+                Task.Delay(100).Wait();
+            }
+            return null;
+        }
+
+        private static BenefitWithAttachmentsDetails Details(BenefitType type, int? quantity = 5, int? gameId = null)
+        {
+            return new BenefitWithAttachmentsDetails
+            {
+                Type = type,
+                BenefitEN = new BenefitModel { Name = "Rally", Description = "Ride along", DescriptionTeaser = "Ride", Location = "Riyadh" },
+                BenefitAR = new BenefitModel { Name = "رالي", Description = "رحلة", DescriptionTeaser = "رحلة", Location = "الرياض" },
+                StartDate = DateTime.UtcNow,
+                EndDate = DateTime.UtcNow.AddDays(7),
+                AvailableQuantity = quantity,
+                GameConfigurationId = gameId
+            };
+        }
+
+        private static async Task<Attachment> StoredImage(IServiceProvider services, AttachmentCategory category = AttachmentCategory.BenefitImage)
+        {
+            var guid = Guid.NewGuid();
+            return await services.GetAttachmentRepository().Add(new Attachment(guid + ".png", guid, ".png", "http://127.0.0.1/" + guid + ".png", category, ServiceLanguage.English), 1);
+        }
+
+        [Fact]
+        public async Task EachBenefitTypeIsValidatedByItsStrategy()
+        {
+            using var scope = _fixture.Scope();
+            var pickup = scope.ServiceProvider.GetBenefitValidationStrategy();
+            Assert.IsType<BenefitExploreValidationStrategy>(pickup.PickupStrategy(BenefitType.IN_APP_Games));
+            Assert.IsType<BenefitExperienceValidationStrategy>(pickup.PickupStrategy(BenefitType.RANDOM_PARTICIPANT));
+            foreach (var type in new[] { BenefitType.FIRST_PARTICIPANT, BenefitType.LIMITED, BenefitType.WIRELESS_RECHARGE })
+            {
+                Assert.IsType<BenefitVoucherValidationStrategy>(pickup.PickupStrategy(type));
+            }
+
+            Assert.Null(pickup.PickupStrategy(BenefitType.RANDOM_PARTICIPANT).ValidateBenefit(Details(BenefitType.RANDOM_PARTICIPANT)).AvailableQuantity);
+            Assert.Equal(5, pickup.PickupStrategy(BenefitType.LIMITED).ValidateBenefit(Details(BenefitType.LIMITED)).AvailableQuantity);
+            Assert.Null(pickup.PickupStrategy(BenefitType.IN_APP_Games).ValidateBenefit(Details(BenefitType.IN_APP_Games, 5, 3)).AvailableQuantity);
+
+            var noQuantity = Assert.Throws<KSAException>(() => pickup.PickupStrategy(BenefitType.FIRST_PARTICIPANT).ValidateBenefit(Details(BenefitType.FIRST_PARTICIPANT, 0)));
+            Assert.Equal(KSAExceptionCode.Benefit.AvailableQuantityIsMissing, noQuantity.Code);
+            var noGame = Assert.Throws<KSAException>(() => pickup.PickupStrategy(BenefitType.IN_APP_Games).ValidateBenefit(Details(BenefitType.IN_APP_Games)));
+            Assert.Equal(KSAExceptionCode.Benefit.GameConfigurationIsMissing, noGame.Code);
+        }
+
+        [Fact]
+        public async Task BenefitDetailsAreRejectedBeforeTheTypeRules()
+        {
+            using var scope = _fixture.Scope();
+            var voucher = scope.ServiceProvider.GetBenefitValidationStrategy().PickupStrategy(BenefitType.LIMITED);
+
+            var gameOnCampaign = Assert.Throws<KSAException>(() => voucher.ValidateBenefit(Details(BenefitType.LIMITED, 5, 3)));
+            Assert.Equal(KSAExceptionCode.Benefit.BenefitCanNotHaveGameTypeWithCampaignBenefitType, gameOnCampaign.Code);
+
+            var noArabicName = Details(BenefitType.LIMITED);
+            noArabicName.BenefitAR.Name = " ";
+            Assert.Equal(KSAExceptionCode.Benefit.NameIsMissing, Assert.Throws<KSAException>(() => voucher.ValidateBenefit(noArabicName)).Code);
+
+            var endsBeforeStart = Details(BenefitType.LIMITED);
+            endsBeforeStart.EndDate = endsBeforeStart.StartDate.AddDays(-1);
+            Assert.Equal(KSAExceptionCode.Benefit.StartDateIsMissing, Assert.Throws<KSAException>(() => voucher.ValidateBenefit(endsBeforeStart)).Code);
+
+            var openEnded = Details(BenefitType.LIMITED);
+            openEnded.EndDate = null;
+            Assert.Equal(KSAExceptionCode.Benefit.EndDateIsMissing, Assert.Throws<KSAException>(() => voucher.ValidateBenefit(openEnded)).Code);
+            openEnded.IsIndefinite = true;
+            Assert.Same(openEnded, voucher.ValidateBenefit(openEnded));
+        }
+
+        [Fact]
+        public async Task BenefitImagesAreAttachedOnAddInTheTransactionAndSwappedOnUpdate()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var attachments = services.GetBenefitAttachmentService();
+            var repository = services.GetAttachmentRepository();
+            var benefit = await services.GetBenefitRepository().Add(new Benefit { Type = BenefitType.LIMITED, NameEN = Unique("Rally") });
+            var first = await StoredImage(services);
+            var second = await StoredImage(services);
+            var thumbnail = await StoredImage(services, AttachmentCategory.Benefit_Attachment_HomePage);
+
+            using (var session = new TransactionSession(services))
+            {
+                session.UnitOfWork.Begin(IsolationLevel.Serializable);
+                await attachments.HandleAttachmentsOnAdd(new[]
+                {
+                    new AttachmentModel(first) { ThumbnailId = thumbnail.Id },
+                    new AttachmentModel(second)
+                }, benefit.Id, ServiceLanguage.English, session.UnitOfWork);
+                session.UnitOfWork.Rollback();
+            }
+            Assert.Null((await repository.Find(first.Id)).BenefitId);
+
+            using (var session = new TransactionSession(services))
+            {
+                session.UnitOfWork.Begin(IsolationLevel.Serializable);
+                await attachments.HandleAttachmentsOnAdd(new[]
+                {
+                    new AttachmentModel(first) { ThumbnailId = thumbnail.Id },
+                    new AttachmentModel(second)
+                }, benefit.Id, ServiceLanguage.English, session.UnitOfWork);
+                session.UnitOfWork.Commit();
+            }
+            Assert.All(new[] { first.Id, second.Id, thumbnail.Id }, id => Assert.Equal(benefit.Id, repository.Find(id).Result.BenefitId));
+
+            var third = await StoredImage(services);
+            var newThumbnail = await StoredImage(services, AttachmentCategory.Benefit_Attachment_HomePage);
+            await attachments.HandleAttachmentsOnUpdate(new[]
+            {
+                new AttachmentModel(first),
+                new AttachmentModel(third) { ThumbnailId = newThumbnail.Id, OldThumbnailId = thumbnail.Id }
+            }, benefit.Id, ServiceLanguage.English);
+
+            var images = await repository.GetBenefitImages(benefit.Id, AttachmentCategory.BenefitImage, ServiceLanguage.English);
+            Assert.Equal(new[] { first.Id, third.Id }, images.Select(i => i.Id).OrderBy(i => i));
+            Assert.Null((await repository.Find(second.Id)).BenefitId);
+            Assert.Null((await repository.Find(thumbnail.Id)).BenefitId);
+            Assert.Equal(benefit.Id, (await repository.Find(newThumbnail.Id)).BenefitId);
+
+            var none = await Assert.ThrowsAsync<KSAException>(() => attachments.HandleAttachmentsOnAdd(new AttachmentModel[0], benefit.Id, ServiceLanguage.Arabic));
+            Assert.Equal(KSAExceptionCode.Benefit.BenefitImagesRequired, none.Code);
+        }
+
+        [Fact]
+        public async Task NewBenefitIsPushedOnceToEachClientDeviceInItsLanguage()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var benefit = await services.GetBenefitRepository().Add(new Benefit { Type = BenefitType.LIMITED, NameEN = Unique("Rally "), NameAR = Unique("رالي ") });
+            string english = Unique("en-"), englishSecond = Unique("en2-"), arabic = Unique("ar-"), gone = Unique("gone-");
+            FirebaseMessaging.RegisterDevice(english);
+            FirebaseMessaging.RegisterDevice(englishSecond);
+            FirebaseMessaging.RegisterDevice(arabic);
+            var store = services.GetRequiredService<IDataStore>();
+            var devices = new[] { (7001, english, ServiceLanguage.English), (7001, englishSecond, ServiceLanguage.English), (7002, arabic, ServiceLanguage.Arabic), (7003, gone, ServiceLanguage.English) };
+            foreach (var (clientId, token, language) in devices)
+            {
+                await store.Execute("INSERT INTO `ClientDeviceDetails` (`ClientId`, `Token`, `IsDeleted`, `Language`) VALUES (@clientId, @token, 0, @language)", new { clientId, token, language });
+            }
+
+            await services.GetNotificationService().PushNewlyCreatedBenefitNotification(benefit.Id, 1);
+
+            var englishPush = Assert.Single(FirebaseMessaging.Received(english));
+            Assert.Equal($"A new benefit {benefit.NameEN} has arrived.", englishPush.Notification.Title);
+            Assert.Equal(("newBenefit", benefit.Id.ToString()), (englishPush.Data["type"], englishPush.Data["benefitId"]));
+            Assert.Empty(FirebaseMessaging.Received(englishSecond));
+            Assert.Contains(benefit.NameAR, Assert.Single(FirebaseMessaging.Received(arabic)).Notification.Title);
+
+            var stored = (await services.GetNotificationRepository().GetAll()).Where(n => n.BenefitId == benefit.Id).OrderBy(n => n.ClientId).ToList();
+            Assert.Equal(new[] { 7001, 7002, 7003 }, stored.Select(n => n.ClientId));
+            Assert.Equal(new[] { NotificationStatus.Sent, NotificationStatus.Sent, NotificationStatus.Error }, stored.Select(n => n.Status));
+            Assert.DoesNotContain("projects/", stored[0].MessageId);
+        }
+
+        [Fact]
+        public async Task RedeemEmailNamesTheCodeAndTheBenefitInTheReadersLanguage()
+        {
+            using var scope = _fixture.Scope();
+            var strategy = scope.ServiceProvider.GetRedeemBenefitEmailStrategy();
+            var code = Unique("CODE");
+            var data = new RedeemBenefitEmailData
+            {
+                Client = new Client { Email = "winner@example.com" },
+                Benefit = new Benefit { NameEN = "Desert Rally", NameAR = "رالي الصحراء", DescriptionEN = "Ride along", DescriptionAR = "رحلة" },
+                RedeemedBenefit = new RedeemedBenefit { PromoCode = code }
+            };
+
+            await strategy.Send(ServiceLanguage.English, data, new[] { data.Client.Email, "benefits@example.com" });
+
+            var mail = ReceivedMail(code + " was redeemed successfully");
+            Assert.NotNull(mail);
+            Assert.Contains("Desert Rally", mail);
+            var arabic = strategy.GetContent(ServiceLanguage.Arabic, data);
+            Assert.Contains("رالي الصحراء", arabic);
+            Assert.Contains(new Uri(new Uri(_fixture.Configuration["General:BackendUrl"]), "/wwwroot/Images/discount.jpg").ToString(), arabic);
+        }
+    }
+}
