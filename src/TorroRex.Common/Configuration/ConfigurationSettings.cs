@@ -95,6 +95,7 @@ namespace TorroRex.Common.Configuration
         public decimal OnboardingPostPaidVat { get; set; }
         public decimal SIMReplacementFeesWithVat { get; set; }
         public decimal SIMReplacementFeesWithoutVat { get; set; }
+        public string BenefitNotificationEmail { get; set; }
     }
 
     public class HuaweiSettings
@@ -111,6 +112,7 @@ namespace TorroRex.Common.Configuration
         public string ArServicesContractName { get; set; }
         public string ArServicesURL { get; set; }
         public string EncryptionKey { get; set; }
+        public int MaxUsersForShare { get; set; }
     }
 
     public class SematiSettings
@@ -305,6 +307,8 @@ namespace TorroRex.Common.Configuration
         public bool IsCorrectNationalityDisabled { get; set; }
         public bool IsInternationalTransferDisabled { get; set; }
         public bool IsDeeplinkingLogDisabled { get; set; }
+        public bool IsWebookTicketsDisabled { get; set; }
+        public bool IsSharedBenefitsDisabled { get; set; }
     }
 
     public class MailChimpSettings

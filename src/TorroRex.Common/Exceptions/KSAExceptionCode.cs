@@ -818,7 +818,8 @@ namespace TorroRex.Common.Exceptions
             Benefit_UpdateTypeWithAvailableData,
             InvalidBenefitType,
             GameConfigurationIsMissing,
-            AvailableQuantityIsMissing
+            AvailableQuantityIsMissing,
+            DeliveryAddressIsMissing
         }
 
         public enum WORBGames

@@ -9,5 +9,24 @@ namespace TorroRex.Common.Extensions
         {
             return string.IsNullOrEmpty(json) ? null : JsonSerializer.Deserialize<List<string>>(json);
         }
+
+        public static bool IsValidJSON(this string json)
+        {
+            if (string.IsNullOrWhiteSpace(json))
+            {
+                return false;
+            }
+            try
+            {
+                using (JsonDocument.Parse(json))
+                {
+                    return true;
+                }
+            }
+            catch (JsonException)
+            {
+                return false;
+            }
+        }
     }
 }

@@ -34,6 +34,28 @@ namespace TorroRex.Common.Extensions
             return bool.TryParse(value, out var result) && result;
         }
 
+        // Arabic-Indic digits to the Latin ones a date parser reads.
+        public static string ChangeDate(this string value)
+        {
+            if (string.IsNullOrEmpty(value))
+            {
+                return value;
+            }
+            var chars = value.ToCharArray();
+            for (var i = 0; i < chars.Length; i++)
+            {
+                if (chars[i] >= '\u0660' && chars[i] <= '\u0669')
+                {
+                    chars[i] = (char)('0' + (chars[i] - '\u0660'));
+                }
+                else if (chars[i] >= '\u06F0' && chars[i] <= '\u06F9')
+                {
+                    chars[i] = (char)('0' + (chars[i] - '\u06F0'));
+                }
+            }
+            return new string(chars);
+        }
+
         public static string ToFirstLowerCase(this string value)
         {
             return string.IsNullOrEmpty(value) ? value : char.ToLowerInvariant(value[0]) + value.Substring(1);

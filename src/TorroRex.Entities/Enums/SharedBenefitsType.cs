@@ -5,6 +5,7 @@ namespace TorroRex.Entities.Enums
         Data = 1,
         SocialMedia = 2,
         LocalMinute = 3,
-        SMS = 4
+        SMS = 4,
+        LocalMinutes = LocalMinute
     }
 }

@@ -22,6 +22,7 @@ namespace TorroRex.Repositories.Base
         public ITagRepository TagRepository => new TagRepository(_dataStore);
         public IAttachmentRepository AttachmentRepository => new AttachmentRepository(_dataStore);
         public IEntertainmentRepository EntertainmentRepository => new EntertainmentRepository(_dataStore);
+        public IRedeemedBenefitRepository RedeemedBenefitRepository => new RedeemedBenefitRepository(_dataStore);
 
         public void Begin(IsolationLevel isolationLevel = IsolationLevel.ReadCommitted)
         {

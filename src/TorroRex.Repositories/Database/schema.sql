@@ -82,10 +82,18 @@ CREATE TABLE IF NOT EXISTS `BalanceTransfer` (
 CREATE TABLE IF NOT EXISTS `Benefit` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `Type` INT NOT NULL DEFAULT 0,
+    `Status` INT NOT NULL DEFAULT 0,
     `NameEN` TEXT NULL,
     `NameAR` TEXT NULL,
     `DescriptionEN` TEXT NULL,
-    `DescriptionAR` TEXT NULL
+    `DescriptionAR` TEXT NULL,
+    `Price` DECIMAL(18,4) NULL,
+    `IsLimitedToOneUser` TINYINT(1) NULL,
+    `IsRandomWinnerSelection` TINYINT(1) NOT NULL DEFAULT 0,
+    `StartDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `EndDate` DATETIME(6) NULL,
+    `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0,
+    `GameConfigurationId` INT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `BlacklistedNationalID` (
@@ -156,7 +164,7 @@ CREATE TABLE IF NOT EXISTS `ClientMsisdn` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `ClientId` INT NOT NULL DEFAULT 0,
     `PhoneNumber` TEXT NULL,
-    `SubscriberStatus` TEXT NULL,
+    `SubscriberStatus` INT NOT NULL DEFAULT 0,
     `PaymentType` TEXT NULL
 );
 
@@ -190,6 +198,14 @@ CREATE TABLE IF NOT EXISTS `CountryCode` (
     `Code` TEXT NULL,
     `NameEN` TEXT NULL,
     `NameAR` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `CurrentClientPlan` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `PhoneNumber` TEXT NULL,
+    `OfferingId` TEXT NULL,
+    `EffectiveDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ExpiryDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
 );
 
 CREATE TABLE IF NOT EXISTS `DeepLinkingLog` (
@@ -304,6 +320,26 @@ CREATE TABLE IF NOT EXISTS `FAQTag` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `NameEN` TEXT NULL,
     `NameAR` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `GameConfiguration` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Name` TEXT NULL,
+    `Configuration` TEXT NULL,
+    `AddedBy` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedBy` INT NULL,
+    `ModifiedDate` DATETIME(6) NULL
+);
+
+CREATE TABLE IF NOT EXISTS `GamePayment` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `GameConfigurationId` INT NOT NULL DEFAULT 0,
+    `Amount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `Status` INT NOT NULL DEFAULT 0,
+    `Message` TEXT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
 );
 
 CREATE TABLE IF NOT EXISTS `JuniorBlueLog` (
@@ -458,6 +494,7 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `NameEN` TEXT NULL,
     `NameAR` TEXT NULL,
     `SecondaryPlanOfferingId` TEXT NULL,
+    `SuppofferId` TEXT NULL,
     `HasUnlimitedData` TINYINT(1) NOT NULL DEFAULT 0,
     `HasESim` TINYINT(1) NOT NULL DEFAULT 0,
     `ESimPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
@@ -477,6 +514,18 @@ CREATE TABLE IF NOT EXISTS `Product` (
     `SKU` TEXT NULL,
     `CoverPhotoUrl` TEXT NULL,
     `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `RedeemedBenefit` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `BenefitId` INT NOT NULL DEFAULT 0,
+    `PromoCode` TEXT NULL,
+    `ClientId` INT NULL,
+    `Status` INT NOT NULL DEFAULT 0,
+    `DeliveryAddress` TEXT NULL,
+    `DeliveryState` INT NOT NULL DEFAULT 0,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `RedeemedDate` DATETIME(6) NULL
 );
 
 CREATE TABLE IF NOT EXISTS `ReferralCodeOffers` (
@@ -573,6 +622,30 @@ CREATE TABLE IF NOT EXISTS `Settings` (
     `Value` TEXT NULL
 );
 
+CREATE TABLE IF NOT EXISTS `SharedBenefits` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `OfferingId` TEXT NULL,
+    `PlanName` TEXT NULL,
+    `LocalMinutes` DOUBLE NOT NULL DEFAULT 0,
+    `Data` DOUBLE NOT NULL DEFAULT 0,
+    `SMS` DOUBLE NOT NULL DEFAULT 0,
+    `SocialMedia` DOUBLE NOT NULL DEFAULT 0,
+    `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0,
+    `AddedBy` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedBy` INT NULL,
+    `ModifiedDate` DATETIME(6) NULL
+);
+
+CREATE TABLE IF NOT EXISTS `SharedBenefitsConfiguration` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `OfferingId` TEXT NULL,
+    `SocialMedia` TEXT NULL,
+    `Data` TEXT NULL,
+    `LocalMinute` TEXT NULL,
+    `SMS` TEXT NULL
+);
+
 CREATE TABLE IF NOT EXISTS `SharedBenefitsHistory` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `ClientId` INT NOT NULL DEFAULT 0,
@@ -580,7 +653,8 @@ CREATE TABLE IF NOT EXISTS `SharedBenefitsHistory` (
     `SharedCount` INT NOT NULL DEFAULT 0,
     `TransfereeNickName` TEXT NULL,
     `TransfereeMsisdn` TEXT NULL,
-    `OfferingId` TEXT NULL
+    `OfferingId` TEXT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
 );
 
 CREATE TABLE IF NOT EXISTS `SmsMessage` (

@@ -93,6 +93,13 @@ namespace TorroRex.Repositories.Repositories
                 new { benefitId, category, language });
         }
 
+        public Task<Attachment> GetBenefitHeader(int benefitId, ServiceLanguage language = ServiceLanguage.English)
+        {
+            return _dataStore.QueryFirstOrDefault<Attachment>(
+                "SELECT * FROM `Attachment` WHERE `BenefitId` = @benefitId AND `Category` = @category AND `FileLanguage` = @language ORDER BY `Id` LIMIT 1",
+                new { benefitId, category = AttachmentCategory.BenefitImage, language });
+        }
+
         private Task<IEnumerable<Attachment>> ByParent(string column, int parentId, AttachmentCategory category)
         {
             return _dataStore.Query<Attachment>($"SELECT * FROM `Attachment` WHERE `{column}` = @parentId AND `Category` = @category", new { parentId, category });

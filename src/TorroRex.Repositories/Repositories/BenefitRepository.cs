@@ -22,5 +22,11 @@ namespace TorroRex.Repositories.Repositories
                 + " FROM `Benefit` b JOIN `ClientDeviceDetails` d ON d.`IsDeleted` = 0"
                 + " WHERE b.`Id` = @benefitId ORDER BY d.`Id`", new { benefitId });
         }
+
+        public Task<Benefit> GetByGame(int gameId)
+        {
+            return _dataStore.QueryFirstOrDefault<Benefit>(
+                "SELECT * FROM `Benefit` WHERE `GameConfigurationId` = @gameId AND `IsDeleted` = 0 ORDER BY `Id` DESC LIMIT 1", new { gameId });
+        }
     }
 }

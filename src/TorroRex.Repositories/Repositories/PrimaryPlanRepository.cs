@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Repositories.Base;
 using TorroRex.Repositories.Base.Contracts;
@@ -9,6 +10,11 @@ namespace TorroRex.Repositories.Repositories
     {
         public PrimaryPlanRepository(IDataStore dataStore) : base(dataStore)
         {
+        }
+
+        public Task<PrimaryPlan> Get(string offeringId)
+        {
+            return _dataStore.QueryFirstOrDefault<PrimaryPlan>("SELECT * FROM `PrimaryPlan` WHERE `OfferingId` = @offeringId LIMIT 1", new { offeringId });
         }
     }
 }

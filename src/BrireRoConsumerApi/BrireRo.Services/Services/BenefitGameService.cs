@@ -147,7 +147,7 @@ namespace TorroRex.Services.Services
             // 3 Get history of client actions with worb games
             var gameHistory = await _benefitGamePaymentRepository.GetClientPaymentHistory(clientId);
             var blueTicketsList = await _blueTicketsRepository.GetByMsidnAndStatus(client.PhoneNumber, true);
-            bool isBlueId = DisabledServices.IsWebookTicketsDisabled == false && blueTicketsList.Count() == 0;
+            bool isBlueId = _config.DisabledServices.IsWebookTicketsDisabled == false && blueTicketsList.Count() == 0;
 
             return new PlayerInformationResponse(client, accountDetails, gameHistory, isBlueId);
         }

@@ -228,7 +228,7 @@ namespace TorroRex.Services.Services
             if (transfereeLine == null)
             {
                 customerInfo = await _customerHuaweiService.QueryCustomerInformation(phoneNumber);
-                if (customerInfo != null && customerInfo.Status == 2)
+                if (customerInfo != null && customerInfo.Status == "2")
                 {
                     await _authService.AddNewClient(phoneNumber, customerInfo);
                 }

@@ -1,6 +1,10 @@
+using TorroRex.Entities.API.WebParams.Base;
+
 namespace TorroRex.Entities.API.WebParams
 {
-    public class SharedBenefitsHistoryParameters
+    public class SharedBenefitsHistoryParameters : WebParameters
     {
+        public string NickName { get; set; }
+        public int ClientId { get; set; }
     }
 }

@@ -1,3 +1,4 @@
+using TorroRex.Entities.Enums;
 namespace TorroRex.Entities.Database.Models
 {
     public class ClientMsisdn
@@ -5,7 +6,7 @@ namespace TorroRex.Entities.Database.Models
         public int Id { get; set; }
         public int ClientId { get; set; }
         public string PhoneNumber { get; set; }
-        public string SubscriberStatus { get; set; }
+        public SubscriberStatus SubscriberStatus { get; set; }
         public string PaymentType { get; set; }
     }
 }

@@ -25,6 +25,7 @@ namespace TorroRex.Entities.Database.Models
         public string NameEN { get; set; }
         public string NameAR { get; set; }
         public string SecondaryPlanOfferingId { get; set; }
+        public string SuppofferId { get; set; }
         public bool HasUnlimitedData { get; set; }
         public bool HasESim { get; set; }
         public decimal ESimPrice { get; set; }

@@ -1,3 +1,4 @@
+using System;
 using TorroRex.Entities.Enums;
 
 namespace TorroRex.Entities.Database.Models
@@ -11,6 +12,10 @@ namespace TorroRex.Entities.Database.Models
         public string TransfereeNickName { get; set; }
         public string TransfereeMsisdn { get; set; }
         public string OfferingId { get; set; }
+        public DateTime AddedDate { get; set; }
+        public SharedBenefitsType Type => BenefitType;
+        public string PhoneNumber => TransfereeMsisdn;
+        public string NickName => TransfereeNickName;
 
         public SharedBenefitsHistory()
         {
@@ -24,6 +29,7 @@ namespace TorroRex.Entities.Database.Models
             TransfereeNickName = transfereeNickName;
             TransfereeMsisdn = transfereeMsisdn;
             OfferingId = offeringId;
+            AddedDate = DateTime.Now;
         }
     }
 }

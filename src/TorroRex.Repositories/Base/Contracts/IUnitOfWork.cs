@@ -11,6 +11,7 @@ namespace TorroRex.Repositories.Base.Contracts
         ITagRepository TagRepository { get; }
         IAttachmentRepository AttachmentRepository { get; }
         IEntertainmentRepository EntertainmentRepository { get; }
+        IRedeemedBenefitRepository RedeemedBenefitRepository { get; }
         void Begin(IsolationLevel isolationLevel = IsolationLevel.ReadCommitted);
         void Commit();
         void Rollback();

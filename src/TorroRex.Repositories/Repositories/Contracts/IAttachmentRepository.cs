@@ -22,5 +22,6 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task Delete(IEnumerable<Attachment> attachments);
         Task<IEnumerable<Attachment>> Get(IEnumerable<int> ids);
         Task<IEnumerable<Attachment>> GetBenefitImages(int benefitId, AttachmentCategory category, ServiceLanguage language);
+        Task<Attachment> GetBenefitHeader(int benefitId, ServiceLanguage language = ServiceLanguage.English);
     }
 }

@@ -9,5 +9,6 @@ namespace TorroRex.Repositories.Repositories.Contracts
     public interface IBenefitRepository : IBaseRepository<Benefit>
     {
         Task<IEnumerable<BenefitPushNotificationView>> GetBenefitNotificationView(int benefitId);
+        Task<Benefit> GetByGame(int gameId);
     }
 }

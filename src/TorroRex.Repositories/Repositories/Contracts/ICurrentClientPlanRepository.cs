@@ -1,6 +1,15 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using TorroRex.Entities.API.Models.Base;
+using TorroRex.Entities.API.WebParams;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Repositories.Base.Contracts;
+
 namespace TorroRex.Repositories.Repositories.Contracts
 {
-    public interface ICurrentClientPlanRepository
+    public interface ICurrentClientPlanRepository : IBaseRepository<CurrentClientPlan>
     {
+        Task<CurrentClientPlan> GetCurrentClientPlan(string phoneNumber, string offeringId);
     }
 }

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Repositories.Base.Contracts;
 
@@ -5,5 +6,6 @@ namespace TorroRex.Repositories.Repositories.Contracts
 {
     public interface IPrimaryPlanRepository : IBaseRepository<PrimaryPlan>
     {
+        Task<PrimaryPlan> Get(string offeringId);
     }
 }

@@ -1,6 +1,15 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using TorroRex.Entities.API.Models.Base;
+using TorroRex.Entities.API.WebParams;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Repositories.Base.Contracts;
+
 namespace TorroRex.Repositories.Repositories.Contracts
 {
-    public interface ISharedBenefitsRepository
+    public interface ISharedBenefitsRepository : IBaseRepository<SharedBenefits>
     {
+        Task<SharedBenefits> GetById(int id);
     }
 }

@@ -43,6 +43,6 @@ namespace TorroRex.Services.Services.Contracts
 
         Task<AccountDetailsDTO> GetClientBalanceDetails(string phoneNumber, PrimaryPlan purchasedPlanDb, ServiceLanguage language);
 
-        Task<decimal> queryBlueGigaCoin(QueryBalanceRequest request, ServiceLanguage language);
+        Task<decimal> queryBlueGigaCoin(QueryBalanceRequest request, ServiceLanguage language = ServiceLanguage.English);
     }
 }

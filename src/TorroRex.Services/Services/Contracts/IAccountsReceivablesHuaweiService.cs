@@ -9,9 +9,9 @@ namespace TorroRex.Services.Services.Contracts
 {
     public interface IAccountsReceivablesHuaweiService
     {
-        Task<ClientAccountDetails> GetClientAccountDetails(string phoneNumber, decimal? price, AdjustmentProductType productType);
+        Task<ClientAccountDetails> GetClientAccountDetails(string phoneNumber, decimal? price = null, AdjustmentProductType productType = AdjustmentProductType.Gigagoins);
 
-        Task<AdjustmentDTO> MakeAdjustment(ClientAccountDetails clientAccountDetails, decimal? price, AdjustmentProductType productType);
+        Task<AdjustmentDTO> MakeAdjustment(ClientAccountDetails clientAccountDetails, decimal? price, AdjustmentProductType productType = AdjustmentProductType.Gigagoins);
 
         Task<PostpaidPaymentDTO> MakePayment(decimal priceSAR, string accountKey, PaymentPayType paymentType);
 

@@ -295,7 +295,7 @@ namespace TorroRex.Services.Services
                 string.Format("Thank you for booking your spot for " + benefit.NameEN + ". We will soon get in touch with you on how you can take part in this thrilling experience! Stay tuned.") :
                 string.Format("شكراً لحجزك مقعد في " + benefit.NameAR + "،  راح نتواصل معاك قريباً ونشرحلك طريقة المشاركة  بهذي التجربة الرهيبة !\nخليك قريب .");
 
-            if (Settings.General.SMSSendingEnable)
+            if (_config.General.SMSSendingEnable)
             {
                 await _smsService.Send(client.PhoneNumber.ToSaudiNationalNumber(), message);
             }
@@ -462,7 +462,7 @@ namespace TorroRex.Services.Services
                 RedeemedBenefit = redeemedBenefit,
                 BenefitHeaderImageUrl = attachment?.FileUrl
             };
-            string[] emailsDistributionList = new[] { client.Email, Settings.General.BenefitNotificationEmail };
+            string[] emailsDistributionList = new[] { client.Email, _config.General.BenefitNotificationEmail };
 
             await _emailStrategy.Send(language, emailData, emailsDistributionList);
         }

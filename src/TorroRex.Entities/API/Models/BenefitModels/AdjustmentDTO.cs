@@ -6,6 +6,7 @@ namespace TorroRex.Entities.API.Models.BenefitModels
     {
         public long OldBalance { get; set; }
         public long NewBalance { get; set; }
+        public decimal? NewAmount => NewBalance;
 
         public AdjustmentDTO(AdjustmentResultMsg response)
         {

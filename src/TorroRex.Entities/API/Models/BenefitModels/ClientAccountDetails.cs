@@ -9,6 +9,7 @@ namespace TorroRex.Entities.API.Models.BenefitModels
         public bool IsSufficientAmount { get; set; }
         public bool IsBlueGigaCoin { get; set; }
         public decimal? TotalGigacoinsAmount { get; set; }
+        public bool ClientHasEnoughFunds => IsSufficientAmount;
 
         public ClientAccountDetails(AccountBalanceAndFreeUnitDTO response, string phoneNumber, bool isSufficientAmount, bool isBlueGigaCoin)
         {

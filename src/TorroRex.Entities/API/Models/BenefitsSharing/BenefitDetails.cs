@@ -2,5 +2,7 @@ namespace TorroRex.Entities.API.Models.BenefitsSharing
 {
     public class BenefitDetails
     {
+        public int BenefitType { get; set; }
+        public int SharedCount { get; set; }
     }
 }

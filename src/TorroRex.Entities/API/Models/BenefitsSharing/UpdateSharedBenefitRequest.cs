@@ -1,6 +1,7 @@
 namespace TorroRex.Entities.API.Models.BenefitsSharing
 {
-    public class UpdateSharedBenefitRequest
+    public class UpdateSharedBenefitRequest : SharedBenefitRequest
     {
+        public int Id { get; set; }
     }
 }

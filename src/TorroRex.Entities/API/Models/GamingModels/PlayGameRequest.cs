@@ -2,5 +2,6 @@ namespace TorroRex.Entities.API.Models.GamingModels
 {
     public class PlayGameRequest
     {
+        public string PaymentLabel { get; set; }
     }
 }

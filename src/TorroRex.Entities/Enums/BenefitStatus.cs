@@ -1,0 +1,8 @@
+namespace TorroRex.Entities.Enums
+{
+    public enum BenefitStatus
+    {
+        Inactive,
+        Active
+    }
+}

@@ -1,0 +1,30 @@
+namespace TorroRex.Entities.Enums
+{
+    public enum PaymentStatus
+    {
+        SUCCESS,
+        FAIL,
+        Pending,
+        Deleted,
+        Refunded,
+        Cleared,
+        Initiated,
+        Paid,
+        Failed,
+        Completed,
+        PartiallyPaid,
+        NotRefunded,
+        RefundFailed,
+        NotAPayment,
+        Success,
+        Processing,
+        Succeeded,
+        WAITING,
+        Unconfirmed,
+        TimedOut,
+        Declined,
+        Reversed,
+        Expired,
+        RecurringAuthentication
+    }
+}

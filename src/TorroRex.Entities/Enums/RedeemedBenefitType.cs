@@ -1,0 +1,9 @@
+namespace TorroRex.Entities.Enums
+{
+    public enum RedeemedBenefitType
+    {
+        AVAILABLE,
+        WON,
+        PARTICIPATING
+    }
+}

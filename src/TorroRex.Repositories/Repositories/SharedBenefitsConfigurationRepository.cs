@@ -1,0 +1,14 @@
+using TorroRex.Entities.Database.Models;
+using TorroRex.Repositories.Base;
+using TorroRex.Repositories.Base.Contracts;
+using TorroRex.Repositories.Repositories.Contracts;
+
+namespace TorroRex.Repositories.Repositories
+{
+    public class SharedBenefitsConfigurationRepository : BaseRepository<SharedBenefitsConfiguration>, ISharedBenefitsConfigurationRepository
+    {
+        public SharedBenefitsConfigurationRepository(IDataStore dataStore) : base(dataStore)
+        {
+        }
+    }
+}
