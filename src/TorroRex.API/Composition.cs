@@ -178,6 +178,15 @@ namespace TorroRex.API
             services.AddScoped<BenefitExploreValidationStrategy>();
             services.AddScoped<BenefitVoucherValidationStrategy>();
             services.AddScoped<IEmailSendingStrategy<RedeemBenefitEmailData>, RedeemBenefitEmailStrategy>();
+            services.AddScoped<IRedeemedBenefitRepository, RedeemedBenefitRepository>();
+            services.AddScoped<IBenefitGameRepository, BenefitGameRepository>();
+            services.AddScoped<IBenefitGamePaymentRepository, BenefitGamePaymentRepository>();
+            services.AddScoped<ISharedBenefitsRepository, SharedBenefitsRepository>();
+            services.AddScoped<ISharedBenefitsConfigurationRepository, SharedBenefitsConfigurationRepository>();
+            services.AddScoped<ICurrentClientPlanRepository, CurrentClientPlanRepository>();
+            services.AddScoped<IBlueIDsTicketsRepository, BlueIDsTicketsRepository>();
+            // RedeemedBenefitService, BenefitGameService and SharedBenefitsService wait for the client, Huawei account,
+            // accounts-receivable, client-plan and sign-in services their constructors take.
             // ProductService waits for the OTO delivery service.
             VideoAPIPaths.BaseUrl = settings.VimeoConfig.BaseUrl;
             return services;

@@ -9,6 +9,7 @@ using Microsoft.Extensions.DependencyInjection;
 using TorroRex.Common.Exceptions;
 using TorroRex.Entities.API.Models.AttachmentModels;
 using TorroRex.Entities.API.Models.BenefitModels;
+using TorroRex.Entities.API.WebParams;
 using TorroRex.Entities.API.Models.EmailModels;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Enums;
@@ -222,6 +223,61 @@ namespace TorroRex.Tests
             var arabic = strategy.GetContent(ServiceLanguage.Arabic, data);
             Assert.Contains("رالي الصحراء", arabic);
             Assert.Contains(new Uri(new Uri(_fixture.Configuration["General:BackendUrl"]), "/wwwroot/Images/discount.jpg").ToString(), arabic);
+        }
+
+        // RedeemedBenefitService is not in the composition yet (it waits for the Huawei accounts-receivable service);
+        // the code store it rests on is.
+        [Fact]
+        public async Task RedeemCodesAreCountedTrimmedAndHandedOutOncePerClient()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var codes = services.GetBenefitRedeemedRepository();
+            var benefit = await services.GetBenefitRepository().Add(new Benefit { Type = BenefitType.LIMITED, NameEN = Unique("Rally") });
+            await codes.BulkAdd(Enumerable.Range(1, 4).Select(i => new RedeemedBenefit(benefit.Id, "C" + i)));
+
+            var first = await codes.GetSingleAvailableReedemedBenefit(benefit.Id);
+            first.ToWinner(7101, "Riyadh");
+            using (var session = new TransactionSession(services))
+            {
+                session.UnitOfWork.Begin(IsolationLevel.Serializable);
+                await session.UnitOfWork.RedeemedBenefitRepository.Update(first);
+                await session.UnitOfWork.RedeemedBenefitRepository.UpdateDeliveryState(first.Id, RedeemedBenefitDeliveryState.STARTED);
+                session.UnitOfWork.Commit();
+            }
+            Assert.NotEqual(first.Id, (await codes.GetSingleAvailableReedemedBenefit(benefit.Id)).Id);
+            Assert.Equal(first.Id, (await codes.GetUserRedeemedBenefit(7101, benefit.Id)).Id);
+            Assert.Equal(first.Id, (await codes.GetFirstAlreadyDelivered(benefit.Id, 7101)).Id);
+            Assert.Null(await codes.GetUserRedeemedBenefit(7102, benefit.Id));
+
+            await codes.DeleteNumberOfRedeemedBenefit(5, benefit.Id);
+            var counts = (await codes.GetCountsOfStatus(benefit.Id)).ToDictionary(c => c.Status, c => c.Count);
+            Assert.Equal(new Dictionary<RedeemedBenefitType, int> { [RedeemedBenefitType.WON] = 1 }, counts);
+            var winner = Assert.Single(await codes.GetEmailView(benefit.Id));
+            Assert.Equal(("C1", BenefitType.LIMITED), (winner.PromoCode, winner.Type));
+        }
+
+        [Fact]
+        public async Task SharedBenefitsHistoryIsReadWithinThePlanPeriodAndPaged()
+        {
+            using var scope = _fixture.Scope();
+            var history = scope.ServiceProvider.GetSharedBenefitsHistoryRepository();
+            var clientId = Random.Shared.Next(100000, 999999);
+            var offering = Unique("OFF");
+            foreach (var (nickName, msisdn, count) in new[] { ("Sara", "501111111", 5), ("Sami", "502222222", 2), ("Sara", "501111111", 1) })
+            {
+                await history.Add(new SharedBenefitsHistory(clientId, SharedBenefitsType.Data, count, nickName, msisdn, offering));
+            }
+            await history.Add(new SharedBenefitsHistory(clientId, SharedBenefitsType.SMS, 9, "Old", "503333333", offering) { AddedDate = DateTime.Now.AddMonths(-2) });
+
+            var period = await history.GetBenefitHistory(offering, clientId, DateTime.Now.AddDays(-1), DateTime.Now.AddDays(1));
+            Assert.Equal(new[] { 5, 2, 1 }, period.Select(h => h.SharedCount));
+            Assert.Equal(new[] { 5, 1 }, (await history.GetHistoryDetails(clientId, "501111111", DateTime.Now.AddDays(-1), DateTime.Now.AddDays(1))).Select(h => h.SharedCount));
+
+            var parameters = new SharedBenefitsHistoryParameters { ClientId = clientId, NickName = "Sa", Page = 2, PerPage = 2 };
+            Assert.Equal(new[] { 5 }, (await history.GetsharedBenefitsview(parameters)).Select(h => h.SharedCount));
+            var totals = await history.GetBenefitsHistoryTotals(parameters);
+            Assert.Equal((3, 2), (totals.Count, totals.PageCount));
         }
     }
 }
