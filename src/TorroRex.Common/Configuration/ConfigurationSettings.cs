@@ -112,6 +112,7 @@ namespace TorroRex.Common.Configuration
         public string TempSuspensionOfferId { get; set; }
         public decimal ActivateSuspensionFees { get; set; }
         public decimal SuspensionFeesPerDay { get; set; }
+        public string BenefitNotificationEmail { get; set; }
     }
 
     public class HuaweiSettings
@@ -136,6 +137,7 @@ namespace TorroRex.Common.Configuration
         public int PickESimNumberOfTries { get; set; }
         public string CallScreenNumberOfferId { get; set; }
         public string CallScreenCountryOfferId { get; set; }
+        public int MaxUsersForShare { get; set; }
     }
 
     public class SematiSettings
@@ -344,6 +346,8 @@ namespace TorroRex.Common.Configuration
         public bool IsExtraSimDisabled { get; set; }
         public bool IsSimReplacementDisabled { get; set; }
         public bool IsAutoPaymentDisabled { get; set; }
+        public bool IsWebookTicketsDisabled { get; set; }
+        public bool IsSharedBenefitsDisabled { get; set; }
     }
 
     public class MailChimpSettings

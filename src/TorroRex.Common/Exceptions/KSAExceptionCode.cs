@@ -181,6 +181,24 @@ namespace TorroRex.Common.Exceptions
         public static readonly Enum Huawei_SIM_PRODUCT_TYPE_NOT_MATCH = SimReplacement.Huawei_SIM_PRODUCT_TYPE_NOT_MATCH;
         public static readonly Enum Order320001 = Order.Order320001;
         public static readonly Enum Order320002 = Order.Order320002;
+        public static readonly Enum General_SystemError = GeneralFlat.General_SystemError;
+        public static readonly Enum INT_NoPlanDetails = GeneralFlat.INT_NoPlanDetails;
+        public static readonly Enum MSISDN_MissingInDB = GeneralFlat.MSISDN_MissingInDB;
+        public static readonly Enum ValueAdded_UpdateFailed = GeneralFlat.ValueAdded_UpdateFailed;
+        public static readonly Enum SharedBenefitsDisabled = SharedBenefitFlat.SharedBenefitsDisabled;
+        public static readonly Enum SharedBenefitInvalid = SharedBenefitFlat.SharedBenefitInvalid;
+        public static readonly Enum SharedBenefit_CreationFailed = SharedBenefitFlat.SharedBenefit_CreationFailed;
+        public static readonly Enum SharedBenefit_DeleteFailed = SharedBenefitFlat.SharedBenefit_DeleteFailed;
+        public static readonly Enum SharedBenefit_DoesNotExist = SharedBenefitFlat.SharedBenefit_DoesNotExist;
+        public static readonly Enum SharedBenefit_IncorrectNumber = SharedBenefitFlat.SharedBenefit_IncorrectNumber;
+        public static readonly Enum SharedBenefit_CanNotTransferForSamePhoneNumber = SharedBenefitFlat.SharedBenefit_CanNotTransferForSamePhoneNumber;
+        public static readonly Enum SharedBenefit_CanNotTransferForLegacyNumber = SharedBenefitFlat.SharedBenefit_CanNotTransferForLegacyNumber;
+        public static readonly Enum SharedBenefit_CanNotTransferForGuestPlan = SharedBenefitFlat.SharedBenefit_CanNotTransferForGuestPlan;
+        public static readonly Enum SharedBenefit_NoExpiredPlan = SharedBenefitFlat.SharedBenefit_NoExpiredPlan;
+        public static readonly Enum SharedBenefit_NotfoundForOffering = SharedBenefitFlat.SharedBenefit_NotfoundForOffering;
+        public static readonly Enum SharedBenefit_Max5Lines = SharedBenefitFlat.SharedBenefit_Max5Lines;
+        public static readonly Enum SharedBenefit_AlreadyShared = SharedBenefitFlat.SharedBenefit_AlreadyShared;
+        public static readonly Enum SharedBenefit_ArabicDigits = SharedBenefitFlat.SharedBenefit_ArabicDigits;
 
         public enum ApiKey
         {
@@ -247,7 +265,8 @@ namespace TorroRex.Common.Exceptions
             Servicer_Error,
             UnAuthorizedAccess,
             InvalidParameters_MissingData,
-            UnblockNIDEmailIsNull
+            UnblockNIDEmailIsNull,
+            VALIDATION_ERROR
         }
 
         public enum MeasureUnit
@@ -427,7 +446,8 @@ namespace TorroRex.Common.Exceptions
             ClientProfileNotFound,
             MSISDNCouldNotBeEmpty,
             NationalityRequired,
-            WrongHeader
+            WrongHeader,
+            Client_InvalidId
         }
 
         public enum Country
@@ -525,7 +545,9 @@ namespace TorroRex.Common.Exceptions
             GatwayAccess_909003 = 90901,
             AccessDenied,
             NoAccess,
-            NOT_Allow_Access
+            NOT_Allow_Access,
+            BenefitValidation,
+            CarouselValidation
         }
 
         public enum Huawei
@@ -635,7 +657,8 @@ namespace TorroRex.Common.Exceptions
             Huawei824989 = 230103,
             Huawei_Balance_Not_Enough = 230104,
             Huawei_QueryRechargeLogFailed = 230105,
-            Huawei_Transferee_Customer_Not_Found = 230106
+            Huawei_Transferee_Customer_Not_Found = 230106,
+            Huawei_InvalidBenefitBalance = 230107
         }
 
         public enum Offer
@@ -703,7 +726,11 @@ namespace TorroRex.Common.Exceptions
         public enum GeneralFlat
         {
             General10716 = 10716,
-            General99999 = 99999
+            General99999 = 99999,
+            General_SystemError,
+            INT_NoPlanDetails,
+            MSISDN_MissingInDB,
+            ValueAdded_UpdateFailed
         }
 
         public enum SematiFlat
@@ -1112,6 +1139,61 @@ namespace TorroRex.Common.Exceptions
             BlockedNumberNotFound = 650002,
             CountryNotFound = 650003,
             MsisdnDoesNotMatch = 650004
+        }
+
+        public enum SharedBenefitFlat
+        {
+            SharedBenefitsDisabled = 380001,
+            SharedBenefitInvalid,
+            SharedBenefit_CreationFailed,
+            SharedBenefit_DeleteFailed,
+            SharedBenefit_DoesNotExist,
+            SharedBenefit_IncorrectNumber,
+            SharedBenefit_CanNotTransferForSamePhoneNumber,
+            SharedBenefit_CanNotTransferForLegacyNumber,
+            SharedBenefit_CanNotTransferForGuestPlan,
+            SharedBenefit_NoExpiredPlan,
+            SharedBenefit_NotfoundForOffering,
+            SharedBenefit_Max5Lines,
+            SharedBenefit_AlreadyShared,
+            SharedBenefit_ArabicDigits
+        }
+
+        public enum Benefit
+        {
+            BenefitCanNotHaveGameTypeWithCampaignBenefitType = 400001,
+            StartDateIsMissing,
+            EndDateIsMissing,
+            NameIsMissing,
+            DescriptionIsMissing,
+            DescriptionTeaserIsMissing,
+            LocationIsMissing,
+            BenefitEmailIsMissing,
+            BenefitImagesRequired,
+            InvalidBenefitID,
+            BenefitDetailsView_BenefiNotExist,
+            BenefitNotFound,
+            Benefit_NotFound,
+            Benefit_NotAvailable,
+            Benefit_UserRedeemedBefore,
+            Benefit_NoPositiveNumberUser,
+            Benefit_AlreadyWinnerPicked,
+            Benefit_NoRedeemedBenefits,
+            Benefit_WinnerCountLargerThanParticipantCount,
+            Benefit_UpdateTypeWithAvailableData,
+            InvalidBenefitType,
+            GameConfigurationIsMissing,
+            AvailableQuantityIsMissing,
+            DeliveryAddressIsMissing
+        }
+
+        public enum WORBGames
+        {
+            GameIsNotFound = 960001,
+            InvalidPaymentConfiguration,
+            ClientIsInactive,
+            BenefitIsExpired,
+            InvalidJSON
         }
     }
 }

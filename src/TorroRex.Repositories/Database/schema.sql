@@ -100,6 +100,7 @@ CREATE TABLE IF NOT EXISTS `Attachment` (
     `PlanCategoryId` INT NULL,
     `CarouselEntityId` INT NULL,
     `AddedBy` INT NULL,
+    `BenefitId` INT NULL,
     `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
 );
 
@@ -117,7 +118,18 @@ CREATE TABLE IF NOT EXISTS `Benefit` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `NameEN` TEXT NULL,
     `NameAR` TEXT NULL,
-    `IsActive` TINYINT(1) NOT NULL DEFAULT 0
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0,
+    `Type` INT NOT NULL DEFAULT 0,
+    `Status` INT NOT NULL DEFAULT 0,
+    `DescriptionEN` TEXT NULL,
+    `DescriptionAR` TEXT NULL,
+    `Price` DECIMAL(18,4) NULL,
+    `IsLimitedToOneUser` TINYINT(1) NULL,
+    `IsRandomWinnerSelection` TINYINT(1) NOT NULL DEFAULT 0,
+    `StartDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `EndDate` DATETIME(6) NULL,
+    `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0,
+    `GameConfigurationId` INT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `BlacklistedNationalID` (
@@ -257,7 +269,8 @@ CREATE TABLE IF NOT EXISTS `ClientDeviceDetails` (
     `Token` TEXT NULL,
     `DeviceType` INT NOT NULL DEFAULT 0,
     `CurrentVersion` TEXT NULL,
-    `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0
+    `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0,
+    `Language` INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `ClientInterest` (
@@ -311,6 +324,14 @@ CREATE TABLE IF NOT EXISTS `CountryCode` (
     `Code` TEXT NULL,
     `NameEN` TEXT NULL,
     `NameAR` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `CurrentClientPlan` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `PhoneNumber` TEXT NULL,
+    `OfferingId` TEXT NULL,
+    `EffectiveDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ExpiryDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
 );
 
 CREATE TABLE IF NOT EXISTS `DeepLinkingLog` (
@@ -448,6 +469,26 @@ CREATE TABLE IF NOT EXISTS `FAQTag` (
     `NameAR` TEXT NULL
 );
 
+CREATE TABLE IF NOT EXISTS `GameConfiguration` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Name` TEXT NULL,
+    `Configuration` TEXT NULL,
+    `AddedBy` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedBy` INT NULL,
+    `ModifiedDate` DATETIME(6) NULL
+);
+
+CREATE TABLE IF NOT EXISTS `GamePayment` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `GameConfigurationId` INT NOT NULL DEFAULT 0,
+    `Amount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `Status` INT NOT NULL DEFAULT 0,
+    `Message` TEXT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
+);
+
 CREATE TABLE IF NOT EXISTS `Interest` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `NameEN` TEXT NULL,
@@ -531,6 +572,20 @@ CREATE TABLE IF NOT EXISTS `Nationality` (
     `NameEN` TEXT NULL,
     `NameAR` TEXT NULL,
     `SematiNationalityId` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `Notification` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Token` TEXT NULL,
+    `Purpose` INT NOT NULL DEFAULT 0,
+    `Title` TEXT NULL,
+    `Body` TEXT NULL,
+    `MessageId` TEXT NULL,
+    `Error` TEXT NULL,
+    `Status` INT NOT NULL DEFAULT 0,
+    `BenefitId` INT NULL,
+    `Created` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
 );
 
 CREATE TABLE IF NOT EXISTS `NumberCategoryMapping` (
@@ -697,6 +752,7 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `NameEN` TEXT NULL,
     `NameAR` TEXT NULL,
     `SecondaryPlanOfferingId` TEXT NULL,
+    `SuppofferId` TEXT NULL,
     `HasUnlimitedData` TINYINT(1) NOT NULL DEFAULT 0,
     `HasESim` TINYINT(1) NOT NULL DEFAULT 0,
     `ESimPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
@@ -828,6 +884,18 @@ CREATE TABLE IF NOT EXISTS `RecurringPayment` (
     `RegistrationId` TEXT NULL,
     `CardholderInitiatedTransactionID` TEXT NULL,
     `LastTransactionPaymentId` INT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `RedeemedBenefit` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `BenefitId` INT NOT NULL DEFAULT 0,
+    `PromoCode` TEXT NULL,
+    `ClientId` INT NULL,
+    `Status` INT NOT NULL DEFAULT 0,
+    `DeliveryAddress` TEXT NULL,
+    `DeliveryState` INT NOT NULL DEFAULT 0,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `RedeemedDate` DATETIME(6) NULL
 );
 
 CREATE TABLE IF NOT EXISTS `ReferralCodeBonus` (
@@ -993,6 +1061,30 @@ CREATE TABLE IF NOT EXISTS `Settings` (
     `Value` TEXT NULL
 );
 
+CREATE TABLE IF NOT EXISTS `SharedBenefits` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `OfferingId` TEXT NULL,
+    `PlanName` TEXT NULL,
+    `LocalMinutes` DOUBLE NOT NULL DEFAULT 0,
+    `Data` DOUBLE NOT NULL DEFAULT 0,
+    `SMS` DOUBLE NOT NULL DEFAULT 0,
+    `SocialMedia` DOUBLE NOT NULL DEFAULT 0,
+    `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0,
+    `AddedBy` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedBy` INT NULL,
+    `ModifiedDate` DATETIME(6) NULL
+);
+
+CREATE TABLE IF NOT EXISTS `SharedBenefitsConfiguration` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `OfferingId` TEXT NULL,
+    `SocialMedia` TEXT NULL,
+    `Data` TEXT NULL,
+    `LocalMinute` TEXT NULL,
+    `SMS` TEXT NULL
+);
+
 CREATE TABLE IF NOT EXISTS `SharedBenefitsHistory` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `ClientId` INT NOT NULL DEFAULT 0,
@@ -1000,7 +1092,8 @@ CREATE TABLE IF NOT EXISTS `SharedBenefitsHistory` (
     `SharedCount` INT NOT NULL DEFAULT 0,
     `TransfereeNickName` TEXT NULL,
     `TransfereeMsisdn` TEXT NULL,
-    `OfferingId` TEXT NULL
+    `OfferingId` TEXT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
 );
 
 CREATE TABLE IF NOT EXISTS `SimCard` (
@@ -1154,4 +1247,14 @@ CREATE TABLE IF NOT EXISTS `SmsMessagePart` (
     `WholeMessageId` INT NOT NULL DEFAULT 0,
     `MessageId` TEXT NULL,
     `Status` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `ClientDeviceDetails` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NULL,
+    `Token` TEXT NULL,
+    `DeviceType` INT NOT NULL DEFAULT 0,
+    `CurrentVersion` TEXT NULL,
+    `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0,
+    `Language` INT NOT NULL DEFAULT 0
 );

@@ -10,5 +10,7 @@ namespace TorroRex.Entities.Database.Models
         public DeviceType DeviceType { get; set; }
         public string CurrentVersion { get; set; }
         public bool IsDeleted { get; set; }
+
+        public ServiceLanguage Language { get; set; }
     }
 }

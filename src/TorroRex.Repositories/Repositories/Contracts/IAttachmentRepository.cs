@@ -22,5 +22,8 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task<IEnumerable<Attachment>> GetProductsAttachments(int productId);
         Task<IEnumerable<Attachment>> GetProductsAttachments(int productId, ServiceLanguage language);
         Task Delete(IEnumerable<Attachment> attachments);
+        Task<IEnumerable<Attachment>> Get(IEnumerable<int> ids);
+        Task<IEnumerable<Attachment>> GetBenefitImages(int benefitId, AttachmentCategory category, ServiceLanguage language);
+        Task<Attachment> GetBenefitHeader(int benefitId, ServiceLanguage language = ServiceLanguage.English);
     }
 }

@@ -56,5 +56,12 @@ namespace TorroRex.Services.Strategies.Email
         protected const string TEMPLATE_C = "<tr><td><p>{contentText}</p></td></tr><tr><td><p>{addressText}<br>{districtText}<br>{cityText}<br>{postCodeText}</p></td></tr>{orderSummary}<tr><td><table width=\"100%\"><tr><td><b>{totalTitle}</b></td><td align=\"right\"><b>{totalValue}</b></td></tr></table></td></tr>";
 
         protected const string TEMPLATE_D = "<tr><td><p style=\"white-space: pre-line\">{contentText}</p></td></tr><tr><td><h3>{orderSummaryTitle}</h3><table width=\"100%\"><tr><td>{subtotalTitle}</td><td align=\"right\">{subtotalValue}</td></tr><tr><td>{vatTitle}</td><td align=\"right\">{vatValue}</td></tr><tr><td><b>{totalTitle}</b></td><td align=\"right\"><b>{totalValue}</b></td></tr></table></td></tr>";
+
+        protected Uri _baseUri => new Uri(_config.General.BackendUrl);
+
+        public virtual async Task Send(ServiceLanguage language, T emailData, string[] emails)
+        {
+            await _emailService.SendHtmlViaSmtp(emails, Subject(language, emailData), GetContent(language, emailData));
+        }
     }
 }
