@@ -17,6 +17,7 @@ using TorroRex.Services.Base;
 using TorroRex.Services.Exporting;
 using TorroRex.Services.Exporting.Contracts;
 using TorroRex.Services.Services;
+using TorroRex.Services.Services.Benefits;
 using TorroRex.Services.Services.Contracts;
 using TorroRex.Services.Strategies.Email;
 using TorroRex.Services.Services.Semati;
@@ -214,6 +215,24 @@ namespace TorroRex.API
             services.AddScoped<IClientReferralCodeInfoService, ClientReferralCodeInfoService>();
             // PromoCodeService, AcquisitionPromoCodeLogService and ReferralCodeLogService wait for UtilityHuaweiService (it needs ClientService),
             // PromoCodeService also for PrimaryPlanService and SecondaryPlanService, ReferralCodeLogService also for CommitmentService.
+            // Area B
+            services.AddScoped<IBenefitRepository, BenefitRepository>();
+            services.AddScoped<INotificationRepository, NotificationRepository>();
+            services.AddScoped<INotificationService, NotificationService>();
+            services.AddScoped<IBenefitValidationPickupStrategy, BenefitValidationPickupStrategy>();
+            services.AddScoped<IBenefitAttachmentService, BenefitAttachmentService>();
+            services.AddScoped<BenefitExperienceValidationStrategy>();
+            services.AddScoped<BenefitExploreValidationStrategy>();
+            services.AddScoped<BenefitVoucherValidationStrategy>();
+            services.AddScoped<IEmailSendingStrategy<RedeemBenefitEmailData>, RedeemBenefitEmailStrategy>();
+            services.AddScoped<IRedeemedBenefitRepository, RedeemedBenefitRepository>();
+            services.AddScoped<IBenefitGameRepository, BenefitGameRepository>();
+            services.AddScoped<IBenefitGamePaymentRepository, BenefitGamePaymentRepository>();
+            services.AddScoped<ISharedBenefitsRepository, SharedBenefitsRepository>();
+            services.AddScoped<ISharedBenefitsConfigurationRepository, SharedBenefitsConfigurationRepository>();
+            services.AddScoped<IBlueIDsTicketsRepository, BlueIDsTicketsRepository>();
+            // RedeemedBenefitService, BenefitGameService and SharedBenefitsService wait for the client, Huawei account,
+            // accounts-receivable, client-plan and sign-in services their constructors take.
             // ProductService waits for the OTO delivery service.
             // Area O1
             services.AddScoped<IDeliveryOrderDetailsRepository, DeliveryOrderDetailsRepository>();

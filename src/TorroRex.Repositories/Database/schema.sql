@@ -107,6 +107,7 @@ CREATE TABLE IF NOT EXISTS `Attachment` (
     `CarouselEntityId` INT NULL,
     `HeroPackageId` INT NULL,
     `AddedBy` INT NULL,
+    `BenefitId` INT NULL,
     `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
 );
 
@@ -124,7 +125,18 @@ CREATE TABLE IF NOT EXISTS `Benefit` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `NameEN` TEXT NULL,
     `NameAR` TEXT NULL,
-    `IsActive` TINYINT(1) NOT NULL DEFAULT 0
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0,
+    `Type` INT NOT NULL DEFAULT 0,
+    `Status` INT NOT NULL DEFAULT 0,
+    `DescriptionEN` TEXT NULL,
+    `DescriptionAR` TEXT NULL,
+    `Price` DECIMAL(18,4) NULL,
+    `IsLimitedToOneUser` TINYINT(1) NULL,
+    `IsRandomWinnerSelection` TINYINT(1) NOT NULL DEFAULT 0,
+    `StartDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `EndDate` DATETIME(6) NULL,
+    `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0,
+    `GameConfigurationId` INT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `BlacklistedNationalID` (
@@ -284,7 +296,8 @@ CREATE TABLE IF NOT EXISTS `ClientDeviceDetails` (
     `Token` TEXT NULL,
     `DeviceType` INT NOT NULL DEFAULT 0,
     `CurrentVersion` TEXT NULL,
-    `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0
+    `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0,
+    `Language` INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `ClientInterest` (
@@ -507,6 +520,26 @@ CREATE TABLE IF NOT EXISTS `FreeUnit` (
     `GuestOrder` INT NULL
 );
 
+CREATE TABLE IF NOT EXISTS `GameConfiguration` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Name` TEXT NULL,
+    `Configuration` TEXT NULL,
+    `AddedBy` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedBy` INT NULL,
+    `ModifiedDate` DATETIME(6) NULL
+);
+
+CREATE TABLE IF NOT EXISTS `GamePayment` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `GameConfigurationId` INT NOT NULL DEFAULT 0,
+    `Amount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `Status` INT NOT NULL DEFAULT 0,
+    `Message` TEXT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
+);
+
 CREATE TABLE IF NOT EXISTS `HeroPackage` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `TitleEN` TEXT NULL,
@@ -609,6 +642,20 @@ CREATE TABLE IF NOT EXISTS `Nationality` (
     `NameEN` TEXT NULL,
     `NameAR` TEXT NULL,
     `SematiNationalityId` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `Notification` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Token` TEXT NULL,
+    `Purpose` INT NOT NULL DEFAULT 0,
+    `Title` TEXT NULL,
+    `Body` TEXT NULL,
+    `MessageId` TEXT NULL,
+    `Error` TEXT NULL,
+    `Status` INT NOT NULL DEFAULT 0,
+    `BenefitId` INT NULL,
+    `Created` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
 );
 
 CREATE TABLE IF NOT EXISTS `NumberCategoryMapping` (
@@ -817,6 +864,7 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `NameEN` TEXT NULL,
     `NameAR` TEXT NULL,
     `SecondaryPlanOfferingId` TEXT NULL,
+    `SuppofferId` TEXT NULL,
     `HasUnlimitedData` TINYINT(1) NOT NULL DEFAULT 0,
     `HasESim` TINYINT(1) NOT NULL DEFAULT 0,
     `ESimPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
@@ -980,6 +1028,18 @@ CREATE TABLE IF NOT EXISTS `RecurringPayment` (
     `RegistrationId` TEXT NULL,
     `CardholderInitiatedTransactionID` TEXT NULL,
     `LastTransactionPaymentId` INT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `RedeemedBenefit` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `BenefitId` INT NOT NULL DEFAULT 0,
+    `PromoCode` TEXT NULL,
+    `ClientId` INT NULL,
+    `Status` INT NOT NULL DEFAULT 0,
+    `DeliveryAddress` TEXT NULL,
+    `DeliveryState` INT NOT NULL DEFAULT 0,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `RedeemedDate` DATETIME(6) NULL
 );
 
 CREATE TABLE IF NOT EXISTS `ReferralCodeBonus` (
@@ -1199,6 +1259,30 @@ CREATE TABLE IF NOT EXISTS `Settings` (
     `Value` TEXT NULL
 );
 
+CREATE TABLE IF NOT EXISTS `SharedBenefits` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `OfferingId` TEXT NULL,
+    `PlanName` TEXT NULL,
+    `LocalMinutes` DOUBLE NOT NULL DEFAULT 0,
+    `Data` DOUBLE NOT NULL DEFAULT 0,
+    `SMS` DOUBLE NOT NULL DEFAULT 0,
+    `SocialMedia` DOUBLE NOT NULL DEFAULT 0,
+    `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0,
+    `AddedBy` INT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `ModifiedBy` INT NULL,
+    `ModifiedDate` DATETIME(6) NULL
+);
+
+CREATE TABLE IF NOT EXISTS `SharedBenefitsConfiguration` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `OfferingId` TEXT NULL,
+    `SocialMedia` TEXT NULL,
+    `Data` TEXT NULL,
+    `LocalMinute` TEXT NULL,
+    `SMS` TEXT NULL
+);
+
 CREATE TABLE IF NOT EXISTS `SharedBenefitsHistory` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `ClientId` INT NOT NULL DEFAULT 0,
@@ -1206,7 +1290,8 @@ CREATE TABLE IF NOT EXISTS `SharedBenefitsHistory` (
     `SharedCount` INT NOT NULL DEFAULT 0,
     `TransfereeNickName` TEXT NULL,
     `TransfereeMsisdn` TEXT NULL,
-    `OfferingId` TEXT NULL
+    `OfferingId` TEXT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
 );
 
 CREATE TABLE IF NOT EXISTS `SimCard` (

@@ -15,5 +15,12 @@ namespace TorroRex.Repositories.Repositories
         {
             return _dataStore.QueryFirstOrDefault<CurrentClientPlan>("SELECT * FROM `CurrentClientPlan` WHERE `MSISDN` = @msisdn ORDER BY `Id` DESC LIMIT 1", new { msisdn });
         }
+
+        public Task<CurrentClientPlan> GetCurrentClientPlan(string phoneNumber, string offeringId)
+        {
+            return _dataStore.QueryFirstOrDefault<CurrentClientPlan>(
+                "SELECT * FROM `CurrentClientPlan` WHERE `MSISDN` = @phoneNumber AND `OfferingId` = @offeringId ORDER BY `Id` DESC LIMIT 1",
+                new { phoneNumber, offeringId });
+        }
     }
 }

@@ -7,5 +7,6 @@ namespace TorroRex.Repositories.Repositories
     public interface ICurrentClientPlanRepository : IBaseRepository<CurrentClientPlan>
     {
         Task<CurrentClientPlan> GetClientPlanByPhoneNumber(string msisdn);
+        Task<CurrentClientPlan> GetCurrentClientPlan(string phoneNumber, string offeringId);
     }
 }

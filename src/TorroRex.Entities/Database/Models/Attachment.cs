@@ -23,6 +23,7 @@ namespace TorroRex.Entities.Database.Models
         public int? CarouselEntityId { get; set; }
         public int? HeroPackageId { get; set; }
         public int? AddedBy { get; set; }
+        public int? BenefitId { get; set; }
         public DateTime AddedDate { get; set; }
 
         public Attachment()
@@ -49,6 +50,7 @@ namespace TorroRex.Entities.Database.Models
             SecondaryPlanId = null;
             PlanCategoryId = null;
             CarouselEntityId = null;
+            BenefitId = null;
         }
     }
 }

@@ -1,3 +1,4 @@
+using TorroRex.Entities.API.Models.BenefitModels;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using TorroRex.Entities.API.Models.Base;
@@ -11,5 +12,9 @@ namespace TorroRex.Repositories.Repositories.Contracts
     public interface IBenefitRepository : IBaseRepository<Benefit>
     {
         Task<IEnumerable<Benefit>> GetAllActive();
+
+        Task<IEnumerable<BenefitPushNotificationView>> GetBenefitNotificationView(int benefitId);
+
+        Task<Benefit> GetByGame(int gameId);
     }
 }

@@ -23,5 +23,9 @@ namespace TorroRex.Entities.API.Models.ClientModels.Mobile
             PlanOfferingId = primaryPlan?.OfferingId;
             PaymentType = primaryPlan?.PaymentType;
         }
+
+        public int Id { get; set; }
+
+        public ClientStatus Status { get; set; }
     }
 }
