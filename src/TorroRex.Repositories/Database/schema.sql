@@ -1307,13 +1307,6 @@ CREATE TABLE IF NOT EXISTS `SmsMessage` (
     `Timestamp` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
 );
 
-CREATE TABLE IF NOT EXISTS `SmsMessagePart` (
-    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `WholeMessageId` INT NOT NULL DEFAULT 0,
-    `MessageId` TEXT NULL,
-    `Status` INT NOT NULL DEFAULT 0
-);
-
 CREATE TABLE IF NOT EXISTS `SmsPhoneNumber` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `SerialNumber` TEXT NULL,
@@ -1445,4 +1438,21 @@ CREATE TABLE IF NOT EXISTS `WebsiteMetadata` (
     `DescriptionEN` TEXT NULL,
     `DescriptionAR` TEXT NULL,
     `Keywords` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `SmsMessagePart` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `WholeMessageId` INT NOT NULL DEFAULT 0,
+    `MessageId` TEXT NULL,
+    `Status` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `ClientDeviceDetails` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NULL,
+    `Token` TEXT NULL,
+    `DeviceType` INT NOT NULL DEFAULT 0,
+    `CurrentVersion` TEXT NULL,
+    `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0,
+    `Language` INT NOT NULL DEFAULT 0
 );
