@@ -92,6 +92,9 @@ namespace TorroRex.API
             services.AddScoped<IUserClaimRepository, UserClaimRepository>();
             services.AddScoped<IEarlyAccessCodeRepository, EarlyAccessCodeRepository>();
             services.AddScoped<IEarlyAccessCodeService, EarlyAccessCodeService>();
+            services.AddScoped<IOTPCodeService, OTPCodeService>();
+            services.AddScoped<IOTPCodeRepository, OTPCodeRepository>();
+            services.AddScoped<IEmailVerficationService, EMailVerificationService>();
             services.AddScoped<IEmailSendingStrategy<ChangePasswordEmailData>, ChangePasswordEmailStrategy>();
             services.AddScoped<IEmailSendingStrategy<ForgotPasswordEmailData>, ForgotPasswordEmailStrategy>();
             services.AddScoped<IEmailSendingStrategy<EmailVerificationData>, EmailVerificationStrategy>();
@@ -284,6 +287,14 @@ namespace TorroRex.API
             services.AddScoped<ILineTerminationRepository, LineTerminationRepository>();
             services.AddScoped<ILineTempSuspensionRepository, LineTempSuspensionRepository>();
             services.AddScoped<ICarouselEntityRepository, CarouselEntityRepository>();
+            // Joined once the areas their constructors need had come in.
+            services.AddScoped<IInterestService, InterestService>();
+            services.AddScoped<IRedeemedBenefitService, RedeemedBenefitService>();
+            services.AddScoped<IInventoryHuaweiService, InventoryHuaweiService>();
+            services.AddScoped<IRechargeHuaweiService, RechargeHuaweiService>();
+            services.AddScoped<ICarouselEntityService, CarouselEntityService>();
+            services.AddScoped<IAccountsReceivablesHuaweiService, AccountsReceivablesHuaweiService>();
+            services.AddScoped<IInternationalTransferService, InternationalTransferService>();
             return services;
         }
     }

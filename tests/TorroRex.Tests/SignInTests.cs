@@ -270,5 +270,28 @@ namespace TorroRex.Tests
             Assert.Contains(mails, m => m.Contains("7315"));
             Assert.Contains(mails, m => m.Contains("Failed login attempt"));
         }
+
+        [Fact]
+        public async Task ConfirmationCodesAreSentByMailAndSmsAndExpireAfterWrongTries()
+        {
+            using var scope = _fixture.Scope();
+            var otp = scope.ServiceProvider.GetOTPCodeService();
+            var email = Guid.NewGuid().ToString("N").Substring(0, 10) + "@example.com";
+            await scope.ServiceProvider.GetRequiredService<Services.Services.Contracts.IEmailVerficationService>().SendConfirmationOTP(new Entities.API.Models.Auth.Mobile.EmailVerify { Email = email }, ServiceLanguage.English);
+            var mailed = System.Text.RegularExpressions.Regex.Match(ReceivedMail(email), @"verification code is (\d{4})").Groups[1].Value;
+            await otp.ValidateConfirmationCode(email, mailed, OTPType.Email);
+
+            var phone = "55" + Random.Shared.Next(1000000, 9999999);
+            await otp.SendPhoneConfirmationCode(new Entities.API.Models.Auth.Mobile.PhoneNumberMobile { PhoneNumber = "+966" + phone, ActionType = ActionType.ForgotPassword }, ServiceLanguage.English);
+            var sms = string.Concat(SmscStandIn.Received.Where(m => m.To == "966" + phone).Select(m => m.Text));
+            var code = System.Text.RegularExpressions.Regex.Match(sms, @"Please use (\d{4}) to verify").Groups[1].Value;
+            var wrong = code == "0000" ? "1111" : "0000";
+            Assert.Equal(KSAExceptionCode.OTP.OtpConfirmationCodeInvalid, (await Assert.ThrowsAsync<KSAException>(() => otp.ValidateConfirmationCode(phone, wrong, OTPType.SMS))).Code);
+            Assert.Equal(KSAExceptionCode.OTP.OtpConfirmationCodeInvalid, (await Assert.ThrowsAsync<KSAException>(() => otp.ValidateConfirmationCode("0" + phone, wrong, OTPType.SMS))).Code);
+            Assert.Equal(KSAExceptionCode.OTP.OtpExpired, (await Assert.ThrowsAsync<KSAException>(() => otp.ValidateConfirmationCode(phone, wrong, OTPType.SMS))).Code);
+            Assert.Equal(KSAExceptionCode.OTP.OtpExpired, (await Assert.ThrowsAsync<KSAException>(() => otp.ValidateConfirmationCode(phone, code, OTPType.SMS))).Code);
+            Assert.Equal(KSAExceptionCode.OTP.OtpRecordNotExist, (await Assert.ThrowsAsync<KSAException>(() => otp.ValidateConfirmationCode("551234567", code, OTPType.SMS))).Code);
+            Assert.Equal(KSAExceptionCode.Client.InvalidMobileNumber, (await Assert.ThrowsAsync<KSAException>(() => otp.SendPhoneConfirmationCode(new Entities.API.Models.Auth.Mobile.PhoneNumberMobile { PhoneNumber = "12345", ActionType = ActionType.Login }, ServiceLanguage.English))).Code);
+        }
     }
 }

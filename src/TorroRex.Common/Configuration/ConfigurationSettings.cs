@@ -94,6 +94,16 @@ namespace TorroRex.Common.Configuration
         {
             return Environment == "Production";
         }
+
+        public bool IsStaging()
+        {
+            return Environment == "Staging";
+        }
+
+        public bool IsDevelopment()
+        {
+            return Environment == "Development";
+        }
         public bool ShowVanityNumbers { get; set; }
         public int DelaySuppOfferSubscription { get; set; }
         public int FUPInGBPerDay { get; set; }

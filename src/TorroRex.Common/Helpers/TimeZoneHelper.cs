@@ -12,7 +12,7 @@ namespace TorroRex.Common.Helpers
             return ArabTimeZone;
         }
 
-        public static DateTime ToARTimeZone(DateTime utc)
+        public static DateTime ToARTimeZone(this DateTime utc)
         {
             return TimeZoneInfo.ConvertTimeFromUtc(DateTime.SpecifyKind(utc, DateTimeKind.Utc), ArabTimeZone);
         }

@@ -670,6 +670,16 @@ CREATE TABLE IF NOT EXISTS `NumberCategoryMapping` (
     `HasDiscount` TINYINT(1) NOT NULL DEFAULT 0
 );
 
+CREATE TABLE IF NOT EXISTS `OTPCode` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `PhoneNumber` TEXT NULL,
+    `Email` TEXT NULL,
+    `ConfirmationCode` TEXT NULL,
+    `Type` INT NOT NULL DEFAULT 0,
+    `RetryCount` INT NOT NULL DEFAULT 0,
+    `AddedDate` DATETIME(6) NULL
+);
+
 CREATE TABLE IF NOT EXISTS `Offer` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `TitleEN` TEXT NULL,

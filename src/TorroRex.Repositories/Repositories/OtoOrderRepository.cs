@@ -158,5 +158,13 @@ namespace TorroRex.Repositories.Repositories
         {
             return _dataStore.Query<SimOrderReportView>($"{REPORT_VIEW} WHERE o.`MSISDN` IS NOT NULL ORDER BY o.`AddedDate`");
         }
+
+        private static readonly OrderType[] SimOrderTypes = { OrderType.NewSim, OrderType.SimOnly, OrderType.ExtraSim, OrderType.JuniorBlue, OrderType.BlueJunior, OrderType.PortIn, OrderType.SimReplacement, OrderType.New };
+
+        // The latest order that delivers a SIM for the number.
+        public Task<OtoOrder> GetSimOrderByPhoneNumber(string msisdn)
+        {
+            return _dataStore.QueryFirstOrDefault<OtoOrder>("SELECT * FROM `OtoOrder` WHERE `MSISDN` = @msisdn AND `Type` IN @types ORDER BY `Id` DESC LIMIT 1", new { msisdn, types = SimOrderTypes });
+        }
     }
 }

@@ -48,5 +48,10 @@ namespace TorroRex.Repositories.Repositories
         {
             return _dataStore.QueryFirstOrDefault<RecurringPayment>($"SELECT * FROM `RecurringPayment` WHERE {LIVE} AND `Msisdn` = @msisdn ORDER BY `Id` DESC LIMIT 1", new { msisdn });
         }
+
+        public Task<RecurringPayment> GetLatestByMsisdn(string msisdn)
+        {
+            return GetByMsisdn(msisdn);
+        }
     }
 }

@@ -1,6 +1,8 @@
+using TorroRex.Entities.API.WebParams.Base;
+
 namespace TorroRex.Entities.API.WebParams
 {
-    public class OtpCodeParameters
+    public class OtpCodeParameters : WebParameters
     {
     }
 }

@@ -13,6 +13,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
     public interface IOtoOrderRepository : IBaseRepository<OtoOrder>
     {
         Task<OtoOrder> GetOrder(int id);
+        Task<OtoOrder> GetSimOrderByPhoneNumber(string msisdn);
         Task<OtoOrder> GetByOtoOrderId(string otoOrderId);
         Task<OtoOrder> GetLastPaidSimOrder(string msisdn, int clientId);
         Task<IEnumerable<PurchasedSim>> GetClientPurchasedSims(int clientId, bool onlyPaid);

@@ -13,6 +13,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task<IEnumerable<RecurringPayment>> GetAllByCreatorId(int creatorId);
         Task<RecurringPayment> GetByClientId(int clientId);
         Task<RecurringPayment> GetByMsisdn(string msisdn);
+        Task<RecurringPayment> GetLatestByMsisdn(string msisdn);
         Task SoftDeleteByClientId(int clientId);
     }
 }

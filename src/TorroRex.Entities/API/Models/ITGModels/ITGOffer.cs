@@ -8,5 +8,6 @@ namespace TorroRex.Entities.API.Models.ITGModels
         public string name { get; set; }
         public string description { get; set; }
         public decimal price { get; set; }
+        public string category { get; set; }
     }
 }

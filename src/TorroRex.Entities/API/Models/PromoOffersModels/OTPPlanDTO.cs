@@ -5,6 +5,6 @@ namespace TorroRex.Entities.API.Models.PromoOffersModels
         public string PlanUrl { get; set; }
         public string Name { get; set; }
         public string Validity { get; set; }
-        public decimal Price { get; set; }
+        public string Price { get; set; }
     }
 }

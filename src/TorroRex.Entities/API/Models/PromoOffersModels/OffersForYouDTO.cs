@@ -8,6 +8,7 @@ namespace TorroRex.Entities.API.Models.PromoOffersModels
     {
         public List<string> OfferIds { get; set; }
         public List<string> Names { get; set; }
+        public List<OfferForYou> Offers { get; set; } = new List<OfferForYou>();
 
         public OffersForYouDTO()
         {
@@ -17,6 +18,7 @@ namespace TorroRex.Entities.API.Models.PromoOffersModels
         {
             OfferIds = response?.offers?.Select(o => o.offerId).ToList() ?? new List<string>();
             Names = response?.offers?.Select(o => o.name).ToList() ?? new List<string>();
+            Offers = response?.offers?.Select(o => new OfferForYou(o)).ToList() ?? new List<OfferForYou>();
         }
     }
 }

@@ -1,0 +1,8 @@
+namespace TorroRex.Entities.Enums
+{
+    public enum OffersForYouCategory
+    {
+        Other,
+        MicroPromotion
+    }
+}
