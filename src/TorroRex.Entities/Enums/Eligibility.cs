@@ -6,6 +6,8 @@ namespace TorroRex.Entities.Enums
         Semati,
         Both,
         Hybrid,
-        MultiSim
+        MultiSim,
+        Family,
+        Individual
     }
 }

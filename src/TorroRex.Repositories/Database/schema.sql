@@ -272,7 +272,8 @@ CREATE TABLE IF NOT EXISTS `Client` (
     `GrandFatherNameAR` TEXT NULL,
     `PasswordResetToken` TEXT NULL,
     `PasswordResetTokenExpiration` DATETIME(6) NULL,
-    `Language` INT NOT NULL DEFAULT 0
+    `Language` INT NOT NULL DEFAULT 0,
+    `FailedAttempt` INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `ClientAddress` (

@@ -1,4 +1,5 @@
 using System;
+using TorroRex.Entities.API.Models.Auth.Mobile;
 using TorroRex.Entities.API.Models.HuaweiModels;
 using TorroRex.Entities.Enums;
 
@@ -39,6 +40,7 @@ namespace TorroRex.Entities.Database.Models
         public string PasswordResetToken { get; set; }
         public DateTime? PasswordResetTokenExpiration { get; set; }
         public ServiceLanguage Language { get; set; }
+        public int FailedAttempt { get; set; }
 
         public object Clone()
         {
@@ -59,6 +61,27 @@ namespace TorroRex.Entities.Database.Models
                 Status = ClientStatus.Active,
                 RegistrationDate = DateTime.UtcNow,
                 SubscriptionDate = DateTime.UtcNow
+            };
+        }
+    
+
+        // A new client from the sign-up form; the password key is the client's Guid, which hashed the password.
+        public static Client FromRegistrationInputs(RegistrationMobile registration, Guid passwordKey, ServiceLanguage language, string encryptedPassword)
+        {
+            return new Client
+            {
+                PhoneNumber = registration.PhoneNumber,
+                Email = registration.Email,
+                PaymentType = registration.PaymentType,
+                Nationality = registration.Nationality,
+                NationalityId = registration.NationalityId,
+                NationalityType = (byte?)registration.NationalityType,
+                Guid = passwordKey,
+                Password = encryptedPassword,
+                Language = language,
+                IsNewUser = true,
+                Status = ClientStatus.Active,
+                RegistrationDate = DateTime.UtcNow
             };
         }
     }

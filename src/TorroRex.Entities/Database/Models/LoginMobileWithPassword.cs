@@ -4,5 +4,10 @@ namespace TorroRex.Entities.Database.Models
     {
         public string Login { get; set; }
         public string Password { get; set; }
+
+        public void CleanUpInputs()
+        {
+            Login = Login?.Trim();
+        }
     }
 }

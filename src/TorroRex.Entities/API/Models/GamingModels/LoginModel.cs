@@ -4,5 +4,10 @@ namespace TorroRex.Entities.API.Models.GamingModels
     {
         public string Email { get; set; }
         public string Password { get; set; }
+
+        public void CleanUpInputs()
+        {
+            Email = Email?.Trim();
+        }
     }
 }

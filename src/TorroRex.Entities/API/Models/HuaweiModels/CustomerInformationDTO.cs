@@ -5,7 +5,7 @@ namespace TorroRex.Entities.API.Models.HuaweiModels
     public class CustomerInformationDTO
     {
         public string Email { get; set; }
-        public string Nationality { get; set; }
+        public int Nationality { get; set; }
         public long CustId { get; set; }
         public int Status { get; set; }
         public CustInfoCertificate Certificate { get; set; }
@@ -19,7 +19,7 @@ namespace TorroRex.Entities.API.Models.HuaweiModels
         {
             CustId = response?.Customer?.CustId ?? 0;
             Status = int.TryParse(response?.Customer?.Status, out var status) ? status : 0;
-            Nationality = response?.Customer?.Nationality;
+            Nationality = int.TryParse(response?.Customer?.Nationality, out var nationality) ? nationality : 0;
             Certificate = response?.Customer?.Certificate;
             Name = response?.Customer?.Name;
         }

@@ -4,5 +4,10 @@ namespace TorroRex.Entities.API.Models.Auth.Open
     {
         public string Username { get; set; }
         public string Password { get; set; }
+
+        public void CleanUpInputs()
+        {
+            Username = Username?.Trim();
+        }
     }
 }

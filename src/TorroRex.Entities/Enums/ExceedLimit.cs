@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.Enums
+{
+    public enum ExceedLimit
+    {
+        UserFailedLoginAttempt = 3
+    }
+}
