@@ -261,6 +261,22 @@ namespace TorroRex.API
             services.AddScoped<ILineTerminationRepository, LineTerminationRepository>();
             services.AddScoped<ILineTempSuspensionRepository, LineTempSuspensionRepository>();
             services.AddScoped<ICarouselEntityRepository, CarouselEntityRepository>();
+            // Area O2
+            services.AddScoped<IEContractService, EContractService>();
+            services.AddScoped<IPdfService, PdfService>();
+            services.AddScoped<IEsimInformationService, EsimInformationService>();
+            services.AddScoped<IPromissoryNoteService, PromissoryNoteService>();
+            services.AddScoped<IEInvoiceService, EInvoiceService>();
+            services.AddScoped<ITransactionHistoryViewRepository, TransactionHistoryViewRepository>();
+            services.AddScoped<IItemPurchasedRepository, ItemPurchasedRepository>();
+            services.AddScoped<ITransactionHistoryRepository, TransactionHistoryRepository>();
+            services.AddScoped<INumberPortabilityRepository, NumberPortabilityRepository>();
+            services.AddScoped<IEContractRepository, EContractRepository>();
+            services.AddScoped<IPromissoryNoteRepository, PromissoryNoteRepository>();
+            services.AddScoped<IPDFAttachmentService, PDFAttachmentService>();
+            services.AddScoped<IEmailSendingStrategy<EContractPdfEmailData>, EContractPdfEmailStrategy>();
+            // OnboardingService and NumberPortabilityService wait for the client, commitment and offer services
+            // (and NumberPortabilityService for the OTP code service) their constructors take.
             return services;
         }
     }

@@ -65,5 +65,7 @@ namespace TorroRex.Services.Base
         protected ILogger _Logger => _logger;
 
         protected GeneralSettings General => _config.General;
+
+        protected PdfConfigSettings PdfConfig => _config.PdfConfig;
     }
 }

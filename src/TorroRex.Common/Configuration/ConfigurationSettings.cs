@@ -49,6 +49,8 @@ namespace TorroRex.Common.Configuration
         public HuaweiTroubleTicketsSettings HuaweiTroubleTickets { get; set; }
         public TCCConfigSettings TCCConfig { get; set; }
         public BlueConfigSettings BlueConfig { get; set; }
+        public SalesAppSettings SalesApp { get; set; }
+        public PdfConfigSettings PdfConfig { get; set; }
     }
 
     public class ConnectionStringsSettings
@@ -113,6 +115,7 @@ namespace TorroRex.Common.Configuration
         public decimal ActivateSuspensionFees { get; set; }
         public decimal SuspensionFeesPerDay { get; set; }
         public string BenefitNotificationEmail { get; set; }
+        public string EInvoiceUrl { get; set; }
     }
 
     public class HuaweiSettings
@@ -394,5 +397,21 @@ namespace TorroRex.Common.Configuration
     public class BlueConfigSettings
     {
         public string BlueUnitMeasure { get; set; }
+    }
+
+    public class SalesAppSettings
+    {
+        public string Token { get; set; }
+        public string CreatePromissoryNote { get; set; }
+        public string CancelPromissoryNote { get; set; }
+        public string PromissoryNoteStatus { get; set; }
+        public string SimInfoUrl { get; set; }
+    }
+
+    public class PdfConfigSettings
+    {
+        public string InputFileName { get; set; }
+        public string InputFileNameAr { get; set; }
+        public string OutputDirectory { get; set; }
     }
 }

@@ -5,6 +5,13 @@ namespace TorroRex.Common.Exceptions
     public static partial class KSAExceptionCode
     {
         public const Interests Interest = Interests.Interest;
+        public static readonly Enum EContract_0001 = EContract.EContract_0001;
+        public static readonly Enum EContract_0002 = EContract.EContract_0002;
+        public static readonly Enum EContract_0003 = EContract.EContract_0003;
+        public static readonly Enum EContract_0004 = EContract.EContract_0004;
+        public static readonly Enum EContract_0006 = EContract.EContract_0006;
+        public static readonly Enum DownloadFile = Attachment.DownloadFile;
+        public static readonly Enum EsimInfo_MsisdnNotRegisteredForClient = EsimInfo.MsisdnNotRegisteredForClient;
         public static readonly Enum AdjustEventApiKeyInvalid = ApiKey.AdjustEventApiKeyInvalid;
         public static readonly Enum AdjustEventApiKeyMissing = ApiKey.AdjustEventApiKeyMissing;
         public static readonly Enum GeneralStoreNameError = FlatA.GeneralStoreNameError;
@@ -369,7 +376,8 @@ namespace TorroRex.Common.Exceptions
         public enum Attachment
         {
             InvalidIds = 4000,
-            SFTPUploadFailed = 4001
+            SFTPUploadFailed = 4001,
+            DownloadFile = 4002
         }
 
         public enum BlacklistedNationalID
@@ -1003,7 +1011,8 @@ namespace TorroRex.Common.Exceptions
 
         public enum Commitment
         {
-            ValueInvalid = 6500
+            ValueInvalid = 6500,
+            Commitment560001 = 560001
         }
 
         public enum PromoCode
@@ -1194,6 +1203,34 @@ namespace TorroRex.Common.Exceptions
             ClientIsInactive,
             BenefitIsExpired,
             InvalidJSON
+        }
+
+        public enum SalesApp
+        {
+            RequestFailed = 970001
+        }
+
+        public enum EContract
+        {
+            EContract_0001 = 980001,
+            EContract_0002 = 980002,
+            EContract_0003 = 980003,
+            EContract_0004 = 980004,
+            EContract_0006 = 980006,
+            EContractNotFound = 980007
+        }
+
+        public enum PromissoryNote
+        {
+            PromissoryNote600 = 990600,
+            PromissoryNote800 = 990800,
+            PromissoryNote1000 = 991000,
+            PreOrderPromissoryNoteStatusChanged = 991001
+        }
+
+        public enum EsimInfo
+        {
+            MsisdnNotRegisteredForClient = 995001
         }
     }
 }

@@ -4,6 +4,8 @@ namespace TorroRex.Entities.Enums
     {
         Id = 1,
         Iqama = 2,
-        Passport = 3
+        Passport = 3,
+        Citizen = 4,
+        Borrower = 5
     }
 }

@@ -4,6 +4,7 @@ namespace TorroRex.Entities.Enums
     {
         Active,
         UserSuccess,
-        Pending
+        Pending,
+        Cancelled
     }
 }

@@ -56,5 +56,9 @@ namespace TorroRex.Repositories.Base
         }
 
         public ICarouselEntityRepository CarouselEntityRepository => new CarouselEntityRepository(_dataStore);
+
+        public ITransactionHistoryRepository TransactionHistoryRepository => new TransactionHistoryRepository(_dataStore);
+
+        public IItemPurchasedRepository ItemPurchasedRepository => new ItemPurchasedRepository(_dataStore);
     }
 }

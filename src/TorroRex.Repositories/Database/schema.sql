@@ -308,7 +308,8 @@ CREATE TABLE IF NOT EXISTS `Commitment` (
     `NumberTier` INT NOT NULL DEFAULT 0,
     `NameEN` TEXT NULL,
     `NameAR` TEXT NULL,
-    `PrimaryPlanId` INT NOT NULL DEFAULT 0
+    `PrimaryPlanId` INT NOT NULL DEFAULT 0,
+    `CommitmentPeriod` INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `Country` (
@@ -761,7 +762,22 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `FreeSimCount` INT NOT NULL DEFAULT 0,
     `IsZeroPackage` TINYINT(1) NOT NULL DEFAULT 0,
     `OldPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
-    `HasDiscount` TINYINT(1) NOT NULL DEFAULT 0
+    `HasDiscount` TINYINT(1) NOT NULL DEFAULT 0,
+    `DataAllEN` TEXT NULL,
+    `DataAllAR` TEXT NULL,
+    `DataSocialEN` TEXT NULL,
+    `DataSocialAR` TEXT NULL,
+    `VoiceOnNetEN` TEXT NULL,
+    `VoiceOnNetAR` TEXT NULL,
+    `VoiceOffNetEN` TEXT NULL,
+    `VoiceOffNetAR` TEXT NULL,
+    `SMSAmountEN` TEXT NULL,
+    `SMSAmountAR` TEXT NULL,
+    `GigaCoinsEN` TEXT NULL,
+    `GigaCoinsAR` TEXT NULL,
+    `VoiceInternationalEN` TEXT NULL,
+    `VoiceInternationalAR` TEXT NULL,
+    `MonthlyCost` DECIMAL(18,4) NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `PrirenoCustomerLog` (
@@ -1018,7 +1034,9 @@ CREATE TABLE IF NOT EXISTS `SecondaryPlan` (
     `GigaCoinsEN` TEXT NULL,
     `GigaCoinsAR` TEXT NULL,
     `VoiceInternationalEN` TEXT NULL,
-    `VoiceInternationalAR` TEXT NULL
+    `VoiceInternationalAR` TEXT NULL,
+    `VoiceOffNetEN` TEXT NULL,
+    `VoiceOffNetAR` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `SecurityPIN` (
@@ -1257,4 +1275,64 @@ CREATE TABLE IF NOT EXISTS `ClientDeviceDetails` (
     `CurrentVersion` TEXT NULL,
     `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0,
     `Language` INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `EContract` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ContractId` TEXT NULL,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `SelectedPlanId` INT NOT NULL DEFAULT 0,
+    `SelectedPlanPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `SelectedNumberCategory` INT NOT NULL DEFAULT 0,
+    `SelectedCategoryPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `SelectedMsisdn` TEXT NULL,
+    `IsApproved` TINYINT(1) NOT NULL DEFAULT 0,
+    `CreatedAt` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `AssociatedOrderId` INT NOT NULL DEFAULT 0,
+    `ServerIP` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `ItemPurchased` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `TransactionId` INT NOT NULL DEFAULT 0,
+    `ItemName` TEXT NULL,
+    `ItemNameAr` TEXT NULL,
+    `Quantity` INT NOT NULL DEFAULT 0,
+    `UnitPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `TotalAmount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `VAT` DECIMAL(18,4) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `PortInRequest` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `CurrentOperatorId` INT NOT NULL DEFAULT 0,
+    `MSISDN` TEXT NULL,
+    `Status` INT NOT NULL DEFAULT 0,
+    `MNPStatus` INT NULL,
+    `RequestedAt` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
+);
+
+CREATE TABLE IF NOT EXISTS `PromissoryNote` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Status` INT NOT NULL DEFAULT 0,
+    `ClientMsisdn` TEXT NULL,
+    `OtoOrderId` TEXT NULL,
+    `CommitmentId` INT NOT NULL DEFAULT 0,
+    `MSISDN` TEXT NULL,
+    `ReferenceId` TEXT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
+);
+
+CREATE TABLE IF NOT EXISTS `TransactionHistory` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `PaymentId` INT NOT NULL DEFAULT 0,
+    `InvoiceNumber` TEXT NULL,
+    `InvoiceDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `TotalAmount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `VATAmount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `TotalAmountWithVat` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `FileName` TEXT NULL
 );

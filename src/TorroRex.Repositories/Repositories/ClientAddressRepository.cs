@@ -53,5 +53,10 @@ namespace TorroRex.Repositories.Repositories
         {
             return _dataStore.QueryFirstOrDefault<ClientAddress>("SELECT * FROM `ClientAddress` WHERE `ClientId` = @clientId ORDER BY `Id` DESC LIMIT 1", new { clientId });
         }
+
+        public Task<ClientAddress> GetNationalAddress(int clientId)
+        {
+            return _dataStore.QueryFirstOrDefault<ClientAddress>("SELECT * FROM `ClientAddress` WHERE `ClientId` = @clientId AND `IsNationalAddress` = 1 AND `IsDeleted` = 0 ORDER BY `Id` DESC LIMIT 1", new { clientId });
+        }
     }
 }

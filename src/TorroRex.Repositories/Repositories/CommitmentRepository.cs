@@ -1,6 +1,7 @@
 using TorroRex.Entities.Enums;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using TorroRex.Entities.API.Models.CommitmentModels;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Repositories.Base;
 using TorroRex.Repositories.Base.Contracts;
@@ -19,9 +20,9 @@ namespace TorroRex.Repositories.Repositories
             return _dataStore.Query<Commitment>("SELECT * FROM `Commitment` WHERE `PlanId` = @planId", new { planId });
         }
 
-        public Task<Commitment> GetClientPlan(int primaryPlanId, NumberTiers numberTier)
+        public Task<CommitmentGridView> GetClientPlan(int primaryPlanId, NumberTiers numberTier)
         {
-            return _dataStore.QueryFirstOrDefault<Commitment>("SELECT * FROM `Commitment` WHERE `PrimaryPlanId` = @primaryPlanId AND `NumberTier` = @numberTier ORDER BY `Id` LIMIT 1", new { primaryPlanId, numberTier });
+            return _dataStore.QueryFirstOrDefault<CommitmentGridView>("SELECT * FROM `Commitment` WHERE `PrimaryPlanId` = @primaryPlanId AND `NumberTier` = @numberTier ORDER BY `Id` LIMIT 1", new { primaryPlanId, numberTier });
         }
     }
 }

@@ -34,5 +34,10 @@ namespace TorroRex.Repositories.Repositories
         {
             return _dataStore.QueryFirstOrDefault<ExtraSimOtoOrder>("SELECT * FROM `ExtraSimOtoOrder` WHERE `MSISDN` = @msisdn ORDER BY `Id` DESC LIMIT 1", new { msisdn });
         }
+
+        public Task<ExtraSimOtoOrder> FindByOrderId(int orderId)
+        {
+            return _dataStore.QueryFirstOrDefault<ExtraSimOtoOrder>("SELECT * FROM `ExtraSimOtoOrder` WHERE `OtoOrderId` = @orderId ORDER BY `Id` LIMIT 1", new { orderId });
+        }
     }
 }

@@ -10,6 +10,7 @@ using TorroRex.Common.Exceptions;
 using TorroRex.Common.Helpers;
 using TorroRex.Entities.API.Models.AttachmentModels;
 using TorroRex.Services.Base;
+using TorroRex.Services.Helpers;
 using TorroRex.Services.Services.Contracts;
 using Renci.SshNet;
 
@@ -87,9 +88,9 @@ namespace TorroRex.Services.Services
         {
             return new ConnectionInfo(host.IP.ToString(),
                     host.Port,
-                    General.Sftp.Username,
+                    _config.Sftp.Username,
                     new AuthenticationMethod[]{
-                        new PasswordAuthenticationMethod(General.Sftp.Username,General.Sftp.Password)
+                        new PasswordAuthenticationMethod(_config.Sftp.Username,_config.Sftp.Password)
                     }   
                );
         }
@@ -130,7 +131,7 @@ namespace TorroRex.Services.Services
                 catch (Exception e)
                 {
                     _logger.LogError(e, "Error during attachment sftp upload: ");
-                    throw new KSAException(KSAExceptionCode.Attachment, e.Message);
+                    throw new KSAException(KSAExceptionCode.Attachment.SFTPUploadFailed, e.Message);
                 }
                 finally
                 {

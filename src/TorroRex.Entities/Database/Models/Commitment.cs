@@ -15,5 +15,7 @@ namespace TorroRex.Entities.Database.Models
         public string NameAR { get; set; }
 
         public int PrimaryPlanId { get; set; }
+
+        public int CommitmentPeriod { get; set; }
     }
 }

@@ -41,5 +41,21 @@ namespace TorroRex.Entities.Database.Models
         public decimal OldPrice { get; set; }
 
         public bool HasDiscount { get; set; }
+
+        public string DataAllEN { get; set; }
+        public string DataAllAR { get; set; }
+        public string DataSocialEN { get; set; }
+        public string DataSocialAR { get; set; }
+        public string VoiceOnNetEN { get; set; }
+        public string VoiceOnNetAR { get; set; }
+        public string VoiceOffNetEN { get; set; }
+        public string VoiceOffNetAR { get; set; }
+        public string SMSAmountEN { get; set; }
+        public string SMSAmountAR { get; set; }
+        public string GigaCoinsEN { get; set; }
+        public string GigaCoinsAR { get; set; }
+        public string VoiceInternationalEN { get; set; }
+        public string VoiceInternationalAR { get; set; }
+        public decimal MonthlyCost { get; set; }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using TorroRex.Entities.Enums;
 
 namespace TorroRex.Entities.Database.Models
@@ -9,5 +10,11 @@ namespace TorroRex.Entities.Database.Models
         public PromissoryNoteStatus Status { get; set; }
 
         public string ClientMsisdn { get; set; }
+
+        public string OtoOrderId { get; set; }
+        public int CommitmentId { get; set; }
+        public string MSISDN { get; set; }
+        public string ReferenceId { get; set; }
+        public DateTime AddedDate { get; set; }
     }
 }

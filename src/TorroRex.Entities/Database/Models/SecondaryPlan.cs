@@ -49,5 +49,8 @@ namespace TorroRex.Entities.Database.Models
         public string VoiceInternationalEN { get; set; }
 
         public string VoiceInternationalAR { get; set; }
+
+        public string VoiceOffNetEN { get; set; }
+        public string VoiceOffNetAR { get; set; }
     }
 }

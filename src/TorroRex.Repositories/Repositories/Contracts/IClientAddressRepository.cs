@@ -16,5 +16,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task ResetShippingAddress(IEnumerable<ClientAddress> addresses);
 
         Task<ClientAddress> GetLatestAddress(int clientId);
+
+        Task<ClientAddress> GetNationalAddress(int clientId);
     }
 }

@@ -1,6 +1,7 @@
 using TorroRex.Entities.Enums;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using TorroRex.Entities.API.Models.CommitmentModels;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Repositories.Base.Contracts;
 
@@ -11,6 +12,6 @@ namespace TorroRex.Repositories.Repositories.Contracts
 
         Task<IEnumerable<Commitment>> GetByPlan(int planId);
 
-        Task<Commitment> GetClientPlan(int primaryPlanId, NumberTiers numberTier);
+        Task<CommitmentGridView> GetClientPlan(int primaryPlanId, NumberTiers numberTier);
     }
 }

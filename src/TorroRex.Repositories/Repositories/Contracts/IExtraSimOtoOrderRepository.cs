@@ -14,5 +14,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task<IEnumerable<ExtraSimOtoOrder>> FindByOtoOrderId(int otoOrderId);
 
         Task<ExtraSimOtoOrder> Get(string msisdn);
+
+        Task<ExtraSimOtoOrder> FindByOrderId(int orderId);
     }
 }

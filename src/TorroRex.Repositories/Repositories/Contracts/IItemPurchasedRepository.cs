@@ -1,6 +1,9 @@
+using TorroRex.Entities.Database.Models;
+using TorroRex.Repositories.Base.Contracts;
+
 namespace TorroRex.Repositories.Repositories.Contracts
 {
-    public interface IItemPurchasedRepository
+    public interface IItemPurchasedRepository : IBaseRepository<ItemPurchased>
     {
     }
 }

@@ -6,10 +6,18 @@ using TorroRex.Entities.Enums;
 
 namespace TorroRex.Repositories.Repositories.Contracts
 {
-    public interface IPromissoryNoteRepository
+    public interface IPromissoryNoteRepository : IBaseRepository<PromissoryNote>
     {
         Task<PromissoryNote> GetByClientId(int clientId, PromissoryNoteStatus status);
 
         Task<PromissoryNote> GetPromissoryByClientMsisdn(string msisdn);
+
+        Task<PromissoryNote> Get(string referenceId);
+
+        Task<IEnumerable<PromissoryNote>> GetPromissoryByClientIdOrMsisdn(int clientId, string msisdn);
+
+        Task<PromissoryNote> GetPromissoryByMsisdnAndClientId(string msisdn, int clientId, PromissoryNoteStatus status);
+
+        Task UpdateStatus(string referenceId, PromissoryNoteStatus status);
     }
 }

@@ -1,6 +1,9 @@
+using TorroRex.Entities.Database.Models;
+using TorroRex.Repositories.Base.Contracts;
+
 namespace TorroRex.Repositories.Repositories.Contracts
 {
-    public interface ITransactionHistoryRepository
+    public interface ITransactionHistoryRepository : IBaseRepository<TransactionHistory>
     {
     }
 }

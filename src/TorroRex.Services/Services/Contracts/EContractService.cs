@@ -311,12 +311,12 @@ namespace TorroRex.Services.Services
         private async Task<IEnumerable<Nationality>> GetCachedNationalities()
         {
             string key = NATIONALITY_KEY;
-            if (Constants.General.CachingEnableFreeCache) _cache.Remove(key);
+            if (General.CachingEnableFreeCache) _cache.Remove(key);
             return await _cache.GetOrCreateAsync(key, async entry =>
             {
                 entry.AbsoluteExpirationRelativeToNow =
-                    TimeSpan.FromDays(Constants.General.cachingAbsoluteExpirationRelativeToNowDays);
-                entry.SetSlidingExpiration(TimeSpan.FromDays(Constants.General.cachingSlidingExpirationDays));
+                    TimeSpan.FromDays(General.cachingAbsoluteExpirationRelativeToNowDays);
+                entry.SetSlidingExpiration(TimeSpan.FromDays(General.cachingSlidingExpirationDays));
 
                 return await _nationalityRepository.GetAll();
             });

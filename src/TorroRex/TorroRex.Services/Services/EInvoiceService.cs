@@ -10,8 +10,6 @@ using TorroRex.Repositories.Base;
 using TorroRex.Repositories.Base.Contracts;
 using TorroRex.Repositories.Repositories.Contracts;
 using TorroRex.Services.Base;
-using TorroRex.Services.Base.Contracts;
-using TorroRex.Services.Mapper;
 using TorroRex.Services.Services.Contracts;
 using System;
 using System.Collections.Generic;
@@ -22,7 +20,6 @@ using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using TorroRex.Common.Exceptions;
 using TorroRex.Entities.API.Models.Base;
-using Attachment = TorroRex.Entities.API.Models.OTOModels.DTO.Attachment;
 
 namespace TorroRex.Services.Services
 {

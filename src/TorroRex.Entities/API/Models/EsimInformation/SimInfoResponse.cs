@@ -8,5 +8,8 @@ namespace TorroRex.Entities.API.Models.EsimInformation
         public List<ExtraSIMInfo> extraSIMs { get; set; }
 
         public string ICCID { get; set; }
+
+        public string MSISDN { get; set; }
+        public string ActivationCode { get; set; }
     }
 }

@@ -38,5 +38,14 @@ namespace TorroRex.Entities.API.Models.OTOModels.DTO
             SimType = sim.IsESIM == 1 ? Enums.SimType.Esim : Enums.SimType.Psim;
             IsPrimary = isPrimary;
         }
+
+        public SimDTO(SimInfoResponse sim, int clientId, string msisdn, bool isPrimary)
+        {
+            ClientId = clientId;
+            MSISDN = msisdn;
+            ICCID = sim.ICCID;
+            SimType = sim.IsESIM == 1 ? Enums.SimType.Esim : Enums.SimType.Psim;
+            IsPrimary = isPrimary;
+        }
     }
 }

@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.API.Models.SalesAppModels
+{
+    public class CheckStatusResponse
+    {
+        public string status { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace TorroRex.Entities.Enums
+{
+    public enum MNPStatus
+    {
+        Completed,
+        Cancelled,
+        Rejected
+    }
+}

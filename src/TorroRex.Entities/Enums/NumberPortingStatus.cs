@@ -1,0 +1,10 @@
+namespace TorroRex.Entities.Enums
+{
+    public enum NumberPortingStatus
+    {
+        SalesOrderCreated,
+        InProgress,
+        Completed,
+        Rejected
+    }
+}

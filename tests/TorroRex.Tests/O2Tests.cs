@@ -1,0 +1,363 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Threading.Tasks;
+using Microsoft.Extensions.Caching.Memory;
+using Microsoft.Extensions.DependencyInjection;
+using PdfSharpCore.Pdf.AcroForms;
+using PdfSharpCore.Pdf.IO;
+using TorroRex.Common.Exceptions;
+using TorroRex.Entities.API.Models.EContractModels;
+using TorroRex.Entities.API.Models.PromissoryNoteModels;
+using TorroRex.Entities.API.Models.SalesAppModels;
+using TorroRex.Entities.API.WebParams;
+using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Enums;
+using TorroRex.Repositories.Repositories.Contracts;
+using TorroRex.Services.Base;
+using TorroRex.Services.Services.Contracts;
+using TorroRex.StandIns;
+using Xunit;
+
+namespace TorroRex.Tests
+{
+    [Collection("BackEnd")]
+    public class O2Tests
+    {
+        private const string MailDir = "/tmp/torrorex-mail/new";
+        private static readonly object SalesAppLock = new object();
+        private readonly BackEndFixture _fixture;
+
+        public O2Tests(BackEndFixture fixture)
+        {
+            _fixture = fixture;
+        }
+
+        private static string NewNumber()
+        {
+            return "5" + RandomNumberGenerator.GetInt32(10000000, 99999999);
+        }
+
+        private static async Task<Client> AddClient(IServiceProvider services, Nationality nationality = null)
+        {
+            return await services.GetClientRepository().Add(new Client
+            {
+                Guid = Guid.NewGuid(), PhoneNumber = NewNumber(), FirstName = "Nora", LastName = "Saleh", FirstNameAR = "نورة", LastNameAR = "صالح",
+                Email = $"o2-{Guid.NewGuid():N}@example.com", NationalityId = RandomNumberGenerator.GetInt32(100000000, 999999999) + "1",
+                Nationality = nationality?.Id ?? 0
+            });
+        }
+
+        // The nationality list is cached on first read, so every test uses the first one stored.
+        private static async Task<Nationality> SomeNationality(IServiceProvider services)
+        {
+            var repository = services.GetNationalityRepository();
+            return (await repository.GetAll()).FirstOrDefault()
+                ?? await repository.Add(new Nationality { NameEN = "Saudi Arabia", NameAR = "السعودية", SematiNationalityId = 113 });
+        }
+
+        private static async Task<PrimaryPlan> AddPlan(IServiceProvider services)
+        {
+            return await services.GetPrimaryPlanRepository().Add(new PrimaryPlan
+            {
+                DisplayNameEN = "Go " + Guid.NewGuid().ToString("N").Substring(0, 6), DisplayNameAR = "باقة جو", Price = 115, PaymentType = PaymentType.Prepaid,
+                DataAllEN = "40 GB", DataAllAR = "40 جيجا", VoiceOnNetEN = "1000 min", VoiceOnNetAR = "1000 دقيقة"
+            });
+        }
+
+        private static string ReceivedMail(string marker)
+        {
+            for (var i = 0; i < 50; i++)
+            {
+                var found = Directory.Exists(MailDir) ? Directory.GetFiles(MailDir).Select(File.ReadAllText).FirstOrDefault(m => m.Contains(marker)) : null;
+                if (found != null)
+                {
+                    return found;
+                }
+                Task.Delay(100).Wait();
+            }
+            return null;
+        }
+
+        private static Dictionary<string, string> Fields(byte[] pdf)
+        {
+            using var document = PdfReader.Open(new MemoryStream(pdf), PdfDocumentOpenMode.ReadOnly);
+            var fields = document.AcroForm.Fields;
+            return fields.Names.ToDictionary(n => n, n => fields[n].Elements.GetString(PdfAcroField.Keys.V));
+        }
+
+        // A contract formed for a number, joined to its order as the order creators do.
+        private async Task<(Client Client, PrimaryPlan Plan, OtoOrder Order, EContract Contract)> FormContract(IServiceProvider services, ServiceLanguage language)
+        {
+            var nationality = await SomeNationality(services);
+            var client = await AddClient(services, nationality);
+            var plan = await AddPlan(services);
+            await services.GetClientAddressRepository().Add(new ClientAddress { ClientId = client.Id, City = "Riyadh", Province = "Olaya", Street = "King Fahd Rd", PostCode = "12211", IsNationalAddress = true });
+            var contracts = services.GetRequiredService<IEContractService>();
+            string msisdn = "59" + RandomNumberGenerator.GetInt32(1000000, 9999999);
+            var draft = await contracts.FormEContract(client.Id, language, new FormEContractRequest { SelectedPlanId = plan.Id, SelectedMsisdn = msisdn, SelectedNumberCategory = NumberTiers.Free });
+            var order = await services.GetOtoOrderRepository().Add(new OtoOrder { ClientId = client.Id, MSISDN = msisdn, SelectedPlanId = plan.Id, ICCID = "8996602" + msisdn, NumberTier = NumberTiers.International });
+            var repository = services.GetEContractRepository();
+            var contract = await repository.Find(draft.Id);
+            contract.AssociatedOrderId = order.Id;
+            await repository.Update(contract);
+            return (client, plan, order, contract);
+        }
+
+        private async Task EnsureContractSettings(IServiceProvider services)
+        {
+            var settings = services.GetRequiredService<IGlobalSettingsRepository>();
+            if (!(await settings.GetAll()).Any(s => s.Key == SettingsType.HuaweiRate))
+            {
+                await settings.Add(new Settings { Key = SettingsType.HuaweiRate, Value = "1" });
+                services.GetRequiredService<IMemoryCache>().Remove("GlobalSettings:get-all");
+            }
+            if (await services.GetMappingRepository().GetActiveNumberCategory(NumberTiers.International) == null)
+            {
+                await services.GetMappingRepository().Add(new NumberCategoryMapping { Category = NumberTiers.International, IsActive = true, Price = 30, DisplayNameEN = "International", DisplayNameAR = "دولي" });
+            }
+        }
+
+        [Fact]
+        public async Task EContractIsFormedApprovedFilledInItsPdfAndMailed()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            await EnsureContractSettings(services);
+            var (client, plan, order, contract) = await FormContract(services, ServiceLanguage.En);
+            var contracts = services.GetRequiredService<IEContractService>();
+
+            Assert.False(contract.IsApproved);
+            Assert.Equal(NumberTiers.International, contract.SelectedNumberCategory);
+            await contracts.Approve(order.Id);
+            Assert.True((await services.GetEContractRepository().Find(contract.Id)).IsApproved);
+
+            var shown = await contracts.GetContract(order.Id, ServiceLanguage.En);
+            Assert.Contains(shown.Items, i => i.Content.Contains(contract.ContractId));
+            Assert.Contains(shown.Items, i => i.Content.Contains(plan.DisplayNameEN));
+
+            await contracts.GeneratePdf(order.Id, ServiceLanguage.En);
+            var fields = Fields(await contracts.DownloadContract(contract.ContractId, ServiceLanguage.En));
+            Assert.Equal(contract.ContractId, fields["E-Contract ID"]);
+            Assert.Equal(plan.DisplayNameEN, fields["Bundle_Name"]);
+            Assert.Equal(client.FirstName + " " + client.LastName, fields["Customer_Name"]);
+            Assert.Equal("Riyadh\nOlaya\nKing Fahd Rd\n12211", fields["Address"]);
+            Assert.Equal(order.ICCID, fields["Serial_Number"]);
+            Assert.StartsWith("SAR 115", fields["Bundle_SIM"]);
+
+            await contracts.SendContractEmail(ServiceLanguage.En, order.Id, null, client.Id);
+            var mail = ReceivedMail(client.Email);
+            Assert.NotNull(mail);
+            Assert.Contains($"Contract_{contract.ContractId}.pdf", mail);
+        }
+
+        [Fact]
+        public async Task ArabicContractFillsTheArabicFormWithArabicNames()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            await EnsureContractSettings(services);
+            var (client, plan, order, contract) = await FormContract(services, ServiceLanguage.Arabic);
+            var contracts = services.GetRequiredService<IEContractService>();
+
+            // the contract's sections speak Arabic for ServiceLanguage.Arabic, its PDF for ServiceLanguage.Ar
+            var draft = await contracts.GetContract(order.Id, ServiceLanguage.Arabic);
+            Assert.Contains(draft.Items, i => i.Content.Contains(plan.DisplayNameAR));
+            var fields = Fields(await contracts.DownloadContract(contract.ContractId, ServiceLanguage.Ar));
+            Assert.Equal(plan.DisplayNameAR, fields["Bundle_Name"]);
+            Assert.Equal(client.FirstNameAR + " " + client.LastNameAR, fields["Customer_Name"]);
+            Assert.Equal("منصة رقمية", fields["Full_Name"]);
+            Assert.StartsWith("ريال", fields["Number_Fees"]);
+        }
+
+        [Fact]
+        public async Task ContractErrorsNameTheMissingClientOrContract()
+        {
+            using var scope = _fixture.Scope();
+            var contracts = scope.ServiceProvider.GetRequiredService<IEContractService>();
+            var missingClient = await Assert.ThrowsAsync<KSAException>(() => contracts.FormEContract(int.MaxValue, ServiceLanguage.En, new FormEContractRequest()));
+            Assert.Equal(KSAExceptionCode.EContract_0001, missingClient.Code);
+            var missingContract = await Assert.ThrowsAsync<KSAException>(() => contracts.GetContract(int.MaxValue, ServiceLanguage.En));
+            Assert.Equal(KSAExceptionCode.EContract_0004, missingContract.Code);
+            var notApproved = await Assert.ThrowsAsync<KSAException>(() => contracts.Approve(int.MaxValue));
+            Assert.Equal(KSAExceptionCode.EContract_0006, notApproved.Code);
+        }
+
+        [Fact]
+        public async Task BillPdfIsDownloadedAndCopiedToTheAttachmentServer()
+        {
+            using var scope = _fixture.Scope();
+            string name = $"bill-{Guid.NewGuid():N}.pdf";
+            byte[] bill = System.Text.Encoding.ASCII.GetBytes("%PDF-1.4 bill " + name);
+            HuaweiStandIn.BillFiles[name] = bill;
+            var uri = new Uri(new Uri(_fixture.StandIns.Urls.First()), "/huawei/bills/" + name);
+
+            string url = await scope.ServiceProvider.GetRequiredService<IPDFAttachmentService>().DownloadPdfFile(name, uri.ToString());
+
+            Assert.StartsWith(_fixture.Configuration["General:BackendUrl"] + "/attachments/billing/", url);
+            string copied = Path.Combine("/srv/torrorex/billing", url.Split('/').Last());
+            Assert.Equal(bill, File.ReadAllBytes(copied));
+        }
+
+        private static async Task<(Client Client, Commitment Commitment)> NoteClient(IServiceProvider services)
+        {
+            var client = await AddClient(services);
+            var plan = await AddPlan(services);
+            var commitment = await services.GetCommitmentRepository().Add(new Commitment { PrimaryPlanId = plan.Id, NumberTier = NumberTiers.Gold, CommitmentPeriod = 24 });
+            return (client, commitment);
+        }
+
+        [Fact]
+        public async Task PromissoryNoteIsCreatedCheckedSignedAndCancelledWhilePending()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var (client, commitment) = await NoteClient(services);
+            var notes = services.GetRequiredService<IPromissoryNoteService>();
+            var request = new PromissoryNoteDTO { PlanId = commitment.PrimaryPlanId, NumberTier = NumberTiers.Gold, OrderType = OrderType.MNP, MSISDN = "966" + NewNumber() };
+
+            var created = await notes.CreatePromissoryNote(request, client.Id);
+            Assert.False(string.IsNullOrEmpty(created.note_id));
+            var stored = await services.GetPromissoryNoteRepository().Get(created.note_id);
+            Assert.Equal(PromissoryNoteStatus.Pending, stored.Status);
+            Assert.Equal(created.OtoOrderId, stored.OtoOrderId);
+            Assert.Equal(request.MSISDN.Substring(3), stored.MSISDN);
+            Assert.Equal(client.NationalityId, SalesAppStandIn.Notes[created.note_id].NationalId);
+
+            var check = new PromissoryNoteStatusRequest { ReferenceId = created.note_id };
+            Assert.Equal(PromissoryNoteStatus.Pending, (await notes.CheckPromissoryNoteStatus(check)).Status);
+
+            // a second note for the same client cancels the pending one
+            var second = await notes.CreatePromissoryNote(request, client.Id);
+            Assert.Equal(PromissoryNoteStatus.Cancelled, (await services.GetPromissoryNoteRepository().Get(created.note_id)).Status);
+
+            SalesAppStandIn.Sign(second.note_id);
+            Assert.Equal(PromissoryNoteStatus.Active, (await notes.CheckPromissoryNoteStatus(new PromissoryNoteStatusRequest { ReferenceId = second.note_id })).Status);
+            Assert.Equal(SalesAppResult.Failed, (await notes.CancelPromissoryNote(new PromissoryNoteStatusRequest { ReferenceId = second.note_id })).Result);
+            Assert.Equal(PromissoryNoteStatus.Active, (await services.GetPromissoryNoteRepository().Get(second.note_id)).Status);
+        }
+
+        [Fact]
+        public async Task PromissoryNoteRulesRefuseWhatCannotBeNoted()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var (client, commitment) = await NoteClient(services);
+            var notes = services.GetRequiredService<IPromissoryNoteService>();
+            string msisdn = NewNumber();
+
+            var noCommitment = await Assert.ThrowsAsync<KSAException>(() => notes.CreatePromissoryNote(
+                new PromissoryNoteDTO { PlanId = commitment.PrimaryPlanId, NumberTier = NumberTiers.Diamond, OrderType = OrderType.MNP, MSISDN = msisdn }, client.Id));
+            Assert.Equal(KSAExceptionCode.Commitment.Commitment560001, noCommitment.Code);
+
+            var unverified = await Assert.ThrowsAsync<KSAException>(() => notes.CreatePromissoryNote(
+                new PromissoryNoteDTO { PlanId = commitment.PrimaryPlanId, NumberTier = NumberTiers.Gold, OrderType = OrderType.Sales, MSISDN = msisdn }, client.Id));
+            Assert.Equal(KSAExceptionCode.Order__MSISDN_Has_Not_Been_Verified, unverified.Code);
+
+            // a number another client's signed note holds
+            var other = await AddClient(services);
+            var held = await notes.CreatePromissoryNote(new PromissoryNoteDTO { PlanId = commitment.PrimaryPlanId, NumberTier = NumberTiers.Gold, OrderType = OrderType.MNP, MSISDN = msisdn }, other.Id);
+            SalesAppStandIn.Sign(held.note_id);
+            await notes.CheckPromissoryNoteStatus(new PromissoryNoteStatusRequest { ReferenceId = held.note_id });
+            var taken = await Assert.ThrowsAsync<KSAException>(() => notes.CreatePromissoryNote(
+                new PromissoryNoteDTO { PlanId = commitment.PrimaryPlanId, NumberTier = NumberTiers.Gold, OrderType = OrderType.MNP, MSISDN = msisdn }, client.Id));
+            Assert.Equal(KSAExceptionCode.PromissoryNote.PromissoryNote1000, taken.Code);
+
+            var unknown = await Assert.ThrowsAsync<KSAException>(() => notes.CheckPromissoryNoteStatus(new PromissoryNoteStatusRequest { ReferenceId = "unknown" }));
+            Assert.Equal(KSAExceptionCode.PromissoryNote.PromissoryNote600, unknown.Code);
+        }
+
+        // EInvoiceService posts to the sales app at http://localhost:8010; the stand-ins also listen there.
+        private static void SalesAppOnPort8010()
+        {
+            lock (SalesAppLock)
+            {
+                try
+                {
+                    using var probe = new TcpClient("127.0.0.1", 8010);
+                    return;
+                }
+                catch (SocketException)
+                {
+                }
+                StandInApp.Start("http://localhost:8010");
+            }
+        }
+
+        [Fact]
+        public async Task EInvoiceIsGeneratedStoredAndListedInTheHistory()
+        {
+            SalesAppOnPort8010();
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var client = await AddClient(services);
+            var invoices = services.GetRequiredService<IEInvoiceService>();
+            var request = new InvoiceRequest
+            {
+                InvoiceDate = DateTime.UtcNow.Date, TotalAmount = 100, VATAmount = 15,
+                Items = new List<Item>
+                {
+                    new Item { ItemName = "SIM", ItemNameAr = "شريحة", Quantity = 1, UnitPrice = 25, TotalAmount = 25, VAT = 3.75m },
+                    new Item { ItemName = "Plan", ItemNameAr = "باقة", Quantity = 1, UnitPrice = 75, TotalAmount = 75, VAT = 11.25m }
+                }
+            };
+
+            var invoice = await invoices.GenerateInvoice(request, client.Id, 77);
+            Assert.Equal(115m, invoice.TotalAmountWithVat);
+            // the sales app is sent the totals on the first item only
+            var sent = SalesAppStandIn.Invoices[invoice.FileName]["Items"].ToString();
+            Assert.Contains("\"UnitPrice\":100", sent);
+
+            var history = await invoices.GetInvoiceHistory(new InvoiceHistoryParameters { Page = 1, PerPage = 10 }, client.Id, ServiceLanguage.En);
+            var listed = Assert.Single(history.AllInvoices);
+            Assert.Equal(invoice.InvoiceNumber, listed.InvoiceNumber);
+            Assert.Equal(1, history.Count);
+            Assert.StartsWith(_fixture.Configuration["General:EInvoiceUrl"] + invoice.FileName, listed.InvoiceUrl);
+
+            var searched = await invoices.GetInvoiceHistory(new InvoiceHistoryParameters { Page = 1, PerPage = 10, Search = "115" }, client.Id, ServiceLanguage.En);
+            Assert.Single(searched.AllInvoices);
+            var before = await invoices.GetInvoiceHistory(new InvoiceHistoryParameters { Page = 1, PerPage = 10, ToDate = DateTime.UtcNow.Date.AddDays(-1) }, client.Id, ServiceLanguage.En);
+            Assert.Empty(before.AllInvoices);
+            Assert.Equal(0, before.Count);
+        }
+
+        [Fact]
+        public async Task EsimInformationIsGivenOnlyForTheClientsOwnESims()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var client = await AddClient(services);
+            string main = NewNumber(), extraEsim = NewNumber(), extraPhysical = NewNumber();
+            await services.GetClientMsisdnRepository().Add(new ClientMsisdn { ClientId = client.Id, PhoneNumber = main });
+            SalesAppStandIn.Sims[main] = new SalesAppStandIn.Sim
+            {
+                MSISDN = main, ICCID = "89966" + main, IsESIM = false,
+                ExtraSims =
+                {
+                    new SalesAppStandIn.Sim { MSISDN = extraEsim, ICCID = "89967" + extraEsim, IsESIM = true, ActivationCode = "LPA:1$smdp.local$" + extraEsim },
+                    new SalesAppStandIn.Sim { MSISDN = extraPhysical, ICCID = "89968" + extraPhysical, IsESIM = false }
+                }
+            };
+            var esims = services.GetRequiredService<IEsimInformationService>();
+
+            var info = await esims.GetEsimInformation("966" + extraEsim, client.Id);
+            Assert.Equal(extraEsim, info.MSISDN);
+            Assert.Equal("89967" + extraEsim, info.ICCID);
+            Assert.Equal("LPA:1$smdp.local$" + extraEsim, info.ActivationCode);
+
+            var listed = Assert.Single(await esims.GetAllEsimNumbers(main, client.Id));
+            Assert.Equal(extraEsim, listed.MSISDN);
+            foreach (var refused in new[] { extraPhysical, main, NewNumber() })
+            {
+                var error = await Assert.ThrowsAsync<KSAException>(() => esims.GetEsimInformation(refused, client.Id));
+                Assert.Equal(KSAExceptionCode.EsimInfo_MsisdnNotRegisteredForClient, error.Code);
+            }
+            var stranger = await AddClient(services);
+            var noLine = await Assert.ThrowsAsync<KSAException>(() => esims.GetEsimInformation(extraEsim, stranger.Id));
+            Assert.Equal(KSAExceptionCode.EsimInfo_MsisdnNotRegisteredForClient, noLine.Code);
+        }
+    }
+}
