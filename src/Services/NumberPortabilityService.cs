@@ -23,10 +23,10 @@ namespace TorroRex.Services.Services
 {
     public partial class NumberPortabilityService : BaseService, INumberPortabilityService
     {
-        public async Task<SubmitPortInResponseDTO> PortInSubmit(RequestPortInRequest request, int clientId, ServiceLanguage language, IndividualServiceExceptionFlag exceptionFlag = IndividualServiceExceptionFlag.None)
+        public async Task<SubmitPortInResponseDTO> RequestPortIn(RequestPortInRequest request, int clientId, IndividualServiceExceptionFlag exceptionFlag = IndividualServiceExceptionFlag.None, ServiceLanguage language = ServiceLanguage.Arabic)
         {
             _logger.LogInformation("PortIn-sim with request for order: {orderId}", request?.OrderId);
-            if (!bnm.General.EnableActivation) throw new KSAException(KSAExceptionCode.Activation.ActivationDisabled);
+            if (!_config.General.EnableActivation) throw new KSAException(KSAExceptionCode.Activation.ActivationDisabled);
 
             request.ICCID = request?.ICCID != null && request.ICCID.Any() ? request.ICCID.Where(iccid => !string.IsNullOrWhiteSpace(iccid)).ToList() : request.ICCID;
 
@@ -83,7 +83,7 @@ namespace TorroRex.Services.Services
 
             if (plan.IsBlue && plan.AllowedJuniorCount > 0)
             {
-                msIsdnPromoOperator = bnm.Huawei.FNFOfferingId;
+                msIsdnPromoOperator = _config.Huawei.FNFOfferingId;
             }
             (int result, dynamic returnObject) = await OrderHasDiscountCode(order.Id);
 
@@ -138,8 +138,8 @@ namespace TorroRex.Services.Services
                     secondaryPlan = await _utilityHuaweiService.PrepareMGMSecondaryPlanRequest(clientCode.PhoneNumber, plan, mgmPrimaryPlan);
 
                     mgmRewardItemId = mgmPrimaryPlan.PaymentType == PaymentType.Prepaid ?
-                        bnm.MGMConfig.PrepaidRewardItemId :
-                        bnm.MGMConfig.PostpaidRewardItemId;
+                        _config.MGMConfig.PrepaidRewardItemId :
+                        _config.MGMConfig.PostpaidRewardItemId;
 
                     discountPercentage = await _clientReferralcodeService.GetDiscountPercentage(clientCode.PhoneNumber, plan.OfferingId);
                 }
@@ -174,8 +174,8 @@ namespace TorroRex.Services.Services
                     throw new KSAException(KSAExceptionCode.Client.UnknownClientNationality);
                 }
 
-                var simList = new List<SimInfo> { new SimInfo(null, order.ICCID, isESim: order.SimType == SimType.eSIM) };
-                simList.AddRange(extraSimsOrder?.Select(x => new SimInfo(null, x?.ICCID, isESim: x.SimType == SimType.eSIM)));
+                var simList = new List<SimInfo> { new SimInfo(null, order.ICCID, isESimProfile: order.SimType == SimType.eSIM) };
+                simList.AddRange(extraSimsOrder?.Select(x => new SimInfo(null, x?.ICCID, isESimProfile: x.SimType == SimType.eSIM)));
 
                 IndividualServiceResponse? semati = null;
                 try
@@ -192,7 +192,7 @@ namespace TorroRex.Services.Services
                 }
                 catch (KSAException ksaException) when (ksaException.Code is KSAExceptionCode.Semati &&
                     (KSAExceptionCode.Semati)ksaException.Code == KSAExceptionCode.Semati.SemattiIndividualrNotFoundException &&
-                    bnm.DisabledServices.IsCorrectNationalityDisabled)
+                    _config.DisabledServices.IsCorrectNationalityDisabled)
                 {
                     throw new KSAException(KSAExceptionCode.General.SuspensionMessage);
                 }
@@ -241,7 +241,7 @@ namespace TorroRex.Services.Services
                 if (discountPercentage > 0)
                     planFees = Math.Floor(planFees.ApplyDiscount(discountPercentage));
 
-                decimal initialBalance = plan.SendInitialBalance && !bnm.DisabledServices.IsSendInitialBalanceDisabled ?
+                decimal initialBalance = plan.SendInitialBalance && !_config.DisabledServices.IsSendInitialBalanceDisabled ?
                     planFees :
                     decimal.Zero;
 
@@ -257,7 +257,7 @@ namespace TorroRex.Services.Services
                         initialBalance = (decimal)plan.Price.ConvertToHuaweiPrice(settings[SettingsType.HuaweiCurrencyRatio]);
                 }
 
-                var input = new CreateSaleOrderRequest(client, nationality, portabilityRequest, order.ICCID, op, order, plan, settings, bnm, initialBalance, mgmMsisdn, msIsdnPromoOperator, mgmRewardItemId, secondaryPlan);
+                var input = new CreateSaleOrderRequest(client, nationality, portabilityRequest, order.ICCID, op, order, plan, settings, _config, initialBalance, mgmMsisdn, msIsdnPromoOperator, mgmRewardItemId, secondaryPlan);
                 var commitmentResult = await _commitmentService.GetCommitmentByMsisdnAndClientId(order.MSISDN, clientId, language, order.OtoOrderId);
                 var isHybrid = plan?.IsHybrid ?? false;
                 CreateSaleOrderRspMsg? baseStatus = null;
@@ -270,7 +270,7 @@ namespace TorroRex.Services.Services
                         await _prirenoervice.CreateBlueCustomer(input, plan, clientId);
                     if (!string.IsNullOrEmpty(promoCode))
                     {
-                        if (promoCode.StartsWith(bnm.General.ReferralCodePrefix))
+                        if (promoCode.StartsWith(_config.General.ReferralCodePrefix))
                             await AddAppliedReferralLog(order.Id, promoCode, clientId, language);
 
                         else
@@ -303,7 +303,7 @@ namespace TorroRex.Services.Services
                         await _prirenoervice.CreateBlueCustomer(input, plan, clientId);
                     if (!string.IsNullOrEmpty(promoCode))
                     {
-                        if (promoCode.StartsWith(bnm.General.ReferralCodePrefix))
+                        if (promoCode.StartsWith(_config.General.ReferralCodePrefix))
                             await AddAppliedReferralLog(order.Id, promoCode, clientId, language);
 
                         else
@@ -339,7 +339,7 @@ namespace TorroRex.Services.Services
                         order.ClientAddressId,
                         language
                 ),
-                bnm.Huawei.MNPCheckInterval);
+                _config.Huawei.MNPCheckInterval);
             }
             catch (KSAException Ex)
             {

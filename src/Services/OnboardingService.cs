@@ -204,7 +204,7 @@ namespace TorroRex.Services.Services
         {
             if (planReplacement != null)
             {
-                List<AvailableOfferingDTO> offers = await _offeringHuaweiService.QueryAvailablePrimaryOfferings(phoneNumber);
+                var offers = await _offeringHuaweiService.QueryAvailablePrimaryOfferings(phoneNumber);
                 AvailableOfferingDTO offer = offers.FirstOrDefault(x => x.OfferingId == planReplacement.NewOfferingId);
                 if (offer == null)
                 {
@@ -322,7 +322,7 @@ namespace TorroRex.Services.Services
             }
 
             var address = await _clientAddressRepository.GetNationalAddress(client.Id);
-            BackgroundJob.Enqueue(() => _eContractService.SendContractEmail(language, order.Id, address?.Id ?? 0, client.Id));
+            BackgroundJob.Enqueue(() => _eContractService.SendContractEmail(language, order.Id, address == null ? 0 : address.Id, client.Id));
         }
 
         private async Task CompleteOrder(OrderType orderType, OtoOrder order, Client client)

@@ -275,8 +275,10 @@ namespace TorroRex.API
             services.AddScoped<IPromissoryNoteRepository, PromissoryNoteRepository>();
             services.AddScoped<IPDFAttachmentService, PDFAttachmentService>();
             services.AddScoped<IEmailSendingStrategy<EContractPdfEmailData>, EContractPdfEmailStrategy>();
-            // OnboardingService and NumberPortabilityService wait for the client, commitment and offer services
-            // (and NumberPortabilityService for the OTP code service) their constructors take.
+            services.AddScoped<IPlanReplacementRepository, PlanReplacementRepository>();
+            // OnboardingService and NumberPortabilityService compile but wait for what their constructors take: the client
+            // service (CL), the commitment and offer services (P), the Huawei account service (FreeUnitService, P), the
+            // referral and promo code log services (PR, waiting for UtilityHuaweiService) and, for porting, the OTP code service (A).
             return services;
         }
     }

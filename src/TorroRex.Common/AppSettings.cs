@@ -5,5 +5,7 @@ namespace TorroRex.Common
     public static class AppSettings
     {
         public static GeneralSettings General => ConfigurationSettings.Current.General;
+
+        public static HuaweiSettings Huawei => ConfigurationSettings.Current.Huawei;
     }
 }

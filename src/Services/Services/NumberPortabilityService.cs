@@ -13,30 +13,16 @@ using System.Threading.Tasks;
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using TorroRex.Entities.Database.Integration.EDAA.Models;
-using TorroRex.Entities.API.Models.HuaweiModels.eSim;
-using TorroRex.Entities.API.Models.HuaweiModels.Agreement;
 using Hangfire;
-using GlobalVariables = TorroRex.Common.CommonGlobalVariables;
+using GlobalVariables = TorroRex.Common.AppSettings;
 using TorroRex.Common;
 using TorroRex.Entities.Database.Models.Semati.IndividualService;
-using TorroRex.Entities.Database.Models.Semati.CommonService.Nationality;
-using TorroRex.Entities.Huawei.Models.SubscriberMgr.SubChange.MNP;
 using TorroRex.Entities.API.Models.SematiModels.IndividualService;
-using TorroRex.Entities.Exceptions.Huawei;
-using TorroRex.Entities.API.Models.HuaweiModels.Payment;
 using TorroRex.Repositories.Repositories.Contracts.Plans;
-using TorroRex.Entities.Database.Models.Plans;
-using TorroRex.Entities.API.Models.Plans;
-using TorroRex.Entities.Database.Integration.AddOns.FreeResources.ResponseModels;
 using TorroRex.Common.Extensions;
 using System.Globalization;
 using TorroRex.Entities.API.Models;
-using TorroRex.Entities.Database.Models.MyBrireRoSidekix;
-using TorroRex.Entities.Database.Models.Report.Sales;
-using TorroRex.Entities.API.Models.Orders;
 using ClosedXML.Excel;
-using TorroRex.Entities.Huawei.Models.SubscriberMgr.SubChange.Feature;
 
 namespace TorroRex.Services.Services
 {

@@ -51,6 +51,7 @@ namespace TorroRex.Common.Configuration
         public BlueConfigSettings BlueConfig { get; set; }
         public SalesAppSettings SalesApp { get; set; }
         public PdfConfigSettings PdfConfig { get; set; }
+        public MGMConfigSettings MGMConfig { get; set; }
     }
 
     public class ConnectionStringsSettings
@@ -116,6 +117,9 @@ namespace TorroRex.Common.Configuration
         public decimal SuspensionFeesPerDay { get; set; }
         public string BenefitNotificationEmail { get; set; }
         public string EInvoiceUrl { get; set; }
+        public bool EnableActivation { get; set; }
+        public int AllowedActivationTimeInMinutes { get; set; }
+        public string VanityNumbersSecurityFixReleaseDate { get; set; }
     }
 
     public class HuaweiSettings
@@ -141,6 +145,7 @@ namespace TorroRex.Common.Configuration
         public string CallScreenNumberOfferId { get; set; }
         public string CallScreenCountryOfferId { get; set; }
         public int MaxUsersForShare { get; set; }
+        public TimeSpan MNPCheckInterval { get; set; }
     }
 
     public class SematiSettings
@@ -351,6 +356,7 @@ namespace TorroRex.Common.Configuration
         public bool IsAutoPaymentDisabled { get; set; }
         public bool IsWebookTicketsDisabled { get; set; }
         public bool IsSharedBenefitsDisabled { get; set; }
+        public bool IsUnpickedNumberDisabled { get; set; }
     }
 
     public class MailChimpSettings
@@ -413,5 +419,11 @@ namespace TorroRex.Common.Configuration
         public string InputFileName { get; set; }
         public string InputFileNameAr { get; set; }
         public string OutputDirectory { get; set; }
+    }
+
+    public class MGMConfigSettings
+    {
+        public string PrepaidRewardItemId { get; set; }
+        public string PostpaidRewardItemId { get; set; }
     }
 }

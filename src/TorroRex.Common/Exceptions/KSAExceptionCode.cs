@@ -4,6 +4,18 @@ namespace TorroRex.Common.Exceptions
 {
     public static partial class KSAExceptionCode
     {
+        public static readonly Enum Payment_NotFound = Payment.NotFound;
+        public static readonly Enum Order_RecentActivationAttempted = Order.RecentActivationAttempted;
+        public static readonly Enum Order_PaymentNotCleared = Order.PaymentNotCleared;
+        public static readonly Enum Order_OrderNotFound = Order.OrderNotFound;
+        public static readonly Enum Order_NotReadyForActivation = Order.NotReadyForActivation;
+        public static readonly Enum Order_EsimReplacementNotAllowedDueToNewOfferingIsNotAvailable = Order.EsimReplacementNotAllowedDueToNewOfferingIsNotAvailable;
+        public static readonly Enum Huawei_RecordNotFound = Huawei.RecordNotFound;
+        public static readonly Enum Huawei_Huawei230472 = Huawei.Huawei230472;
+        public static readonly Enum Client_AccountNotFound = Client.AccountNotFound;
+        public static readonly Enum ClientMSISDN_AddFailed = ClientMSISDN.AddFailed;
+        public static readonly Enum Activation_ActivationSuspended = Activation.ActivationSuspended;
+        public static readonly Enum AcquisitionPromoCode_AddPromoCodeLogFailed = AcquisitionPromoCode.AddPromoCodeLogFailed;
         public const Interests Interest = Interests.Interest;
         public static readonly Enum EContract_0001 = EContract.EContract_0001;
         public static readonly Enum EContract_0002 = EContract.EContract_0002;
@@ -273,7 +285,10 @@ namespace TorroRex.Common.Exceptions
             UnAuthorizedAccess,
             InvalidParameters_MissingData,
             UnblockNIDEmailIsNull,
-            VALIDATION_ERROR
+            VALIDATION_ERROR,
+            General_Error_Occurred,
+            IncorrectParameters,
+            SuspensionMessage
         }
 
         public enum MeasureUnit
@@ -382,7 +397,9 @@ namespace TorroRex.Common.Exceptions
 
         public enum BlacklistedNationalID
         {
-            NotFound = 4020
+            NotFound = 4020,
+            IDBlacklisted,
+            NationalIdBlacklisted
         }
 
         public enum CareerVacancy
@@ -455,7 +472,8 @@ namespace TorroRex.Common.Exceptions
             MSISDNCouldNotBeEmpty,
             NationalityRequired,
             WrongHeader,
-            Client_InvalidId
+            Client_InvalidId,
+            AccountNotFound
         }
 
         public enum Country
@@ -666,14 +684,17 @@ namespace TorroRex.Common.Exceptions
             Huawei_Balance_Not_Enough = 230104,
             Huawei_QueryRechargeLogFailed = 230105,
             Huawei_Transferee_Customer_Not_Found = 230106,
-            Huawei_InvalidBenefitBalance = 230107
+            Huawei_InvalidBenefitBalance = 230107,
+            RecordNotFound
         }
 
         public enum Offer
         {
             AvailablePrimaryOfferingNotExist = 22001,
             NotFound = 22002,
-            Service_NumberHasNoPrimaryOffer = 22003
+            Service_NumberHasNoPrimaryOffer = 22003,
+            Primary_offer_not_found,
+            SelectedPlanNotFound
         }
 
         public enum Plan
@@ -683,7 +704,10 @@ namespace TorroRex.Common.Exceptions
             PlansNotFound = 21003,
             NotFound,
             MissingPlanId_Payment,
-            PlanNotFound
+            PlanNotFound,
+            NewUserPlanNotAllowed,
+            Plan_Not_Found,
+            Selected_plan_doesnt_match_the_simtype
         }
 
         public enum PrireNo
@@ -773,7 +797,15 @@ namespace TorroRex.Common.Exceptions
             SimNumberAssignedErrorCode = 4200,
             AssignNumberErrorCode = 4201,
             ServiceFeesDeductionErrorCode = 4202,
-            OrderStatusUpdateErrorCode = 4203
+            OrderStatusUpdateErrorCode = 4203,
+            ActivationDisabled,
+            ActivationServicesAreTemporarilyUnavailable,
+            Activation_is_disabled,
+            SimNotAvailable,
+            SimRedundant,
+            iccid_mustbe_sent_if_empty_in_primary_order,
+            invalid_iccid_count,
+            ActivationSuspended
         }
 
         public enum ActivationProcess
@@ -801,7 +833,15 @@ namespace TorroRex.Common.Exceptions
             ExistingOrder,
             HasActiveOrder,
             Order320001 = 320001,
-            Order320002 = 320002
+            Order320002 = 320002,
+            ActivationTooSoon,
+            NotFound,
+            NotPaid,
+            PaymentPending,
+            EsimReplacementNotAllowedDueToNewOfferingIsNotAvailable,
+            NotReadyForActivation,
+            PaymentNotCleared,
+            RecentActivationAttempted
         }
 
         public enum Ding
@@ -981,7 +1021,8 @@ namespace TorroRex.Common.Exceptions
             RecurringPaymentRecordFoundCompleted = 6222,
             Signature_Mismatch = 6223,
             TooManyActiveRecurringPayments = 6224,
-            UnableToRegisterOnMSISDN = 6225
+            UnableToRegisterOnMSISDN = 6225,
+            NotFound
         }
 
         public enum HyperPay
@@ -1006,7 +1047,8 @@ namespace TorroRex.Common.Exceptions
         public enum ClientMSISDN
         {
             ClientMSISDNNotFound = 6400,
-            NotFound = 61001
+            NotFound = 61001,
+            AddFailed
         }
 
         public enum Commitment
@@ -1049,7 +1091,8 @@ namespace TorroRex.Common.Exceptions
             OfferNotEligible = 63003,
             LimitReached = 63004,
             NotGenerated = 63005,
-            NotValidMSISDN = 63006
+            NotValidMSISDN = 63006,
+            ReferralCode_002
         }
 
         public enum AcquisitionPromoCode
@@ -1058,7 +1101,10 @@ namespace TorroRex.Common.Exceptions
             NotApplicable = 64002,
             ExpirePromoCode = 64003,
             AlreadyRedeemed = 64004,
-            WrongFile = 64005
+            WrongFile = 64005,
+            AcquisitionPromoCode_012,
+            AddPromoLog,
+            AddPromoCodeLogFailed
         }
 
         public enum Etisal
@@ -1231,6 +1277,11 @@ namespace TorroRex.Common.Exceptions
         public enum EsimInfo
         {
             MsisdnNotRegisteredForClient = 995001
+        }
+
+        public enum Portability
+        {
+            NoCurrentPortIn = 996001
         }
     }
 }

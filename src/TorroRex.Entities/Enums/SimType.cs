@@ -18,6 +18,8 @@ namespace TorroRex.Entities.Enums
         Sim,
         Prepaid,
         Blue,
-        physical
+        physical,
+        eSIM,
+        eSim
     }
 }

@@ -245,7 +245,8 @@ CREATE TABLE IF NOT EXISTS `Client` (
     `GrandFatherNameAR` TEXT NULL,
     `PasswordResetToken` TEXT NULL,
     `PasswordResetTokenExpiration` DATETIME(6) NULL,
-    `Language` INT NOT NULL DEFAULT 0
+    `Language` INT NOT NULL DEFAULT 0,
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `ClientAddress` (
@@ -286,7 +287,9 @@ CREATE TABLE IF NOT EXISTS `ClientMsisdn` (
     `SubscriberStatus` INT NOT NULL DEFAULT 0,
     `PaymentType` INT NOT NULL DEFAULT 0,
     `SimType` INT NULL,
-    `referralcode` TEXT NULL
+    `referralcode` TEXT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `SimTypeBeforeReplacement` INT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `ClientReferralCodeInfo` (
@@ -521,7 +524,9 @@ CREATE TABLE IF NOT EXISTS `JuniorBlueLog` (
     `ParentMsisdn` TEXT NULL,
     `Status` INT NOT NULL DEFAULT 0,
     `JuniorClienId` INT NOT NULL DEFAULT 0,
-    `Step` INT NOT NULL DEFAULT 0
+    `Step` INT NOT NULL DEFAULT 0,
+    `OrderId` INT NULL,
+    `ModifyDate` DATETIME(6) NULL
 );
 
 CREATE TABLE IF NOT EXISTS `LineTempSuspension` (
@@ -572,7 +577,10 @@ CREATE TABLE IF NOT EXISTS `Nationality` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `NameEN` TEXT NULL,
     `NameAR` TEXT NULL,
-    `SematiNationalityId` INT NOT NULL DEFAULT 0
+    `SematiNationalityId` INT NOT NULL DEFAULT 0,
+    `ArabicName` TEXT NULL,
+    `EnglishName` TEXT NULL,
+    `CodeHuawei` INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `Notification` (
@@ -650,7 +658,11 @@ CREATE TABLE IF NOT EXISTS `OtoOrder` (
     `Note` TEXT NULL,
     `IndividualCheckComplete` TINYINT(1) NOT NULL DEFAULT 0,
     `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
-    `ActivationDateTime` DATETIME(6) NULL
+    `ActivationDateTime` DATETIME(6) NULL,
+    `ESimEmail` TEXT NULL,
+    `LastActivationDate` DATETIME(6) NULL,
+    `NationalityAr` TEXT NULL,
+    `NationalityEn` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `OutgoingLogEntry` (
@@ -1335,4 +1347,10 @@ CREATE TABLE IF NOT EXISTS `TransactionHistory` (
     `VATAmount` DECIMAL(18,4) NOT NULL DEFAULT 0,
     `TotalAmountWithVat` DECIMAL(18,4) NOT NULL DEFAULT 0,
     `FileName` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `PlanReplacement` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `OldOfferingId` TEXT NULL,
+    `NewOfferingId` TEXT NULL
 );

@@ -43,5 +43,10 @@ namespace TorroRex.Repositories.Repositories
         {
             return _dataStore.QueryFirstOrDefault<AcquisitionPromoCodeLog>("SELECT * FROM `AcquisitionPromoCodeLog` WHERE `PromoCode` = @promoCode AND `Status` = @status ORDER BY `Id` DESC LIMIT 1", new { promoCode, status });
         }
+
+        public Task<AcquisitionPromoCodeLog> GetPromoLogByOrder(int orderId)
+        {
+            return _dataStore.QueryFirstOrDefault<AcquisitionPromoCodeLog>("SELECT * FROM `AcquisitionPromoCodeLog` WHERE `OrderId` = @orderId ORDER BY `Id` DESC LIMIT 1", new { orderId });
+        }
     }
 }

@@ -145,5 +145,11 @@ namespace TorroRex.Repositories.Repositories
         {
             return expression is UnaryExpression unary && unary.NodeType == ExpressionType.Convert ? unary.Operand : expression;
         }
+
+        // Once a ported-in number is with the operator, its owner's account takes the given status.
+        public Task UpdateStatusAfterMNP(int clientId, ClientStatus status)
+        {
+            return _dataStore.Execute("UPDATE `Client` SET `Status` = @status WHERE `Id` = @clientId", new { clientId, status });
+        }
     }
 }

@@ -38,5 +38,10 @@ namespace TorroRex.Repositories.Repositories
         {
             return _dataStore.Query<JuniorBlueLog>("SELECT * FROM `JuniorBlueLog` WHERE `ParentMsisdn` = @parentMsisdn ORDER BY `Id`", new { parentMsisdn });
         }
+
+        public Task<JuniorBlueLog> GetByOrderId(int orderId)
+        {
+            return _dataStore.QueryFirstOrDefault<JuniorBlueLog>("SELECT * FROM `JuniorBlueLog` WHERE `OrderId` = @orderId ORDER BY `Id` DESC LIMIT 1", new { orderId });
+        }
     }
 }

@@ -151,5 +151,15 @@ namespace TorroRex.Repositories.Repositories
         {
             return _dataStore.Query<SimOrderReportView>($"{REPORT_VIEW} WHERE o.`MSISDN` IS NOT NULL ORDER BY o.`AddedDate`");
         }
+
+        // The order asked for, or, when none is named, the client's latest order of the type.
+        public Task<OtoOrder> FindByIdOrGetLatestOrder(int? orderId, int clientId, OrderType type)
+        {
+            if (orderId.HasValue)
+            {
+                return Find(orderId.Value);
+            }
+            return _dataStore.QueryFirstOrDefault<OtoOrder>("SELECT * FROM `OtoOrder` WHERE `ClientId` = @clientId AND `Type` = @type ORDER BY `Id` DESC LIMIT 1", new { clientId, type });
+        }
     }
 }

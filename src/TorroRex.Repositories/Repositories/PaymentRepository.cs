@@ -44,7 +44,7 @@ namespace TorroRex.Repositories.Repositories
                 new { statuses = statuses.Select(s => (int)s).Distinct().ToArray(), paymentSystemType });
         }
 
-        public Task<IEnumerable<Payment>> GetManyByPaymentStatus(string associatedOrderId, PaymentStatus status, WebParameters webParameters)
+        public Task<IEnumerable<Payment>> GetManyByPaymentStatus(string associatedOrderId, PaymentStatus status, WebParameters webParameters = null)
         {
             var perPage = webParameters?.PerPage > 0 ? webParameters.PerPage : int.MaxValue;
             var offset = (Math.Max(webParameters?.Page ?? 1, 1) - 1) * (long)perPage;
@@ -63,6 +63,11 @@ namespace TorroRex.Repositories.Repositories
         {
             return _dataStore.QueryFirstOrDefault<RecurringPaymentData>(@"SELECT p.`Id` AS `PaymentId`, p.`PaymentId` AS `HyperPayPaymentId`, p.`Amount`, r.`Id` AS `RecurringPaymentId`, r.`RegistrationId`
                 FROM `Payment` p JOIN `RecurringPayment` r ON r.`Id` = p.`RecurringPaymentId` WHERE p.`Id` = @paymentId", new { paymentId });
+        }
+
+        public Task<Payment> GetByOrderId(string associatedOrderId)
+        {
+            return _dataStore.QueryFirstOrDefault<Payment>("SELECT * FROM `Payment` WHERE `AssociatedOrderId` = @associatedOrderId ORDER BY `Id` DESC LIMIT 1", new { associatedOrderId });
         }
     }
 }

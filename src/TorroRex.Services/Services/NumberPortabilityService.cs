@@ -62,7 +62,7 @@ namespace TorroRex.Services.Services
             }
             catch (Exception ex)
             {
-                throw new KSAException(KSAExceptionCode.AcquisitionPromoCode);
+                throw new KSAException(KSAExceptionCode.AcquisitionPromoCode.AcquisitionPromoCode_012);
             }
         }
 
@@ -90,7 +90,7 @@ namespace TorroRex.Services.Services
             }
             catch (Exception ex)
             {
-                throw new KSAException(KSAExceptionCode.AcquisitionPromoCode);
+                throw new KSAException(KSAExceptionCode.AcquisitionPromoCode.AcquisitionPromoCode_012);
             }
         }
 
@@ -98,9 +98,9 @@ namespace TorroRex.Services.Services
         {
             var cacheKey = CLIENT_PRIMARY_PLANS_KEY;
             if (AppSettings.General.CachingEnableFreeCache)
-                _cacheManager.Remove(cacheKey);
+                _cache.Remove(cacheKey);
 
-            return await _cacheManager.GetOrCreateAsync(cacheKey, async entry =>
+            return await _cache.GetOrCreateAsync(cacheKey, async entry =>
             {
                 entry.AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(AppSettings.General.cachingAbsoluteExpirationRelativeToNowDays);
                 entry.SetSlidingExpiration(TimeSpan.FromDays(AppSettings.General.cachingSlidingExpirationDays));

@@ -13,34 +13,20 @@ using TorroRex.Entities.API.Models.CommitmentModels;
 using TorroRex.Entities.API.Models.HuaweiModels;
 using TorroRex.Entities.API.Models.ITGModels;
 using TorroRex.Entities.API.Models.OnboardingModels;
-using TorroRex.Entities.API.Models.OnboardingModels.ESIM;
 using TorroRex.Entities.API.Models.PaymentModels;
-using TorroRex.Entities.API.Models.PreactivationModels;
 using TorroRex.Entities.API.Models.SecondaryLineModels;
 using TorroRex.Entities.API.Models.SematiModels;
-using TorroRex.Entities.API.Models.SematiModels.ESims.Response;
 using TorroRex.Entities.API.Models.SematiModels.IndividualService;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Database.Models.InventoryServices;
 using TorroRex.Entities.Database.Models.OrderServices;
-using TorroRex.Entities.Database.Models.Semati.ESim;
 using TorroRex.Entities.Database.Models.Semati.IndividualService;
 using TorroRex.Entities.Database.Models.XMLResponses.CustomerServices;
-using TorroRex.Entities.Database.Models.XMLResponses.EASYInstallment;
-using TorroRex.Entities.Database.Models.XMLResponses.OrderServices;
 using TorroRex.Entities.Database.Models.XMLResponses.SubscriberServices;
-using TorroRex.Entities.Database.Models.XMLResponses.SubscriberServices.GetSubscriberRefInfo;
-using TorroRex.Entities.Database.Models.XMLResponses.SubscriberServices.SuspendResume;
-using TorroRex.Entities.Database.Models.XMLResponses.Validation;
 using TorroRex.Entities.Enums;
-using TorroRex.Entities.Models.SMPP;
 using TorroRex.Repositories.Repositories.Contracts;
 using TorroRex.Services.Base;
 using TorroRex.Services.Services.Contracts;
-using sac.mi.co.common;
-using DocumentStatus = TorroRex.Entities.Database.Models.Semati.Subscriber.DocumentStatus;
-using Order = TorroRex.Entities.Database.Models.Order;
-using UserDocument = TorroRex.Entities.Database.Models.Semati.Subscriber.UserDocument;
 
 namespace TorroRex.Services.Services
 {
@@ -131,9 +117,9 @@ namespace TorroRex.Services.Services
         {
             var key = CLIENT_PRIMARY_PLANS_KEY;
             if (General.CachingEnableFreeCache)
-                cachingService.Remove(key);
+                _cache.Remove(key);
 
-            return await cachingService.GetOrCreateAsync(key, async entry =>
+            return await _cache.GetOrCreateAsync(key, async entry =>
             {
                 entry.AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(General.cachingAbsoluteExpirationRelativeToNowDays);
                 entry.SetSlidingExpiration(TimeSpan.FromDays(General.cachingSlidingExpirationDays));
@@ -146,7 +132,7 @@ namespace TorroRex.Services.Services
         {
             _logger.LogTrace("Retry Extra-SIM Activation Recurring Job Started..");
 
-            var extraSimsOrder = await _extraSimOtoOrder.GetFailedExtraSims(Huawei.MultiSIMCheckNumberOfDays);
+            var extraSimsOrder = await _extraSimOtoOrder.GetFailedExtraSims(_config.Huawei.MultiSIMCheckNumberOfDays);
             _logger.LogTrace(string.Format("Found {0} Extra-SIM Failed while activation.", extraSimsOrder?.Count()));
 
             foreach (var failedSimOrder in extraSimsOrder)

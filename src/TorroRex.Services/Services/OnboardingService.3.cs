@@ -23,10 +23,10 @@ namespace TorroRex.Services.Services
 {
     public partial class OnboardingService : BaseService, IOnboardingService
     {
-        public async Task<SimActivationResponseDTO> ActivateSim(SimActivationRequest request, int clientId, OrderType orderType, SimActivationExceptionFlags exceptionFlag, string language)
+        public async Task<SimActivationResponseDTO> ActivateSim(SimActivationRequest request, int clientId, IndividualServiceExceptionFlag exceptionFlag, OrderType orderType, ServiceLanguage language)
         {
             _logger.LogInformation("Activate-sim with request: {request}", JsonSerializer.Serialize(new { OrderId = request?.OrderId, ICCID = request?.ICCID }));
-            if (!bnm.General.EnableActivation)
+            if (!_config.General.EnableActivation)
                 throw new KSAException(KSAExceptionCode.Activation.Activation_is_disabled);
 
             request.ICCID = request?.ICCID != null && request.ICCID.Any()
@@ -120,7 +120,7 @@ namespace TorroRex.Services.Services
 
             if (primaryPlan.IsBlue && primaryPlan.AllowedJuniorCount > 0)
             {
-                huaweiFNFId = bnm.Huawei.FNFOfferingId;
+                huaweiFNFId = _config.Huawei.FNFOfferingId;
             }
 
             (int discountType, dynamic discountCode) = await OrderHasDiscountCode(order.Id);
@@ -176,8 +176,8 @@ namespace TorroRex.Services.Services
                 secondaryPlan = await _utilityHuaweiService.PrepareMGMSecondaryPlanRequest(issuer.PhoneNumber, primaryPlan, issuerPrimaryPlan);
 
                 mgmRewardItemId = issuerPrimaryPlan.PaymentType == PaymentType.Prepaid
-                    ? bnm.MGMConfig.PrepaidRewardItemId
-                    : bnm.MGMConfig.PostpaidRewardItemId;
+                    ? _config.MGMConfig.PrepaidRewardItemId
+                    : _config.MGMConfig.PostpaidRewardItemId;
 
                 discountPercentage = await _clientReferralcodeService.GetDiscountPercentage(issuer.PhoneNumber, primaryPlan.OfferingId);
             }
@@ -213,11 +213,11 @@ namespace TorroRex.Services.Services
                         SubscriptionType=primaryPlan.PaymentType
                     }, nationalitySemati, client, order, language);
                 }
-                catch (KSAException kex) when (kex.Code is KSAExceptionCode.Semati.Semati_CanTransferNumberModelIsEmpty && !bnm.DisabledServices.IsUnpickedNumberDisabled)
+                catch (KSAException kex) when (kex.Code is KSAExceptionCode.Semati.Semati_CanTransferNumberModelIsEmpty && !_config.DisabledServices.IsUnpickedNumberDisabled)
                 {
                     throw new KSAException(KSAExceptionCode.Semati.Semati_UnPickedNumber_Error);
                 }
-                catch (KSAException kex) when (kex.Code is KSAExceptionCode.Semati.Semati_Nationality_Is_Not_Supported && bnm.DisabledServices.IsCorrectNationalityDisabled)
+                catch (KSAException kex) when (kex.Code is KSAExceptionCode.Semati.Semati_Nationality_Is_Not_Supported && _config.DisabledServices.IsCorrectNationalityDisabled)
                 {
                     throw new KSAException(KSAExceptionCode.General.General_Error_Occurred);
                 }
@@ -263,7 +263,7 @@ namespace TorroRex.Services.Services
                     iccidDownPayment = Math.Floor(iccidDownPayment.ApplyDiscount(discountPercentage));
                 }
 
-                var initialBalance = primaryPlan.SendInitialBalance && !bnm.DisabledServices.IsSendInitialBalanceDisabled ? iccidDownPayment : 0;
+                var initialBalance = primaryPlan.SendInitialBalance && !_config.DisabledServices.IsSendInitialBalanceDisabled ? iccidDownPayment : 0;
 
                 if (discountPercentage > 0)
                 {
@@ -281,7 +281,7 @@ namespace TorroRex.Services.Services
                     request,
                     order,
                     primaryPlan,
-                    bnm,
+                    _config,
                     globalSettings,
                     initialBalance,
                     referrerMsisdn,
@@ -324,7 +324,7 @@ namespace TorroRex.Services.Services
                 if (!primaryPlan.IsMultiSimPlan)
                     commitment = await _commitmentService.GetCommitmentByMsisdnAndClientId(order.MSISDN, clientId, language, order.OtoOrderId);
 
-                DateTime dDT = ConversionHelper.ConvertHuaweiDateToDateTime(bnm.General.VanityNumbersSecurityFixReleaseDate);
+                DateTime dDT = ConversionHelper.ConvertHuaweiDateToDateTime(_config.General.VanityNumbersSecurityFixReleaseDate);
                 if (order.AddedDate >= dDT)
                 {
                     await _pickedNumberValidatorService.Validate(order.MSISDN.RemoveCountryCode(), clientId, client.Guid, order.NumberTier);
@@ -360,7 +360,7 @@ namespace TorroRex.Services.Services
 
                     if (!string.IsNullOrEmpty(promoCode))
                     {
-                        if (promoCode.StartsWith(bnm.General.ReferralCodePrefix))
+                        if (promoCode.StartsWith(_config.General.ReferralCodePrefix))
                             await AddAppliedReferralLog(order.Id, promoCode, clientId, language);
                         else
                             await AddAppliedPromoLog(order.Id, promoCode, clientId, language, primaryPlan);
@@ -492,7 +492,7 @@ namespace TorroRex.Services.Services
 
                     if (!string.IsNullOrEmpty(promoCode))
                     {
-                        if (promoCode.StartsWith(bnm.General.ReferralCodePrefix))
+                        if (promoCode.StartsWith(_config.General.ReferralCodePrefix))
                             await AddAppliedReferralLog(order.Id, promoCode, clientId, language);
                         else
                             await AddAppliedPromoLog(order.Id, promoCode, clientId, language, primaryPlan);

@@ -2,88 +2,26 @@ using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Http;
 using Microsoft.Extensions.Logging;
-using TorroRex.Common.Attributes;
 using TorroRex.Common.Enums;
 using TorroRex.Common.Exceptions;
 using TorroRex.Common.Extensions;
-using TorroRex.Entities.API.Models.AccountRefundModels;
-using TorroRex.Entities.API.Models.AdjustModels;
-using TorroRex.Entities.API.Models.AnnualFeesModels;
-using TorroRex.Entities.API.Models.BillingModels;
-using TorroRex.Entities.API.Models.CheckFlightCreditsHuawei;
-using TorroRex.Entities.API.Models.ChangeCustomerProfileModels;
-using TorroRex.Entities.API.Models.ChangeMainMsisdnModels;
-using TorroRex.Entities.API.Models.ChangeOwnershipModels;
-using TorroRex.Entities.API.Models.Client;
-using TorroRex.Entities.API.Models.ClientDocumentModels;
 using TorroRex.Entities.API.Models.ClientModels;
-using TorroRex.Entities.API.Models.CommitmentModel;
-using TorroRex.Entities.API.Models.CustomerHuaweiModels;
-using TorroRex.Entities.API.Models.CustomerProfileModels;
-using TorroRex.Entities.API.Models.DeactivateEsimModels;
-using TorroRex.Entities.API.Models.DamagedSimModels;
-using TorroRex.Entities.API.Models.DocumentPendingJobModels;
-using TorroRex.Entities.API.Models.DocumentsModels;
 using TorroRex.Entities.API.Models.EmailModels;
-using TorroRex.Entities.API.Models.EventMessage;
 using TorroRex.Entities.API.Models.ExtraSimModels;
-using TorroRex.Entities.API.Models.GlobalModels;
-using TorroRex.Entities.API.Models.GolfModels;
-using TorroRex.Entities.API.Models.GolfQitafModels;
 using TorroRex.Entities.API.Models.HuaweiModels;
-using TorroRex.Entities.API.Models.HuaweiModels.OfferingRequest;
-using TorroRex.Entities.API.Models.IDVModels;
-using TorroRex.Entities.API.Models.InquiryModels;
-using TorroRex.Entities.API.Models.LostOrStolenModels;
-using TorroRex.Entities.API.Models.ModifyIccidModels;
-using TorroRex.Entities.API.Models.MultiLineEcareModels;
 using TorroRex.Entities.API.Models.OfferModels;
 using TorroRex.Entities.API.Models.OnboardingModels;
-using TorroRex.Entities.API.Models.PendingJobsModels;
-using TorroRex.Entities.API.Models.PrivilegeModels;
-using TorroRex.Entities.API.Models.PromoCodeModels;
-using TorroRex.Entities.API.Models.ReceiptModels;
-using TorroRex.Entities.API.Models.ReminderModels;
-using TorroRex.Entities.API.Models.RemoteSimReplacementModel;
-using TorroRex.Entities.API.Models.ReplacementModels;
-using TorroRex.Entities.API.Models.RetailMobileModels;
 using TorroRex.Entities.API.Models.SecondaryLineModels;
 using TorroRex.Entities.API.Models.SematiModels.IndividualService;
-using TorroRex.Entities.API.Models.SematiModels.IndividualService.OrderModel;
-using TorroRex.Entities.API.Models.SematiModels.IndividualService.OrderModel.Sim;
-using TorroRex.Entities.API.Models.SendMessageModels;
-using TorroRex.Entities.API.Models.SIMDetailsModels;
-using TorroRex.Entities.API.Models.SimReplacementModels;
-using TorroRex.Entities.API.Models.SwitchMainLineModels;
-using TorroRex.Entities.API.Models.SwitchSegmentModel;
-using TorroRex.Entities.API.Models.ValidateModels;
-using TorroRex.Entities.API.Models.GlobalMessage;
-using TorroRex.Entities.API.Models.GlobalModels.JuniorBlue;
-using TorroRex.Entities.Base;
 using TorroRex.Entities.Database.Models;
-using TorroRex.Entities.Database.Models.ActiveConnectionsResponses;
 using TorroRex.Entities.Database.Models.InventoryServices;
-using TorroRex.Entities.Database.Models.PlanReplacementRow;
-using TorroRex.Entities.Database.Models.GlobalMessage;
-using TorroRex.Entities.Database.Models.Plans;
-using TorroRex.Entities.Database.Models.Promotionals;
-using TorroRex.Entities.Database.Models.SematiIVR;
-using TorroRex.Entities.Database.Models.VASHuawei;
-using TorroRex.Entities.Database.ViewModels;
-using TorroRex.Entities.Database.ViewQueryModels;
 using TorroRex.Entities.Enums;
 using TorroRex.Repositories.Base.Contracts;
-using TorroRex.Repositories.Database;
 using TorroRex.Repositories.Repositories.Contracts;
-using TorroRex.Repositories.Repositories.Contracts.Promotionals;
-using TorroRex.Repositories.Repositories.Contracts.SematiIVR;
-using TorroRex.Repositories.Services.Contracts;
 using TorroRex.Services.Base;
 using TorroRex.Services.Services.Contracts;
 using TorroRex.Services.Services.Contracts.Semati;
-using TorroRex.Services.Services.Contracts.SematiIVR;
 using TorroRex.Services.Strategies.Email;
-using Microsoft.EntityFrameworkCore;
 using TorroRex.Repositories.Repositories.Contracts.Plans;
 using System;
 using System.Collections.Generic;
@@ -91,28 +29,16 @@ using System.Dynamic;
 using System.Linq;
 using System.Threading.Tasks;
 using TorroRex.Entities.Database.Models.OrderServices;
-using TorroRex.Entities.API.Models.HuaweiModels.AliasTokenRequest;
-using TorroRex.Entities.Database.Models.CustomerHuaweiResponses;
-using TorroRex.Entities.Database.Models.AccountHuaweiResponses;
-using TorroRex.Entities.Database.Models.SubscriberHuaweiResponses;
-using TorroRex.Entities.Database.Models.VASHuaweiResponses;
-using TorroRex.Entities.API.Models.ReceiptModels.Requests;
 using Microsoft.AspNetCore.Http;
 using RestSharp;
 using TorroRex.Entities;
-using TorroRex.Common.Extensions.HttpContext;
 using TorroRex.Repositories.Repositories;
-using TorroRex.Entities.API.Models.ReferralCodeModels;
-using TorroRex.Entities.API.Models.AcquisitionPromoCodeModels;
 using TorroRex.Entities.API.Models.ITGModels;
 using Hangfire;
 using DocumentFormat.OpenXml.Bibliography;
 using Inetlab.SMPP;
 using TorroRex.Common;
 using Microsoft.Extensions.Configuration;
-using TorroRex.Entities.API.Models.CustomerSatisfactionModels;
-using TorroRex.Entities.Database.ViewModels.ClientViewModels;
-using TorroRex.Entities.API.Models.ContactsModels;
 using MultiSimDTO=TorroRex.Entities.API.Models.ExtraSimModels.MultiSimDTO;
 using RequestNewSimModel=TorroRex.Entities.API.Models.SematiModels.IndividualService.RequestNewSimModel;
 
@@ -266,7 +192,7 @@ namespace TorroRex.Services.Services
              ServiceLanguage language = ServiceLanguage.En)
         {
             _logger.LogTrace($"activating extra SIM order with ID: {request.OrderId} ..");
-            if (!bnm.General.EnableActivation)
+            if (!_config.General.EnableActivation)
                 throw new KSAException(KSAExceptionCode.Activation.ActivationServicesAreTemporarilyUnavailable);
 
 
@@ -335,7 +261,7 @@ namespace TorroRex.Services.Services
                     CreateSaleOrderRspMsg response = null;
                     var errorsHandled = new List<string>() { RESOURCE_SOLD, STATUS_IN_CORRECT };
 
-                    var activateExtraSimsOrder = new CreateSaleOrderRequest(client, nationality, extraSimOrder.ICCID, extraSimOrder, order, multiSimPrimaryPlan, bnm);
+                    var activateExtraSimsOrder = new CreateSaleOrderRequest(client, nationality, extraSimOrder.ICCID, extraSimOrder, order, multiSimPrimaryPlan, _config);
 
                     if (extraSimOrder.SimType == SimType.Physical)
                     {

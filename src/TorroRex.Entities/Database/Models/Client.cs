@@ -61,5 +61,7 @@ namespace TorroRex.Entities.Database.Models
                 SubscriptionDate = DateTime.UtcNow
             };
         }
+
+        public bool IsActive { get; set; }
     }
 }

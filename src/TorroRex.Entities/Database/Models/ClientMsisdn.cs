@@ -1,3 +1,4 @@
+using System;
 using TorroRex.Entities.Enums;
 
 namespace TorroRex.Entities.Database.Models
@@ -12,5 +13,8 @@ namespace TorroRex.Entities.Database.Models
         public SimType? SimType { get; set; }
 
         public string referralcode { get; set; }
+
+        public DateTime AddedDate { get; set; }
+        public SimType? SimTypeBeforeReplacement { get; set; }
     }
 }

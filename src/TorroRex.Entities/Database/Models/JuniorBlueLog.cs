@@ -1,3 +1,5 @@
+using System;
+
 namespace TorroRex.Entities.Database.Models
 {
     public class JuniorBlueLog
@@ -10,5 +12,9 @@ namespace TorroRex.Entities.Database.Models
         public int JuniorClienId { get; set; }
 
         public TorroRex.Entities.Enums.BlueAccountStep Step { get; set; }
+
+        public int? OrderId { get; set; }
+
+        public DateTime? ModifyDate { get; set; }
     }
 }

@@ -6,5 +6,9 @@ namespace TorroRex.Entities.Database.Models
         public string NameEN { get; set; }
         public string NameAR { get; set; }
         public int SematiNationalityId { get; set; }
+
+        public string ArabicName { get; set; }
+        public string EnglishName { get; set; }
+        public int CodeHuawei { get; set; }
     }
 }

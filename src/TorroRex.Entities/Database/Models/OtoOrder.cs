@@ -45,5 +45,11 @@ namespace TorroRex.Entities.Database.Models
         {
             Status = model.Status;
         }
+
+        public string ESimEmail { get; set; }
+        public DateTime? LastActivationDate { get; set; }
+
+        public string NationalityAr { get; set; }
+        public string NationalityEn { get; set; }
     }
 }

@@ -19,5 +19,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task<IEnumerable<AcquisitionPromoCodeLog>> GetPromoLogs(string promoCode);
 
         Task<AcquisitionPromoCodeLog> GetLastLogByPromoCodeAndStatus(string promoCode, int status);
+
+        Task<AcquisitionPromoCodeLog> GetPromoLogByOrder(int orderId);
     }
 }

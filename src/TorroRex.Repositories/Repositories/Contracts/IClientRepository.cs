@@ -42,5 +42,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task<TotalsBase<TView>> GetTotalsViewReport<TParameters, TView>(TParameters parameters, string countColumn) where TParameters : WebParameters;
 
         Task<Client> FindWhere(Expression<Func<Client, bool>> predicate);
+
+        Task UpdateStatusAfterMNP(int clientId, ClientStatus status);
     }
 }

@@ -15,5 +15,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task<IEnumerable<JuniorBlueLog>> ExcludeStatus(BlueFlowStatus status);
 
         Task<IEnumerable<JuniorBlueLog>> GetByParentMsisdn(string parentMsisdn);
+
+        Task<JuniorBlueLog> GetByOrderId(int orderId);
     }
 }

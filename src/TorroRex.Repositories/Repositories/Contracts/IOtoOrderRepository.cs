@@ -35,5 +35,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task<TotalsBase<SimOrderReportView>> GetTotalsViewReport<TParameters, TView>(TParameters parameters, string dateColumn) where TParameters : WebParameters where TView : SimOrderReportView;
 
         Task<IEnumerable<SimOrderReportView>> GetSimOrderReportView();
+
+        Task<OtoOrder> FindByIdOrGetLatestOrder(int? orderId, int clientId, OrderType type);
     }
 }

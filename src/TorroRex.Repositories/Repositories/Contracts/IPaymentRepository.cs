@@ -15,8 +15,10 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task<IEnumerable<Payment>> GetManyByClientId(int clientId);
         Task<IEnumerable<Payment>> GetManyByOrderId(string associatedOrderId);
         Task<IEnumerable<Payment>> GetManyByPaymentStatus(List<PaymentStatus> statuses, PaymentSystemType paymentSystemType);
-        Task<IEnumerable<Payment>> GetManyByPaymentStatus(string associatedOrderId, PaymentStatus status, WebParameters webParameters);
+        Task<IEnumerable<Payment>> GetManyByPaymentStatus(string associatedOrderId, PaymentStatus status, WebParameters webParameters = null);
         Task<Payment> GetPaymentForMonthlyRecurring(int month, int year, string msisdn);
         Task<RecurringPaymentData> GetRecurringPaymentData(int paymentId);
+
+        Task<Payment> GetByOrderId(string associatedOrderId);
     }
 }

@@ -28,6 +28,7 @@ namespace TorroRex.Entities.API.Models.ExtraSimModels
             ExtraSimPrice = multiSimPrimaryPlan?.Price ?? 0;
             MultiSimPlanOfferingId = multiSimPrimaryPlan?.OfferingId;
             LatestExtraSimOrderId = latestExtraSimOrder?.Id;
+            MainSimInfo = new MainSimInfoDTO { MSISDN = msisdn, PrimaryPlan = mainSimPrimaryPlan };
         }
 
         public MultiSimDTO(string msisdn, int juniorSimsCount, PrimaryPlan juniorSimPrimaryPlan, ServiceLanguage language)
@@ -38,5 +39,7 @@ namespace TorroRex.Entities.API.Models.ExtraSimModels
             JuniorSimPlanOfferingId = juniorSimPrimaryPlan?.OfferingId;
             JuniorSimPlanName = language == ServiceLanguage.Arabic ? juniorSimPrimaryPlan?.NameAR : juniorSimPrimaryPlan?.NameEN;
         }
+
+        public MainSimInfoDTO MainSimInfo { get; set; }
     }
 }

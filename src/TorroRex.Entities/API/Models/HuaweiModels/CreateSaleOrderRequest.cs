@@ -1,4 +1,7 @@
+using System.Collections.Generic;
 using TorroRex.Common.Configuration;
+using TorroRex.Entities.API.Models.OnboardingModels;
+using TorroRex.Entities.API.Models.Portability;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Enums;
 
@@ -42,6 +45,48 @@ namespace TorroRex.Entities.API.Models.HuaweiModels
         public CreateSaleOrderRequest(Client client, Nationality nationality, ExtraSimOtoOrder extraSim, string iccid, Operator currentOperator, OtoOrder mainOrder, PrimaryPlan multiSimPrimaryPlan, ConfigurationSettings settings)
             : this(client, nationality, iccid, extraSim, mainOrder, multiSimPrimaryPlan, settings)
         {
+            OrderItem.Subscriber.MNPPortIn = new SaleMNPPortIn { MNPFlag = true, DonorId = currentOperator?.HuaweiId };
+        }
+
+        // The sale order that activates a new line bought in the app: the client's customer, the line's SIM, its plan and
+        // the offerings the order brings (secondary plan, friends-and-family group, member-get-member reward).
+        public CreateSaleOrderRequest(Client client, Nationality nationality, SimActivationRequest request, OtoOrder order, PrimaryPlan primaryPlan,
+            ConfigurationSettings settings, Dictionary<SettingsType, string> globalSettings, decimal initialBalance, string referrerMsisdn,
+            string huaweiFNFId, string mgmRewardItemId, SecondaryPlan secondaryPlan)
+        {
+            var name = new PersonName { FirstName = client.FirstName, LastName = client.LastName };
+            Order = new SaleOrder { ExternalOrderId = order.OtoOrderId, ExistingCustId = client.HuaweiCustomerId, ServiceNumber = order.MSISDN, EsimEmail = order.ESimEmail };
+            Customer = new SaleCustomer
+            {
+                CustLevel = CustomerLevel.Normal,
+                Name = name,
+                Nationality = nationality?.SematiNationalityId.ToString(),
+                Certificate = new SaleCertificate { IdType = nationality?.SematiNationalityId == 113 ? IdType.Id : IdType.Iqama, IdNum = client.NationalityId },
+                Contact = new SaleContact { ContactType = ContactType.Primary, Name = name, Email = string.IsNullOrWhiteSpace(client.CommunicationEmail) ? client.Email : client.CommunicationEmail }
+            };
+            OrderItem = new SaleOrderItem
+            {
+                Subscriber = new SaleSubscriber
+                {
+                    Information = new SubscriberInformation { ServiceNum = order.MSISDN, ICCID = order.ICCID, Language = "2", WrittenLanguage = "2", EsimFlag = order.SimType == SimType.ESIM || order.SimType == SimType.Esim || order.SimType == SimType.ESim ? "Y" : "N" },
+                    Account = new SaleAccount { IsDefaultAcct = 1, NewAccount = new SaleNewAccount { PaymentType = primaryPlan.PaymentType, Name = name, CreditLimit = primaryPlan.CreditLimit, InitialBalance = initialBalance } },
+                    PrimaryOffering = new SalePrimaryOffering { OfferingId = new OfferingIdInfo { OfferingId = primaryPlan.OfferingId }, Price = primaryPlan.Price },
+                    SupplementaryOffering = string.IsNullOrEmpty(secondaryPlan?.OfferingId) ? null : new SaleSupplementaryOffering { OfferingInstance = new SaleOfferingInstance { OfferingId = new OfferingIdInfo { OfferingId = secondaryPlan.OfferingId } } },
+                    MGM = string.IsNullOrEmpty(referrerMsisdn) ? null : new SaleMGM { MgmServiceNumber = referrerMsisdn, RewardItemId = mgmRewardItemId },
+                    fnfGroup = string.IsNullOrEmpty(huaweiFNFId) ? null : new SaleFNFGroup { FNFGroupId = huaweiFNFId }
+                }
+            };
+        }
+
+        // The same order for a number ported in from another operator.
+        public CreateSaleOrderRequest(Client client, Nationality nationality, PortInRequest portabilityRequest, string iccid, Operator currentOperator, OtoOrder order,
+            PrimaryPlan plan, Dictionary<SettingsType, string> globalSettings, ConfigurationSettings settings, decimal initialBalance, string mgmMsisdn,
+            string promoOperator, string mgmRewardItemId, SecondaryPlan secondaryPlan)
+            : this(client, nationality, null, order, plan, settings, globalSettings, initialBalance, mgmMsisdn, promoOperator, mgmRewardItemId, secondaryPlan)
+        {
+            Order.ServiceNumber = portabilityRequest?.MSISDN ?? order.MSISDN;
+            OrderItem.Subscriber.Information.ServiceNum = Order.ServiceNumber;
+            OrderItem.Subscriber.Information.ICCID = iccid;
             OrderItem.Subscriber.MNPPortIn = new SaleMNPPortIn { MNPFlag = true, DonorId = currentOperator?.HuaweiId };
         }
 

@@ -7,5 +7,7 @@ namespace TorroRex.Entities.API.Models.ITGModels
         public string msisdn { get; set; }
         public string title { get; set; }
         public string message { get; set; }
+
+        public string content { get; set; }
     }
 }

@@ -6,5 +6,7 @@ namespace TorroRex.Entities.Database.Models.OrderServices
         public long CustId { get; set; }
         public long AcctId { get; set; }
         public long SubId { get; set; }
+
+        public long CustomerId { get => CustId; set => CustId = value; }
     }
 }

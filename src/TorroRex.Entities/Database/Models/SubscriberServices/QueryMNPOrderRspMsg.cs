@@ -4,5 +4,7 @@ namespace TorroRex.Entities.Database.Models.SubscriberServices
     {
         public string ServiceNumber { get; set; }
         public string OrderStatus { get; set; }
+
+        public MNPOrderInfo MNPOrderInfo { get; set; }
     }
 }

@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.Database.Models.SubscriberServices
+{
+    public class MNPOrderInfo
+    {
+        public int MNPStatus { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.Enums
+{
+    public enum PromoCodeStatus
+    {
+        Applied
+    }
+}
