@@ -295,6 +295,24 @@ namespace TorroRex.API
             services.AddScoped<ICarouselEntityService, CarouselEntityService>();
             services.AddScoped<IAccountsReceivablesHuaweiService, AccountsReceivablesHuaweiService>();
             services.AddScoped<IInternationalTransferService, InternationalTransferService>();
+            // Area O2
+            services.AddScoped<IEContractService, EContractService>();
+            services.AddScoped<IPdfService, PdfService>();
+            services.AddScoped<IEsimInformationService, EsimInformationService>();
+            services.AddScoped<IPromissoryNoteService, PromissoryNoteService>();
+            services.AddScoped<IEInvoiceService, EInvoiceService>();
+            services.AddScoped<ITransactionHistoryViewRepository, TransactionHistoryViewRepository>();
+            services.AddScoped<IItemPurchasedRepository, ItemPurchasedRepository>();
+            services.AddScoped<ITransactionHistoryRepository, TransactionHistoryRepository>();
+            services.AddScoped<INumberPortabilityRepository, NumberPortabilityRepository>();
+            services.AddScoped<IEContractRepository, EContractRepository>();
+            services.AddScoped<IPromissoryNoteRepository, PromissoryNoteRepository>();
+            services.AddScoped<IPDFAttachmentService, PDFAttachmentService>();
+            services.AddScoped<IEmailSendingStrategy<EContractPdfEmailData>, EContractPdfEmailStrategy>();
+            services.AddScoped<IPlanReplacementRepository, PlanReplacementRepository>();
+            // OnboardingService and NumberPortabilityService compile but wait for what their constructors take: the client
+            // service (CL), the commitment and offer services (P), the Huawei account service (FreeUnitService, P), the
+            // referral and promo code log services (PR, waiting for UtilityHuaweiService) and, for porting, the OTP code service (A).
             return services;
         }
     }

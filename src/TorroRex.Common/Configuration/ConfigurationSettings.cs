@@ -51,6 +51,9 @@ namespace TorroRex.Common.Configuration
         public HuaweiTroubleTicketsSettings HuaweiTroubleTickets { get; set; }
         public TCCConfigSettings TCCConfig { get; set; }
         public BlueConfigSettings BlueConfig { get; set; }
+        public SalesAppSettings SalesApp { get; set; }
+        public PdfConfigSettings PdfConfig { get; set; }
+        public MGMConfigSettings MGMConfig { get; set; }
     }
 
     public class ConnectionStringsSettings
@@ -127,6 +130,10 @@ namespace TorroRex.Common.Configuration
         public decimal ActivateSuspensionFees { get; set; }
         public decimal SuspensionFeesPerDay { get; set; }
         public string BenefitNotificationEmail { get; set; }
+        public string EInvoiceUrl { get; set; }
+        public bool EnableActivation { get; set; }
+        public int AllowedActivationTimeInMinutes { get; set; }
+        public string VanityNumbersSecurityFixReleaseDate { get; set; }
     }
 
     public class HuaweiSettings
@@ -152,6 +159,7 @@ namespace TorroRex.Common.Configuration
         public string CallScreenNumberOfferId { get; set; }
         public string CallScreenCountryOfferId { get; set; }
         public int MaxUsersForShare { get; set; }
+        public TimeSpan MNPCheckInterval { get; set; }
     }
 
     public class SematiSettings
@@ -362,6 +370,7 @@ namespace TorroRex.Common.Configuration
         public bool IsAutoPaymentDisabled { get; set; }
         public bool IsWebookTicketsDisabled { get; set; }
         public bool IsSharedBenefitsDisabled { get; set; }
+        public bool IsUnpickedNumberDisabled { get; set; }
     }
 
     public class MailChimpSettings
@@ -425,5 +434,27 @@ namespace TorroRex.Common.Configuration
     public class BlueConfigSettings
     {
         public string BlueUnitMeasure { get; set; }
+    }
+
+    public class SalesAppSettings
+    {
+        public string Token { get; set; }
+        public string CreatePromissoryNote { get; set; }
+        public string CancelPromissoryNote { get; set; }
+        public string PromissoryNoteStatus { get; set; }
+        public string SimInfoUrl { get; set; }
+    }
+
+    public class PdfConfigSettings
+    {
+        public string InputFileName { get; set; }
+        public string InputFileNameAr { get; set; }
+        public string OutputDirectory { get; set; }
+    }
+
+    public class MGMConfigSettings
+    {
+        public string PrepaidRewardItemId { get; set; }
+        public string PostpaidRewardItemId { get; set; }
     }
 }

@@ -199,6 +199,25 @@ namespace TorroRex.Common.Exceptions
         public static readonly Enum SharedBenefit_Max5Lines = SharedBenefitFlat.SharedBenefit_Max5Lines;
         public static readonly Enum SharedBenefit_AlreadyShared = SharedBenefitFlat.SharedBenefit_AlreadyShared;
         public static readonly Enum SharedBenefit_ArabicDigits = SharedBenefitFlat.SharedBenefit_ArabicDigits;
+        public static readonly Enum Payment_NotFound = Payment.NotFound;
+        public static readonly Enum Order_RecentActivationAttempted = Order.RecentActivationAttempted;
+        public static readonly Enum Order_PaymentNotCleared = Order.PaymentNotCleared;
+        public static readonly Enum Order_OrderNotFound = Order.OrderNotFound;
+        public static readonly Enum Order_NotReadyForActivation = Order.NotReadyForActivation;
+        public static readonly Enum Order_EsimReplacementNotAllowedDueToNewOfferingIsNotAvailable = Order.EsimReplacementNotAllowedDueToNewOfferingIsNotAvailable;
+        public static readonly Enum Huawei_RecordNotFound = Huawei.RecordNotFound;
+        public static readonly Enum Huawei_Huawei230472 = Huawei.Huawei230472;
+        public static readonly Enum Client_AccountNotFound = Client.AccountNotFound;
+        public static readonly Enum ClientMSISDN_AddFailed = ClientMSISDN.AddFailed;
+        public static readonly Enum Activation_ActivationSuspended = Activation.ActivationSuspended;
+        public static readonly Enum AcquisitionPromoCode_AddPromoCodeLogFailed = AcquisitionPromoCode.AddPromoCodeLogFailed;
+        public static readonly Enum EContract_0001 = EContract.EContract_0001;
+        public static readonly Enum EContract_0002 = EContract.EContract_0002;
+        public static readonly Enum EContract_0003 = EContract.EContract_0003;
+        public static readonly Enum EContract_0004 = EContract.EContract_0004;
+        public static readonly Enum EContract_0006 = EContract.EContract_0006;
+        public static readonly Enum DownloadFile = Attachment.DownloadFile;
+        public static readonly Enum EsimInfo_MsisdnNotRegisteredForClient = EsimInfo.MsisdnNotRegisteredForClient;
 
         public enum ApiKey
         {
@@ -269,7 +288,10 @@ namespace TorroRex.Common.Exceptions
             VALIDATION_ERROR,
             CompanySettingsFailed,
             NullDataRecieved,
-            NullRequestObject
+            NullRequestObject,
+            General_Error_Occurred,
+            IncorrectParameters,
+            SuspensionMessage
         }
 
         public enum MeasureUnit
@@ -373,12 +395,15 @@ namespace TorroRex.Common.Exceptions
         {
             InvalidIds = 4000,
             SFTPUploadFailed = 4001,
-            InvalidId
+            InvalidId,
+            DownloadFile
         }
 
         public enum BlacklistedNationalID
         {
-            NotFound = 4020
+            NotFound = 4020,
+            IDBlacklisted,
+            NationalIdBlacklisted
         }
 
         public enum CareerVacancy
@@ -451,7 +476,8 @@ namespace TorroRex.Common.Exceptions
             MSISDNCouldNotBeEmpty,
             NationalityRequired,
             WrongHeader,
-            Client_InvalidId
+            Client_InvalidId,
+            AccountNotFound
         }
 
         public enum Country
@@ -670,7 +696,8 @@ namespace TorroRex.Common.Exceptions
             Huawei_Balance_Not_Enough = 230104,
             Huawei_QueryRechargeLogFailed = 230105,
             Huawei_Transferee_Customer_Not_Found = 230106,
-            Huawei_InvalidBenefitBalance = 230107
+            Huawei_InvalidBenefitBalance = 230107,
+            RecordNotFound
         }
 
         public enum Offer
@@ -678,7 +705,9 @@ namespace TorroRex.Common.Exceptions
             AvailablePrimaryOfferingNotExist = 22001,
             NotFound = 22002,
             Service_NumberHasNoPrimaryOffer = 22003,
-            IsNotEligible
+            IsNotEligible,
+            Primary_offer_not_found,
+            SelectedPlanNotFound
         }
 
         public enum Plan
@@ -693,7 +722,10 @@ namespace TorroRex.Common.Exceptions
             TagNotFound,
             InvalidCategory,
             InvalidCategoryId,
-            PlanAlreadyExists
+            PlanAlreadyExists,
+            NewUserPlanNotAllowed,
+            Plan_Not_Found,
+            Selected_plan_doesnt_match_the_simtype
         }
 
         public enum PrireNo
@@ -784,7 +816,15 @@ namespace TorroRex.Common.Exceptions
             SimNumberAssignedErrorCode = 4200,
             AssignNumberErrorCode = 4201,
             ServiceFeesDeductionErrorCode = 4202,
-            OrderStatusUpdateErrorCode = 4203
+            OrderStatusUpdateErrorCode = 4203,
+            ActivationDisabled,
+            ActivationServicesAreTemporarilyUnavailable,
+            Activation_is_disabled,
+            SimNotAvailable,
+            SimRedundant,
+            iccid_mustbe_sent_if_empty_in_primary_order,
+            invalid_iccid_count,
+            ActivationSuspended
         }
 
         public enum ActivationProcess
@@ -812,7 +852,15 @@ namespace TorroRex.Common.Exceptions
             ExistingOrder,
             HasActiveOrder,
             Order320001 = 320001,
-            Order320002 = 320002
+            Order320002 = 320002,
+            ActivationTooSoon,
+            NotFound,
+            NotPaid,
+            PaymentPending,
+            EsimReplacementNotAllowedDueToNewOfferingIsNotAvailable,
+            NotReadyForActivation,
+            PaymentNotCleared,
+            RecentActivationAttempted
         }
 
         public enum Ding
@@ -992,7 +1040,8 @@ namespace TorroRex.Common.Exceptions
             RecurringPaymentRecordFoundCompleted = 6222,
             Signature_Mismatch = 6223,
             TooManyActiveRecurringPayments = 6224,
-            UnableToRegisterOnMSISDN = 6225
+            UnableToRegisterOnMSISDN = 6225,
+            NotFound
         }
 
         public enum HyperPay
@@ -1017,7 +1066,8 @@ namespace TorroRex.Common.Exceptions
         public enum ClientMSISDN
         {
             ClientMSISDNNotFound = 6400,
-            NotFound = 61001
+            NotFound = 61001,
+            AddFailed
         }
 
         public enum Commitment
@@ -1025,7 +1075,8 @@ namespace TorroRex.Common.Exceptions
             ValueInvalid = 6500,
             CommitmentIdRequired,
             CommitmentNotFound,
-            UpdateCommitmentFailed
+            UpdateCommitmentFailed,
+            Commitment560001 = 560001
         }
 
         public enum PromoCode
@@ -1062,7 +1113,8 @@ namespace TorroRex.Common.Exceptions
             OfferNotEligible = 63003,
             LimitReached = 63004,
             NotGenerated = 63005,
-            NotValidMSISDN = 63006
+            NotValidMSISDN = 63006,
+            ReferralCode_002
         }
 
         public enum AcquisitionPromoCode
@@ -1071,7 +1123,10 @@ namespace TorroRex.Common.Exceptions
             NotApplicable = 64002,
             ExpirePromoCode = 64003,
             AlreadyRedeemed = 64004,
-            WrongFile = 64005
+            WrongFile = 64005,
+            AcquisitionPromoCode_012,
+            AddPromoLog,
+            AddPromoCodeLogFailed
         }
 
         public enum Etisal
@@ -1234,7 +1289,35 @@ namespace TorroRex.Common.Exceptions
 
         public enum PromissoryNote
         {
-            PreOrderPromissoryNoteStatusChanged = 6101
+            PreOrderPromissoryNoteStatusChanged = 6101,
+            PromissoryNote600 = 990600,
+            PromissoryNote800 = 990800,
+            PromissoryNote1000 = 991000
+        }
+
+        public enum SalesApp
+        {
+            RequestFailed = 970001
+        }
+
+        public enum EContract
+        {
+            EContract_0001 = 980001,
+            EContract_0002 = 980002,
+            EContract_0003 = 980003,
+            EContract_0004 = 980004,
+            EContract_0006 = 980006,
+            EContractNotFound = 980007
+        }
+
+        public enum EsimInfo
+        {
+            MsisdnNotRegisteredForClient = 995001
+        }
+
+        public enum Portability
+        {
+            NoCurrentPortIn = 996001
         }
     }
 }

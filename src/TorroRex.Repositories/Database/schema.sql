@@ -273,7 +273,8 @@ CREATE TABLE IF NOT EXISTS `Client` (
     `PasswordResetToken` TEXT NULL,
     `PasswordResetTokenExpiration` DATETIME(6) NULL,
     `Language` INT NOT NULL DEFAULT 0,
-    `FailedAttempt` INT NOT NULL DEFAULT 0
+    `FailedAttempt` INT NOT NULL DEFAULT 0,
+    `IsActive` TINYINT(1) NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `ClientAddress` (
@@ -314,7 +315,9 @@ CREATE TABLE IF NOT EXISTS `ClientMsisdn` (
     `SubscriberStatus` INT NOT NULL DEFAULT 0,
     `PaymentType` INT NOT NULL DEFAULT 0,
     `SimType` INT NULL,
-    `referralcode` TEXT NULL
+    `referralcode` TEXT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `SimTypeBeforeReplacement` INT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `ClientReferralCodeInfo` (
@@ -412,6 +415,21 @@ CREATE TABLE IF NOT EXISTS `DingInternationalTransfer` (
 CREATE TABLE IF NOT EXISTS `DisposableDomain` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `Domain` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `EContract` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ContractId` TEXT NULL,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `SelectedPlanId` INT NOT NULL DEFAULT 0,
+    `SelectedPlanPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `SelectedNumberCategory` INT NOT NULL DEFAULT 0,
+    `SelectedCategoryPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `SelectedMsisdn` TEXT NULL,
+    `IsApproved` TINYINT(1) NOT NULL DEFAULT 0,
+    `CreatedAt` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `AssociatedOrderId` INT NOT NULL DEFAULT 0,
+    `ServerIP` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `ESimInstallationInstruction` (
@@ -585,13 +603,26 @@ CREATE TABLE IF NOT EXISTS `InternationalTransfer` (
     `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
 );
 
+CREATE TABLE IF NOT EXISTS `ItemPurchased` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `TransactionId` INT NOT NULL DEFAULT 0,
+    `ItemName` TEXT NULL,
+    `ItemNameAr` TEXT NULL,
+    `Quantity` INT NOT NULL DEFAULT 0,
+    `UnitPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `TotalAmount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `VAT` DECIMAL(18,4) NOT NULL DEFAULT 0
+);
+
 CREATE TABLE IF NOT EXISTS `JuniorBlueLog` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `JuniorMsisdn` TEXT NULL,
     `ParentMsisdn` TEXT NULL,
     `Status` INT NOT NULL DEFAULT 0,
     `JuniorClienId` INT NOT NULL DEFAULT 0,
-    `Step` INT NOT NULL DEFAULT 0
+    `Step` INT NOT NULL DEFAULT 0,
+    `OrderId` INT NULL,
+    `ModifyDate` DATETIME(6) NULL
 );
 
 CREATE TABLE IF NOT EXISTS `LineTempSuspension` (
@@ -642,7 +673,10 @@ CREATE TABLE IF NOT EXISTS `Nationality` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `NameEN` TEXT NULL,
     `NameAR` TEXT NULL,
-    `SematiNationalityId` INT NOT NULL DEFAULT 0
+    `SematiNationalityId` INT NOT NULL DEFAULT 0,
+    `ArabicName` TEXT NULL,
+    `EnglishName` TEXT NULL,
+    `CodeHuawei` INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `Notification` (
@@ -748,7 +782,11 @@ CREATE TABLE IF NOT EXISTS `OtoOrder` (
     `Note` TEXT NULL,
     `IndividualCheckComplete` TINYINT(1) NOT NULL DEFAULT 0,
     `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
-    `ActivationDateTime` DATETIME(6) NULL
+    `ActivationDateTime` DATETIME(6) NULL,
+    `ESimEmail` TEXT NULL,
+    `LastActivationDate` DATETIME(6) NULL,
+    `NationalityAr` TEXT NULL,
+    `NationalityEn` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `OutgoingLogEntry` (
@@ -820,6 +858,12 @@ CREATE TABLE IF NOT EXISTS `PlanCategoryTag` (
     `CategoryId` INT NOT NULL DEFAULT 0
 );
 
+CREATE TABLE IF NOT EXISTS `PlanReplacement` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `OldOfferingId` TEXT NULL,
+    `NewOfferingId` TEXT NULL
+);
+
 CREATE TABLE IF NOT EXISTS `PlanTag` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `NameEN` TEXT NULL,
@@ -837,6 +881,16 @@ CREATE TABLE IF NOT EXISTS `PopUp` (
     `DescriptionEN` TEXT NULL,
     `DescriptionAR` TEXT NULL,
     `IsActive` TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `PortInRequest` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `CurrentOperatorId` INT NOT NULL DEFAULT 0,
+    `MSISDN` TEXT NULL,
+    `Status` INT NOT NULL DEFAULT 0,
+    `MNPStatus` INT NULL,
+    `RequestedAt` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
 );
 
 CREATE TABLE IF NOT EXISTS `PostpondedCreditLimit` (
@@ -902,7 +956,22 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `PaidSimCount` INT NOT NULL DEFAULT 0,
     `IsZeroPackage` TINYINT(1) NOT NULL DEFAULT 0,
     `OldPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
-    `HasDiscount` TINYINT(1) NOT NULL DEFAULT 0
+    `HasDiscount` TINYINT(1) NOT NULL DEFAULT 0,
+    `DataAllEN` TEXT NULL,
+    `DataAllAR` TEXT NULL,
+    `DataSocialEN` TEXT NULL,
+    `DataSocialAR` TEXT NULL,
+    `VoiceOnNetEN` TEXT NULL,
+    `VoiceOnNetAR` TEXT NULL,
+    `VoiceOffNetEN` TEXT NULL,
+    `VoiceOffNetAR` TEXT NULL,
+    `SMSAmountEN` TEXT NULL,
+    `SMSAmountAR` TEXT NULL,
+    `GigaCoinsEN` TEXT NULL,
+    `GigaCoinsAR` TEXT NULL,
+    `VoiceInternationalEN` TEXT NULL,
+    `VoiceInternationalAR` TEXT NULL,
+    `MonthlyCost` DECIMAL(18,4) NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `PrirenoCustomerLog` (
@@ -931,6 +1000,18 @@ CREATE TABLE IF NOT EXISTS `Product` (
     `SKU` TEXT NULL,
     `CoverPhotoUrl` TEXT NULL,
     `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `PromissoryNote` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `Status` INT NOT NULL DEFAULT 0,
+    `ClientMsisdn` TEXT NULL,
+    `OtoOrderId` TEXT NULL,
+    `CommitmentId` INT NOT NULL DEFAULT 0,
+    `MSISDN` TEXT NULL,
+    `ReferenceId` TEXT NULL,
+    `AddedDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
 );
 
 CREATE TABLE IF NOT EXISTS `PromoCode` (
@@ -1397,6 +1478,30 @@ CREATE TABLE IF NOT EXISTS `ThirdPartyError` (
     `ErrorCode` TEXT NULL,
     `MessageEN` TEXT NULL,
     `MessageAR` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `TransactionHistory` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `PaymentId` INT NOT NULL DEFAULT 0,
+    `InvoiceNumber` TEXT NULL,
+    `InvoiceDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `TotalAmount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `VATAmount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `TotalAmountWithVat` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `FileName` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `TransactionHistoryView` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `ClientId` INT NOT NULL DEFAULT 0,
+    `PaymentId` INT NOT NULL DEFAULT 0,
+    `InvoiceNumber` TEXT NULL,
+    `InvoiceDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `TotalAmount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `VATAmount` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `TotalAmountWithVat` DECIMAL(18,4) NOT NULL DEFAULT 0,
+    `FileName` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `TransferDenomination` (

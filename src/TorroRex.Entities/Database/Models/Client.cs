@@ -84,5 +84,7 @@ namespace TorroRex.Entities.Database.Models
                 RegistrationDate = DateTime.UtcNow
             };
         }
+
+        public bool IsActive { get; set; }
     }
 }

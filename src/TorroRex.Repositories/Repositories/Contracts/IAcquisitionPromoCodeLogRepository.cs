@@ -21,5 +21,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task<IEnumerable<AcquisitionPromoCodeLog>> Get(string msisdn);
 
         Task<AcquisitionPromoCodeLog> GetLastLogByPromoCodeAndStatus(string promoCode, int status);
+
+        Task<AcquisitionPromoCodeLog> GetPromoLogByOrder(int orderId);
     }
 }

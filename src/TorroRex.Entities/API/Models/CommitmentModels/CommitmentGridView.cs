@@ -8,5 +8,9 @@ namespace TorroRex.Entities.API.Models.CommitmentModels
         public string PlanNameEN { get; set; }
         public string PlanNameAR { get; set; }
         public string PlanOfferingId { get; set; }
+
+        public int Id { get; set; }
+
+        public int CommitmentPeriod { get; set; }
     }
 }
