@@ -295,6 +295,30 @@ namespace TorroRex.API
             services.AddScoped<ICarouselEntityService, CarouselEntityService>();
             services.AddScoped<IAccountsReceivablesHuaweiService, AccountsReceivablesHuaweiService>();
             services.AddScoped<IInternationalTransferService, InternationalTransferService>();
+            services.AddScoped<IAuthService, AuthService>();
+            services.AddScoped<IClientService, TorroRex.Services.Services.ClientService>();
+            services.AddScoped<ISecondaryPlanService, SecondaryPlanService>();
+            services.AddScoped<IUtilityHuaweiService, UtilityHuaweiService>();
+            services.AddScoped<IBillingHuaweiService, BillingHuaweiService>();
+            services.AddScoped<IPaymentService, PayfortPaymentService>();
+            services.AddScoped<INumberPortabilityService, NumberPortabilityService>();
+            services.AddScoped<IOnboardingService, OnboardingService>();
+            services.AddScoped<IOfferService, OfferService>();
+            services.AddScoped<IBenefitGameService, BenefitGameService>();
+            services.AddScoped<ICommitmentService, CommitmentService>();
+            services.AddScoped<IHyperPayService, HyperPayService>();
+            services.AddScoped<IReferralCodeLogService, ReferralCodeLogService>();
+            services.AddScoped<ILineTempSuspensionService, LineTempSuspensionService>();
+            services.AddScoped<ILineTerminationService, LineTerminationService>();
+            services.AddScoped<ITroubleTicketsHuaweiService, TroubleTicketsHuaweiService>();
+            services.AddScoped<IEtisalTroubleTicketsHuaweiService, EtisalTroubleTicketsHuaweiService>();
+            services.AddScoped<ISharedBenefitsService, SharedBenefitsService>();
+            services.AddScoped<IWBKService, WBKService>();
+            services.AddScoped<IActivationTokenProcessRepository, ActivationTokenProcessRepository>();
+            services.AddScoped<IAcquisitionPromoCodeService, AcquisitionPromoCodeLogService>();
+            services.AddScoped<IPromoCodeService, PromoCodeService>();
+            services.AddScoped<IAbsherService, AbsherService>();
+            services.AddScoped<IAbsherTokenProcessRepository, AbsherTokenProcessRepository>();
             // Area O2
             services.AddScoped<IEContractService, EContractService>();
             services.AddScoped<IPdfService, PdfService>();
@@ -310,9 +334,6 @@ namespace TorroRex.API
             services.AddScoped<IPDFAttachmentService, PDFAttachmentService>();
             services.AddScoped<IEmailSendingStrategy<EContractPdfEmailData>, EContractPdfEmailStrategy>();
             services.AddScoped<IPlanReplacementRepository, PlanReplacementRepository>();
-            // OnboardingService and NumberPortabilityService compile but wait for what their constructors take: the client
-            // service (CL), the commitment and offer services (P), the Huawei account service (FreeUnitService, P), the
-            // referral and promo code log services (PR, waiting for UtilityHuaweiService) and, for porting, the OTP code service (A).
             return services;
         }
     }
