@@ -1,10 +1,12 @@
 using System;
+using System.Threading;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
 using MySqlConnector;
 using TorroRex.API;
 using TorroRex.StandIns;
@@ -49,6 +51,11 @@ namespace TorroRex.Tests
                 .AddInMemoryCollection(overrides)
                 .Build();
             Services = new ServiceCollection().AddBackEnd(Configuration).BuildServiceProvider();
+            // Started as the program's host starts them: the background job server runs enqueued jobs.
+            foreach (var hosted in Services.GetServices<IHostedService>())
+            {
+                hosted.StartAsync(CancellationToken.None).GetAwaiter().GetResult();
+            }
         }
 
         public IServiceScope Scope()

@@ -293,5 +293,33 @@ namespace TorroRex.Tests
             Assert.Equal(KSAExceptionCode.OTP.OtpRecordNotExist, (await Assert.ThrowsAsync<KSAException>(() => otp.ValidateConfirmationCode("551234567", code, OTPType.SMS))).Code);
             Assert.Equal(KSAExceptionCode.Client.InvalidMobileNumber, (await Assert.ThrowsAsync<KSAException>(() => otp.SendPhoneConfirmationCode(new Entities.API.Models.Auth.Mobile.PhoneNumberMobile { PhoneNumber = "12345", ActionType = ActionType.Login }, ServiceLanguage.English))).Code);
         }
+    
+
+        [Fact]
+        public async Task VisitorSignsUpSignsInWithPasswordAndIsWarnedAfterThreeWrongTries()
+        {
+            using var scope = _fixture.Scope();
+            var auth = scope.ServiceProvider.GetAuthService();
+            var email = Guid.NewGuid().ToString("N").Substring(0, 10) + "@example.com";
+            var registration = new Entities.API.Models.Auth.Mobile.RegistrationMobile { PhoneNumber = "5" + Random.Shared.Next(10000000, 99999999), Email = " " + email + " ", Password = "Secret#123", NationalityId = "2" + Random.Shared.Next(100000000, 999999999), NationalityType = (int)NationalityType.Visitor, PaymentType = PaymentType.Value };
+            registration.Nationality = (await scope.ServiceProvider.GetNationalityRepository().Add(new Nationality { NameEN = "Jordanian", SematiNationalityId = 106 })).Id;
+            var client = await auth.SignUp(registration, ServiceLanguage.English, ActionType.New);
+            Assert.Equal(email, client.Email);
+
+            var token = await auth.Login(new LoginMobileWithPassword { Login = email, Password = "Secret#123" }, SessionTokenType.Android, ServiceLanguage.English);
+            Assert.Equal(client.Id, token.ClientId);
+            for (var i = 0; i < 3; i++)
+            {
+                Assert.Equal(KSAExceptionCode.General10102, (await Assert.ThrowsAsync<KSAException>(() => auth.Login(new LoginMobileWithPassword { Login = email, Password = "wrong" }, SessionTokenType.Android, ServiceLanguage.English))).Code);
+            }
+            Assert.Equal(3, (await scope.ServiceProvider.GetClientRepository().Find(client.Id)).FailedAttempt);
+            Assert.Contains("Failed login attempt", ReceivedMail(email));
+
+            registration.Email = "not-an-email";
+            Assert.Equal(KSAExceptionCode.Email470001, (await Assert.ThrowsAsync<KSAException>(() => auth.SignUp(registration, ServiceLanguage.English, ActionType.New))).Code);
+            registration.Email = email;
+            registration.PhoneNumber = "12345";
+            Assert.Equal(KSAExceptionCode.Client.InvalidMobileNumber, (await Assert.ThrowsAsync<KSAException>(() => auth.SignUp(registration, ServiceLanguage.English, ActionType.New))).Code);
+        }
     }
 }

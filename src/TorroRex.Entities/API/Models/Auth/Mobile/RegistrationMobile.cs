@@ -28,7 +28,7 @@ namespace TorroRex.Entities.API.Models.Auth.Mobile
         {
             if (!string.IsNullOrEmpty(registration.PhoneNumber) && !registration.PhoneNumber.IsValidPhoneNumber())
             {
-                throw new KSAException(KSAExceptionCode.General_InvalidRequest);
+                throw new KSAException(KSAExceptionCode.Client.InvalidMobileNumber);
             }
 
             if (!string.IsNullOrEmpty(registration.Email) && !registration.Email.IsValidEmail())
