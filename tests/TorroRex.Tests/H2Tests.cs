@@ -304,5 +304,26 @@ namespace TorroRex.Tests
             Assert.Empty((await service.GetBlockedCountries(504, number, ServiceLanguage.English)).Items);
             Assert.DoesNotContain(subscriber.Offerings, o => o.OfferingId == numberScreening || o.OfferingId == countryOffer);
         }
+    
+
+        [Fact]
+        public async Task TroubleTicketIsOpenedForTheClientsLineAndListedWithItsTitle()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            string number = NewNumber();
+            Seed(number);
+            var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), PhoneNumber = number, FirstName = "Huda", LastName = "Saad" });
+            await services.GetClientMsisdnRepository().Add(new ClientMsisdn { ClientId = client.Id, PhoneNumber = number });
+            var tickets = services.GetTroubleTicketsHuaweiService();
+
+            var created = await tickets.CreateTroubleTicket(new Entities.API.Models.HuaweiModels.CreateTroubleTicketRequest { Title = "No signal", Description = "Since the morning" }, ServiceLanguage.English, client.Id);
+            Assert.False(string.IsNullOrEmpty(created.SerialNumber));
+            var listed = await tickets.QueryTroubleTicketList(new Entities.API.Models.HuaweiModels.QueryTroubleTicketListRequest { BeginAcceptDate = DateTime.UtcNow.AddDays(-1), EndAcceptDate = DateTime.UtcNow.AddDays(1), PageSize = 10, BeginPage = 1 }, ServiceLanguage.English, client.Id);
+            Assert.Contains(listed.TicketDetails, t => t.SerialNumber == created.SerialNumber && t.Title == "No signal");
+
+            var noLine = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid() });
+            Assert.Equal(KSAExceptionCode.Client.Msisdn_20006, (await Assert.ThrowsAsync<KSAException>(() => tickets.CreateTroubleTicket(new Entities.API.Models.HuaweiModels.CreateTroubleTicketRequest { Title = "x" }, ServiceLanguage.English, noLine.Id))).Code);
+        }
     }
 }
