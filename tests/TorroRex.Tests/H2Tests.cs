@@ -1,3 +1,4 @@
+using TorroRex.Entities.API.Models.LineTempSuspension;
 using System;
 using System.Linq;
 using System.Security.Cryptography;
@@ -324,6 +325,30 @@ namespace TorroRex.Tests
 
             var noLine = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid() });
             Assert.Equal(KSAExceptionCode.Client.Msisdn_20006, (await Assert.ThrowsAsync<KSAException>(() => tickets.CreateTroubleTicket(new Entities.API.Models.HuaweiModels.CreateTroubleTicketRequest { Title = "x" }, ServiceLanguage.English, noLine.Id))).Code);
+        }
+    
+
+        [Fact]
+        public async Task LineIsSuspendedAtTheBssAndItsStatusFollows()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            string number = NewNumber();
+            Seed(number).Offerings.Add(new HuaweiOffering { OfferingId = "1001", Primary = true, PurchaseSeq = 1 });
+            var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), PhoneNumber = number });
+            await services.GetClientMsisdnRepository().Add(new ClientMsisdn { ClientId = client.Id, PhoneNumber = number });
+            await PlansTests.EnsureSetting(services, SettingsType.Huawei_Sar_To_Huawei_Point_Conversion_Factor, "10000");
+            var suspension = services.GetRequiredService<ILineTempSuspensionService>();
+            Assert.True((await suspension.GetStatus("966" + number)).IsActive);
+
+            await suspension.TempSuspenAndResumeLine(client.Id, new LineTempSuspensionRequest { PhoneNumber = "966" + number, OperateType = LineOperateType.Deactivate });
+            var status = await suspension.GetStatus(number);
+            Assert.False(status.IsActive);
+            Assert.Equal((1, status.FeesPerDay), (status.Days, status.TotalFees));
+
+            var other = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid() });
+            Assert.Equal(KSAExceptionCode.Client.MobileNumberDoesNotMatch, (await Assert.ThrowsAsync<KSAException>(() => suspension.TempSuspenAndResumeLine(other.Id, new LineTempSuspensionRequest { PhoneNumber = number, OperateType = LineOperateType.Deactivate }))).Code);
+            Assert.Equal(KSAExceptionCode.LineTempSuspension.LineIsAlreadyCompletlySuspended, (await Assert.ThrowsAsync<KSAException>(() => suspension.TempSuspenAndResumeLine(client.Id, new LineTempSuspensionRequest { PhoneNumber = number, OperateType = LineOperateType.Deactivate }))).Code);
         }
     }
 }

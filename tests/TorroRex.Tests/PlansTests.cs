@@ -52,7 +52,7 @@ namespace TorroRex.Tests
             return subscriber;
         }
 
-        private static async Task EnsureSetting(IServiceProvider services, SettingsType key, string value)
+        internal static async Task EnsureSetting(IServiceProvider services, SettingsType key, string value)
         {
             var settings = services.GetGlobalSettingsService();
             if (!(await settings.GetSettings()).ContainsKey(key))
