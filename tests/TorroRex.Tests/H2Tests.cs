@@ -1,3 +1,5 @@
+using Microsoft.Extensions.Caching.Memory;
+using TorroRex.Entities.API.Models.LineTermination;
 using TorroRex.Entities.API.Models.LineTempSuspension;
 using System;
 using System.Linq;
@@ -349,6 +351,28 @@ namespace TorroRex.Tests
             var other = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid() });
             Assert.Equal(KSAExceptionCode.Client.MobileNumberDoesNotMatch, (await Assert.ThrowsAsync<KSAException>(() => suspension.TempSuspenAndResumeLine(other.Id, new LineTempSuspensionRequest { PhoneNumber = number, OperateType = LineOperateType.Deactivate }))).Code);
             Assert.Equal(KSAExceptionCode.LineTempSuspension.LineIsAlreadyCompletlySuspended, (await Assert.ThrowsAsync<KSAException>(() => suspension.TempSuspenAndResumeLine(client.Id, new LineTempSuspensionRequest { PhoneNumber = number, OperateType = LineOperateType.Deactivate }))).Code);
+        }
+    
+
+        [Fact]
+        public async Task ConsumerLineIsTerminatedAtTheBssAndMarkedCanceled()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            string number = NewNumber();
+            Seed(number).Offerings.Add(new HuaweiOffering { OfferingId = "1001", Primary = true, PurchaseSeq = 1 });
+            var nationality = await services.GetNationalityRepository().Add(new Nationality { NameEN = "Saudi", SematiNationalityId = 113 });
+            var personId = "1" + RandomNumberGenerator.GetInt32(100000000, 999999999);
+            SematiStandIn.Persons[personId] = new SematiStandIn.Person { NationalityCode = 113, First = "هدى", TrFirst = "Huda" };
+            SematiStandIn.Lines["966" + number] = new SematiStandIn.Line { PersonId = personId, SubscriptionType = 1 };
+            var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), PhoneNumber = number, Nationality = nationality.Id, NationalityId = personId, NationalityType = 1 });
+            var line = await services.GetClientMsisdnRepository().Add(new ClientMsisdn { ClientId = client.Id, PhoneNumber = number });
+            ((MemoryCache)services.GetRequiredService<IMemoryCache>()).Compact(1.0);
+
+            await services.GetRequiredService<ILineTerminationService>().CancelNumber(client.Id, new LineTerminationRequest { PhoneNumber = number }, ServiceLanguage.English);
+            Assert.Equal(SubscriberStatus.Canceled, (await services.GetClientMsisdnRepository().Find(line.Id)).SubscriberStatus);
+            Assert.Null(HuaweiStandIn.Store.FindSubscriber(number));
+            Assert.False(SematiStandIn.Lines.ContainsKey("966" + number));
         }
     }
 }
