@@ -1,3 +1,4 @@
+using TorroRex.Entities.API.Models.EtisalModels.CreateTT;
 using Microsoft.Extensions.Caching.Memory;
 using TorroRex.Entities.API.Models.LineTermination;
 using TorroRex.Entities.API.Models.LineTempSuspension;
@@ -373,6 +374,27 @@ namespace TorroRex.Tests
             Assert.Equal(SubscriberStatus.Canceled, (await services.GetClientMsisdnRepository().Find(line.Id)).SubscriberStatus);
             Assert.Null(HuaweiStandIn.Store.FindSubscriber(number));
             Assert.False(SematiStandIn.Lines.ContainsKey("966" + number));
+        }
+    
+
+        [Fact]
+        public async Task EtisalTicketIsOpenedOnceWhileItIsOpenAndReadBack()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            string number = NewNumber();
+            var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), PhoneNumber = number, FirstName = "Huda", LastName = "Saad" });
+            var tickets = services.GetRequiredService<IEtisalTroubleTicketsHuaweiService>();
+            var request = new CreateEtisalTroubleTicketRequest { ContactNumber = "966" + number, RequestType = "Complaint", LineType = "Prepaid", MainRequest = "Network", SubRequest1 = "Coverage", SubRequest2 = "Indoor", Title = "Weak signal", Description = "At home" };
+
+            var created = await tickets.CreateTroubleTicket(request, ServiceLanguage.English, client.Id, SessionTokenType.Android);
+            Assert.False(string.IsNullOrEmpty(created.TicketID));
+            Assert.Equal(KSAExceptionCode.Etisal530001, (await Assert.ThrowsAsync<KSAException>(() => tickets.CreateTroubleTicket(request, ServiceLanguage.English, client.Id, SessionTokenType.Android))).Code);
+            var read = await tickets.QueryTroubleTicketDetails(long.Parse(created.TicketID.Substring("RBM".Length)), ServiceLanguage.English, client.Id);
+            Assert.Equal("Weak signal", read.Title);
+
+            request.ContactNumber = "12345";
+            Assert.Equal(KSAExceptionCode.Etisal530005, (await Assert.ThrowsAsync<KSAException>(() => tickets.CreateTroubleTicket(request, ServiceLanguage.English, client.Id, SessionTokenType.Android))).Code);
         }
     }
 }
