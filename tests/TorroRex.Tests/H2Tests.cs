@@ -362,9 +362,9 @@ namespace TorroRex.Tests
             var services = scope.ServiceProvider;
             string number = NewNumber();
             Seed(number).Offerings.Add(new HuaweiOffering { OfferingId = "1001", Primary = true, PurchaseSeq = 1 });
-            var nationality = await services.GetNationalityRepository().Add(new Nationality { NameEN = "Saudi", SematiNationalityId = 113 });
+            var nationality = await services.GetNationalityRepository().Add(new Nationality { NameEN = "Jordanian", SematiNationalityId = 106 });
             var personId = "1" + RandomNumberGenerator.GetInt32(100000000, 999999999);
-            SematiStandIn.Persons[personId] = new SematiStandIn.Person { NationalityCode = 113, First = "هدى", TrFirst = "Huda" };
+            SematiStandIn.Persons[personId] = new SematiStandIn.Person { NationalityCode = 106, First = "هدى", TrFirst = "Huda" };
             SematiStandIn.Lines["966" + number] = new SematiStandIn.Line { PersonId = personId, SubscriptionType = 1 };
             var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), PhoneNumber = number, Nationality = nationality.Id, NationalityId = personId, NationalityType = 1 });
             var line = await services.GetClientMsisdnRepository().Add(new ClientMsisdn { ClientId = client.Id, PhoneNumber = number });
