@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using TorroRex.Entities.API.Models.CarouselModels;
 using TorroRex.Entities.API.Models.EtisalModels.CreateTT;
 using Microsoft.Extensions.Caching.Memory;
 using TorroRex.Entities.API.Models.LineTermination;
@@ -395,6 +397,27 @@ namespace TorroRex.Tests
 
             request.ContactNumber = "12345";
             Assert.Equal(KSAExceptionCode.Etisal530005, (await Assert.ThrowsAsync<KSAException>(() => tickets.CreateTroubleTicket(request, ServiceLanguage.English, client.Id, SessionTokenType.Android))).Code);
+        }
+    
+
+        [Fact]
+        public async Task CarouselTakesItsImagesAndShowsWhileActive()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var english = await services.GetAttachmentRepository().Add(new Attachment { Guid = Guid.NewGuid(), FileName = "en.png", FileUrl = "https://cdn.example.com/en.png", FileLanguage = ServiceLanguage.English });
+            var arabic = await services.GetAttachmentRepository().Add(new Attachment { Guid = Guid.NewGuid(), FileName = "ar.png", FileUrl = "https://cdn.example.com/ar.png", FileLanguage = ServiceLanguage.Arabic });
+            var carousel = services.GetCarouselEntityService();
+            var slide = new CarouselEntityEdit { TitleEn = "Summer", TitleAr = "الصيف", IsActive = true, EnglishImageId = english.Id, ArabicImageId = arabic.Id };
+
+            var added = (await carousel.AddCarousel(new AddCarouselRequestDTO { Type = CarouselType.Benefits_Banners, Carousel = new List<CarouselEntityEdit> { slide } }, 1)).Items.Single();
+            Assert.Equal(added.Id, (await services.GetAttachmentRepository().Get(english.Id)).CarouselEntityId);
+            ((MemoryCache)services.GetRequiredService<IMemoryCache>()).Compact(1.0);
+            var shown = (await carousel.GetActive(CarouselType.Benefits_Banners, ServiceLanguage.Arabic)).Items.Single(c => c.Id == added.Id);
+            Assert.Equal(("الصيف", "https://cdn.example.com/ar.png"), (shown.Title, shown.ImageUrl));
+
+            slide.ArabicImageId = 0;
+            Assert.Equal(KSAExceptionCode.CarouselEntity.InvalidImageId, (await Assert.ThrowsAsync<KSAException>(() => carousel.AddCarousel(new AddCarouselRequestDTO { Type = CarouselType.Benefits_Banners, Carousel = new List<CarouselEntityEdit> { slide } }, 1))).Code);
         }
     }
 }
