@@ -236,10 +236,10 @@ namespace TorroRex.API
             services.AddScoped<IBlueIDsTicketsRepository, BlueIDsTicketsRepository>();
             // RedeemedBenefitService, BenefitGameService and SharedBenefitsService wait for the client, Huawei account,
             // accounts-receivable, client-plan and sign-in services their constructors take.
-            // ProductService waits for the OTO delivery service.
             // Area O1
             services.AddScoped<IDeliveryOrderDetailsRepository, DeliveryOrderDetailsRepository>();
             services.AddScoped<IThirdPartyAccessTokenRepository, ThirdPartyAccessTokenRepository>();
+            services.AddScoped<IPurchaseRepository, PurchaseRepository>();
             services.AddScoped<IOtoOrderService, OtoOrderService>();
             services.AddScoped<IReportService, TorroRex.Services.Services.Reports.ReportService>();
             services.AddScoped<IOrderFactory, OrderCreator>();
@@ -319,6 +319,8 @@ namespace TorroRex.API
             services.AddScoped<IPromoCodeService, PromoCodeService>();
             services.AddScoped<IAbsherService, AbsherService>();
             services.AddScoped<IAbsherTokenProcessRepository, AbsherTokenProcessRepository>();
+            services.AddScoped<IDeliveryOTOService, DeliveryOTOService>();
+            services.AddScoped<IProductService, ProductService>();
             // Area O2
             services.AddScoped<IEContractService, EContractService>();
             services.AddScoped<IPdfService, PdfService>();

@@ -106,7 +106,7 @@ namespace TorroRex.StandIns
             oto.MapPost("/createOrder", (JsonElement body) =>
             {
                 var orderId = Text(body, "orderId");
-                var items = body.TryGetProperty("items", out var list) && list.ValueKind == JsonValueKind.Array
+                var items = Property(body, "items", out var list) && list.ValueKind == JsonValueKind.Array
                     ? list.EnumerateArray().Select(i => new Item(Text(i, "sku"), Text(i, "name"), (int)(Number(i, "quantity") ?? 1), (decimal)(Number(i, "price") ?? 0))).ToList()
                     : new List<Item>();
                 if (string.IsNullOrEmpty(orderId) || !items.Any())
@@ -118,7 +118,7 @@ namespace TorroRex.StandIns
                 {
                     return Results.Json(new { success = false, errorMsg = $"Unknown SKU {unknown.Sku}" });
                 }
-                var customer = body.TryGetProperty("customer", out var c) ? c : default;
+                var customer = Property(body, "customer", out var c) ? c : default;
                 var order = new Order
                 {
                     OrderId = orderId,
@@ -176,14 +176,23 @@ namespace TorroRex.StandIns
             return ((page - 1) * perPage, perPage);
         }
 
+        // Field names as the project sends them, in either case.
+        private static bool Property(JsonElement element, string name, out JsonElement value)
+        {
+            value = element.ValueKind == JsonValueKind.Object
+                ? element.EnumerateObject().FirstOrDefault(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase)).Value
+                : default;
+            return value.ValueKind != JsonValueKind.Undefined;
+        }
+
         private static string Text(JsonElement element, string name)
         {
-            return element.ValueKind == JsonValueKind.Object && element.TryGetProperty(name, out var value) && value.ValueKind == JsonValueKind.String ? value.GetString() : null;
+            return Property(element, name, out var value) && value.ValueKind == JsonValueKind.String ? value.GetString() : null;
         }
 
         private static double? Number(JsonElement element, string name)
         {
-            return element.ValueKind == JsonValueKind.Object && element.TryGetProperty(name, out var value) && value.ValueKind == JsonValueKind.Number ? value.GetDouble() : null;
+            return Property(element, name, out var value) && value.ValueKind == JsonValueKind.Number ? value.GetDouble() : null;
         }
     }
 }

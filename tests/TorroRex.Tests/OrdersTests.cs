@@ -261,5 +261,43 @@ namespace TorroRex.Tests
             var factory = scope.ServiceProvider.GetOrderFactory();
             Assert.Equal(KSAExceptionCode.Order.OrderIsNotCorrect, Assert.Throws<KSAException>(() => factory.GetOrderCreator<OtoOrder, SimOrderView>()).Code);
         }
+
+        [Fact]
+        public async Task DeliveryCoversACityOffersItsSlotsAndPlacesAndFollowsTheOrder()
+        {
+            var city = "Abha-" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            OTOStandIn.Cities[city] = new OTOStandIn.City(city, 18.2164, 42.5053, new[] { "9:00AM-1:00PM", "1:00PM-5:00PM", "5:00PM-9:00PM" }, 5);
+            var item = "SIM-" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            OTOStandIn.Products[item] = new OTOStandIn.Product(item, "sku-" + item, 25);
+            OTOStandIn.Products["SIM card"] = new OTOStandIn.Product("SIM card", "628703218006", 25);
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var delivery = services.GetDeliveryOTOService();
+
+            Assert.Equal((true, city), ((await delivery.CheckCoverage(new Entities.API.Models.OTOModels.ResponseModels.CheckCoverageModel { Latitude = 18.22, Longitude = 42.51 })) is var c ? (c.IsCovered, c.City) : default));
+            Assert.False((await delivery.CheckCoverage(new Entities.API.Models.OTOModels.ResponseModels.CheckCoverageModel { Latitude = 0, Longitude = 0 })).IsCovered);
+            Assert.Contains((await delivery.GetAvailableCities(null)).Items, x => x.Name == city);
+            Assert.Equal(3, (await delivery.GetAvailableTimeSlots(new Entities.API.Models.OTOModels.ResponseModels.CoordinatesModel { Latitude = 18.22, Longitude = 42.51 })).Items.Count());
+            Assert.Contains((await delivery.GetProducts()).Items, x => x.Name == item && x.SKU == "sku-" + item);
+            Assert.Equal("sku-" + item, await delivery.GetProductSku(item));
+
+            var client = await AddClient(services);
+            var order = await AddOrder(services, client.Id, o => { o.BoughtItemName = item; o.Type = OrderType.PreLoad; o.Status = OrderOtoStatus.Created; });
+            client.Status = ClientStatus.Active;
+            await services.GetClientRepository().Update(client);
+            await delivery.PlaceDeliveryOrder(new PlaceDeliveryOrderRequest
+            {
+                ClientId = client.Id, AssociatedOrderId = order.OtoOrderId,
+                Customer = new OTOCustomer { Address = "King Khalid Road", City = city },
+                BoughtItem = new PurchasedItem(25, 1)
+            }, order, null);
+            Assert.Equal((city, "628703218006"), (OTOStandIn.Orders[order.OtoOrderId].City, OTOStandIn.Orders[order.OtoOrderId].Items.Single().Sku));
+
+            Assert.Equal(OrderStatus.New, (await delivery.GetOrderStatus(order.OtoOrderId)).OrderStatus);
+            await delivery.UpdateOrder(new Entities.API.Models.OrderModels.UpdateOrderModel { OrderId = order.OtoOrderId, Status = OrderOtoStatus.Canceled });
+            Assert.Equal(OrderStatus.Canceled, (await delivery.GetOrderStatus(order.OtoOrderId)).OrderStatus);
+            Assert.Equal(ClientStatus.OtpRequested, (await services.GetClientRepository().Find(client.Id)).Status);
+            Assert.Equal(KSAExceptionCode.Order.OrderNotFound, (await Assert.ThrowsAsync<KSAException>(() => delivery.GetOrderStatus("none"))).Code);
+        }
     }
 }

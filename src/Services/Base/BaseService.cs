@@ -19,6 +19,8 @@ namespace TorroRex.Services.Base
         protected ConfigurationSettings _configuration => _config;
         protected ILogger _log => _logger;
         protected ConfigurationSettings AppSettings => _config;
+        protected ConfigurationSettings appSettings => _config;
+        protected IMemoryCache memoryCache => _cache;
 
         public BaseService(IServiceProvider serviceProvider)
         {

@@ -928,7 +928,8 @@ namespace TorroRex.Common.Exceptions
             Semati_UnPickedNumber_Error = 5028,
             UriMissed = 5029,
             BodyMissed = 5030,
-            HostKnown = 5031
+            HostKnown = 5031,
+            InMaintenanceModeForActivation = 5032
         }
 
         public enum SematiActivationProcess
@@ -1005,7 +1006,8 @@ namespace TorroRex.Common.Exceptions
         public enum RechargeDenomination
         {
             DenominationNotFound = 6000,
-            InvalidSearchParams = 6001
+            InvalidSearchParams = 6001,
+            RechargeDenominationNotFound = 6002
         }
 
         public enum RefundRequest
@@ -1041,7 +1043,8 @@ namespace TorroRex.Common.Exceptions
             Signature_Mismatch = 6223,
             TooManyActiveRecurringPayments = 6224,
             UnableToRegisterOnMSISDN = 6225,
-            NotFound
+            NotFound,
+            PaymentNotFound
         }
 
         public enum HyperPay
@@ -1318,6 +1321,11 @@ namespace TorroRex.Common.Exceptions
         public enum Portability
         {
             NoCurrentPortIn = 996001
+        }
+
+        public enum Shop
+        {
+            NoProductsOrderedInShop = 997001
         }
     }
 }

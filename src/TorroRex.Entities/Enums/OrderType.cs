@@ -40,6 +40,9 @@ namespace TorroRex.Entities.Enums
         NewLine,
         Upgrade,
         NonLineRecharge,
-        NonComMPPSubscriber
+        NonComMPPSubscriber,
+        eRecharge = ERecharge,
+        shop = Shop,
+        bulk = InvoiceOrder
     }
 }

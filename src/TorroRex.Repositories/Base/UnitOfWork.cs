@@ -67,5 +67,7 @@ namespace TorroRex.Repositories.Base
         public ITransactionHistoryRepository TransactionHistoryRepository => new TransactionHistoryRepository(_dataStore);
 
         public IItemPurchasedRepository ItemPurchasedRepository => new ItemPurchasedRepository(_dataStore);
+
+        public IOtoOrderRepository OrderRepository => new OtoOrderRepository(_dataStore);
     }
 }

@@ -176,5 +176,24 @@ namespace TorroRex.Repositories.Repositories
             }
             return _dataStore.QueryFirstOrDefault<OtoOrder>("SELECT * FROM `OtoOrder` WHERE `ClientId` = @clientId AND `Type` = @type ORDER BY `Id` DESC LIMIT 1", new { clientId, type });
         }
+
+        // The order with each of its extra SIMs, one row per extra SIM; none when it has no extra SIMs.
+        public Task<IEnumerable<PurchasedSim>> GetOrderWithExtraSims(int orderId)
+        {
+            return _dataStore.Query<PurchasedSim>("SELECT o.`Id` AS `OrderId`, o.`MSISDN`, o.`ICCID`, o.`SimType`, o.`BoughtItemName`, e.`Id` AS `ExtraSimId`, e.`Msisdn` AS `ExtraSimMSISDN`, e.`ICCID` AS `ExtraSimICCID`, e.`SimType` AS `ExtraSimType`, e.`ActivationStatus` AS `ExtraSimActivationStatus` "
+                + "FROM `OtoOrder` o JOIN `ExtraSimOtoOrder` e ON e.`OtoOrderId` = o.`Id` WHERE o.`Id` = @orderId ORDER BY e.`Id`", new { orderId });
+        }
+
+        public Task<OtoOrder> GetOrderWithBlueJunior(int orderId)
+        {
+            return _dataStore.QueryFirstOrDefault<OtoOrder>("SELECT * FROM `OtoOrder` WHERE `Id` = @orderId AND `Type` = @type", new { orderId, type = OrderType.JUNIOR });
+        }
+
+        // A paid order is marked completed.
+        public Task CompleteOrder(OtoOrder order)
+        {
+            order.PaymentStatus = DeliveryPaymentStatus.COMPLETED;
+            return _dataStore.Execute("UPDATE `OtoOrder` SET `PaymentStatus` = @PaymentStatus WHERE `Id` = @Id", new { order.PaymentStatus, order.Id });
+        }
     }
 }

@@ -30,5 +30,10 @@ namespace TorroRex.Repositories.Repositories
         {
             return _dataStore.Query<Product>("SELECT * FROM `Product` WHERE `IsDeleted` = 0 AND `Barcode` IN @barcodes", new { barcodes = barcodes.ToArray() });
         }
+
+        public Task<IEnumerable<Product>> GetCartItems(IEnumerable<int> productIds)
+        {
+            return _dataStore.Query<Product>("SELECT * FROM `Product` WHERE `IsDeleted` = 0 AND `Id` IN @ids", new { ids = productIds.ToArray() });
+        }
     }
 }

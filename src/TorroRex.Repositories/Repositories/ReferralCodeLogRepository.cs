@@ -33,5 +33,10 @@ namespace TorroRex.Repositories.Repositories
         {
             return _dataStore.QueryFirstOrDefault<ReferralCodeLog>("SELECT * FROM `ReferralCodeLog` WHERE `OrderId` = @orderId AND `RefferalCode` = @code ORDER BY `Id` DESC LIMIT 1", new { orderId, code });
         }
+
+        public Task<ReferralCodeLog> GetLogByOrder(int orderId)
+        {
+            return _dataStore.QueryFirstOrDefault<ReferralCodeLog>("SELECT * FROM `ReferralCodeLog` WHERE `OrderId` = @orderId ORDER BY `Id` DESC LIMIT 1", new { orderId });
+        }
     }
 }

@@ -9,7 +9,6 @@ using TorroRex.Common.Helpers;
 using TorroRex.Entities.API.Models.Base;
 using TorroRex.Entities.API.Models.HuaweiModels;
 using TorroRex.Entities.API.Models.OrderModels;
-using TorroRex.Entities.API.Models.OrderModels.Mobile;
 using TorroRex.Entities.API.Models.OrderSummaryModels;
 using TorroRex.Entities.API.Models.OTOModels.DTO;
 using TorroRex.Entities.API.Models.OTOModels.RequestModels;

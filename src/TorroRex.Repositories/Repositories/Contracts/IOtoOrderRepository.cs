@@ -39,5 +39,11 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task<IEnumerable<SimOrderReportView>> GetSimOrderReportView();
 
         Task<OtoOrder> FindByIdOrGetLatestOrder(int? orderId, int clientId, OrderType type);
+
+        Task<IEnumerable<PurchasedSim>> GetOrderWithExtraSims(int orderId);
+
+        Task<OtoOrder> GetOrderWithBlueJunior(int orderId);
+
+        Task CompleteOrder(OtoOrder order);
     }
 }

@@ -9,5 +9,6 @@ namespace TorroRex.Repositories.Repositories.Contracts
     {
         Task SoftDelete(Product product);
         Task<IEnumerable<Product>> GetByBarcodes(IEnumerable<string> barcodes);
+        Task<IEnumerable<Product>> GetCartItems(IEnumerable<int> productIds);
     }
 }

@@ -15,5 +15,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task<ReferralCodeLog> GetLastByCode(string code, string referredMsisdn);
 
         Task<ReferralCodeLog> GetLogByOrderAndPromo(int orderId, string code);
+
+        Task<ReferralCodeLog> GetLogByOrder(int orderId);
     }
 }

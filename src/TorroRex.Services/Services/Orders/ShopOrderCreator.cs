@@ -16,7 +16,6 @@ using TorroRex.Repositories.Repositories;
 using TorroRex.Repositories.Repositories.Contracts;
 using TorroRex.Services.Base;
 using TorroRex.Services.Services.Contracts;
-using TorroRex.Services.Services.Orders.Orchestration;
 using TorroRex.Services.Strategies.Email;
 using System;
 using System.Collections.Generic;

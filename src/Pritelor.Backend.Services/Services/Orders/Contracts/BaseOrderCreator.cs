@@ -7,10 +7,6 @@ using Microsoft.Extensions.Options;
 using TorroRex.Common.Exceptions;
 using TorroRex.Common.Extensions;
 using Hangfire;
-using TorroRex.Common.Structs;
-using TorroRex.Entities.API.Models.CallCenterModels;
-using TorroRex.Entities.API.Models.CallCenterModels.DTO;
-using TorroRex.Entities.API.Models.CallCenterModels.Requests;
 using TorroRex.Entities.API.Models.EmailModels;
 using TorroRex.Entities.API.Models.HuaweiModels;
 using TorroRex.Entities.API.Models.MailChimpModel;
@@ -20,21 +16,15 @@ using TorroRex.Entities.API.Models.OTOModels.DTO;
 using TorroRex.Entities.API.Models.OTOModels.RequestModels;
 using TorroRex.Entities.API.Models.PaymentModels.DTO;
 using TorroRex.Entities.API.Models.PaymentModels.Requests;
-using TorroRex.Entities.API.Models.SearchOptions;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Database.Models.InventoryServices;
-using TorroRex.Entities.Database.Models.LoginServices;
-using TorroRex.Entities.Database.Models.PointServices;
-using TorroRex.Entities.Database.Models.ViewModels;
 using TorroRex.Entities.Enums;
-using TorroRex.Entities.Exceptions;
 using TorroRex.Repositories.Base;
 using TorroRex.Repositories.Repositories;
 using TorroRex.Repositories.Repositories.Contracts;
 using TorroRex.Services.Base;
 using TorroRex.Services.Strategies.Email;
 using RestSharp;
-using IMsisdnService = TorroRex.Services.Services.Contracts.IMsisdnService;
 
 
 namespace TorroRex.Services.Services.Contracts

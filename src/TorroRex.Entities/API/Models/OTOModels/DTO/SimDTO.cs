@@ -6,6 +6,8 @@ namespace TorroRex.Entities.API.Models.OTOModels.DTO
 {
     public class SimDTO
     {
+        public int Id { get; set; }
+        public bool IsPrimarySim { get; set; }
         public int? OrderId { get; set; }
         public int? ClientId { get; set; }
         public string MSISDN { get; set; }
@@ -28,6 +30,18 @@ namespace TorroRex.Entities.API.Models.OTOModels.DTO
             ICCID = isPrimary ? order.ICCID : order.ExtraSimICCID;
             SimType = isPrimary ? order.SimType : order.ExtraSimType;
             IsActive = isPrimary || order.ExtraSimActivationStatus == SimActivationStatus.Activated;
+        }
+
+        public SimDTO(ExtraSimOtoOrder sim, bool isPrimarySim)
+        {
+            Id = sim.Id;
+            OrderId = sim.OtoOrderId;
+            MSISDN = sim.Msisdn;
+            ICCID = sim.ICCID;
+            SimType = sim.SimType;
+            IsPrimarySim = isPrimarySim;
+            IsPrimary = isPrimarySim;
+            IsActive = sim.ActivationStatus == SimActivationStatus.Activated;
         }
 
         public SimDTO(ExtraSIMInfo sim, int clientId, bool isPrimary)

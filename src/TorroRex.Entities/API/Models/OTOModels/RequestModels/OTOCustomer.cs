@@ -1,3 +1,4 @@
+using TorroRex.Entities.API.Models.AddressModels;
 using TorroRex.Entities.Database.Models;
 
 namespace TorroRex.Entities.API.Models.OTOModels.RequestModels
@@ -10,6 +11,17 @@ namespace TorroRex.Entities.API.Models.OTOModels.RequestModels
         public string ZipCode { get; set; }
         public string Latitude { get; set; }
         public string Longitude { get; set; }
+
+        public static OTOCustomer FromClientAddress(ClientAddressDTO address)
+        {
+            return new OTOCustomer
+            {
+                Address = address?.AddressLine1,
+                District = address?.Province,
+                City = address?.City,
+                ZipCode = address?.ZipCode
+            };
+        }
 
         public static OTOCustomer FromStore(Store store)
         {
