@@ -6,6 +6,7 @@ using Microsoft.Extensions.DependencyInjection;
 using TorroRex.API.Attributes;
 using TorroRex.Common.Configuration;
 using TorroRex.Entities.API.Models.EmailModels;
+using TorroRex.Entities.API.Models.OTOModels.DTO;
 using TorroRex.Entities.Constants;
 using TorroRex.Repositories.Base;
 using TorroRex.Repositories.Base.Contracts;
@@ -321,6 +322,8 @@ namespace TorroRex.API
             services.AddScoped<IAbsherTokenProcessRepository, AbsherTokenProcessRepository>();
             services.AddScoped<IDeliveryOTOService, DeliveryOTOService>();
             services.AddScoped<IProductService, ProductService>();
+            services.AddScoped<IOrderCreator<CreateShopOrderModel, ShopOrderView>, TorroRex.Services.Services.Orders.ShopOrderCreator>();
+            services.AddScoped<IOrderCreator<CreateERechargeOrderModel, ERechargeOrderView>, TorroRex.Services.Services.Orders.ERechargeOrderCreator>();
             // Area O2
             services.AddScoped<IEContractService, EContractService>();
             services.AddScoped<IPdfService, PdfService>();

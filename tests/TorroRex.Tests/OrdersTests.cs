@@ -299,5 +299,23 @@ namespace TorroRex.Tests
             Assert.Equal(ClientStatus.OtpRequested, (await services.GetClientRepository().Find(client.Id)).Status);
             Assert.Equal(KSAExceptionCode.Order.OrderNotFound, (await Assert.ThrowsAsync<KSAException>(() => delivery.GetOrderStatus("none"))).Code);
         }
+
+        [Fact]
+        public async Task AShopOrderKeepsItsPurchasesAtTheDatabasePrices()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var client = await AddClient(services);
+            await services.GetClientMsisdnRepository().Add(new ClientMsisdn { ClientId = client.Id, PhoneNumber = client.PhoneNumber });
+            var address = await services.GetClientAddressRepository().Add(new ClientAddress { ClientId = client.Id, Name = "Home", City = "Riyadh", Province = "Olaya", AddressLine4 = "King Fahd Road", PostCode = "12211" });
+            var product = await services.GetProductRepository().Add(new Product { Name = "cover", TitleEN = "Phone cover", Price = 12.5m, SKU = "sku-cover" });
+            var creator = services.GetOrderFactory().GetOrderCreator<CreateShopOrderModel, ShopOrderView>();
+
+            var view = await creator.CreateOrder(new CreateShopOrderModel { ShippingAddressId = address.Id, Purchases = new List<CartItem> { new CartItem { ProductId = product.Id, Quantity = 2 } } }, client.Id, ServiceLanguage.EN);
+
+            Assert.Equal(("Phone cover", 2, 25m, "Riyadh"), (view.Purchases.Single().Title, view.Purchases.Single().Quantity, view.Purchases.Single().SubTotalPrice, view.ShippingAddress.City));
+            Assert.Equal((product.Id, 25m), (await services.GetPurchaseRepository().GetAll(view.OrderId)).Select(p => (p.ProductId, p.SubTotalPrice)).Single());
+            Assert.Equal(KSAExceptionCode.Shop.NoProductsOrderedInShop, (await Assert.ThrowsAsync<KSAException>(() => creator.CreateOrder(new CreateShopOrderModel(), client.Id, ServiceLanguage.English))).Code);
+        }
     }
 }

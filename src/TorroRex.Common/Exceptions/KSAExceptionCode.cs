@@ -130,6 +130,9 @@ namespace TorroRex.Common.Exceptions
         public static readonly Enum General_DataMissing = General.DataMissing;
         public static readonly Enum Order__MSISDN_Has_Not_Been_Verified = Order.MSISDN_Has_Not_Been_Verified;
         public static readonly Enum Client_NotFound = Client.NotFound;
+        public static readonly Enum RechargeDenomination_INVALID_MSISDN = RechargeDenomination.INVALID_MSISDN;
+        public static readonly Enum RechargeDenomination_INVALID_TOPUPPLAN = RechargeDenomination.INVALID_TOPUPPLAN;
+        public static readonly Enum Settings_NotFound = Settings.NotFound;
         public static readonly Enum ClientIdRequired = Client.ClientIdRequired;
         public static readonly Enum ClientProfileNotFound = Client.ClientProfileNotFound;
         public static readonly Enum MSISDNCouldNotBeEmpty = Client.MSISDNCouldNotBeEmpty;
@@ -540,7 +543,8 @@ namespace TorroRex.Common.Exceptions
         public enum Settings
         {
             Settings_Does_Not_Exist = 4280,
-            Settings_Id_Required = 4281
+            Settings_Id_Required = 4281,
+            NotFound = 4282
         }
 
         public enum Tag
@@ -1007,7 +1011,9 @@ namespace TorroRex.Common.Exceptions
         {
             DenominationNotFound = 6000,
             InvalidSearchParams = 6001,
-            RechargeDenominationNotFound = 6002
+            RechargeDenominationNotFound = 6002,
+            INVALID_MSISDN = 6003,
+            INVALID_TOPUPPLAN = 6004
         }
 
         public enum RefundRequest

@@ -8,7 +8,6 @@ using TorroRex.Entities.API.Models.OTOModels;
 using TorroRex.Entities.API.Models.OTOModels.DTO;
 using TorroRex.Entities.API.Models.PaymentModels.DTO;
 using TorroRex.Entities.API.Models.PaymentModels.Requests;
-using TorroRex.Entities.API.Models.WasselPaymentModels;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Enums;
 using TorroRex.Repositories.Base;

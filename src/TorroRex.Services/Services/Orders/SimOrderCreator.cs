@@ -12,8 +12,6 @@ using TorroRex.Entities.API.Models;
 using TorroRex.Entities.API.Models.Adjust;
 using TorroRex.Entities.API.Models.EContractModels;
 using TorroRex.Entities.API.Models.EmailModels;
-using TorroRex.Entities.API.Models.EmailModels.OrderSummary;
-using TorroRex.Entities.API.Models.EmailModels.SubscriptionsManager;
 using TorroRex.Entities.API.Models.HuaweiModels;
 using TorroRex.Entities.API.Models.MailChimpModel;
 using TorroRex.Entities.API.Models.OrderSummaryModels;
@@ -34,7 +32,6 @@ using TorroRex.Repositories.Repositories.Contracts.Plans;
 using TorroRex.Services.Base;
 using TorroRex.Services.Services.Contracts;
 using TorroRex.Services.Strategies.Email;
-using TorroRex.Services.Utilities;
 using Microsoft.Extensions.Logging;
 
 namespace TorroRex.Services.Services.Orders

@@ -10,7 +10,6 @@ using TorroRex.Entities.API.Models.OTOModels.DTO;
 using TorroRex.Entities.API.Models.OTOModels.RequestModels;
 using TorroRex.Entities.API.Models.PaymentModels.DTO;
 using TorroRex.Entities.API.Models.PaymentModels.Requests;
-using TorroRex.Entities.API.Models.Views;
 using TorroRex.Entities.Database;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Database.Models.InventoryServices;

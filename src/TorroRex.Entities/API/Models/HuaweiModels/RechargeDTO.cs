@@ -9,6 +9,8 @@ namespace TorroRex.Entities.API.Models.HuaweiModels
         public decimal OldBalance { get; set; }
         public decimal NewBalance { get; set; }
         public string BalanceType { get; set; }
+        public decimal OldBalanceAmt => OldBalance;
+        public decimal NewBalanceAmt => NewBalance;
 
         // The BSS answers in its own unit; the decimal factor of the settings turns it back into SAR.
         public RechargeDTO(decimal oldBalance, decimal newBalance, Dictionary<SettingsType, string> settings, string balanceType)
