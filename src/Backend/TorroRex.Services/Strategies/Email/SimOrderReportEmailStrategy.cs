@@ -35,7 +35,9 @@ namespace TorroRex.Services.Strategies.Email
                 throw new KSAException(KSAExceptionCode.General.UnblockNIDEmailIsNull);
             }
 
-            Attachment attachment = new Attachment(emailData.Report, emailData.ReportName);
+            // Each address gets its own copy of the report: one attachment sent in parallel shares its stream and headers.
+            var report = new System.IO.MemoryStream();
+            await emailData.Report.CopyToAsync(report);
 
             List<string> to = (!string.IsNullOrWhiteSpace(emailData.Client.CommunicationEmail) ? emailData.Client.CommunicationEmail : emailData.Client.Email)
                     .Split(",").ToList().Where(email => !string.IsNullOrEmpty(email)).ToList();
@@ -43,7 +45,7 @@ namespace TorroRex.Services.Strategies.Email
             List<Task> tasks = new List<Task>();
             foreach (var email in to)
             {
-                tasks.Add(_emailService.SendHtmlViaSmtp(email, Subject(language, emailData), GetContent(language, emailData), attachment));
+                tasks.Add(_emailService.SendHtmlViaSmtp(email, Subject(language, emailData), GetContent(language, emailData), new Attachment(new System.IO.MemoryStream(report.ToArray()), emailData.ReportName)));
             }
 
             await Task.WhenAll(tasks.ToArray<Task>());
