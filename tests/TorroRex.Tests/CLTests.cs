@@ -237,7 +237,6 @@ namespace TorroRex.Tests
             Assert.Equal(KSAExceptionCode.SimCardInfo, ex.Code);
         }
 
-        // ClientService is not joined to the start yet (its constructor takes services of other areas); the queries its jobs read are.
         [Fact]
         public async Task ClientQueries_GiveTheProfileGridAndPurchasedSims()
         {
@@ -260,9 +259,11 @@ namespace TorroRex.Tests
 
             var parameters = new ClientParameters { Search = marker, Status = ClientStatus.Active, PerPage = 10 };
             Assert.Equal(new[] { client.Id }, (await clients.GetGridView(parameters)).Select(c => c.Id));
-            var totals = await clients.GetTotalsViewReport<ClientParameters, TorroRex.Entities.API.Models.ClientModels.ClientGridView>(parameters, "Id");
+            var service = scope.ServiceProvider.GetRequiredService<TorroRex.Services.Services.Contracts.IClientService>();
+            var totals = await service.GetTotalsWithData(parameters);
             Assert.Equal(1, totals.Count);
             Assert.Equal("Huda", totals.Data.Single().FirstName);
+            Assert.Equal(2, (await service.GetAllClientMsisdns(client.Id)).Count());
         }
 
         [Fact]

@@ -94,7 +94,7 @@ namespace TorroRex.Repositories.Base
                 conditions.Add($"({string.Join(" OR ", text)})");
                 args.Add("search", $"%{parameters.Search}%");
             }
-            foreach (var property in typeof(TParameters).GetProperties().Where(p => p.DeclaringType != typeof(WebParameters)))
+            foreach (var property in parameters.GetType().GetProperties().Where(p => p.DeclaringType != typeof(WebParameters)))
             {
                 var column = _columns.FirstOrDefault(c => string.Equals(c.Name, property.Name, StringComparison.OrdinalIgnoreCase));
                 var value = property.GetValue(parameters);
