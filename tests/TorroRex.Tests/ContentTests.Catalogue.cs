@@ -476,5 +476,26 @@ namespace TorroRex.Tests
             Assert.Contains(await scope.ServiceProvider.GetDeepLinkingLogRepository().GetAll(), l => l.Page == page && l.ClientId == 77);
             Assert.Contains(await scope.ServiceProvider.GetAdjustEventRepository().GetAll(), e => e.ClientId == 77 && e.Parameters.Contains(page));
         }
+    
+
+        [Fact]
+        public async Task ProductsShowWhileOtoSellsThemWithTheirImages()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var products = services.GetRequiredService<TorroRex.Services.Services.Contracts.IProductService>();
+            var english = await StoredAttachment(services, AttachmentCategory.Product, ServiceLanguage.English);
+            var arabic = await StoredAttachment(services, AttachmentCategory.Product, ServiceLanguage.Arabic);
+            var barcode = "6287" + Random.Shared.Next(10000000, 99999999);
+            var product = await products.Create(new Entities.API.Models.ProductModels.CreateProductRequest { Name = "Router", TitleEN = "Router", TitleAR = "راوتر", DescriptionEN = "Fast", DescriptionAR = "سريع", Price = 199, Barcode = barcode, SKU = barcode, EnglishImageIds = new[] { english.Id }, ArabicImageIds = new[] { arabic.Id } });
+
+            Assert.DoesNotContain((await products.GetProductsList(ServiceLanguage.Arabic)).Items, p => p.Id == product.Id);
+            TorroRex.StandIns.OTOStandIn.Products["Router " + barcode] = new TorroRex.StandIns.OTOStandIn.Product("Router " + barcode, barcode, 199);
+            Assert.Equal("راوتر", (await products.GetProductsList(ServiceLanguage.Arabic)).Items.Single(p => p.Id == product.Id).Title);
+            var detailed = await products.GetDetailed(product.Id, ServiceLanguage.English);
+            Assert.Equal(("Router", english.FileUrl), (detailed.Title, detailed.Photos.Single().Url));
+
+            Assert.Equal(KSAExceptionCode.Attachment.InvalidIds, (await Assert.ThrowsAsync<KSAException>(() => products.Create(new Entities.API.Models.ProductModels.CreateProductRequest { Name = "Bad", EnglishImageIds = new[] { english.Id }, ArabicImageIds = new[] { english.Id } }))).Code);
+        }
     }
 }

@@ -40,10 +40,12 @@ namespace TorroRex.Entities.API.Models.Base
             CoverPhotoUrl = product.CoverPhotoUrl;
         }
 
+        // OTO keys its products by their barcode, which it calls the SKU.
         public ProductDTO(OTOProduct product)
         {
             Name = product.Name;
             SKU = product.Sku;
+            Barcode = product.Sku;
             Price = product.Price;
         }
     }
