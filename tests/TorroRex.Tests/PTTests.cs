@@ -522,5 +522,25 @@ namespace TorroRex.Tests
 
             Assert.Equal(KSAExceptionCode.Client.ClientNotFound, (await Assert.ThrowsAsync<KSAException>(() => service.ChangeBlueCustomer(msisdn, blue.OfferingId, null, -1, PrirenoActionType.Change))).Code);
         }
+    
+
+        [Fact]
+        public async Task WbkGivesAFreeTicketOncePerNumberWhileTicketsRemain()
+        {
+            using var scope = _fixture.Scope();
+            var wbk = scope.ServiceProvider.GetRequiredService<IWBKService>();
+            var msisdn = Unique("5", 8);
+            WBKStandIn.Allocation = WBKStandIn.Bookings.Count + 11;
+            Assert.True((await wbk.GetAvailableEvent(msisdn)).IsAvailable);
+
+            var booked = await wbk.FreeTickets(new Entities.API.Models.WBK.BookingTicketRequest { Email = msisdn + "@example.com", Name = "Sara", Msisdn = msisdn }, 7, 3);
+            Assert.Equal("success", booked.status);
+            Assert.Contains(WBKStandIn.Bookings, b => b.Phone == msisdn && b.Quantity == 1);
+            WBKStandIn.Allocation = WBKStandIn.Bookings.Count + 20;
+            Assert.False((await wbk.GetAvailableEvent(msisdn)).IsAvailable);
+            Assert.True((await wbk.GetAvailableEvent(Unique("5", 8))).IsAvailable);
+            WBKStandIn.Allocation = WBKStandIn.Bookings.Count + 10;
+            Assert.False((await wbk.GetAvailableEvent(Unique("5", 8))).IsAvailable);
+        }
     }
 }
