@@ -542,5 +542,35 @@ namespace TorroRex.Tests
             WBKStandIn.Allocation = WBKStandIn.Bookings.Count + 10;
             Assert.False((await wbk.GetAvailableEvent(Unique("5", 8))).IsAvailable);
         }
+    
+
+        [Fact]
+        public async Task DToneTopUpIsCreatedAgainstTheBalanceThenChargedAndConfirmed()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            await PlansTests.EnsureSetting(services, SettingsType.Huawei_Sar_To_Huawei_Point_Conversion_Factor, "10000");
+            var number = Unique("5", 8);
+            var customer = HuaweiStandIn.Store.AddCustomer(new HuaweiCustomer { FirstName = "Sara", LastName = "Ali", IdType = "1", IdNum = Guid.NewGuid().ToString("N") });
+            HuaweiStandIn.Store.AddSubscriber(new HuaweiSubscriber { ServiceNumber = number, CustId = customer.CustId, ICCID = "8996603" + number, Balance = 500000 }).Offerings.Add(new HuaweiOffering { OfferingId = "1001", Primary = true, PurchaseSeq = 1 });
+            var clientId = (await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), PhoneNumber = number })).Id;
+            await services.GetClientMsisdnRepository().Add(new ClientMsisdn { ClientId = clientId, PhoneNumber = number });
+            ITGStandIn.Balances[number] = 50m;
+            var operatorId = Random.Shared.Next(1000, 9999);
+            var productId = Random.Shared.Next(10000, 99999);
+            var receiver = "+9715" + Random.Shared.Next(10000000, 99999999);
+            DToneStandIn.Operators[operatorId] = new DToneStandIn.Operator(operatorId, "Etisalat UAE", "ARE");
+            DToneStandIn.Numbers[receiver] = operatorId;
+            DToneStandIn.Products[productId] = new DToneStandIn.Product(productId, "AED 20", "Airtime", operatorId, 20m, 20m, "AED", "AIRTIME", "FIXED_VALUE_RECHARGE");
+            var transfers = services.GetRequiredService<IInternationalTransferService>();
+
+            var created = await transfers.CreateTransaction(new Entities.API.Models.DToneModels.CreateTransactionRequest { ProductId = productId, ProductPrice = 20m, MobileNumber = receiver }, clientId, ServiceLanguage.English);
+            Assert.Equal("CREATED", DToneStandIn.Transactions[created.TransactionId].Status);
+            await transfers.ConfirmTansaction(created.TransactionId, clientId);
+            Assert.Equal("CONFIRMED", DToneStandIn.Transactions[created.TransactionId].Status);
+            Assert.Equal(30m, ITGStandIn.Balances[number]);
+            Assert.Equal(KSAExceptionCode.DTone.DToneTransactionAlreadyConfirmed, (await Assert.ThrowsAsync<KSAException>(() => transfers.ConfirmTansaction(created.TransactionId, clientId))).Code);
+            Assert.Equal(KSAExceptionCode.DTone.InsufficientSenderBalance, (await Assert.ThrowsAsync<KSAException>(() => transfers.CreateTransaction(new Entities.API.Models.DToneModels.CreateTransactionRequest { ProductId = productId, ProductPrice = 51m, MobileNumber = receiver }, clientId, ServiceLanguage.English))).Code);
+        }
     }
 }
