@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -17,6 +18,23 @@ namespace TorroRex.Tests
     // The program's composition on a fresh MariaDB database made from schema.sql.
     public class BackEndFixture : IDisposable
     {
+        public const string MailDir = "/tmp/torrorex-mail/new";
+
+        // The first message the SMTP server kept that holds the marker, waiting up to five seconds for it.
+        public static string ReceivedMail(string marker)
+        {
+            for (var i = 0; i < 50; i++)
+            {
+                var found = Directory.Exists(MailDir) ? Directory.GetFiles(MailDir).Select(File.ReadAllText).FirstOrDefault(m => m.Contains(marker)) : null;
+                if (found != null)
+                {
+                    return found;
+                }
+                Task.Delay(100).Wait();
+            }
+            return null;
+        }
+
         private readonly string _serverConnection;
         private readonly string _database = "torrorex_test_" + Guid.NewGuid().ToString("N").Substring(0, 12);
 

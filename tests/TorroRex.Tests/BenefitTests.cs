@@ -27,7 +27,6 @@ namespace TorroRex.Tests
     [Collection("BackEnd")]
     public class BenefitTests
     {
-        private const string MailDir = "/tmp/torrorex-mail/new";
         private readonly BackEndFixture _fixture;
 
         public BenefitTests(BackEndFixture fixture)
@@ -36,20 +35,6 @@ namespace TorroRex.Tests
         }
 
         private static string Unique(string prefix) => prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
-
-        private static string ReceivedMail(string marker)
-        {
-            for (var i = 0; i < 50; i++)
-            {
-                var found = Directory.Exists(MailDir) ? Directory.GetFiles(MailDir).Select(File.ReadAllText).FirstOrDefault(m => m.Contains(marker)) : null;
-                if (found != null)
-                {
-                    return found;
-                }
-                Task.Delay(100).Wait();
-            }
-            return null;
-        }
 
         private static BenefitWithAttachmentsDetails Details(BenefitType type, int? quantity = 5, int? gameId = null)
         {
@@ -217,7 +202,7 @@ namespace TorroRex.Tests
 
             await strategy.Send(ServiceLanguage.English, data, new[] { data.Client.Email, "benefits@example.com" });
 
-            var mail = ReceivedMail(code + " was redeemed successfully");
+            var mail = BackEndFixture.ReceivedMail(code + " was redeemed successfully");
             Assert.NotNull(mail);
             Assert.Contains("Desert Rally", mail);
             var arabic = strategy.GetContent(ServiceLanguage.Arabic, data);

@@ -31,22 +31,6 @@ namespace TorroRex.Tests
 {
     public partial class ContentTests
     {
-        private const string MailDir = "/tmp/torrorex-mail/new";
-
-        private static string ReceivedMail(string marker)
-        {
-            for (var i = 0; i < 50; i++)
-            {
-                var found = Directory.Exists(MailDir) ? Directory.GetFiles(MailDir).Select(File.ReadAllText).FirstOrDefault(m => m.Contains(marker)) : null;
-                if (found != null)
-                {
-                    return found;
-                }
-                Task.Delay(100).Wait();
-            }
-            return null;
-        }
-
         private static async Task<Attachment> StoredAttachment(IServiceProvider services, AttachmentCategory category, ServiceLanguage language)
         {
             var guid = Guid.NewGuid();
@@ -226,7 +210,7 @@ namespace TorroRex.Tests
                 CareerVacancyId = vacancy.Id, FirstName = marker, LastName = "Saleh", EmailAddress = "applicant@example.com", PhoneNumber = "512345678", Comments = "Ready",
                 CvFile = new FormFile(cv, 0, cv.Length, "cv", "cv.pdf")
             });
-            var mail = ReceivedMail(marker);
+            var mail = BackEndFixture.ReceivedMail(marker);
             Assert.NotNull(mail);
             Assert.Contains("careers@torrorex.local", mail);
             Assert.Contains("cv.pdf", mail);
@@ -257,14 +241,14 @@ namespace TorroRex.Tests
             var strategy = scope.ServiceProvider.GetRequiredService<IEmailSendingStrategy<UnblockNIDEmailData>>();
             var marker = Unique("Unblock ");
             await strategy.Send(ServiceLanguage.English, new UnblockNIDEmailData { NationalId = "1098765432", Client = new Client { Id = 7 }, Title = marker, Direction = "<p>Please free 1098765432</p>" });
-            var mail = ReceivedMail(marker);
+            var mail = BackEndFixture.ReceivedMail(marker);
             Assert.Contains("bss-support@torrorex.local", mail);
             Assert.Contains("bss-cc@torrorex.local", mail);
             Assert.Contains("1098765432", mail);
 
             var skipped = Unique("Unblock ");
             await strategy.Send(ServiceLanguage.English, new UnblockNIDEmailData { Client = new Client { Id = 8 }, Title = skipped, Direction = "none" });
-            Assert.Null(ReceivedMail(skipped));
+            Assert.Null(BackEndFixture.ReceivedMail(skipped));
         }
 
         [Fact]

@@ -27,7 +27,6 @@ namespace TorroRex.Tests
     [Collection("BackEnd")]
     public class O2Tests
     {
-        private const string MailDir = "/tmp/torrorex-mail/new";
         private static readonly object SalesAppLock = new object();
         private readonly BackEndFixture _fixture;
 
@@ -66,20 +65,6 @@ namespace TorroRex.Tests
                 DisplayNameEN = "Go " + Guid.NewGuid().ToString("N").Substring(0, 6), DisplayNameAR = "باقة جو", Price = 115, PaymentType = PaymentType.Prepaid,
                 DataAllEN = "40 GB", DataAllAR = "40 جيجا", VoiceOnNetEN = "1000 min", VoiceOnNetAR = "1000 دقيقة"
             });
-        }
-
-        private static string ReceivedMail(string marker)
-        {
-            for (var i = 0; i < 50; i++)
-            {
-                var found = Directory.Exists(MailDir) ? Directory.GetFiles(MailDir).Select(File.ReadAllText).FirstOrDefault(m => m.Contains(marker)) : null;
-                if (found != null)
-                {
-                    return found;
-                }
-                Task.Delay(100).Wait();
-            }
-            return null;
         }
 
         private static Dictionary<string, string> Fields(byte[] pdf)
@@ -149,7 +134,7 @@ namespace TorroRex.Tests
             Assert.StartsWith("SAR 115", fields["Bundle_SIM"]);
 
             await contracts.SendContractEmail(ServiceLanguage.En, order.Id, null, client.Id);
-            var mail = ReceivedMail(client.Email);
+            var mail = BackEndFixture.ReceivedMail(client.Email);
             Assert.NotNull(mail);
             Assert.Contains($"Contract_{contract.ContractId}.pdf", mail);
         }

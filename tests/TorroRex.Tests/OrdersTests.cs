@@ -29,7 +29,6 @@ namespace TorroRex.Tests
     [Collection("BackEnd")]
     public class OrdersTests
     {
-        private const string MailDir = "/tmp/torrorex-mail/new";
         private readonly BackEndFixture _fixture;
 
         public OrdersTests(BackEndFixture fixture)
@@ -70,16 +69,8 @@ namespace TorroRex.Tests
         // The message sent to the address, its headers and its decoded text parts.
         private static string ReceivedMail(string address)
         {
-            for (var i = 0; i < 50; i++)
-            {
-                var found = Directory.Exists(MailDir) ? Directory.GetFiles(MailDir).Select(File.ReadAllText).FirstOrDefault(m => m.Contains("X-RcptTo: " + address)) : null;
-                if (found != null)
-                {
-                    return found + Decoded(found);
-                }
-                Task.Delay(100).Wait();
-            }
-            return null;
+            var found = BackEndFixture.ReceivedMail("X-RcptTo: " + address);
+            return found == null ? null : found + Decoded(found);
         }
 
         private static string Decoded(string mail)

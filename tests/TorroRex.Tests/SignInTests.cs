@@ -29,7 +29,6 @@ namespace TorroRex.Tests
     [Collection("BackEnd")]
     public class SignInTests
     {
-        private const string MailDir = "/tmp/torrorex-mail/new";
         private readonly BackEndFixture _fixture;
 
         public SignInTests(BackEndFixture fixture)
@@ -40,20 +39,6 @@ namespace TorroRex.Tests
         private async Task<Client> AddClient(IServiceProvider services)
         {
             return await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), PhoneNumber = "5" + Random.Shared.Next(10000000, 99999999) });
-        }
-
-        private static string ReceivedMail(string marker)
-        {
-            for (var i = 0; i < 50; i++)
-            {
-                var found = Directory.Exists(MailDir) ? Directory.GetFiles(MailDir).Select(File.ReadAllText).FirstOrDefault(m => m.Contains(marker)) : null;
-                if (found != null)
-                {
-                    return found;
-                }
-                Task.Delay(100).Wait();
-            }
-            return null;
         }
 
         [Fact]
@@ -128,13 +113,13 @@ namespace TorroRex.Tests
             var marker = Guid.NewGuid().ToString("N");
             using var attachment = new System.Net.Mail.Attachment(new MemoryStream(Encoding.UTF8.GetBytes("report")), "report.txt");
             await scope.ServiceProvider.GetEmailService().SendHtmlViaSmtp("someone@example.com", "Html " + marker, "<b>" + marker + "</b>", attachment);
-            var mail = ReceivedMail("Html " + marker);
+            var mail = BackEndFixture.ReceivedMail("Html " + marker);
             Assert.Contains("someone@example.com", mail);
             Assert.Contains("report.txt", mail);
 
             var contactUs = scope.ServiceProvider.GetRequiredService<Services.Services.Contracts.IContactUsService>();
             await contactUs.SubmitRequest(new CreateContactUsRequest { GuestName = "Sara", EmailAddress = "sara@example.com", PhoneNumber = "512345678", Subject = "Contact " + marker, Query = "<script>x</script>Where is my SIM?" });
-            var contact = ReceivedMail("Contact " + marker);
+            var contact = BackEndFixture.ReceivedMail("Contact " + marker);
             Assert.Contains("contact@torrorex.local", contact);
             Assert.Contains("Where is my SIM?", contact);
             Assert.DoesNotContain("<script>", contact);
@@ -263,8 +248,8 @@ namespace TorroRex.Tests
             await services.GetEmailVerifictionStrategy().Send(ServiceLanguage.English, new EmailVerificationData { Client = client, OTPCode = "7315" });
             await services.GetFailedLoginAttemptEmailData().Send(ServiceLanguage.English, new FailedLoginAttemptEmailData { Client = client });
 
-            Assert.NotNull(ReceivedMail("verification code is 7315"));
-            var mails = Directory.GetFiles(MailDir).Select(File.ReadAllText).Where(m => m.Contains(client.Email)).ToList();
+            Assert.NotNull(BackEndFixture.ReceivedMail("verification code is 7315"));
+            var mails = Directory.GetFiles(BackEndFixture.MailDir).Select(File.ReadAllText).Where(m => m.Contains(client.Email)).ToList();
             Assert.Equal(4, mails.Count);
             Assert.Contains(mails, m => m.Contains("4821"));
             Assert.Contains(mails, m => m.Contains("7315"));
@@ -278,7 +263,7 @@ namespace TorroRex.Tests
             var otp = scope.ServiceProvider.GetOTPCodeService();
             var email = Guid.NewGuid().ToString("N").Substring(0, 10) + "@example.com";
             await scope.ServiceProvider.GetRequiredService<Services.Services.Contracts.IEmailVerficationService>().SendConfirmationOTP(new Entities.API.Models.Auth.Mobile.EmailVerify { Email = email }, ServiceLanguage.English);
-            var mailed = System.Text.RegularExpressions.Regex.Match(ReceivedMail(email), @"verification code is (\d{4})").Groups[1].Value;
+            var mailed = System.Text.RegularExpressions.Regex.Match(BackEndFixture.ReceivedMail(email), @"verification code is (\d{4})").Groups[1].Value;
             await otp.ValidateConfirmationCode(email, mailed, OTPType.Email);
 
             var phone = "55" + Random.Shared.Next(1000000, 9999999);
@@ -313,7 +298,7 @@ namespace TorroRex.Tests
                 Assert.Equal(KSAExceptionCode.General10102, (await Assert.ThrowsAsync<KSAException>(() => auth.Login(new LoginMobileWithPassword { Login = email, Password = "wrong" }, SessionTokenType.Android, ServiceLanguage.English))).Code);
             }
             Assert.Equal(3, (await scope.ServiceProvider.GetClientRepository().Find(client.Id)).FailedAttempt);
-            Assert.Contains("Failed login attempt", ReceivedMail(email));
+            Assert.Contains("Failed login attempt", BackEndFixture.ReceivedMail(email));
 
             registration.Email = "not-an-email";
             Assert.Equal(KSAExceptionCode.Email470001, (await Assert.ThrowsAsync<KSAException>(() => auth.SignUp(registration, ServiceLanguage.English, ActionType.New))).Code);
