@@ -63,7 +63,6 @@ namespace TorroRex.Entities.Database.Models
                 SubscriptionDate = DateTime.UtcNow
             };
         }
-    
 
         // A new client from the sign-up form; the password key is the client's Guid, which hashed the password.
         public static Client FromRegistrationInputs(RegistrationMobile registration, Guid passwordKey, ServiceLanguage language, string encryptedPassword)

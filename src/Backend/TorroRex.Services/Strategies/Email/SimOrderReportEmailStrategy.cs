@@ -3,6 +3,7 @@ using TorroRex.Entities.API.Models.EmailModels;
 using TorroRex.Entities.Enums;
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net.Mail;
 using System.Threading.Tasks;
@@ -36,8 +37,9 @@ namespace TorroRex.Services.Strategies.Email
             }
 
             // Each address gets its own copy of the report: one attachment sent in parallel shares its stream and headers.
-            var report = new System.IO.MemoryStream();
-            await emailData.Report.CopyToAsync(report);
+            var copy = new MemoryStream();
+            await emailData.Report.CopyToAsync(copy);
+            byte[] report = copy.ToArray();
 
             List<string> to = (!string.IsNullOrWhiteSpace(emailData.Client.CommunicationEmail) ? emailData.Client.CommunicationEmail : emailData.Client.Email)
                     .Split(",").ToList().Where(email => !string.IsNullOrEmpty(email)).ToList();
@@ -45,7 +47,7 @@ namespace TorroRex.Services.Strategies.Email
             List<Task> tasks = new List<Task>();
             foreach (var email in to)
             {
-                tasks.Add(_emailService.SendHtmlViaSmtp(email, Subject(language, emailData), GetContent(language, emailData), new Attachment(new System.IO.MemoryStream(report.ToArray()), emailData.ReportName)));
+                tasks.Add(_emailService.SendHtmlViaSmtp(email, Subject(language, emailData), GetContent(language, emailData), new Attachment(new MemoryStream(report), emailData.ReportName)));
             }
 
             await Task.WhenAll(tasks.ToArray<Task>());
