@@ -324,6 +324,9 @@ namespace TorroRex.API
             services.AddScoped<IProductService, ProductService>();
             services.AddScoped<IOrderCreator<CreateShopOrderModel, ShopOrderView>, TorroRex.Services.Services.Orders.ShopOrderCreator>();
             services.AddScoped<IOrderCreator<CreateERechargeOrderModel, ERechargeOrderView>, TorroRex.Services.Services.Orders.ERechargeOrderCreator>();
+            services.AddScoped<IOrderCreator<CreatePortInOrderModel, SimOrderView>, TorroRex.Services.Services.Orders.PortInOrderCreator>();
+            services.AddScoped<IOrderCreator<CreateInvoiceOrderModel, InvoiceOrderView>, TorroRex.Services.Services.Orders.InvoiceOrderCreator>();
+            services.AddScoped<IOrderCreator<RechargeOrderModel, ERechargeOrderView>, TorroRex.Services.Services.Orders.RechargeOrderCreatorAnyAmount>();
             // Area O2
             services.AddScoped<IEContractService, EContractService>();
             services.AddScoped<IPdfService, PdfService>();

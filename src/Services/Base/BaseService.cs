@@ -21,6 +21,9 @@ namespace TorroRex.Services.Base
         protected ConfigurationSettings AppSettings => _config;
         protected ConfigurationSettings appSettings => _config;
         protected IMemoryCache memoryCache => _cache;
+        protected ILogger logger => _logger;
+        protected ConfigurationSettings _configurationService => _config;
+        protected ConfigurationSettings _serviceOption => _config;
 
         public BaseService(IServiceProvider serviceProvider)
         {

@@ -544,7 +544,8 @@ namespace TorroRex.Common.Exceptions
         {
             Settings_Does_Not_Exist = 4280,
             Settings_Id_Required = 4281,
-            NotFound = 4282
+            NotFound = 4282,
+            MissingVAT
         }
 
         public enum Tag
@@ -729,7 +730,9 @@ namespace TorroRex.Common.Exceptions
             PlanAlreadyExists,
             NewUserPlanNotAllowed,
             Plan_Not_Found,
-            Selected_plan_doesnt_match_the_simtype
+            Selected_plan_doesnt_match_the_simtype,
+            CannotCreateOrderWithoutSubscriptionPlan,
+            OldPlanStoreError
         }
 
         public enum PrireNo
@@ -1013,7 +1016,8 @@ namespace TorroRex.Common.Exceptions
             InvalidSearchParams = 6001,
             RechargeDenominationNotFound = 6002,
             INVALID_MSISDN = 6003,
-            INVALID_TOPUPPLAN = 6004
+            INVALID_TOPUPPLAN = 6004,
+            ErrorQueryCustomer
         }
 
         public enum RefundRequest

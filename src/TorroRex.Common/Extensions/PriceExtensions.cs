@@ -34,6 +34,12 @@ namespace TorroRex.Common.Extensions
             return amount * VAT_PERCENTAGE / (100m + VAT_PERCENTAGE);
         }
 
+        // The part of an amount that includes VAT without its VAT.
+        public static decimal GetAmountBeforeVAT(this decimal amount)
+        {
+            return amount - amount.getVAT();
+        }
+
         // The VAT to add on an amount without VAT.
         public static decimal getAmountVAT(this decimal amount)
         {

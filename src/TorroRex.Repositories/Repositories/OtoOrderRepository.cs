@@ -167,6 +167,12 @@ namespace TorroRex.Repositories.Repositories
             return _dataStore.QueryFirstOrDefault<OtoOrder>("SELECT * FROM `OtoOrder` WHERE `MSISDN` = @msisdn AND `Type` IN @types ORDER BY `Id` DESC LIMIT 1", new { msisdn, types = SimOrderTypes });
         }
 
+        // Every order of the client that delivers a SIM.
+        public Task<IEnumerable<OtoOrder>> GetClientSimOrders(int clientId)
+        {
+            return _dataStore.Query<OtoOrder>("SELECT * FROM `OtoOrder` WHERE `ClientId` = @clientId AND `Type` IN @types", new { clientId, types = SimOrderTypes });
+        }
+
         // The order asked for, or, when none is named, the client's latest order of the type.
         public Task<OtoOrder> FindByIdOrGetLatestOrder(int? orderId, int clientId, OrderType type)
         {

@@ -47,7 +47,7 @@ namespace TorroRex.Services.Services
         {
             await ValidateRecharge(rechargeModel);
             var order = await _orderRepository.GetByOtoOrderId(rechargeModel.AssociatedOrderId);
-            if (order?.PaymentStatus != DeliveryPaymentStatus.Succeeded)
+            if (order?.PaymentStatus != DeliveryPaymentStatus.COMPLETED)
             {
                 throw new KSAException(KSAExceptionCode.Order_PaymentNotDoneYet);
             }
@@ -78,7 +78,7 @@ namespace TorroRex.Services.Services
         {
             await ValidateRecharge(rechargeModel);
             var order = await _orderRepository.GetByOtoOrderId(rechargeModel.AssociatedOrderId);
-            if (order?.PaymentStatus != DeliveryPaymentStatus.Succeeded)
+            if (order?.PaymentStatus != DeliveryPaymentStatus.Paid)
             {
                 throw new KSAException(KSAExceptionCode.Order_PaymentNotDoneYet);
             }
@@ -99,7 +99,7 @@ namespace TorroRex.Services.Services
         {
             await ValidateRecharge(rechargeModel);
             var order = await _orderRepository.GetByOtoOrderId(rechargeModel.AssociatedOrderId);
-            if (order?.PaymentStatus != DeliveryPaymentStatus.Succeeded)
+            if (order?.PaymentStatus != DeliveryPaymentStatus.CASH)
             {
                 throw new KSAException(KSAExceptionCode.Order_PaymentNotDoneYet);
             }

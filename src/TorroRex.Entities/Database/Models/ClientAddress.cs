@@ -1,3 +1,5 @@
+using TorroRex.Entities.API.Models.OTOModels.DTO;
+
 namespace TorroRex.Entities.Database.Models
 {
     public class ClientAddress
@@ -14,5 +16,18 @@ namespace TorroRex.Entities.Database.Models
         public bool IsDefault { get; set; }
         public bool IsNationalAddress { get; set; }
         public bool IsDeleted { get; set; }
+
+        public ClientAddress()
+        {
+        }
+
+        public ClientAddress(int clientId, CreatePortInOrderModel order)
+        {
+            ClientId = clientId;
+            City = order.Customer.City;
+            Province = order.Customer.District;
+            Street = order.Customer.Address;
+            PostCode = order.Customer.PostCode;
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using TorroRex.Entities.API.Models.OTOModels.DTO;
 
 namespace TorroRex.Entities.Database.Models
 {
@@ -9,5 +10,17 @@ namespace TorroRex.Entities.Database.Models
         public string ShippingNotes { get; set; }
         public DateTime? DeliverySlotFrom { get; set; }
         public DateTime? DeliverySlotTo { get; set; }
+
+        public DeliveryOrderDetails()
+        {
+        }
+
+        public DeliveryOrderDetails(int orderId, CreatePortInOrderModel order)
+        {
+            OrderId = orderId;
+            ShippingNotes = order.Details.ShippingNotes;
+            DeliverySlotFrom = order.Details.DeliverySlotFrom;
+            DeliverySlotTo = order.Details.DeliverySlotTo;
+        }
     }
 }

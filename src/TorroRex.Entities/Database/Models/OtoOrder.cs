@@ -1,5 +1,7 @@
 using System;
 using TorroRex.Entities.API.Models.OrderModels;
+using TorroRex.Entities.API.Models.OTOModels.DTO;
+using TorroRex.Entities.API.Models.Portability;
 using TorroRex.Entities.Enums;
 namespace TorroRex.Entities.Database.Models
 {
@@ -40,6 +42,29 @@ namespace TorroRex.Entities.Database.Models
         public DateTime AddedDate { get; set; }
 
         public DateTime? ActivationDateTime { get; set; }
+
+        public OtoOrder()
+        {
+        }
+
+        public OtoOrder(string otoOrderId, string boughtItemName, int? clientAddressId, PortInRequest portInRequest,
+            CreatePortInOrderModel order, int extraSimCount)
+        {
+            OtoOrderId = otoOrderId;
+            BoughtItemName = boughtItemName;
+            ClientAddressId = clientAddressId;
+            ClientId = portInRequest.ClientId;
+            MSISDN = portInRequest.MSISDN;
+            SelectedPlanId = order.PrimaryPlanId;
+            SimType = order.SimType;
+            ICCID = order.ICCID;
+            DeliveryType = order.DeliveryType;
+            StoreId = order.StoreId;
+            ExtraSimCount = extraSimCount;
+            Type = OrderType.PortIn;
+            Status = OrderOtoStatus.Created;
+            AddedDate = DateTime.UtcNow;
+        }
 
         public void Update(UpdateOrderModel model)
         {

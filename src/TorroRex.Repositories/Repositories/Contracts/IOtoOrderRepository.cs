@@ -23,6 +23,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task<PurchasedSim> GetClientsLatestInactiveExtraSimOrder(int clientId);
         Task<OtoOrder> GetClientsLatestOrder(int clientId);
         Task<IEnumerable<OtoOrder>> GetExtraSimOrders(int clientId);
+        Task<IEnumerable<OtoOrder>> GetClientSimOrders(int clientId);
 
         Task UpdateOrderPaymentStatus(string otoOrderId, DeliveryPaymentStatus paymentStatus);
 

@@ -9,6 +9,7 @@ using TorroRex.Common.Extensions;
 using TorroRex.Entities.API.Models.Adjust;
 using TorroRex.Entities.API.Models.EContractModels;
 using TorroRex.Entities.API.Models.EmailModels;
+using TorroRex.Entities.API.Models.HuaweiModels;
 using TorroRex.Entities.API.Models.OTOModels.DTO;
 using TorroRex.Entities.API.Models.OTOModels.RequestModels;
 using TorroRex.Entities.API.Models.PaymentModels.DTO;

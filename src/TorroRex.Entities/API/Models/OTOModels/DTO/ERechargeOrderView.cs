@@ -17,5 +17,12 @@ namespace TorroRex.Entities.API.Models.OTOModels.DTO
             TopUpPlanId = topUpPlan.Id;
             Price = topUpPlan.Denomination;
         }
+
+        public ERechargeOrderView(OtoOrder order, decimal amount)
+        {
+            OrderId = order.OtoOrderId;
+            PhoneNumber = order.MSISDN;
+            Price = amount;
+        }
     }
 }

@@ -1,0 +1,8 @@
+namespace TorroRex.Entities.Enums
+{
+    public enum RechargePurpose
+    {
+        Recharge,
+        Subscription
+    }
+}
