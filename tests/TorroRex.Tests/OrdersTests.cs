@@ -9,15 +9,21 @@ using System.Threading.Tasks;
 using ClosedXML.Excel;
 using Microsoft.Extensions.DependencyInjection;
 using TorroRex.Common.Exceptions;
+using TorroRex.Common.Extensions;
 using TorroRex.Entities.API.Models.EmailModels;
 using TorroRex.Entities.API.Models.GlobalSettingsModels;
 using TorroRex.Entities.API.Models.OrderSummaryModels;
 using TorroRex.Entities.API.Models.OTOModels.DTO;
 using TorroRex.Entities.API.Models.OTOModels.RequestModels;
+using TorroRex.Entities.API.Models.PaymentModels.DTO;
+using TorroRex.Entities.API.Models.PaymentModels.Requests;
+using TorroRex.Entities.API.Models.Portability;
+using TorroRex.Entities.API.Models.RechargeDenominationModels.Requests;
 using TorroRex.Entities.API.Models.SmsModels;
 using TorroRex.Entities.API.WebParams;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Enums;
+using TorroRex.Repositories.Base;
 using TorroRex.Repositories.Repositories.Contracts;
 using TorroRex.Services.Base;
 using TorroRex.Services.Services.Contracts;
@@ -307,6 +313,130 @@ namespace TorroRex.Tests
             Assert.Equal(("Phone cover", 2, 25m, "Riyadh"), (view.Purchases.Single().Title, view.Purchases.Single().Quantity, view.Purchases.Single().SubTotalPrice, view.ShippingAddress.City));
             Assert.Equal((product.Id, 25m), (await services.GetPurchaseRepository().GetAll(view.OrderId)).Select(p => (p.ProductId, p.SubTotalPrice)).Single());
             Assert.Equal(KSAExceptionCode.Shop.NoProductsOrderedInShop, (await Assert.ThrowsAsync<KSAException>(() => creator.CreateOrder(new CreateShopOrderModel(), client.Id, ServiceLanguage.English))).Code);
+        }
+
+        // A client with a number the BSS knows, and the settings the recharges price and convert with.
+        private static async Task<(Client, HuaweiSubscriber, Dictionary<SettingsType, string>)> AddSubscribedClient(IServiceProvider services, string offeringId = null)
+        {
+            var client = await AddClient(services);
+            await services.GetClientMsisdnRepository().Add(new ClientMsisdn { ClientId = client.Id, PhoneNumber = client.PhoneNumber });
+            var customer = HuaweiStandIn.Store.AddCustomer(new HuaweiCustomer { FirstName = "Sara", LastName = "Ali", IdType = "1", IdNum = Guid.NewGuid().ToString("N") });
+            var subscriber = HuaweiStandIn.Store.AddSubscriber(new HuaweiSubscriber { ServiceNumber = client.PhoneNumber, CustId = customer.CustId, PrimaryOfferingId = offeringId });
+            if (offeringId != null)
+            {
+                lock (HuaweiStandIn.Store)
+                {
+                    subscriber.Offerings.Add(new HuaweiOffering { OfferingId = offeringId, OfferingName = "Plan " + offeringId, Primary = true, PurchaseSeq = HuaweiStandIn.Store.NextId(), EffectiveDate = "20260101000000", ExpireDate = "20270101000000" });
+                }
+            }
+            foreach (var (key, value) in new[] { (SettingsType.VAT, "15"), (SettingsType.VAT_Value, "15"), (SettingsType.DecimalFactor, "10000"), (SettingsType.OTOHuaweiConversionRateToSar, "10000") })
+            {
+                await PlansTests.EnsureSetting(services, key, value);
+            }
+            return (client, subscriber, await services.GetGlobalSettingsService().GetSettings());
+        }
+
+        // Completes the order as the payment services do once its payment is paid: in one serializable unit of work.
+        private static async Task<FullOrderDTO> CompletePaidOrder<T, R>(IServiceProvider services, IOrderCreator<T, R> creator, string orderId, int clientId, decimal amount) where T : class where R : class
+        {
+            var payment = await services.GetPaymentRepository().Add(new Payment { ClientId = clientId, AssociatedOrderId = orderId, Amount = amount, Status = PaymentStatus.Paid, CreatedDate = DateTime.UtcNow });
+            using (var session = new TransactionSession(services))
+            {
+                session.UnitOfWork.Begin(System.Data.IsolationLevel.Serializable);
+                await creator.CompleteOrder(new ConfirmPaymentRequest { PaymentId = payment.Id }, clientId, payment, session.UnitOfWork,
+                    await services.GetOtoOrderService().GetFullOrder(orderId), new PaymentDetailsDTO(payment), ServiceLanguage.English);
+            }
+            return await services.GetOtoOrderService().GetFullOrder(orderId);
+        }
+
+        [Fact]
+        public async Task AnERechargeOrderIsPricedWithVatAndChargesTheDenominationOnThePrepaidBalance()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var (client, subscriber, settings) = await AddSubscribedClient(services);
+            var denomination = await services.GetRechargeDenominationService().Create(new CreateRechargeDenominationRequest { Denomination = 20m, ValidityEN = "7 days", ValidityAR = "7 أيام" });
+            var creator = services.GetOrderFactory().GetOrderCreator<CreateERechargeOrderModel, ERechargeOrderView>();
+
+            var view = await creator.CreateOrder(new CreateERechargeOrderModel { TopUpPlanId = denomination.Id }, client.Id, ServiceLanguage.English);
+            Assert.Equal((client.PhoneNumber, 20m.ApplyVAT(settings[SettingsType.VAT_Value])), (view.PhoneNumber, view.Price));
+
+            var order = await CompletePaidOrder(services, creator, view.OrderId, client.Id, view.Price);
+            Assert.Equal((OrderType.RECHARGE, OrderOtoStatus.RECHARGED_SUCCESSFULLY, DeliveryPaymentStatus.COMPLETED), (order.Base.Type, order.Base.Status, order.Base.PaymentStatus));
+            Assert.Equal(20m.ApplyVAT(settings[SettingsType.VAT]).ConvertToHuaweiPrice(settings[SettingsType.DecimalFactor]), subscriber.Balance);
+            Assert.Equal(KSAExceptionCode.RechargeDenomination_INVALID_MSISDN, (await Assert.ThrowsAsync<KSAException>(() => creator.CreateOrder(new CreateERechargeOrderModel { PhoneNumber = NewNumber(), TopUpPlanId = denomination.Id }, client.Id, ServiceLanguage.English))).Code);
+        }
+
+        [Fact]
+        public async Task ARechargeOfAnyAmountChargesWhatWasPaidOnThePrepaidBalanceOnce()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var (client, subscriber, settings) = await AddSubscribedClient(services);
+            var creator = services.GetOrderFactory().GetOrderCreator<RechargeOrderModel, ERechargeOrderView>();
+
+            var view = await creator.CreateOrder(new RechargeOrderModel { Amount = 33m }, client.Id, ServiceLanguage.English);
+            Assert.Equal((client.PhoneNumber, 33m.ApplyVAT(settings[SettingsType.VAT])), (view.PhoneNumber, view.Price));
+
+            var order = await CompletePaidOrder(services, creator, view.OrderId, client.Id, view.Price);
+            Assert.Equal((OrderType.Recharge, OrderOtoStatus.Completed, DeliveryPaymentStatus.Paid), (order.Base.Type, order.Base.Status, order.Base.PaymentStatus));
+            var charged = view.Price.ConvertToHuaweiPrice(settings[SettingsType.OTOHuaweiConversionRateToSar]);
+            Assert.Equal(charged, subscriber.Balance);
+            await CompletePaidOrder(services, creator, view.OrderId, client.Id, view.Price);
+            Assert.Equal(charged, subscriber.Balance);
+
+            Assert.Equal(KSAExceptionCode.Plan.CannotCreateOrderWithoutSubscriptionPlan, (await Assert.ThrowsAsync<KSAException>(() => creator.CreateOrder(new RechargeOrderModel { Amount = 33m, RechargePurpose = RechargePurpose.Subscription }, client.Id, ServiceLanguage.English))).Code);
+            Assert.Equal(KSAExceptionCode.RechargeDenomination.ErrorQueryCustomer, (await Assert.ThrowsAsync<KSAException>(() => creator.CreateOrder(new RechargeOrderModel { PhoneNumber = NewNumber(), Amount = 33m }, client.Id, ServiceLanguage.English))).Code);
+        }
+
+        [Fact]
+        public async Task AnInvoiceOrderKeepsTheInvoiceAndPutsThePaidAmountOnTheBalance()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var (client, subscriber, settings) = await AddSubscribedClient(services, "inv-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            var creator = services.GetOrderFactory().GetOrderCreator<CreateInvoiceOrderModel, InvoiceOrderView>();
+
+            var view = await creator.CreateOrder(new CreateInvoiceOrderModel { InvoiceNo = "INV-77", Price = 140.5m }, client.Id, ServiceLanguage.English);
+            Assert.Equal((client.PhoneNumber, "INV-77", 140.5m), (view.PhoneNumber, view.InvoiceNo, view.Price));
+
+            var order = await CompletePaidOrder(services, creator, view.OrderId, client.Id, 140.5m);
+            Assert.Equal((OrderType.InvoiceOrder, "INV-77", OrderOtoStatus.Completed, DeliveryPaymentStatus.CASH), (order.Base.Type, order.Base.Note, order.Base.Status, order.Base.PaymentStatus));
+            Assert.Equal(140.5m.ConvertToHuaweiPrice(settings[SettingsType.DecimalFactor]), subscriber.Balance);
+            Assert.Equal(KSAExceptionCode.Client.InvalidUser, (await Assert.ThrowsAsync<KSAException>(() => creator.CreateOrder(new CreateInvoiceOrderModel(), null, ServiceLanguage.English))).Code);
+        }
+
+        [Fact]
+        public async Task APortInOrderForAnESimTakesAProfileJoinsTheRequestAndContractAndCompletesWithoutDelivery()
+        {
+            var item = "SIM-" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            OTOStandIn.Products[item] = new OTOStandIn.Product(item, "sku-" + item, 25);
+            var iccid = "8996601" + RandomNumberGenerator.GetInt32(100000000, 999999999) + "123";
+            HuaweiStandIn.Store.Sims[iccid] = new HuaweiSim { ICCID = iccid, IMSI = "42005" + iccid.Substring(9), IsEsim = true };
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var client = await AddClient(services);
+            var plan = await services.GetPrimaryPlanRepository().Add(new PrimaryPlan { OfferingId = "mnp-" + Guid.NewGuid().ToString("N").Substring(0, 8), NameEN = "Port-in plan", HasESim = true, IsActive = true });
+            var number = NewNumber();
+            var request = await services.GetNumberPortabilityRepository().Add(new PortInRequest { ClientId = client.Id, MSISDN = number, RequestedAt = DateTime.UtcNow });
+            var contract = await services.GetEContractRepository().Add(new EContract { ClientId = client.Id, SelectedPlanId = plan.Id, SelectedMsisdn = number, CreatedAt = DateTime.UtcNow });
+            var creator = services.GetOrderFactory().GetOrderCreator<CreatePortInOrderModel, SimOrderView>();
+            var model = new CreatePortInOrderModel { PortInRequestId = request.Id, PrimaryPlanId = plan.Id, EContractId = contract.Id, SimType = SimType.ESim, DeliveryType = PickupType.ESimATMDelivery, ItemToBeDeliveredName = item };
+
+            var view = await creator.CreateOrder(model, client.Id, ServiceLanguage.English);
+            Assert.Equal((number, SimType.ESim, "Sara Ali"), (view.MSISDN, view.SimType, view.Customer.Name));
+            var placed = await services.GetOtoOrderRepository().Find(view.Id);
+            Assert.Equal((OrderType.PortIn, iccid, plan.Id, client.Id), (placed.Type, placed.ICCID, placed.SelectedPlanId.Value, placed.ClientId));
+            Assert.Equal(view.Id, (await services.GetNumberPortabilityRepository().Find(request.Id)).AssociatedOrderId);
+            Assert.Equal(view.Id, (await services.GetEContractRepository().Find(contract.Id)).AssociatedOrderId);
+            Assert.Equal(KSAExceptionCode.Order.HasActiveOrder, (await Assert.ThrowsAsync<KSAException>(() => creator.CreateOrder(model, client.Id, ServiceLanguage.English))).Code);
+
+            var order = await CompletePaidOrder(services, creator, view.OrderId, client.Id, 0m);
+            Assert.Equal(DeliveryPaymentStatus.COMPLETED, order.Base.PaymentStatus);
+            Assert.Equal(ClientStatus.ESimAtmDelivery, (await services.GetClientRepository().Find(client.Id)).Status);
+            Assert.False(OTOStandIn.Orders.ContainsKey(view.OrderId));
+            var sms = string.Concat(SmscStandIn.Received.Where(m => m.To == "966" + client.PhoneNumber).Select(m => m.Text));
+            Assert.StartsWith($"Your order {view.OrderId} has been successfully placed. Please download and check the app", sms);
         }
     }
 }
