@@ -52,6 +52,7 @@ namespace TorroRex.StandIns
                 BillFiles.TryGetValue(System.IO.Path.GetFileName(name), out var file) ? Results.File(file, "application/pdf") : Results.NotFound());
             app.MapPost("/huawei/{**path}", async (HttpContext context) =>
             {
+                BillsUrl = $"{context.Request.Scheme}://{context.Request.Host}/huawei/bills/";
                 using var reader = new StreamReader(context.Request.Body);
                 var envelope = XDocument.Parse(await reader.ReadToEndAsync());
                 var message = envelope.Root.Elements().First(e => e.Name.LocalName == "Body").Elements().First();
@@ -139,6 +140,9 @@ namespace TorroRex.StandIns
 
         // Bill files (the BillHistoryFile client): the PDF bytes a test stores under a file name.
         public static readonly ConcurrentDictionary<string, byte[]> BillFiles = new ConcurrentDictionary<string, byte[]>();
+
+        // The bill file list gives the absolute address the back end downloads each file from.
+        private static string BillsUrl;
 
         private static string Answer(XElement request)
         {
@@ -775,7 +779,7 @@ namespace TorroRex.StandIns
             }
             var invoice = subscriber.Invoices.FirstOrDefault(i => i.BillCycleId == cycle && i.FileName != null);
             return Reply("QueryHistoryBillFileRspMsg", invoice == null ? "" : E("HistoryBillFileList",
-                E("BillCycleId", invoice.BillCycleId) + E("OsmsFileName", invoice.FileName) + E("OsmsFilePath", "bills/" + invoice.FileName)));
+                E("BillCycleId", invoice.BillCycleId) + E("OsmsFileName", invoice.FileName) + E("OsmsFilePath", BillsUrl + invoice.FileName)));
         }
 
         // Accounts receivable (CBS style: ResultHeader, result code 0): adjustments, payments, balance and benefit transfers
