@@ -6,11 +6,16 @@ using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
 using TorroRex.Common.Exceptions;
 using TorroRex.Common.Helpers;
+using TorroRex.Entities.API.Models.BenefitModels;
+using TorroRex.Entities.API.Models.BenefitsSharing;
 using TorroRex.Entities.API.Models.HuaweiModels;
+using TorroRex.Entities.API.Models.SimUsageModels;
 using TorroRex.Entities.Database.Models;
+using TorroRex.Entities.Database.Models.OfferingServices;
 using TorroRex.Entities.Enums;
 using TorroRex.Repositories.Repositories.Contracts;
 using TorroRex.Services.Base;
+using TorroRex.Services.Services.Contracts;
 using TorroRex.StandIns;
 using Xunit;
 using static TorroRex.Entities.API.Models.HuaweiModels.CreateSaleOrderRequest;
@@ -188,6 +193,257 @@ namespace TorroRex.Tests
             await offerings.CancelSupplementaryOffering(new CancelOffering { PhoneNumber = number, OfferingId = offeringId });
             Assert.DoesNotContain(await offerings.QueryPurchasedSupplementaryOfferings(number), o => o.OfferingId == offeringId);
             Assert.Equal(KSAExceptionCode.Huawei.InvalidRequest, (await Assert.ThrowsAsync<KSAException>(() => offerings.ChangePrimaryOffering(null))).Code);
+        }
+
+        private static async Task<IServiceProvider> Billing(IServiceScope scope)
+        {
+            var services = scope.ServiceProvider;
+            await PlansTests.EnsureSetting(services, SettingsType.Huawei_Sar_To_Huawei_Point_Conversion_Factor, "10000");
+            await PlansTests.EnsureSetting(services, SettingsType.DecimalFactor, "10000");
+            await PlansTests.EnsureSetting(services, SettingsType.ValueToDevideBy, "10000");
+            await PlansTests.EnsureSetting(services, SettingsType.VatRate, "1");
+            ((MemoryCache)services.GetRequiredService<IMemoryCache>()).Compact(1.0);
+            return services;
+        }
+
+        private static async Task<PrimaryPlan> Plan(IServiceProvider services, PaymentType paymentType, decimal price = 100)
+        {
+            var offering = "71" + RandomNumberGenerator.GetInt32(1000000, 9999999);
+            var plan = await services.GetPrimaryPlanRepository().Add(new PrimaryPlan { OfferingId = offering, Price = price, PaymentType = paymentType, NameEN = "Plan " + offering, DisplayNameEN = "Plan " + offering });
+            ((MemoryCache)services.GetRequiredService<IMemoryCache>()).Compact(1.0);
+            return plan;
+        }
+
+        private static HuaweiSubscriber SeedOn(string number, PrimaryPlan plan)
+        {
+            var line = Seed(number);
+            line.PrimaryOfferingId = plan.OfferingId;
+            line.Offerings.Add(new HuaweiOffering { OfferingId = plan.OfferingId, Primary = true, PurchaseSeq = HuaweiStandIn.Store.NextId() });
+            return line;
+        }
+
+        private static async Task<FreeUnit> EnsureFreeUnit(IServiceProvider services, string typeId, long division)
+        {
+            var units = services.GetRequiredService<IFreeUnitRepository>();
+            var unit = await units.GetByTypeId(typeId) ?? await units.Add(new FreeUnit { TypeId = typeId, TypeName = typeId, NameEN = typeId, NameAR = typeId, Division = division });
+            ((MemoryCache)services.GetRequiredService<IMemoryCache>()).Compact(1.0);
+            return unit;
+        }
+
+        [Fact]
+        public async Task AccountBalanceFreeUnitsUnbilledAmountAndInformationAreRead()
+        {
+            using var scope = _fixture.Scope();
+            var services = await Billing(scope);
+            var account = services.GetAccountHuaweiService();
+            string number = NewNumber();
+            var plan = await Plan(services, PaymentType.Postpaid);
+            var unit = await EnsureFreeUnit(services, "C_H1_" + number, 1024);
+            var line = SeedOn(number, plan);
+            line.Balance = 250000;
+            line.Unbilled = 120000;
+            line.FreeUnits[unit.TypeId] = 2048;
+
+            var balance = await account.QueryBalanceAndFreeUnit("966" + number, ServiceLanguage.English);
+            Assert.Equal((line.AcctId.ToString(), 25m), (balance.AccountDetails.AcctId, balance.AccountDetails.TotalAmount));
+            Assert.Equal(12m, balance.AccountDetails.UnBilledCharges.UnbilledAmount);
+            var free = Assert.Single(balance.FreeUnit);
+            Assert.Equal((unit.TypeId, 2m, plan.OfferingId), (free.TypeId, free.UnusedAmount, free.OfferingId));
+            Assert.Equal(120000m, await account.QueryUnBilledAmount(new UnbilledAmountRequest { PhoneNumber = number }, null));
+            Assert.Equal(line.AcctId.ToString(), (await account.QueryAccountInformation(number)).AccountKey);
+
+            // A free unit whose offering is not among the purchased supplementary offerings is shown as cancelled.
+            Assert.True(Assert.Single((await account.QueryPurchasedSupplementaryOfferings(number, ServiceLanguage.English, null)).FreeUnit).IsCancelled);
+            await Assert.ThrowsAsync<KSAException>(() => account.QueryAccountInformation(""));
+        }
+
+        [Fact]
+        public async Task AccountsReceivableChargesPaysAdjustsAndTransfers()
+        {
+            using var scope = _fixture.Scope();
+            var services = await Billing(scope);
+            var ar = services.GetArHuaweiService();
+            string number = NewNumber(), friend = NewNumber();
+            var plan = await Plan(services, PaymentType.Prepaid);
+            var coins = await EnsureFreeUnit(services, "C_60001", 100);
+            var line = SeedOn(number, plan);
+            line.Balance = 1000000;
+            line.FreeUnits["C_60001"] = 30 * coins.Division;
+            var other = SeedOn(friend, plan);
+
+            var details = await ar.GetClientAccountDetails(number, 20, AdjustmentProductType.Gigagoins);
+            Assert.Equal((true, 30m), (details.IsSufficientAmount, details.TotalGigacoinsAmount.Value));
+            Assert.False((await ar.GetClientAccountDetails(number, 40, AdjustmentProductType.Gigagoins)).IsSufficientAmount);
+            Assert.Equal(KSAExceptionCode.Huawei_Balance_Not_Enough, (await Assert.ThrowsAsync<KSAException>(() => ar.MakeAdjustment(details, 40, AdjustmentProductType.Gigagoins))).Code);
+            Assert.NotNull(await ar.MakeAdjustment(details, 20, AdjustmentProductType.Gigagoins));
+            Assert.Equal(1000000 + 20 * coins.Division, line.Balance);
+
+            await ar.VATAdjustment(500, number);
+            Assert.Equal(1000500 + 20 * coins.Division, line.Balance);
+            var paid = await ar.MakePayment(10, line.AcctId.ToString(), default);
+            Assert.Equal(10m, paid.Amount);
+            Assert.Equal(1100500 + 20 * coins.Division, line.Balance);
+
+            var denomination = await services.GetRequiredService<ITransferDenominationRepository>().Add(new TransferDenomination { Denomination = 5 });
+            var request = new TransferBalanceRequest { TransfereeMsisdn = "966" + friend, TransferDenominationId = denomination.Id };
+            await ar.ValidateBalanceTransfer(number, request);
+            Assert.Equal(KSAExceptionCode.BalanceTransfer_Transferor_Same_As_Transferee, (await Assert.ThrowsAsync<KSAException>(() => ar.ValidateBalanceTransfer(number, new TransferBalanceRequest { TransfereeMsisdn = number }))).Code);
+            Assert.Equal(KSAExceptionCode.Huawei_Transferee_Customer_Not_Found, (await Assert.ThrowsAsync<KSAException>(() => ar.ValidateBalanceTransfer(number, new TransferBalanceRequest { TransfereeMsisdn = NewNumber() }))).Code);
+            var clientId = RandomNumberGenerator.GetInt32(100000, 999999);
+            await services.GetClientMsisdnRepository().Add(new ClientMsisdn { ClientId = clientId, PhoneNumber = number });
+            await ar.TransferBalance(request, clientId);
+            Assert.Equal(50000m, other.Balance);
+            Assert.Contains(await services.GetRequiredService<IBalanceTransferRepository>().GetAll(), t => t.TransferorClientId == clientId && t.TransfereeMsisdn == friend && t.Amount == 5);
+
+            line.FreeUnits["C_DATA_H1"] = 3;
+            await ar.TransferBenefit(new ShareRequest { TransfereeMsisdn = friend, TransfereeNickName = "Sam", Benefits = new() { new BenefitDto { BenefitType = (int)SharedBenefitsType.Data, SharedCount = 2 } } },
+                new ClientMsisdn { ClientId = clientId, PhoneNumber = number }, new SharedBenefitsConfiguration { Data = "C_DATA_H1" }, plan.OfferingId, ServiceLanguage.English);
+            Assert.Equal((1m, 2m), (line.FreeUnits["C_DATA_H1"], other.FreeUnits["C_DATA_H1"]));
+            Assert.Contains(SmscStandIn.Received, m => m.To.EndsWith(friend) && m.Text.Contains(number));
+        }
+
+        [Fact]
+        public async Task BillsTheirDetailsTheBillFileCallRecordsAndTheDueBalanceAreRead()
+        {
+            using var scope = _fixture.Scope();
+            var services = await Billing(scope);
+            var billing = services.GetBillingHuaweiService();
+            string number = NewNumber();
+            var line = SeedOn(number, await Plan(services, PaymentType.Postpaid));
+            string lastCycle = DateTime.UtcNow.AddMonths(-1).ToString("yyyyMM") + "01";
+            string file = "bill-" + number + ".pdf";
+            line.Invoices.Add(new HuaweiInvoice { InvoiceNo = "INV" + number, BillCycleId = lastCycle, InvoiceAmount = 1150000, OpenAmount = 1150000, InvoiceDate = DateTime.UtcNow.AddMonths(-1).ToString("yyyyMM") + "01000000", FileName = file });
+            line.Invoices.Add(new HuaweiInvoice { InvoiceNo = "OLD" + number, BillCycleId = "20200101", InvoiceAmount = 500000, OpenAmount = 0, InvoiceDate = "20200101000000" });
+            line.Cdrs.Add(new HuaweiCdr { BillCycleId = lastCycle, ServiceType = "1", StartTime = DateTime.UtcNow.ToString("yyyyMMdd") + "100000", Charge = 20000, Volume = 60, MeasureUnit = 1 });
+            line.Cdrs.Add(new HuaweiCdr { BillCycleId = lastCycle, ServiceType = "2", StartTime = DateTime.UtcNow.ToString("yyyyMMdd") + "110000", Charge = 10000, Volume = 1, MeasureUnit = 2 });
+            HuaweiStandIn.BillFiles[file] = new byte[] { 37, 80, 68, 70 };
+
+            var history = await billing.QueryBillHistory(new QueryInvoiceRequest(number, PaymentType.FixedBill));
+            Assert.Equal(115m, Assert.Single(history.PendingBills).InvoiceAmount);
+            Assert.Equal("OLD" + number, Assert.Single(history.PaidBills).InvoiceNumber);
+            var due = await billing.QueryDueBalance(new UnbilledAmountRequest { PhoneNumber = number, PaymentType = PaymentType.FixedBill });
+            Assert.Equal((115m, "INV" + number), (due.DueBalance, due.InvoiceNumber));
+            var details = await billing.QueryBillDetails(new QueryCDRRequest { PhoneNumber = number, BillCycleId = lastCycle, FetchRowNum = 100 }, ServiceLanguage.English);
+            Assert.Equal((2, 115m), (details.ServiceCharges.Count, details.InvoiceAmount));
+            var records = await billing.QueryCDR(new SimUsageFilterRequest { MSISDN = number, StartTime = DateTime.UtcNow.Date });
+            Assert.Equal(new[] { "1", "2" }, records.Select(r => r.ServiceType));
+
+            var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), Email = number + "@example.com" });
+            await services.GetClientMsisdnRepository().Add(new ClientMsisdn { ClientId = client.Id, PhoneNumber = number });
+            var bill = await billing.QueryBillHistoryFile(new BillFileRequest { Msisdn = number, BillCycleId = lastCycle });
+            Assert.EndsWith(".pdf", bill.BillFilePath);
+            Assert.Equal(line.AcctId.ToString(), (await services.GetClientRepository().Get(client.Id)).HuaweiAccountId);
+        }
+
+        [Fact]
+        public async Task NumbersArePickedAndUnpickedAndSimStatusIsRead()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var inventory = services.GetRequiredService<IInventoryHuaweiService>();
+            var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), Email = Guid.NewGuid().ToString("N") + "@example.com", IsNewPool = true });
+            string prefix = "59" + RandomNumberGenerator.GetInt32(100000, 999999);
+            foreach (var n in new[] { prefix + "1", prefix + "2", prefix + "3" })
+            {
+                HuaweiStandIn.Store.Numbers[n] = new HuaweiNumber { ServiceNumber = n, Level = n.EndsWith("3") ? (int)NumberTiers.Silver : (int)NumberTiers.Gold };
+            }
+
+            var picked = await inventory.QueryAvailableNumbers(BrireroSimType.ESIM, prefix, NumberTiers.Gold, 5, client.Id);
+            Assert.Equal(new[] { long.Parse(prefix + "1"), long.Parse(prefix + "2") }, picked.AvailableNumbers);
+            Assert.True(HuaweiStandIn.Store.Numbers[prefix + "1"].Picked);
+            Assert.True((await services.GetRequiredService<IPickedMsisdnLogRepository>().GetPickedByMsisdnAndClientId(prefix + "1", client.Id)).IsPick);
+
+            var unpicked = await inventory.UnpickMsisdnList(new() { "966" + prefix + "1" });
+            Assert.Equal("0", Assert.Single(unpicked).OperResult);
+            Assert.False(HuaweiStandIn.Store.Numbers[prefix + "1"].Picked);
+            Assert.Equal(KSAExceptionCode.Huawei.UnpickMsisdnUnsuccessful, (await Assert.ThrowsAsync<KSAException>(() => inventory.QueryOperateMsisdn(MsisdnOperationType.Pick, prefix + "9", client.Id, BrireroSimType.ESIM))).Code);
+
+            string iccid = "8996604" + prefix;
+            HuaweiStandIn.Store.Sims[iccid] = new HuaweiSim { ICCID = iccid, IMSI = "42001" + prefix, PUK = "12345678" };
+            Assert.Equal("42001" + prefix, (await inventory.QuerySIMStatus(iccid, 0, "12345678")).IMSI);
+            Assert.Equal(KSAExceptionCode.Huawei.WrongICCIDOrWrongPUK, (await Assert.ThrowsAsync<KSAException>(() => inventory.QuerySIMStatus(iccid, client.Id, "00000000"))).Code);
+        }
+
+        [Fact]
+        public async Task PaymentTypeAndPostponedCreditLimitsAreChanged()
+        {
+            using var scope = _fixture.Scope();
+            var services = await Billing(scope);
+            var offerings = services.GetOfferingHuaweiService();
+            string number = NewNumber();
+            var prepaid = await Plan(services, PaymentType.Prepaid);
+            var postpaid = await Plan(services, PaymentType.Postpaid);
+            var line = SeedOn(number, prepaid);
+            var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), Email = number + "@example.com", FirstName = "Sara" });
+            await PlansTests.EnsureSetting(services, SettingsType.HuaweiModelToPriceFactor, "10000");
+
+            Assert.Equal(HuaweiStandIn.SUCCESS, await offerings.ChangePaymentType(new ChangeOffering { PhoneNumber = "966" + number, NewOfferId = postpaid.OfferingId }, prepaid, client));
+            Assert.Equal("1", line.PaymentType);
+            Assert.Equal(KSAExceptionCode.Plan.PlanDoesntExist, (await Assert.ThrowsAsync<KSAException>(() => offerings.ChangePaymentType(new ChangeOffering { PhoneNumber = number, NewOfferId = "none" }, prepaid, client))).Code);
+
+            var postponed = services.GetRequiredService<IPostpondedCreditLimitRepository>();
+            var ready = await postponed.Add(new PostpondedCreditLimit { Msisdn = number, NewCreditLimit = 300, Status = PostpondedCreditLimitStatus.New, ReadyDate = DateTime.UtcNow.AddDays(-1), ClientId = client.Id });
+            var later = await postponed.Add(new PostpondedCreditLimit { Msisdn = number, NewCreditLimit = 900, Status = PostpondedCreditLimitStatus.New, ReadyDate = DateTime.UtcNow.AddMonths(1), ClientId = client.Id });
+            await offerings.ChangeCreditLimit();
+            Assert.Equal(3000000m, line.CreditLimit);
+            Assert.Equal(PostpondedCreditLimitStatus.Posted, (await postponed.Find(ready.Id)).Status);
+            Assert.Equal(PostpondedCreditLimitStatus.New, (await postponed.Find(later.Id)).Status);
+        }
+
+        [Fact]
+        public async Task RechargeByCashAndVoucherAdjustAndShowTheLog()
+        {
+            using var scope = _fixture.Scope();
+            var services = await Billing(scope);
+            var recharge = services.GetRechargeHuaweiService();
+            string number = NewNumber();
+            var line = SeedOn(number, await Plan(services, PaymentType.Prepaid));
+            var order = await services.GetOtoOrderRepository().Add(new OtoOrder { OtoOrderId = "RC" + number, MSISDN = number, PaymentStatus = DeliveryPaymentStatus.Succeeded });
+            var unpaid = await services.GetOtoOrderRepository().Add(new OtoOrder { OtoOrderId = "RU" + number, MSISDN = number });
+
+            var cash = await recharge.RechargeInvoiceByCash(new RechargeModel { PhoneNumber = "966" + number, AssociatedOrderId = order.OtoOrderId }, 20);
+            Assert.Equal((0m, 20m), (cash.OldBalance, cash.NewBalance));
+            Assert.Equal(200000m, line.Balance);
+            Assert.Equal(KSAExceptionCode.Order_PaymentNotDoneYet, (await Assert.ThrowsAsync<KSAException>(() => recharge.RechargeInvoiceByCash(new RechargeModel { PhoneNumber = number, AssociatedOrderId = unpaid.OtoOrderId }, 20))).Code);
+            Assert.Equal(KSAExceptionCode.RechargeDenomination_PhoneNumberInvalid, (await Assert.ThrowsAsync<KSAException>(() => recharge.RechargeInvoiceByCash(new RechargeModel { PhoneNumber = NewNumber(), AssociatedOrderId = order.OtoOrderId }, 20))).Code);
+
+            HuaweiStandIn.Store.PinKey = _fixture.Configuration["Huawei:EncryptionKey"];
+            string pin = RandomNumberGenerator.GetInt32(10000000, 99999999).ToString();
+            HuaweiStandIn.Store.Vouchers[pin] = new HuaweiVoucher { FaceValue = 100000 };
+            var voucher = await recharge.QueryRechargeByVoucher(new RechargeVoucherModel { PhoneNumber = number, PIN = pin }, 0);
+            Assert.Equal((10m, 30m), (voucher.TopupAmount, voucher.NewBalance));
+            Assert.True(HuaweiStandIn.Store.Vouchers[pin].Used);
+            await Assert.ThrowsAsync<KSAException>(() => recharge.QueryRechargeByVoucher(new RechargeVoucherModel { PhoneNumber = number, PIN = pin }, 0));
+
+            var adjusted = await recharge.Adjustment(115, "RC" + number, number, AdjustmentBalanceType.Balance);
+            Assert.Equal(300000m + 150000m, line.Balance);
+
+            var log = await recharge.QueryRechargeLog(new RechargeLogModel
+            {
+                PhoneNumber = number,
+                TimePeriod = new RechargeLogTimePeriod { StartTime = DateTime.UtcNow.AddDays(-1), EndTime = DateTime.UtcNow.AddDays(1) },
+                PagingInfo = new RechargeLogPagingInfo { BeginRowNumber = 0, FetchRowNumber = 10 }
+            });
+            Assert.Equal(new[] { "Cash", "Voucher" }, log.Select(l => l.RechargeType));
+        }
+
+        [Fact]
+        public async Task PlanFeesAndOrderSummariesComeFromTheOneOffFees()
+        {
+            using var scope = _fixture.Scope();
+            var services = await Billing(scope);
+            var utility = services.GetUtilityHuaweiService();
+            var plan = await Plan(services, PaymentType.Prepaid, 115);
+            HuaweiStandIn.Store.OfferingPrices[plan.OfferingId] = 1000000;
+
+            Assert.Equal(1000000m, await utility.CalculatePlanFees(plan.OfferingId));
+            Assert.Equal(0m, await utility.CalculatePlanFees("none"));
+
+            var summary = await utility.OrderSummary(new CalOneOffFeeRequest { PhoneNumber = NewNumber(), PrimaryOfferingId = plan.OfferingId, IsMNP = true, DiscountPercentage = 20 }, ServiceLanguage.English);
+            Assert.Equal(23m, summary.Discount);
+            Assert.Contains(summary.ReceiptFields, f => f.Price == 115m);
+            Assert.Contains(summary.ReceiptFields, f => f.Price == -23m);
+            await Assert.ThrowsAsync<KSAException>(() => utility.OrderSummary(null, ServiceLanguage.English));
         }
     }
 }
