@@ -4,13 +4,18 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
 using ClosedXML.Excel;
+using Hangfire;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
 using TorroRex.Common.Exceptions;
+using TorroRex.Entities.API.Models.MappingModels;
+using TorroRex.Entities.API.Models.PromoCode;
+using TorroRex.Entities.API.Models.ReferralCode.RequestModels;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Enums;
 using TorroRex.Repositories.Repositories.Contracts;
+using TorroRex.Services.Base;
 using TorroRex.Services.Services.Contracts;
 using TorroRex.StandIns;
 using Xunit;
@@ -180,6 +185,189 @@ namespace TorroRex.Tests
             Assert.Equal(number, (await logs.GetLastLogByPromoCodeAndStatus(code, (int)AcquisitionPromoCodeStatus.Redeemed)).Msisdn);
             Assert.Equal(AcquisitionPromoCodeStatus.Redeemed, (await logs.GetPromoLogByOrderAndPromo(77, code)).Status);
             Assert.Equal(3, (await logs.GetPromoLogs(code)).Count());
+        }
+
+        // Prices come from the order summary: the plan, the BSS one-off fees and the settings that convert them.
+        private static async Task<PrimaryPlan> PricedPlan(IServiceProvider services, PaymentType paymentType)
+        {
+            await PlansTests.EnsureSetting(services, SettingsType.ValueToDevideBy, "10000");
+            var plan = await services.GetRequiredService<IPrimaryPlanRepository>().Add(new PrimaryPlan { OfferingId = NewOffering(), Price = 100, PaymentType = paymentType, DisplayNameEN = "Red 100", NameEN = "Red 100" });
+            ClearCaches(services);
+            return plan;
+        }
+
+        // A new line's number was picked by the client; its tier's price is shown in the order summary.
+        private static async Task PickedNumber(IServiceProvider services, Client client, string number)
+        {
+            var mappings = services.GetRequiredService<IMappingRepository>();
+            if (await mappings.GetActiveNumberCategory(NumberTiers.Free) == null)
+            {
+                await mappings.AddNumberCategoryMapping(new() { new NumberCategoryMappingDto { Tier = NumberTiers.Free, DisplayNameEN = "Free", DisplayNameAR = "مجاني", IsActive = true } });
+            }
+            await services.GetRequiredService<IPickedMsisdnLogRepository>().Add(new PickedMsisdnLog { ClientId = client.Id, Msisdn = number, NumberTier = NumberTiers.Free, IsPick = true }, client.Guid);
+        }
+
+        [Fact]
+        public async Task BatchesAndPoolsAreCreatedListedSwitchedAndTheirPlanDiscountsRemoved()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var promo = services.GetRequiredService<IPromoCodeService>();
+            var plan = await PricedPlan(services, PaymentType.Prepaid);
+
+            var batch = await promo.CreateBatch(new CreateBatchRequest { BatchName = "Spring", Prefix = "rbm", UsageContext = PromoCodeUsageContext.Acquisition, StartDate = DateTime.UtcNow, ExpiryMonths = DateTime.UtcNow.AddMonths(2), DefaultDiscountPercentage = 10,
+                PlanDiscounts = new() { new AddPlanDiscountRequest { OfferingId = plan.OfferingId, PlanType = PromoCodePlanType.Primary, DiscountPercentage = 30 } } }, "admin");
+            Assert.Equal(("RBM", 30m), (batch.Prefix, Assert.Single(batch.PlanDiscounts).DiscountPercentage));
+            Assert.Contains(await promo.GetActiveBatches(), b => b.Id == batch.Id);
+            await promo.UpdateBatch(batch.Id, false);
+            Assert.DoesNotContain(await promo.GetActiveBatches(), b => b.Id == batch.Id);
+            Assert.False(Assert.Single(await promo.GetAllBatches(), b => b.Id == batch.Id).IsActive);
+            var changed = await promo.AddPlanDiscount(new AddPlanDiscountRequest { BatchId = batch.Id, OfferingId = plan.OfferingId, PlanType = PromoCodePlanType.Primary, DiscountPercentage = 40 });
+            Assert.Equal(40m, Assert.Single(await promo.GetPlanDiscounts(batch.Id)).DiscountPercentage);
+            await promo.RemovePlanDiscount(changed.Id);
+            Assert.False(Assert.Single(await promo.GetPlanDiscounts(batch.Id)).IsActive);
+            Assert.Equal(KSAExceptionCode.PromoCode.InvalidPrefix, (await Assert.ThrowsAsync<KSAException>(() => promo.CreateBatch(new CreateBatchRequest { Prefix = "REFX" }, "admin"))).Code);
+            Assert.Equal(KSAExceptionCode.Plan.PlanNotFound, (await Assert.ThrowsAsync<KSAException>(() => promo.AddPlanDiscount(new AddPlanDiscountRequest { BatchId = batch.Id, OfferingId = "none", PlanType = PromoCodePlanType.Primary }))).Code);
+
+            string code = "POOL" + NewNumber();
+            var pool = await promo.CreatePool(new CreatePoolRequest { PoolName = "Summer", Code = code, UsageContext = PromoCodeUsageContext.Both, MaxUsageCount = 5, DefaultDiscountPercentage = 20, ExpiryMonths = DateTime.UtcNow.AddMonths(1),
+                PlanRestrictions = new() { new AddPoolPlanRequest { OfferingId = plan.OfferingId, PlanType = PromoCodePlanType.Primary, DiscountPercentage = 25 } } }, "admin");
+            Assert.Equal((5, 25m), (pool.RemainingUsageCount, Assert.Single(pool.PlanRestrictions).DiscountPercentage));
+            await promo.UpdatePool(pool.Id, new UpdatePoolRequest { IsActive = false, MaxUsageCount = 9 });
+            Assert.DoesNotContain(await promo.GetActivePools(), p => p.Id == pool.Id);
+            Assert.Equal(9, (await promo.GetPool(pool.Id)).MaxUsageCount);
+            await promo.RemovePoolPlan(Assert.Single(await promo.GetPoolPlans(pool.Id)).Id);
+            Assert.False(Assert.Single(await promo.GetPoolPlans(pool.Id)).IsActive);
+            Assert.Equal(KSAExceptionCode.PromoCode.PoolCodeAlreadyExists, (await Assert.ThrowsAsync<KSAException>(() => promo.CreatePool(new CreatePoolRequest { Code = code, MaxUsageCount = 1 }, "admin"))).Code);
+        }
+
+        [Fact]
+        public async Task BatchCodeIsGeneratedAppliedCancelledRedeemedPaidActivatedAndItsSmsSent()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var promo = services.GetRequiredService<IPromoCodeService>();
+            var logs = services.GetRequiredService<IAcquisitionPromoCodeLogRepository>();
+            var plan = await PricedPlan(services, PaymentType.Prepaid);
+            var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), Email = Guid.NewGuid().ToString("N") + "@example.com", Language = ServiceLanguage.English });
+            string number = NewNumber();
+            await PickedNumber(services, client, number);
+            var batch = await promo.CreateBatch(new CreateBatchRequest { BatchName = "Codes", Prefix = "SUMMER", UsageContext = PromoCodeUsageContext.Acquisition, StartDate = DateTime.UtcNow, ExpiryMonths = DateTime.UtcNow.AddMonths(2), DefaultDiscountPercentage = 10,
+                PlanDiscounts = new() { new AddPlanDiscountRequest { OfferingId = plan.OfferingId, PlanType = PromoCodePlanType.Primary, DiscountPercentage = 30 } } }, "admin");
+
+            var generated = await promo.GenerateCodes(new GenerateCodesRequest { BatchId = batch.Id, Count = 3 });
+            Assert.All(generated.GeneratedCodes, c => Assert.Equal(("SUMMER", 12), (c.Substring(0, 6), c.Length)));
+            await promo.SaveGeneratedCodes(generated);
+            Assert.Equal(3, (await promo.GetBatch(batch.Id)).TotalCodesCount);
+            string code = generated.GeneratedCodes[0];
+
+            var request = new ApplyPromoCodeRequest { Code = code, PhoneNumber = number, OfferingId = plan.OfferingId, UsageContext = PromoCodeUsageContext.Acquisition };
+            var applied = (ApplyPromoCodeResultDTO)await promo.ApplyCode(request, client.Id, ServiceLanguage.English);
+            Assert.Equal((30m, 30m, 70m), (applied.percentage, applied.discount, applied.ReceiptFields.Sum(f => f.Price)));
+            Assert.Equal(AcquisitionPromoCodeStatus.Added, (await logs.GetLastLog(code, number)).Status);
+            Assert.Equal(0m, (await promo.CancelCode(code, number, client.Id, ServiceLanguage.English)).discount);
+            Assert.Equal(AcquisitionPromoCodeStatus.Cancelled, (await logs.GetLastLog(code, number)).Status);
+            await promo.ApplyCode(request, client.Id, ServiceLanguage.English);
+
+            int orderId = RandomNumberGenerator.GetInt32(100000, 999999);
+            await promo.RedeemForOrder(code, number, orderId);
+            Assert.True(await promo.IsCodeUsed(code));
+            Assert.False(await promo.ValidateCode(code, PromoCodeUsageContext.Acquisition));
+            Assert.True(await promo.ValidateCode(generated.GeneratedCodes[1], PromoCodeUsageContext.Acquisition));
+            Assert.Equal(KSAExceptionCode.PromoCode.CodeAlreadyUsed, (await Assert.ThrowsAsync<KSAException>(() => promo.ApplyCode(request, client.Id, ServiceLanguage.English))).Code);
+            await promo.MarkAsPaid(code, orderId);
+            await promo.MarkAsActivated(code, number);
+            Assert.Equal(AcquisitionPromoCodeStatus.Activated, (await promo.GetAcquisitionLogForOrder(orderId, code)).Status);
+
+            services.GetRequiredService<IBackgroundJobClient>().Enqueue<IPromoCodeService>(s => s.SendPromoCodeActivationSms(orderId, code));
+            string sms = "";
+            for (int i = 0; i < 100 && !sms.Contains("Enjoy"); i++)
+            {
+                await Task.Delay(100);
+                sms = string.Concat(SmscStandIn.Received.Where(m => m.To == "966" + number).Select(m => m.Text));
+            }
+            Assert.Contains($"Your promo code {code} has been successfully applied. A 30% discount is now active on your (Red 100)", sms);
+        }
+
+        [Fact]
+        public async Task AcquisitionCodesAreUploadedAppliedCancelledAndLoggedForAnOrder()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var acquisition = services.GetRequiredService<IAcquisitionPromoCodeService>();
+            var logs = services.GetRequiredService<IAcquisitionPromoCodeLogRepository>();
+            var plan = await PricedPlan(services, PaymentType.MonthlyBill);
+            string code = "ACQ" + NewNumber(), number = NewNumber();
+
+            var failures = await acquisition.AddPromoCodes(Sheet(new[] { "Code", "Discount" }, new[] { code, "25" }, new[] { "ACQ" + NewNumber(), "many" }));
+            Assert.Equal(new[] { "Row 3: Invalid promo code or discount" }, failures);
+            Assert.Equal(new[] { "RBM", "SUMMER" }, acquisition.GetAvailablePrefixes());
+
+            var request = new ReferralCodeReq { Code = code, PhoneNumber = number, PrimaryOfferingId = plan.OfferingId, IsMNP = true };
+            var applied = await acquisition.ApplyPromoCode(request, 7101, ServiceLanguage.English);
+            Assert.Equal((25, 25m), (applied.percentage, applied.discount));
+            Assert.Equal(AcquisitionPromoCodeStatus.Applied, (await logs.GetLastLog(code, number)).Status);
+            await acquisition.CancelPromoCode(request, 7101, ServiceLanguage.English);
+            Assert.Equal(AcquisitionPromoCodeStatus.Canceled, (await logs.GetLastLog(code, number)).Status);
+            Assert.Equal(KSAExceptionCode.AcquisitionPromoCode_NotFound, (await Assert.ThrowsAsync<KSAException>(() => acquisition.CancelPromoCode(request, 7101, ServiceLanguage.English))).Code);
+            Assert.Equal(KSAExceptionCode.AcquisitionPromoCode_NotFound, (await Assert.ThrowsAsync<KSAException>(() => acquisition.ApplyPromoCode(new ReferralCodeReq { Code = "none", PhoneNumber = number, PrimaryOfferingId = plan.OfferingId }, 7101, ServiceLanguage.English))).Code);
+
+            await logs.Add(new AcquisitionPromoCodeLog { PromoCode = code, Msisdn = number, ClientId = 7101, OrderId = 88, Status = AcquisitionPromoCodeStatus.Pending });
+            Assert.Equal(88, (await acquisition.GetAppliedPromoLogForOrder(88, code)).OrderId);
+            Assert.True(await acquisition.PromoCodeApplingValidity(code));
+            await logs.Add(new AcquisitionPromoCodeLog { PromoCode = code, Msisdn = number, ClientId = 7101, OrderId = 88, Status = AcquisitionPromoCodeStatus.Done });
+            Assert.Null(await acquisition.GetAppliedPromoLogForOrder(88, code));
+            Assert.Equal(KSAExceptionCode.AcquisitionPromoCode_AlreadyRedeemed, (await Assert.ThrowsAsync<KSAException>(() => acquisition.PromoCodeApplingValidity(code))).Code);
+        }
+
+        [Fact]
+        public async Task ReferralCodeIsGeneratedAppliedCancelledAndItsMembersShown()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var referrals = services.GetRequiredService<IReferralCodeLogService>();
+            var logs = services.GetRequiredService<IReferralCodeLogRepository>();
+            var plan = await PricedPlan(services, PaymentType.OneTime);
+            var bonuses = services.GetRequiredService<IReferralCodeBonusRepository>();
+            while ((await bonuses.GetAll()).Count() < 5)
+            {
+                await bonuses.Add(new ReferralCodeBonus { BonusAmount = 10 });
+            }
+            await services.GetRequiredService<IReferralCodeOffersRepository>().Add(new ReferralCodeOffers { PaymentType = PaymentType.OneTime, IsDefault = true, DiscountPercentage = 15 });
+            string referrer = NewNumber(), newcomer = NewNumber();
+            var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), Email = Guid.NewGuid().ToString("N") + "@example.com", SubscriptionDate = DateTime.UtcNow.AddMonths(-2) });
+            var recent = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), Email = Guid.NewGuid().ToString("N") + "@example.com", SubscriptionDate = DateTime.UtcNow.AddDays(-3) });
+            await services.GetClientMsisdnRepository().Add(new ClientMsisdn { ClientId = client.Id, PhoneNumber = referrer });
+            var customer = HuaweiStandIn.Store.AddCustomer(new HuaweiCustomer { FirstName = "Huda", IdType = "1", IdNum = Guid.NewGuid().ToString("N") });
+            HuaweiStandIn.Store.AddSubscriber(new HuaweiSubscriber { ServiceNumber = referrer, CustId = customer.CustId, PrimaryOfferingId = plan.OfferingId })
+                .Offerings.Add(new HuaweiOffering { OfferingId = plan.OfferingId, Primary = true, PurchaseSeq = 1 });
+
+            string code = await referrals.GenerateReferralCode("966" + referrer);
+            Assert.StartsWith("REF", code);
+            Assert.Equal(code, await referrals.GenerateReferralCode(referrer));
+            Assert.True((await referrals.IsEligibleToReferr(referrer, client.Id)).Eligible);
+            Assert.False((await referrals.IsEligibleToReferr(referrer, recent.Id)).Eligible);
+
+            var request = new ReferralCodeReq { Code = code, PhoneNumber = newcomer, PrimaryOfferingId = plan.OfferingId, IsMNP = true };
+            var applied = await referrals.ApplyReferralCode(request, recent.Id, ServiceLanguage.English);
+            Assert.Equal((15, 15m, 85m), (applied.percentage, applied.discount, applied.ReceiptFields.Sum(f => f.Price)));
+            var active = await logs.GetLastByCode(code, newcomer);
+            Assert.Equal((ReferralCodeStatus.Active, client.Id, recent.Id), (active.Status, active.ClientId, active.ReferredClientId.Value));
+            Assert.Equal(KSAExceptionCode.ReferralCode.Invalid, (await Assert.ThrowsAsync<KSAException>(() => referrals.CancelReferralCode(request, client.Id, ServiceLanguage.English))).Code);
+            await referrals.CancelReferralCode(request, recent.Id, ServiceLanguage.English);
+            Assert.Equal(ReferralCodeStatus.Cancelled, (await logs.GetLastByCode(code, newcomer)).Status);
+            Assert.Equal(KSAExceptionCode.ReferralCode.Invalid, (await Assert.ThrowsAsync<KSAException>(() => referrals.ApplyReferralCode(new ReferralCodeReq { Code = "REFnone", PhoneNumber = newcomer, PrimaryOfferingId = plan.OfferingId }, recent.Id, ServiceLanguage.English))).Code);
+
+            await logs.Add(new ReferralCodeLog { RefferalCode = code, ClientId = client.Id, Msisdn = referrer, OrderId = 91, Status = ReferralCodeStatus.Submitted, AddedDate = DateTime.UtcNow });
+            Assert.Equal(91, (await referrals.GetAppliedLogForOrder(91, code)).OrderId);
+            await logs.Add(new ReferralCodeLog { RefferalCode = code, ClientId = client.Id, Msisdn = referrer, OrderId = 91, Status = ReferralCodeStatus.Success, AddedDate = DateTime.UtcNow });
+            Assert.Null(await referrals.GetAppliedLogForOrder(91, code));
+
+            ClearCaches(services);
+            var members = await referrals.MembersDetails(client.Id, ServiceLanguage.English);
+            Assert.Equal(15, members.DiscountPercentage);
+            Assert.Equal(new[] { true, false, false, false, false }, members.Members.Take(5).Select(m => m.IsActive));
+            Assert.Equal(KSAExceptionCode.ReferralCode.NotGenerated, (await Assert.ThrowsAsync<KSAException>(() => referrals.MembersDetails(recent.Id, ServiceLanguage.English))).Code);
         }
     }
 }
