@@ -1,6 +1,8 @@
 // Stand-in for the sales app (the operator's sales back office): promissory notes (created, checked, cancelled; a
 // test signs one with Sign), SIM information for the lines the tests register, and e-invoices, which the code posts
-// to http://localhost:8010/api/Sales/generateEInvoice (so that route is also mapped at the root).
+// to http://localhost:8010/api/Sales/generateEInvoice (so that route is also mapped at the root), as it posts there
+// for the add-ons (getEligibleAddons, JSON) and primary plans (getEligiblePlans, answered as a BSS message) on sale,
+// which are the offerings the tests register.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -31,6 +33,20 @@ namespace TorroRex.StandIns
             public List<Sim> ExtraSims { get; set; } = new List<Sim>();
         }
 
+        public class Offering
+        {
+            public string Id { get; set; }
+            public string NameEn { get; set; }
+            public string OfferingStatus { get; set; }
+            public DateTime? ExpireDate { get; set; }
+            public decimal MonthlyCost { get; set; }
+            public decimal OneTimeCost { get; set; }
+        }
+
+        // offering id -> add-on on sale
+        public static readonly ConcurrentDictionary<string, Offering> Addons = new ConcurrentDictionary<string, Offering>();
+        // offering id -> primary plan on sale
+        public static readonly ConcurrentDictionary<string, Offering> Plans = new ConcurrentDictionary<string, Offering>();
         // note id -> note
         public static readonly ConcurrentDictionary<string, Note> Notes = new ConcurrentDictionary<string, Note>();
         // main line (national form, 5XXXXXXXX) -> its SIM and extra SIMs (an extra SIM's number answers for that SIM)
@@ -109,6 +125,15 @@ namespace TorroRex.StandIns
 
             sales.MapGet("/einvoices/{fileName}", (string fileName) =>
                 Invoices.TryGetValue(fileName, out var invoice) ? Results.Json(invoice) : Results.NotFound());
+
+            app.MapPost("/api/Sales/getEligibleAddons", () => Results.Json(Addons.Values));
+
+            app.MapPost("/api/Sales/getEligiblePlans", () => Results.Text(
+                "<soapenv:Envelope xmlns:soapenv=\"http://schemas.xmlsoap.org/soap/envelope/\"><soapenv:Body><QueryAvailablePrimaryOfferingRspMsg>" +
+                "<RspHeader><ReturnCode>0000</ReturnCode><ReturnMsg>success</ReturnMsg></RspHeader>" +
+                string.Concat(Plans.Values.Select(p => $"<PrimaryOffering><OfferingId>{p.Id}</OfferingId><OfferingName>{System.Security.SecurityElement.Escape(p.NameEn)}</OfferingName>" +
+                    $"<OfferingStatus>{p.OfferingStatus}</OfferingStatus><MonthlyCost>{p.MonthlyCost}</MonthlyCost><OneTimeCost>{p.OneTimeCost}</OneTimeCost></PrimaryOffering>")) +
+                "</QueryAvailablePrimaryOfferingRspMsg></soapenv:Body></soapenv:Envelope>", "text/xml"));
 
             app.MapPost("/api/Sales/generateEInvoice", (HttpRequest request, JsonElement body) =>
             {

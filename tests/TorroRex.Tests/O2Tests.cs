@@ -256,7 +256,7 @@ namespace TorroRex.Tests
         }
 
         // EInvoiceService posts to the sales app at http://localhost:8010; the stand-ins also listen there.
-        private static void SalesAppOnPort8010()
+        internal static void SalesAppOnPort8010()
         {
             lock (SalesAppLock)
             {

@@ -1,11 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
+using ClosedXML.Excel;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
 using TorroRex.Common.Exceptions;
 using TorroRex.Entities.API.Models.AccountModels;
+using TorroRex.Entities.API.Models.CommitmentModels;
 using TorroRex.Entities.API.Models.GlobalSettingsModels;
 using TorroRex.Entities.API.Models.HeroPackageModels;
 using TorroRex.Entities.API.Models.PlanModels.Categories;
@@ -109,6 +114,8 @@ namespace TorroRex.Tests
             await service.Create(Plan(prepaid, PaymentType.Prepaid, 20, newUsers: true));
             await service.Create(Plan(postpaid, PaymentType.Postpaid, 120));
             await service.Create(Plan(data, PaymentType.Prepaid, 40, newUsers: true, data: true));
+            foreach (var offering in new[] { current, prepaid, postpaid, data })
+                SalesAppStandIn.Plans[offering] = new SalesAppStandIn.Offering { Id = offering, NameEn = "Plan " + offering };
             string number = NewNumber();
             var subscriber = Seed(number, current);
             subscriber.Balance = 500000;
@@ -367,6 +374,218 @@ namespace TorroRex.Tests
             var updated = await service.UpdateCurrentClientPlan(number, "3002", null);
             Assert.Equal((plan.Id, "3002", new DateTime(2037, 1, 1)), (updated.Id, updated.OfferingId, updated.ExpiryDate));
             await Assert.ThrowsAsync<KSAException>(() => service.UpdateCurrentClientPlan(number, null, null));
+        }
+
+        // Secondary plans
+
+        private static async Task<SecondaryPlan> ActiveAddOn(IServiceProvider services, PlanType planType)
+        {
+            string offeringId = NewNumber();
+            return await services.GetSecondaryPlanRepository().Add(new SecondaryPlan
+            {
+                OfferingId = offeringId, OfferingName = "Addon " + offeringId, DisplayNameEN = "Addon " + offeringId, DisplayNameAR = "إضافة", Price = 20, ValidityPeriod = 30,
+                PlanType = planType, OfferingStatus = OfferingStatus.Active, IsActive = true, ExpirationDate = DateTime.UtcNow.AddYears(1)
+            });
+        }
+
+        [Fact]
+        public async Task SecondaryPlanTakesNameAndPriceFromTheSalesAppAndKeepsItsTagsInStep()
+        {
+            O2Tests.SalesAppOnPort8010();
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetSecondaryPlanService();
+            await EnsureSetting(scope.ServiceProvider, SettingsType.ConversionRate, "10000");
+            string offeringId = NewNumber();
+            SalesAppStandIn.Addons[offeringId] = new SalesAppStandIn.Offering { Id = offeringId, NameEn = "Data 5GB", OneTimeCost = 250000 };
+            var tags = scope.ServiceProvider.GetPlanTagRepository();
+            var hot = await tags.Add(new PlanTag { NameEN = "Hot", PlanType = PlanType.Data });
+            var cold = await tags.Add(new PlanTag { NameEN = "Cold", PlanType = PlanType.Data });
+
+            var created = await service.Create(new CreateSecondaryPlanRequest { OfferingId = offeringId, PlanType = PlanType.Data, DisplayNameEN = "5GB", PlanTagIdList = new List<int> { hot.Id } });
+            Assert.Equal(("Data 5GB", 25m, hot.Id), (created.Plan.OfferingName, created.Plan.Price, Assert.Single(created.PlanTagIdList)));
+            await service.Update(new UpdateSecondaryPlanRequest { Id = created.Plan.Id, PlanType = PlanType.Data, DisplayNameEN = "Five GB", PlanTagIdList = new List<int> { cold.Id } });
+            var read = await service.GetPlanDetails(created.Plan.Id);
+            Assert.Equal(("Five GB", cold.Id), (read.Plan.DisplayNameEN, Assert.Single(read.PlanTagIdList)));
+            Assert.Contains((await service.GetAllPlans(new SecondaryPlanParameters { Search = offeringId }, false, PlanType.Data)).Items, p => p.Id == created.Plan.Id);
+            var roamingOnly = await Assert.ThrowsAsync<KSAException>(() => service.GetAllPlans(new SecondaryPlanParameters { PlanTypes = new[] { PlanType.Data } }, true));
+            Assert.Equal((KSAExceptionCode.Plan)260006, roamingOnly.Code);
+
+            await service.Delete(created.Plan.Id);
+            Assert.Null(await service.GetPlanByOfferId(offeringId));
+            Assert.DoesNotContain((await service.GetAllPlans(new SecondaryPlanParameters { Search = offeringId }, false, PlanType.Data)).Items, p => p.Id == created.Plan.Id);
+            var unknown = await Assert.ThrowsAsync<KSAException>(() => service.Create(new CreateSecondaryPlanRequest { OfferingId = NewNumber(), PlanType = PlanType.Data }));
+            Assert.Equal(KSAExceptionCode.SupplementaryOffering.NotFound, unknown.Code);
+        }
+
+        [Fact]
+        public async Task LineIsShownTheActiveAddOnsOnSaleAndOneRetentionOfferPerPeriod()
+        {
+            O2Tests.SalesAppOnPort8010();
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var service = services.GetSecondaryPlanService();
+            await EnsureSetting(services, SettingsType.HuaweiModelToPriceFactor, "10000");
+            string primary = NewNumber(), number = NewNumber();
+            await services.GetPrimaryPlanService().Create(Plan(primary, PaymentType.Prepaid, 50));
+            var onSale = await ActiveAddOn(services, PlanType.Data);
+            var notOnSale = await ActiveAddOn(services, PlanType.Data);
+            var roaming = await ActiveAddOn(services, PlanType.Roaming);
+            foreach (var addOn in new[] { onSale, roaming })
+                SalesAppStandIn.Addons[addOn.OfferingId] = new SalesAppStandIn.Offering { Id = addOn.OfferingId, NameEn = addOn.OfferingName };
+            var subscriber = Seed(number, primary);
+
+            var data = (await service.GetAvailableSecondaryPlans("966" + number, ServiceLanguage.English, true)).Items.Select(p => p.OfferingId).ToList();
+            Assert.Contains(onSale.OfferingId, data);
+            Assert.DoesNotContain(notOnSale.OfferingId, data);
+            var forPlan = (await service.GetAvailableSecondaryPlansByPrimaryPlan(new PrimaryPlan { OfferingId = primary, IsDataPlan = true }, ServiceLanguage.English)).Items.Select(p => p.OfferingId).ToList();
+            Assert.Contains(notOnSale.OfferingId, forPlan);
+            var roamingPlans = (await service.GetAvailableRoamingPlans(number, null, ServiceLanguage.English)).Items.Select(p => p.OfferingId).ToList();
+            Assert.Equal((true, false), (roamingPlans.Contains(roaming.OfferingId), roamingPlans.Contains(onSale.OfferingId)));
+
+            // A line holding a segment's offering is offered its retention add-on until it takes one.
+            var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), PhoneNumber = number });
+            var retention = await ActiveAddOn(services, PlanType.Data);
+            string segment = NewNumber();
+            lock (HuaweiStandIn.Store)
+            {
+                subscriber.Offerings.Add(new HuaweiOffering { OfferingId = segment, PurchaseSeq = HuaweiStandIn.Store.NextId() });
+            }
+            await services.GetSegmentRetentionOfferRepository().Add(new SegmentRetentionOffer { SegmentOfferId = segment, RetentionOfferId = retention.OfferingId });
+            ((MemoryCache)services.GetRequiredService<IMemoryCache>()).Compact(1.0);
+            var offered = Assert.Single(await service.GetRetentionOffersAsync(number, client.Id, ServiceLanguage.English));
+            Assert.Equal((retention.Id, retention.DisplayNameEN, "30 Days"), (offered.PlanId, offered.Title, offered.Validity));
+
+            await services.GetOfferService().ChangeSupplementaryOffering(new ChangeOfferingRequest { PhoneNumber = "966" + number, NewOfferId = retention.OfferingId, IsRetentionOffer = true, OfferDiscountedPrice = 10 }, client.Id);
+            Assert.Contains(subscriber.Offerings, o => o.OfferingId == retention.OfferingId);
+            Assert.Empty(await service.GetRetentionOffersAsync(number, client.Id, ServiceLanguage.English));
+        }
+
+        // Offers
+
+        [Fact]
+        public async Task OfferIsKeptWithItsTeaserShownInTheAppLanguageAndDeletedWithIt()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetOfferService();
+            var teaser = await Image(scope.ServiceProvider, AttachmentCategory.OfferImage, ServiceLanguage.English);
+            string title = "Double data " + NewNumber();
+
+            var offer = await service.AddOffer(new AddOfferRequest { TitleEN = title, TitleAR = "ضعف البيانات", ContentEN = "All month", ContentAR = "طوال الشهر", ActiveStatus = true, TeaserImageId = teaser.Id }, 1);
+            Assert.Equal(teaser.FileUrl, offer.TeaserImageUrl);
+            await service.UpdateOffer(new UpdateOfferRequest { Id = offer.Id, TitleEN = title, TitleAR = "ثلاثة أضعاف", ContentAR = "أسبوع", ActiveStatus = false, TeaserImageId = teaser.Id }, 1);
+            var mobile = await service.GetOfferForMobile(offer.Id, ServiceLanguage.Arabic);
+            Assert.Equal(("ثلاثة أضعاف", "أسبوع", teaser.FileUrl), (mobile.Title, mobile.Content, mobile.TeaserImageUrl));
+            Assert.Contains((await service.GetGrid(new OfferParameters { Search = title })).Items, o => o.Id == offer.Id && !o.ActiveStatus);
+
+            await service.Delete(offer.Id);
+            Assert.Null(await scope.ServiceProvider.GetAttachmentRepository().Find(teaser.Id));
+            Assert.Equal(KSAExceptionCode.Offer.NotFound, (await Assert.ThrowsAsync<KSAException>(() => service.GetOffer(offer.Id))).Code);
+        }
+
+        [Fact]
+        public async Task LineChangesPlanAndPaymentTypeAtTheBss()
+        {
+            O2Tests.SalesAppOnPort8010();
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var plans = services.GetPrimaryPlanRepository();
+            string current = NewNumber(), bigger = NewNumber(), postpaid = NewNumber(), number = NewNumber();
+            foreach (var (offering, price, type) in new[] { (current, 30m, PaymentType.Prepaid), (bigger, 60m, PaymentType.Prepaid), (postpaid, 100m, PaymentType.Postpaid) })
+                await plans.Add(new PrimaryPlan { OfferingId = offering, DisplayNameEN = "Plan " + offering, Price = price, PaymentType = type, IsActive = true, IsResidentPlan = true, OfferingStatus = OfferingStatus.Start, ExpirationDate = DateTime.UtcNow.AddYears(1) });
+            ((MemoryCache)services.GetRequiredService<IMemoryCache>()).Compact(1.0);
+            SalesAppStandIn.Plans[bigger] = new SalesAppStandIn.Offering { Id = bigger, NameEn = "Plan " + bigger, OneTimeCost = 600000 };
+            var subscriber = Seed(number, current);
+            SalesAppStandIn.Sims[number] = new SalesAppStandIn.Sim { MSISDN = number, ICCID = "89966" + number };
+            var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), PhoneNumber = number, FirstName = "Sara", LastName = "Ali", Email = $"plans-{Guid.NewGuid():N}@example.com" });
+            var offers = services.GetOfferService();
+
+            var upgrade = await offers.NewPlanSubscription(new ChangeOfferingRequest { PhoneNumber = "966" + number, NewOfferId = bigger }, client.Id, ServiceLanguage.English);
+            Assert.Equal((ChangePlanStatus.Upgrade, 30m, 60m), (upgrade.ChangePlanStatus, upgrade.OldPlan.Price, upgrade.NewPlan.Price));
+            var notOnSale = await Assert.ThrowsAsync<KSAException>(() => offers.ChangePrimaryOffering(new ChangeOfferingRequest { PhoneNumber = number, NewOfferId = postpaid }, client.Id, ServiceLanguage.English, SessionTokenType.Android));
+            Assert.Equal(KSAExceptionCode.Offer.AvailablePrimaryOfferingNotExist, notOnSale.Code);
+            Assert.False(string.IsNullOrEmpty(await offers.ChangePrimaryOffering(new ChangeOfferingRequest { PhoneNumber = "966" + number, NewOfferId = bigger }, client.Id, ServiceLanguage.English, SessionTokenType.Android)));
+            Assert.Equal(bigger, subscriber.PrimaryOfferingId);
+
+            await offers.ChangePaymentType(new ChangePaymentTypeRequest { PhoneNumber = "966" + number, NewOfferId = postpaid }, client.Id, ServiceLanguage.English, SessionTokenType.Android);
+            Assert.Equal("1", subscriber.PaymentType);
+            var history = await services.GetChangePaymentTypeRepository().GetLatestByPhoneNumber(number);
+            Assert.Equal((bigger, postpaid), (history.OldOfferingId, history.NewOfferingId));
+        }
+
+        // Commitments
+
+        private static IFormFile Sheet(params string[][] rows)
+        {
+            var stream = new MemoryStream();
+            using (var book = new XLWorkbook())
+            {
+                var sheet = book.AddWorksheet("Sheet1");
+                for (int r = 0; r < rows.Length; r++)
+                    for (int c = 0; c < rows[r].Length; c++)
+                        sheet.Cell(r + 1, c + 1).Value = rows[r][c];
+                book.SaveAs(stream);
+            }
+            stream.Position = 0;
+            return new FormFile(stream, 0, stream.Length, "file", "commitments.xlsx");
+        }
+
+        [Fact]
+        public async Task CommitmentIsKeptPerPlanAndTierAndFoundForAPaidLine()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var service = services.GetCommitmentService();
+            var plan = await services.GetPrimaryPlanRepository().Add(new PrimaryPlan { OfferingId = NewNumber(), NameEN = "Smart", NameAR = "ذكي" });
+
+            var created = await service.Create(new BaseCommitmentRequest { PlanId = plan.Id, NumberTier = NumberTiers.Free, NameEN = "12 months", NameAR = "12 شهر", CommitmentId = "C12", CommitmentPeriod = 12 });
+            await service.Update(new BaseCommitmentRequest { Id = created.Commitment.Id, PlanId = plan.Id, NumberTier = NumberTiers.Free, NameEN = "24 months", NameAR = "24 شهر", CommitmentId = "C24", CommitmentPeriod = 24, AdditionalFees = 5 });
+            var read = await service.Get(created.Commitment.Id);
+            Assert.Equal(("C24", 24, "Smart", plan.OfferingId), (read.CommitmentId, read.CommitmentPeriod, read.PlanNameEN, read.PlanOfferingId));
+            Assert.Single((await service.GetAll(new CommitmentParameters { PlanId = plan.Id })).Items);
+
+            // A line with no promissory note takes the free-tier commitment of the plan its paid order chose.
+            var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), PhoneNumber = NewNumber() });
+            string msisdn = NewNumber();
+            await services.GetOtoOrderRepository().Add(new OtoOrder { ClientId = client.Id, MSISDN = msisdn, SelectedPlanId = plan.Id, PaymentStatus = DeliveryPaymentStatus.Paid });
+            var view = await service.GetCommitmentByMsisdnAndClientId(msisdn, client.Id, ServiceLanguage.Arabic);
+            Assert.Equal(("24 شهر", 5m), (view.Name, view.AdditionalFees));
+            Assert.Equal(KSAExceptionCode.Order.OrderNotFound, (await Assert.ThrowsAsync<KSAException>(() => service.GetCommitmentByMsisdnAndClientId(NewNumber(), client.Id, ServiceLanguage.Arabic))).Code);
+
+            await service.Delete(created.Commitment.Id);
+            Assert.Equal(KSAExceptionCode.Commitment.CommitmentNotFound, (await Assert.ThrowsAsync<KSAException>(() => service.Get(created.Commitment.Id))).Code);
+        }
+
+        [Fact]
+        public async Task CommitmentImportPricesEachTierAndFillsTheMissingTiersFree()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var repository = services.GetCommitmentRepository();
+            // The import only fills an empty table.
+            foreach (var commitment in await repository.GetAll())
+                await repository.Delete(commitment);
+            if (await services.GetMappingRepository().GetActiveNumberCategory(NumberTiers.Gold) == null)
+                await services.GetMappingRepository().Add(new NumberCategoryMapping { Category = NumberTiers.Gold, IsActive = true, Price = 300, DisplayNameEN = "Gold" });
+            if (await services.GetMappingRepository().GetActiveNumberCategory(NumberTiers.Free) == null)
+                await services.GetMappingRepository().Add(new NumberCategoryMapping { Category = NumberTiers.Free, IsActive = true, Price = 0, DisplayNameEN = "Free" });
+            var gold = (await services.GetMappingRepository().GetActiveNumberCategory(NumberTiers.Gold)).Price;
+            var plan = await services.GetPrimaryPlanRepository().Add(new PrimaryPlan { OfferingId = NewNumber(), NameEN = "Smart" });
+            ((MemoryCache)services.GetRequiredService<IMemoryCache>()).Compact(1.0);
+
+            await services.GetCommitmentService().ImportFromExcel(Sheet(
+                new[] { "Id", "Name", "Period", "", "Free", "", "Offering" },
+                new[] { "F1", "Free number", "12", "", "1", "", plan.OfferingId },
+                new[] { "G1", "Gold number", "24", "", "0", "", plan.OfferingId },
+                new[] { "X1", "Gold number", "24", "", "0", "", "no-such-plan" }));
+
+            var imported = (await repository.GetByPlan(plan.Id)).ToList();
+            var tiers = Enum.GetValues<NumberTiers>().Where(t => t != NumberTiers.None).ToList();
+            Assert.Equal(tiers.OrderBy(t => t), imported.Select(c => c.NumberTier).OrderBy(t => t));
+            var goldRow = imported.Single(c => c.NumberTier == NumberTiers.Gold);
+            Assert.Equal(("G1", 24, gold, false), (goldRow.CommitmentId, goldRow.CommitmentPeriod, goldRow.AdditionalFees, goldRow.IsFree));
+            var filled = imported.Single(c => c.NumberTier == NumberTiers.Platinum);
+            Assert.Equal(("F1", 12, 0m, true), (filled.CommitmentId, filled.CommitmentPeriod, filled.AdditionalFees, filled.IsFree));
+            Assert.Equal(tiers.Count, (await repository.GetAll()).Count());
         }
     }
 }

@@ -20,6 +20,8 @@ namespace TorroRex.Entities.API.Models.HuaweiModels
         {
             PhoneNumber = request.PhoneNumber;
             NewOfferId = request.NewOfferId;
+            IsOfferForYou = request.IsOfferForYou ?? false;
+            IsRetentionOffer = request.IsRetentionOffer;
             CallScreenCheckEligibility = callScreenCheckEligibility;
             PromoDiscountPercentage = promoDiscountPercentage;
             DiscountedOfferPrice = discountedOfferPrice;
