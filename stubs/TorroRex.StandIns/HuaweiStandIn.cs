@@ -292,7 +292,10 @@ namespace TorroRex.StandIns
             {
                 return Reply("QueryMNPOrderRspMsg", SUBSCRIBER_DOES_NOT_EXIST, "The subscriber does not exist.");
             }
-            return Reply("QueryMNPOrderRspMsg", E("ServiceNumber", subscriber.ServiceNumber) + E("OrderStatus", subscriber.MnpOrderStatus));
+            // MNPStatus: 0 completed, 1 cancelled, 2 rejected, 3 still in progress
+            int mnpStatus = Array.IndexOf(new[] { "Completed", "Cancelled", "Rejected" }, subscriber.MnpOrderStatus);
+            return Reply("QueryMNPOrderRspMsg", E("ServiceNumber", subscriber.ServiceNumber) + E("OrderStatus", subscriber.MnpOrderStatus) +
+                E("MNPOrderInfo", E("MNPStatus", mnpStatus < 0 ? 3 : mnpStatus)));
         }
 
         // Customer profile: additional properties (esim_email); an unchanged value answers "no data modified"

@@ -11,6 +11,8 @@ using PdfSharpCore.Pdf.AcroForms;
 using PdfSharpCore.Pdf.IO;
 using TorroRex.Common.Exceptions;
 using TorroRex.Entities.API.Models.EContractModels;
+using TorroRex.Entities.API.Models.OnboardingModels;
+using TorroRex.Entities.API.Models.Portability;
 using TorroRex.Entities.API.Models.PromissoryNoteModels;
 using TorroRex.Entities.API.Models.SalesAppModels;
 using TorroRex.Entities.API.WebParams;
@@ -343,6 +345,65 @@ namespace TorroRex.Tests
             var stranger = await AddClient(services);
             var noLine = await Assert.ThrowsAsync<KSAException>(() => esims.GetEsimInformation(extraEsim, stranger.Id));
             Assert.Equal(KSAExceptionCode.EsimInfo_MsisdnNotRegisteredForClient, noLine.Code);
+        }
+
+        // Activation and number porting
+
+        [Fact]
+        public async Task PaidSimOrderIsActivatedWithSematiAndTheBssAndTheLineBecomesTheClients()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var nationality = await SomeNationality(services);
+            var client = await AddClient(services, nationality);
+            client.Nationality = nationality.CodeHuawei;
+            client.IsNewPool = false;
+            await services.GetClientRepository().Update(client);
+            SematiStandIn.Persons[client.NationalityId] = new SematiStandIn.Person { NationalityCode = nationality.SematiNationalityId, First = "نورة", TrFirst = "Nora", Family = "صالح", TrFamily = "Saleh", Gender = "Female", Birthdate = "1990-05-01" };
+            var plan = await AddPlan(services);
+            string msisdn = NewNumber(), iccid = "8996601" + RandomNumberGenerator.GetInt32(10000000, 99999999);
+            var order = await services.GetOtoOrderRepository().Add(new OtoOrder { ClientId = client.Id, OtoOrderId = Guid.NewGuid().ToString("N"), MSISDN = msisdn, SelectedPlanId = plan.Id, SimType = SimType.Physical, Type = OrderType.PrimaryOrder, PaymentStatus = DeliveryPaymentStatus.Cleared });
+            var onboarding = services.GetOnboardingService();
+
+            var unpaid = await Assert.ThrowsAsync<KSAException>(() => onboarding.ActivateSim(new SimActivationRequest { OrderId = order.Id, ICCID = new List<string> { iccid } }, client.Id, IndividualServiceExceptionFlag.Success, OrderType.PrimaryOrder));
+            Assert.Equal(KSAExceptionCode.Payment_NotFound, unpaid.Code);
+            await services.GetPaymentRepository().Add(new Payment { AssociatedOrderId = order.OtoOrderId, Status = PaymentStatus.Cleared });
+
+            var activated = await onboarding.ActivateSim(new SimActivationRequest { OrderId = order.Id, ICCID = new List<string> { iccid } }, client.Id, IndividualServiceExceptionFlag.Success, OrderType.PrimaryOrder);
+            Assert.True(activated.ActivationSuccessfull);
+            Assert.Equal(client.NationalityId, SematiStandIn.Lines["966" + msisdn].PersonId);
+            Assert.Equal(iccid, HuaweiStandIn.Store.FindSubscriber(msisdn).ICCID);
+            var stored = await services.GetOtoOrderRepository().Find(order.Id);
+            Assert.Equal((iccid, true), (stored.ICCID, stored.IndividualCheckComplete));
+            Assert.Equal(ClientStatus.Registered, (await services.GetClientRepository().Find(client.Id)).Status);
+            Assert.Contains(await services.GetClientMsisdnRepository().GetAll(), m => m.ClientId == client.Id && m.PhoneNumber == msisdn);
+        }
+
+        [Fact]
+        public async Task PortInIsAppliedForWithItsCodeAndCompletesWhenTheBssDoes()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var client = await AddClient(services);
+            var op = await services.GetOperatorRepository().Add(new Operator { NameEN = "Other Telecom", NameAR = "مشغل آخر" });
+            string number = NewNumber();
+            await services.GetOTPCodeRepository().Add(new OTPCode { Email = number, ConfirmationCode = "4321", Type = OTPType.ConfirmSimPurchase, RetryCount = 3, AddedDate = DateTime.UtcNow });
+            var portability = services.GetNumberPortabilityService();
+
+            var wrongCode = await Assert.ThrowsAsync<KSAException>(() => portability.SubmitPortInApplication(new SubmitPortInApplication { CurrentMsisdn = number, OtpCode = "0000", CurrentOperatorId = op.Id }, client.Id));
+            Assert.Equal(KSAExceptionCode.OTP.OtpConfirmationCodeInvalid, wrongCode.Code);
+            var applied = await portability.SubmitPortInApplication(new SubmitPortInApplication { CurrentMsisdn = number, OtpCode = "4321", CurrentOperatorId = op.Id }, client.Id);
+            var read = await portability.GetOrder(client.Id, ServiceLanguage.En);
+            Assert.Equal((applied.Id, "966" + number, "Other Telecom", NumberPortingStatus.InProgress), (read.Id, read.MSISDN, read.CurrentOperator, read.Status));
+
+            // The BSS reports the port done: the number becomes the client's line.
+            var customer = HuaweiStandIn.Store.AddCustomer(new HuaweiCustomer { FirstName = "Nora" });
+            HuaweiStandIn.Store.AddSubscriber(new HuaweiSubscriber { ServiceNumber = number, CustId = customer.CustId, MnpOrderStatus = "Completed" });
+            var request = await services.GetNumberPortabilityRepository().GetLatestOrder(client.Id);
+            await portability.CheckMNPOrderStatus(request, 0, null, ServiceLanguage.En);
+            Assert.Equal((NumberPortingStatus.Completed, MNPStatus.Completed), ((await portability.GetOrder(client.Id)).Status, (await portability.GetOrder(client.Id)).MNPStatus));
+            Assert.Contains(await services.GetClientMsisdnRepository().GetAll(), m => m.ClientId == client.Id && m.PhoneNumber == number);
+            Assert.Equal(KSAExceptionCode.Client.NoClientId, (await Assert.ThrowsAsync<KSAException>(() => portability.GetOrder(null))).Code);
         }
     }
 }
