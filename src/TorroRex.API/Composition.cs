@@ -3,6 +3,8 @@ using Hangfire.InMemory;
 using Microsoft.Extensions.Configuration;
 using System.Security.Cryptography;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Diagnostics.HealthChecks;
+using MySqlConnector;
 using TorroRex.API.Attributes;
 using TorroRex.Common.Configuration;
 using TorroRex.Entities.API.Models.EmailModels;
@@ -339,6 +341,15 @@ namespace TorroRex.API
             services.AddScoped<IPDFAttachmentService, PDFAttachmentService>();
             services.AddScoped<IEmailSendingStrategy<EContractPdfEmailData>, EContractPdfEmailStrategy>();
             services.AddScoped<IPlanReplacementRepository, PlanReplacementRepository>();
+            // Health: the checks the health service runs, reports and re-schedules.
+            services.AddHealthChecks().AddAsyncCheck("Database", async () =>
+            {
+                using var connection = new MySqlConnection(settings.ConnectionStrings.DefaultConnection);
+                await connection.OpenAsync();
+                return HealthCheckResult.Healthy(connection.Database);
+            });
+            services.AddScoped<IHealthService, HealthService>();
+            services.AddScoped<IEmailSendingStrategy<CheckHealthReportEmailData>, CheckHealthReportEmailStrategy>();
             return services;
         }
     }

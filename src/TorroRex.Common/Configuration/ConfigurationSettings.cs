@@ -48,6 +48,7 @@ namespace TorroRex.Common.Configuration
         public UpgradeMessagesSettings UpgradeMessages { get; set; }
         public HyperPayConfig HyperPayConfig { get; set; }
         public PaymentsBackgroundConfig PaymentsBackgroundConfig { get; set; }
+        public PrometheusConfig PrometheusConfig { get; set; }
         public HuaweiTroubleTicketsSettings HuaweiTroubleTickets { get; set; }
         public TCCConfigSettings TCCConfig { get; set; }
         public BlueConfigSettings BlueConfig { get; set; }
@@ -413,6 +414,15 @@ namespace TorroRex.Common.Configuration
     public class PaymentsBackgroundConfig
     {
         public TimeSpan RetryCheckStatusInterval { get; set; }
+    }
+
+    public class PrometheusConfig
+    {
+        public TimeSpan ScheduleInterval { get; set; }
+        public string EmployeesReportMails { get; set; }
+        public string MangersReportMails { get; set; }
+        public string SupportEmployeeReportMail { get; set; }
+        public int EscalateMangersAfterHours { get; set; }
     }
 
     public class HuaweiTroubleTicketsSettings

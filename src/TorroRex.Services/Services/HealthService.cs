@@ -18,6 +18,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
+using HealthCheckResponse = TorroRex.Entities.API.Models.HealthCheck.HealthCheckResponse;
 
 namespace TorroRex.Services.Services
 {
