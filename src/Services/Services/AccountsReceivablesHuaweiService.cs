@@ -606,7 +606,7 @@ namespace TorroRex.Services.Services
         // The open bills of a number: all their amounts, the latest bill, and what is still due.
         public async Task<(decimal TotalNetAmount, decimal BillAmount, decimal DueAmount)> QueryTotalNetAmount(string msisdn)
         {
-            var bills = await _services.GetBillingHuaweiService().QueryBillHistory(new QueryInvoiceRequest { PhoneNumber = msisdn.RemoveCountryCode() });
+            var bills = await _services.GetBillingHuaweiService().QueryBillHistory(new QueryInvoiceRequest { PhoneNumber = msisdn.RemoveCountryCode(), PaymentType = PaymentType.PostPaid });
             var pending = bills?.PendingBills ?? new List<Entities.API.Models.SimUsageModels.InvoiceInfoDTO>();
             var latest = pending.OrderByDescending(b => b.GenerateDate).FirstOrDefault();
             return (pending.Sum(b => b.InvoiceAmount), latest?.InvoiceAmount ?? 0, pending.Sum(b => b.OpenAmount));
