@@ -316,6 +316,8 @@ namespace TorroRex.API
             services.AddScoped<ISharedBenefitsService, SharedBenefitsService>();
             services.AddScoped<IWBKService, WBKService>();
             services.AddScoped<IActivationTokenProcessRepository, ActivationTokenProcessRepository>();
+            services.AddScoped<ISematiTokenRepository, SematiTokenRepository>();
+            services.AddScoped<TorroRex.Services.Services.Contracts.Semati.IClientActivationService, TorroRex.Services.Services.Semati.ClientActivationService>();
             services.AddScoped<IAcquisitionPromoCodeService, AcquisitionPromoCodeLogService>();
             services.AddScoped<IPromoCodeService, PromoCodeService>();
             services.AddScoped<IAbsherService, AbsherService>();

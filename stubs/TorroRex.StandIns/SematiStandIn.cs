@@ -1,10 +1,12 @@
 // Stand-in for Semati (the national sign-in and person information service): login, mobile verification,
-// eligibility and the individual component (numbers and SIMs registered to a person), answered from the users,
-// people and persons the tests register here and the lines the requests create, in the shape BaseSematiService parses.
+// eligibility, the individual component (numbers and SIMs registered to a person) and client activation through
+// Nafath (a transaction the person answers in the app, then its token from the gateway), answered from the users,
+// people, persons and answers the tests register here and what the requests create, in the shape BaseSematiService parses.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 using System.Text.Json;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
@@ -26,6 +28,10 @@ namespace TorroRex.StandIns
         // person IDs eligible for prepaid lines only
         public static readonly ConcurrentDictionary<string, bool> PrepaidOnly = new ConcurrentDictionary<string, bool>();
         public static int NumbersPerPerson = 20;
+        // person ID -> what the person answers in the Nafath app ("completed" or "denied"); no answer keeps it pending
+        public static readonly ConcurrentDictionary<string, string> Answers = new ConcurrentDictionary<string, string>();
+        // transaction ID -> the activation the person is asked for
+        public static readonly ConcurrentDictionary<string, Activation> Activations = new ConcurrentDictionary<string, Activation>();
 
         public class Person
         {
@@ -47,6 +53,16 @@ namespace TorroRex.StandIns
             public string PersonId { get; set; }
             public int SubscriptionType { get; set; }
             public List<string> Iccids { get; set; } = new List<string>();
+        }
+
+        public class Activation
+        {
+            public string PersonId { get; set; }
+            public string Nationality { get; set; }
+            public string Service { get; set; }
+            public string MSISDN { get; set; }
+            public string Random { get; set; }
+            public string Status { get; set; }
         }
 
         public static void MapSemati(this WebApplication app)
@@ -161,12 +177,52 @@ namespace TorroRex.StandIns
                 }
                 return Answer(new { Code = 600, Message = "Success", TCN = tcn, Person = person });
             });
+
+            // Nafath: the person is asked to approve the service.
+            semati.MapPost("/api/v2/client/authorize/", (JsonElement body) =>
+            {
+                var personId = Text(body, "PersonId");
+                if (string.IsNullOrEmpty(personId) || string.IsNullOrEmpty(Text(body, "Service")))
+                {
+                    return Answer(new { Status = "400-N008", Message = "Request model is invalid" });
+                }
+                var transId = Guid.NewGuid().ToString();
+                var random = Random.Shared.Next(10, 100).ToString();
+                Activations[transId] = new Activation { PersonId = personId, Nationality = Text(body, "Nationality"), Service = Text(body, "Service"), MSISDN = Text(body, "MSISDN"), Random = random };
+                return Answer(new { TransId = transId, Random = random });
+            });
+
+            // The gateway: -2 while the person has not answered, 0 with the token once answered.
+            app.MapPost("/semati-gateway/api/Semati/checkStatus", (JsonElement body) =>
+            {
+                var transId = Text(body, "TransactionId") ?? "";
+                if (!Activations.TryGetValue(transId, out var activation))
+                {
+                    return Answer(new { code = -1 });
+                }
+                if (activation.Status == null && Answers.TryGetValue(activation.PersonId, out var answer))
+                {
+                    activation.Status = answer;
+                }
+                if (activation.Status == null)
+                {
+                    return Answer(new { code = -2 });
+                }
+                var payload = JsonSerializer.Serialize(new { status = activation.Status, PersonId = long.Parse(activation.PersonId), transId, ServiceName = activation.Service });
+                var token = $"{Base64Url("{\"alg\":\"none\"}")}.{Base64Url(payload)}.";
+                return Answer(new { code = 0, payload = new { token, transId } });
+            });
         }
 
         // Semati answers in PascalCase, as the project's models are named.
         private static IResult Answer(object response)
         {
             return Results.Json(response, new JsonSerializerOptions());
+        }
+
+        private static string Base64Url(string text)
+        {
+            return Convert.ToBase64String(Encoding.UTF8.GetBytes(text)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
         }
 
         private static string Text(JsonElement body, string name)

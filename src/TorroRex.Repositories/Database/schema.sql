@@ -54,8 +54,24 @@ CREATE TABLE IF NOT EXISTS `AcquisitionPromoCodeOffers` (
 
 CREATE TABLE IF NOT EXISTS `ActivationTokenProcess` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `OrderId` INT NOT NULL DEFAULT 0,
-    `IsExpired` TINYINT(1) NOT NULL DEFAULT 0
+    `ClientId` INT NULL,
+    `OrderId` INT NULL,
+    `PersonalId` TEXT NULL,
+    `TransactionId` TEXT NULL,
+    `Random` TEXT NULL,
+    `ServiceName` TEXT NULL,
+    `MSISDN` TEXT NULL,
+    `ICCIDS` TEXT NULL,
+    `ActionType` INT NOT NULL DEFAULT 0,
+    `IsExpired` TINYINT(1) NOT NULL DEFAULT 0,
+    `SematiStatus` TEXT NULL,
+    `SematiStatusCode` INT NOT NULL DEFAULT 0,
+    `SematiToken` TEXT NULL,
+    `ActivationStatus` INT NOT NULL DEFAULT 0,
+    `ActivationErrorCode` TEXT NULL,
+    `AddedDate` DATETIME(6) NULL,
+    `CallBackDate` DATETIME(6) NULL,
+    `ModifiedDate` DATETIME(6) NULL
 );
 
 CREATE TABLE IF NOT EXISTS `AdjustEventLog` (
@@ -1329,6 +1345,12 @@ CREATE TABLE IF NOT EXISTS `SegmentRetentionOffer` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `SegmentOfferId` TEXT NULL,
     `RetentionOfferId` TEXT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `SematiToken` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Token` TEXT NULL,
+    `TransactionId` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `ServiceType` (

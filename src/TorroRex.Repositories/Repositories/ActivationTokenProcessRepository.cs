@@ -17,5 +17,10 @@ namespace TorroRex.Repositories.Repositories
         {
             return _dataStore.QueryFirstOrDefault<ActivationTokenProcess>("SELECT * FROM `ActivationTokenProcess` WHERE `OrderId` = @orderId ORDER BY `Id` DESC LIMIT 1", new { orderId });
         }
+
+        public Task<ActivationTokenProcess> GetActivationTokenInfo(string personalId, string transactionId)
+        {
+            return _dataStore.QueryFirstOrDefault<ActivationTokenProcess>("SELECT * FROM `ActivationTokenProcess` WHERE `PersonalId` = @personalId AND `TransactionId` = @transactionId ORDER BY `Id` DESC LIMIT 1", new { personalId, transactionId });
+        }
     }
 }

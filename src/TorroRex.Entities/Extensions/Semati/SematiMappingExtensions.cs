@@ -1,6 +1,8 @@
 using TorroRex.Common.Configuration;
+using TorroRex.Entities.API.Models.SematiModels;
 using TorroRex.Entities.API.Models.SematiModels.CheckEligibilityService;
 using TorroRex.Entities.API.Models.SematiModels.LoginService;
+using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Database.Models.Semati.CheckEligibilityService;
 using TorroRex.Entities.Database.Models.Semati.LoginService;
 using TorroRex.Entities.Enums;
@@ -35,6 +37,18 @@ namespace TorroRex.Entities.Extensions.Semati
                     SubscriptionType = model.SubscriptionType == PaymentType.Postpaid ? SubscriptionType.Postpaid : SubscriptionType.Prepaid,
                     LineType = lineType
                 }
+            };
+        }
+
+        // The person is asked in Nafath for the action; a client portal citizen's nationality goes with it.
+        public static InitiateActivationRequest MapInitiateActivation(this InitiateActivationRequestModel model, SematiSettings settings, Client client, Nationality nafathSchema)
+        {
+            return new InitiateActivationRequest
+            {
+                Service = model.ActionType.ToString(),
+                PersonId = client?.NationalityId,
+                Nationality = nafathSchema?.SematiNationalityId.ToString(),
+                MSISDN = model.MSISDN
             };
         }
     }

@@ -7,5 +7,6 @@ namespace TorroRex.Repositories.Repositories.Contracts
     public interface IActivationTokenProcessRepository : IBaseRepository<ActivationTokenProcess>
     {
         Task<ActivationTokenProcess> GetActivationInfoByOrderId(int orderId);
+        Task<ActivationTokenProcess> GetActivationTokenInfo(string personalId, string transactionId);
     }
 }

@@ -1,6 +1,9 @@
+using TorroRex.Entities.Database.Models;
+using TorroRex.Repositories.Base.Contracts;
+
 namespace TorroRex.Repositories.Repositories.Contracts
 {
-    public interface ISematiTokenRepository
+    public interface ISematiTokenRepository : IBaseRepository<SematiToken>
     {
     }
 }

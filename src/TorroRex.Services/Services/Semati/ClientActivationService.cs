@@ -286,31 +286,31 @@ namespace TorroRex.Services.Services.Semati
                                 ICCID = iccids,
                                 OrderId = existedActivationInfo.OrderId,
                                 MSISDN = existedActivationInfo.MSISDN
-                            }, existedActivationInfo.ClientId.Value, clientTokenType: SessionTokenType.IAMToken, individualServiceExceptionFlag: IndividualServiceExceptionFlag.ActivateClient),
+                            }, existedActivationInfo.ClientId.Value, sessionToken: SessionTokenType.IAMToken, exceptionFlag: IndividualServiceExceptionFlag.ActivateClient),
                             ActivationActionType.SimSwap => await _onboardingService.ActivateSim(new SimActivationRequest
                             {
                                 IAMToken = callbackRespose.Response,
                                 ICCID = iccids,
                                 OrderId = existedActivationInfo.OrderId
-                            }, existedActivationInfo.ClientId.Value, individualServiceExceptionFlag: IndividualServiceExceptionFlag.ActivateClient),
+                            }, existedActivationInfo.ClientId.Value, exceptionFlag: IndividualServiceExceptionFlag.ActivateClient),
                             ActivationActionType.ActivateFor18plusNec => await _onboardingService.ActivateSim(new SimActivationRequest
                             {
                                 IAMToken = callbackRespose.Response,
                                 ICCID = iccids,
                                 OrderId = existedActivationInfo.OrderId
-                            }, existedActivationInfo.ClientId.Value, individualServiceExceptionFlag: IndividualServiceExceptionFlag.ActivateClient, orderType: OrderType.Upgrade),
+                            }, existedActivationInfo.ClientId.Value, exceptionFlag: IndividualServiceExceptionFlag.ActivateClient, orderType: OrderType.Upgrade),
                             ActivationActionType.AddLines => await _onboardingService.ActivateExtraSim(new SimActivationRequest
                             {
                                 IAMToken = callbackRespose.Response,
                                 ICCID = iccids,
                                 OrderId = existedActivationInfo.OrderId
-                            }, existedActivationInfo.ClientId.Value, individualServiceExceptionFlag: IndividualServiceExceptionFlag.ActivateClient),
+                            }, existedActivationInfo.ClientId.Value, exceptionFlag: IndividualServiceExceptionFlag.ActivateClient),
                             ActivationActionType.Portability => await _portabilityService.RequestPortIn(new RequestPortInRequest
                             {
                                 IAMToken = callbackRespose.Response,
                                 ICCID = iccids,
                                 OrderId = existedActivationInfo.OrderId
-                            }, existedActivationInfo.ClientId.Value, individualServiceExceptionFlag: IndividualServiceExceptionFlag.ActivateClient),
+                            }, existedActivationInfo.ClientId.Value, exceptionFlag: IndividualServiceExceptionFlag.ActivateClient),
                             _ => null
                         };
 

@@ -1,9 +1,8 @@
 namespace TorroRex.Entities.API.Models.OnboardingModels
 {
-    public class ExtraSimActivationResponseDTO
+    public class ExtraSimActivationResponseDTO : BaseActivationResponseDTO
     {
         public int OrderId { get; set; }
         public System.Collections.Generic.List<string> HuaweiOrderIds { get; set; }
-        public bool ActivationSuccessfull { get; set; }
     }
 }

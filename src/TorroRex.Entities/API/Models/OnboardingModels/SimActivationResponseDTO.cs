@@ -1,9 +1,7 @@
 namespace TorroRex.Entities.API.Models.OnboardingModels
 {
-    public class SimActivationResponseDTO
+    public class SimActivationResponseDTO : BaseActivationResponseDTO
     {
-        public bool? ActivationSuccessfull { get; set; }
-
         public int OrderId { get; set; }
         public string HuaweiOrderId { get; set; }
     }

@@ -1,9 +1,8 @@
 namespace TorroRex.Entities.API.Models.Portability
 {
-    public class SubmitPortInResponseDTO
+    public class SubmitPortInResponseDTO : BaseActivationResponseDTO
     {
         public int OrderId { get; set; }
-        public bool ActivationSuccessfull { get; set; }
         public string Operator { get; set; }
     }
 }

@@ -2,5 +2,6 @@ namespace TorroRex.Entities.API.Models.SematiModels
 {
     public class ActivationStatusRequest
     {
+        public int OrderId { get; set; }
     }
 }

@@ -1,0 +1,7 @@
+namespace TorroRex.Entities.API.Models
+{
+    public class BaseActivationResponseDTO
+    {
+        public bool? ActivationSuccessfull { get; set; }
+    }
+}

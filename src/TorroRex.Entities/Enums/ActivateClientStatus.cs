@@ -1,0 +1,11 @@
+namespace TorroRex.Entities.Enums
+{
+    public enum ActivateClientStatus
+    {
+        NotStarted,
+        Initiated,
+        Completed,
+        Failed,
+        Denied
+    }
+}
