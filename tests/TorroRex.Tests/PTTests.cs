@@ -7,6 +7,7 @@ using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
 using TorroRex.Common.Configuration;
 using TorroRex.Common.Exceptions;
+using TorroRex.Entities.API.Models.Absher;
 using TorroRex.Entities.API.Models.Adjust;
 using TorroRex.Entities.API.Models.ClientModels.Mobile;
 using TorroRex.Entities.API.Models.DingModels;
@@ -16,6 +17,7 @@ using TorroRex.Entities.API.Models.MailChimpModel;
 using TorroRex.Entities.API.Models.PlanModels;
 using TorroRex.Entities.API.Models.Prireno;
 using TorroRex.Entities.API.Models.PromoOffersModels;
+using TorroRex.Entities.API.Models.SematiModels;
 using TorroRex.Entities.API.Models.SematiModels.CheckEligibilityService;
 using TorroRex.Entities.API.Models.SematiModels.IndividualService;
 using TorroRex.Entities.API.Models.SematiModels.LoginService;
@@ -571,6 +573,111 @@ namespace TorroRex.Tests
             Assert.Equal(30m, ITGStandIn.Balances[number]);
             Assert.Equal(KSAExceptionCode.DTone.DToneTransactionAlreadyConfirmed, (await Assert.ThrowsAsync<KSAException>(() => transfers.ConfirmTansaction(created.TransactionId, clientId))).Code);
             Assert.Equal(KSAExceptionCode.DTone.InsufficientSenderBalance, (await Assert.ThrowsAsync<KSAException>(() => transfers.CreateTransaction(new Entities.API.Models.DToneModels.CreateTransactionRequest { ProductId = productId, ProductPrice = 51m, MobileNumber = receiver }, clientId, ServiceLanguage.English))).Code);
+        }
+
+        // A client with an unpaid activation order, and what the person will answer in the Nafath app.
+        private static async Task<(Client Client, OtoOrder Order)> NafathClient(IServiceProvider services, string answer)
+        {
+            var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), NationalityId = Unique("2", 9), NationalityType = 2 });
+            var order = await services.GetOtoOrderRepository().Add(new OtoOrder { ClientId = client.Id, MSISDN = Unique("5", 8), Type = OrderType.Onboarding });
+            SematiStandIn.Answers[client.NationalityId] = answer;
+            return (client, order);
+        }
+
+        // The order's activation once the person's answer has come back through the gateway.
+        private static async Task<ActivationTokenProcess> Answered(IServiceProvider services, int orderId)
+        {
+            for (var i = 0; i < 100; i++)
+            {
+                var process = await services.GetActivationTokenProcessRepository().GetActivationInfoByOrderId(orderId);
+                if (process?.CallBackDate != null)
+                {
+                    return process;
+                }
+                await Task.Delay(100);
+            }
+            return null;
+        }
+
+        [Fact]
+        public async Task SematiActivationAsksThePersonInNafathAndActivatesOnceApproved()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var service = services.GetClientActivationService();
+            var (client, order) = await NafathClient(services, "completed");
+
+            var started = await service.InitiateActivationProcess(new InitiateActivationRequestModel { OrderId = order.Id, MSISDN = order.MSISDN, ICCID = new List<string> { "8996605" + order.MSISDN }, ActionType = ActivationActionType.SimSwap }, client.Id, "127.0.0.1");
+            var asked = SematiStandIn.Activations[started.TransId];
+            Assert.Equal((client.NationalityId, "SimSwap", order.MSISDN, started.Random), (asked.PersonId, asked.Service, asked.MSISDN, asked.Random));
+
+            // The approval's token is kept and the order is activated with it; an unpaid order is refused and the refusal kept.
+            var process = await Answered(services, order.Id);
+            Assert.Equal((started.TransId, "completed", ActivateClientStatus.Failed), (process.TransactionId, process.SematiStatus, process.ActivationStatus));
+            Assert.Contains(await services.GetSematiTokenRepository().GetAll(), t => t.TransactionId == started.TransId && t.Token == process.SematiToken);
+            Assert.Equal(KSAExceptionCode.Payment_NotFound, (await Assert.ThrowsAsync<KSAException>(() => service.CheckActivationStatus(new ActivationStatusRequest { OrderId = order.Id }, "127.0.0.1"))).Code);
+        }
+
+        [Fact]
+        public async Task SematiActivationStatusFollowsRefusalsAndStartsAgainOnceExpired()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var service = services.GetClientActivationService();
+            var (client, order) = await NafathClient(services, "denied");
+            ActivationStatusRequest Status() => new ActivationStatusRequest { OrderId = order.Id };
+
+            Assert.Equal((ActivateClientStatus.NotStarted, ""), ((await service.CheckActivationStatus(Status(), "127.0.0.1")).Status, (await service.CheckActivationStatus(Status(), "127.0.0.1")).Random));
+            var started = await service.InitiateActivationProcess(new InitiateActivationRequestModel { OrderId = order.Id, MSISDN = order.MSISDN, ActionType = ActivationActionType.Portability }, client.Id, "127.0.0.1");
+            var denied = await Answered(services, order.Id);
+            Assert.Equal(ActivateClientStatus.Denied, denied.ActivationStatus);
+            Assert.Equal(KSAExceptionCode.ActivationProcess.RequestRejected, (await Assert.ThrowsAsync<KSAException>(() => service.CheckActivationStatus(Status(), "127.0.0.1"))).Code);
+
+            // An answer older than the callback period expires and the person is asked again.
+            denied.CallBackDate = DateTime.UtcNow.AddHours(-1);
+            await services.GetActivationTokenProcessRepository().Update(denied);
+            var again = await service.CheckActivationStatus(Status(), "127.0.0.1");
+            Assert.Equal(ActivateClientStatus.Initiated, again.Status);
+            var newest = await services.GetActivationTokenProcessRepository().GetActivationInfoByOrderId(order.Id);
+            Assert.Equal(again.Random, newest.Random);
+            Assert.NotEqual(started.TransId, newest.TransactionId);
+            Assert.Equal(client.NationalityId, SematiStandIn.Activations[newest.TransactionId].PersonId);
+            Assert.True((await services.GetActivationTokenProcessRepository().Find(denied.Id)).IsExpired);
+
+            // Semati refuses a request without the person.
+            var unknown = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid() });
+            Assert.Equal(KSAExceptionCode.SematiActivationProcess.REQUEST_MODEL_IS_INVALID, (await Assert.ThrowsAsync<KSAException>(() => service.InitiateActivationProcess(new InitiateActivationRequestModel { OrderId = order.Id, ActionType = ActivationActionType.SimSwap }, unknown.Id, "127.0.0.1"))).Code);
+        }
+
+        [Fact]
+        public async Task AbsherVerifiesThePersonBeforeActivatingAndUpdatesTheMobile()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var service = services.GetRequiredService<IAbsherService>();
+            var records = services.GetAbsherTokenProcessRepository();
+            var nationality = await services.GetNationalityRepository().Add(new Nationality { NameEN = "Saudi", SematiNationalityId = 113 });
+            var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), Nationality = nationality.Id, NationalityId = Unique("1", 9), NationalityType = 1 });
+            var order = await services.GetOtoOrderRepository().Add(new OtoOrder { ClientId = client.Id, MSISDN = Unique("5", 8), ICCID = Unique("8996606", 12), Type = OrderType.Activation });
+
+            var created = await service.InitiateActivationRequest(new InitiateAbsherVerificationRequest { OrderId = order.Id }, client.Id);
+            var asked = AbsherStandIn.Verifications[created.TransactionId];
+            Assert.Equal((client.NationalityId, order.MSISDN, "IssueNewMobileIndividual"), (asked.PersonId, asked.MSISDN, asked.ServiceName));
+            var record = await records.GetTokenInfoByTransactionId(created.TransactionId);
+            Assert.Equal((client.Id, order.Id, order.ICCID, AbsherVerficationStatus.PENDING), (record.ClientId, record.OrderId, record.ICCID, record.AbsherVerficationStatus));
+            Assert.True(AbsherStandIn.Tokens.ContainsKey(record.AbsherToken));
+
+            // Pending: nothing is activated. Completed: the order is activated with Absher's answer; an unpaid order is refused.
+            var info = new CreateAbshserInfoRequest { TransactionId = created.TransactionId };
+            Assert.Equal("PENDING", (await service.CheckActivationStatus(info, ServiceLanguage.English)).VerificationStatus);
+            asked.Status = "COMPLETED";
+            Assert.Equal(KSAExceptionCode.Payment_NotFound, (await Assert.ThrowsAsync<KSAException>(() => service.CheckActivationStatus(info, ServiceLanguage.English))).Code);
+            record = await records.GetTokenInfoByTransactionId(created.TransactionId);
+            Assert.Equal((AbsherVerficationStatus.COMPLETED, false), (record.AbsherVerficationStatus, record.isExpired));
+            Assert.Equal(KSAExceptionCode.Absher.INVALID_TRANSACTIONID, (await Assert.ThrowsAsync<KSAException>(() => service.CheckActivationStatus(new CreateAbshserInfoRequest { TransactionId = "none" }, ServiceLanguage.English))).Code);
+
+            Assert.Equal("SUCCESS", (await service.UpdateMobileNumber(new CreateUpdateMobileRequest { PersonId = client.NationalityId, MSISDN = "966" + order.MSISDN })).Status);
+            Assert.Equal("966" + order.MSISDN, AbsherStandIn.Mobiles[client.NationalityId]);
         }
     }
 }
