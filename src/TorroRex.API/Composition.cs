@@ -235,8 +235,6 @@ namespace TorroRex.API
             services.AddScoped<ISharedBenefitsRepository, SharedBenefitsRepository>();
             services.AddScoped<ISharedBenefitsConfigurationRepository, SharedBenefitsConfigurationRepository>();
             services.AddScoped<IBlueIDsTicketsRepository, BlueIDsTicketsRepository>();
-            // RedeemedBenefitService, BenefitGameService and SharedBenefitsService wait for the client, Huawei account,
-            // accounts-receivable, client-plan and sign-in services their constructors take.
             // Area O1
             services.AddScoped<IDeliveryOrderDetailsRepository, DeliveryOrderDetailsRepository>();
             services.AddScoped<IThirdPartyAccessTokenRepository, ThirdPartyAccessTokenRepository>();
@@ -291,6 +289,8 @@ namespace TorroRex.API
             // Joined once the areas their constructors need had come in.
             services.AddScoped<IInterestService, InterestService>();
             services.AddScoped<IRedeemedBenefitService, RedeemedBenefitService>();
+            services.AddScoped<IBenefitService, BenefitService>();
+            services.AddScoped<IBenefitTagRepository, BenefitTagRepository>();
             services.AddScoped<IInventoryHuaweiService, InventoryHuaweiService>();
             services.AddScoped<IRechargeHuaweiService, RechargeHuaweiService>();
             services.AddScoped<ICarouselEntityService, CarouselEntityService>();

@@ -56,8 +56,79 @@ namespace TorroRex.Tests
             return await services.GetAttachmentRepository().Add(new Attachment(guid + ".png", guid, ".png", "http://127.0.0.1/" + guid + ".png", category, ServiceLanguage.English), 1);
         }
 
+        private static async Task<Attachment> StoredImage(IServiceProvider services, ServiceLanguage language, AttachmentCategory category = AttachmentCategory.BenefitImage)
+        {
+            var image = await StoredImage(services, category);
+            image.FileLanguage = language;
+            await services.GetAttachmentRepository().Update(image);
+            return image;
+        }
+
         [Fact]
-        public async Task EachBenefitTypeIsValidatedByItsStrategy()
+        public async Task BenefitIsAddedAndUpdatedInOneTransactionListedForMobileAndDeleted()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var benefits = services.GetRequiredService<IBenefitService>();
+            var tags = services.GetTagRepository();
+            var firstTag = await tags.Add(new Tag { NameEN = Unique("Sport"), NameAR = Unique("رياضة") });
+            var secondTag = await tags.Add(new Tag { NameEN = Unique("Food"), NameAR = Unique("طعام") });
+            var english = await StoredImage(services, ServiceLanguage.EN);
+            var arabic = await StoredImage(services, ServiceLanguage.AR);
+            var teaser = await StoredImage(services, ServiceLanguage.EN, AttachmentCategory.Benefit_Attachment_HomePage);
+            var details = Details(BenefitType.LIMITED, 3);
+            details.BenefitEN.Name = Unique("Rally ");
+            details.StartDate = DateTime.UtcNow.AddHours(-1);
+            details.Status = BenefitStatus.Active;
+            details.IsFeatured = true;
+            details.IsShownToGuests = true;
+            details.Price = 10;
+            details.BenefitTags = new[] { firstTag.Id };
+            details.BenefitEN.Attachments = new List<AttachmentModel> { new AttachmentModel(english) { ThumbnailId = teaser.Id } };
+
+            // The Arabic side has no image: the benefit row written first goes back with the transaction.
+            await Assert.ThrowsAsync<KSAException>(() => benefits.Add(details, null, 1));
+            Assert.DoesNotContain((await services.GetBenefitRepository().GetAll()), b => b.NameEN == details.BenefitEN.Name);
+
+            details.BenefitAR.Attachments = new List<AttachmentModel> { new AttachmentModel(arabic) };
+            var added = await benefits.Add(details, null, 1);
+            var id = added.Id.Value;
+            Assert.Equal(new[] { english.Id, teaser.Id }, added.BenefitEN.Attachments.Select(a => a.Id));
+            Assert.Equal(arabic.Id, Assert.Single(added.BenefitAR.Attachments).Id);
+            Assert.Equal(new[] { firstTag.Id }, added.BenefitTags);
+            var codes = services.GetBenefitRedeemedRepository();
+            Assert.Equal(3, Assert.Single(await codes.GetCountsOfStatus(id)).Count);
+
+            var newEnglish = await StoredImage(services, ServiceLanguage.EN);
+            details.Id = id;
+            details.AvailableQuantity = 5;
+            details.BenefitTags = new[] { secondTag.Id };
+            details.BenefitEN.Attachments = new List<AttachmentModel> { new AttachmentModel(newEnglish) { OldId = english.Id } };
+            var updated = await benefits.Update(id, details, 1);
+            Assert.Equal(new[] { newEnglish.Id, teaser.Id }.OrderBy(i => i), updated.BenefitEN.Attachments.Select(a => a.Id).OrderBy(i => i));
+            Assert.Null((await services.GetAttachmentRepository().Find(english.Id)).BenefitId);
+            Assert.Equal(new[] { secondTag.Id }, updated.BenefitTags);
+            Assert.Equal(5, Assert.Single(await codes.GetCountsOfStatus(id)).Count);
+
+            var offer = Assert.Single((await benefits.GetBenefitOffersMobile(new BenefitOfferParameters(), ServiceLanguage.EN, null)).Benefits, b => b.Id == id);
+            Assert.Equal(details.BenefitEN.Name, offer.Name);
+            Assert.Equal(new[] { secondTag.Id }, offer.Tags);
+            Assert.Equal(teaser.Id, Assert.Single(offer.TeaserImages).Id);
+            Assert.Contains((await benefits.GetFeaturedBenefitsMobile(new BenefitOfferParameters(), ServiceLanguage.AR, 7201)).Benefits, b => b.Id == id && b.Name == details.BenefitAR.Name);
+            Assert.Contains((await benefits.GetShopBenefits(new ShopBenefitParameters(), ServiceLanguage.EN, null)).Benefits, b => b.Id == id && b.Price == 10);
+            var mobile = await benefits.GetMobileDetails(id, ServiceLanguage.EN, null);
+            Assert.Equal((5, 2), (mobile.QuantityRemaining, mobile.Images.Count()));
+
+            await benefits.Delete(id);
+            Assert.DoesNotContain((await benefits.GetAllActiveBenfits()).Items, b => b.Id == id);
+            await benefits.DeleteBenefitsJob();
+            Assert.Null(await services.GetBenefitRepository().Find(id));
+            Assert.Empty(await codes.GetCountsOfStatus(id));
+            Assert.Empty(await services.GetBenefitTagRepository().GetTagsViewByBenefit(id));
+        }
+
+        [Fact]
+        public void EachBenefitTypeIsValidatedByItsStrategy()
         {
             using var scope = _fixture.Scope();
             var pickup = scope.ServiceProvider.GetBenefitValidationStrategy();
@@ -76,10 +147,11 @@ namespace TorroRex.Tests
             Assert.Equal(KSAExceptionCode.Benefit.AvailableQuantityIsMissing, noQuantity.Code);
             var noGame = Assert.Throws<KSAException>(() => pickup.PickupStrategy(BenefitType.IN_APP_Games).ValidateBenefit(Details(BenefitType.IN_APP_Games)));
             Assert.Equal(KSAExceptionCode.Benefit.GameConfigurationIsMissing, noGame.Code);
+            Assert.Equal(KSAExceptionCode.Benefit.InvalidBenefitType, Assert.Throws<KSAException>(() => pickup.PickupStrategy((BenefitType)99)).Code);
         }
 
         [Fact]
-        public async Task BenefitDetailsAreRejectedBeforeTheTypeRules()
+        public void BenefitDetailsAreRejectedBeforeTheTypeRules()
         {
             using var scope = _fixture.Scope();
             var voucher = scope.ServiceProvider.GetBenefitValidationStrategy().PickupStrategy(BenefitType.LIMITED);

@@ -351,6 +351,7 @@ namespace TorroRex.Common.Configuration
         public int AccountBalanceAndFreeUnitAccess { get; set; }
         public int ProfileAccess { get; set; }
         public int CarouselAccess { get; set; }
+        public int BenefitsAccess { get; set; }
     }
 
     public class BalanceTransferSettings

@@ -17,6 +17,7 @@ namespace TorroRex.Entities.Enums
         SimDeliveryRequested,
         HasOrder,
         Completed,
-        GracePeriod
+        GracePeriod,
+        posponed_activation
     }
 }

@@ -30,6 +30,8 @@ namespace TorroRex.Repositories.Base
         public IAttachmentRepository AttachmentRepository => new AttachmentRepository(_dataStore);
         public IEntertainmentRepository EntertainmentRepository => new EntertainmentRepository(_dataStore);
         public IRedeemedBenefitRepository RedeemedBenefitRepository => new RedeemedBenefitRepository(_dataStore);
+        public IBenefitRepository BenefitRepository => new BenefitRepository(_dataStore);
+        public IBenefitTagRepository BenefitTagRepository => new BenefitTagRepository(_dataStore);
 
         public void Begin(IsolationLevel isolationLevel = IsolationLevel.ReadCommitted)
         {

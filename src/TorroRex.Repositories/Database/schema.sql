@@ -136,7 +136,23 @@ CREATE TABLE IF NOT EXISTS `Benefit` (
     `StartDate` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     `EndDate` DATETIME(6) NULL,
     `IsDeleted` TINYINT(1) NOT NULL DEFAULT 0,
-    `GameConfigurationId` INT NULL
+    `GameConfigurationId` INT NULL,
+    `DescriptionTeaserEN` TEXT NULL,
+    `DescriptionTeaserAR` TEXT NULL,
+    `LocationEN` TEXT NULL,
+    `LocationAR` TEXT NULL,
+    `EventDate` DATETIME(6) NULL,
+    `AvailableQuantity` INT NULL,
+    `Category` INT NOT NULL DEFAULT 0,
+    `IsFeatured` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsShownToGuests` TINYINT(1) NOT NULL DEFAULT 0,
+    `IsNotWorbBrirero` TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS `BenefitTag` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `BenefitId` INT NOT NULL DEFAULT 0,
+    `TagId` INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS `BlacklistedNationalID` (

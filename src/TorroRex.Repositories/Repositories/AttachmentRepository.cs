@@ -93,6 +93,28 @@ namespace TorroRex.Repositories.Repositories
                 new { benefitId, category, language });
         }
 
+        public Task<IEnumerable<Attachment>> GetBenefitImages(int benefitId)
+        {
+            return _dataStore.Query<Attachment>("SELECT * FROM `Attachment` WHERE `BenefitId` = @benefitId ORDER BY `Id`", new { benefitId });
+        }
+
+        public Task<IEnumerable<Attachment>> GetBenefitImages(int benefitId, ServiceLanguage language)
+        {
+            return _dataStore.Query<Attachment>("SELECT * FROM `Attachment` WHERE `BenefitId` = @benefitId AND `FileLanguage` = @language ORDER BY `Id`",
+                new { benefitId, language });
+        }
+
+        public Task<IEnumerable<Attachment>> GetAttachmentByBenefits(IEnumerable<int> benefitIds, AttachmentCategory category, ServiceLanguage language)
+        {
+            return _dataStore.Query<Attachment>("SELECT * FROM `Attachment` WHERE `BenefitId` IN @benefitIds AND `Category` = @category AND `FileLanguage` = @language ORDER BY `Id`",
+                new { benefitIds, category, language });
+        }
+
+        public Task DeleteByBenefitId(int benefitId)
+        {
+            return _dataStore.Execute("DELETE FROM `Attachment` WHERE `BenefitId` = @benefitId", new { benefitId });
+        }
+
         public Task<Attachment> GetBenefitHeader(int benefitId, ServiceLanguage language = ServiceLanguage.English)
         {
             return _dataStore.QueryFirstOrDefault<Attachment>(

@@ -44,6 +44,13 @@ namespace TorroRex.Repositories.Repositories
             return (await GetAll(parameters)).Select(t => new TagGridView { Id = t.Id, NameEN = t.NameEN, NameAR = t.NameAR, OrderPosition = t.OrderPosition });
         }
 
+        // Tags of at least one benefit that is active and not deleted.
+        public Task<IEnumerable<Tag>> GetActive()
+        {
+            return _dataStore.Query<Tag>("SELECT DISTINCT t.* FROM `Tag` t JOIN `BenefitTag` bt ON bt.`TagId` = t.`Id` JOIN `Benefit` b ON b.`Id` = bt.`BenefitId`"
+                + " WHERE b.`IsDeleted` = 0 AND b.`Status` = @active ORDER BY t.`OrderPosition`, t.`Id`", new { active = TorroRex.Entities.Enums.BenefitStatus.Active });
+        }
+
         public Task<TagTotals> GetTagTotals(TagParameters parameters)
         {
             return GetTotals<TagParameters, TagTotals>(parameters, "Id");

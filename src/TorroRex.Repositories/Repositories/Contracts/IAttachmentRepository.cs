@@ -24,6 +24,10 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task Delete(IEnumerable<Attachment> attachments);
         Task<IEnumerable<Attachment>> Get(IEnumerable<int> ids);
         Task<IEnumerable<Attachment>> GetBenefitImages(int benefitId, AttachmentCategory category, ServiceLanguage language);
+        Task<IEnumerable<Attachment>> GetBenefitImages(int benefitId);
+        Task<IEnumerable<Attachment>> GetBenefitImages(int benefitId, ServiceLanguage language);
+        Task<IEnumerable<Attachment>> GetAttachmentByBenefits(IEnumerable<int> benefitIds, AttachmentCategory category, ServiceLanguage language);
+        Task DeleteByBenefitId(int benefitId);
         Task<Attachment> GetBenefitHeader(int benefitId, ServiceLanguage language = ServiceLanguage.English);
     }
 }

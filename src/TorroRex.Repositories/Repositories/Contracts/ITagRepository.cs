@@ -14,5 +14,6 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task UpdateMany(IEnumerable<Tag> tags);
         Task<IEnumerable<TagGridView>> GetGridView(TagParameters parameters);
         Task<TagTotals> GetTagTotals(TagParameters parameters);
+        Task<IEnumerable<Tag>> GetActive();
     }
 }

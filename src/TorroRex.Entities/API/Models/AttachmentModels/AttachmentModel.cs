@@ -11,6 +11,8 @@ namespace TorroRex.Entities.API.Models.AttachmentModels
         public int? ThumbnailId { get; set; }
         public int? OldId { get; set; }
         public int? OldThumbnailId { get; set; }
+        public ServiceLanguage FileLanguage { get; set; }
+        public int? RedeemTokenId { get; set; }
 
         public AttachmentModel()
         {
@@ -21,6 +23,13 @@ namespace TorroRex.Entities.API.Models.AttachmentModels
             Id = attachment.Id;
             FileUrl = attachment.FileUrl;
             Category = attachment.Category;
+            FileLanguage = attachment.FileLanguage;
+        }
+
+        // A redeem attachment names the QR image of its language that goes with it.
+        public AttachmentModel(Attachment attachment, int redeemTokenId) : this(attachment)
+        {
+            RedeemTokenId = redeemTokenId;
         }
     }
 }

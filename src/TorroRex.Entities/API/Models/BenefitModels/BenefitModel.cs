@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using TorroRex.Entities.API.Models.AttachmentModels;
+
 namespace TorroRex.Entities.API.Models.BenefitModels
 {
     public class BenefitModel
@@ -6,5 +9,11 @@ namespace TorroRex.Entities.API.Models.BenefitModels
         public string Description { get; set; }
         public string DescriptionTeaser { get; set; }
         public string Location { get; set; }
+        public List<AttachmentModel> Attachments { get; set; } = new List<AttachmentModel>();
+
+        public IEnumerable<AttachmentModel> GetAttachments()
+        {
+            return Attachments ?? new List<AttachmentModel>();
+        }
     }
 }

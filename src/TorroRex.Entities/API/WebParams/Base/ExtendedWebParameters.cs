@@ -1,6 +1,6 @@
 namespace TorroRex.Entities.API.WebParams.Base
 {
-    public class ExtendedWebParameters
+    public class ExtendedWebParameters : WebParameters
     {
     }
 }

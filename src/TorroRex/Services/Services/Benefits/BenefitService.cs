@@ -380,7 +380,7 @@ namespace TorroRex.Services.Services.Benefits
                     {
                         var result = await _wbkService.GetAvailableEvent(client.PhoneNumber);
 
-                        if (result != null && !result.available)
+                        if (result != null && !result.IsAvailable)
                         {
                             benefitDetailsCloned.QuantityRemaining = 0;
                         }
