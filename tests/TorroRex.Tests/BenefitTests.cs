@@ -4,21 +4,28 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using ClosedXML.Excel;
 using FirebaseAdmin.Messaging;
+using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
 using TorroRex.Common.Exceptions;
 using TorroRex.Entities.API.Models.AttachmentModels;
 using TorroRex.Entities.API.Models.BenefitModels;
+using TorroRex.Entities.API.Models.BenefitModels.Mobile;
+using TorroRex.Entities.API.Models.BenefitsSharing;
+using TorroRex.Entities.API.Models.GamingModels;
 using TorroRex.Entities.API.WebParams;
 using TorroRex.Entities.API.Models.EmailModels;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Enums;
 using TorroRex.Repositories.Base;
 using TorroRex.Repositories.Base.Contracts;
+using TorroRex.Repositories.Repositories.Contracts;
 using TorroRex.Services.Base;
 using TorroRex.Services.Services.Benefits;
 using TorroRex.Services.Services.Contracts;
 using TorroRex.Services.Strategies.Email;
+using TorroRex.StandIns;
 using Xunit;
 using Attachment = TorroRex.Entities.Database.Models.Attachment;
 
@@ -282,8 +289,123 @@ namespace TorroRex.Tests
             Assert.Contains(new Uri(new Uri(_fixture.Configuration["General:BackendUrl"]), "/wwwroot/Images/discount.jpg").ToString(), arabic);
         }
 
-        // RedeemedBenefitService is not in the composition yet (it waits for the Huawei accounts-receivable service);
-        // the code store it rests on is.
+        // A client on a BSS line of the offering, holding the given gigacoins.
+        private static async Task<(int ClientId, HuaweiSubscriber Line)> SeededClient(IServiceProvider services, string offering, decimal gigacoins = 0)
+        {
+            await PlansTests.EnsureSetting(services, SettingsType.Huawei_Sar_To_Huawei_Point_Conversion_Factor, "10000");
+            // Gigacoins are a free unit the back office knows (read through the cached free-unit list).
+            var units = services.GetRequiredService<IFreeUnitRepository>();
+            if (!(await units.GetAll()).Any(u => u.TypeId == "C_60001"))
+            {
+                await units.Add(new FreeUnit { TypeId = "C_60001", TypeName = "Gigacoins", NameEN = "Gigacoins", NameAR = "جيجا كوينز", Division = 1 });
+                services.GetRequiredService<IMemoryCache>().Remove("Account:account-free-unit-all");
+            }
+            var number = "5" + Random.Shared.Next(10000000, 99999999);
+            var customer = HuaweiStandIn.Store.AddCustomer(new HuaweiCustomer { FirstName = "Sara", LastName = "Ali", IdType = "1", IdNum = Guid.NewGuid().ToString("N") });
+            var line = HuaweiStandIn.Store.AddSubscriber(new HuaweiSubscriber { ServiceNumber = number, CustId = customer.CustId, PrimaryOfferingId = offering });
+            lock (HuaweiStandIn.Store)
+            {
+                line.Offerings.Add(new HuaweiOffering { OfferingId = offering, Primary = true, PurchaseSeq = HuaweiStandIn.Store.NextId() });
+                line.FreeUnits["C_60001"] = gigacoins;
+            }
+            var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), PhoneNumber = number, Email = Unique("c") + "@example.com", Status = ClientStatus.ACTIVE });
+            await services.GetClientMsisdnRepository().Add(new ClientMsisdn { ClientId = client.Id, PhoneNumber = number, SubscriberStatus = SubscriberStatus.Active });
+            return (client.Id, line);
+        }
+
+        [Fact]
+        public async Task ImportedCodeIsRedeemedPaidForAndMailedThenCounted()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var redeemed = services.GetRequiredService<IRedeemedBenefitService>();
+            var (clientId, line) = await SeededClient(services, Unique("OFF"), 5);
+            var benefit = await services.GetBenefitRepository().Add(new Benefit { Type = BenefitType.RANDOM_PARTICIPANT, Status = BenefitStatus.Active, NameEN = Unique("Desert Rally "), StartDate = DateTime.UtcNow.AddDays(-1), Price = 2 });
+            string first = Unique("CODE"), second = Unique("CODE");
+            using (var book = new XLWorkbook())
+            {
+                var sheet = book.AddWorksheet("Codes");
+                sheet.Cell(1, 1).Value = "Code";
+                sheet.Cell(2, 1).Value = first;
+                sheet.Cell(3, 1).Value = second;
+                var file = new MemoryStream();
+                book.SaveAs(file);
+                file.Position = 0;
+                await redeemed.Add(benefit.Id, benefit.Type, file, null);
+            }
+
+            var view = await redeemed.Redeem(new RedeemBenefitAddMobile { BenefitId = benefit.Id }, clientId, ServiceLanguage.English);
+
+            Assert.Contains(view.PromoCode, new[] { first, second });
+            Assert.Contains(benefit.NameEN, BackEndFixture.ReceivedMail(view.PromoCode + " was redeemed successfully"));
+            // The price reached the BSS as an adjustment of the line's main account.
+            Assert.Equal(2, Math.Abs(line.Balance));
+            Assert.Equal(1, await redeemed.GetRedeemedCount(benefit.Id));
+            // A code is still free, so the type cannot change; a winner is already there to pick.
+            Assert.Equal(KSAExceptionCode.Benefit.Benefit_UpdateTypeWithAvailableData, (await Assert.ThrowsAsync<KSAException>(() => redeemed.ValidateChangeOfBenefitType(benefit.Id))).Code);
+            Assert.Equal(KSAExceptionCode.Benefit.Benefit_AlreadyWinnerPicked, (await Assert.ThrowsAsync<KSAException>(() => redeemed.PickWinners(benefit.Id, 1))).Code);
+        }
+
+        [Fact]
+        public async Task GameIsConfiguredPaidForThroughTheBssAndRemoved()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var games = services.GetRequiredService<IBenefitGameService>();
+            var (clientId, line) = await SeededClient(services, Unique("OFF"), 5);
+
+            var game = await games.Add(new AddGameConfigurationModel { Name = Unique("Spin "), Configuration = "{\"paymentConfiguration\":{\"spin\":2}}" }, 1);
+            await games.Update(new BenefitGameDetailsView { Id = game.Id, Name = game.Name + " wheel", Configuration = game.Configuration }, 1);
+            Assert.Equal(game.Name + " wheel", (await games.GetDetails(game.Id)).Name);
+            Assert.Contains((await games.GetGridView(new BenefitGameParameters())).Items, g => g.Id == game.Id);
+            var benefit = await services.GetBenefitRepository().Add(new Benefit { Type = BenefitType.IN_APP_Games, Status = BenefitStatus.Active, GameConfigurationId = game.Id });
+            Assert.Equal(game.Id, (await games.GetGameConfiguration(benefit.Id)).Id);
+
+            var paid = await games.PayForGame(new PlayGameRequest { PaymentLabel = "spin" }, game.Id, clientId);
+            Assert.Equal((PaymentStatus.SUCCESS, 2m), (paid.Status, paid.Amount));
+            Assert.Equal(2, Math.Abs(line.Balance));
+            var player = await games.GetPlayerInformation(clientId);
+            Assert.Equal((5m, paid.PaymentId), (player.TotalGigacoinsAmount, Assert.Single(player.GameHistory).Id));
+            Assert.Equal(KSAExceptionCode.WORBGames.InvalidPaymentConfiguration, (await Assert.ThrowsAsync<KSAException>(() => games.PayForGame(new PlayGameRequest { PaymentLabel = "jackpot" }, game.Id, clientId))).Code);
+
+            await games.Delete(game.Id);
+            Assert.Equal(KSAExceptionCode.WORBGames.GameIsNotFound, (await Assert.ThrowsAsync<KSAException>(() => games.GetDetails(game.Id))).Code);
+        }
+
+        [Fact]
+        public async Task BenefitsOfAnOfferingAreSharedOnceWithALineAndKeptInTheHistory()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var sharing = services.GetRequiredService<ISharedBenefitsService>();
+            var offering = Unique("OFF");
+            await services.GetPrimaryPlanRepository().Add(new PrimaryPlan { OfferingId = offering, SecondaryPlanOfferingId = offering, Price = 100 });
+            var (clientId, line) = await SeededClient(services, offering);
+            var (_, friend) = await SeededClient(services, offering);
+            lock (HuaweiStandIn.Store)
+            {
+                line.FreeUnits["C_DATA"] = 10;
+            }
+            await services.GetSharedBenefitsConfigurationRepository().Add(new SharedBenefitsConfiguration { OfferingId = offering, Data = "C_DATA" });
+
+            Assert.Equal(KSAExceptionCode.SharedBenefit_NotfoundForOffering, (await Assert.ThrowsAsync<KSAException>(() => sharing.ValidateSharing(friend.ServiceNumber, clientId))).Code);
+            var created = await sharing.Create(new SharedBenefitRequest { OfferingId = offering, PlanName = "Plan", Data = 1 }, 1);
+            await sharing.Update(new UpdateSharedBenefitRequest { Id = created.Id, OfferingId = offering, PlanName = "Plan", Data = 5 }, 1);
+            Assert.Equal(5, (await sharing.GetById(created.Id)).Data);
+            Assert.Equal(ActionStatus.Share, (await sharing.ValidateSharing(friend.ServiceNumber, clientId)).Status);
+
+            await sharing.ShareBenefits(new ShareRequest { TransfereeMsisdn = friend.ServiceNumber, TransfereeNickName = "Sami", Benefits = new List<BenefitDto> { new BenefitDto { BenefitType = (int)SharedBenefitsType.Data, SharedCount = 3 } } }, clientId, ServiceLanguage.English);
+
+            Assert.Equal((7, 3), (line.FreeUnits["C_DATA"], friend.FreeUnits["C_DATA"]));
+            Assert.Equal(KSAExceptionCode.SharedBenefit_AlreadyShared, (await Assert.ThrowsAsync<KSAException>(() => sharing.ValidateSharing(friend.ServiceNumber, clientId))).Code);
+            var current = Assert.Single(await sharing.GetCurrentShare(clientId));
+            Assert.Equal((friend.ServiceNumber, "Sami", false), (current.PhoneNumber, current.NickName, current.CanEdit));
+            Assert.Equal(1, (await sharing.GetSharedBenefitsHistory(new SharedBenefitsHistoryParameters(), clientId, ServiceLanguage.English)).Count);
+
+            await sharing.Delete(created.Id);
+            Assert.DoesNotContain((await sharing.GetAll(new SharedBenefitsParameters())).Items, b => b.Id == created.Id);
+        }
+
         [Fact]
         public async Task RedeemCodesAreCountedTrimmedAndHandedOutOncePerClient()
         {

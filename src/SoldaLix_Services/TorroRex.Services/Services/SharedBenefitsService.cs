@@ -40,7 +40,7 @@ namespace TorroRex.Services.Services
 
         #endregion
         #region Private Consts
-        protected const string Shared_Benefits_KEY = "Benefit-Sharing:get#";
+        protected const string Shared_Benefits_KEY = "SharedBenefits:all";
         private const string CLIENT_PRIMARY_PLANS_KEY = "Client:client-primary-plans-all";
         private const string BENEFITS_CONFIGURATION_KEY = "SharedBenefits:configuration";
         private const string SHARED_BENEFITS_KEY = "SharedBenefits:all";

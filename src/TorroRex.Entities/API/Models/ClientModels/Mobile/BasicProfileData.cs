@@ -16,6 +16,8 @@ namespace TorroRex.Entities.API.Models.ClientModels.Mobile
         public BasicProfileData(ClientInfo client, PrimaryPlan primaryPlan)
         {
             ClientId = client.Id;
+            Id = client.Id;
+            Status = client.Status;
             FirstName = client.FirstName;
             LastName = client.LastName;
             Email = string.IsNullOrWhiteSpace(client.CommunicationEmail) ? client.Email : client.CommunicationEmail;
