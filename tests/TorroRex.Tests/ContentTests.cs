@@ -138,19 +138,19 @@ namespace TorroRex.Tests
         {
             using var scope = _fixture.Scope();
             var settings = scope.ServiceProvider.GetGlobalSettingsService();
-            var created = await settings.Create(new CreateGlobalSettingsRequest { Key = SettingsType.DecimalFactor, Value = "100" });
-            Assert.Equal("100", (await settings.GetSettings())[SettingsType.DecimalFactor]);
+            var created = await settings.Create(new CreateGlobalSettingsRequest { Key = SettingsType.VatPercentage, Value = "100" });
+            Assert.Equal("100", (await settings.GetSettings())[SettingsType.VatPercentage]);
 
-            await scope.ServiceProvider.GetRequiredService<IGlobalSettingsRepository>().Update(new Settings { Id = created.Id, Key = SettingsType.DecimalFactor, Value = "1000" });
-            Assert.Equal("100", (await settings.GetSettings())[SettingsType.DecimalFactor]);
+            await scope.ServiceProvider.GetRequiredService<IGlobalSettingsRepository>().Update(new Settings { Id = created.Id, Key = SettingsType.VatPercentage, Value = "1000" });
+            Assert.Equal("100", (await settings.GetSettings())[SettingsType.VatPercentage]);
             settings.ClearCache();
-            Assert.Equal("1000", (await settings.GetSettings())[SettingsType.DecimalFactor]);
+            Assert.Equal("1000", (await settings.GetSettings())[SettingsType.VatPercentage]);
 
             await settings.Update(new UpdateGlobalSettingsRequest { Id = created.Id, Value = "10" });
-            Assert.Equal("10", (await settings.GetSettings())[SettingsType.DecimalFactor]);
+            Assert.Equal("10", (await settings.GetSettings())[SettingsType.VatPercentage]);
             Assert.True((await settings.GetTotals(new GlobalSettingsParameters())).Count >= 1);
             await settings.Delete(created.Id);
-            Assert.False((await settings.GetSettings()).ContainsKey(SettingsType.DecimalFactor));
+            Assert.False((await settings.GetSettings()).ContainsKey(SettingsType.VatPercentage));
             Assert.Equal(KSAExceptionCode.Settings.Settings_Id_Required, (await Assert.ThrowsAsync<KSAException>(() => settings.Get(0))).Code);
             Assert.Equal(KSAExceptionCode.Settings.Settings_Does_Not_Exist, (await Assert.ThrowsAsync<KSAException>(() => settings.Update(new UpdateGlobalSettingsRequest { Id = -1 }))).Code);
         }

@@ -398,7 +398,7 @@ namespace TorroRex.Tests
             var recharge = services.GetRechargeHuaweiService();
             string number = NewNumber();
             var line = SeedOn(number, await Plan(services, PaymentType.Prepaid));
-            var order = await services.GetOtoOrderRepository().Add(new OtoOrder { OtoOrderId = "RC" + number, MSISDN = number, PaymentStatus = DeliveryPaymentStatus.Succeeded });
+            var order = await services.GetOtoOrderRepository().Add(new OtoOrder { OtoOrderId = "RC" + number, MSISDN = number, PaymentStatus = DeliveryPaymentStatus.CASH });
             var unpaid = await services.GetOtoOrderRepository().Add(new OtoOrder { OtoOrderId = "RU" + number, MSISDN = number });
 
             var cash = await recharge.RechargeInvoiceByCash(new RechargeModel { PhoneNumber = "966" + number, AssociatedOrderId = order.OtoOrderId }, 20);

@@ -656,7 +656,7 @@ namespace TorroRex.Tests
             var services = scope.ServiceProvider;
             var service = services.GetRequiredService<IAbsherService>();
             var records = services.GetAbsherTokenProcessRepository();
-            var nationality = await services.GetNationalityRepository().Add(new Nationality { NameEN = "Saudi", SematiNationalityId = 113 });
+            var nationality = await services.GetNationalityRepository().Add(new Nationality { NameEN = "Saudi", SematiNationalityId = 106 });
             var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), Nationality = nationality.Id, NationalityId = Unique("1", 9), NationalityType = 1 });
             var order = await services.GetOtoOrderRepository().Add(new OtoOrder { ClientId = client.Id, MSISDN = Unique("5", 8), ICCID = Unique("8996606", 12), Type = OrderType.Activation });
 
