@@ -12,6 +12,7 @@ using TorroRex.Entities.API.Models.EarlyAccessCodeModels;
 using TorroRex.Entities.API.Models.UserModels;
 using TorroRex.Entities.API.Models.ContactUsModels.Requests;
 using TorroRex.Entities.API.Models.EmailModels;
+using TorroRex.Entities.API.Models.GamingModels;
 using TorroRex.Entities.API.Models.SecurityPINModels;
 using TorroRex.Entities.API.Models.SmsModels;
 using TorroRex.Entities.API.Models.StoreModels.Mobile;
@@ -305,6 +306,75 @@ namespace TorroRex.Tests
             registration.Email = email;
             registration.PhoneNumber = "12345";
             Assert.Equal(KSAExceptionCode.Client.InvalidMobileNumber, (await Assert.ThrowsAsync<KSAException>(() => auth.SignUp(registration, ServiceLanguage.English, ActionType.New))).Code);
+        }
+
+        [Fact]
+        public async Task QuickLoginWithTheSmsCodeBringsInTheBssCustomerOnce()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var number = "55" + Random.Shared.Next(1000000, 9999999);
+            var customer = HuaweiStandIn.Store.AddCustomer(new HuaweiCustomer { FirstName = "Lama", LastName = "Saleh", Nationality = "106", IdType = "1", IdNum = Guid.NewGuid().ToString("N") });
+            HuaweiStandIn.Store.AddSubscriber(new HuaweiSubscriber { ServiceNumber = number, CustId = customer.CustId, ICCID = "8996601" + number, PrimaryOfferingId = "7001" }).Offerings.Add(new HuaweiOffering { OfferingId = "7001", Primary = true });
+            await services.GetNationalityRepository().Add(new Nationality { NameEN = "Jordanian", SematiNationalityId = 106 });
+
+            await services.GetOTPCodeService().SendPhoneConfirmationCode(new Entities.API.Models.Auth.Mobile.PhoneNumberMobile { PhoneNumber = "966" + number, ActionType = ActionType.Login }, ServiceLanguage.English);
+            var sms = string.Concat(SmscStandIn.Received.Where(m => m.To == "966" + number).Select(m => m.Text));
+            var code = System.Text.RegularExpressions.Regex.Match(sms, @"Please use (\d{4}) to log in").Groups[1].Value;
+            var auth = services.GetAuthService();
+            var login = new Entities.API.Models.Auth.Mobile.LoginMobile { PhoneNumber = "966" + number, Code = code };
+            var token = await auth.QuickLogin(login, SessionTokenType.Android);
+
+            var line = await services.GetClientMsisdnRepository().GetByBrireroNumber(number);
+            Assert.Equal(line.ClientId, token.ClientId);
+            Assert.Equal("Lama", (await services.GetClientRepository().Find(line.ClientId)).FirstName);
+            Assert.Equal(line.ClientId, (await auth.QuickLogin(login, SessionTokenType.Android)).ClientId);
+            login.Code = code == "0000" ? "1111" : "0000";
+            Assert.Equal(KSAExceptionCode.OTP.OtpConfirmationCodeInvalid, (await Assert.ThrowsAsync<KSAException>(() => auth.QuickLogin(login, SessionTokenType.Android))).Code);
+        }
+
+        [Fact]
+        public async Task LineSwitchMovesTheSessionToASecondaryLineAndBack()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var msisdns = services.GetClientMsisdnRepository();
+            var primary = await msisdns.Add(new ClientMsisdn { ClientId = (await AddClient(services)).Id, PhoneNumber = "5" + Random.Shared.Next(10000000, 99999999) });
+            var secondary = await msisdns.Add(new ClientMsisdn { ClientId = (await AddClient(services)).Id, PhoneNumber = "5" + Random.Shared.Next(10000000, 99999999) });
+            await services.GetSecondaryLineRepository().Add(new SecondaryLine { PrimaryClientId = primary.ClientId, PrimaryClientMsisdnId = primary.Id, SecondaryClientId = secondary.ClientId, SecondaryClientMsisdnId = secondary.Id, SecondaryMSISDN = secondary.PhoneNumber });
+            var auth = services.GetAuthService();
+            var tokens = services.GetSessionTokenService();
+
+            var onSecondary = await auth.SwitchLine(new SwitchLineRequest { MSISDN = secondary.PhoneNumber }, primary.ClientId, SessionTokenType.Android);
+            Assert.Equal(secondary.ClientId, tokens.ParseUserId(onSecondary.Token));
+            Assert.Equal(primary.ClientId, onSecondary.PrimaryClientId);
+
+            var back = await auth.SwitchLine(new SwitchLineRequest { MSISDN = primary.PhoneNumber }, secondary.ClientId, SessionTokenType.Android, primary.ClientId);
+            Assert.Equal(primary.ClientId, tokens.ParseUserId(back.Token));
+            Assert.Null(back.PrimaryClientId);
+            Assert.Equal(KSAExceptionCode.SecondaryLine590007, (await Assert.ThrowsAsync<KSAException>(() => auth.SwitchLine(new SwitchLineRequest { MSISDN = primary.PhoneNumber }, secondary.ClientId, SessionTokenType.Android))).Code);
+        }
+
+        [Fact]
+        public async Task GameSessionTokenIsOnePerClientAndDroppedWithItsGame()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var game = await services.GetBenefitGameRepository().Add(new GameConfiguration { Name = "Wheel", Configuration = "{}", AddedDate = DateTime.UtcNow });
+            var benefit = await services.GetBenefitRepository().Add(new Benefit { NameEN = "Spin", Type = BenefitType.IN_APP_Games, StartDate = DateTime.UtcNow, GameConfigurationId = game.Id });
+            var client = await AddClient(services);
+            var auth = services.GetAuthService();
+            var tokens = services.GetRequiredService<Repositories.Repositories.Contracts.ISessionTokenRepository>();
+
+            await auth.GenerateGameSessionToken(new GenerateGameSessionTokenRequest { BenefitId = benefit.Id }, client.Id);
+            var token = await auth.GenerateGameSessionToken(new GenerateGameSessionTokenRequest { BenefitId = benefit.Id }, client.Id);
+            var kept = Assert.Single(await tokens.GetAll(), t => t.ClientId == client.Id);
+            Assert.Equal(token.Token, kept.Token);
+            Assert.Equal((SessionTokenType.GameSession, game.Id), (kept.TokenType, kept.GameConfigurationId));
+
+            await auth.DeleteGameToken(client.Id, game.Id);
+            Assert.DoesNotContain(await tokens.GetAll(), t => t.ClientId == client.Id);
+            Assert.Equal(KSAExceptionCode.WORBGames.GameIsNotFound, (await Assert.ThrowsAsync<KSAException>(() => auth.GenerateGameSessionToken(new GenerateGameSessionTokenRequest { BenefitId = -1 }, client.Id))).Code);
         }
     }
 }

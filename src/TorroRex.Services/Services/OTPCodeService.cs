@@ -294,7 +294,7 @@ namespace TorroRex.Services.Services
                 }
             }
             OTPCode oTPCode;
-            if (type == OTPType.SMS)
+            if (type == OTPType.SMS || type == OTPType.Login)
             {
                 if (clientPhoneNumber == APPLE_USER_PHONE && confirmationCode == APPLE_USER_CODE)
                 {
