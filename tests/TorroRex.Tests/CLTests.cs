@@ -2,16 +2,23 @@ using System;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
+using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
 using TorroRex.Common.Exceptions;
 using TorroRex.Entities.API.Models;
 using TorroRex.Entities.API.Models.AddressModels;
+using TorroRex.Entities.API.Models.Auth;
+using TorroRex.Entities.API.Models.Base;
 using TorroRex.Entities.API.Models.ClientDeviceDetailsModels;
+using TorroRex.Entities.API.Models.EsimInformation;
+using TorroRex.Entities.API.Models.InterestModels;
+using TorroRex.Entities.API.Models.NationalityModels;
 using TorroRex.Entities.API.Models.SecondaryLineModels;
 using TorroRex.Entities.API.WebParams;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Enums;
 using TorroRex.Repositories.Repositories.Contracts;
+using TorroRex.Services.Base;
 using TorroRex.Services.Services.Contracts;
 using TorroRex.StandIns;
 using Xunit;
@@ -132,6 +139,37 @@ namespace TorroRex.Tests
             shown.Interests.Single(i => i.Id == music.Id).IsSelected = true;
             await service.UpdateClientInterests(clientId, shown);
             Assert.Equal(new[] { music.Id }, (await service.GetClientInterests(clientId, ServiceLanguage.English)).Interests.Where(i => i.IsSelected).Select(i => i.Id));
+        }
+
+        [Fact]
+        public async Task Interests_AreAddedWithTheirImagesRenamedSelectedAndDeleted()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var service = services.GetRequiredService<IInterestService>();
+            var attachments = services.GetAttachmentRepository();
+            async Task<Attachment> Image(ServiceLanguage language)
+            {
+                var guid = Guid.NewGuid();
+                return await attachments.Add(new Attachment(guid + ".png", guid, ".png", "http://127.0.0.1/" + guid + ".png", AttachmentCategory.Interest, language), 1);
+            }
+            var english = await Image(ServiceLanguage.English);
+            var name = new LocalizedTextDTO { English = "Cycling " + Guid.NewGuid(), Arabic = "ركوب الدراجات" };
+
+            var added = await service.AddInterest(new InterestDTO { Name = name, EnglishImageId = english.Id, ArabicImageId = (await Image(ServiceLanguage.Arabic)).Id }, 1);
+            Assert.Equal(added.Id, (await attachments.Get(english.Id)).InterestId);
+            Assert.Equal(KSAExceptionCode.Interests.InterestDuplicatedName, (await Assert.ThrowsAsync<KSAException>(() => service.AddInterest(new InterestDTO { Name = name, EnglishImageId = english.Id, ArabicImageId = english.Id }, 1))).Code);
+            var newEnglish = await Image(ServiceLanguage.English);
+            var edited = await service.EditDetails(added.Id, new InterestDTO { Name = new LocalizedTextDTO { English = "Biking" }, EnglishImageId = newEnglish.Id }, 2);
+            Assert.Equal(("Biking", newEnglish.FileUrl), (edited.Name.English, edited.ImageEN));
+            Assert.Null((await attachments.Get(english.Id)).InterestId);
+
+            var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid() });
+            await service.SaveSelected(new ClientInterestsRequest { Interests = { added.Id } }, client.Id);
+            Assert.Equal(new[] { added.Id }, (await services.GetRequiredService<IClientInterestRepository>().GetClientsInterests(client.Id)).Select(i => i.InterestId));
+            Assert.True((await services.GetClientRepository().Find(client.Id)).InterestsSelected);
+            await service.Delete(added.Id);
+            Assert.Equal(KSAExceptionCode.Interests.InterestNotFound, (await Assert.ThrowsAsync<KSAException>(() => service.Delete(added.Id))).Code);
         }
 
         private static async Task<ClientMsisdn> Line(IServiceProvider services, string number, bool inBss = true)
@@ -263,6 +301,8 @@ namespace TorroRex.Tests
             var totals = await service.GetTotalsWithData(parameters);
             Assert.Equal(1, totals.Count);
             Assert.Equal("Huda", totals.Data.Single().FirstName);
+            Assert.Equal(1, (await service.GetClientTotals(parameters)).Count);
+            Assert.Equal(new[] { client.Id }, (await service.GetGridView(parameters)).Items.Select(c => c.Id));
             Assert.Equal(2, (await service.GetAllClientMsisdns(client.Id)).Count());
         }
 
@@ -276,7 +316,7 @@ namespace TorroRex.Tests
             var paid = await orders.Add(new OtoOrder { ClientId = clientId, MSISDN = NewNumber(), BoughtItemName = "SIM", Type = OrderType.NewSim, PaymentStatus = DeliveryPaymentStatus.Paid });
             await orders.Add(new OtoOrder { ClientId = clientId, MSISDN = NewNumber(), BoughtItemName = "SIM", Type = OrderType.NewSim });
             var failed = await extraSims.Add(new ExtraSimOtoOrder { OtoOrderId = paid.Id, Msisdn = NewNumber(), SimType = SimType.Esim, ActivationStatus = SimActivationStatus.Failed, AddedDate = DateTime.UtcNow });
-            await extraSims.Add(new ExtraSimOtoOrder { OtoOrderId = paid.Id, Msisdn = NewNumber(), ActivationStatus = SimActivationStatus.Activated, AddedDate = DateTime.UtcNow });
+            var activated = await extraSims.Add(new ExtraSimOtoOrder { OtoOrderId = paid.Id, Msisdn = NewNumber(), ActivationStatus = SimActivationStatus.Activated, AddedDate = DateTime.UtcNow });
 
             Assert.Equal(3, (await orders.GetClientPurchasedSims(clientId, false)).Count());
             var paidSims = (await orders.GetClientPurchasedSims(clientId, true)).ToList();
@@ -285,6 +325,187 @@ namespace TorroRex.Tests
             Assert.Equal(failed.Id, (await orders.GetClientsLatestInactiveExtraSimOrder(clientId)).ExtraSimId);
             Assert.Contains(await extraSims.GetFailedExtraSims(1), e => e.Id == failed.Id);
             Assert.Equal(new[] { paid.Id }, (await orders.GetExtraSimOrders(clientId)).Select(o => o.Id));
+
+            var service = scope.ServiceProvider.GetRequiredService<IClientService>();
+            Assert.Equal(new[] { failed.Msisdn, activated.Msisdn }, (await service.GetMyExtraSIMs(clientId)).Select(s => s.MSISDN));
+            Assert.Contains(await service.GetClientPurchasedSimList(clientId, true), s => s.IsPrimary && s.MSISDN == paid.MSISDN);
+            await extraSims.Add(new ExtraSimOtoOrder { OtoOrderId = paid.Id, Msisdn = NewNumber(), ActivationStatus = SimActivationStatus.Cancelled, AddedDate = DateTime.UtcNow });
+            Assert.Equal(2, (await service.GetMyExtraSIMs(clientId)).Count);
+        }
+
+        // A BSS customer of nationality 106 whose number holds the primary offering of a plan the database knows.
+        private static async Task<PrimaryPlan> BssLine(IServiceProvider services, string number, PrimaryPlan plan)
+        {
+            var customer = HuaweiStandIn.Store.AddCustomer(new HuaweiCustomer { FirstName = "Reem", LastName = "Saad", Nationality = "106", IdType = "1", IdNum = Guid.NewGuid().ToString("N") });
+            plan.OfferingId = "CL" + number;
+            HuaweiStandIn.Store.AddSubscriber(new HuaweiSubscriber { ServiceNumber = number, CustId = customer.CustId, ICCID = "8996601" + number, PrimaryOfferingId = plan.OfferingId }).Offerings.Add(new HuaweiOffering { OfferingId = plan.OfferingId, Primary = true });
+            await services.GetNationalityRepository().Add(new Nationality { NameEN = "Jordanian", SematiNationalityId = 106 });
+            plan = await services.GetPrimaryPlanRepository().Add(plan);
+            services.GetRequiredService<IMemoryCache>().Remove("Client:client-primary-plans-all");
+            return plan;
+        }
+
+        [Fact]
+        public async Task ClientProfile_IsAddedFromTheBssAndShownInDetailsBasicProfileAndDefaultNumber()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetRequiredService<IClientService>();
+            var number = NewNumber();
+            var plan = await BssLine(scope.ServiceProvider, number, new PrimaryPlan { PaymentType = PaymentType.PostPaid, NameEN = "Smart" });
+
+            var line = await service.AddNewClient(number);
+            Assert.Equal("Reem", (await service.GetDetails(line.ClientId)).FirstName);
+            var basic = await service.GetBasicProfileInfo(line.ClientId);
+            Assert.Equal((number, plan.OfferingId), (basic.PhoneNumber, basic.PlanOfferingId));
+            Assert.True((await service.GetDefaultPhoneNumber(line.ClientId)).IsBrireroNumber);
+
+            var outsideBss = await scope.ServiceProvider.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), PhoneNumber = NewNumber() });
+            Assert.False((await service.GetDefaultPhoneNumber(outsideBss.Id)).IsBrireroNumber);
+            Assert.Equal(KSAExceptionCode.Client.ClientNotFound, (await Assert.ThrowsAsync<KSAException>(() => service.GetDetails(-1))).Code);
+        }
+
+        [Fact]
+        public async Task GuestStatus_GivesTheLinePlanSimTypeAndOpenSimReplacement()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var number = NewNumber();
+            var plan = await BssLine(services, number, new PrimaryPlan { PaymentType = PaymentType.Prepaid, NameEN = "Flex" });
+            var nationalId = "2" + NewNumber().Substring(0, 9);
+            var backup = NewNumber();
+            SematiStandIn.People[nationalId] = "966" + backup;
+            SalesAppStandIn.Sims[number] = new SalesAppStandIn.Sim { MSISDN = number, IsESIM = true };
+            var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), NationalityId = nationalId, Email = "g" + number + "@example.com" });
+            await services.GetClientMsisdnRepository().Add(new ClientMsisdn { ClientId = client.Id, PhoneNumber = number });
+            var replacement = await services.GetOtoOrderRepository().Add(new OtoOrder { ClientId = client.Id, MSISDN = number, ICCID = "8996602" + number, Type = OrderType.SimReplacement });
+            var service = services.GetRequiredService<IClientService>();
+
+            var status = await service.GetGuestStatus(new GuestStatusRequest { BrireroNumber = "966" + number, BackupPhoneNumber = backup, NationalId = nationalId }, ServiceLanguage.English, SessionTokenType.Android);
+            Assert.Equal((SimType.Esim, replacement.Id, "8996602" + number, plan.OfferingId, client.Email), (status.SimType, status.SimReplacementOrderId, status.ICCID, status.PrimaryPlan.OfferingId, status.Email));
+            Assert.Equal(SimType.Esim, (await services.GetClientMsisdnRepository().GetByBrireroNumber(number)).SimType);
+            var otherId = "2" + NewNumber().Substring(0, 9);
+            SematiStandIn.People[otherId] = "966" + backup;
+            Assert.Equal(KSAExceptionCode.Client.NationalIdNotFound, (await Assert.ThrowsAsync<KSAException>(() => service.GetGuestStatus(new GuestStatusRequest { BrireroNumber = number, BackupPhoneNumber = backup, NationalId = otherId }, ServiceLanguage.English, SessionTokenType.Android))).Code);
+        }
+
+        [Fact]
+        public async Task ClientNationalityAndNationalId_ChangeOnlyToAMatchingKnownNationality()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            await services.GetNationalityRepository().Add(new Nationality { NameEN = "Jordanian", SematiNationalityId = 106 });
+            var jordanian = await services.GetNationalityRepository().GetBySematiNationalityId(106);
+            var clients = services.GetClientRepository();
+            var client = await clients.Add(new Client { Guid = Guid.NewGuid(), NationalityId = "2" + NewNumber().Substring(0, 9) });
+            var service = services.GetRequiredService<IClientService>();
+
+            await service.ChangeNationality(new ChangeNationalityRequest { ClientId = client.Id, SematiNationalityId = 106 });
+            Assert.Equal(jordanian.Id, (await clients.Find(client.Id)).Nationality);
+            var newId = "2" + NewNumber().Substring(0, 9);
+            await service.ChangeNationalityOrNationalId(new ChangeSematiNationalityRequest { SematiNationalityId = 106, NationalityId = newId }, client.Id);
+            Assert.Equal(newId, (await clients.Find(client.Id)).NationalityId);
+
+            Assert.Equal(KSAExceptionCode.Client.NationalityMistmatch, (await Assert.ThrowsAsync<KSAException>(() => service.ChangeNationalityOrNationalId(new ChangeSematiNationalityRequest { SematiNationalityId = 106, NationalityId = "1" + newId.Substring(1) }, client.Id))).Code);
+            Assert.Equal(KSAExceptionCode.Client.ClientsNationalityNotFound, (await Assert.ThrowsAsync<KSAException>(() => service.ChangeNationality(new ChangeNationalityRequest { ClientId = client.Id, SematiNationalityId = 987654 }))).Code);
+        }
+
+        [Fact]
+        public async Task ClientPassword_IsChangedAndTheClientIsMailed()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var passwords = services.GetPasswordService();
+            var guid = Guid.NewGuid();
+            var email = Guid.NewGuid().ToString("N").Substring(0, 10) + "@example.com";
+            var client = await services.GetClientRepository().Add(new Client { Guid = guid, FirstName = "Huda", Email = email, Password = passwords.HashPassword("Secret#123", guid) });
+            var service = services.GetRequiredService<IClientService>();
+
+            await service.ChangePassword(new ChangePasswordDTO { OldPassword = "Secret#123", NewPassword = "Changed#456", RepeatPassword = "Changed#456" }, client.Id, ServiceLanguage.English);
+            Assert.True(passwords.ValidatePassword("Changed#456", guid, (await services.GetClientRepository().Find(client.Id)).Password));
+            Assert.NotNull(BackEndFixture.ReceivedMail(email));
+            Assert.Equal(KSAExceptionCode.General.InvalidCredentials, (await Assert.ThrowsAsync<KSAException>(() => service.ChangePassword(new ChangePasswordDTO { OldPassword = "Secret#123", NewPassword = "Other#789", RepeatPassword = "Other#789" }, client.Id, ServiceLanguage.English))).Code);
+            Assert.Equal(KSAExceptionCode.General.PasswordsDoNotMatch, (await Assert.ThrowsAsync<KSAException>(() => service.ChangePassword(new ChangePasswordDTO { OldPassword = "Changed#456", NewPassword = "Other#789", RepeatPassword = "Other#780" }, client.Id, ServiceLanguage.English))).Code);
+        }
+
+        [Fact]
+        public async Task ExtraAndJuniorSims_AreAllowedByTheMainPlanLessThoseInUse()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var number = NewNumber();
+            await BssLine(services, number, new PrimaryPlan { PaymentType = PaymentType.Prepaid, FreeSimCount = 2, IsBlue = true });
+            var extra = NewNumber();
+            SalesAppStandIn.Sims[number] = new SalesAppStandIn.Sim { MSISDN = number, ExtraSims = { new SalesAppStandIn.Sim { MSISDN = extra } } };
+            var clientId = NewClientId();
+            var order = await services.GetOtoOrderRepository().Add(new OtoOrder { ClientId = clientId, MSISDN = number, BoughtItemName = "SIM", Type = OrderType.NewSim, PaymentStatus = DeliveryPaymentStatus.Paid });
+            await services.GetExtraSimOtoOrderRepository().Add(new ExtraSimOtoOrder { OtoOrderId = order.Id, Msisdn = extra, ActivationStatus = SimActivationStatus.Activated, AddedDate = DateTime.UtcNow });
+            var juniors = services.GetJuniorBlueLogRepository();
+            await juniors.Add(new JuniorBlueLog { ParentMsisdn = number, JuniorMsisdn = NewNumber(), Status = BlueFlowStatus.Success });
+            await juniors.Add(new JuniorBlueLog { ParentMsisdn = number, JuniorMsisdn = NewNumber(), Status = BlueFlowStatus.JuniorApprovalStatus });
+            var service = services.GetRequiredService<IClientService>();
+
+            var allowed = await service.GetAllowedExtraSimInfo(clientId, "966" + number, ServiceLanguage.English);
+            Assert.Equal((1, 1, 1, order.Id), (allowed.ExtraSimsCount, allowed.FreeSimCount, allowed.JuniorSimsCount, allowed.LatestExtraSimOrderId));
+            Assert.Equal(1, (await service.GetAllowedJoniorSimInfo(clientId, number, ServiceLanguage.English)).JuniorSimsCount);
+            var unknownPlan = NewNumber();
+            HuaweiStandIn.Store.AddSubscriber(new HuaweiSubscriber { ServiceNumber = unknownPlan, PrimaryOfferingId = "none" }).Offerings.Add(new HuaweiOffering { OfferingId = "none", Primary = true });
+            Assert.Equal(KSAExceptionCode.Plan.NotFound, (await Assert.ThrowsAsync<KSAException>(() => service.GetAllowedExtraSimInfo(clientId, unknownPlan, ServiceLanguage.English))).Code);
+        }
+
+        [Fact]
+        public async Task ExtraSims_OfASimOnlyOrderAreActivatedInTheBssAndOthersMarkedFailed()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var number = NewNumber();
+            var plan = await BssLine(services, number, new PrimaryPlan { PaymentType = PaymentType.Prepaid });
+            await services.GetPrimaryPlanRepository().Add(new PrimaryPlan { OfferingId = "MS" + number, PaymentType = PaymentType.Prepaid, IsMultiSimPlan = true, Price = 1 });
+            var nationality = await services.GetNationalityRepository().GetBySematiNationalityId(106);
+            var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), FirstName = "Reem", Nationality = nationality.Id, NationalityId = "2" + NewNumber().Substring(0, 9), IsNewPool = false });
+            var orders = services.GetOtoOrderRepository();
+            var simOnly = await orders.Add(new OtoOrder { ClientId = client.Id, MSISDN = number, Type = OrderType.SimOnly, SimType = SimType.PSIM, SelectedPlanId = plan.Id });
+            var newSim = await orders.Add(new OtoOrder { ClientId = client.Id, MSISDN = number, Type = OrderType.NewSim, SimType = SimType.PSIM, SelectedPlanId = plan.Id });
+            var extraSims = services.GetExtraSimOtoOrderRepository();
+            var extra = await extraSims.Add(new ExtraSimOtoOrder { OtoOrderId = simOnly.Id, Msisdn = NewNumber(), ICCID = "8996603" + number, SimType = SimType.PSIM, AddedDate = DateTime.UtcNow });
+            var other = await extraSims.Add(new ExtraSimOtoOrder { OtoOrderId = newSim.Id, Msisdn = NewNumber(), SimType = SimType.PSIM, AddedDate = DateTime.UtcNow });
+
+            await services.GetRequiredService<IClientService>().ActivateExtraSims(new[] { extra, other });
+            Assert.Equal(SimActivationStatus.Activated, (await extraSims.Find(extra.Id)).ActivationStatus);
+            Assert.NotNull(HuaweiStandIn.Store.FindSubscriber(extra.Msisdn));
+            Assert.Equal(SimActivationStatus.Failed, (await extraSims.Find(other.Id)).ActivationStatus);
+        }
+
+        [Fact]
+        public async Task SimReplacementOrders_OfTheNumberAreCancelled()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var line = await Line(services, NewNumber(), inBss: false);
+            var orders = services.GetOtoOrderRepository();
+            await orders.Add(new OtoOrder { ClientId = line.ClientId, MSISDN = line.PhoneNumber, Type = OrderType.SimReplacement });
+            await orders.Add(new OtoOrder { ClientId = line.ClientId, MSISDN = line.PhoneNumber, Type = OrderType.SimReplacement, SimReplacementActivationStatus = SimActivationStatus.Activated });
+            var service = services.GetRequiredService<IClientService>();
+
+            await service.CancelSimReplacementOrder("966" + line.PhoneNumber);
+            Assert.All(await orders.GetSimReplacementOrders(line.ClientId), o => Assert.Equal(SimActivationStatus.Cancelled, o.SimReplacementActivationStatus));
+            Assert.Null(await orders.GetClientLastSimReplacementOrderID(line.ClientId));
+            Assert.Equal(KSAExceptionCode.Client.NoClientFound, (await Assert.ThrowsAsync<KSAException>(() => service.CancelSimReplacementOrder(NewNumber()))).Code);
+        }
+
+        [Fact]
+        public async Task CloneClient_AddsAJuniorCopyWithItsOwnKeyAndNoPassword()
+        {
+            using var scope = _fixture.Scope();
+            var clients = scope.ServiceProvider.GetClientRepository();
+            var email = Guid.NewGuid().ToString("N").Substring(0, 10) + "@example.com";
+            var client = await clients.Add(new Client { Guid = Guid.NewGuid(), FirstName = "Salem", Email = email, Password = "hash", Status = ClientStatus.Active });
+
+            var clone = await scope.ServiceProvider.GetRequiredService<IClientService>().CloneClient(client.Id, SimType.Esim, ClientStatus.Registered);
+            var stored = await clients.Find(clone.Id);
+            Assert.NotEqual(client.Id, stored.Id);
+            Assert.NotEqual(client.Guid, stored.Guid);
+            Assert.Equal(("Salem", email + "_Junior", "NOT SET", SimType.Esim, ClientStatus.Registered), (stored.FirstName, stored.Email, stored.Password, stored.SimType, stored.Status));
+            Assert.Equal(email, (await clients.Find(client.Id)).Email);
         }
     }
 }
