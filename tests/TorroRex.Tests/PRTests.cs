@@ -37,7 +37,7 @@ namespace TorroRex.Tests
             return "PR" + RandomNumberGenerator.GetInt32(1000000, 9999999);
         }
 
-        private static IFormFile Sheet(params string[][] rows)
+        internal static IFormFile Sheet(params string[][] rows)
         {
             var stream = new MemoryStream();
             using (var book = new XLWorkbook())

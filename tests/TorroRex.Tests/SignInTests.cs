@@ -182,6 +182,13 @@ namespace TorroRex.Tests
             await stores.Delete(store.Id);
             Assert.DoesNotContain(city, (await stores.GetCities()).Items);
             Assert.Equal(KSAExceptionCode.Store.StoreTypeNotFound, (await Assert.ThrowsAsync<KSAException>(() => types.Delete(-1))).Code);
+
+            var header = new[] { "Id", "English Name", "Arabic Name", "Latitude", "Longitude", "English Country", "Arabic Country", "English Region", "Arabic Region", "English City", "Arabic City", "English Operating Time", "Arabic Operating Time", "Store Type Id", "Phone Number", "Email", "Status", "Pickup Location Code", "English Address", "Arabic Address" };
+            var row = new[] { "0", "Kiosk", "كشك", "21.5", "39.2", "KSA", "السعودية", "Makkah", "مكة", city + "J", "جدة", "9-5", "9-5", "1", "512345678", "k@example.com", "Active", "P1", "Tahlia St", "شارع التحلية" };
+            await stores.ImportStores(PRTests.Sheet(header, row), "Clients", 1);
+            Assert.Contains(city + "J", (await stores.GetCities()).Items);
+            header[1] = "Name";
+            Assert.Equal(KSAExceptionCode.WrongImportSheetHeader, (await Assert.ThrowsAsync<KSAException>(() => stores.ImportStores(PRTests.Sheet(header, row), "Clients", 1))).Code);
         }
 
         [Fact]
@@ -236,6 +243,10 @@ namespace TorroRex.Tests
 
             await scope.ServiceProvider.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), PhoneNumber = phone });
             Assert.Equal(KSAExceptionCode.Client.ClientAlreadyExits, (await Assert.ThrowsAsync<KSAException>(() => codes.VerifyAccessCode(new MobilePasscodeModel { PhoneNumber = phone, Passcode = "RB-42" }))).Code);
+
+            var imported = "5" + Random.Shared.Next(10000000, 99999999);
+            await codes.ImportStores(PRTests.Sheet(new[] { "Id", "Passcode", "PhoneNumber", "ExpiryDate", "Status", "RequestedDate", "WasUsed" }, new[] { "0", "RB-7", "966" + imported, "2030-01-01", "ACTIVE", "2026-01-01", "false" }));
+            Assert.Equal(PasscodeVerificationStatus.VALID, (await codes.VerifyAccessCode(new MobilePasscodeModel { PhoneNumber = imported, Passcode = "RB-7" })).VerificationStatus);
         }
 
         [Fact]
