@@ -20,6 +20,7 @@ using System.Linq;
 using System.Text.Json;
 using System.Threading.Tasks;
 using static TorroRex.Common.Extensions.StringExtensions;
+using TorroRex.Common.Extensions;
 using Hangfire;
 using TorroRex.Common.Exceptions;
 
@@ -71,7 +72,7 @@ namespace TorroRex.Services.Services.Orders
 
             if (primaryPlan == null) { throw new KSAException(KSAExceptionCode.Plan.PRIMARY_PLAN_NOT_FOUND); }
 
-            var extraSimInfo = await _extraSimService.GetAllowedExtraSimInfo(clientId.Value, order.MSISDN, language);
+            var extraSimInfo = await _clientService.GetAllowedExtraSimInfo(clientId.Value, order.MSISDN, language);
 
             if (extraSimInfo.AllowedExtraSimCount < order.ExtraDataSims.Count())
                 throw new KSAException(KSAExceptionCode.Order.EXTRA_SIM_EXCEED_COUNT_LIMIT);

@@ -324,6 +324,10 @@ namespace TorroRex.API
             services.AddScoped<IProductService, ProductService>();
             services.AddScoped<IOrderCreator<CreateShopOrderModel, ShopOrderView>, TorroRex.Services.Services.Orders.ShopOrderCreator>();
             services.AddScoped<IOrderCreator<CreateERechargeOrderModel, ERechargeOrderView>, TorroRex.Services.Services.Orders.ERechargeOrderCreator>();
+            services.AddScoped<IOrderCreator<CreateDeliveryOrderModel, SimOrderView>, TorroRex.Services.Services.Orders.SimOrderCreator>();
+            services.AddScoped<IOrderCreator<CreateBlueJuniorOrderModel, SimOrderView>, TorroRex.Services.Services.Orders.BlueJuniorOrderCreator>();
+            services.AddScoped<IOrderCreator<CreateExtraSimOrderModel, SimOrderView>, TorroRex.Services.Services.Orders.ExtraSimOrderCreator>();
+            services.AddScoped<IOrderCreator<CreateSimReplacmentModel, SimOrderView>, TorroRex.Services.Services.Orders.SimReplacementOrderCreator>();
             // Area O2
             services.AddScoped<IEContractService, EContractService>();
             services.AddScoped<IPdfService, PdfService>();

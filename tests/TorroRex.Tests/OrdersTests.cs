@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
@@ -14,10 +15,12 @@ using TorroRex.Entities.API.Models.GlobalSettingsModels;
 using TorroRex.Entities.API.Models.OrderSummaryModels;
 using TorroRex.Entities.API.Models.OTOModels.DTO;
 using TorroRex.Entities.API.Models.OTOModels.RequestModels;
+using TorroRex.Entities.API.Models.PaymentModels.DTO;
 using TorroRex.Entities.API.Models.SmsModels;
 using TorroRex.Entities.API.WebParams;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Enums;
+using TorroRex.Repositories.Base;
 using TorroRex.Repositories.Repositories.Contracts;
 using TorroRex.Services.Base;
 using TorroRex.Services.Services.Contracts;
@@ -307,6 +310,64 @@ namespace TorroRex.Tests
             Assert.Equal(("Phone cover", 2, 25m, "Riyadh"), (view.Purchases.Single().Title, view.Purchases.Single().Quantity, view.Purchases.Single().SubTotalPrice, view.ShippingAddress.City));
             Assert.Equal((product.Id, 25m), (await services.GetPurchaseRepository().GetAll(view.OrderId)).Select(p => (p.ProductId, p.SubTotalPrice)).Single());
             Assert.Equal(KSAExceptionCode.Shop.NoProductsOrderedInShop, (await Assert.ThrowsAsync<KSAException>(() => creator.CreateOrder(new CreateShopOrderModel(), client.Id, ServiceLanguage.English))).Code);
+        }
+
+        // A paid order completed as the payment services complete it: in one serializable unit, through the order factory.
+        private static async Task CompletePaidOrder<T>(IServiceProvider services, IOrderCreator<T, SimOrderView> creator, SimOrderView view, int clientId, decimal amount) where T : class
+        {
+            var payment = await services.GetPaymentRepository().Add(new Payment { ClientId = clientId, AssociatedOrderId = view.OrderId, Amount = amount, Status = PaymentStatus.Paid, CreatedDate = DateTime.UtcNow });
+            using var session = new TransactionSession(services);
+            var uow = session.UnitOfWork;
+            uow.Begin(IsolationLevel.Serializable);
+            var order = await services.GetOtoOrderService().GetFullOrder(view.OrderId);
+            await creator.CompleteOrder(new ConfirmPaymentRequest { PaymentId = payment.Id }, clientId, payment, uow, order, new PaymentDetailsDTO(payment), ServiceLanguage.English);
+        }
+
+        private static (string City, string Item) DeliveryCityAndItem()
+        {
+            var city = "Taif-" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            OTOStandIn.Cities[city] = new OTOStandIn.City(city, 21.27, 40.41, new[] { "9:00AM-1:00PM" }, 5);
+            var item = "SIM-" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            OTOStandIn.Products[item] = new OTOStandIn.Product(item, "sku-" + item, 25);
+            return (city, item);
+        }
+
+        [Fact]
+        public async Task ASimDeliveryOrderIsSentToOtoWhenPaidAndItsSummaryIsMailed()
+        {
+            var (city, item) = DeliveryCityAndItem();
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var client = await AddClient(services);
+            await PlansTests.EnsureSetting(services, SettingsType.ValueToDevideBy, "10000");
+            var plan = await services.GetPrimaryPlanRepository().Add(new PrimaryPlan { OfferingId = "77" + RandomNumberGenerator.GetInt32(100000, 999999), DisplayNameEN = "Go 100", Price = 100, PaymentType = PaymentType.Postpaid });
+            var contract = await services.GetEContractRepository().Add(new EContract { ClientId = client.Id, CreatedAt = DateTime.UtcNow });
+            var msisdn = NewNumber();
+            await services.GetRequiredService<IPickedMsisdnLogRepository>().Add(new PickedMsisdnLog { ClientId = client.Id, Msisdn = msisdn, NumberTier = NumberTiers.Free, IsPick = true }, Guid.NewGuid());
+            var creator = services.GetOrderFactory().GetOrderCreator<CreateDeliveryOrderModel, SimOrderView>();
+
+            var view = await creator.CreateOrder(new CreateDeliveryOrderModel
+            {
+                MSISDN = msisdn, PrimaryPlanId = plan.Id, SimType = SimType.pSIM, DeliveryType = PickupType.HomeDelivery, ItemToBeDeliveredName = item, EContractId = contract.Id,
+                Customer = new RequestCustomer { City = city, District = "Shafa", Address = "King Faisal Road", PostCode = "26513" },
+                Details = new DeliveryOrderDetails { ShippingNotes = "Call first" }
+            }, client.Id, ServiceLanguage.English);
+
+            var placed = await services.GetOtoOrderRepository().Find(view.Id);
+            Assert.Equal((msisdn, plan.Id, item, OrderType.NewLine), (placed.MSISDN, placed.SelectedPlanId.Value, placed.BoughtItemName, placed.Type));
+            Assert.Equal((city, "King Faisal Road"), (await services.GetClientAddressRepository().Find(placed.ClientAddressId.Value)) is var a ? (a.City, a.Street) : default);
+            Assert.Equal(view.Id, (await services.GetEContractRepository().Find(contract.Id)).AssociatedOrderId);
+            Assert.Equal(PaymentType.Postpaid, (await services.GetClientRepository().Find(client.Id)).PaymentType);
+
+            await CompletePaidOrder(services, creator, view, client.Id, 115);
+
+            Assert.Equal((city, "sku-" + item), (OTOStandIn.Orders[view.OrderId].City, OTOStandIn.Orders[view.OrderId].Items.Single().Sku));
+            Assert.Contains("Call first", OTOStandIn.Orders[view.OrderId].Body);
+            Assert.Equal(DeliveryPaymentStatus.Completed, (await services.GetOtoOrderRepository().Find(view.Id)).PaymentStatus);
+            Assert.Equal(ClientStatus.HasOrder, (await services.GetClientRepository().Find(client.Id)).Status);
+            var mail = ReceivedMail(client.Email);
+            Assert.Contains($"Your order ID is {view.OrderId} and will be shortly delivered to you.", mail);
+            Assert.Contains("Go 100 (Deposit fees)", mail);
         }
     }
 }

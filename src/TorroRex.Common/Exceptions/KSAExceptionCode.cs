@@ -219,6 +219,11 @@ namespace TorroRex.Common.Exceptions
         public static readonly Enum EContract_0003 = EContract.EContract_0003;
         public static readonly Enum EContract_0004 = EContract.EContract_0004;
         public static readonly Enum EContract_0006 = EContract.EContract_0006;
+        public static readonly Enum EContract_NotFound = EContract.EContractNotFound;
+        public static readonly Enum Client_InvalidMsisdn = Client.InvalidMsisdn;
+        public static readonly Enum Plan_PlanNotFound = Plan.PlanNotFound;
+        public static readonly Enum Plan_TagNotMatchedWithPlan = Plan.TagNotMatchedWithPlan;
+        public static readonly Enum Order_JuniorMax = Order.JuniorMax;
         public static readonly Enum DownloadFile = Attachment.DownloadFile;
         public static readonly Enum EsimInfo_MsisdnNotRegisteredForClient = EsimInfo.MsisdnNotRegisteredForClient;
 
@@ -729,7 +734,12 @@ namespace TorroRex.Common.Exceptions
             PlanAlreadyExists,
             NewUserPlanNotAllowed,
             Plan_Not_Found,
-            Selected_plan_doesnt_match_the_simtype
+            Selected_plan_doesnt_match_the_simtype,
+            PlanPackageNotMatch,
+            SIMTypeMisMatch,
+            PrimaryPlanNotFound,
+            PRIMARY_PLAN_NOT_FOUND,
+            TagNotMatchedWithPlan
         }
 
         public enum PrireNo
@@ -864,7 +874,8 @@ namespace TorroRex.Common.Exceptions
             EsimReplacementNotAllowedDueToNewOfferingIsNotAvailable,
             NotReadyForActivation,
             PaymentNotCleared,
-            RecentActivationAttempted
+            RecentActivationAttempted,
+            JuniorMax
         }
 
         public enum Ding
@@ -973,7 +984,8 @@ namespace TorroRex.Common.Exceptions
             InvalidCity,
             InvalidName,
             InvalidProvince,
-            InvalidZipcode
+            InvalidZipcode,
+            InvalidOrderAddress
         }
 
         public enum SecondaryLine
@@ -1123,7 +1135,8 @@ namespace TorroRex.Common.Exceptions
             LimitReached = 63004,
             NotGenerated = 63005,
             NotValidMSISDN = 63006,
-            ReferralCode_002
+            ReferralCode_002,
+            ReferralCodeNotFound
         }
 
         public enum AcquisitionPromoCode
@@ -1135,7 +1148,9 @@ namespace TorroRex.Common.Exceptions
             WrongFile = 64005,
             AcquisitionPromoCode_012,
             AddPromoLog,
-            AddPromoCodeLogFailed
+            AddPromoCodeLogFailed,
+            PromoCodeUsedBefore,
+            PromoCodeNotFound
         }
 
         public enum Etisal

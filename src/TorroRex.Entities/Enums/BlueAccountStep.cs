@@ -11,6 +11,7 @@ namespace TorroRex.Entities.Enums
         CancelRequest,
         BenifitSharedCanceled,
         PaymentRelationCanceled,
-        GroupCanceled
+        GroupCanceled,
+        JUNIOR_E_SIM_REVIEW
     }
 }

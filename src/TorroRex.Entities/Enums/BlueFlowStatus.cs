@@ -7,6 +7,8 @@ namespace TorroRex.Entities.Enums
         Success,
         Processing,
         Failure,
-        JuniorApprovalStatus
+        JuniorApprovalStatus,
+        NEW,
+        DEL
     }
 }

@@ -20,6 +20,7 @@ namespace TorroRex.Entities.Enums
         Blue,
         physical,
         eSIM,
-        eSim
+        eSim,
+        pSIM
     }
 }

@@ -69,5 +69,7 @@ namespace TorroRex.Repositories.Base
         public IItemPurchasedRepository ItemPurchasedRepository => new ItemPurchasedRepository(_dataStore);
 
         public IOtoOrderRepository OrderRepository => new OtoOrderRepository(_dataStore);
+
+        public IClientRepository ClientRepository => new ClientRepository(_dataStore);
     }
 }

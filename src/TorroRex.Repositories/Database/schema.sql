@@ -82,6 +82,12 @@ CREATE TABLE IF NOT EXISTS `AppVersion` (
     `OperatingSystem` INT NOT NULL DEFAULT 0
 );
 
+CREATE TABLE IF NOT EXISTS `AssignedPrimaryPlanTag` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `PlanId` INT NOT NULL DEFAULT 0,
+    `TagId` INT NOT NULL DEFAULT 0
+);
+
 CREATE TABLE IF NOT EXISTS `AssignedSecondaryPlanTag` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `PlanId` INT NOT NULL DEFAULT 0,
@@ -622,7 +628,13 @@ CREATE TABLE IF NOT EXISTS `JuniorBlueLog` (
     `JuniorClienId` INT NOT NULL DEFAULT 0,
     `Step` INT NOT NULL DEFAULT 0,
     `OrderId` INT NULL,
-    `ModifyDate` DATETIME(6) NULL
+    `ModifyDate` DATETIME(6) NULL,
+    `CreationDate` DATETIME(6) NULL,
+    `ParentClienId` INT NOT NULL DEFAULT 0,
+    `NewOfferId` TEXT NULL,
+    `OldOfferId` TEXT NULL,
+    `SahredBenfitId` TEXT NULL,
+    `SahredBenfitValue` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `LineTempSuspension` (
@@ -890,7 +902,8 @@ CREATE TABLE IF NOT EXISTS `PortInRequest` (
     `MSISDN` TEXT NULL,
     `Status` INT NOT NULL DEFAULT 0,
     `MNPStatus` INT NULL,
-    `RequestedAt` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6)
+    `RequestedAt` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    `AssociatedOrderId` INT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `PostpondedCreditLimit` (
@@ -954,6 +967,7 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `CRMOfferingId` INT NOT NULL DEFAULT 0,
     `FreeSimCount` INT NOT NULL DEFAULT 0,
     `PaidSimCount` INT NOT NULL DEFAULT 0,
+    `ExtraSimPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
     `IsZeroPackage` TINYINT(1) NOT NULL DEFAULT 0,
     `OldPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
     `HasDiscount` TINYINT(1) NOT NULL DEFAULT 0,

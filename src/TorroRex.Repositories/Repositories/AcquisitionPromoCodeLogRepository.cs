@@ -54,5 +54,11 @@ namespace TorroRex.Repositories.Repositories
         {
             return _dataStore.QueryFirstOrDefault<AcquisitionPromoCodeLog>("SELECT * FROM `AcquisitionPromoCodeLog` WHERE `OrderId` = @orderId ORDER BY `Id` DESC LIMIT 1", new { orderId });
         }
+
+        // The latest log of the code for the number and offer.
+        public Task<AcquisitionPromoCodeLog> Get(string msisdn, string offerId, string promoCode)
+        {
+            return _dataStore.QueryFirstOrDefault<AcquisitionPromoCodeLog>("SELECT * FROM `AcquisitionPromoCodeLog` WHERE `Msisdn` = @msisdn AND `OfferId` = @offerId AND `PromoCode` = @promoCode ORDER BY `Id` DESC LIMIT 1", new { msisdn, offerId, promoCode });
+        }
     }
 }

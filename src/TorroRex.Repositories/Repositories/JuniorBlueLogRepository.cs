@@ -29,6 +29,11 @@ namespace TorroRex.Repositories.Repositories
             return _dataStore.Query<JuniorBlueLog>("SELECT * FROM `JuniorBlueLog` WHERE `ParentMsisdn` = @parentMsisdn AND `Status` <> @status", new { parentMsisdn, status });
         }
 
+        public Task<IEnumerable<JuniorBlueLog>> GetJuniorListNotStatus(int parentClientId, BlueFlowStatus status)
+        {
+            return _dataStore.Query<JuniorBlueLog>("SELECT * FROM `JuniorBlueLog` WHERE `ParentClienId` = @parentClientId AND `Status` <> @status", new { parentClientId, status });
+        }
+
         public Task<IEnumerable<JuniorBlueLog>> ExcludeStatus(BlueFlowStatus status)
         {
             return _dataStore.Query<JuniorBlueLog>("SELECT * FROM `JuniorBlueLog` WHERE `Status` <> @status ORDER BY `Id`", new { status });

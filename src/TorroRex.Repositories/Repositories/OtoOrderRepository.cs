@@ -195,5 +195,34 @@ namespace TorroRex.Repositories.Repositories
             order.PaymentStatus = DeliveryPaymentStatus.COMPLETED;
             return _dataStore.Execute("UPDATE `OtoOrder` SET `PaymentStatus` = @PaymentStatus WHERE `Id` = @Id", new { order.PaymentStatus, order.Id });
         }
+
+        public Task<OtoOrder> GetExistingSIMOrder(int clientId, CreateDeliveryOrderModel order)
+        {
+            return FilterDuplicatedOrder(clientId, order);
+        }
+
+        // The same junior order of the same client (number, plans and SIM) that is not paid yet.
+        public Task<OtoOrder> GetExistingSIMJuniorOrder(int clientId, CreateBlueJuniorOrderModel order)
+        {
+            return _dataStore.QueryFirstOrDefault<OtoOrder>(
+                "SELECT * FROM `OtoOrder` WHERE `ClientId` = @clientId AND `Type` = @type AND `MSISDN` = @msisdn AND `SelectedPlanId` = @primaryPlanId "
+                + "AND `SecondaryPlanId` <=> @secondaryPlanId AND `SimType` = @simType AND (`PaymentStatus` IS NULL OR `PaymentStatus` = @unpaid) ORDER BY `Id` DESC LIMIT 1",
+                new
+                {
+                    clientId,
+                    type = OrderType.JUNIOR,
+                    msisdn = order.MSISDN,
+                    primaryPlanId = order.PrimaryPlanId,
+                    secondaryPlanId = order.SecondaryPlanId,
+                    simType = order.SimType,
+                    unpaid = DeliveryPaymentStatus.Unpaid
+                });
+        }
+
+        // The client's orders that deliver a SIM.
+        public Task<IEnumerable<OtoOrder>> GetClientSimOrders(int clientId)
+        {
+            return _dataStore.Query<OtoOrder>("SELECT * FROM `OtoOrder` WHERE `ClientId` = @clientId AND `Type` IN @types ORDER BY `Id`", new { clientId, types = SimOrderTypes });
+        }
     }
 }

@@ -69,5 +69,15 @@ namespace TorroRex.Repositories.Repositories
         {
             return _dataStore.QueryFirstOrDefault<Payment>("SELECT * FROM `Payment` WHERE `AssociatedOrderId` = @associatedOrderId ORDER BY `Id` DESC LIMIT 1", new { associatedOrderId });
         }
+
+        private static readonly PaymentStatus[] OngoingOrCompleted = { PaymentStatus.Pending, PaymentStatus.WAITING, PaymentStatus.Initiated, PaymentStatus.Unconfirmed, PaymentStatus.Processing,
+            PaymentStatus.Paid, PaymentStatus.SUCCESS, PaymentStatus.Succeeded, PaymentStatus.Success, PaymentStatus.Completed, PaymentStatus.Cleared };
+
+        // The payments of the orders that are still going on or went through.
+        public Task<IEnumerable<Payment>> GetOngoingOrCompleted(IEnumerable<string> associatedOrderIds)
+        {
+            return _dataStore.Query<Payment>("SELECT * FROM `Payment` WHERE `AssociatedOrderId` IN @associatedOrderIds AND `Status` IN @statuses ORDER BY `Id`",
+                new { associatedOrderIds = associatedOrderIds.ToList(), statuses = OngoingOrCompleted.Select(s => (int)s).ToArray() });
+        }
     }
 }

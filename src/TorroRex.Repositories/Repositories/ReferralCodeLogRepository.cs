@@ -38,5 +38,11 @@ namespace TorroRex.Repositories.Repositories
         {
             return _dataStore.QueryFirstOrDefault<ReferralCodeLog>("SELECT * FROM `ReferralCodeLog` WHERE `OrderId` = @orderId ORDER BY `Id` DESC LIMIT 1", new { orderId });
         }
+
+        // The latest log of the code applied to the referred number and offer.
+        public Task<ReferralCodeLog> Get(string referredMsisdn, string offerId, string code)
+        {
+            return _dataStore.QueryFirstOrDefault<ReferralCodeLog>("SELECT * FROM `ReferralCodeLog` WHERE `ReferredClientMsisdn` = @referredMsisdn AND `OfferId` = @offerId AND `RefferalCode` = @code ORDER BY `Id` DESC LIMIT 1", new { referredMsisdn, offerId, code });
+        }
     }
 }

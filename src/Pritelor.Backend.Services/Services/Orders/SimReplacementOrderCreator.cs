@@ -210,7 +210,7 @@ namespace TorroRex.Services.Services.Orders
                 if (placeDeliveryOrderRequest != null)
                 {
                     await _otoOrderRepository.Find(order.Base.Id);
-                    await _deliveryService.PlaceDeliveryOrder(placeDeliveryOrderRequest, order.Base);
+                    await _deliveryService.PlaceDeliveryOrder(placeDeliveryOrderRequest, order.Base, null);
                     _logger.LogTrace("Delivery request was formed");
                     BackgroundJob.Enqueue(() => SendEmail(order.Base, language, client, store));
                 }

@@ -1,3 +1,6 @@
+using TorroRex.Entities.API.Models.OTOModels.DTO;
+using TorroRex.Entities.API.Models.OTOModels.RequestModels;
+
 namespace TorroRex.Entities.Database.Models
 {
     public class ClientAddress
@@ -14,5 +17,33 @@ namespace TorroRex.Entities.Database.Models
         public bool IsDefault { get; set; }
         public bool IsNationalAddress { get; set; }
         public bool IsDeleted { get; set; }
+
+        public ClientAddress()
+        {
+        }
+
+        public ClientAddress(int clientId, CreateDeliveryOrderModel order) : this(clientId, order.Customer)
+        {
+        }
+
+        public ClientAddress(int clientId, CreateExtraSimOrderModel order) : this(clientId, order.Customer)
+        {
+        }
+
+        public ClientAddress(int clientId, CreateSimReplacmentModel order) : this(clientId, order.Customer)
+        {
+        }
+
+        // The address the order is delivered to becomes the client's shipping address.
+        private ClientAddress(int clientId, RequestCustomer customer)
+        {
+            ClientId = clientId;
+            Name = customer?.Name;
+            City = customer?.City;
+            Province = customer?.District;
+            Street = customer?.Address;
+            PostCode = customer?.PostCode;
+            IsDefault = true;
+        }
     }
 }

@@ -16,5 +16,15 @@ namespace TorroRex.Entities.Database.Models
         public int? OrderId { get; set; }
 
         public DateTime? ModifyDate { get; set; }
+
+        public DateTime? CreationDate { get; set; }
+        public int ParentClienId { get; set; }
+        public string NewOfferId { get; set; }
+        public string OldOfferId { get; set; }
+        public string SahredBenfitId { get; set; }
+        public string SahredBenfitValue { get; set; }
+
+        // The order is kept as OrderId.
+        public int OtoOrderId { set => OrderId = value; }
     }
 }

@@ -55,6 +55,8 @@ namespace TorroRex.Entities.Database.Models
 
         public int FreeSimCount { get; set; }
         public int PaidSimCount { get; set; }
+        public int SimCount => FreeSimCount + PaidSimCount;
+        public decimal ExtraSimPrice { get; set; }
 
         public bool IsZeroPackage { get; set; }
 

@@ -23,5 +23,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task<AcquisitionPromoCodeLog> GetLastLogByPromoCodeAndStatus(string promoCode, int status);
 
         Task<AcquisitionPromoCodeLog> GetPromoLogByOrder(int orderId);
+
+        Task<AcquisitionPromoCodeLog> Get(string msisdn, string offerId, string promoCode);
     }
 }

@@ -11,6 +11,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task<JuniorBlueLog> GetByJuniorMsisdn(string juniorMsisdn);
         Task<JuniorBlueLog> GetByParentMSDIDN(string parentMsisdn, BlueFlowStatus status);
         Task<IEnumerable<JuniorBlueLog>> GetJuniorListNotStatus(string parentMsisdn, BlueFlowStatus status);
+        Task<IEnumerable<JuniorBlueLog>> GetJuniorListNotStatus(int parentClientId, BlueFlowStatus status);
 
         Task<IEnumerable<JuniorBlueLog>> ExcludeStatus(BlueFlowStatus status);
 

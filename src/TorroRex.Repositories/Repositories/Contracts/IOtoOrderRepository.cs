@@ -45,5 +45,11 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task<OtoOrder> GetOrderWithBlueJunior(int orderId);
 
         Task CompleteOrder(OtoOrder order);
+
+        Task<OtoOrder> GetExistingSIMOrder(int clientId, CreateDeliveryOrderModel order);
+
+        Task<OtoOrder> GetExistingSIMJuniorOrder(int clientId, CreateBlueJuniorOrderModel order);
+
+        Task<IEnumerable<OtoOrder>> GetClientSimOrders(int clientId);
     }
 }

@@ -20,5 +20,6 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task<RecurringPaymentData> GetRecurringPaymentData(int paymentId);
 
         Task<Payment> GetByOrderId(string associatedOrderId);
+        Task<IEnumerable<Payment>> GetOngoingOrCompleted(IEnumerable<string> associatedOrderIds);
     }
 }

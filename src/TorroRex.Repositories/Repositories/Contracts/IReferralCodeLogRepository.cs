@@ -17,5 +17,7 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task<ReferralCodeLog> GetLogByOrderAndPromo(int orderId, string code);
 
         Task<ReferralCodeLog> GetLogByOrder(int orderId);
+
+        Task<ReferralCodeLog> Get(string referredMsisdn, string offerId, string code);
     }
 }

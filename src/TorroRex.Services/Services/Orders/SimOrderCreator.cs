@@ -200,7 +200,7 @@ public SimOrderCreator(IServiceProvider serviceProvider) : base(serviceProvider)
                     else 
                     {
                         // check in the old system
-                        var oldpromoCode = await _PromoLogRepository.GetLastLogByPromoCodeAndStatus(order.Code, AcquisitionPromoCodeStatus.Used);
+                        var oldpromoCode = await _PromoLogRepository.GetLastLogByPromoCodeAndStatus(order.Code, (int)AcquisitionPromoCodeStatus.Used);
 
                         if (oldpromoCode != null)
                         {

@@ -10,6 +10,7 @@ namespace TorroRex.Entities.API.Models.ExtraSimModels
         public decimal JuniorSimPrice { get; set; }
         public string MSISDN { get; set; }
         public int ExtraSimsCount { get; set; }
+        public int AllowedExtraSimCount { get; set; }
         public int JuniorSimsCount { get; set; }
         public string MultiSimPlanOfferingId { get; set; }
         public string JuniorSimPlanOfferingId { get; set; }
@@ -24,6 +25,7 @@ namespace TorroRex.Entities.API.Models.ExtraSimModels
             : this(msisdn, juniorSimsCount, juniorSimPrimaryPlan, language)
         {
             ExtraSimsCount = extraSimsCount;
+            AllowedExtraSimCount = mainSimPrimaryPlan.SimCount > extraSimsCount ? mainSimPrimaryPlan.SimCount - extraSimsCount : 0;
             FreeSimCount = mainSimPrimaryPlan.FreeSimCount > extraSimsCount ? mainSimPrimaryPlan.FreeSimCount - extraSimsCount : 0;
             ExtraSimPrice = multiSimPrimaryPlan?.Price ?? 0;
             MultiSimPlanOfferingId = multiSimPrimaryPlan?.OfferingId;

@@ -12,5 +12,6 @@ namespace TorroRex.Entities.API.Models.Portability
         public TorroRex.Entities.Enums.NumberPortingStatus Status { get; set; }
         public TorroRex.Entities.Enums.MNPStatus? MNPStatus { get; set; }
         public DateTime RequestedAt { get; set; }
+        public int? AssociatedOrderId { get; set; }
     }
 }

@@ -1,3 +1,5 @@
+using System.Threading.Tasks;
+using TorroRex.Entities.Database;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Repositories.Base.Contracts;
 
@@ -5,5 +7,7 @@ namespace TorroRex.Repositories.Repositories.Contracts.Plans
 {
     public interface IPlanTagRepository : IBaseRepository<PlanTag>
     {
+        Task<AssignedPrimaryPlanTag> GetAssignedPrimaryPlanTag(int planId);
+        Task<AssignedSecondaryPlanTag> GetAssignedSecondaryPlanTag(int planId);
     }
 }

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using TorroRex.Entities.API.Models.OTOModels.RequestModels;
+using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Enums;
 
 namespace TorroRex.Entities.API.Models.OTOModels.DTO
@@ -11,5 +13,14 @@ namespace TorroRex.Entities.API.Models.OTOModels.DTO
         public SimType SimType { get; set; }
         public PickupType DeliveryType { get; set; }
         public RequestCustomer Customer { get; set; }
+        public DeliveryOrderDetails Details { get; set; }
+        public int? StoreId { get; set; }
+        public string ItemToBeDeliveredName { get; set; }
+        public string ICCID { get; set; }
+        public string GeneratedOtoOrderId { get; set; }
+        public int EContractId { get; set; }
+        public bool IsMNP { get; set; }
+        public string Code { get; set; }
+        public List<ExtraDataSimRequest> ExtraDataSims { get; set; }
     }
 }

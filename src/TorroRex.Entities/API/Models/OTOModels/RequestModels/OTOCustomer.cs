@@ -23,6 +23,11 @@ namespace TorroRex.Entities.API.Models.OTOModels.RequestModels
             };
         }
 
+        public static OTOCustomer FromClientAddress(ClientAddress address)
+        {
+            return FromClientAddress(address == null ? null : new ClientAddressDTO(address));
+        }
+
         public static OTOCustomer FromStore(Store store)
         {
             return new OTOCustomer
