@@ -8,6 +8,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using ClosedXML.Excel;
+using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
 using TorroRex.Common.Exceptions;
 using TorroRex.Entities.API.Models.EmailModels;
@@ -340,7 +341,8 @@ namespace TorroRex.Tests
             var services = scope.ServiceProvider;
             var client = await AddClient(services);
             await PlansTests.EnsureSetting(services, SettingsType.ValueToDevideBy, "10000");
-            var plan = await services.GetPrimaryPlanRepository().Add(new PrimaryPlan { OfferingId = "77" + RandomNumberGenerator.GetInt32(100000, 999999), DisplayNameEN = "Go 100", Price = 100, PaymentType = PaymentType.Postpaid });
+            var plan = await services.GetPrimaryPlanRepository().Add(new PrimaryPlan { OfferingId = NewOfferingId(), DisplayNameEN = "Go 100", Price = 100, PaymentType = PaymentType.Postpaid });
+            services.GetRequiredService<IMemoryCache>().Remove("Client:client-primary-plans-all");
             var contract = await services.GetEContractRepository().Add(new EContract { ClientId = client.Id, CreatedAt = DateTime.UtcNow });
             var msisdn = NewNumber();
             await services.GetRequiredService<IPickedMsisdnLogRepository>().Add(new PickedMsisdnLog { ClientId = client.Id, Msisdn = msisdn, NumberTier = NumberTiers.Free, IsPick = true }, Guid.NewGuid());
@@ -368,6 +370,83 @@ namespace TorroRex.Tests
             var mail = ReceivedMail(client.Email);
             Assert.Contains($"Your order ID is {view.OrderId} and will be shortly delivered to you.", mail);
             Assert.Contains("Go 100 (Deposit fees)", mail);
+        }
+
+        // A line of the Huawei BSS on the plan, as a client's main SIM.
+        private static string AddLine(PrimaryPlan plan)
+        {
+            var number = NewNumber();
+            var customer = HuaweiStandIn.Store.AddCustomer(new HuaweiCustomer { FirstName = "Sara", LastName = "Ali", IdType = "1", IdNum = Guid.NewGuid().ToString("N") });
+            var subscriber = HuaweiStandIn.Store.AddSubscriber(new HuaweiSubscriber { ServiceNumber = number, CustId = customer.CustId, ICCID = "8996601" + number, PrimaryOfferingId = plan.OfferingId });
+            subscriber.Offerings.Add(new HuaweiOffering { OfferingId = plan.OfferingId, Primary = true, PurchaseSeq = 1 });
+            return number;
+        }
+
+        private static string NewOfferingId()
+        {
+            return "77" + RandomNumberGenerator.GetInt32(100000, 999999);
+        }
+
+        [Fact]
+        public async Task AnExtraSimOrderGivesThePlansFreeSimsFirstThenChargesTheMultiSimPriceAndShipsThemAllWhenPaid()
+        {
+            var (city, item) = DeliveryCityAndItem();
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var plans = services.GetPrimaryPlanRepository();
+            var plan = await plans.Add(new PrimaryPlan { OfferingId = NewOfferingId(), NameEN = "Go 200", Price = 200, PaymentType = PaymentType.Prepaid, FreeSimCount = 1, PaidSimCount = 1 });
+            await plans.Add(new PrimaryPlan { OfferingId = NewOfferingId(), NameEN = "Multi SIM", Price = 30, PaymentType = PaymentType.Prepaid, IsMultiSimPlan = true });
+            services.GetRequiredService<IMemoryCache>().Remove("Client:client-primary-plans-all");
+            var client = await AddClient(services);
+            var line = AddLine(plan);
+            var creator = services.GetOrderFactory().GetOrderCreator<CreateExtraSimOrderModel, SimOrderView>();
+            var sims = new[] { NewNumber(), NewNumber() };
+
+            var view = await creator.CreateOrder(new CreateExtraSimOrderModel
+            {
+                MSISDN = line, PrimaryPlanId = plan.Id, SimType = SimType.Physic, DeliveryType = PickupType.Delivery, ItemToBeDeliveredName = item,
+                Customer = new RequestCustomer { City = city, District = "Shafa", Address = "King Faisal Road" },
+                ExtraDataSims = sims.Select(n => new ExtraDataSimRequest { MSISDN = n, SimType = SimType.Physical }).ToList()
+            }, client.Id, ServiceLanguage.English);
+
+            Assert.Equal(OrderType.ExtraSim, (await services.GetOtoOrderRepository().Find(view.Id)).Type);
+            var extra = (await services.GetExtraSimOtoOrderRepository().FindByOtoOrderId(view.Id)).OrderBy(e => e.Id).ToList();
+            Assert.Equal(new[] { (sims[0], 0m), (sims[1], 30m) }, extra.Select(e => (e.Msisdn, e.Price.Value)));
+
+            await CompletePaidOrder(services, creator, view, client.Id, 30);
+
+            Assert.Equal(new[] { "sku-" + item, "sku-" + item, "sku-" + item }, OTOStandIn.Orders[view.OrderId].Items.Select(i => i.Sku));
+            Assert.Equal(DeliveryPaymentStatus.Completed, (await services.GetOtoOrderRepository().Find(view.Id)).PaymentStatus);
+        }
+
+        [Fact]
+        public async Task ABlueJuniorOrderTakesAnESimAndLogsTheJuniorForReviewUpToThePlansJuniorCount()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var plans = services.GetPrimaryPlanRepository();
+            var blue = await plans.Add(new PrimaryPlan { OfferingId = NewOfferingId(), NameEN = "Blue", Price = 300, PaymentType = PaymentType.Postpaid, IsBlue = true, AllowedJuniorCount = 1 });
+            var junior = await plans.Add(new PrimaryPlan { OfferingId = NewOfferingId(), NameEN = "Junior", Price = 50, PaymentType = PaymentType.Postpaid, IsJuniorPlan = true });
+            var line = AddLine(blue);
+            var parent = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), PhoneNumber = line, FirstName = "Sara", LastName = "Ali", Email = NewAddress(), IsNewPool = true });
+            await services.GetClientMsisdnRepository().Add(new ClientMsisdn { ClientId = parent.Id, PhoneNumber = line });
+            var iccid = "8996609" + RandomNumberGenerator.GetInt32(100000000, 999999999);
+            HuaweiStandIn.Store.Sims[iccid] = new HuaweiSim { ICCID = iccid, IMSI = "42005" + iccid.Substring(9), IsEsim = true };
+            var contract = await services.GetEContractRepository().Add(new EContract { ClientId = parent.Id, CreatedAt = DateTime.UtcNow });
+            var creator = services.GetOrderFactory().GetOrderCreator<CreateBlueJuniorOrderModel, SimOrderView>();
+            CreateBlueJuniorOrderModel Order() => new CreateBlueJuniorOrderModel { MSISDN = NewNumber(), PrimaryPlanId = junior.Id, SimType = SimType.EMBEDDED, EContractId = contract.Id };
+
+            var view = await creator.CreateOrder(Order(), parent.Id, ServiceLanguage.English);
+
+            var placed = await services.GetOtoOrderRepository().Find(view.Id);
+            Assert.Equal((OrderType.JUNIOR, iccid, view.Id), (placed.Type, placed.ICCID, (await services.GetEContractRepository().Find(contract.Id)).AssociatedOrderId));
+
+            await CompletePaidOrder(services, creator, view, parent.Id, 50);
+
+            Assert.Equal(DeliveryPaymentStatus.COMPLETED, (await services.GetOtoOrderRepository().Find(view.Id)).PaymentStatus);
+            var log = await services.GetJuniorBlueLogRepository().GetByOrderId(view.Id);
+            Assert.Equal((view.MSISDN, line, parent.Id, junior.OfferingId, BlueFlowStatus.NEW, BlueAccountStep.JUNIOR_E_SIM_REVIEW), (log.JuniorMsisdn, log.ParentMsisdn, log.ParentClienId, log.NewOfferId, log.Status, log.Step));
+            Assert.Equal(KSAExceptionCode.Order_JuniorMax, (await Assert.ThrowsAsync<KSAException>(() => creator.CreateOrder(Order(), parent.Id, ServiceLanguage.English))).Code);
         }
     }
 }
