@@ -448,5 +448,36 @@ namespace TorroRex.Tests
             Assert.Equal((view.MSISDN, line, parent.Id, junior.OfferingId, BlueFlowStatus.NEW, BlueAccountStep.JUNIOR_E_SIM_REVIEW), (log.JuniorMsisdn, log.ParentMsisdn, log.ParentClienId, log.NewOfferId, log.Status, log.Step));
             Assert.Equal(KSAExceptionCode.Order_JuniorMax, (await Assert.ThrowsAsync<KSAException>(() => creator.CreateOrder(Order(), parent.Id, ServiceLanguage.English))).Code);
         }
+
+        [Fact]
+        public async Task ASimReplacementOfAnESimByAPhysicalSimMovesTheOrderToTheReplacementPlanAndShipsTheSimWhenPaid()
+        {
+            var (city, item) = DeliveryCityAndItem();
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var plans = services.GetPrimaryPlanRepository();
+            var esimPlan = await plans.Add(new PrimaryPlan { OfferingId = NewOfferingId(), NameEN = "Go eSIM", Price = 100, PaymentType = PaymentType.Prepaid, HasESim = true });
+            var simPlan = await plans.Add(new PrimaryPlan { OfferingId = NewOfferingId(), NameEN = "Go SIM", Price = 100, PaymentType = PaymentType.Prepaid });
+            await services.GetPlanReplacementRepository().Add(new PlanReplacement { OldOfferingId = esimPlan.OfferingId, NewOfferingId = simPlan.OfferingId });
+            services.GetRequiredService<IMemoryCache>().Remove("Client:client-primary-plans-all");
+            var client = await AddClient(services);
+            await services.GetClientMsisdnRepository().Add(new ClientMsisdn { ClientId = client.Id, PhoneNumber = client.PhoneNumber, SimType = SimType.eSIM });
+            var creator = services.GetOrderFactory().GetOrderCreator<CreateSimReplacmentModel, SimOrderView>();
+
+            var view = await creator.CreateOrder(new CreateSimReplacmentModel
+            {
+                MSISDN = client.PhoneNumber, PrimaryPlanId = esimPlan.Id, SimType = SimType.Physical, DeliveryType = PickupType.Delivery, ItemToBeDeliveredName = item,
+                Customer = new RequestCustomer { City = city, District = "Shafa", Address = "King Faisal Road" }
+            }, client.Id, ServiceLanguage.English);
+
+            var placed = await services.GetOtoOrderRepository().Find(view.Id);
+            Assert.Equal((OrderType.SimReplacement, simPlan.Id), (placed.Type, placed.SelectedPlanId.Value));
+            Assert.True((await services.GetClientAddressRepository().Find(placed.ClientAddressId.Value)).IsDefault);
+
+            await CompletePaidOrder(services, creator, view, client.Id, 25);
+
+            Assert.Equal((city, "sku-" + item), (OTOStandIn.Orders[view.OrderId].City, OTOStandIn.Orders[view.OrderId].Items.Single().Sku));
+            Assert.Equal(DeliveryPaymentStatus.Completed, (await services.GetOtoOrderRepository().Find(view.Id)).PaymentStatus);
+        }
     }
 }
