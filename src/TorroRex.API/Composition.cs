@@ -331,6 +331,10 @@ namespace TorroRex.API
             services.AddScoped<IOrderCreator<CreatePortInOrderModel, SimOrderView>, TorroRex.Services.Services.Orders.PortInOrderCreator>();
             services.AddScoped<IOrderCreator<CreateInvoiceOrderModel, InvoiceOrderView>, TorroRex.Services.Services.Orders.InvoiceOrderCreator>();
             services.AddScoped<IOrderCreator<RechargeOrderModel, ERechargeOrderView>, TorroRex.Services.Services.Orders.RechargeOrderCreatorAnyAmount>();
+            services.AddScoped<IOrderCreator<CreateDeliveryOrderModel, SimOrderView>, TorroRex.Services.Services.Orders.SimOrderCreator>();
+            services.AddScoped<IOrderCreator<CreateBlueJuniorOrderModel, SimOrderView>, TorroRex.Services.Services.Orders.BlueJuniorOrderCreator>();
+            services.AddScoped<IOrderCreator<CreateExtraSimOrderModel, SimOrderView>, TorroRex.Services.Services.Orders.ExtraSimOrderCreator>();
+            services.AddScoped<IOrderCreator<CreateSimReplacmentModel, SimOrderView>, TorroRex.Services.Services.Orders.SimReplacementOrderCreator>();
             // Area O2
             services.AddScoped<IEContractService, EContractService>();
             services.AddScoped<IPdfService, PdfService>();

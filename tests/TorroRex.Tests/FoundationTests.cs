@@ -34,9 +34,9 @@ namespace TorroRex.Tests
         {
             Assert.ThrowsAny<Exception>(() => new ServiceCollection().AddSmppLicense());
 
+            // Resolved from the fixture's own provider: a second one would take over Hangfire's static logger and storage.
             var services = new ServiceCollection().AddBackEnd(_fixture.Configuration);
-            using var provider = services.BuildServiceProvider(new ServiceProviderOptions { ValidateScopes = true, ValidateOnBuild = true });
-            using var scope = provider.CreateScope();
+            using var scope = _fixture.Scope();
             foreach (var descriptor in services.Where(d => !d.ServiceType.IsGenericTypeDefinition))
             {
                 Assert.NotNull(scope.ServiceProvider.GetService(descriptor.ServiceType));

@@ -265,7 +265,7 @@ namespace TorroRex.Tests
             var ar = services.GetArHuaweiService();
             string number = NewNumber(), friend = NewNumber();
             var plan = await Plan(services, PaymentType.Prepaid);
-            var coins = await EnsureFreeUnit(services, "C_60001", 100);
+            var coins = await EnsureFreeUnit(services, "C_60001", 1);
             var line = SeedOn(number, plan);
             line.Balance = 1000000;
             line.FreeUnits["C_60001"] = 30 * coins.Division;

@@ -1,20 +1,22 @@
-using System;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
-using System.Text;
 using System.Text.RegularExpressions;
+using System.Text;
 using System.Threading.Tasks;
+using System;
 using ClosedXML.Excel;
+using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
 using TorroRex.Common.Exceptions;
 using TorroRex.Common.Extensions;
 using TorroRex.Entities.API.Models.EmailModels;
 using TorroRex.Entities.API.Models.GlobalSettingsModels;
-using TorroRex.Entities.API.Models.OrderSummaryModels;
 using TorroRex.Entities.API.Models.OTOModels.DTO;
 using TorroRex.Entities.API.Models.OTOModels.RequestModels;
+using TorroRex.Entities.API.Models.OrderSummaryModels;
 using TorroRex.Entities.API.Models.PaymentModels.DTO;
 using TorroRex.Entities.API.Models.PaymentModels.Requests;
 using TorroRex.Entities.API.Models.Portability;
@@ -437,6 +439,162 @@ namespace TorroRex.Tests
             Assert.False(OTOStandIn.Orders.ContainsKey(view.OrderId));
             var sms = string.Concat(SmscStandIn.Received.Where(m => m.To == "966" + client.PhoneNumber).Select(m => m.Text));
             Assert.StartsWith($"Your order {view.OrderId} has been successfully placed. Please download and check the app", sms);
+        }
+
+        private static (string City, string Item) DeliveryCityAndItem()
+        {
+            var city = "Taif-" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            OTOStandIn.Cities[city] = new OTOStandIn.City(city, 21.27, 40.41, new[] { "9:00AM-1:00PM" }, 5);
+            var item = "SIM-" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            OTOStandIn.Products[item] = new OTOStandIn.Product(item, "sku-" + item, 25);
+            return (city, item);
+        }
+
+        [Fact]
+        public async Task ASimDeliveryOrderIsSentToOtoWhenPaidAndItsSummaryIsMailed()
+        {
+            var (city, item) = DeliveryCityAndItem();
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var client = await AddClient(services);
+            await PlansTests.EnsureSetting(services, SettingsType.ValueToDevideBy, "10000");
+            var plan = await services.GetPrimaryPlanRepository().Add(new PrimaryPlan { OfferingId = NewOfferingId(), DisplayNameEN = "Go 100", Price = 100, PaymentType = PaymentType.Postpaid });
+            services.GetRequiredService<IMemoryCache>().Remove("Client:client-primary-plans-all");
+            var contract = await services.GetEContractRepository().Add(new EContract { ClientId = client.Id, CreatedAt = DateTime.UtcNow });
+            var msisdn = NewNumber();
+            await services.GetRequiredService<IPickedMsisdnLogRepository>().Add(new PickedMsisdnLog { ClientId = client.Id, Msisdn = msisdn, NumberTier = NumberTiers.Free, IsPick = true }, Guid.NewGuid());
+            var creator = services.GetOrderFactory().GetOrderCreator<CreateDeliveryOrderModel, SimOrderView>();
+
+            var view = await creator.CreateOrder(new CreateDeliveryOrderModel
+            {
+                MSISDN = msisdn, PrimaryPlanId = plan.Id, SimType = SimType.pSIM, DeliveryType = PickupType.HomeDelivery, ItemToBeDeliveredName = item, EContractId = contract.Id,
+                Customer = new RequestCustomer { City = city, District = "Shafa", Address = "King Faisal Road", PostCode = "26513" },
+                Details = new DeliveryOrderDetails { ShippingNotes = "Call first" }
+            }, client.Id, ServiceLanguage.English);
+
+            var placed = await services.GetOtoOrderRepository().Find(view.Id);
+            Assert.Equal((msisdn, plan.Id, item, OrderType.NewLine), (placed.MSISDN, placed.SelectedPlanId.Value, placed.BoughtItemName, placed.Type));
+            Assert.Equal((city, "King Faisal Road"), (await services.GetClientAddressRepository().Find(placed.ClientAddressId.Value)) is var a ? (a.City, a.Street) : default);
+            Assert.Equal(view.Id, (await services.GetEContractRepository().Find(contract.Id)).AssociatedOrderId);
+            Assert.Equal(PaymentType.Postpaid, (await services.GetClientRepository().Find(client.Id)).PaymentType);
+
+            await CompletePaidOrder(services, creator, view.OrderId, client.Id, 115);
+
+            Assert.Equal((city, "sku-" + item), (OTOStandIn.Orders[view.OrderId].City, OTOStandIn.Orders[view.OrderId].Items.Single().Sku));
+            Assert.Contains("Call first", OTOStandIn.Orders[view.OrderId].Body);
+            Assert.Equal(DeliveryPaymentStatus.Completed, (await services.GetOtoOrderRepository().Find(view.Id)).PaymentStatus);
+            Assert.Equal(ClientStatus.HasOrder, (await services.GetClientRepository().Find(client.Id)).Status);
+            var mail = ReceivedMail(client.Email);
+            Assert.Contains($"Your order ID is {view.OrderId} and will be shortly delivered to you.", mail);
+            Assert.Contains("Go 100 (Deposit fees)", mail);
+        }
+
+        // A line of the Huawei BSS on the plan, as a client's main SIM.
+        private static string AddLine(PrimaryPlan plan)
+        {
+            var number = NewNumber();
+            var customer = HuaweiStandIn.Store.AddCustomer(new HuaweiCustomer { FirstName = "Sara", LastName = "Ali", IdType = "1", IdNum = Guid.NewGuid().ToString("N") });
+            var subscriber = HuaweiStandIn.Store.AddSubscriber(new HuaweiSubscriber { ServiceNumber = number, CustId = customer.CustId, ICCID = "8996601" + number, PrimaryOfferingId = plan.OfferingId });
+            subscriber.Offerings.Add(new HuaweiOffering { OfferingId = plan.OfferingId, Primary = true, PurchaseSeq = 1 });
+            return number;
+        }
+
+        private static string NewOfferingId()
+        {
+            return "77" + RandomNumberGenerator.GetInt32(100000, 999999);
+        }
+
+        [Fact]
+        public async Task AnExtraSimOrderGivesThePlansFreeSimsFirstThenChargesTheMultiSimPriceAndShipsThemAllWhenPaid()
+        {
+            var (city, item) = DeliveryCityAndItem();
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var plans = services.GetPrimaryPlanRepository();
+            var plan = await plans.Add(new PrimaryPlan { OfferingId = NewOfferingId(), NameEN = "Go 200", Price = 200, PaymentType = PaymentType.Prepaid, FreeSimCount = 1, PaidSimCount = 1 });
+            await plans.Add(new PrimaryPlan { OfferingId = NewOfferingId(), NameEN = "Multi SIM", Price = 30, PaymentType = PaymentType.Prepaid, IsMultiSimPlan = true });
+            services.GetRequiredService<IMemoryCache>().Remove("Client:client-primary-plans-all");
+            var client = await AddClient(services);
+            var line = AddLine(plan);
+            var creator = services.GetOrderFactory().GetOrderCreator<CreateExtraSimOrderModel, SimOrderView>();
+            var sims = new[] { NewNumber(), NewNumber() };
+
+            var view = await creator.CreateOrder(new CreateExtraSimOrderModel
+            {
+                MSISDN = line, PrimaryPlanId = plan.Id, SimType = SimType.Physic, DeliveryType = PickupType.Delivery, ItemToBeDeliveredName = item,
+                Customer = new RequestCustomer { City = city, District = "Shafa", Address = "King Faisal Road" },
+                ExtraDataSims = sims.Select(n => new ExtraDataSimRequest { MSISDN = n, SimType = SimType.Physical }).ToList()
+            }, client.Id, ServiceLanguage.English);
+
+            Assert.Equal(OrderType.ExtraSim, (await services.GetOtoOrderRepository().Find(view.Id)).Type);
+            var extra = (await services.GetExtraSimOtoOrderRepository().FindByOtoOrderId(view.Id)).OrderBy(e => e.Id).ToList();
+            Assert.Equal(new[] { (sims[0], 0m), (sims[1], 30m) }, extra.Select(e => (e.Msisdn, e.Price.Value)));
+
+            await CompletePaidOrder(services, creator, view.OrderId, client.Id, 30);
+
+            Assert.Equal(new[] { "sku-" + item, "sku-" + item, "sku-" + item }, OTOStandIn.Orders[view.OrderId].Items.Select(i => i.Sku));
+            Assert.Equal(DeliveryPaymentStatus.Completed, (await services.GetOtoOrderRepository().Find(view.Id)).PaymentStatus);
+        }
+
+        [Fact]
+        public async Task ABlueJuniorOrderTakesAnESimAndLogsTheJuniorForReviewUpToThePlansJuniorCount()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var plans = services.GetPrimaryPlanRepository();
+            var blue = await plans.Add(new PrimaryPlan { OfferingId = NewOfferingId(), NameEN = "Blue", Price = 300, PaymentType = PaymentType.Postpaid, IsBlue = true, AllowedJuniorCount = 1 });
+            var junior = await plans.Add(new PrimaryPlan { OfferingId = NewOfferingId(), NameEN = "Junior", Price = 50, PaymentType = PaymentType.Postpaid, IsJuniorPlan = true });
+            var line = AddLine(blue);
+            var parent = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), PhoneNumber = line, FirstName = "Sara", LastName = "Ali", Email = NewAddress(), IsNewPool = true });
+            await services.GetClientMsisdnRepository().Add(new ClientMsisdn { ClientId = parent.Id, PhoneNumber = line });
+            var iccid = "8996609" + RandomNumberGenerator.GetInt32(100000000, 999999999);
+            HuaweiStandIn.Store.Sims[iccid] = new HuaweiSim { ICCID = iccid, IMSI = "42005" + iccid.Substring(9), IsEsim = true };
+            var contract = await services.GetEContractRepository().Add(new EContract { ClientId = parent.Id, CreatedAt = DateTime.UtcNow });
+            var creator = services.GetOrderFactory().GetOrderCreator<CreateBlueJuniorOrderModel, SimOrderView>();
+            CreateBlueJuniorOrderModel Order() => new CreateBlueJuniorOrderModel { MSISDN = NewNumber(), PrimaryPlanId = junior.Id, SimType = SimType.EMBEDDED, EContractId = contract.Id };
+
+            var view = await creator.CreateOrder(Order(), parent.Id, ServiceLanguage.English);
+
+            var placed = await services.GetOtoOrderRepository().Find(view.Id);
+            Assert.Equal((OrderType.JUNIOR, iccid, view.Id), (placed.Type, placed.ICCID, (await services.GetEContractRepository().Find(contract.Id)).AssociatedOrderId));
+
+            await CompletePaidOrder(services, creator, view.OrderId, parent.Id, 50);
+
+            Assert.Equal(DeliveryPaymentStatus.COMPLETED, (await services.GetOtoOrderRepository().Find(view.Id)).PaymentStatus);
+            var log = await services.GetJuniorBlueLogRepository().GetByOrderId(view.Id);
+            Assert.Equal((view.MSISDN, line, parent.Id, junior.OfferingId, BlueFlowStatus.NEW, BlueAccountStep.JUNIOR_E_SIM_REVIEW), (log.JuniorMsisdn, log.ParentMsisdn, log.ParentClienId, log.NewOfferId, log.Status, log.Step));
+            Assert.Equal(KSAExceptionCode.Order_JuniorMax, (await Assert.ThrowsAsync<KSAException>(() => creator.CreateOrder(Order(), parent.Id, ServiceLanguage.English))).Code);
+        }
+
+        [Fact]
+        public async Task ASimReplacementOfAnESimByAPhysicalSimMovesTheOrderToTheReplacementPlanAndShipsTheSimWhenPaid()
+        {
+            var (city, item) = DeliveryCityAndItem();
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var plans = services.GetPrimaryPlanRepository();
+            var esimPlan = await plans.Add(new PrimaryPlan { OfferingId = NewOfferingId(), NameEN = "Go eSIM", Price = 100, PaymentType = PaymentType.Prepaid, HasESim = true });
+            var simPlan = await plans.Add(new PrimaryPlan { OfferingId = NewOfferingId(), NameEN = "Go SIM", Price = 100, PaymentType = PaymentType.Prepaid });
+            await services.GetPlanReplacementRepository().Add(new PlanReplacement { OldOfferingId = esimPlan.OfferingId, NewOfferingId = simPlan.OfferingId });
+            services.GetRequiredService<IMemoryCache>().Remove("Client:client-primary-plans-all");
+            var client = await AddClient(services);
+            await services.GetClientMsisdnRepository().Add(new ClientMsisdn { ClientId = client.Id, PhoneNumber = client.PhoneNumber, SimType = SimType.eSIM });
+            var creator = services.GetOrderFactory().GetOrderCreator<CreateSimReplacmentModel, SimOrderView>();
+
+            var view = await creator.CreateOrder(new CreateSimReplacmentModel
+            {
+                MSISDN = client.PhoneNumber, PrimaryPlanId = esimPlan.Id, SimType = SimType.Physical, DeliveryType = PickupType.Delivery, ItemToBeDeliveredName = item,
+                Customer = new RequestCustomer { City = city, District = "Shafa", Address = "King Faisal Road" }
+            }, client.Id, ServiceLanguage.English);
+
+            var placed = await services.GetOtoOrderRepository().Find(view.Id);
+            Assert.Equal((OrderType.SimReplacement, simPlan.Id), (placed.Type, placed.SelectedPlanId.Value));
+            Assert.True((await services.GetClientAddressRepository().Find(placed.ClientAddressId.Value)).IsDefault);
+
+            await CompletePaidOrder(services, creator, view.OrderId, client.Id, 25);
+
+            Assert.Equal((city, "sku-" + item), (OTOStandIn.Orders[view.OrderId].City, OTOStandIn.Orders[view.OrderId].Items.Single().Sku));
+            Assert.Equal(DeliveryPaymentStatus.Completed, (await services.GetOtoOrderRepository().Find(view.Id)).PaymentStatus);
         }
     }
 }

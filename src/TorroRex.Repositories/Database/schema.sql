@@ -98,6 +98,12 @@ CREATE TABLE IF NOT EXISTS `AppVersion` (
     `OperatingSystem` INT NOT NULL DEFAULT 0
 );
 
+CREATE TABLE IF NOT EXISTS `AssignedPrimaryPlanTag` (
+    `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `PlanId` INT NOT NULL DEFAULT 0,
+    `TagId` INT NOT NULL DEFAULT 0
+);
+
 CREATE TABLE IF NOT EXISTS `AssignedSecondaryPlanTag` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `PlanId` INT NOT NULL DEFAULT 0,
@@ -654,7 +660,13 @@ CREATE TABLE IF NOT EXISTS `JuniorBlueLog` (
     `JuniorClienId` INT NOT NULL DEFAULT 0,
     `Step` INT NOT NULL DEFAULT 0,
     `OrderId` INT NULL,
-    `ModifyDate` DATETIME(6) NULL
+    `ModifyDate` DATETIME(6) NULL,
+    `CreationDate` DATETIME(6) NULL,
+    `ParentClienId` INT NOT NULL DEFAULT 0,
+    `NewOfferId` TEXT NULL,
+    `OldOfferId` TEXT NULL,
+    `SahredBenfitId` TEXT NULL,
+    `SahredBenfitValue` TEXT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `LineTempSuspension` (
@@ -923,7 +935,7 @@ CREATE TABLE IF NOT EXISTS `PortInRequest` (
     `Status` INT NOT NULL DEFAULT 0,
     `MNPStatus` INT NULL,
     `RequestedAt` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
-    `AssociatedOrderId` INT NOT NULL DEFAULT 0
+    `AssociatedOrderId` INT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `PostpondedCreditLimit` (
@@ -987,6 +999,7 @@ CREATE TABLE IF NOT EXISTS `PrimaryPlan` (
     `CRMOfferingId` INT NOT NULL DEFAULT 0,
     `FreeSimCount` INT NOT NULL DEFAULT 0,
     `PaidSimCount` INT NOT NULL DEFAULT 0,
+    `ExtraSimPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
     `IsZeroPackage` TINYINT(1) NOT NULL DEFAULT 0,
     `OldPrice` DECIMAL(18,4) NOT NULL DEFAULT 0,
     `HasDiscount` TINYINT(1) NOT NULL DEFAULT 0,

@@ -167,12 +167,6 @@ namespace TorroRex.Repositories.Repositories
             return _dataStore.QueryFirstOrDefault<OtoOrder>("SELECT * FROM `OtoOrder` WHERE `MSISDN` = @msisdn AND `Type` IN @types ORDER BY `Id` DESC LIMIT 1", new { msisdn, types = SimOrderTypes });
         }
 
-        // Every order of the client that delivers a SIM.
-        public Task<IEnumerable<OtoOrder>> GetClientSimOrders(int clientId)
-        {
-            return _dataStore.Query<OtoOrder>("SELECT * FROM `OtoOrder` WHERE `ClientId` = @clientId AND `Type` IN @types", new { clientId, types = SimOrderTypes });
-        }
-
         // The order asked for, or, when none is named, the client's latest order of the type.
         public Task<OtoOrder> FindByIdOrGetLatestOrder(int? orderId, int clientId, OrderType type)
         {
@@ -200,6 +194,35 @@ namespace TorroRex.Repositories.Repositories
         {
             order.PaymentStatus = DeliveryPaymentStatus.COMPLETED;
             return _dataStore.Execute("UPDATE `OtoOrder` SET `PaymentStatus` = @PaymentStatus WHERE `Id` = @Id", new { order.PaymentStatus, order.Id });
+        }
+
+        public Task<OtoOrder> GetExistingSIMOrder(int clientId, CreateDeliveryOrderModel order)
+        {
+            return FilterDuplicatedOrder(clientId, order);
+        }
+
+        // The same junior order of the same client (number, plans and SIM) that is not paid yet.
+        public Task<OtoOrder> GetExistingSIMJuniorOrder(int clientId, CreateBlueJuniorOrderModel order)
+        {
+            return _dataStore.QueryFirstOrDefault<OtoOrder>(
+                "SELECT * FROM `OtoOrder` WHERE `ClientId` = @clientId AND `Type` = @type AND `MSISDN` = @msisdn AND `SelectedPlanId` = @primaryPlanId "
+                + "AND `SecondaryPlanId` <=> @secondaryPlanId AND `SimType` = @simType AND (`PaymentStatus` IS NULL OR `PaymentStatus` = @unpaid) ORDER BY `Id` DESC LIMIT 1",
+                new
+                {
+                    clientId,
+                    type = OrderType.JUNIOR,
+                    msisdn = order.MSISDN,
+                    primaryPlanId = order.PrimaryPlanId,
+                    secondaryPlanId = order.SecondaryPlanId,
+                    simType = order.SimType,
+                    unpaid = DeliveryPaymentStatus.Unpaid
+                });
+        }
+
+        // The client's orders that deliver a SIM.
+        public Task<IEnumerable<OtoOrder>> GetClientSimOrders(int clientId)
+        {
+            return _dataStore.Query<OtoOrder>("SELECT * FROM `OtoOrder` WHERE `ClientId` = @clientId AND `Type` IN @types ORDER BY `Id`", new { clientId, types = SimOrderTypes });
         }
     }
 }

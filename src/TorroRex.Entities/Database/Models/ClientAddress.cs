@@ -1,4 +1,5 @@
 using TorroRex.Entities.API.Models.OTOModels.DTO;
+using TorroRex.Entities.API.Models.OTOModels.RequestModels;
 
 namespace TorroRex.Entities.Database.Models
 {
@@ -21,13 +22,32 @@ namespace TorroRex.Entities.Database.Models
         {
         }
 
-        public ClientAddress(int clientId, CreatePortInOrderModel order)
+        public ClientAddress(int clientId, CreatePortInOrderModel order) : this(clientId, order.Customer)
+        {
+        }
+
+        public ClientAddress(int clientId, CreateDeliveryOrderModel order) : this(clientId, order.Customer)
+        {
+        }
+
+        public ClientAddress(int clientId, CreateExtraSimOrderModel order) : this(clientId, order.Customer)
+        {
+        }
+
+        public ClientAddress(int clientId, CreateSimReplacmentModel order) : this(clientId, order.Customer)
+        {
+        }
+
+        // The address the order is delivered to becomes the client's shipping address.
+        private ClientAddress(int clientId, RequestCustomer customer)
         {
             ClientId = clientId;
-            City = order.Customer.City;
-            Province = order.Customer.District;
-            Street = order.Customer.Address;
-            PostCode = order.Customer.PostCode;
+            Name = customer?.Name;
+            City = customer?.City;
+            Province = customer?.District;
+            Street = customer?.Address;
+            PostCode = customer?.PostCode;
+            IsDefault = true;
         }
     }
 }

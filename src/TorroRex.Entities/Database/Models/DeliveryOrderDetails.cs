@@ -15,12 +15,28 @@ namespace TorroRex.Entities.Database.Models
         {
         }
 
-        public DeliveryOrderDetails(int orderId, CreatePortInOrderModel order)
+        public DeliveryOrderDetails(int orderId, CreatePortInOrderModel order) : this(orderId, order.Details)
+        {
+        }
+
+        public DeliveryOrderDetails(int orderId, CreateDeliveryOrderModel order) : this(orderId, order.Details)
+        {
+        }
+
+        public DeliveryOrderDetails(int orderId, CreateExtraSimOrderModel order) : this(orderId, order.Details)
+        {
+        }
+
+        public DeliveryOrderDetails(int orderId, CreateSimReplacmentModel order) : this(orderId, order.Details)
+        {
+        }
+
+        private DeliveryOrderDetails(int orderId, DeliveryOrderDetails details)
         {
             OrderId = orderId;
-            ShippingNotes = order.Details.ShippingNotes;
-            DeliverySlotFrom = order.Details.DeliverySlotFrom;
-            DeliverySlotTo = order.Details.DeliverySlotTo;
+            ShippingNotes = details.ShippingNotes;
+            DeliverySlotFrom = details.DeliverySlotFrom;
+            DeliverySlotTo = details.DeliverySlotTo;
         }
     }
 }

@@ -46,5 +46,10 @@ namespace TorroRex.Repositories.Repositories.Contracts
         Task<OtoOrder> GetOrderWithBlueJunior(int orderId);
 
         Task CompleteOrder(OtoOrder order);
+
+        Task<OtoOrder> GetExistingSIMOrder(int clientId, CreateDeliveryOrderModel order);
+
+        Task<OtoOrder> GetExistingSIMJuniorOrder(int clientId, CreateBlueJuniorOrderModel order);
+
     }
 }
