@@ -15,29 +15,22 @@ using Polly.Extensions.Http;
 using TorroRex.API.Attributes;
 using TorroRex.Services.Exporting;
 using TorroRex.Services.Exporting.Contracts;
-using TorroRex.Services.Introduction;
-using TorroRex.Services.Introduction.Contacts;
-using TorroRex.Services.Mapping.Contracts;
-using TorroRex.Services.Mapping.OTO;
 using TorroRex.Services.Services;
-using TorroRex.Services.Services.Abstraction;
 using TorroRex.Services.Services.Benefits;
 using TorroRex.Services.Services.Contracts;
 using TorroRex.Services.Services.Orders;
 using TorroRex.Services.Strategies.Base.Contracts;
 using TorroRex.Services.Strategies.Email;
 using TorroRex.Services.Strategies.Sms;
-using TorroRex.Services.Strategies.Email.Contracts;
 using TorroRex.Entities.API.Models.EmailModels;
 using TorroRex.Services.Services.Semati;
-using TorroRex.Services.Huawei;
 using TorroRex.Repositories;
 using System.Security.Cryptography;
 
 
 namespace TorroRex.Services.Base
 {
-    public static class ServiceExtensions
+    public static partial class ServiceExtensions
     {
 
         public static IServiceCollection ConfigureServices(this IServiceCollection services, IConfigurationRoot config)

@@ -1,0 +1,6 @@
+namespace TorroRex.Repositories.Repositories.Contracts
+{
+    public interface ISystemLogEntryRepository
+    {
+    }
+}
