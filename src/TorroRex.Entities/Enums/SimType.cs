@@ -6,20 +6,22 @@ namespace TorroRex.Entities.Enums
         Physical,
         HasValue,
         ESim,
-        Esim,
-        Physic,
-        Regular,
-        ESIM,
-        PSIM,
-        EMBEDDED,
         PRIMARY,
-        Psim,
         NewSIM,
         Sim,
         Prepaid,
         Blue,
-        physical,
-        eSIM,
-        eSim
+
+        // The code names each of the two kinds of SIM in several ways: every name is the same kind.
+        Physic = Physical,
+        Regular = Physical,
+        PSIM = Physical,
+        Psim = Physical,
+        physical = Physical,
+        Esim = ESim,
+        ESIM = ESim,
+        EMBEDDED = ESim,
+        eSIM = ESim,
+        eSim = ESim
     }
 }
