@@ -352,7 +352,7 @@ namespace TorroRex.Services.Services
                     throw new KSAException(KSAExceptionCode.ClientMSISDN_AddFailed);
                 }
             }
-            else if (orderType == OrderType.JuniorBlue) // Junior Order
+            else if (orderType == OrderType.BlueJunior) // Junior Order
             {
                 Client newClient = await _clientService.CloneClient(client, order.SimType, ClientStatus.Registered);
                 await _orderRepository.Update(order);

@@ -64,7 +64,7 @@ namespace TorroRex.Tests
         {
             return await services.GetPrimaryPlanRepository().Add(new PrimaryPlan
             {
-                DisplayNameEN = "Go " + Guid.NewGuid().ToString("N").Substring(0, 6), DisplayNameAR = "باقة جو", Price = 115, PaymentType = PaymentType.Prepaid,
+                DisplayNameEN = "Go " + Guid.NewGuid().ToString("N").Substring(0, 6), DisplayNameAR = "باقة جو", Price = 115, PaymentType = PaymentType.Prepaid, OfferingId = "72" + RandomNumberGenerator.GetInt32(1000000, 9999999),
                 DataAllEN = "40 GB", DataAllAR = "40 جيجا", VoiceOnNetEN = "1000 min", VoiceOnNetAR = "1000 دقيقة"
             });
         }
@@ -349,20 +349,33 @@ namespace TorroRex.Tests
 
         // Activation and number porting
 
+        private static string NewIccid()
+        {
+            return "8996601" + RandomNumberGenerator.GetInt32(10000000, 99999999);
+        }
+
+        // A client Semati knows, with an order of the type for a new number on a new plan, its delivery paid.
+        // ActivateSim reads the client's nationality by its Huawei code, the other activations by its id.
+        private static async Task<(Client Client, PrimaryPlan Plan, OtoOrder Order)> SimOrder(IServiceProvider services, OrderType type, bool nationalityByHuaweiCode, string number = null)
+        {
+            var nationality = await SomeNationality(services);
+            var client = await AddClient(services, nationality);
+            client.Nationality = nationalityByHuaweiCode ? nationality.CodeHuawei : nationality.Id;
+            client.IsNewPool = false;
+            await services.GetClientRepository().Update(client);
+            SematiStandIn.Persons[client.NationalityId] = new SematiStandIn.Person { NationalityCode = nationality.SematiNationalityId, First = "نورة", TrFirst = "Nora", Family = "صالح", TrFamily = "Saleh", Gender = "Female", Birthdate = "1990-05-01" };
+            var plan = await AddPlan(services);
+            var order = await services.GetOtoOrderRepository().Add(new OtoOrder { ClientId = client.Id, OtoOrderId = Guid.NewGuid().ToString("N"), MSISDN = number ?? NewNumber(), SelectedPlanId = plan.Id, SimType = SimType.Physical, Type = type, PaymentStatus = DeliveryPaymentStatus.Cleared });
+            return (client, plan, order);
+        }
+
         [Fact]
         public async Task PaidSimOrderIsActivatedWithSematiAndTheBssAndTheLineBecomesTheClients()
         {
             using var scope = _fixture.Scope();
             var services = scope.ServiceProvider;
-            var nationality = await SomeNationality(services);
-            var client = await AddClient(services, nationality);
-            client.Nationality = nationality.CodeHuawei;
-            client.IsNewPool = false;
-            await services.GetClientRepository().Update(client);
-            SematiStandIn.Persons[client.NationalityId] = new SematiStandIn.Person { NationalityCode = nationality.SematiNationalityId, First = "نورة", TrFirst = "Nora", Family = "صالح", TrFamily = "Saleh", Gender = "Female", Birthdate = "1990-05-01" };
-            var plan = await AddPlan(services);
-            string msisdn = NewNumber(), iccid = "8996601" + RandomNumberGenerator.GetInt32(10000000, 99999999);
-            var order = await services.GetOtoOrderRepository().Add(new OtoOrder { ClientId = client.Id, OtoOrderId = Guid.NewGuid().ToString("N"), MSISDN = msisdn, SelectedPlanId = plan.Id, SimType = SimType.Physical, Type = OrderType.PrimaryOrder, PaymentStatus = DeliveryPaymentStatus.Cleared });
+            var (client, _, order) = await SimOrder(services, OrderType.PrimaryOrder, true);
+            string msisdn = order.MSISDN, iccid = NewIccid();
             var onboarding = services.GetOnboardingService();
 
             var unpaid = await Assert.ThrowsAsync<KSAException>(() => onboarding.ActivateSim(new SimActivationRequest { OrderId = order.Id, ICCID = new List<string> { iccid } }, client.Id, IndividualServiceExceptionFlag.Success, OrderType.PrimaryOrder));
@@ -377,6 +390,115 @@ namespace TorroRex.Tests
             Assert.Equal((iccid, true), (stored.ICCID, stored.IndividualCheckComplete));
             Assert.Equal(ClientStatus.Registered, (await services.GetClientRepository().Find(client.Id)).Status);
             Assert.Contains(await services.GetClientMsisdnRepository().GetAll(), m => m.ClientId == client.Id && m.PhoneNumber == msisdn);
+        }
+
+        // Only a postpaid number may have secondary lines.
+        private static string PostpaidNumber()
+        {
+            return "5970" + RandomNumberGenerator.GetInt32(10000, 99999);
+        }
+
+        // The client's active line on the plan: with the BSS, with Semati, and among the client's numbers.
+        private static async Task<HuaweiSubscriber> ActiveLine(IServiceProvider services, Client client, PrimaryPlan plan, string number)
+        {
+            var nationality = await SomeNationality(services);
+            var customer = HuaweiStandIn.Store.AddCustomer(new HuaweiCustomer { FirstName = client.FirstName, LastName = client.LastName, Nationality = nationality.SematiNationalityId.ToString() });
+            var line = HuaweiStandIn.Store.AddSubscriber(new HuaweiSubscriber { ServiceNumber = number, CustId = customer.CustId, ICCID = NewIccid(), PrimaryOfferingId = plan.OfferingId });
+            line.Offerings.Add(new HuaweiOffering { OfferingId = plan.OfferingId, Primary = true, PurchaseSeq = HuaweiStandIn.Store.NextId() });
+            SematiStandIn.Lines["966" + number] = new SematiStandIn.Line { PersonId = client.NationalityId, Iccids = { line.ICCID } };
+            await services.GetClientMsisdnRepository().Add(new ClientMsisdn { ClientId = client.Id, PhoneNumber = number, SimType = SimType.Physical });
+            ((MemoryCache)services.GetRequiredService<IMemoryCache>()).Compact(1.0);
+            return line;
+        }
+
+        [Fact]
+        public async Task BlueJuniorSimIsActivatedForANewClientAndFinishesTheJuniorFlow()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var (client, _, order) = await SimOrder(services, OrderType.JUNIOR, true);
+            await services.GetPaymentRepository().Add(new Payment { AssociatedOrderId = order.OtoOrderId, Status = PaymentStatus.Cleared });
+            var logs = services.GetJuniorBlueLogRepository();
+            await logs.Add(new JuniorBlueLog { ParentMsisdn = NewNumber(), OrderId = order.Id, Status = BlueFlowStatus.Processing, Step = BlueAccountStep.AccountCreated });
+            string iccid = NewIccid();
+
+            var activated = await services.GetOnboardingService().ActivateBlueJuniorSim(new SimBlueJuniorActivationRequest { OrderId = order.Id, ICCID = new List<string> { iccid } }, client.Id);
+            Assert.True(activated.ActivationSuccessfull);
+            Assert.Equal(iccid, HuaweiStandIn.Store.FindSubscriber(order.MSISDN).ICCID);
+            var log = await logs.GetByOrderId(order.Id);
+            Assert.Equal((BlueFlowStatus.Finished, BlueAccountStep.OrderActivated, order.MSISDN), (log.Status, log.Step, log.JuniorMsisdn));
+            Assert.Equal(client.Email + "_Junior", (await services.GetClientRepository().Find(log.JuniorClienId)).Email);
+            Assert.Contains(await services.GetClientMsisdnRepository().GetAll(), m => m.ClientId == log.JuniorClienId && m.PhoneNumber == order.MSISDN);
+        }
+
+        [Fact]
+        public async Task ExtraSimIsActivatedOnTheMainAccountAndBecomesASecondaryLine()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var (client, plan, order) = await SimOrder(services, OrderType.ExtraSim, false, PostpaidNumber());
+            var main = await ActiveLine(services, client, plan, order.MSISDN);
+            string extra = NewNumber(), iccid = NewIccid();
+            var extras = services.GetExtraSimOtoOrderRepository();
+            var extraSim = await extras.Add(new ExtraSimOtoOrder { OtoOrderId = order.Id, SimType = SimType.Physical, Msisdn = extra, AddedDate = DateTime.UtcNow });
+
+            var activated = await services.GetOnboardingService().ActivateExtraSim(new SimActivationRequest { OrderId = order.Id, ICCID = new List<string> { iccid } }, client.Id);
+            var line = HuaweiStandIn.Store.FindSubscriber(extra);
+            Assert.Equal((iccid, main.AcctId), (line.ICCID, line.AcctId));
+            Assert.Single(activated.HuaweiOrderIds);
+            Assert.Contains(iccid, SematiStandIn.Lines["966" + order.MSISDN].Iccids);
+            Assert.True((await services.GetOtoOrderRepository().Find(order.Id)).IndividualCheckComplete);
+            Assert.Equal(SimActivationStatus.Completed, (await extras.Find(extraSim.Id)).ActivationStatus);
+            Assert.NotNull(await services.GetSecondaryLineRepository().GetByMSISDN(client.Id, extra));
+        }
+
+        [Fact]
+        public async Task FailedExtraSimsAreActivatedAgainByTheRetryEachAsASecondaryLine()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var extras = services.GetExtraSimOtoOrderRepository();
+            // failed extra SIMs other tests left are put out of the days the retry looks back
+            foreach (var other in await extras.GetFailedExtraSims(30))
+            {
+                other.ModifiedDate = DateTime.UtcNow.AddDays(-30);
+                await extras.Update(other);
+            }
+            var (client, plan, order) = await SimOrder(services, OrderType.SimOnly, false, PostpaidNumber());
+            var main = await ActiveLine(services, client, plan, order.MSISDN);
+            await services.GetPrimaryPlanRepository().Add(new PrimaryPlan { DisplayNameEN = "Extra SIM", IsMultiSimPlan = true, PaymentType = plan.PaymentType, Price = 10, OfferingId = "73" + RandomNumberGenerator.GetInt32(1000000, 9999999) });
+            var failed = new List<ExtraSimOtoOrder>();
+            for (int i = 0; i < 2; i++)
+            {
+                failed.Add(await extras.Add(new ExtraSimOtoOrder { OtoOrderId = order.Id, SimType = SimType.Physical, Msisdn = NewNumber(), ICCID = NewIccid(), ActivationStatus = SimActivationStatus.Failed, AddedDate = DateTime.UtcNow }));
+            }
+
+            await services.GetOnboardingService().RetryExtraSimActivation();
+            foreach (var extra in failed)
+            {
+                Assert.Equal(SimActivationStatus.Activated, (await extras.Find(extra.Id)).ActivationStatus);
+                var line = HuaweiStandIn.Store.FindSubscriber(extra.Msisdn);
+                Assert.Equal((extra.ICCID, main.AcctId), (line.ICCID, line.AcctId));
+                Assert.NotNull(await services.GetSecondaryLineRepository().GetByMSISDN(client.Id, extra.Msisdn));
+            }
+        }
+
+        [Fact]
+        public async Task SimReplacementMovesTheLineToTheNewSimWithSematiAndTheBss()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var (client, plan, order) = await SimOrder(services, OrderType.SimReplacement, false);
+            await ActiveLine(services, client, plan, order.MSISDN);
+            string iccid = NewIccid();
+
+            var replaced = await services.GetOnboardingService().ActivateSimReplacement(new SimReplacementActivationRequest { OrderId = order.Id, ICCID = new List<string> { iccid } }, client.Id, SessionTokenType.Android);
+            Assert.True(replaced.ActivationSuccessfull);
+            Assert.Equal(iccid, HuaweiStandIn.Store.FindSubscriber(order.MSISDN).ICCID);
+            Assert.Equal(new[] { iccid }, SematiStandIn.Lines["966" + order.MSISDN].Iccids);
+            var stored = await services.GetOtoOrderRepository().Find(order.Id);
+            Assert.Equal((iccid, SimActivationStatus.Succeeded), (stored.ICCID, stored.SimReplacementActivationStatus));
+            Assert.Equal(SimType.Physical, (await services.GetClientMsisdnRepository().Get(client.Id)).SimTypeBeforeReplacement);
         }
 
         [Fact]

@@ -140,14 +140,14 @@ namespace TorroRex.Services.Services
                 var mainOrder = await _otoOrderRepository.Find(failedSimOrder.OtoOrderId);
 
                 //Activate All Extra Sim 
-                await _clientService.ActivateExtraSims(extraSimsOrder, null, null, null, null);
-                var newClient = await _clientService.AddNewClient(extraSimsOrder.FirstOrDefault().Msisdn);
+                await _clientService.ActivateExtraSims(new[] { failedSimOrder }, null, null, null, null);
+                var newClient = await _clientService.AddNewClient(failedSimOrder.Msisdn);
 
                 //Create Secondary Line
                 var line = new SecondaryLineRequest()
                 {
-                    MSISDN = extraSimsOrder.FirstOrDefault().Msisdn,
-                    NickName = extraSimsOrder.FirstOrDefault().Msisdn
+                    MSISDN = failedSimOrder.Msisdn,
+                    NickName = failedSimOrder.Msisdn
                 };
 
                 await _secondaryLineService.AddSecondaryLine(newClient.ClientId, mainOrder.ClientId, line);
