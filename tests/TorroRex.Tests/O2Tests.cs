@@ -502,6 +502,37 @@ namespace TorroRex.Tests
         }
 
         [Fact]
+        public async Task PortInOfAPaidSimOrderCreatesTheBssSaleOrderOnceTheSimIsAvailable()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var (client, _, order) = await SimOrder(services, OrderType.SimOnly, false);
+            var nationality = await SomeNationality(services);
+            var op = await services.GetOperatorRepository().Add(new Operator { NameEN = "Other Telecom", NameAR = "مشغل آخر" });
+            string number = NewNumber(), iccid = NewIccid();
+            await services.GetNumberPortabilityRepository().Add(new PortInRequest { ClientId = client.Id, MSISDN = number, CurrentOperatorId = op.Id, Status = NumberPortingStatus.InProgress, RequestedAt = DateTime.UtcNow });
+            (order.ICCID, order.PaymentStatus, order.NationalityAr, order.NationalityEn) = (iccid, DeliveryPaymentStatus.Paid, nationality.ArabicName, nationality.EnglishName);
+            await services.GetOtoOrderRepository().Update(order);
+            await services.GetPaymentRepository().Add(new Payment { AssociatedOrderId = order.OtoOrderId, Status = PaymentStatus.Paid });
+            // the delivered SIM is in the BSS inventory, not yet ready for sale
+            HuaweiStandIn.Store.Sims[iccid] = new HuaweiSim { ICCID = iccid, IMSI = "42001" + number, Status = 1 };
+            var portability = services.GetNumberPortabilityService();
+
+            var notReady = await Assert.ThrowsAsync<KSAException>(() => portability.RequestPortIn(new RequestPortInRequest { OrderId = order.Id }, client.Id));
+            Assert.Equal(KSAExceptionCode.Activation.SimNotAvailable, notReady.Code);
+            HuaweiStandIn.Store.Sims[iccid].Status = 2;
+
+            var ported = await portability.RequestPortIn(new RequestPortInRequest { OrderId = order.Id }, client.Id);
+            Assert.True(ported.ActivationSuccessfull);
+            Assert.Equal(iccid, HuaweiStandIn.Store.FindSubscriber(number).ICCID);
+            Assert.Equal(client.NationalityId, SematiStandIn.Lines["966" + number].PersonId);
+            Assert.Equal(NumberPortingStatus.SalesOrderCreated, (await services.GetNumberPortabilityRepository().GetLatestOrder(client.Id)).Status);
+            var stored = await services.GetOtoOrderRepository().Find(order.Id);
+            Assert.Equal((number, true), (stored.MSISDN, stored.IndividualCheckComplete));
+            Assert.Equal(ClientStatus.PartiallyActive, (await services.GetClientRepository().Find(client.Id)).Status);
+        }
+
+        [Fact]
         public async Task PortInIsAppliedForWithItsCodeAndCompletesWhenTheBssDoes()
         {
             using var scope = _fixture.Scope();
