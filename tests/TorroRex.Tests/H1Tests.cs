@@ -391,6 +391,31 @@ namespace TorroRex.Tests
         }
 
         [Fact]
+        public async Task PrimaryOfferingIsChangedToOneOnSaleWithItsFeeAndTheModeOfThePlan()
+        {
+            O2Tests.SalesAppOnPort8010();
+            using var scope = _fixture.Scope();
+            var services = await Billing(scope);
+            var offerings = services.GetOfferingHuaweiService();
+            string number = NewNumber(), onSale = "74" + RandomNumberGenerator.GetInt32(1000000, 9999999);
+            var line = SeedOn(number, await Plan(services, PaymentType.Postpaid));
+            SalesAppStandIn.Plans[onSale] = new SalesAppStandIn.Offering { Id = onSale, NameEn = "Plan " + onSale, OfferingStatus = "R", MonthlyCost = 1150000, OneTimeCost = 600000 };
+
+            var available = Assert.Single(await offerings.QueryAvailablePrimaryOfferings("966" + number), o => o.OfferingId == onSale);
+            Assert.Equal((OfferingStatus.Retention, 1150000m, 600000m), (available.OfferingStatus, available.MonthlyCost, available.OneTimeCost));
+            Assert.Contains(await offerings.QueryAvailablePrimaryOfferings(), o => o.OfferingId == onSale);
+
+            Assert.Equal(KSAExceptionCode.Offer.AvailablePrimaryOfferingNotExist, (await Assert.ThrowsAsync<KSAException>(() => offerings.ChangePrimaryOffering(new ChangeOffering { PhoneNumber = number, NewOfferId = "none" }))).Code);
+            string orderId = await offerings.ChangePrimaryOffering(new ChangeOffering { PhoneNumber = "966" + number, NewOfferId = onSale });
+            Assert.Equal(onSale, line.PrimaryOfferingId);
+            // a postpaid plan changes at the next bill cycle (mode 1), and one that sends no initial balance is charged the fee
+            var sent = (await services.GetRequiredService<IOutgoingLogEntryRepository>().GetAll()).Single(l => l.Request?.Contains("ChangePrimaryOfferingReqMsg") == true && l.Request.Contains(number));
+            Assert.Contains("<com:Mode>1</com:Mode>", sent.Request);
+            Assert.Contains("<com:Amount>600000</com:Amount>", sent.Request);
+            Assert.Contains(orderId, sent.Response);
+        }
+
+        [Fact]
         public async Task RechargeByCashAndVoucherAdjustAndShowTheLog()
         {
             using var scope = _fixture.Scope();
@@ -398,7 +423,7 @@ namespace TorroRex.Tests
             var recharge = services.GetRechargeHuaweiService();
             string number = NewNumber();
             var line = SeedOn(number, await Plan(services, PaymentType.Prepaid));
-            var order = await services.GetOtoOrderRepository().Add(new OtoOrder { OtoOrderId = "RC" + number, MSISDN = number, PaymentStatus = DeliveryPaymentStatus.Succeeded });
+            var order = await services.GetOtoOrderRepository().Add(new OtoOrder { OtoOrderId = "RC" + number, MSISDN = number, PaymentStatus = DeliveryPaymentStatus.CASH });
             var unpaid = await services.GetOtoOrderRepository().Add(new OtoOrder { OtoOrderId = "RU" + number, MSISDN = number });
 
             var cash = await recharge.RechargeInvoiceByCash(new RechargeModel { PhoneNumber = "966" + number, AssociatedOrderId = order.OtoOrderId }, 20);
