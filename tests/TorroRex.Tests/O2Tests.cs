@@ -540,7 +540,7 @@ namespace TorroRex.Tests
             var client = await AddClient(services);
             var op = await services.GetOperatorRepository().Add(new Operator { NameEN = "Other Telecom", NameAR = "مشغل آخر" });
             string number = NewNumber();
-            await services.GetOTPCodeRepository().Add(new OTPCode { Email = number, ConfirmationCode = "4321", Type = OTPType.ConfirmSimPurchase, RetryCount = 3, AddedDate = DateTime.UtcNow });
+            await services.GetOTPCodeRepository().Add(new OTPCode { PhoneNumber = "966" + number, ConfirmationCode = "4321", Type = OTPType.SMS, RetryCount = 3, AddedDate = DateTime.UtcNow });
             var portability = services.GetNumberPortabilityService();
 
             var wrongCode = await Assert.ThrowsAsync<KSAException>(() => portability.SubmitPortInApplication(new SubmitPortInApplication { CurrentMsisdn = number, OtpCode = "0000", CurrentOperatorId = op.Id }, client.Id));

@@ -212,7 +212,7 @@ namespace TorroRex.Tests
                 OtoOrderId = Guid.NewGuid().ToString("N").Substring(0, 12), ClientId = client.Id, MSISDN = NewNumber(), Type = OrderType.Delivery, BoughtItemName = "SIM", AddedDate = DateTime.UtcNow
             });
             await payfort.SendSimActivationReminder(new Payment { ClientId = client.Id, AssociatedOrderId = simOrder.OtoOrderId }, ServiceLanguage.English);
-            Assert.Contains("Subject: Collect Your Red Bull MOBILE Number", BackEndFixture.ReceivedMail("X-RcptTo: " + client.Email));
+            Assert.Contains("Subject: Collect Your Red Bull MOBILE Number", BackEndFixture.ReceivedMail(simOrder.MSISDN));
             Assert.Contains($"({simOrder.MSISDN})", string.Concat(SmscStandIn.Received.Where(m => m.To == "966" + client.PhoneNumber).Select(m => m.Text)));
         }
 

@@ -294,7 +294,7 @@ namespace TorroRex.Services.Services
                 }
             }
             OTPCode oTPCode;
-            if (type == OTPType.SMS || type == OTPType.Login)
+            if (type == OTPType.SMS || type == OTPType.Login || type == OTPType.ConfirmSimPurchase)
             {
                 if (clientPhoneNumber == APPLE_USER_PHONE && confirmationCode == APPLE_USER_CODE)
                 {
