@@ -328,8 +328,13 @@ namespace TorroRex.Tests
             var records = await billing.QueryCDR(new SimUsageFilterRequest { MSISDN = number, StartTime = DateTime.UtcNow.Date });
             Assert.Equal(new[] { "1", "2" }, records.Select(r => r.ServiceType));
 
-            var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), Email = number + "@example.com" });
+            var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), Email = number + "@example.com", PhoneNumber = number });
             await services.GetClientMsisdnRepository().Add(new ClientMsisdn { ClientId = client.Id, PhoneNumber = number });
+            // SIM usage sums the day's records by kind: local calls in minutes, local data in GB.
+            line.Cdrs.Add(new HuaweiCdr { BillCycleId = lastCycle, ServiceType = "10", StartTime = DateTime.UtcNow.ToString("yyyyMMdd") + "120000", Volume = 150, MeasureUnit = 1003 });
+            line.Cdrs.Add(new HuaweiCdr { BillCycleId = lastCycle, ServiceType = "31", StartTime = DateTime.UtcNow.ToString("yyyyMMdd") + "130000", Volume = 1610612736, MeasureUnit = 1106 });
+            var usage = await billing.GetSimUsage(new SimUsageFilterRequest { StartTime = DateTime.UtcNow.Date }, client.Id, null);
+            Assert.Equal((number, 3d, 1.5d), (usage.MSISDN, usage.Calls.Local.TotalUsage, usage.Data.LocalUsageInGB));
             var bill = await billing.QueryBillHistoryFile(new BillFileRequest { Msisdn = number, BillCycleId = lastCycle });
             Assert.EndsWith(".pdf", bill.BillFilePath);
             Assert.Equal(line.AcctId.ToString(), (await services.GetClientRepository().Get(client.Id)).HuaweiAccountId);
