@@ -14,6 +14,7 @@ using TorroRex.Common.Exceptions;
 using TorroRex.Common.Extensions;
 using TorroRex.Entities.API.Models.EmailModels;
 using TorroRex.Entities.API.Models.GlobalSettingsModels;
+using TorroRex.Entities.API.Models.HyperPayModels;
 using TorroRex.Entities.API.Models.OTOModels.DTO;
 using TorroRex.Entities.API.Models.OTOModels.RequestModels;
 using TorroRex.Entities.API.Models.OrderSummaryModels;
@@ -478,7 +479,11 @@ namespace TorroRex.Tests
             Assert.Equal(view.Id, (await services.GetEContractRepository().Find(contract.Id)).AssociatedOrderId);
             Assert.Equal(PaymentType.Postpaid, (await services.GetClientRepository().Find(client.Id)).PaymentType);
 
-            await CompletePaidOrder(services, creator, view.OrderId, client.Id, 115);
+            // Paid at the gateway: the payment's status check completes the order, as the program does.
+            var hyperPay = services.GetHyperPayService();
+            var checkout = await hyperPay.CreatePayment(new CreateHyperPayRequest { AssociatedOrderId = view.OrderId, Amount = 115, EntityType = HyperPayEntityType.Web }, client.Id, ServiceLanguage.English, DeviceType.Android);
+            HyperPayStandIn.Pay(checkout.CheckoutId);
+            await hyperPay.GetStatus(new ConfirmHyperPayRequest { CheckoutId = checkout.CheckoutId }, client.Id, ServiceLanguage.English);
 
             Assert.Equal((city, "sku-" + item), (OTOStandIn.Orders[view.OrderId].City, OTOStandIn.Orders[view.OrderId].Items.Single().Sku));
             Assert.Contains("Call first", OTOStandIn.Orders[view.OrderId].Body);

@@ -4,11 +4,13 @@ namespace TorroRex.Entities.Enums
     {
         English,
         Arabic,
-        En,
-        EN,
         Default,
-        AR,
-        Ar,
-        en
+
+        // The code names each language in several ways: every name is the same language.
+        En = English,
+        EN = English,
+        en = English,
+        AR = Arabic,
+        Ar = Arabic
     }
 }

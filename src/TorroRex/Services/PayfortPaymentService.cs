@@ -281,6 +281,7 @@ namespace TorroRex.Services.Services
         {
             switch (orderType)
             {
+                case OrderType.RECHARGE:
                 case OrderType.ERecharge:
                     await _orderFactory.GetOrderCreator<CreateERechargeOrderModel, ERechargeOrderView>()
                         .CompleteOrder(request, clientId, paymentRecord, uow, order, paymentDetails, language);
@@ -289,11 +290,14 @@ namespace TorroRex.Services.Services
                     await _orderFactory.GetOrderCreator<RechargeOrderModel, ERechargeOrderView>()
                         .CompleteOrder(request, clientId, paymentRecord, uow, order, paymentDetails, language);
                     break;
+                case OrderType.NewLine:
+                case OrderType.MNP:
                 case OrderType.Delivery:
                     await _orderFactory.GetOrderCreator<CreateDeliveryOrderModel, SimOrderView>()
                         .CompleteOrder(request, clientId, paymentRecord, uow, order, paymentDetails, language);
                     break;
 
+                case OrderType.JUNIOR:
                 case OrderType.BlueJunior:
                     await _orderFactory.GetOrderCreator<CreateBlueJuniorOrderModel, SimOrderView>()
                         .CompleteOrder(request, clientId, paymentRecord, uow, order, paymentDetails, language);
@@ -302,6 +306,7 @@ namespace TorroRex.Services.Services
                     await _orderFactory.GetOrderCreator<CreateExtraSimOrderModel, SimOrderView>()
                         .CompleteOrder(request, clientId, paymentRecord, uow, order, paymentDetails, language);
                     break;
+                case OrderType.SimReplacement:
                 case OrderType.SimReplacment:
                     clientId = await _clientService.ValidateClient(clientId, order.Base.MSISDN);
                     await _orderFactory.GetOrderCreator<CreateSimReplacmentModel, SimOrderView>()
@@ -317,6 +322,7 @@ namespace TorroRex.Services.Services
                         .CompleteOrder(request, clientId, paymentRecord, uow, order, paymentDetails, language);
                     break;
 
+                case OrderType.InvoiceOrder:
                 case OrderType.InvoicePayment:
                     await _orderFactory.GetOrderCreator<CreateInvoiceOrderModel, InvoiceOrderView>()
                         .CompleteOrder(request, clientId, paymentRecord, uow, order, paymentDetails, language);
