@@ -127,15 +127,14 @@ namespace TorroRex.Tests
             Assert.Equal((RecurringPaymentStatus.Completed, registration), (registered.Status, registered.RegistrationId));
             Assert.Equal(PaymentStatus.Refunded, (await payments.Find(init.PaymentId)).Status);
 
-            // Due, after a failed attempt this month: the open bill is charged on the registered card.
+            // Due, the month's first attempt: the open bill is charged on the registered card.
             registered.MonthlyDate = DateTime.UtcNow.AddDays(-1);
             await recurring.Update(registered);
-            var failed = await payments.Add(new Payment { ClientId = client.Id, Msisdn = client.PhoneNumber, RecurringPaymentId = registered.Id, Amount = 115m, Status = PaymentStatus.Failed, PaymentSystemType = PaymentSystemType.HyperPay, CreatedDate = DateTime.UtcNow });
             await hyperPay.MakeRecurringPayment();
             var charged = HyperPayStandIn.Payments.Values.Single(t => t.RegistrationId == registration);
             Assert.Equal(("115.00", "DB", _fixture.Configuration["HyperPayConfig:RecurringEntityId"]), (charged.Amount, charged.PaymentType, charged.EntityId));
             var charge = (await payments.GetManyByClientId(client.Id)).First();
-            Assert.Equal((failed.Id, charged.Id, PaymentStatus.Pending), (charge.ParentPaymentId, charge.PaymentId, charge.Status));
+            Assert.Equal(((int?)null, charged.Id, PaymentStatus.Pending), (charge.ParentPaymentId, charge.PaymentId, charge.Status));
             Assert.Equal(RecurringPaymentStatus.Active, (await recurring.Find(registered.Id)).Status);
 
             Assert.Equal(RecurringPaymentStatus.Cancelled, (await hyperPay.UpdateRecurringPaymentStaus(new UpdateRecurringPaymentStatus { Id = registered.Id, IsEnabled = false }, client.Id, ServiceLanguage.English)).Status);

@@ -236,7 +236,7 @@ namespace TorroRex.Services.Services
                             PaymentSystemType = PaymentSystemType.HyperPay,
                             EntityType = recurringPayment.EntityType,
                             Msisdn = recurringPayment.Msisdn,
-                            ParentPaymentId = (prevPayment ?? await _paymentRepository.GetPaymentForMonthlyRecurring(DateTimeHelper.SaudiNow.Month, DateTimeHelper.SaudiNow.Year, recurringPayment.Msisdn)).Id,
+                            ParentPaymentId = (prevPayment ?? await _paymentRepository.GetPaymentForMonthlyRecurring(DateTimeHelper.SaudiNow.Month, DateTimeHelper.SaudiNow.Year, recurringPayment.Msisdn))?.Id,
                             PaymentFlowStatus = (int)PaymentFlowStatus.Initiated,
                             RecurringPaymentId = recurringPayment.Id
                         });
