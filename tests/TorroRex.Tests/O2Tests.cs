@@ -356,7 +356,7 @@ namespace TorroRex.Tests
 
         // A client Semati knows, with an order of the type for a new number on a new plan, its delivery paid.
         // ActivateSim reads the client's nationality by its Huawei code, the other activations by its id.
-        private static async Task<(Client Client, PrimaryPlan Plan, OtoOrder Order)> SimOrder(IServiceProvider services, OrderType type, bool nationalityByHuaweiCode, string number = null)
+        internal static async Task<(Client Client, PrimaryPlan Plan, OtoOrder Order)> SimOrder(IServiceProvider services, OrderType type, bool nationalityByHuaweiCode, string number = null)
         {
             var nationality = await SomeNationality(services);
             var client = await AddClient(services, nationality);

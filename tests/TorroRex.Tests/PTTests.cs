@@ -605,17 +605,29 @@ namespace TorroRex.Tests
             using var scope = _fixture.Scope();
             var services = scope.ServiceProvider;
             var service = services.GetClientActivationService();
-            var (client, order) = await NafathClient(services, "completed");
+            var (client, _, order) = await O2Tests.SimOrder(services, OrderType.Onboarding, true);
+            SematiStandIn.Answers[client.NationalityId] = "completed";
+            string iccid = "8996605" + order.MSISDN;
+            Task<InitiateActivationResponse> Initiate() => service.InitiateActivationProcess(new InitiateActivationRequestModel { OrderId = order.Id, MSISDN = order.MSISDN, ICCID = new List<string> { iccid }, ActionType = ActivationActionType.SimSwap }, client.Id, "127.0.0.1");
 
-            var started = await service.InitiateActivationProcess(new InitiateActivationRequestModel { OrderId = order.Id, MSISDN = order.MSISDN, ICCID = new List<string> { "8996605" + order.MSISDN }, ActionType = ActivationActionType.SimSwap }, client.Id, "127.0.0.1");
-            var asked = SematiStandIn.Activations[started.TransId];
-            Assert.Equal((client.NationalityId, "SimSwap", order.MSISDN, started.Random), (asked.PersonId, asked.Service, asked.MSISDN, asked.Random));
-
-            // The approval's token is kept and the order is activated with it; an unpaid order is refused and the refusal kept.
-            var process = await Answered(services, order.Id);
-            Assert.Equal((started.TransId, "completed", ActivateClientStatus.Failed), (process.TransactionId, process.SematiStatus, process.ActivationStatus));
-            Assert.Contains(await services.GetSematiTokenRepository().GetAll(), t => t.TransactionId == started.TransId && t.Token == process.SematiToken);
+            // An unpaid order is refused once approved, and the refusal is kept.
+            var refused = await Initiate();
+            var asked = SematiStandIn.Activations[refused.TransId];
+            Assert.Equal((client.NationalityId, "SimSwap", order.MSISDN, refused.Random), (asked.PersonId, asked.Service, asked.MSISDN, asked.Random));
+            Assert.Equal(ActivateClientStatus.Failed, (await Answered(services, order.Id)).ActivationStatus);
             Assert.Equal(KSAExceptionCode.Payment_NotFound, (await Assert.ThrowsAsync<KSAException>(() => service.CheckActivationStatus(new ActivationStatusRequest { OrderId = order.Id }, "127.0.0.1"))).Code);
+
+            // Paid: the approval's token is kept and the order is activated with it.
+            await services.GetPaymentRepository().Add(new Payment { AssociatedOrderId = order.OtoOrderId, Status = PaymentStatus.Cleared });
+            var started = await Initiate();
+            var process = await Answered(services, order.Id);
+            Assert.Equal((started.TransId, "completed", ActivateClientStatus.Completed), (process.TransactionId, process.SematiStatus, process.ActivationStatus));
+            Assert.Contains(await services.GetSematiTokenRepository().GetAll(), t => t.TransactionId == started.TransId && t.Token == process.SematiToken);
+            Assert.Equal(ActivateClientStatus.Completed, (await service.CheckActivationStatus(new ActivationStatusRequest { OrderId = order.Id }, "127.0.0.1")).Status);
+            var stored = await services.GetOtoOrderRepository().Find(order.Id);
+            Assert.Equal((iccid, true), (stored.ICCID, stored.IndividualCheckComplete));
+            Assert.Equal(client.NationalityId, SematiStandIn.Lines["966" + order.MSISDN].PersonId);
+            Assert.Equal(iccid, HuaweiStandIn.Store.FindSubscriber(order.MSISDN).ICCID);
         }
 
         [Fact]
@@ -656,9 +668,15 @@ namespace TorroRex.Tests
             var services = scope.ServiceProvider;
             var service = services.GetRequiredService<IAbsherService>();
             var records = services.GetAbsherTokenProcessRepository();
-            var nationality = await services.GetNationalityRepository().Add(new Nationality { NameEN = "Saudi", SematiNationalityId = 106 });
-            var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), Nationality = nationality.Id, NationalityId = Unique("1", 9), NationalityType = 1 });
-            var order = await services.GetOtoOrderRepository().Add(new OtoOrder { ClientId = client.Id, MSISDN = Unique("5", 8), ICCID = Unique("8996606", 12), Type = OrderType.Activation });
+            var (client, _, order) = await O2Tests.SimOrder(services, OrderType.Activation, false);
+            // Absher reads the client's nationality by its id, the activation by its Huawei code.
+            var nationality = await services.GetNationalityRepository().Add(new Nationality { NameEN = "Saudi", SematiNationalityId = SematiStandIn.Persons[client.NationalityId].NationalityCode });
+            nationality.CodeHuawei = nationality.Id;
+            await services.GetNationalityRepository().Update(nationality);
+            ((MemoryCache)services.GetRequiredService<IMemoryCache>()).Compact(1.0);
+            (client.Nationality, client.NationalityType, order.ICCID) = (nationality.Id, 1, Unique("8996606", 12));
+            await services.GetClientRepository().Update(client);
+            await services.GetOtoOrderRepository().Update(order);
 
             var created = await service.InitiateActivationRequest(new InitiateAbsherVerificationRequest { OrderId = order.Id }, client.Id);
             var asked = AbsherStandIn.Verifications[created.TransactionId];
@@ -667,13 +685,18 @@ namespace TorroRex.Tests
             Assert.Equal((client.Id, order.Id, order.ICCID, AbsherVerficationStatus.PENDING), (record.ClientId, record.OrderId, record.ICCID, record.AbsherVerficationStatus));
             Assert.True(AbsherStandIn.Tokens.ContainsKey(record.AbsherToken));
 
-            // Pending: nothing is activated. Completed: the order is activated with Absher's answer; an unpaid order is refused.
+            // Pending: nothing is activated. Completed: the paid order is activated with Absher's answer and the request is closed.
             var info = new CreateAbshserInfoRequest { TransactionId = created.TransactionId };
             Assert.Equal("PENDING", (await service.CheckActivationStatus(info, ServiceLanguage.English)).VerificationStatus);
+            Assert.False((await services.GetOtoOrderRepository().Find(order.Id)).IndividualCheckComplete);
+            await services.GetPaymentRepository().Add(new Payment { AssociatedOrderId = order.OtoOrderId, Status = PaymentStatus.Cleared });
             asked.Status = "COMPLETED";
-            Assert.Equal(KSAExceptionCode.Payment_NotFound, (await Assert.ThrowsAsync<KSAException>(() => service.CheckActivationStatus(info, ServiceLanguage.English))).Code);
+            Assert.Equal("COMPLETED", (await service.CheckActivationStatus(info, ServiceLanguage.English)).VerificationStatus);
             record = await records.GetTokenInfoByTransactionId(created.TransactionId);
-            Assert.Equal((AbsherVerficationStatus.COMPLETED, false), (record.AbsherVerficationStatus, record.isExpired));
+            Assert.Equal((AbsherVerficationStatus.COMPLETED, "COMPLETED", "MATCHED", true), (record.AbsherVerficationStatus, record.RequestStatus, record.VerificatoinStatus, record.isExpired));
+            Assert.True((await services.GetOtoOrderRepository().Find(order.Id)).IndividualCheckComplete);
+            Assert.Equal(client.NationalityId, SematiStandIn.Lines["966" + order.MSISDN].PersonId);
+            Assert.Equal(order.ICCID, HuaweiStandIn.Store.FindSubscriber(order.MSISDN).ICCID);
             Assert.Equal(KSAExceptionCode.Absher.INVALID_TRANSACTIONID, (await Assert.ThrowsAsync<KSAException>(() => service.CheckActivationStatus(new CreateAbshserInfoRequest { TransactionId = "none" }, ServiceLanguage.English))).Code);
 
             Assert.Equal("SUCCESS", (await service.UpdateMobileNumber(new CreateUpdateMobileRequest { PersonId = client.NationalityId, MSISDN = "966" + order.MSISDN })).Status);
