@@ -381,11 +381,14 @@ namespace TorroRex.Tests
         private static async Task<SecondaryPlan> ActiveAddOn(IServiceProvider services, PlanType planType)
         {
             string offeringId = NewNumber();
-            return await services.GetSecondaryPlanRepository().Add(new SecondaryPlan
+            var addOn = await services.GetSecondaryPlanRepository().Add(new SecondaryPlan
             {
                 OfferingId = offeringId, OfferingName = "Addon " + offeringId, DisplayNameEN = "Addon " + offeringId, DisplayNameAR = "إضافة", Price = 20, ValidityPeriod = 30,
                 PlanType = planType, OfferingStatus = OfferingStatus.Active, IsActive = true, ExpirationDate = DateTime.UtcNow.AddYears(1)
             });
+            // Stored past the service, so the plan lists other tests cached are dropped.
+            ((MemoryCache)services.GetRequiredService<IMemoryCache>()).Compact(1.0);
+            return addOn;
         }
 
         [Fact]
