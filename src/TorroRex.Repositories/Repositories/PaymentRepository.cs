@@ -70,8 +70,8 @@ namespace TorroRex.Repositories.Repositories
             return _dataStore.QueryFirstOrDefault<Payment>("SELECT * FROM `Payment` WHERE `AssociatedOrderId` = @associatedOrderId ORDER BY `Id` DESC LIMIT 1", new { associatedOrderId });
         }
 
-        private static readonly PaymentStatus[] OngoingOrCompleted = { PaymentStatus.Pending, PaymentStatus.WAITING, PaymentStatus.Initiated, PaymentStatus.Unconfirmed, PaymentStatus.Processing,
-            PaymentStatus.Paid, PaymentStatus.SUCCESS, PaymentStatus.Succeeded, PaymentStatus.Success, PaymentStatus.Completed, PaymentStatus.Cleared };
+        // Each status stands for all its other names (WAITING, Succeeded, ...).
+        private static readonly PaymentStatus[] OngoingOrCompleted = { PaymentStatus.Pending, PaymentStatus.Processing, PaymentStatus.Paid, PaymentStatus.Cleared };
 
         // The payments of the orders that are still going on or went through.
         public Task<IEnumerable<Payment>> GetOngoingOrCompleted(IEnumerable<string> associatedOrderIds)

@@ -196,7 +196,7 @@ namespace TorroRex.Services.Services
 
         private static string LanguageCode(ServiceLanguage language)
         {
-            return language == ServiceLanguage.Arabic || language == ServiceLanguage.AR || language == ServiceLanguage.Ar ? "ar" : "en";
+            return language == ServiceLanguage.Arabic ? "ar" : "en";
         }
 
         private static Dictionary<string, string> Parameters(params (string Key, string Value)[] values)

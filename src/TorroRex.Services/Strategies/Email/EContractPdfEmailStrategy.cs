@@ -18,7 +18,7 @@ namespace TorroRex.Services.Strategies.Email
         public override string GetContent(ServiceLanguage language, EContractPdfEmailData emailData)
         {
             var content = GetBaseContent(language, emailData, TEMPLATE_A);
-            var text = IsArabic(language)
+            var text = language == ServiceLanguage.Arabic
                 ? $"مرحبًا {WebUtility.HtmlEncode(emailData.Client?.FirstNameAR)}،\nتم تفعيل شريحتك. تجد عقدك الإلكتروني مرفقًا بهذه الرسالة."
                 : $"Hello {WebUtility.HtmlEncode(emailData.Client?.FirstName)},\nYour SIM is active. Your e-contract is attached to this e-mail.";
             return content.Replace("{contentText}", text);
@@ -26,7 +26,7 @@ namespace TorroRex.Services.Strategies.Email
 
         public override string Subject(ServiceLanguage language, EContractPdfEmailData emailData)
         {
-            return IsArabic(language) ? "عقدك الإلكتروني" : "Your E-Contract";
+            return language == ServiceLanguage.Arabic ? "عقدك الإلكتروني" : "Your E-Contract";
         }
 
         public override async Task Send(ServiceLanguage language, EContractPdfEmailData emailData)
@@ -38,11 +38,6 @@ namespace TorroRex.Services.Strategies.Email
                 var attachment = new Attachment(pdf, Path.GetFileName(pdf.Name), "application/pdf");
                 await _emailService.SendHtmlViaSmtp(email, Subject(language, emailData), GetContent(language, emailData), attachment);
             }
-        }
-
-        private static bool IsArabic(ServiceLanguage language)
-        {
-            return language == ServiceLanguage.Ar || language == ServiceLanguage.AR || language == ServiceLanguage.Arabic;
         }
     }
 }

@@ -34,7 +34,7 @@ namespace TorroRex.Entities.API.Models.HuaweiModels
             {
                 Subscriber = new SaleSubscriber
                 {
-                    Information = new SubscriberInformation { ServiceNum = extraSim.Msisdn, ICCID = iccid, Language = "2", WrittenLanguage = "2", EsimFlag = extraSim.SimType == SimType.ESIM || extraSim.SimType == SimType.Esim ? "Y" : "N" },
+                    Information = new SubscriberInformation { ServiceNum = extraSim.Msisdn, ICCID = iccid, Language = "2", WrittenLanguage = "2", EsimFlag = extraSim.SimType == SimType.ESim ? "Y" : "N" },
                     Account = new SaleAccount { IsDefaultAcct = 1, NewAccount = new SaleNewAccount { PaymentType = multiSimPrimaryPlan?.PaymentType ?? PaymentType.Prepaid, Name = name, CreditLimit = multiSimPrimaryPlan?.CreditLimit ?? 0 } },
                     PrimaryOffering = new SalePrimaryOffering { OfferingId = new OfferingIdInfo { OfferingId = multiSimPrimaryPlan?.OfferingId }, Price = multiSimPrimaryPlan?.Price ?? 0 }
                 }
@@ -68,7 +68,7 @@ namespace TorroRex.Entities.API.Models.HuaweiModels
             {
                 Subscriber = new SaleSubscriber
                 {
-                    Information = new SubscriberInformation { ServiceNum = order.MSISDN, ICCID = order.ICCID, Language = "2", WrittenLanguage = "2", EsimFlag = order.SimType == SimType.ESIM || order.SimType == SimType.Esim || order.SimType == SimType.ESim ? "Y" : "N" },
+                    Information = new SubscriberInformation { ServiceNum = order.MSISDN, ICCID = order.ICCID, Language = "2", WrittenLanguage = "2", EsimFlag = order.SimType == SimType.ESim ? "Y" : "N" },
                     Account = new SaleAccount { IsDefaultAcct = 1, NewAccount = new SaleNewAccount { PaymentType = primaryPlan.PaymentType, Name = name, CreditLimit = primaryPlan.CreditLimit, InitialBalance = initialBalance } },
                     PrimaryOffering = new SalePrimaryOffering { OfferingId = new OfferingIdInfo { OfferingId = primaryPlan.OfferingId }, Price = primaryPlan.Price },
                     SupplementaryOffering = string.IsNullOrEmpty(secondaryPlan?.OfferingId) ? null : new SaleSupplementaryOffering { OfferingInstance = new SaleOfferingInstance { OfferingId = new OfferingIdInfo { OfferingId = secondaryPlan.OfferingId } } },

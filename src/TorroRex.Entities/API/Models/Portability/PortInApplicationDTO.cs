@@ -19,7 +19,7 @@ namespace TorroRex.Entities.API.Models.Portability
             Id = request.Id;
             MSISDN = request.MSISDN;
             CurrentOperatorId = request.CurrentOperatorId;
-            CurrentOperator = language == ServiceLanguage.Arabic || language == ServiceLanguage.Ar ? currentOperator?.NameAR : currentOperator?.NameEN;
+            CurrentOperator = language == ServiceLanguage.Arabic ? currentOperator?.NameAR : currentOperator?.NameEN;
             Status = request.Status;
             MNPStatus = request.MNPStatus;
             RequestedAt = request.RequestedAt;

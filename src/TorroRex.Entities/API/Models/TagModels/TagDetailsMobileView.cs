@@ -10,7 +10,7 @@ namespace TorroRex.Entities.API.Models.TagModels
 
         public static TagDetailsMobileView FormTag(Tag tag, ServiceLanguage language)
         {
-            bool arabic = language == ServiceLanguage.Arabic || language == ServiceLanguage.AR || language == ServiceLanguage.Ar;
+            bool arabic = language == ServiceLanguage.Arabic;
             return new TagDetailsMobileView
             {
                 Id = tag.Id,

@@ -24,7 +24,7 @@ namespace TorroRex.Entities.API.Models.BenefitModels.Mobile
 
         public BenefitDetailsMobile(BenefitMobileView benefit, ServiceLanguage language)
         {
-            bool arabic = BenefitMobileView.IsArabic(language);
+            bool arabic = language == ServiceLanguage.Arabic;
             Id = benefit.Id;
             Name = arabic ? benefit.NameAR : benefit.NameEN;
             Description = arabic ? benefit.DescriptionAR : benefit.DescriptionEN;

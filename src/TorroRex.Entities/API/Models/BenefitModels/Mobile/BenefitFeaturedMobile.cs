@@ -15,7 +15,7 @@ namespace TorroRex.Entities.API.Models.BenefitModels.Mobile
 
         public BenefitFeaturedMobile(BenefitMobileView benefit, ServiceLanguage language)
         {
-            bool arabic = BenefitMobileView.IsArabic(language);
+            bool arabic = language == ServiceLanguage.Arabic;
             Id = benefit.Id;
             Name = arabic ? benefit.NameAR : benefit.NameEN;
             DescriptionTeaser = arabic ? benefit.DescriptionTeaserAR : benefit.DescriptionTeaserEN;

@@ -27,10 +27,5 @@ namespace TorroRex.Entities.API.Models.BenefitModels.Mobile
         public bool IsShownToGuests { get; set; }
         public int QuantityRemaining { get; set; }
         public IEnumerable<AttachmentMobileView> TeaserImages { get; set; } = new List<AttachmentMobileView>();
-
-        public static bool IsArabic(ServiceLanguage language)
-        {
-            return language == ServiceLanguage.Arabic || language == ServiceLanguage.AR || language == ServiceLanguage.Ar;
-        }
     }
 }

@@ -19,7 +19,7 @@ namespace TorroRex.Entities.API.Models.BenefitModels.Mobile
 
         public BenefitOfferMobile(BenefitMobileView benefit, ServiceLanguage language, IEnumerable<BenefitTagView> benefitTags)
         {
-            bool arabic = BenefitMobileView.IsArabic(language);
+            bool arabic = language == ServiceLanguage.Arabic;
             Id = benefit.Id;
             Name = arabic ? benefit.NameAR : benefit.NameEN;
             DescriptionTeaser = arabic ? benefit.DescriptionTeaserAR : benefit.DescriptionTeaserEN;

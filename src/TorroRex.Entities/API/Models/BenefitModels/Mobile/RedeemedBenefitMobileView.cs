@@ -17,7 +17,7 @@ namespace TorroRex.Entities.API.Models.BenefitModels.Mobile
 
         public void SetTitle(ServiceLanguage language)
         {
-            Title = BenefitMobileView.IsArabic(language) ? NameAR : NameEN;
+            Title = language == ServiceLanguage.Arabic ? NameAR : NameEN;
         }
     }
 }
