@@ -14,9 +14,11 @@ namespace TorroRex.Repositories.Repositories
 {
     public class BenefitRepository : BaseRepository<Benefit>, IBenefitRepository
     {
-        // A benefit on offer: active, not deleted, started and not yet ended; with how many of its codes are still free.
-        private const string ON_OFFER = "SELECT b.*, (SELECT COUNT(*) FROM `RedeemedBenefit` r WHERE r.`BenefitId` = b.`Id` AND r.`Status` = @available) AS `QuantityRemaining`"
-            + " FROM `Benefit` b WHERE b.`IsDeleted` = 0 AND b.`Status` = @active AND b.`StartDate` <= UTC_TIMESTAMP() AND (b.`EndDate` IS NULL OR b.`EndDate` > UTC_TIMESTAMP())";
+        // A benefit that is not deleted, with how many of its codes are still free.
+        private const string WITH_QUANTITY = "SELECT b.*, (SELECT COUNT(*) FROM `RedeemedBenefit` r WHERE r.`BenefitId` = b.`Id` AND r.`Status` = @available) AS `QuantityRemaining`"
+            + " FROM `Benefit` b WHERE b.`IsDeleted` = 0";
+        // A benefit on offer: active, started and not yet ended.
+        private const string ON_OFFER = WITH_QUANTITY + " AND b.`Status` = @active AND b.`StartDate` <= UTC_TIMESTAMP() AND (b.`EndDate` IS NULL OR b.`EndDate` > UTC_TIMESTAMP())";
         // A client is not offered again a one-user benefit they already hold a code of.
         private const string NOT_HELD = " AND NOT (IFNULL(b.`IsLimitedToOneUser`, 0) = 1 AND EXISTS (SELECT 1 FROM `RedeemedBenefit` h WHERE h.`BenefitId` = b.`Id` AND h.`ClientId` = @clientId))";
         private const string ORDER = " ORDER BY b.`StartDate` DESC, b.`Id` DESC";
@@ -81,9 +83,7 @@ namespace TorroRex.Repositories.Repositories
 
         public Task<BenefitMobileView> GetMobileDetails(int benefitId)
         {
-            return _dataStore.QueryFirstOrDefault<BenefitMobileView>(
-                "SELECT b.*, (SELECT COUNT(*) FROM `RedeemedBenefit` r WHERE r.`BenefitId` = b.`Id` AND r.`Status` = @available) AS `QuantityRemaining`"
-                + " FROM `Benefit` b WHERE b.`Id` = @benefitId AND b.`IsDeleted` = 0", new { benefitId, available = RedeemedBenefitType.AVAILABLE });
+            return _dataStore.QueryFirstOrDefault<BenefitMobileView>(WITH_QUANTITY + " AND b.`Id` = @benefitId", new { benefitId, available = RedeemedBenefitType.AVAILABLE });
         }
 
         public Task<IEnumerable<Benefit>> GetAllSoftDeleted()
