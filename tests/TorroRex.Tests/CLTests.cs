@@ -13,6 +13,7 @@ using TorroRex.Entities.API.Models.ClientDeviceDetailsModels;
 using TorroRex.Entities.API.Models.EsimInformation;
 using TorroRex.Entities.API.Models.InterestModels;
 using TorroRex.Entities.API.Models.NationalityModels;
+using TorroRex.Entities.API.Models.Portability;
 using TorroRex.Entities.API.Models.SecondaryLineModels;
 using TorroRex.Entities.API.WebParams;
 using TorroRex.Entities.Database.Models;
@@ -453,7 +454,7 @@ namespace TorroRex.Tests
         }
 
         [Fact]
-        public async Task ExtraSims_OfASimOnlyOrderAreActivatedInTheBssAndOthersMarkedFailed()
+        public async Task ExtraSims_OfANewLineOrPortInOrderAreActivatedInTheBssAndOthersMarkedFailed()
         {
             using var scope = _fixture.Scope();
             var services = scope.ServiceProvider;
@@ -463,15 +464,21 @@ namespace TorroRex.Tests
             var nationality = await services.GetNationalityRepository().GetBySematiNationalityId(106);
             var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), FirstName = "Reem", Nationality = nationality.Id, NationalityId = "2" + NewNumber().Substring(0, 9), IsNewPool = false });
             var orders = services.GetOtoOrderRepository();
-            var simOnly = await orders.Add(new OtoOrder { ClientId = client.Id, MSISDN = number, Type = OrderType.SimOnly, SimType = SimType.PSIM, SelectedPlanId = plan.Id });
+            // The types the SIM order creator writes for a new line and a ported number.
+            var newLine = await orders.Add(new OtoOrder { ClientId = client.Id, MSISDN = number, Type = OrderType.NewLine, SimType = SimType.PSIM, SelectedPlanId = plan.Id });
+            var mnp = await orders.Add(new OtoOrder { ClientId = client.Id, MSISDN = number, Type = OrderType.MNP, SimType = SimType.PSIM, SelectedPlanId = plan.Id });
+            var op = await services.GetOperatorRepository().Add(new Operator { NameEN = "Other Telecom", NameAR = "مشغل آخر" });
+            await services.GetNumberPortabilityRepository().Add(new PortInRequest { ClientId = client.Id, MSISDN = number, CurrentOperatorId = op.Id, Status = NumberPortingStatus.InProgress, RequestedAt = DateTime.UtcNow });
             var newSim = await orders.Add(new OtoOrder { ClientId = client.Id, MSISDN = number, Type = OrderType.NewSim, SimType = SimType.PSIM, SelectedPlanId = plan.Id });
             var extraSims = services.GetExtraSimOtoOrderRepository();
-            var extra = await extraSims.Add(new ExtraSimOtoOrder { OtoOrderId = simOnly.Id, Msisdn = NewNumber(), ICCID = "8996603" + number, SimType = SimType.PSIM, AddedDate = DateTime.UtcNow });
+            var extra = await extraSims.Add(new ExtraSimOtoOrder { OtoOrderId = newLine.Id, Msisdn = NewNumber(), ICCID = "8996603" + number, SimType = SimType.PSIM, AddedDate = DateTime.UtcNow });
+            var ported = await extraSims.Add(new ExtraSimOtoOrder { OtoOrderId = mnp.Id, Msisdn = NewNumber(), ICCID = "8996604" + number, SimType = SimType.PSIM, AddedDate = DateTime.UtcNow });
             var other = await extraSims.Add(new ExtraSimOtoOrder { OtoOrderId = newSim.Id, Msisdn = NewNumber(), SimType = SimType.PSIM, AddedDate = DateTime.UtcNow });
 
-            await services.GetRequiredService<IClientService>().ActivateExtraSims(new[] { extra, other });
-            Assert.Equal(SimActivationStatus.Activated, (await extraSims.Find(extra.Id)).ActivationStatus);
+            await services.GetRequiredService<IClientService>().ActivateExtraSims(new[] { extra, ported, other });
+            Assert.Equal((SimActivationStatus.Activated, SimActivationStatus.Activated), ((await extraSims.Find(extra.Id)).ActivationStatus, (await extraSims.Find(ported.Id)).ActivationStatus));
             Assert.NotNull(HuaweiStandIn.Store.FindSubscriber(extra.Msisdn));
+            Assert.NotNull(HuaweiStandIn.Store.FindSubscriber(ported.Msisdn));
             Assert.Equal(SimActivationStatus.Failed, (await extraSims.Find(other.Id)).ActivationStatus);
         }
 

@@ -339,10 +339,12 @@ namespace TorroRex.Tests
             using var scope = _fixture.Scope();
             var services = scope.ServiceProvider;
             string number = NewNumber();
-            Seed(number).Offerings.Add(new HuaweiOffering { OfferingId = "1001", Primary = true, PurchaseSeq = 1 });
+            Seed(number).Offerings.Add(new HuaweiOffering { OfferingId = "S" + number, Primary = true, PurchaseSeq = 1 });
+            await services.GetPrimaryPlanRepository().Add(new PrimaryPlan { OfferingId = "S" + number, PaymentType = PaymentType.Postpaid });
             var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), PhoneNumber = number });
             await services.GetClientMsisdnRepository().Add(new ClientMsisdn { ClientId = client.Id, PhoneNumber = number });
             await PlansTests.EnsureSetting(services, SettingsType.Huawei_Sar_To_Huawei_Point_Conversion_Factor, "10000");
+            ((MemoryCache)services.GetRequiredService<IMemoryCache>()).Compact(1.0);
             var suspension = services.GetRequiredService<ILineTempSuspensionService>();
             Assert.True((await suspension.GetStatus("966" + number)).IsActive);
 
@@ -363,7 +365,8 @@ namespace TorroRex.Tests
             using var scope = _fixture.Scope();
             var services = scope.ServiceProvider;
             string number = NewNumber();
-            Seed(number).Offerings.Add(new HuaweiOffering { OfferingId = "1001", Primary = true, PurchaseSeq = 1 });
+            Seed(number).Offerings.Add(new HuaweiOffering { OfferingId = "T" + number, Primary = true, PurchaseSeq = 1 });
+            await services.GetPrimaryPlanRepository().Add(new PrimaryPlan { OfferingId = "T" + number, PaymentType = PaymentType.Prepaid });
             var nationality = await services.GetNationalityRepository().Add(new Nationality { NameEN = "Jordanian", SematiNationalityId = 106 });
             var personId = "1" + RandomNumberGenerator.GetInt32(100000000, 999999999);
             SematiStandIn.Persons[personId] = new SematiStandIn.Person { NationalityCode = 106, First = "هدى", TrFirst = "Huda" };

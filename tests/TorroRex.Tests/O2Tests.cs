@@ -11,6 +11,7 @@ using PdfSharpCore.Pdf.AcroForms;
 using PdfSharpCore.Pdf.IO;
 using TorroRex.Common.Exceptions;
 using TorroRex.Entities.API.Models.EContractModels;
+using TorroRex.Entities.API.Models.HyperPayModels;
 using TorroRex.Entities.API.Models.OnboardingModels;
 using TorroRex.Entities.API.Models.Portability;
 using TorroRex.Entities.API.Models.PromissoryNoteModels;
@@ -354,7 +355,7 @@ namespace TorroRex.Tests
             return "8996601" + RandomNumberGenerator.GetInt32(10000000, 99999999);
         }
 
-        // A client Semati knows, with an order of the type for a new number on a new plan, its delivery paid.
+        // A client Semati knows, with an order of the type for a new number on a new plan.
         // ActivateSim reads the client's nationality by its Huawei code, the other activations by its id.
         internal static async Task<(Client Client, PrimaryPlan Plan, OtoOrder Order)> SimOrder(IServiceProvider services, OrderType type, bool nationalityByHuaweiCode, string number = null)
         {
@@ -365,8 +366,17 @@ namespace TorroRex.Tests
             await services.GetClientRepository().Update(client);
             SematiStandIn.Persons[client.NationalityId] = new SematiStandIn.Person { NationalityCode = nationality.SematiNationalityId, First = "نورة", TrFirst = "Nora", Family = "صالح", TrFamily = "Saleh", Gender = "Female", Birthdate = "1990-05-01" };
             var plan = await AddPlan(services);
-            var order = await services.GetOtoOrderRepository().Add(new OtoOrder { ClientId = client.Id, OtoOrderId = Guid.NewGuid().ToString("N"), MSISDN = number ?? NewNumber(), SelectedPlanId = plan.Id, SimType = SimType.Physical, Type = type, PaymentStatus = DeliveryPaymentStatus.Cleared });
+            var order = await services.GetOtoOrderRepository().Add(new OtoOrder { ClientId = client.Id, OtoOrderId = Guid.NewGuid().ToString("N"), MSISDN = number ?? NewNumber(), SelectedPlanId = plan.Id, SimType = SimType.Physical, Type = type });
             return (client, plan, order);
+        }
+
+        // The order paid at the HyperPay stand-in: the payment's status check completes it, as the program does.
+        internal static async Task PaidAtHyperPay(IServiceProvider services, Client client, OtoOrder order)
+        {
+            var hyperPay = services.GetHyperPayService();
+            var checkout = await hyperPay.CreatePayment(new CreateHyperPayRequest { AssociatedOrderId = order.OtoOrderId, Amount = 115, EntityType = HyperPayEntityType.Web }, client.Id, ServiceLanguage.English, DeviceType.Android);
+            HyperPayStandIn.Pay(checkout.CheckoutId);
+            await hyperPay.GetStatus(new ConfirmHyperPayRequest { CheckoutId = checkout.CheckoutId }, client.Id, ServiceLanguage.English);
         }
 
         [Fact]
@@ -374,13 +384,13 @@ namespace TorroRex.Tests
         {
             using var scope = _fixture.Scope();
             var services = scope.ServiceProvider;
-            var (client, _, order) = await SimOrder(services, OrderType.PrimaryOrder, true);
+            var (client, _, order) = await SimOrder(services, OrderType.NewLine, true);
             string msisdn = order.MSISDN, iccid = NewIccid();
             var onboarding = services.GetOnboardingService();
 
             var unpaid = await Assert.ThrowsAsync<KSAException>(() => onboarding.ActivateSim(new SimActivationRequest { OrderId = order.Id, ICCID = new List<string> { iccid } }, client.Id, IndividualServiceExceptionFlag.Success, OrderType.PrimaryOrder));
             Assert.Equal(KSAExceptionCode.Payment_NotFound, unpaid.Code);
-            await services.GetPaymentRepository().Add(new Payment { AssociatedOrderId = order.OtoOrderId, Status = PaymentStatus.Cleared });
+            await PaidAtHyperPay(services, client, order);
 
             var activated = await onboarding.ActivateSim(new SimActivationRequest { OrderId = order.Id, ICCID = new List<string> { iccid } }, client.Id, IndividualServiceExceptionFlag.Success, OrderType.PrimaryOrder);
             Assert.True(activated.ActivationSuccessfull);
@@ -417,7 +427,7 @@ namespace TorroRex.Tests
             using var scope = _fixture.Scope();
             var services = scope.ServiceProvider;
             var (client, _, order) = await SimOrder(services, OrderType.JUNIOR, true);
-            await services.GetPaymentRepository().Add(new Payment { AssociatedOrderId = order.OtoOrderId, Status = PaymentStatus.Cleared });
+            await PaidAtHyperPay(services, client, order);
             var logs = services.GetJuniorBlueLogRepository();
             await logs.Add(new JuniorBlueLog { ParentMsisdn = NewNumber(), OrderId = order.Id, Status = BlueFlowStatus.Processing, Step = BlueAccountStep.AccountCreated });
             string iccid = NewIccid();

@@ -296,7 +296,7 @@ namespace TorroRex.Tests
             var services = scope.ServiceProvider;
             var acquisition = services.GetRequiredService<IAcquisitionPromoCodeService>();
             var logs = services.GetRequiredService<IAcquisitionPromoCodeLogRepository>();
-            var plan = await PricedPlan(services, PaymentType.MonthlyBill);
+            var plan = await PricedPlan(services, PaymentType.Prepaid);
             string code = "ACQ" + NewNumber(), number = NewNumber();
 
             var failures = await acquisition.AddPromoCodes(Sheet(new[] { "Code", "Discount" }, new[] { code, "25" }, new[] { "ACQ" + NewNumber(), "many" }));

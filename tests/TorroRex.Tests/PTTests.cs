@@ -605,7 +605,7 @@ namespace TorroRex.Tests
             using var scope = _fixture.Scope();
             var services = scope.ServiceProvider;
             var service = services.GetClientActivationService();
-            var (client, _, order) = await O2Tests.SimOrder(services, OrderType.Onboarding, true);
+            var (client, _, order) = await O2Tests.SimOrder(services, OrderType.NewLine, true);
             SematiStandIn.Answers[client.NationalityId] = "completed";
             string iccid = "8996605" + order.MSISDN;
             Task<InitiateActivationResponse> Initiate() => service.InitiateActivationProcess(new InitiateActivationRequestModel { OrderId = order.Id, MSISDN = order.MSISDN, ICCID = new List<string> { iccid }, ActionType = ActivationActionType.SimSwap }, client.Id, "127.0.0.1");
@@ -618,7 +618,7 @@ namespace TorroRex.Tests
             Assert.Equal(KSAExceptionCode.Payment_NotFound, (await Assert.ThrowsAsync<KSAException>(() => service.CheckActivationStatus(new ActivationStatusRequest { OrderId = order.Id }, "127.0.0.1"))).Code);
 
             // Paid: the approval's token is kept and the order is activated with it.
-            await services.GetPaymentRepository().Add(new Payment { AssociatedOrderId = order.OtoOrderId, Status = PaymentStatus.Cleared });
+            await O2Tests.PaidAtHyperPay(services, client, order);
             var started = await Initiate();
             var process = await Answered(services, order.Id);
             Assert.Equal((started.TransId, "completed", ActivateClientStatus.Completed), (process.TransactionId, process.SematiStatus, process.ActivationStatus));
@@ -668,7 +668,7 @@ namespace TorroRex.Tests
             var services = scope.ServiceProvider;
             var service = services.GetRequiredService<IAbsherService>();
             var records = services.GetAbsherTokenProcessRepository();
-            var (client, _, order) = await O2Tests.SimOrder(services, OrderType.Activation, false);
+            var (client, _, order) = await O2Tests.SimOrder(services, OrderType.NewLine, false);
             // Absher reads the client's nationality by its id, the activation by its Huawei code.
             var nationality = await services.GetNationalityRepository().Add(new Nationality { NameEN = "Saudi", SematiNationalityId = SematiStandIn.Persons[client.NationalityId].NationalityCode });
             nationality.CodeHuawei = nationality.Id;
@@ -689,7 +689,7 @@ namespace TorroRex.Tests
             var info = new CreateAbshserInfoRequest { TransactionId = created.TransactionId };
             Assert.Equal("PENDING", (await service.CheckActivationStatus(info, ServiceLanguage.English)).VerificationStatus);
             Assert.False((await services.GetOtoOrderRepository().Find(order.Id)).IndividualCheckComplete);
-            await services.GetPaymentRepository().Add(new Payment { AssociatedOrderId = order.OtoOrderId, Status = PaymentStatus.Cleared });
+            await O2Tests.PaidAtHyperPay(services, client, order);
             asked.Status = "COMPLETED";
             Assert.Equal("COMPLETED", (await service.CheckActivationStatus(info, ServiceLanguage.English)).VerificationStatus);
             record = await records.GetTokenInfoByTransactionId(created.TransactionId);

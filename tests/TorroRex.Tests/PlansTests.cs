@@ -428,9 +428,12 @@ namespace TorroRex.Tests
             var services = scope.ServiceProvider;
             var service = services.GetSecondaryPlanService();
             await EnsureSetting(services, SettingsType.HuaweiModelToPriceFactor, "10000");
-            string primary = NewNumber(), number = NewNumber();
+            await EnsureSetting(services, SettingsType.ConversionRate, "10000");
+            string primary = NewNumber(), number = NewNumber(), onSaleId = NewNumber();
             await services.GetPrimaryPlanService().Create(Plan(primary, PaymentType.Prepaid, 50));
-            var onSale = await ActiveAddOn(services, PlanType.Data);
+            // Made in the back office from the sales app's add-on on sale.
+            SalesAppStandIn.Addons[onSaleId] = new SalesAppStandIn.Offering { Id = onSaleId, NameEn = "Addon " + onSaleId, ExpireDate = DateTime.UtcNow.AddYears(1) };
+            var onSale = (await service.Create(new CreateSecondaryPlanRequest { OfferingId = onSaleId, PlanType = PlanType.Data, DisplayNameEN = "On sale", IsActive = true })).Plan;
             var notOnSale = await ActiveAddOn(services, PlanType.Data);
             var roaming = await ActiveAddOn(services, PlanType.Roaming);
             foreach (var addOn in new[] { onSale, roaming })
@@ -493,8 +496,11 @@ namespace TorroRex.Tests
             var services = scope.ServiceProvider;
             var plans = services.GetPrimaryPlanRepository();
             string current = NewNumber(), bigger = NewNumber(), postpaid = NewNumber(), number = NewNumber();
-            foreach (var (offering, price, type) in new[] { (current, 30m, PaymentType.Prepaid), (bigger, 60m, PaymentType.Prepaid), (postpaid, 100m, PaymentType.Postpaid) })
+            foreach (var (offering, price, type) in new[] { (current, 30m, PaymentType.Prepaid), (postpaid, 100m, PaymentType.Postpaid) })
                 await plans.Add(new PrimaryPlan { OfferingId = offering, DisplayNameEN = "Plan " + offering, Price = price, PaymentType = type, IsActive = true, IsResidentPlan = true, OfferingStatus = OfferingStatus.Start, ExpirationDate = DateTime.UtcNow.AddYears(1) });
+            var made = Plan(bigger, PaymentType.Prepaid, 60);
+            made.IsResidentPlan = true;
+            await services.GetPrimaryPlanService().Create(made);
             ((MemoryCache)services.GetRequiredService<IMemoryCache>()).Compact(1.0);
             SalesAppStandIn.Plans[bigger] = new SalesAppStandIn.Offering { Id = bigger, NameEn = "Plan " + bigger, OneTimeCost = 600000 };
             var subscriber = Seed(number, current);

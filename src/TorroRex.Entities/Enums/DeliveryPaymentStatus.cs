@@ -1,16 +1,17 @@
 namespace TorroRex.Entities.Enums
 {
+    // The parts name a paid order in several ways: one value. CASH stays the invoice's own, read by its recharge.
     public enum DeliveryPaymentStatus
     {
         Completed,
-        Cleared,
-        Paid,
-        COMPLETED,
         Confirmed,
-        PAID,
         CASH,
-        Succeeded,
         Unpaid,
-        Failed
+        Failed,
+        Cleared = Completed,
+        Paid = Completed,
+        COMPLETED = Completed,
+        PAID = Completed,
+        Succeeded = Completed
     }
 }

@@ -1,10 +1,11 @@
 namespace TorroRex.Entities.Enums
 {
+    // A plan or add-on on sale is one state, whichever name the part gives it; retention is its own.
     public enum OfferingStatus
     {
         Promotion = 0,
         Retention = 1,
-        Active = 2,
-        Start = 3
+        Active = Promotion,
+        Start = Promotion
     }
 }

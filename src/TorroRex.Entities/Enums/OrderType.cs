@@ -1,18 +1,17 @@
 namespace TorroRex.Entities.Enums
 {
+    // A name that another part writes under another name is the same value.
     public enum OrderType
     {
         Activation,
         SimReplacement,
         NewSim,
         ExtraSim,
-        SimOnly,
         PrimaryOrder,
         JuniorBlue,
         PLANUPGRADE,
         NEW,
         PortIn,
-        Portability,
         NeotelERecharge,
         ERecharge,
         Delivery,
@@ -41,6 +40,8 @@ namespace TorroRex.Entities.Enums
         NonLineRecharge,
         NonComMPPSubscriber,
         Actvation = Activation,
+        SimOnly = NewLine,
+        Portability = MNP,
         eRecharge = ERecharge,
         shop = Shop,
         bulk = InvoiceOrder

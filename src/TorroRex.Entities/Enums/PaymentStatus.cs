@@ -12,6 +12,7 @@ namespace TorroRex.Entities.Enums
         Succeeded = Paid,
         Success = Paid,
         Completed = Paid,
+        Cleared = Paid,
         Failed = 2,
         FAILED = Failed,
         Declined = Failed,
@@ -26,7 +27,6 @@ namespace TorroRex.Entities.Enums
         Expired = 10,
         RecurringAuthentication = 11,
         TimedOut = 12,
-        Cleared = 13,
         Processing = 14
     }
 }

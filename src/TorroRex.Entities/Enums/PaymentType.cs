@@ -1,22 +1,21 @@
 namespace TorroRex.Entities.Enums
 {
+    // The parts name prepaid and postpaid in several ways: one value each, and prepaid is the default.
     public enum PaymentType
     {
+        Prepaid = 0,
         MonthlyBill,
         Value,
         FixedBill,
         Subscription,
         OneTime,
-        Prepaid,
-        PostPaid,
         Unknown,
-        PrePaid,
         Contract,
-        PostPaidSubscription = PostPaid,
         Postpaid = 11,
-        Equals,
-        POSTPAID,
-        Post_paid,
-        HasValue
+        PrePaid = Prepaid,
+        PostPaid = Postpaid,
+        PostPaidSubscription = Postpaid,
+        POSTPAID = Postpaid,
+        Post_paid = Postpaid
     }
 }

@@ -1,5 +1,6 @@
 namespace TorroRex.Entities.Enums
 {
+    // A back-office session is stored as Admin and ended as CMSAdminApp: the same value.
     public enum SessionTokenType
     {
         None,
@@ -12,6 +13,6 @@ namespace TorroRex.Entities.Enums
         GameSession,
         GuestOTOGeneratedToken,
         IAMToken,
-        CMSAdminApp
+        CMSAdminApp = Admin
     }
 }

@@ -1,8 +1,9 @@
 namespace TorroRex.Entities.Enums
 {
+    // EligibilityService reads the type sent back as a PaymentType: the same numbers.
     public enum SubscriptionType
     {
-        Prepaid = 5,
-        Postpaid = 11
+        Prepaid = (int)PaymentType.Prepaid,
+        Postpaid = (int)PaymentType.Postpaid
     }
 }
