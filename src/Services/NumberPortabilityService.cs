@@ -166,7 +166,7 @@ namespace TorroRex.Services.Services
             var op = await _operatorRepository.Find(portabilityRequest.CurrentOperatorId);
 
             order.MSISDN = !string.IsNullOrWhiteSpace(order.MSISDN) ? order.MSISDN.RemoveCountryCode() : portabilityRequest.MSISDN.RemoveCountryCode();
-            order.MSISDN = portabilityRequest.MSISDN;
+            order.MSISDN = portabilityRequest.MSISDN.RemoveCountryCode();
             if (!order.IndividualCheckComplete)
             {
                 if (nationality == null || client.Nationality == -1)

@@ -1,5 +1,6 @@
 // Stand-in for ITG (the operator's charging and offers gateway): charges and refunds against the balances the tests
-// set, offers and postpaid eligibility the tests register, in the shape BaseITGService parses ({ code, msg, ... }).
+// set, offers and postpaid eligibility the tests register, and the push notifications it is sent, kept in order, in
+// the shape BaseITGService parses ({ code, msg, ... }).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -19,10 +20,22 @@ namespace TorroRex.StandIns
         public static readonly ConcurrentDictionary<string, bool> PostpaidEligible = new ConcurrentDictionary<string, bool>();
         // charge id -> (msisdn, fees, refunded)
         public static readonly ConcurrentDictionary<string, (string Msisdn, decimal Fees, bool Refunded)> Charges = new ConcurrentDictionary<string, (string, decimal, bool)>();
+        // push notifications received, in order
+        public static readonly ConcurrentQueue<(string Msisdn, string Title, string Content)> Pushes = new ConcurrentQueue<(string, string, string)>();
 
         public static void MapITG(this WebApplication app)
         {
             var itg = app.MapGroup("/itg/ITG");
+
+            app.MapPost("/api/ITG/Testing/PushNotification", (HttpRequest request, JsonElement body) =>
+            {
+                if (!Authorized(request))
+                {
+                    return Results.Json(new { code = 403, msg = "Invalid token" });
+                }
+                Pushes.Enqueue((body.GetProperty("msisdn").GetString(), body.GetProperty("title").GetString(), body.GetProperty("content").GetString()));
+                return Results.Json(new { code = 200, msg = "Sent" });
+            });
 
             itg.MapPost("/ICT/Charge", (HttpRequest request, JsonElement body) =>
             {

@@ -13,6 +13,8 @@ using TorroRex.Common.Exceptions;
 using TorroRex.Entities.API.Models.EContractModels;
 using TorroRex.Entities.API.Models.HyperPayModels;
 using TorroRex.Entities.API.Models.OnboardingModels;
+using TorroRex.Entities.API.Models.OTOModels.DTO;
+using TorroRex.Entities.API.Models.OTOModels.RequestModels;
 using TorroRex.Entities.API.Models.Portability;
 using TorroRex.Entities.API.Models.PromissoryNoteModels;
 using TorroRex.Entities.API.Models.SalesAppModels;
@@ -512,27 +514,53 @@ namespace TorroRex.Tests
         }
 
         [Fact]
-        public async Task PortInOfAPaidSimOrderCreatesTheBssSaleOrderOnceTheSimIsAvailable()
+        public async Task PortInIsOrderedPaidRequestedOnceTheDeliveredSimIsAvailableAndCompletesWhenTheBssDoes()
         {
+            var (city, item) = OrdersTests.DeliveryCityAndItem();
             using var scope = _fixture.Scope();
             var services = scope.ServiceProvider;
-            var (client, _, order) = await SimOrder(services, OrderType.SimOnly, false);
-            var nationality = await SomeNationality(services);
+            // A client of a nationality other than the first stored, as Semati knows the person.
+            var nationality = await services.GetNationalityRepository().Add(new Nationality { NameEN = "Jordan", NameAR = "الأردن", EnglishName = "Jordanian", ArabicName = "أردني", SematiNationalityId = 106 });
+            ((MemoryCache)services.GetRequiredService<IMemoryCache>()).Compact(1.0);
+            var client = await AddClient(services, nationality);
+            client.IsNewPool = false;
+            await services.GetClientRepository().Update(client);
+            SematiStandIn.Persons[client.NationalityId] = new SematiStandIn.Person { NationalityCode = 106, First = "نورة", TrFirst = "Nora", Family = "صالح", TrFamily = "Saleh", Gender = "Female", Birthdate = "1990-05-01" };
+            var plan = await AddPlan(services);
             var op = await services.GetOperatorRepository().Add(new Operator { NameEN = "Other Telecom", NameAR = "مشغل آخر" });
             string number = NewNumber(), iccid = NewIccid();
-            await services.GetNumberPortabilityRepository().Add(new PortInRequest { ClientId = client.Id, MSISDN = number, CurrentOperatorId = op.Id, Status = NumberPortingStatus.InProgress, RequestedAt = DateTime.UtcNow });
-            (order.ICCID, order.PaymentStatus, order.NationalityAr, order.NationalityEn) = (iccid, DeliveryPaymentStatus.Paid, nationality.ArabicName, nationality.EnglishName);
-            await services.GetOtoOrderRepository().Update(order);
-            await services.GetPaymentRepository().Add(new Payment { AssociatedOrderId = order.OtoOrderId, Status = PaymentStatus.Paid });
-            // the delivered SIM is in the BSS inventory, not yet ready for sale
-            HuaweiStandIn.Store.Sims[iccid] = new HuaweiSim { ICCID = iccid, IMSI = "42001" + number, Status = 1 };
+            await services.GetOTPCodeRepository().Add(new OTPCode { PhoneNumber = "966" + number, ConfirmationCode = "4321", Type = OTPType.SMS, RetryCount = 3, AddedDate = DateTime.UtcNow });
             var portability = services.GetNumberPortabilityService();
+            var applied = await portability.SubmitPortInApplication(new SubmitPortInApplication { CurrentMsisdn = number, OtpCode = "4321", CurrentOperatorId = op.Id }, client.Id);
 
-            var notReady = await Assert.ThrowsAsync<KSAException>(() => portability.RequestPortIn(new RequestPortInRequest { OrderId = order.Id }, client.Id));
+            // The port-in order of a physical SIM delivered home, its e-contract formed with it, paid at the gateway: the SIM is sent to OTO.
+            await EnsureContractSettings(services);
+            var view = await services.GetOrderFactory().GetOrderCreator<CreatePortInOrderModel, SimOrderView>().CreateOrder(new CreatePortInOrderModel
+            {
+                PortInRequestId = applied.Id, PrimaryPlanId = plan.Id, SimType = SimType.Sim, DeliveryType = PickupType.HomeDelivery, ItemToBeDeliveredName = item,
+                Customer = new RequestCustomer { City = city, District = "Shafa", Address = "King Faisal Road", PostCode = "26513" }
+            }, client.Id, ServiceLanguage.English);
+            var order = await services.GetOtoOrderRepository().Find(view.Id);
+            await PaidAtHyperPay(services, client, order);
+            Assert.Equal((city, "sku-" + item), (OTOStandIn.Orders[order.OtoOrderId].City, OTOStandIn.Orders[order.OtoOrderId].Items.Single().Sku));
+
+            // The order came with a Blue client's referral code: the referrer is told of the bonus once the port is requested.
+            string referrer = NewNumber(), code = "REF" + referrer;
+            var blue = await services.GetPrimaryPlanRepository().Add(new PrimaryPlan { OfferingId = "74" + RandomNumberGenerator.GetInt32(1000000, 9999999), IsBlue = true, PaymentType = PaymentType.Prepaid, Price = 200 });
+            ((MemoryCache)services.GetRequiredService<IMemoryCache>()).Compact(1.0);
+            await services.GetClientMsisdnRepository().Add(new ClientMsisdn { ClientId = client.Id + 1000, PhoneNumber = referrer, referralcode = code });
+            HuaweiStandIn.Store.AddSubscriber(new HuaweiSubscriber { ServiceNumber = referrer, PrimaryOfferingId = blue.OfferingId }).Offerings.Add(new HuaweiOffering { OfferingId = blue.OfferingId, Primary = true, PurchaseSeq = 1 });
+            var referrals = services.GetReferralCodeLogRepository();
+            foreach (var status in new[] { ReferralCodeStatus.APPLIED, ReferralCodeStatus.Submitted })
+                await referrals.Add(new ReferralCodeLog { OrderId = order.Id, RefferalCode = code, Msisdn = referrer, BonusBalance = 10, Status = status, AddedDate = DateTime.UtcNow });
+
+            // The delivered SIM is in the BSS inventory, not yet ready for sale.
+            HuaweiStandIn.Store.Sims[iccid] = new HuaweiSim { ICCID = iccid, IMSI = "42001" + number, Status = 1 };
+            var notReady = await Assert.ThrowsAsync<KSAException>(() => portability.RequestPortIn(new RequestPortInRequest { OrderId = order.Id, ICCID = new List<string> { iccid } }, client.Id));
             Assert.Equal(KSAExceptionCode.Activation.SimNotAvailable, notReady.Code);
             HuaweiStandIn.Store.Sims[iccid].Status = 2;
 
-            var ported = await portability.RequestPortIn(new RequestPortInRequest { OrderId = order.Id }, client.Id);
+            var ported = await portability.RequestPortIn(new RequestPortInRequest { OrderId = order.Id, ICCID = new List<string> { iccid } }, client.Id);
             Assert.True(ported.ActivationSuccessfull);
             Assert.Equal(iccid, HuaweiStandIn.Store.FindSubscriber(number).ICCID);
             Assert.Equal(client.NationalityId, SematiStandIn.Lines["966" + number].PersonId);
@@ -540,6 +568,13 @@ namespace TorroRex.Tests
             var stored = await services.GetOtoOrderRepository().Find(order.Id);
             Assert.Equal((number, true), (stored.MSISDN, stored.IndividualCheckComplete));
             Assert.Equal(ClientStatus.PartiallyActive, (await services.GetClientRepository().Find(client.Id)).Status);
+            Assert.Contains(ITGStandIn.Pushes, p => p.Msisdn == referrer && p.Content.Contains(code));
+
+            // The BSS reports the port done under the number the sale order was made for: the number becomes the client's line.
+            HuaweiStandIn.Store.FindSubscriber(number).MnpOrderStatus = "Completed";
+            await portability.CheckMNPOrderStatus(await services.GetNumberPortabilityRepository().GetLatestOrder(client.Id), order.Id, order.ClientAddressId, ServiceLanguage.En);
+            Assert.Equal(NumberPortingStatus.Completed, (await portability.GetOrder(client.Id)).Status);
+            Assert.Contains(await services.GetClientMsisdnRepository().GetAll(), m => m.ClientId == client.Id && m.PhoneNumber == number);
         }
 
         [Fact]

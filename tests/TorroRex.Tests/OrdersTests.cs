@@ -442,7 +442,7 @@ namespace TorroRex.Tests
             Assert.StartsWith($"Your order {view.OrderId} has been successfully placed. Please download and check the app", sms);
         }
 
-        private static (string City, string Item) DeliveryCityAndItem()
+        internal static (string City, string Item) DeliveryCityAndItem()
         {
             var city = "Taif-" + Guid.NewGuid().ToString("N").Substring(0, 6);
             OTOStandIn.Cities[city] = new OTOStandIn.City(city, 21.27, 40.41, new[] { "9:00AM-1:00PM" }, 5);

@@ -52,7 +52,7 @@ namespace TorroRex.Services.Services
         public async Task<BaseITGResponse> SendPushNotification(PushNotificationRequest request)
         {
             return await SendAsync<PushNotificationRequest, BaseITGResponse>(HttpMethod.Post,
-                  "https://gdm.example/api/ITG/Testing/PushNotification",
+                  Configurations.ITG.PushNotificationUrl,
                   Configurations.ITG.PushNotificationToken,
                   request);
         }

@@ -219,6 +219,7 @@ namespace TorroRex.Common.Configuration
         public string Offers_QUAVORIAAuthToken { get; set; }
         public string QUAVORIA_Auth_Token { get; set; }
         public string PushNotificationToken { get; set; }
+        public string PushNotificationUrl { get; set; }
     }
 
     public class AbsherConfig

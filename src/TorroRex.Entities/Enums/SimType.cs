@@ -8,11 +8,11 @@ namespace TorroRex.Entities.Enums
         ESim,
         PRIMARY,
         NewSIM,
-        Sim,
         Prepaid,
         Blue,
 
         // The code names each of the two kinds of SIM in several ways: every name is the same kind.
+        Sim = Physical,
         Physic = Physical,
         Regular = Physical,
         PSIM = Physical,

@@ -37,6 +37,7 @@ namespace TorroRex.Services.Services.Orders
         private readonly IEContractRepository _eContractRepository;
         private readonly IStoreRepository _storeRepository;
         private readonly IPrimaryPlanRepository _primaryPlanRepository;
+        private readonly INationalityRepository _nationalityRepository;
         private readonly IUtilityHuaweiService _utilityHuaweiService;
         private readonly IEmailSendingStrategy<SIMOrderSummaryEmailData> _simOrderSummaryEmailStrategy;
         private readonly ISmsService _smsService;
@@ -54,6 +55,7 @@ namespace TorroRex.Services.Services.Orders
             _eContractRepository = serviceProvider.GetEContractRepository();
             _storeRepository = serviceProvider.GetStoreRepository();
             _primaryPlanRepository = serviceProvider.GetPrimaryPlanRepository();
+            _nationalityRepository = serviceProvider.GetNationalityRepository();
             _utilityHuaweiService = serviceProvider.GetUtilityHuaweiService();
             _simOrderSummaryEmailStrategy = serviceProvider.GetSIMOrderSummaryEmailStrategy();
             _smsService = serviceProvider.GetSmsService();
@@ -120,6 +122,8 @@ namespace TorroRex.Services.Services.Orders
             var otoOrder = new OtoOrder(await _rng.RandomId(), 
                 await _deliveryService.GetProductSku(order.ItemToBeDeliveredName),
                 clientAddressId, portInRequest, order,order?.ExtraDataSims?.Count ?? 0);
+            var nationality = await _nationalityRepository.Find((await _clientRepository.Find(clientId.Value)).Nationality);
+            (otoOrder.NationalityAr, otoOrder.NationalityEn) = (nationality?.ArabicName, nationality?.EnglishName);
             otoOrder = await _orderRepository.Add(otoOrder);
             _logger.LogInformation("OtoOrder entity for PortIn created: {orddb}", otoOrder?.Id);
 

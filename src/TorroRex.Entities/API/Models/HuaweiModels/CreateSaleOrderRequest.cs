@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using TorroRex.Common.Configuration;
+using TorroRex.Common.Extensions;
 using TorroRex.Entities.API.Models.OnboardingModels;
 using TorroRex.Entities.API.Models.Portability;
 using TorroRex.Entities.Database.Models;
@@ -84,7 +85,7 @@ namespace TorroRex.Entities.API.Models.HuaweiModels
             string promoOperator, string mgmRewardItemId, SecondaryPlan secondaryPlan)
             : this(client, nationality, null, order, plan, settings, globalSettings, initialBalance, mgmMsisdn, promoOperator, mgmRewardItemId, secondaryPlan)
         {
-            Order.ServiceNumber = portabilityRequest?.MSISDN ?? order.MSISDN;
+            Order.ServiceNumber = portabilityRequest?.MSISDN.RemoveCountryCode() ?? order.MSISDN;
             OrderItem.Subscriber.Information.ServiceNum = Order.ServiceNumber;
             OrderItem.Subscriber.Information.ICCID = iccid;
             OrderItem.Subscriber.MNPPortIn = new SaleMNPPortIn { MNPFlag = true, DonorId = currentOperator?.HuaweiId };

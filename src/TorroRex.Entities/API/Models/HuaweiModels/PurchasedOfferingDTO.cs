@@ -9,6 +9,7 @@ namespace TorroRex.Entities.API.Models.HuaweiModels
         public string ExpireDate { get; set; }
         public string PaymentType { get; set; }
         public string offeringId => OfferingId;
+        public string OfferingID => OfferingId;
 
         public PurchasedOfferingDTO(string offeringId, long purchaseSeq, string offeringName, string effectiveDate, string expireDate, string paymentType)
         {
