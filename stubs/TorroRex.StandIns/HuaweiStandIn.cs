@@ -439,7 +439,8 @@ namespace TorroRex.StandIns
                     subscriber.CallScreenLists[name] = new HuaweiCallScreenList
                     {
                         Numbers = numbers,
-                        TimeSegments = info.Elements().Count(e => e.Name.LocalName == "CallScreenTimeSegInfo")
+                        TimeSegments = info.Elements().Count(e => e.Name.LocalName == "CallScreenTimeSegInfo"),
+                        WeekDays = info.Descendants().Where(e => e.Name.LocalName == "CallScreenEnumWeekDay").Select(e => e.Value).ToList()
                     };
                     continue;
                 }
@@ -1171,6 +1172,7 @@ namespace TorroRex.StandIns
     {
         public List<string> Numbers { get; set; } = new List<string>();
         public int TimeSegments { get; set; }
+        public List<string> WeekDays { get; set; } = new List<string>();
         public bool Active { get; set; } = true;
     }
 

@@ -135,6 +135,7 @@ namespace TorroRex.StandIns
                     Amount = form.GetValueOrDefault("amount"),
                     Currency = form.GetValueOrDefault("currency"),
                     PaymentType = form.GetValueOrDefault("paymentType"),
+                    MerchantTransactionId = form.GetValueOrDefault("merchantTransactionId"),
                     RegistrationId = registrationId
                 };
                 Payments[payment.Id] = payment;

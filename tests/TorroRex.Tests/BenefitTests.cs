@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using TorroRex.Entities.API.Models.ClientDeviceDetailsModels;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -245,12 +246,12 @@ namespace TorroRex.Tests
             FirebaseMessaging.RegisterDevice(english);
             FirebaseMessaging.RegisterDevice(englishSecond);
             FirebaseMessaging.RegisterDevice(arabic);
-            var store = services.GetRequiredService<IDataStore>();
-            var devices = new[] { (7001, english, ServiceLanguage.English), (7001, englishSecond, ServiceLanguage.English), (7002, arabic, ServiceLanguage.Arabic), (7003, gone, ServiceLanguage.English) };
-            foreach (var (clientId, token, language) in devices)
-            {
-                await store.Execute("INSERT INTO `ClientDeviceDetails` (`ClientId`, `Token`, `IsDeleted`, `Language`) VALUES (@clientId, @token, 0, @language)", new { clientId, token, language });
-            }
+            // Each client's devices, registered as the app does; the push speaks the client's language.
+            var clients = new List<int>();
+            foreach (var language in new[] { ServiceLanguage.English, ServiceLanguage.Arabic, ServiceLanguage.English })
+                clients.Add((await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), Language = language })).Id);
+            foreach (var (clientId, token) in new[] { (clients[0], english), (clients[0], englishSecond), (clients[1], arabic), (clients[2], gone) })
+                await services.GetClientDeviceDetailsService().Create(new ClientDeviceDetailsRequest { ClientId = clientId, Token = token });
 
             await services.GetNotificationService().PushNewlyCreatedBenefitNotification(benefit.Id, 1);
 
@@ -261,7 +262,7 @@ namespace TorroRex.Tests
             Assert.Contains(benefit.NameAR, Assert.Single(FirebaseMessaging.Received(arabic)).Notification.Title);
 
             var stored = (await services.GetNotificationRepository().GetAll()).Where(n => n.BenefitId == benefit.Id).OrderBy(n => n.ClientId).ToList();
-            Assert.Equal(new[] { 7001, 7002, 7003 }, stored.Select(n => n.ClientId));
+            Assert.Equal(clients, stored.Select(n => n.ClientId));
             Assert.Equal(new[] { NotificationStatus.Sent, NotificationStatus.Sent, NotificationStatus.Error }, stored.Select(n => n.Status));
             Assert.DoesNotContain("projects/", stored[0].MessageId);
         }
@@ -344,6 +345,17 @@ namespace TorroRex.Tests
             // A code is still free, so the type cannot change; a winner is already there to pick.
             Assert.Equal(KSAExceptionCode.Benefit.Benefit_UpdateTypeWithAvailableData, (await Assert.ThrowsAsync<KSAException>(() => redeemed.ValidateChangeOfBenefitType(benefit.Id))).Code);
             Assert.Equal(KSAExceptionCode.Benefit.Benefit_AlreadyWinnerPicked, (await Assert.ThrowsAsync<KSAException>(() => redeemed.PickWinners(benefit.Id, 1))).Code);
+
+            // A draw made in the back office: the one client who took part is picked.
+            var draw = Details(BenefitType.LIMITED, 3);
+            (draw.Status, draw.StartDate, draw.Price, draw.IsRandomWinnerSelection, draw.IsLimitedToOneUser) = (BenefitStatus.Active, DateTime.UtcNow.AddHours(-1), 1, true, true);
+            draw.BenefitEN.Attachments = new List<AttachmentModel> { new AttachmentModel(await StoredImage(services, ServiceLanguage.EN)) };
+            draw.BenefitAR.Attachments = new List<AttachmentModel> { new AttachmentModel(await StoredImage(services, ServiceLanguage.AR)) };
+            var drawId = (await services.GetRequiredService<IBenefitService>().Add(draw, null, 1)).Id.Value;
+            Assert.Equal((true, true), ((await services.GetBenefitRepository().Find(drawId)).IsRandomWinnerSelection, (await services.GetBenefitRepository().Find(drawId)).IsLimitedToOneUser.Value));
+            await redeemed.Redeem(new RedeemBenefitAddMobile { BenefitId = drawId }, clientId, ServiceLanguage.English);
+            await redeemed.PickWinners(drawId, 1);
+            Assert.Equal(1, await redeemed.GetRedeemedCount(drawId));
         }
 
         [Fact]

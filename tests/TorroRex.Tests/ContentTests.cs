@@ -107,8 +107,11 @@ namespace TorroRex.Tests
             Assert.Single(mobile.Operators, o => o.Operator == roaming.NameEN);
             Assert.Equal(1, (await tariffs.GetTotals(new RoamingTariffParameters { CountryId = country.Id })).Count);
 
-            await tariffs.Update(new UpdateRoamingTariffModel { Id = tariff.Id, CountryId = country.Id, OperatorId = roaming.Id, ServiceEN = "Calls", PriceEN = "2 SAR" }, 7);
+            var added = await scope.ServiceProvider.GetRoamingTariffRepository().Get(tariff.Id);
+            await tariffs.Update(new UpdateRoamingTariffModel { Id = tariff.Id, CountryId = country.Id, OperatorId = roaming.Id, ServiceEN = "Calls", PriceEN = "2 SAR" }, 8);
             Assert.Contains((await tariffs.GetAll(ServiceLanguage.English)).RoamingTariffs, t => t.Id == tariff.Id && t.Service == "Calls");
+            var updated = await scope.ServiceProvider.GetRoamingTariffRepository().Get(tariff.Id);
+            Assert.Equal((7, added.AddedDate, 8), (updated.AddedBy, updated.AddedDate, updated.ModifiedBy));
 
             await countries.Delete(country.Id);
             Assert.DoesNotContain((await countries.GetAll()).Items, c => c.Id == country.Id);

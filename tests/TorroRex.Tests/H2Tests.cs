@@ -255,6 +255,10 @@ namespace TorroRex.Tests
             var rescheduled = (await service.GetAllBlacklist(501, number)).Items.Single();
             Assert.Equal("08:00", rescheduled.StartTime);
             Assert.Equal(new[] { "Incoming_blackList_" + rescheduled.Id }, subscriber.CallScreenLists.Keys);
+            // By day, with no time: the BSS is sent the day.
+            await service.ManageBlockedNumber(new CallScreenDetailsDto { msisdn = number, BlackList = new CallScreenBlackList { BlockedNumber = "501234567", CountryCode = "966", BlockedDays = new() { DayOfWeek.Friday } } });
+            var byDay = (await service.GetAllBlacklist(501, number)).Items.Single();
+            Assert.Equal(new[] { "5" }, subscriber.CallScreenLists["Incoming_blackList_" + byDay.Id].WeekDays);
 
             await service.UnBlockNumber("501234567", number, 501);
             Assert.Empty(subscriber.CallScreenLists);
@@ -418,6 +422,11 @@ namespace TorroRex.Tests
             ((MemoryCache)services.GetRequiredService<IMemoryCache>()).Compact(1.0);
             var shown = (await carousel.GetActive(CarouselType.Benefits_Banners, ServiceLanguage.Arabic)).Items.Single(c => c.Id == added.Id);
             Assert.Equal(("الصيف", "https://cdn.example.com/ar.png"), (shown.Title, shown.ImageUrl));
+            // An update keeps who added the slide and when.
+            var stored = await services.GetCarouselEntityRepository().Get(added.Id);
+            await carousel.Update(new CarouselEntityEdit { Id = added.Id, Type = CarouselType.Benefits_Banners, TitleEn = "Winter", TitleAr = "الشتاء", IsActive = true, EnglishImageId = english.Id, ArabicImageId = arabic.Id }, 2);
+            var updated = await services.GetCarouselEntityRepository().Get(added.Id);
+            Assert.Equal(("Winter", 1, stored.AddedDate, 2), (updated.TitleEn, updated.AddedBy, updated.AddedDate, updated.ModifiedBy));
 
             slide.ArabicImageId = 0;
             Assert.Equal(KSAExceptionCode.CarouselEntity.InvalidImageId, (await Assert.ThrowsAsync<KSAException>(() => carousel.AddCarousel(new AddCarouselRequestDTO { Type = CarouselType.Benefits_Banners, Carousel = new List<CarouselEntityEdit> { slide } }, 1))).Code);

@@ -136,6 +136,10 @@ namespace TorroRex.Tests
             var charge = (await payments.GetManyByClientId(client.Id)).First();
             Assert.Equal(((int?)null, charged.Id, PaymentStatus.Pending), (charge.ParentPaymentId, charge.PaymentId, charge.Status));
             Assert.Equal(RecurringPaymentStatus.Active, (await recurring.Find(registered.Id)).Status);
+            // Paid at the gateway: the scheduled status check finds the charge by its merchant reference.
+            HyperPayStandIn.Pay(charged.Id);
+            await ((HyperPayService)hyperPay).RetryCheckStatus(charge.Id);
+            Assert.Equal(PaymentStatus.Paid, (await payments.Find(charge.Id)).Status);
 
             Assert.Equal(RecurringPaymentStatus.Cancelled, (await hyperPay.UpdateRecurringPaymentStaus(new UpdateRecurringPaymentStatus { Id = registered.Id, IsEnabled = false }, client.Id, ServiceLanguage.English)).Status);
             Assert.Equal(RecurringPaymentStatus.Active, (await hyperPay.UpdateRecurringPaymentStaus(new UpdateRecurringPaymentStatus { Id = registered.Id, IsEnabled = true }, client.Id, ServiceLanguage.English)).Status);

@@ -139,13 +139,19 @@ namespace TorroRex.Repositories.Base
 
         public virtual Task Update(T entity)
         {
-            return _dataStore.Execute($"UPDATE `{_table}` SET {string.Join(", ", Editable.Select(c => $"`{c}` = @{c}"))} WHERE `Id` = @Id", Parameters(entity));
+            return UpdateColumns(entity, Editable);
         }
 
+        // An update keeps who added the record and when.
         public virtual Task Update(T entity, int? userId)
         {
             Stamp(entity, "ModifiedBy", "ModifiedDate", userId);
-            return Update(entity);
+            return UpdateColumns(entity, Editable.Where(c => c != "AddedBy" && c != "AddedDate"));
+        }
+
+        private Task UpdateColumns(T entity, IEnumerable<string> columns)
+        {
+            return _dataStore.Execute($"UPDATE `{_table}` SET {string.Join(", ", columns.Select(c => $"`{c}` = @{c}"))} WHERE `Id` = @Id", Parameters(entity));
         }
 
         // One parameter per column (an entity may carry two spellings of one column).

@@ -95,8 +95,8 @@ namespace TorroRex.Repositories.Repositories
         public Task<IEnumerable<BenefitPushNotificationView>> GetBenefitNotificationView(int benefitId)
         {
             return _dataStore.Query<BenefitPushNotificationView>(
-                "SELECT d.`ClientId`, d.`Token` AS `NotificationToken`, d.`Language`, b.`NameEN`, b.`NameAR`"
-                + " FROM `Benefit` b JOIN `ClientDeviceDetails` d ON d.`IsDeleted` = 0"
+                "SELECT d.`ClientId`, d.`Token` AS `NotificationToken`, IFNULL(c.`Language`, d.`Language`) AS `Language`, b.`NameEN`, b.`NameAR`"
+                + " FROM `Benefit` b JOIN `ClientDeviceDetails` d ON d.`IsDeleted` = 0 LEFT JOIN `Client` c ON c.`Id` = d.`ClientId`"
                 + " WHERE b.`Id` = @benefitId ORDER BY d.`Id`", new { benefitId });
         }
 

@@ -70,12 +70,12 @@ namespace TorroRex.Services.Services
             RefundPaymentDataCache.TryRemove(recurringPaymentData.PaymentId, out _);
         }
 
-        // A merchant-initiated payment on the registered card of the payment's auto-payment.
+        // A merchant-initiated payment on the registered card of the payment's auto-payment, under the payment's merchant reference its status is checked by.
         private BaseHyperPayResponse RepeatedRecurringPayment(Payment paymentRecord, string registrationId, decimal dueAmount)
         {
             var recurringPayment = _recurringPaymentRepository.Find(paymentRecord.RecurringPaymentId.GetValueOrDefault()).GetAwaiter().GetResult()
                 ?? new RecurringPayment { EntityType = paymentRecord.EntityType, RegistrationId = registrationId };
-            var response = PostRequest<BaseHyperPayResponse>(ConstructRecurringPaymentUrl(registrationId), ConstructRecurringPayParams(dueAmount, recurringPayment));
+            var response = PostRequest<BaseHyperPayResponse>(ConstructRecurringPaymentUrl(registrationId), ConstructRecurringPayParams(dueAmount, recurringPayment) + "&merchantTransactionId=" + paymentRecord.MerchantReference);
             paymentRecord.PaymentId = response?.Id;
             return response;
         }

@@ -24,9 +24,12 @@ namespace TorroRex.Services.Services
             return Task.FromResult(minInclusive + fraction * (maxExclusive - minInclusive));
         }
 
+        // As many different integers as asked, from minValue to maxValue, both included: its caller picks winners by index.
         public Task<List<int>> RandomIntegers(int length, int maxValue, int minValue = 0)
         {
-            return Task.FromResult(Enumerable.Range(0, length).Select(_ => RandomNumberGenerator.GetInt32(minValue, maxValue)).ToList());
+            var values = Enumerable.Range(minValue, maxValue - minValue + 1).ToArray();
+            RandomNumberGenerator.Shuffle<int>(values);
+            return Task.FromResult(values.Take(length).ToList());
         }
 
         public Task<string> RandomString(int length, bool upperCase = true, bool lowerCase = true, bool numberCase = true)

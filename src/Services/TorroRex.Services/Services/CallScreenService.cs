@@ -99,7 +99,7 @@ namespace TorroRex.Services.Services
                 IsBlockedPermanently = blackList.IsBlockedPermanently,
                 StartTime = blackList.StartTime,
                 EndTime = blackList.EndTime,
-                BlockedDays = callScreenDetailsDto.BlockedDays ?? (blackList.BlockedDays == null ? null : string.Join(",", blackList.BlockedDays.Select(d => (int)d))),
+                BlockedDays = callScreenDetailsDto.BlockedDays ??= (blackList.BlockedDays == null ? null : string.Join(",", blackList.BlockedDays.Select(d => (int)d))),
                 IsActive = true,
                 AddedDate = DateTime.UtcNow
             });

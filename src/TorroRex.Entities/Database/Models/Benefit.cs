@@ -82,6 +82,8 @@ namespace TorroRex.Entities.Database.Models
             IsFeatured = details.IsFeatured;
             IsShownToGuests = details.IsShownToGuests;
             IsNotWorbBrirero = details.IsNotWorbBrirero;
+            IsLimitedToOneUser = details.IsLimitedToOneUser;
+            IsRandomWinnerSelection = details.IsRandomWinnerSelection;
         }
 
         public bool IsDifferentUpdateType(BenefitType type)

@@ -118,7 +118,7 @@ namespace TorroRex.Services.Services
                     _logger.LogError($"Error while generating e-invoice @GetPaymentStatus for paymentId: {paymentRecord?.Id}", ex.Message);
                 }
 
-                if (paymentRecord.AssociatedOrderId != INITIALIZE_RECURRING_PAYMENT_ORDERID)
+                if (paymentRecord.AssociatedOrderId != INITIALIZE_RECURRING_PAYMENT_ORDERID && order != null)
                 {
                     var orderObj = await _orderService.GetFullOrder(paymentRecord.AssociatedOrderId);
                     if (orderObj == null || orderObj.Base?.PaymentStatus != DeliveryPaymentStatus.Paid)

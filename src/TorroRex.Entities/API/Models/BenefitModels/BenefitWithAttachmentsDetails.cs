@@ -19,6 +19,8 @@ namespace TorroRex.Entities.API.Models.BenefitModels
         public bool IsFeatured { get; set; }
         public bool IsShownToGuests { get; set; }
         public bool IsNotWorbBrirero { get; set; }
+        public bool IsLimitedToOneUser { get; set; }
+        public bool IsRandomWinnerSelection { get; set; }
         public int? GameConfigurationId { get; set; }
         public DateTime StartDate { get; set; }
         public DateTime? EventDate { get; set; }
@@ -59,6 +61,8 @@ namespace TorroRex.Entities.API.Models.BenefitModels
             IsFeatured = benefit.IsFeatured;
             IsShownToGuests = benefit.IsShownToGuests;
             IsNotWorbBrirero = benefit.IsNotWorbBrirero;
+            IsLimitedToOneUser = benefit.IsLimitedToOneUser == true;
+            IsRandomWinnerSelection = benefit.IsRandomWinnerSelection;
             GameConfigurationId = benefit.GameConfigurationId;
             StartDate = benefit.StartDate;
             EventDate = benefit.EventDate;
