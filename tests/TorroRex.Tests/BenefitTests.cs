@@ -339,8 +339,8 @@ namespace TorroRex.Tests
 
             Assert.Contains(view.PromoCode, new[] { first, second });
             Assert.Contains(benefit.NameEN, BackEndFixture.ReceivedMail(view.PromoCode + " was redeemed successfully"));
-            // The price reached the BSS as an adjustment of the line's main account.
-            Assert.Equal(2, Math.Abs(line.Balance));
+            // The price came off the line's gigacoins; the main account is left alone.
+            Assert.Equal((3m, 0m), (line.FreeUnits["C_60001"], line.Balance));
             Assert.Equal(1, await redeemed.GetRedeemedCount(benefit.Id));
             // A code is still free, so the type cannot change; a winner is already there to pick.
             Assert.Equal(KSAExceptionCode.Benefit.Benefit_UpdateTypeWithAvailableData, (await Assert.ThrowsAsync<KSAException>(() => redeemed.ValidateChangeOfBenefitType(benefit.Id))).Code);
@@ -375,9 +375,9 @@ namespace TorroRex.Tests
 
             var paid = await games.PayForGame(new PlayGameRequest { PaymentLabel = "spin" }, game.Id, clientId);
             Assert.Equal((PaymentStatus.SUCCESS, 2m), (paid.Status, paid.Amount));
-            Assert.Equal(2, Math.Abs(line.Balance));
+            Assert.Equal((3m, 0m), (line.FreeUnits["C_60001"], line.Balance));
             var player = await games.GetPlayerInformation(clientId);
-            Assert.Equal((5m, paid.PaymentId), (player.TotalGigacoinsAmount, Assert.Single(player.GameHistory).Id));
+            Assert.Equal((3m, paid.PaymentId), (player.TotalGigacoinsAmount, Assert.Single(player.GameHistory).Id));
             Assert.Equal(KSAExceptionCode.WORBGames.InvalidPaymentConfiguration, (await Assert.ThrowsAsync<KSAException>(() => games.PayForGame(new PlayGameRequest { PaymentLabel = "jackpot" }, game.Id, clientId))).Code);
 
             await games.Delete(game.Id);

@@ -167,13 +167,14 @@ namespace TorroRex.Tests
             var services = scope.ServiceProvider;
             var repository = services.GetNationalityRepository();
             var egypt = await repository.Add(new Nationality { NameEN = "Egyptian", NameAR = "مصري", SematiNationalityId = 118 });
-            var saudi = await repository.Add(new Nationality { NameEN = "Saudi", NameAR = "سعودي", SematiNationalityId = 113 });
+            // The default ships with the database.
+            var saudi = (await repository.GetAll()).First(n => n.SematiNationalityId == 113);
             await repository.Add(new Nationality { NameEN = "Bahraini", NameAR = "بحريني", SematiNationalityId = 101 });
             services.GetRequiredService<IMemoryCache>().Remove("Nationality:get-all#");
             var nationalities = services.GetNationalityService();
 
             var all = (await nationalities.GetAll(new MobileNationalityParameters(), ServiceLanguage.English)).Items.Select(n => n.Name).ToList();
-            Assert.Equal("Saudi", all[0]);
+            Assert.StartsWith("Saudi", all[0]);
             Assert.True(all.IndexOf("Bahraini") < all.IndexOf("Egyptian"));
             Assert.Equal("مصري", Assert.Single((await nationalities.GetAll(new MobileNationalityParameters { Name = "مصري" }, ServiceLanguage.Arabic)).Items).Name);
             Assert.Equal(saudi.Id, (await nationalities.GetDefaultNationality()).Id);

@@ -276,13 +276,13 @@ namespace TorroRex.Tests
             Assert.False((await ar.GetClientAccountDetails(number, 40, AdjustmentProductType.Gigagoins)).IsSufficientAmount);
             Assert.Equal(KSAExceptionCode.Huawei_Balance_Not_Enough, (await Assert.ThrowsAsync<KSAException>(() => ar.MakeAdjustment(details, 40, AdjustmentProductType.Gigagoins))).Code);
             Assert.NotNull(await ar.MakeAdjustment(details, 20, AdjustmentProductType.Gigagoins));
-            Assert.Equal(1000000 + 20 * coins.Division, line.Balance);
+            Assert.Equal((1000000m, 10m * coins.Division), (line.Balance, line.FreeUnits["C_60001"]));
 
             await ar.VATAdjustment(500, number);
-            Assert.Equal(1000500 + 20 * coins.Division, line.Balance);
+            Assert.Equal(1000500, line.Balance);
             var paid = await ar.MakePayment(10, line.AcctId.ToString(), default);
             Assert.Equal(10m, paid.Amount);
-            Assert.Equal(1100500 + 20 * coins.Division, line.Balance);
+            Assert.Equal(1100500, line.Balance);
 
             var denomination = await services.GetRequiredService<ITransferDenominationRepository>().Add(new TransferDenomination { Denomination = 5 });
             var request = new TransferBalanceRequest { TransfereeMsisdn = "966" + friend, TransferDenominationId = denomination.Id };

@@ -230,9 +230,9 @@ namespace TorroRex.Tests
             Assert.Equal(KSAExceptionCode.Plan.PlanNotFound, (await Assert.ThrowsAsync<KSAException>(() => promo.AddPlanDiscount(new AddPlanDiscountRequest { BatchId = batch.Id, OfferingId = "none", PlanType = PromoCodePlanType.Primary }))).Code);
 
             string code = "POOL" + NewNumber();
-            var pool = await promo.CreatePool(new CreatePoolRequest { PoolName = "Summer", Code = code, UsageContext = PromoCodeUsageContext.Both, MaxUsageCount = 5, DefaultDiscountPercentage = 20, ExpiryMonths = DateTime.UtcNow.AddMonths(1),
+            var pool = await promo.CreatePool(new CreatePoolRequest { PoolName = "Summer", Code = code, UsageContext = PromoCodeUsageContext.Both, MaxUsageCount = 5, DefaultDiscountPercentage = 20, DiscountValidityMonths = 6, ExpiryMonths = DateTime.UtcNow.AddMonths(1),
                 PlanRestrictions = new() { new AddPoolPlanRequest { OfferingId = plan.OfferingId, PlanType = PromoCodePlanType.Primary, DiscountPercentage = 25 } } }, "admin");
-            Assert.Equal((5, 25m), (pool.RemainingUsageCount, Assert.Single(pool.PlanRestrictions).DiscountPercentage));
+            Assert.Equal((5, 25m, 6), (pool.RemainingUsageCount, Assert.Single(pool.PlanRestrictions).DiscountPercentage, (await services.GetRequiredService<IPromoCodePoolRepository>().Find(pool.Id)).DiscountValidityMonths));
             await promo.UpdatePool(pool.Id, new UpdatePoolRequest { IsActive = false, MaxUsageCount = 9 });
             Assert.DoesNotContain(await promo.GetActivePools(), p => p.Id == pool.Id);
             Assert.Equal(9, (await promo.GetPool(pool.Id)).MaxUsageCount);
@@ -252,7 +252,7 @@ namespace TorroRex.Tests
             var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), Email = Guid.NewGuid().ToString("N") + "@example.com", Language = ServiceLanguage.English });
             string number = NewNumber();
             await PickedNumber(services, client, number);
-            var batch = await promo.CreateBatch(new CreateBatchRequest { BatchName = "Codes", Prefix = "SUMMER", UsageContext = PromoCodeUsageContext.Acquisition, StartDate = DateTime.UtcNow, ExpiryMonths = DateTime.UtcNow.AddMonths(2), DefaultDiscountPercentage = 10,
+            var batch = await promo.CreateBatch(new CreateBatchRequest { BatchName = "Codes", Prefix = "SUMMER", UsageContext = PromoCodeUsageContext.Acquisition, StartDate = DateTime.UtcNow, ExpiryMonths = DateTime.UtcNow.AddMonths(2), DefaultDiscountPercentage = 10, DiscountValidityMonths = 3,
                 PlanDiscounts = new() { new AddPlanDiscountRequest { OfferingId = plan.OfferingId, PlanType = PromoCodePlanType.Primary, DiscountPercentage = 30 } } }, "admin");
 
             var generated = await promo.GenerateCodes(new GenerateCodesRequest { BatchId = batch.Id, Count = 3 });
@@ -286,7 +286,7 @@ namespace TorroRex.Tests
                 await Task.Delay(100);
                 sms = string.Concat(SmscStandIn.Received.Where(m => m.To == "966" + number).Select(m => m.Text));
             }
-            Assert.Contains($"Your promo code {code} has been successfully applied. A 30% discount is now active on your (Red 100)", sms);
+            Assert.Contains($"Your promo code {code} has been successfully applied. A 30% discount is now active on your (Red 100), valid till {DateTime.UtcNow.AddMonths(3):dd/MM/yyyy}.", sms);
         }
 
         [Fact]

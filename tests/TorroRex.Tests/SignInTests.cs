@@ -8,6 +8,7 @@ using Microsoft.Extensions.DependencyInjection;
 using TorroRex.Common.Exceptions;
 using TorroRex.Entities.API.Models.AppVersionModels;
 using TorroRex.Entities.API.Models.Auth;
+using TorroRex.Entities.API.Models.Auth.Open;
 using TorroRex.Entities.API.Models.EarlyAccessCodeModels;
 using TorroRex.Entities.API.Models.UserModels;
 using TorroRex.Entities.API.Models.ContactUsModels.Requests;
@@ -218,6 +219,13 @@ namespace TorroRex.Tests
             Assert.False(await users.GetResetTokenStatus(new ResetTokenModel { ResetToken = user.PasswordResetToken }));
             await users.ChangePassword(new ChangePasswordDTO { OldPassword = "Welcome123", NewPassword = "Changed456", RepeatPassword = "Changed456" }, admin.Id);
             Assert.Equal(KSAExceptionCode.General.InvalidPassword_10102, (await Assert.ThrowsAsync<KSAException>(() => users.ChangePassword(new ChangePasswordDTO { OldPassword = "Welcome123", NewPassword = "Other7890", RepeatPassword = "Other7890" }, admin.Id))).Code);
+            // As an API user, it signs in for a key that names it.
+            user = await scope.ServiceProvider.GetUserRepository().Get(email, true);
+            user.IsApiUser = true;
+            await scope.ServiceProvider.GetUserRepository().Update(user);
+            var key = await scope.ServiceProvider.GetAuthService().Login(new OpenLoginModel { Username = email, Password = "Changed456" });
+            var tokens = scope.ServiceProvider.GetSessionTokenService();
+            Assert.Equal((SessionTokenType.ApiKey, admin.Id), (tokens.ParseUserType(key.Token), tokens.ParseUserId(key.Token)));
 
             var edited = await users.EditAdministratorDetails(admin.Id, new AdministratorDetailView { Id = admin.Id, Email = email, PhoneNumber = "512345678", Status = ActiveStatus.Active, Permissions = new[] { AdminClaimType.AdminWrite, AdminClaimType.AdminView } }, 2);
             Assert.Equal(new[] { AdminClaimType.AdminWrite, AdminClaimType.AdminView }.OrderBy(p => p), edited.Permissions.OrderBy(p => p));
@@ -303,9 +311,9 @@ namespace TorroRex.Tests
             var auth = scope.ServiceProvider.GetAuthService();
             var email = Guid.NewGuid().ToString("N").Substring(0, 10) + "@example.com";
             var registration = new Entities.API.Models.Auth.Mobile.RegistrationMobile { PhoneNumber = "5" + Random.Shared.Next(10000000, 99999999), Email = " " + email + " ", Password = "Secret#123", NationalityId = "2" + Random.Shared.Next(100000000, 999999999), NationalityType = (int)NationalityType.Visitor, PaymentType = PaymentType.Value };
-            registration.Nationality = (await scope.ServiceProvider.GetNationalityRepository().Add(new Nationality { NameEN = "Jordanian", SematiNationalityId = 106 })).Id;
+            // Without a nationality, the client takes the default one the database ships with.
             var client = await auth.SignUp(registration, ServiceLanguage.English, ActionType.New);
-            Assert.Equal(email, client.Email);
+            Assert.Equal((email, 113), (client.Email, (await scope.ServiceProvider.GetNationalityRepository().Find(client.Nationality)).SematiNationalityId));
 
             var token = await auth.Login(new LoginMobileWithPassword { Login = email, Password = "Secret#123" }, SessionTokenType.Android, ServiceLanguage.English);
             Assert.Equal(client.Id, token.ClientId);

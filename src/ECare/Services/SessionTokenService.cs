@@ -206,7 +206,7 @@ namespace TorroRex.Services.Services
             string tokenString = Base32Encoding.Standard.GetString(randomMultipliers);
             string typeEncoded = Base32Encoding.Standard.GetString(BitConverter.GetBytes((int)type));
             string userIdEncoded;
-            if (type == SessionTokenType.Admin)
+            if (type == SessionTokenType.Admin || type == SessionTokenType.ApiKey)
                 userIdEncoded = Base32Encoding.Standard.GetString(BitConverter.GetBytes(userId));
             else
                 userIdEncoded = await EncodeUserId(userId);

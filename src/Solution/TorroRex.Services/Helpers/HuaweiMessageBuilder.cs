@@ -736,14 +736,15 @@ namespace TorroRex.Services.Helpers
         private static string GetAdjustmentBalanceTypeMessage(AdjustmentRequest request)
         {
             var adjustmentInfoTag = "";
-            if (request.AdjustmentBalanceType == AdjustmentBalanceType.FreeUnit)
+            // A bonus balance is paid with the gigacoins: it comes off their free unit.
+            if (request.AdjustmentBalanceType == AdjustmentBalanceType.FreeUnit || request.AdjustmentBalanceType == AdjustmentBalanceType.BonusBalance)
             {
                 var freeUnitId = (request.IsBlueGigagoins) ? "C_10000176" : "C_60001";
                 adjustmentInfoTag = string.Format(@"<ars:FreeUnitAdjustmentInfo>
                            <ars:FreeUnitType>{0}</ars:FreeUnitType>
                            <ars:AdjustmentType>{1}</ars:AdjustmentType>
                            <ars:AdjustmentAmt>{2}</ars:AdjustmentAmt>
-                        </ars:FreeUnitAdjustmentInfo>", freeUnitId, (int)AdjustmentType.Increase, (long)request.Amount);
+                        </ars:FreeUnitAdjustmentInfo>", freeUnitId, (int)(request.AdjustmentBalanceType == AdjustmentBalanceType.BonusBalance ? AdjustmentType.Decrease : AdjustmentType.Increase), (long)request.Amount);
             }
             else if (request.AdjustmentBalanceType == AdjustmentBalanceType.Balance)
             {

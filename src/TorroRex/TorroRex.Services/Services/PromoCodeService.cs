@@ -101,6 +101,7 @@ namespace TorroRex.Services.Services
                 ExpiryDate = request.ExpiryMonths,
                 TotalCodesCount = 0,
                 DefaultDiscountPercentage = request.DefaultDiscountPercentage,
+                DiscountValidityMonths = request.DiscountValidityMonths,
                 PaymentType = request.PaymentType,
                 IsActive = true,
                 CreatedBy = createdBy
@@ -1383,6 +1384,7 @@ namespace TorroRex.Services.Services
                 MaxUsageCount = request.MaxUsageCount,
                 CurrentUsageCount = 0,
                 DefaultDiscountPercentage = request.DefaultDiscountPercentage,
+                DiscountValidityMonths = request.DiscountValidityMonths,
                 ValidPackagePrefix = request.ValidPackagePrefix,
                 PaymentType = request.PaymentType,
                 CreationDate = DateTime.UtcNow,

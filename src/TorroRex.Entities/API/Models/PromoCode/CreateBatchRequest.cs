@@ -12,6 +12,7 @@ namespace TorroRex.Entities.API.Models.PromoCode
         public DateTime StartDate { get; set; }
         public DateTime ExpiryMonths { get; set; }
         public decimal DefaultDiscountPercentage { get; set; }
+        public int DiscountValidityMonths { get; set; }
         public PaymentType? PaymentType { get; set; }
         public List<AddPlanDiscountRequest> PlanDiscounts { get; set; }
     }

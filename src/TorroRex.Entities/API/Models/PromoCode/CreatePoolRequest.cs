@@ -11,6 +11,7 @@ namespace TorroRex.Entities.API.Models.PromoCode
         public PromoCodeUsageContext UsageContext { get; set; }
         public int MaxUsageCount { get; set; }
         public decimal DefaultDiscountPercentage { get; set; }
+        public int DiscountValidityMonths { get; set; }
         public string ValidPackagePrefix { get; set; }
         public PaymentType? PaymentType { get; set; }
         public DateTime ExpiryMonths { get; set; }
