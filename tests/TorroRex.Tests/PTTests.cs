@@ -379,25 +379,16 @@ namespace TorroRex.Tests
             CheckEligibilityServiceRequestModel Request(PaymentType type) => new CheckEligibilityServiceRequestModel { ActionType = ActionType.New, SubscriptionType = type };
             async Task<Enum> Code(Func<Task> call) => (await Assert.ThrowsAsync<KSAException>(call)).Code;
 
-            // Postpaid asks for the default (Saudi) nationality first.
-            var saudi = await services.GetNationalityRepository().Add(new Nationality { NameEN = "Saudi", SematiNationalityId = 113 });
-            try
-            {
-                var both = await EligibilityClient(services, true);
-                Assert.Equal(PaymentType.Postpaid, (await service.CheckEligibility(Request(PaymentType.Postpaid), both.Id)).SubscriptionType);
-                Assert.Equal(Eligibility.Both, (await clients.Find(both.Id)).Eligibility);
+            // Postpaid asks for the default (Saudi) nationality, which the database ships, first.
+            var both = await EligibilityClient(services, true);
+            Assert.Equal(PaymentType.Postpaid, (await service.CheckEligibility(Request(PaymentType.Postpaid), both.Id)).SubscriptionType);
+            Assert.Equal(Eligibility.Both, (await clients.Find(both.Id)).Eligibility);
 
-                // Refused postpaid is asked again as prepaid.
-                var prepaidOnly = await EligibilityClient(services, true);
-                SematiStandIn.PrepaidOnly[prepaidOnly.NationalityId] = true;
-                var answer = await service.CheckEligibility(Request(PaymentType.Postpaid), prepaidOnly.Id);
-                Assert.Equal((true, PaymentType.Prepaid), (answer.IsEligible, answer.SubscriptionType));
-            }
-            finally
-            {
-                await services.GetNationalityRepository().Delete(saudi);
-                services.GetRequiredService<IMemoryCache>().Remove("Nationality:get-all#");
-            }
+            // Refused postpaid is asked again as prepaid.
+            var prepaidOnly = await EligibilityClient(services, true);
+            SematiStandIn.PrepaidOnly[prepaidOnly.NationalityId] = true;
+            var answer = await service.CheckEligibility(Request(PaymentType.Postpaid), prepaidOnly.Id);
+            Assert.Equal((true, PaymentType.Prepaid), (answer.IsEligible, answer.SubscriptionType));
 
             var unknown = await EligibilityClient(services, false);
             unknown.Eligibility = Eligibility.Semati;

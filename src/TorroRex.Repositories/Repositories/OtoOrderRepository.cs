@@ -43,7 +43,7 @@ namespace TorroRex.Repositories.Repositories
         }
 
         private const string PurchasedSims = "SELECT o.`Id` AS `OrderId`, o.`MSISDN`, o.`ICCID`, o.`SimType`, o.`BoughtItemName`, COALESCE(e.`Id`, 0) AS `ExtraSimId`, e.`Msisdn` AS `ExtraSimMSISDN`, e.`ICCID` AS `ExtraSimICCID`, e.`SimType` AS `ExtraSimType`, e.`ActivationStatus` AS `ExtraSimActivationStatus` FROM `OtoOrder` o LEFT JOIN `ExtraSimOtoOrder` e ON e.`OtoOrderId` = o.`Id` WHERE o.`ClientId` = @clientId";
-        private static readonly DeliveryPaymentStatus[] Paid = { DeliveryPaymentStatus.Paid, DeliveryPaymentStatus.PAID, DeliveryPaymentStatus.Completed, DeliveryPaymentStatus.COMPLETED };
+        private static readonly DeliveryPaymentStatus[] Paid = { DeliveryPaymentStatus.Paid };
 
         // Every order of the client with each of its extra SIMs (one row per extra SIM, or one row without).
         public Task<IEnumerable<PurchasedSim>> GetClientPurchasedSims(int clientId, bool onlyPaid)

@@ -71,7 +71,7 @@ namespace TorroRex.Repositories.Repositories
         }
 
         // Each status stands for all its other names (WAITING, Succeeded, ...).
-        private static readonly PaymentStatus[] OngoingOrCompleted = { PaymentStatus.Pending, PaymentStatus.Processing, PaymentStatus.Paid, PaymentStatus.Cleared };
+        private static readonly PaymentStatus[] OngoingOrCompleted = { PaymentStatus.Pending, PaymentStatus.Processing, PaymentStatus.Paid };
 
         // The payments of the orders that are still going on or went through.
         public Task<IEnumerable<Payment>> GetOngoingOrCompleted(IEnumerable<string> associatedOrderIds)

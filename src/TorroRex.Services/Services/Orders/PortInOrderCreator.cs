@@ -122,7 +122,8 @@ namespace TorroRex.Services.Services.Orders
             var otoOrder = new OtoOrder(await _rng.RandomId(), 
                 await _deliveryService.GetProductSku(order.ItemToBeDeliveredName),
                 clientAddressId, portInRequest, order,order?.ExtraDataSims?.Count ?? 0);
-            var nationality = await _nationalityRepository.Find((await _clientRepository.Find(clientId.Value)).Nationality);
+            var client = await _clientRepository.Find(clientId.Value);
+            var nationality = await _nationalityRepository.Find(client.Nationality);
             (otoOrder.NationalityAr, otoOrder.NationalityEn) = (nationality?.ArabicName, nationality?.EnglishName);
             otoOrder = await _orderRepository.Add(otoOrder);
             _logger.LogInformation("OtoOrder entity for PortIn created: {orddb}", otoOrder?.Id);
@@ -179,7 +180,6 @@ namespace TorroRex.Services.Services.Orders
             await _eContractRepository.Update(econtract);
             _logger.LogTrace("Order was associated to contract.");
 
-            var client = await _clientRepository.Find(clientId.Value);
             return new SimOrderView(otoOrder, new RequestCustomer(order.Customer, client));
         }
 
