@@ -97,7 +97,7 @@ namespace TorroRex.Tests
             return (client, plan, order, contract);
         }
 
-        private async Task EnsureContractSettings(IServiceProvider services)
+        internal static async Task EnsureContractSettings(IServiceProvider services)
         {
             var settings = services.GetRequiredService<IGlobalSettingsRepository>();
             if (!(await settings.GetAll()).Any(s => s.Key == SettingsType.HuaweiRate))
@@ -108,6 +108,10 @@ namespace TorroRex.Tests
             if (await services.GetMappingRepository().GetActiveNumberCategory(NumberTiers.International) == null)
             {
                 await services.GetMappingRepository().Add(new NumberCategoryMapping { Category = NumberTiers.International, IsActive = true, Price = 30, DisplayNameEN = "International", DisplayNameAR = "دولي" });
+            }
+            if (await services.GetMappingRepository().GetActiveNumberCategory(NumberTiers.Free) == null)
+            {
+                await services.GetMappingRepository().Add(new NumberCategoryMapping { Category = NumberTiers.Free, IsActive = true, DisplayNameEN = "Free", DisplayNameAR = "مجاني" });
             }
         }
 
@@ -357,16 +361,21 @@ namespace TorroRex.Tests
             return "8996601" + RandomNumberGenerator.GetInt32(10000000, 99999999);
         }
 
-        // A client Semati knows, with an order of the type for a new number on a new plan.
-        // ActivateSim reads the client's nationality by its Huawei code, the other activations by its id.
-        internal static async Task<(Client Client, PrimaryPlan Plan, OtoOrder Order)> SimOrder(IServiceProvider services, OrderType type, bool nationalityByHuaweiCode, string number = null)
+        // A client Semati knows, of the default nationality that a sign-up without one takes.
+        private static async Task<Client> SematiClient(IServiceProvider services)
         {
-            var nationality = await SomeNationality(services);
+            var nationality = await services.GetNationalityService().GetDefaultNationality();
             var client = await AddClient(services, nationality);
-            client.Nationality = nationalityByHuaweiCode ? nationality.CodeHuawei : nationality.Id;
             client.IsNewPool = false;
             await services.GetClientRepository().Update(client);
             SematiStandIn.Persons[client.NationalityId] = new SematiStandIn.Person { NationalityCode = nationality.SematiNationalityId, First = "نورة", TrFirst = "Nora", Family = "صالح", TrFamily = "Saleh", Gender = "Female", Birthdate = "1990-05-01" };
+            return client;
+        }
+
+        // A client Semati knows, with an order of the type for a new number on a new plan.
+        internal static async Task<(Client Client, PrimaryPlan Plan, OtoOrder Order)> SimOrder(IServiceProvider services, OrderType type, string number = null)
+        {
+            var client = await SematiClient(services);
             var plan = await AddPlan(services);
             var order = await services.GetOtoOrderRepository().Add(new OtoOrder { ClientId = client.Id, OtoOrderId = Guid.NewGuid().ToString("N"), MSISDN = number ?? NewNumber(), SelectedPlanId = plan.Id, SimType = SimType.Physical, Type = type });
             return (client, plan, order);
@@ -381,27 +390,53 @@ namespace TorroRex.Tests
             await hyperPay.GetStatus(new ConfirmHyperPayRequest { CheckoutId = checkout.CheckoutId }, client.Id, ServiceLanguage.English);
         }
 
+        // The eSIM order a client makes on the plan: a 57… number picked at the Free tier, the e-contract formed for it, and the
+        // order creator's order with the code the client applied to the number, if any. Unless asked not to, it is paid at HyperPay.
+        internal static async Task<(Client Client, OtoOrder Order)> ClientSimOrder(IServiceProvider services, PrimaryPlan plan, Func<Client, string, Task<string>> applyCode = null, bool pay = true)
+        {
+            await EnsureContractSettings(services);
+            var client = await SematiClient(services);
+            string number = "57" + RandomNumberGenerator.GetInt32(1000000, 9999999), esim = "8996609" + RandomNumberGenerator.GetInt32(100000000, 999999999);
+            HuaweiStandIn.Store.Numbers[number] = new HuaweiNumber { ServiceNumber = number, Level = (int)NumberTiers.Free };
+            await services.GetRequiredService<IInventoryHuaweiService>().QueryAvailableNumbers(BrireroSimType.ESIM, number, NumberTiers.Free, 1, client.Id);
+            var contract = await services.GetRequiredService<IEContractService>().FormEContract(client.Id, ServiceLanguage.English, new FormEContractRequest { SelectedPlanId = plan.Id, SelectedMsisdn = number, SelectedNumberCategory = NumberTiers.Free });
+            HuaweiStandIn.Store.Sims[esim] = new HuaweiSim { ICCID = esim, IMSI = "42005" + esim.Substring(9), IsEsim = true };
+            string code = applyCode == null ? null : await applyCode(client, number);
+            var view = await services.GetOrderFactory().GetOrderCreator<CreateDeliveryOrderModel, SimOrderView>().CreateOrder(new CreateDeliveryOrderModel
+            {
+                MSISDN = number, PrimaryPlanId = plan.Id, SimType = SimType.eSIM, DeliveryType = PickupType.NoDelivery, EContractId = contract.Id, Code = code
+            }, client.Id, ServiceLanguage.English);
+            var order = await services.GetOtoOrderRepository().Find(view.Id);
+            if (pay)
+            {
+                await PaidAtHyperPay(services, client, order);
+            }
+            return (client, order);
+        }
+
         [Fact]
         public async Task PaidSimOrderIsActivatedWithSematiAndTheBssAndTheLineBecomesTheClients()
         {
             using var scope = _fixture.Scope();
             var services = scope.ServiceProvider;
-            var (client, _, order) = await SimOrder(services, OrderType.NewLine, true);
-            string msisdn = order.MSISDN, iccid = NewIccid();
+            var (client, order) = await ClientSimOrder(services, await AddPlan(services), pay: false);
+            string msisdn = order.MSISDN;
             var onboarding = services.GetOnboardingService();
+            Task<SimActivationResponseDTO> Activate() => onboarding.ActivateSim(new SimActivationRequest { OrderId = order.Id }, client.Id, IndividualServiceExceptionFlag.Success, OrderType.PrimaryOrder);
+            async Task<bool> Reported() => (await services.GetOtoOrderService().GetTotalsWithActiveData(new SimOrderReportViewParameters { Search = msisdn })).Data.Any(o => o.Id == order.Id);
 
-            var unpaid = await Assert.ThrowsAsync<KSAException>(() => onboarding.ActivateSim(new SimActivationRequest { OrderId = order.Id, ICCID = new List<string> { iccid } }, client.Id, IndividualServiceExceptionFlag.Success, OrderType.PrimaryOrder));
-            Assert.Equal(KSAExceptionCode.Payment_NotFound, unpaid.Code);
+            Assert.Equal(KSAExceptionCode.Payment_NotFound, (await Assert.ThrowsAsync<KSAException>(Activate)).Code);
+            Assert.False(await Reported());
             await PaidAtHyperPay(services, client, order);
 
-            var activated = await onboarding.ActivateSim(new SimActivationRequest { OrderId = order.Id, ICCID = new List<string> { iccid } }, client.Id, IndividualServiceExceptionFlag.Success, OrderType.PrimaryOrder);
-            Assert.True(activated.ActivationSuccessfull);
+            Assert.True((await Activate()).ActivationSuccessfull);
             Assert.Equal(client.NationalityId, SematiStandIn.Lines["966" + msisdn].PersonId);
-            Assert.Equal(iccid, HuaweiStandIn.Store.FindSubscriber(msisdn).ICCID);
+            Assert.Equal(order.ICCID, HuaweiStandIn.Store.FindSubscriber(msisdn).ICCID);
             var stored = await services.GetOtoOrderRepository().Find(order.Id);
-            Assert.Equal((iccid, true), (stored.ICCID, stored.IndividualCheckComplete));
+            Assert.Equal((NumberTiers.Free, true), (stored.NumberTier, stored.IndividualCheckComplete));
             Assert.Equal(ClientStatus.Registered, (await services.GetClientRepository().Find(client.Id)).Status);
             Assert.Contains(await services.GetClientMsisdnRepository().GetAll(), m => m.ClientId == client.Id && m.PhoneNumber == msisdn);
+            Assert.True(await Reported());
         }
 
         // Only a postpaid number may have secondary lines.
@@ -428,7 +463,7 @@ namespace TorroRex.Tests
         {
             using var scope = _fixture.Scope();
             var services = scope.ServiceProvider;
-            var (client, _, order) = await SimOrder(services, OrderType.JUNIOR, true);
+            var (client, _, order) = await SimOrder(services, OrderType.JUNIOR);
             await PaidAtHyperPay(services, client, order);
             var logs = services.GetJuniorBlueLogRepository();
             await logs.Add(new JuniorBlueLog { ParentMsisdn = NewNumber(), OrderId = order.Id, Status = BlueFlowStatus.Processing, Step = BlueAccountStep.AccountCreated });
@@ -448,7 +483,7 @@ namespace TorroRex.Tests
         {
             using var scope = _fixture.Scope();
             var services = scope.ServiceProvider;
-            var (client, plan, order) = await SimOrder(services, OrderType.ExtraSim, false, PostpaidNumber());
+            var (client, plan, order) = await SimOrder(services, OrderType.ExtraSim, PostpaidNumber());
             var main = await ActiveLine(services, client, plan, order.MSISDN);
             string extra = NewNumber(), iccid = NewIccid();
             var extras = services.GetExtraSimOtoOrderRepository();
@@ -476,7 +511,7 @@ namespace TorroRex.Tests
                 other.ModifiedDate = DateTime.UtcNow.AddDays(-30);
                 await extras.Update(other);
             }
-            var (client, plan, order) = await SimOrder(services, OrderType.SimOnly, false, PostpaidNumber());
+            var (client, plan, order) = await SimOrder(services, OrderType.SimOnly, PostpaidNumber());
             var main = await ActiveLine(services, client, plan, order.MSISDN);
             await services.GetPrimaryPlanRepository().Add(new PrimaryPlan { DisplayNameEN = "Extra SIM", IsMultiSimPlan = true, PaymentType = plan.PaymentType, Price = 10, OfferingId = "73" + RandomNumberGenerator.GetInt32(1000000, 9999999) });
             var failed = new List<ExtraSimOtoOrder>();
@@ -500,7 +535,7 @@ namespace TorroRex.Tests
         {
             using var scope = _fixture.Scope();
             var services = scope.ServiceProvider;
-            var (client, plan, order) = await SimOrder(services, OrderType.SimReplacement, false);
+            var (client, plan, order) = await SimOrder(services, OrderType.SimReplacement);
             await ActiveLine(services, client, plan, order.MSISDN);
             string iccid = NewIccid();
 

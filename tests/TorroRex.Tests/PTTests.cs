@@ -596,7 +596,7 @@ namespace TorroRex.Tests
             using var scope = _fixture.Scope();
             var services = scope.ServiceProvider;
             var service = services.GetClientActivationService();
-            var (client, _, order) = await O2Tests.SimOrder(services, OrderType.NewLine, true);
+            var (client, _, order) = await O2Tests.SimOrder(services, OrderType.NewLine);
             SematiStandIn.Answers[client.NationalityId] = "completed";
             string iccid = "8996605" + order.MSISDN;
             Task<InitiateActivationResponse> Initiate() => service.InitiateActivationProcess(new InitiateActivationRequestModel { OrderId = order.Id, MSISDN = order.MSISDN, ICCID = new List<string> { iccid }, ActionType = ActivationActionType.SimSwap }, client.Id, "127.0.0.1");
@@ -659,13 +659,8 @@ namespace TorroRex.Tests
             var services = scope.ServiceProvider;
             var service = services.GetRequiredService<IAbsherService>();
             var records = services.GetAbsherTokenProcessRepository();
-            var (client, _, order) = await O2Tests.SimOrder(services, OrderType.NewLine, false);
-            // Absher reads the client's nationality by its id, the activation by its Huawei code.
-            var nationality = await services.GetNationalityRepository().Add(new Nationality { NameEN = "Saudi", SematiNationalityId = SematiStandIn.Persons[client.NationalityId].NationalityCode });
-            nationality.CodeHuawei = nationality.Id;
-            await services.GetNationalityRepository().Update(nationality);
-            ((MemoryCache)services.GetRequiredService<IMemoryCache>()).Compact(1.0);
-            (client.Nationality, client.NationalityType, order.ICCID) = (nationality.Id, 1, Unique("8996606", 12));
+            var (client, _, order) = await O2Tests.SimOrder(services, OrderType.NewLine);
+            (client.NationalityType, order.ICCID) = (1, Unique("8996606", 12));
             await services.GetClientRepository().Update(client);
             await services.GetOtoOrderRepository().Update(order);
 

@@ -723,8 +723,8 @@ CREATE TABLE IF NOT EXISTS `Nationality` (
     `CodeHuawei` INT NOT NULL DEFAULT 0
 );
 
--- The default nationality (Semati's 113), which a sign-up without a nationality takes.
-INSERT IGNORE INTO `Nationality` (`Id`, `NameEN`, `NameAR`, `SematiNationalityId`) VALUES (1, 'Saudi Arabia', 'السعودية', 113);
+-- The default nationality (Semati's 113), which a sign-up without a nationality takes; its Huawei code, by which activation finds it, is its id.
+INSERT IGNORE INTO `Nationality` (`Id`, `NameEN`, `NameAR`, `SematiNationalityId`, `CodeHuawei`) VALUES (1, 'Saudi Arabia', 'السعودية', 113, 1);
 
 CREATE TABLE IF NOT EXISTS `Notification` (
     `Id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,

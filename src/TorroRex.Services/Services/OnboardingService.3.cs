@@ -567,6 +567,8 @@ namespace TorroRex.Services.Services
                 throw;
             }
 
+            order.ActivationDateTime = DateTime.UtcNow;
+            await _orderRepository.Update(order);
             await CompleteOrder(orderType, order, client);
 
             try

@@ -322,6 +322,8 @@ public SimOrderCreator(IServiceProvider serviceProvider) : base(serviceProvider)
             }
             eContract.AssociatedOrderId = otoOrder.Id;
             await _eContractRepository.Update(eContract);
+            otoOrder.NumberTier = eContract.SelectedNumberCategory;
+            await _orderRepository.Update(otoOrder);
             _logger.LogTrace("Order was associated to contract.");
 
             var nationality = await _nationalityService.Get(client.Nationality);
