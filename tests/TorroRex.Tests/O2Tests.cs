@@ -576,18 +576,17 @@ namespace TorroRex.Tests
                 Customer = new RequestCustomer { City = city, District = "Shafa", Address = "King Faisal Road", PostCode = "26513" }
             }, client.Id, ServiceLanguage.English);
             var order = await services.GetOtoOrderRepository().Find(view.Id);
-            await PaidAtHyperPay(services, client, order);
-            Assert.Equal((city, "sku-" + item), (OTOStandIn.Orders[order.OtoOrderId].City, OTOStandIn.Orders[order.OtoOrderId].Items.Single().Sku));
 
-            // The order came with a Blue client's referral code: the referrer is told of the bonus once the port is requested.
+            // The order came with a Blue client's referral code, as an order creator that takes a code logs it: paid, the referrer is told of the bonus once the port is requested.
             string referrer = NewNumber(), code = "REF" + referrer;
             var blue = await services.GetPrimaryPlanRepository().Add(new PrimaryPlan { OfferingId = "74" + RandomNumberGenerator.GetInt32(1000000, 9999999), IsBlue = true, PaymentType = PaymentType.Prepaid, Price = 200 });
             ((MemoryCache)services.GetRequiredService<IMemoryCache>()).Compact(1.0);
             await services.GetClientMsisdnRepository().Add(new ClientMsisdn { ClientId = client.Id + 1000, PhoneNumber = referrer, referralcode = code });
             HuaweiStandIn.Store.AddSubscriber(new HuaweiSubscriber { ServiceNumber = referrer, PrimaryOfferingId = blue.OfferingId }).Offerings.Add(new HuaweiOffering { OfferingId = blue.OfferingId, Primary = true, PurchaseSeq = 1 });
             var referrals = services.GetReferralCodeLogRepository();
-            foreach (var status in new[] { ReferralCodeStatus.APPLIED, ReferralCodeStatus.Submitted })
-                await referrals.Add(new ReferralCodeLog { OrderId = order.Id, RefferalCode = code, Msisdn = referrer, BonusBalance = 10, Status = status, AddedDate = DateTime.UtcNow });
+            await referrals.Add(new ReferralCodeLog { OrderId = order.Id, RefferalCode = code, Msisdn = referrer, BonusBalance = 10, Status = ReferralCodeStatus.Used, AddedDate = DateTime.UtcNow });
+            await PaidAtHyperPay(services, client, order);
+            Assert.Equal((city, "sku-" + item), (OTOStandIn.Orders[order.OtoOrderId].City, OTOStandIn.Orders[order.OtoOrderId].Items.Single().Sku));
 
             // The delivered SIM is in the BSS inventory, not yet ready for sale.
             HuaweiStandIn.Store.Sims[iccid] = new HuaweiSim { ICCID = iccid, IMSI = "42001" + number, Status = 1 };
@@ -604,6 +603,7 @@ namespace TorroRex.Tests
             Assert.Equal((number, true), (stored.MSISDN, stored.IndividualCheckComplete));
             Assert.Equal(ClientStatus.PartiallyActive, (await services.GetClientRepository().Find(client.Id)).Status);
             Assert.Contains(ITGStandIn.Pushes, p => p.Msisdn == referrer && p.Content.Contains(code));
+            Assert.Equal(ReferralCodeStatus.Success, (await referrals.GetLogByOrderAndPromo(order.Id, code)).Status);
 
             // The BSS reports the port done under the number the sale order was made for: the number becomes the client's line.
             HuaweiStandIn.Store.FindSubscriber(number).MnpOrderStatus = "Completed";

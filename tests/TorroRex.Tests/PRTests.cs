@@ -10,6 +10,7 @@ using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
 using TorroRex.Common.Exceptions;
 using TorroRex.Entities.API.Models.MappingModels;
+using TorroRex.Entities.API.Models.OnboardingModels;
 using TorroRex.Entities.API.Models.PromoCode;
 using TorroRex.Entities.API.Models.ReferralCode.RequestModels;
 using TorroRex.Entities.Database.Models;
@@ -312,16 +313,49 @@ namespace TorroRex.Tests
             Assert.Equal(KSAExceptionCode.AcquisitionPromoCode_NotFound, (await Assert.ThrowsAsync<KSAException>(() => acquisition.CancelPromoCode(request, 7101, ServiceLanguage.English))).Code);
             Assert.Equal(KSAExceptionCode.AcquisitionPromoCode_NotFound, (await Assert.ThrowsAsync<KSAException>(() => acquisition.ApplyPromoCode(new ReferralCodeReq { Code = "none", PhoneNumber = number, PrimaryOfferingId = plan.OfferingId }, 7101, ServiceLanguage.English))).Code);
 
-            await logs.Add(new AcquisitionPromoCodeLog { PromoCode = code, Msisdn = number, ClientId = 7101, OrderId = 88, Status = AcquisitionPromoCodeStatus.Pending });
-            Assert.Equal(88, (await acquisition.GetAppliedPromoLogForOrder(88, code)).OrderId);
             Assert.True(await acquisition.PromoCodeApplingValidity(code));
             await logs.Add(new AcquisitionPromoCodeLog { PromoCode = code, Msisdn = number, ClientId = 7101, OrderId = 88, Status = AcquisitionPromoCodeStatus.Done });
-            Assert.Null(await acquisition.GetAppliedPromoLogForOrder(88, code));
             Assert.Equal(KSAExceptionCode.AcquisitionPromoCode_AlreadyRedeemed, (await Assert.ThrowsAsync<KSAException>(() => acquisition.PromoCodeApplingValidity(code))).Code);
         }
 
+        // The order's activation, as the client asks for it once the order is paid.
+        private static async Task Activate(IServiceProvider services, Client client, OtoOrder order)
+        {
+            Assert.True((await services.GetOnboardingService().ActivateSim(new SimActivationRequest { OrderId = order.Id }, client.Id, IndividualServiceExceptionFlag.Success, OrderType.PrimaryOrder)).ActivationSuccessfull);
+        }
+
         [Fact]
-        public async Task ReferralCodeIsGeneratedAppliedCancelledAndItsMembersShown()
+        public async Task PoolCodeOnASimOrderIsPaidWithItThenActivatedAndItsSmsSent()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var promo = services.GetRequiredService<IPromoCodeService>();
+            var plan = await PricedPlan(services, PaymentType.Prepaid);
+            string code = "POOL" + NewNumber();
+            await promo.CreatePool(new CreatePoolRequest { PoolName = "Launch", Code = code, UsageContext = PromoCodeUsageContext.Acquisition, MaxUsageCount = 5, DefaultDiscountPercentage = 20, DiscountValidityMonths = 3, ExpiryMonths = DateTime.UtcNow.AddMonths(1) }, "admin");
+
+            var (client, order) = await O2Tests.ClientSimOrder(services, plan, async (buyer, number) =>
+            {
+                await promo.ApplyCode(new ApplyPromoCodeRequest { Code = code, PhoneNumber = number, OfferingId = plan.OfferingId, UsageContext = PromoCodeUsageContext.Acquisition }, buyer.Id, ServiceLanguage.English);
+                return code;
+            });
+            Assert.Equal(AcquisitionPromoCodeStatus.Paid, (await promo.GetAcquisitionLogForOrder(order.Id, code)).Status);
+            await Activate(services, client, order);
+
+            Assert.Equal(AcquisitionPromoCodeStatus.Activated, (await promo.GetAcquisitionLogForOrder(order.Id, code)).Status);
+            var sms = JobStorage.Current.GetMonitoringApi().ScheduledJobs(0, int.MaxValue).Single(j => j.Value.Job.Method.Name == nameof(IPromoCodeService.SendPromoCodeActivationSms) && (int)j.Value.Job.Args[0] == order.Id);
+            services.GetRequiredService<IBackgroundJobClient>().Requeue(sms.Key);
+            string text = "";
+            for (int i = 0; i < 100 && !text.Contains("Enjoy"); i++)
+            {
+                await Task.Delay(100);
+                text = string.Concat(SmscStandIn.Received.Where(m => m.To == "966" + order.MSISDN).Select(m => m.Text));
+            }
+            Assert.Contains($"Your promo code {code} has been successfully applied. A 20% discount is now active on your (Red 100)", text);
+        }
+
+        [Fact]
+        public async Task ReferralCodeIsGeneratedAppliedCancelledAndEarnsTheReferrerItsBonusOnceTheReferredLineIsActivated()
         {
             using var scope = _fixture.Scope();
             var services = scope.ServiceProvider;
@@ -358,10 +392,17 @@ namespace TorroRex.Tests
             Assert.Equal(ReferralCodeStatus.Cancelled, (await logs.GetLastByCode(code, newcomer)).Status);
             Assert.Equal(KSAExceptionCode.ReferralCode.Invalid, (await Assert.ThrowsAsync<KSAException>(() => referrals.ApplyReferralCode(new ReferralCodeReq { Code = "REFnone", PhoneNumber = newcomer, PrimaryOfferingId = plan.OfferingId }, recent.Id, ServiceLanguage.English))).Code);
 
-            await logs.Add(new ReferralCodeLog { RefferalCode = code, ClientId = client.Id, Msisdn = referrer, OrderId = 91, Status = ReferralCodeStatus.Submitted, AddedDate = DateTime.UtcNow });
-            Assert.Equal(91, (await referrals.GetAppliedLogForOrder(91, code)).OrderId);
-            await logs.Add(new ReferralCodeLog { RefferalCode = code, ClientId = client.Id, Msisdn = referrer, OrderId = 91, Status = ReferralCodeStatus.Success, AddedDate = DateTime.UtcNow });
-            Assert.Null(await referrals.GetAppliedLogForOrder(91, code));
+            // A newcomer orders a SIM with the code and pays: once the line is activated the referrer earns the bonus and the newcomer is a member.
+            var (newClient, order) = await O2Tests.ClientSimOrder(services, plan, async (buyer, number) =>
+            {
+                await referrals.ApplyReferralCode(new ReferralCodeReq { Code = code, PhoneNumber = number, PrimaryOfferingId = plan.OfferingId }, buyer.Id, ServiceLanguage.English);
+                return code;
+            });
+            Assert.Equal(ReferralCodeStatus.Paid, (await logs.GetLogByOrderAndPromo(order.Id, code)).Status);
+            await Activate(services, newClient, order);
+            Assert.Equal(ReferralCodeStatus.Success, (await logs.GetLogByOrderAndPromo(order.Id, code)).Status);
+            Assert.Contains($"using your referral code {code} , and you've earned a bonus of 10 SAR", string.Concat(SmscStandIn.Received.Where(m => m.To.EndsWith(referrer)).Select(m => m.Text)));
+            Assert.Contains(ITGStandIn.Pushes, p => p.Msisdn == referrer && p.Content.Contains(code));
 
             ClearCaches(services);
             var members = await referrals.MembersDetails(client.Id, ServiceLanguage.English);

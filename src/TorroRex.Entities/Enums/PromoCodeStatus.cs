@@ -1,7 +1,8 @@
 namespace TorroRex.Entities.Enums
 {
+    // Read on referral logs: the code of a paid order.
     public enum PromoCodeStatus
     {
-        Applied
+        Applied = (int)ReferralCodeStatus.APPLIED
     }
 }
