@@ -563,7 +563,8 @@ namespace TorroRex.Tests
             SematiStandIn.Persons[client.NationalityId] = new SematiStandIn.Person { NationalityCode = 106, First = "نورة", TrFirst = "Nora", Family = "صالح", TrFamily = "Saleh", Gender = "Female", Birthdate = "1990-05-01" };
             var plan = await AddPlan(services);
             var op = await services.GetOperatorRepository().Add(new Operator { NameEN = "Other Telecom", NameAR = "مشغل آخر" });
-            string number = NewNumber(), iccid = NewIccid();
+            // Another operator's number: a 57… number is one of ours, picked before its e-contract is formed.
+            string number = "55" + RandomNumberGenerator.GetInt32(1000000, 9999999), iccid = NewIccid();
             await services.GetOTPCodeRepository().Add(new OTPCode { PhoneNumber = "966" + number, ConfirmationCode = "4321", Type = OTPType.SMS, RetryCount = 3, AddedDate = DateTime.UtcNow });
             var portability = services.GetNumberPortabilityService();
             var applied = await portability.SubmitPortInApplication(new SubmitPortInApplication { CurrentMsisdn = number, OtpCode = "4321", CurrentOperatorId = op.Id }, client.Id);
