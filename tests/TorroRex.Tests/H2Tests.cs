@@ -45,7 +45,7 @@ namespace TorroRex.Tests
             return HuaweiStandIn.Store.AddSubscriber(new HuaweiSubscriber { ServiceNumber = number, CustId = customer.CustId, ICCID = "8996602" + number, PrimaryOfferingId = "1001" });
         }
 
-        private static string StockEsim()
+        internal static string StockEsim()
         {
             string iccid = "8996609" + RandomNumberGenerator.GetInt32(100000000, 999999999);
             HuaweiStandIn.Store.Sims[iccid] = new HuaweiSim { ICCID = iccid, IMSI = "42005" + iccid.Substring(9), IsEsim = true };

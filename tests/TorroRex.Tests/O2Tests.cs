@@ -396,11 +396,11 @@ namespace TorroRex.Tests
         {
             await EnsureContractSettings(services);
             var client = await SematiClient(services);
-            string number = "57" + RandomNumberGenerator.GetInt32(1000000, 9999999), esim = "8996609" + RandomNumberGenerator.GetInt32(100000000, 999999999);
+            string number = "57" + RandomNumberGenerator.GetInt32(1000000, 9999999);
             HuaweiStandIn.Store.Numbers[number] = new HuaweiNumber { ServiceNumber = number, Level = (int)NumberTiers.Free };
             await services.GetRequiredService<IInventoryHuaweiService>().QueryAvailableNumbers(BrireroSimType.ESIM, number, NumberTiers.Free, 1, client.Id);
             var contract = await services.GetRequiredService<IEContractService>().FormEContract(client.Id, ServiceLanguage.English, new FormEContractRequest { SelectedPlanId = plan.Id, SelectedMsisdn = number, SelectedNumberCategory = NumberTiers.Free });
-            HuaweiStandIn.Store.Sims[esim] = new HuaweiSim { ICCID = esim, IMSI = "42005" + esim.Substring(9), IsEsim = true };
+            H2Tests.StockEsim();
             string code = applyCode == null ? null : await applyCode(client, number);
             var view = await services.GetOrderFactory().GetOrderCreator<CreateDeliveryOrderModel, SimOrderView>().CreateOrder(new CreateDeliveryOrderModel
             {

@@ -281,12 +281,7 @@ namespace TorroRex.Tests
             Assert.Equal(AcquisitionPromoCodeStatus.Activated, (await promo.GetAcquisitionLogForOrder(orderId, code)).Status);
 
             services.GetRequiredService<IBackgroundJobClient>().Enqueue<IPromoCodeService>(s => s.SendPromoCodeActivationSms(orderId, code));
-            string sms = "";
-            for (int i = 0; i < 100 && !sms.Contains("Enjoy"); i++)
-            {
-                await Task.Delay(100);
-                sms = string.Concat(SmscStandIn.Received.Where(m => m.To == "966" + number).Select(m => m.Text));
-            }
+            var sms = await ActivationSms(number);
             Assert.Contains($"Your promo code {code} has been successfully applied. A 30% discount is now active on your (Red 100), valid till {DateTime.UtcNow.AddMonths(3):dd/MM/yyyy}.", sms);
         }
 
@@ -318,6 +313,18 @@ namespace TorroRex.Tests
             Assert.Equal(KSAExceptionCode.AcquisitionPromoCode_AlreadyRedeemed, (await Assert.ThrowsAsync<KSAException>(() => acquisition.PromoCodeApplingValidity(code))).Code);
         }
 
+        // The promo code's activation SMS to the number, once the background job has sent it.
+        private static async Task<string> ActivationSms(string number)
+        {
+            string sms = "";
+            for (int i = 0; i < 100 && !sms.Contains("Enjoy"); i++)
+            {
+                await Task.Delay(100);
+                sms = string.Concat(SmscStandIn.Received.Where(m => m.To == "966" + number).Select(m => m.Text));
+            }
+            return sms;
+        }
+
         // The order's activation, as the client asks for it once the order is paid.
         private static async Task Activate(IServiceProvider services, Client client, OtoOrder order)
         {
@@ -345,13 +352,7 @@ namespace TorroRex.Tests
             Assert.Equal(AcquisitionPromoCodeStatus.Activated, (await promo.GetAcquisitionLogForOrder(order.Id, code)).Status);
             var sms = JobStorage.Current.GetMonitoringApi().ScheduledJobs(0, int.MaxValue).Single(j => j.Value.Job.Method.Name == nameof(IPromoCodeService.SendPromoCodeActivationSms) && (int)j.Value.Job.Args[0] == order.Id);
             services.GetRequiredService<IBackgroundJobClient>().Requeue(sms.Key);
-            string text = "";
-            for (int i = 0; i < 100 && !text.Contains("Enjoy"); i++)
-            {
-                await Task.Delay(100);
-                text = string.Concat(SmscStandIn.Received.Where(m => m.To == "966" + order.MSISDN).Select(m => m.Text));
-            }
-            Assert.Contains($"Your promo code {code} has been successfully applied. A 20% discount is now active on your (Red 100)", text);
+            Assert.Contains($"Your promo code {code} has been successfully applied. A 20% discount is now active on your (Red 100)", await ActivationSms(order.MSISDN));
         }
 
         [Fact]
