@@ -17,6 +17,8 @@ using TorroRex.Entities.API.Models.OTOModels.DTO;
 using TorroRex.Entities.API.Models.OTOModels.RequestModels;
 using TorroRex.Entities.API.Models.Portability;
 using TorroRex.Entities.API.Models.PromissoryNoteModels;
+using TorroRex.Entities.API.Models.PromoCode;
+using TorroRex.Entities.API.Models.ReferralCode.RequestModels;
 using TorroRex.Entities.API.Models.SalesAppModels;
 using TorroRex.Entities.API.WebParams;
 using TorroRex.Entities.Database.Models;
@@ -382,10 +384,10 @@ namespace TorroRex.Tests
         }
 
         // The order paid at the HyperPay stand-in: the payment's status check completes it, as the program does.
-        internal static async Task PaidAtHyperPay(IServiceProvider services, Client client, OtoOrder order)
+        internal static async Task PaidAtHyperPay(IServiceProvider services, Client client, OtoOrder order, decimal amount = 115)
         {
             var hyperPay = services.GetHyperPayService();
-            var checkout = await hyperPay.CreatePayment(new CreateHyperPayRequest { AssociatedOrderId = order.OtoOrderId, Amount = 115, EntityType = HyperPayEntityType.Web }, client.Id, ServiceLanguage.English, DeviceType.Android);
+            var checkout = await hyperPay.CreatePayment(new CreateHyperPayRequest { AssociatedOrderId = order.OtoOrderId, Amount = amount, EntityType = HyperPayEntityType.Web }, client.Id, ServiceLanguage.English, DeviceType.Android);
             HyperPayStandIn.Pay(checkout.CheckoutId);
             await hyperPay.GetStatus(new ConfirmHyperPayRequest { CheckoutId = checkout.CheckoutId }, client.Id, ServiceLanguage.English);
         }
@@ -577,15 +579,6 @@ namespace TorroRex.Tests
                 Customer = new RequestCustomer { City = city, District = "Shafa", Address = "King Faisal Road", PostCode = "26513" }
             }, client.Id, ServiceLanguage.English);
             var order = await services.GetOtoOrderRepository().Find(view.Id);
-
-            // The order came with a Blue client's referral code, as an order creator that takes a code logs it: paid, the referrer is told of the bonus once the port is requested.
-            string referrer = NewNumber(), code = "REF" + referrer;
-            var blue = await services.GetPrimaryPlanRepository().Add(new PrimaryPlan { OfferingId = "74" + RandomNumberGenerator.GetInt32(1000000, 9999999), IsBlue = true, PaymentType = PaymentType.Prepaid, Price = 200 });
-            ((MemoryCache)services.GetRequiredService<IMemoryCache>()).Compact(1.0);
-            await services.GetClientMsisdnRepository().Add(new ClientMsisdn { ClientId = client.Id + 1000, PhoneNumber = referrer, referralcode = code });
-            HuaweiStandIn.Store.AddSubscriber(new HuaweiSubscriber { ServiceNumber = referrer, PrimaryOfferingId = blue.OfferingId }).Offerings.Add(new HuaweiOffering { OfferingId = blue.OfferingId, Primary = true, PurchaseSeq = 1 });
-            var referrals = services.GetReferralCodeLogRepository();
-            await referrals.Add(new ReferralCodeLog { OrderId = order.Id, RefferalCode = code, Msisdn = referrer, BonusBalance = 10, Status = ReferralCodeStatus.Used, AddedDate = DateTime.UtcNow });
             await PaidAtHyperPay(services, client, order);
             Assert.Equal((city, "sku-" + item), (OTOStandIn.Orders[order.OtoOrderId].City, OTOStandIn.Orders[order.OtoOrderId].Items.Single().Sku));
 
@@ -603,14 +596,77 @@ namespace TorroRex.Tests
             var stored = await services.GetOtoOrderRepository().Find(order.Id);
             Assert.Equal((number, true), (stored.MSISDN, stored.IndividualCheckComplete));
             Assert.Equal(ClientStatus.PartiallyActive, (await services.GetClientRepository().Find(client.Id)).Status);
-            Assert.Contains(ITGStandIn.Pushes, p => p.Msisdn == referrer && p.Content.Contains(code));
-            Assert.Equal(ReferralCodeStatus.Success, (await referrals.GetLogByOrderAndPromo(order.Id, code)).Status);
 
             // The BSS reports the port done under the number the sale order was made for: the number becomes the client's line.
             HuaweiStandIn.Store.FindSubscriber(number).MnpOrderStatus = "Completed";
             await portability.CheckMNPOrderStatus(await services.GetNumberPortabilityRepository().GetLatestOrder(client.Id), order.Id, order.ClientAddressId, ServiceLanguage.En);
             Assert.Equal(NumberPortingStatus.Completed, (await portability.GetOrder(client.Id)).Status);
             Assert.Contains(await services.GetClientMsisdnRepository().GetAll(), m => m.ClientId == client.Id && m.PhoneNumber == number);
+        }
+
+        // The eSIM order a client makes to port another operator's number to the plan: the port-in application, the code applied
+        // to the number (its answer gives the price to pay), the e-contract and the order creator's porting order with the code,
+        // paid at HyperPay at that price.
+        private static async Task<(Client Client, OtoOrder Order)> PaidPortingSimOrder(IServiceProvider services, PrimaryPlan plan, string code, Func<Client, string, Task<decimal>> applyCode)
+        {
+            await PlansTests.EnsureSetting(services, SettingsType.ValueToDevideBy, "10000");
+            ((MemoryCache)services.GetRequiredService<IMemoryCache>()).Compact(1.0);
+            var client = await SematiClient(services);
+            var op = await services.GetOperatorRepository().Add(new Operator { NameEN = "Other Telecom", NameAR = "مشغل آخر" });
+            string number = "55" + RandomNumberGenerator.GetInt32(1000000, 9999999);
+            await services.GetOTPCodeRepository().Add(new OTPCode { PhoneNumber = "966" + number, ConfirmationCode = "4321", Type = OTPType.SMS, RetryCount = 3, AddedDate = DateTime.UtcNow });
+            await services.GetNumberPortabilityService().SubmitPortInApplication(new SubmitPortInApplication { CurrentMsisdn = number, OtpCode = "4321", CurrentOperatorId = op.Id }, client.Id);
+            decimal priceToPay = await applyCode(client, number);
+            await EnsureContractSettings(services);
+            var contract = await services.GetRequiredService<IEContractService>().FormEContract(client.Id, ServiceLanguage.English, new FormEContractRequest { SelectedPlanId = plan.Id, SelectedMsisdn = number });
+            H2Tests.StockEsim();
+            var view = await services.GetOrderFactory().GetOrderCreator<CreateDeliveryOrderModel, SimOrderView>().CreateOrder(new CreateDeliveryOrderModel
+            {
+                MSISDN = number, PrimaryPlanId = plan.Id, SimType = SimType.eSIM, DeliveryType = PickupType.NoDelivery, EContractId = contract.Id, IsMNP = true, Code = code
+            }, client.Id, ServiceLanguage.English);
+            var order = await services.GetOtoOrderRepository().Find(view.Id);
+            await PaidAtHyperPay(services, client, order, priceToPay);
+            return (client, order);
+        }
+
+        [Fact]
+        public async Task PortingSimOrderWithAPoolCodeIsPaidAtItsDiscountAndTheCodeActivatedByThePort()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var promo = services.GetRequiredService<IPromoCodeService>();
+            var plan = await AddPlan(services);
+            string code = "POOL" + NewNumber();
+            await promo.CreatePool(new CreatePoolRequest { PoolName = "Switch", Code = code, UsageContext = PromoCodeUsageContext.Acquisition, MaxUsageCount = 5, DefaultDiscountPercentage = 20, ExpiryMonths = DateTime.UtcNow.AddMonths(1) }, "admin");
+
+            var (client, order) = await PaidPortingSimOrder(services, plan, code, async (buyer, number) =>
+                ((ApplyPromoCodeResultDTO)await promo.ApplyCode(new ApplyPromoCodeRequest { Code = code, PhoneNumber = number, OfferingId = plan.OfferingId, UsageContext = PromoCodeUsageContext.Acquisition, IsMNP = true }, buyer.Id, ServiceLanguage.English)).PriceToPay);
+            Assert.Equal(AcquisitionPromoCodeStatus.Paid, (await promo.GetAcquisitionLogForOrder(order.Id, code)).Status);
+            Assert.True((await services.GetNumberPortabilityService().RequestPortIn(new RequestPortInRequest { OrderId = order.Id }, client.Id)).ActivationSuccessfull);
+            Assert.Equal(AcquisitionPromoCodeStatus.Activated, (await promo.GetAcquisitionLogForOrder(order.Id, code)).Status);
+        }
+
+        [Fact]
+        public async Task PortingSimOrderWithAReferralCodeIsPaidAtItsDiscountAndEarnsTheReferrerItsBonusAtThePort()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            await PRTests.ReferralOffersAndBonuses(services);
+            var plan = await AddPlan(services);
+            // A Blue client's referral code.
+            string referrer = NewNumber(), code = "REF" + referrer;
+            var blue = await services.GetPrimaryPlanRepository().Add(new PrimaryPlan { OfferingId = "74" + RandomNumberGenerator.GetInt32(1000000, 9999999), IsBlue = true, PaymentType = PaymentType.Prepaid, Price = 200 });
+            await services.GetClientMsisdnRepository().Add(new ClientMsisdn { ClientId = (await AddClient(services)).Id, PhoneNumber = referrer, referralcode = code });
+            HuaweiStandIn.Store.AddSubscriber(new HuaweiSubscriber { ServiceNumber = referrer, PrimaryOfferingId = blue.OfferingId }).Offerings.Add(new HuaweiOffering { OfferingId = blue.OfferingId, Primary = true, PurchaseSeq = 1 });
+            var logs = services.GetReferralCodeLogRepository();
+
+            var (client, order) = await PaidPortingSimOrder(services, plan, code, async (buyer, number) =>
+                (await services.GetRequiredService<IReferralCodeLogService>().ApplyReferralCode(new ReferralCodeReq { Code = code, PhoneNumber = number, PrimaryOfferingId = plan.OfferingId, IsMNP = true }, buyer.Id, ServiceLanguage.English)).PriceToPay);
+            Assert.Equal(ReferralCodeStatus.Paid, (await logs.GetLogByOrderAndPromo(order.Id, code)).Status);
+            Assert.True((await services.GetNumberPortabilityService().RequestPortIn(new RequestPortInRequest { OrderId = order.Id }, client.Id)).ActivationSuccessfull);
+            Assert.Equal(ReferralCodeStatus.Success, (await logs.GetLogByOrderAndPromo(order.Id, code)).Status);
+            Assert.Contains($"using your referral code {code} , and you've earned a bonus of", string.Concat(SmscStandIn.Received.Where(m => m.To.EndsWith(referrer)).Select(m => m.Text)));
+            Assert.Contains(ITGStandIn.Pushes, p => p.Msisdn == referrer && p.Content.Contains(code));
         }
 
         [Fact]

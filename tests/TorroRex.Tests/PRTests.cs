@@ -355,6 +355,21 @@ namespace TorroRex.Tests
             Assert.Contains($"Your promo code {code} has been successfully applied. A 20% discount is now active on your (Red 100)", await ActivationSms(order.MSISDN));
         }
 
+        // The referral bonuses of the first five members, and the default discount of a one-time plan's referral code.
+        internal static async Task ReferralOffersAndBonuses(IServiceProvider services)
+        {
+            var bonuses = services.GetRequiredService<IReferralCodeBonusRepository>();
+            while ((await bonuses.GetAll()).Count() < 5)
+            {
+                await bonuses.Add(new ReferralCodeBonus { BonusAmount = 10 });
+            }
+            var offers = services.GetRequiredService<IReferralCodeOffersRepository>();
+            if (!(await offers.GetAll()).Any(o => o.PaymentType == PaymentType.OneTime && o.IsDefault))
+            {
+                await offers.Add(new ReferralCodeOffers { PaymentType = PaymentType.OneTime, IsDefault = true, DiscountPercentage = 15 });
+            }
+        }
+
         [Fact]
         public async Task ReferralCodeIsGeneratedAppliedCancelledAndEarnsTheReferrerItsBonusOnceTheReferredLineIsActivated()
         {
@@ -363,12 +378,7 @@ namespace TorroRex.Tests
             var referrals = services.GetRequiredService<IReferralCodeLogService>();
             var logs = services.GetRequiredService<IReferralCodeLogRepository>();
             var plan = await PricedPlan(services, PaymentType.OneTime);
-            var bonuses = services.GetRequiredService<IReferralCodeBonusRepository>();
-            while ((await bonuses.GetAll()).Count() < 5)
-            {
-                await bonuses.Add(new ReferralCodeBonus { BonusAmount = 10 });
-            }
-            await services.GetRequiredService<IReferralCodeOffersRepository>().Add(new ReferralCodeOffers { PaymentType = PaymentType.OneTime, IsDefault = true, DiscountPercentage = 15 });
+            await ReferralOffersAndBonuses(services);
             string referrer = NewNumber(), newcomer = NewNumber();
             var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), Email = Guid.NewGuid().ToString("N") + "@example.com", SubscriptionDate = DateTime.UtcNow.AddMonths(-2) });
             var recent = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), Email = Guid.NewGuid().ToString("N") + "@example.com", SubscriptionDate = DateTime.UtcNow.AddDays(-3) });

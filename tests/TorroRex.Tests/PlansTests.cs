@@ -439,6 +439,7 @@ namespace TorroRex.Tests
             foreach (var addOn in new[] { onSale, roaming })
                 SalesAppStandIn.Addons[addOn.OfferingId] = new SalesAppStandIn.Offering { Id = addOn.OfferingId, NameEn = addOn.OfferingName };
             var subscriber = Seed(number, primary);
+            ((MemoryCache)services.GetRequiredService<IMemoryCache>()).Compact(1.0);
 
             var data = (await service.GetAvailableSecondaryPlans("966" + number, ServiceLanguage.English, true)).Items.Select(p => p.OfferingId).ToList();
             Assert.Contains(onSale.OfferingId, data);

@@ -1,8 +1,9 @@
 namespace TorroRex.Entities.Enums
 {
+    // The state a code's log has once the code is used on an order, as the checkout reads it.
     public enum SalesCampaignActivityType
     {
-        ReferralCode = 1,
-        AcquisitionPromoCode = 2
+        ReferralCode = (int)ReferralCodeStatus.Reserved,
+        AcquisitionPromoCode = (int)AcquisitionPromoCodeStatus.Reserved
     }
 }

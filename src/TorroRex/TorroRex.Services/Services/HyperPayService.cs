@@ -54,7 +54,7 @@ namespace TorroRex.Services.Services
                 paymentRecord.PaymentId = baseResp.Id;
                 await _paymentRepository.Update(paymentRecord);
 
-                if (order != null && (order.Type == OrderType.NewLine || order.Type == OrderType.PortIn))
+                if (order != null && (order.Type == OrderType.NewLine || order.Type == OrderType.PortIn || order.Type == OrderType.MNP))
                 {
                     // Try promo code first
                     var promoLog = await _PromoLogRepository.Get(order.Id, (int)AcquisitionPromoCodeStatus.Reserved);
