@@ -148,6 +148,11 @@
 
 					try
 					{
+						if (resultAwait.StatusCode >= HttpStatusCode.BadRequest)
+						{
+							throw new HttpRequestException($"Dtone service responded with status {(int)resultAwait.StatusCode}");
+						}
+
 						convertedResponse= await this.ConvertResponseAsync<T, R>(resultAwait);
 
 						_logger.LogInformation("Deserialized Dtone service response: {resp}", JsonSerializer.Serialize(convertedResponse));
