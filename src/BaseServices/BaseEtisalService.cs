@@ -122,6 +122,7 @@ namespace TorroRex.Services.Base
                 }
                 else
                 {
+                    await ValidateResponseCode(httpResponseMessage);
                     return await httpResponseMessage.Content.ReadAsAsync<R>();
                 }
             }
