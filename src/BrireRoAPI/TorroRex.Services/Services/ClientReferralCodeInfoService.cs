@@ -90,6 +90,11 @@ namespace TorroRex.Services.Services
                             skippedRecords.Add(new KeyValuePair<string, string>(clientMisdn, "Discount field is empty"));
                             continue;
                         }
+                        if (!int.TryParse(discountPercentage, out int discountPercentageValue))
+                        {
+                            skippedRecords.Add(new KeyValuePair<string, string>(clientMisdn, "Discount percentage is invalid"));
+                            continue;
+                        }
  
                         ClientReferralCodeInfo clientCodeInfo = new()
                         {
@@ -97,12 +102,13 @@ namespace TorroRex.Services.Services
                             ClientId = clientMsisdn.ClientId,
                             Msisdn = clientMisdn,
                             PrimaryOfferingId = string.IsNullOrEmpty(planOfferId) ? null : planOfferId,
-                            DiscountPercentage = int.Parse(discountPercentage),
+                            DiscountPercentage = discountPercentageValue,
                             MsisdnId = clientMsisdn.Id,
                             PrimaryPlanId = offeringInfo == null ? null : offeringInfo.Id,
                             DiscountOfferId = discountOfferId
                         };
                         await _codeRepository.Add(clientCodeInfo);
+                        _memoryCache.Remove(MGM_CLIENT_INFO_KEY);
                         result.Add(clientCodeInfo);
                         offeringInfo = null;
                     }
