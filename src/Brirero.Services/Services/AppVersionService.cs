@@ -59,6 +59,7 @@ namespace TorroRex.Services.Services
                     };
                     await _mobileVersionRepository.Add(appVersion);
                 }
+                _memoryCache.Remove(APP_VERSION_KEY + appVersionModel.OperatingSystem.ToString());
             }
         }
 
