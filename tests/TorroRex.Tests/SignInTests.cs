@@ -63,6 +63,7 @@ namespace TorroRex.Tests
 
             var secondary = await service.GenerateSecondaryLineToken(client.Id, "512345678", SessionTokenType.IOs, client.Id + 1000, "598765432");
             Assert.Equal(6, secondary.Token.Count(c => c == '.'));
+            Assert.True(service.IsValidFormat(secondary.Token));
             Assert.Equal(client.Id, service.ParseUserId(secondary.Token));
 
             var tokens = scope.ServiceProvider.GetRequiredService<Repositories.Repositories.Contracts.ISessionTokenRepository>();

@@ -33,7 +33,7 @@ namespace TorroRex.Services.Services
         public bool IsValidFormat(string tokenString)
         {
             int count = tokenString.Count(v => v == '.');
-            return count == 4 || count == 3
+            return count == 4 || count == 3 || count == 6
                 ;
         }
 
