@@ -332,7 +332,7 @@ namespace TorroRex.Services.Services
 
 
             if (request.SubRequest.Contains("MESSAGE"))
-                if (string.IsNullOrEmpty(request.Description) && request.Description.IsValidCharacters())
+                if (string.IsNullOrEmpty(request.Description))
                     throw new KSAException(KSAExceptionCode.Client20033);
 
             if (request.SubRequest.Contains("WHATS_APP"))
