@@ -367,6 +367,11 @@ namespace TorroRex.Tests
             HuaweiStandIn.Store.Sims[iccid] = new HuaweiSim { ICCID = iccid, IMSI = "42001" + prefix, PUK = "12345678" };
             Assert.Equal("42001" + prefix, (await inventory.QuerySIMStatus(iccid, 0, "12345678")).IMSI);
             Assert.Equal(KSAExceptionCode.Huawei.WrongICCIDOrWrongPUK, (await Assert.ThrowsAsync<KSAException>(() => inventory.QuerySIMStatus(iccid, client.Id, "00000000"))).Code);
+
+            // a client whose pool was never set is served from the old pool
+            var legacy = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), Email = Guid.NewGuid().ToString("N") + "@example.com" });
+            Assert.Equal("42001" + prefix, (await inventory.QuerySIMStatus(iccid, legacy.Id, "12345678")).IMSI);
+            Assert.Contains(long.Parse(prefix + "1"), (await inventory.QueryAvailableNumbers(BrireroSimType.Green, prefix, NumberTiers.Gold, 5, legacy.Id)).AvailableNumbers);
         }
 
         [Fact]

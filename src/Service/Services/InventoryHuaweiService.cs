@@ -94,13 +94,13 @@ namespace TorroRex.Services.Services
                 await _clientRepository.Update(client);
             }
 
-            _logger.LogInformation(client.IsNewPool.Value ? "New Pool Get available numbers {clientId}" : "Old Pool Get available numbers {clientId}" , clientId);
+            _logger.LogInformation((client.IsNewPool ?? false) ? "New Pool Get available numbers {clientId}" : "Old Pool Get available numbers {clientId}" , clientId);
             var response = await Post<QueryAvailableNumber_Rsp, QueryAvailableNumberRspMsg>(
                "apiaccess/InventoryService/InventoryService",
                HuaweiMessageBuilder.AvailableNumberMessage(simType, pattern, numberLevel, count, envFlag),
                "2",
                isRequestedFromQueryAvailableNumbers: false,
-               isNewPool: client.IsNewPool.Value,
+               isNewPool: client.IsNewPool ?? false,
                isRequestedFromReserveMsisdn: true);
 
 
@@ -152,14 +152,14 @@ namespace TorroRex.Services.Services
                 client.IsNewPool = true;
             }
 
-            _logger.LogInformation(client.IsNewPool.Value ? "New Pool Get available numbers {clientId}" : "Old Pool Get available numbers {clientId}", clientId);
+            _logger.LogInformation((client.IsNewPool ?? false) ? "New Pool Get available numbers {clientId}" : "Old Pool Get available numbers {clientId}", clientId);
 
             var response = await Post<QueryAvailableNumber_Rsp, QueryAvailableNumberRspMsg>(
                "apiaccess/InventoryService/InventoryService",
                HuaweiMessageBuilder.AvailableNumberMessage(simType, pattern, numberLevel, count, envFlag),
                "2",
                isRequestedFromQueryAvailableNumbers: false,
-               isNewPool: client.IsNewPool.Value,
+               isNewPool: client.IsNewPool ?? false,
                isRequestedFromReserveMsisdn: true);
             return response.AvailableNumberList;
         }
@@ -169,14 +169,14 @@ namespace TorroRex.Services.Services
         {
             Client client = null;
             if (clientId!=0)
-                client = await _clientRepository.Get(clientId);
+                client = await _clientRepository.Get(clientId) ?? throw new KSAException(KSAExceptionCode.Client.ClientNotFound);
 
             var response = await Post<QuerySIMStatus_Rsp, QuerySIMStatusRspMsg>(
                "apiaccess/InventoryService/InventoryService",
                HuaweiMessageBuilder.SIMStatusMessage(iccid, puk),
                "2",
                isRequestedFromQueryAvailableNumbers: false,
-               isNewPool: clientId == 0 ? true : client.IsNewPool.Value,
+               isNewPool: clientId == 0 ? true : client.IsNewPool ?? false,
                isRequestedFromReserveMsisdn: false);
 
             if (!response.SIMExists)
@@ -208,7 +208,7 @@ namespace TorroRex.Services.Services
                  HuaweiMessageBuilder.OperateMSISDNMessage(operationType, msisdn),
                  "2",
                  isRequestedFromQueryAvailableNumbers: false,
-                 isNewPool: client.IsNewPool.Value,
+                 isNewPool: client.IsNewPool ?? false,
                  isRequestedFromReserveMsisdn: false);
 
             if (operationType == MsisdnOperationType.Pick)
