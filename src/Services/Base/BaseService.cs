@@ -60,7 +60,7 @@ namespace TorroRex.Services.Base
         protected bool GatewayValidationAccess(int gatewayPercentageAccess)
         {
             var randomNumber = new Random();
-            var gatewayAccessCheck = randomNumber.Next(0, 9);
+            var gatewayAccessCheck = randomNumber.Next(1, 11);
             return gatewayPercentageAccess < 0 || gatewayPercentageAccess > 9 ||
                    gatewayAccessCheck <= gatewayPercentageAccess;
         }
