@@ -98,7 +98,7 @@ namespace TorroRex.Services.Services.Orders
 
             _logger.LogInformation("Added otoOrder to db with type ExtraSIM order: {order}", JsonSerializer.Serialize(otoOrder));
 
-            if (extraSimInfo.FreeSimCount == order.ExtraDataSims.Count())
+            if (extraSimInfo.FreeSimCount >= order.ExtraDataSims.Count())
             {
                 otoOrder.PaymentStatus = DeliveryPaymentStatus.Completed;
             }

@@ -539,6 +539,18 @@ namespace TorroRex.Tests
 
             Assert.Equal(new[] { "sku-" + item, "sku-" + item, "sku-" + item }, OTOStandIn.Orders[view.OrderId].Items.Select(i => i.Sku));
             Assert.Equal(DeliveryPaymentStatus.Completed, (await services.GetOtoOrderRepository().Find(view.Id)).PaymentStatus);
+
+            // A line with more free SIMs left than it orders gets them free, and the order needs no payment.
+            var roomy = await plans.Add(new PrimaryPlan { OfferingId = NewOfferingId(), NameEN = "Go 300", Price = 300, PaymentType = PaymentType.Prepaid, FreeSimCount = 2 });
+            services.GetRequiredService<IMemoryCache>().Remove("Client:client-primary-plans-all");
+            var free = await creator.CreateOrder(new CreateExtraSimOrderModel
+            {
+                MSISDN = AddLine(roomy), PrimaryPlanId = roomy.Id, SimType = SimType.Physic, DeliveryType = PickupType.Delivery, ItemToBeDeliveredName = item,
+                Customer = new RequestCustomer { City = city, District = "Shafa", Address = "King Faisal Road" },
+                ExtraDataSims = new List<ExtraDataSimRequest> { new ExtraDataSimRequest { MSISDN = NewNumber(), SimType = SimType.Physical } }
+            }, client.Id, ServiceLanguage.English);
+            Assert.Equal(DeliveryPaymentStatus.Completed, free.PaymentStatus);
+            Assert.Equal(0m, (await services.GetExtraSimOtoOrderRepository().FindByOtoOrderId(free.Id)).Single().Price.Value);
         }
 
         [Fact]
