@@ -56,16 +56,17 @@ namespace TorroRex.Services.Services
             if (!string.IsNullOrEmpty(order.ICCID) && request.ICCID != null)
                 request.ICCID?.RemoveAll(c => c == order.ICCID);
             if (extraSimsOrder?.Any(x => !string.IsNullOrEmpty(x?.ICCID)) == true && request.ICCID != null)
-                request.ICCID?.RemoveAll(e => e == extraSimsOrder?.FirstOrDefault(x => !string.IsNullOrEmpty(x?.ICCID))?.ICCID);
+                request.ICCID?.RemoveAll(e => extraSimsOrder.Any(x => !string.IsNullOrEmpty(x?.ICCID) && x.ICCID == e));
             if (string.IsNullOrEmpty(order.ICCID) || extraSimsOrder?.Any(x => string.IsNullOrEmpty(x?.ICCID)) == true)
             {
                 if(extraSimsOrder != null && extraSimsOrder.Any())
                 {
+                    int nextIccid = 0;
                     for (int i =  0; i < extraSimsOrder.Count; i++)
                     {
                         if (string.IsNullOrEmpty(extraSimsOrder[i].ICCID))
                         {
-                            extraSimsOrder[i].ICCID = request.ICCID?[i];
+                            extraSimsOrder[i].ICCID = request.ICCID?[nextIccid++];
                         }
                     }
                 }
