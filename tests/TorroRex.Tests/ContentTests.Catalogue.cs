@@ -437,10 +437,13 @@ namespace TorroRex.Tests
             await repository.Update(kept);
             var folder = LocalFolder("product");
             File.WriteAllBytes(Path.Combine(folder, detached.FileName), new byte[] { 1 });
+            // A web view has no file of its own.
+            var webView = await services.GetAttachmentService().CreateWebViewAttachment(new AttachmentWebViewSendModel { Url = "https://www.videos.example/embed/7", Category = AttachmentCategory.CarouselNews, Language = ServiceLanguage.English }, 1);
 
             await services.GetAttachmentService().DeleteDetachedAttachments();
             Assert.False(File.Exists(Path.Combine(folder, detached.FileName)));
             Assert.Null(await repository.Find(detached.Id));
+            Assert.Null(await repository.Find(webView.Id));
             Assert.NotNull(await repository.Find(kept.Id));
             await repository.Delete(kept);
         }

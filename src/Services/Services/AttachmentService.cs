@@ -147,7 +147,7 @@ namespace TorroRex.Services.Services
             var fileUrlLocalPath = Path.Combine(DirectoryBase(), _configurationSettings.General.AttachmentsDirectory, directory, attachment.FileName);
 
             if (!File.Exists(fileUrlLocalPath))
-                throw new KSAException(KSAExceptionCode.General.FileNotFound);
+                return;
 
             File.Delete(fileUrlLocalPath);
         }
@@ -235,7 +235,8 @@ namespace TorroRex.Services.Services
 
         public async Task<Attachment> CreateWebViewAttachment(AttachmentWebViewSendModel attachment, int? userId, IUnitOfWork uow = null)
         {
-            if (attachment.Url.Contains("http://") || !attachment.Url.Contains("www.videos.example") || !attachment.Url.Contains("embed"))
+            if (!Uri.TryCreate(attachment.Url, UriKind.Absolute, out var webViewUri) || webViewUri.Scheme != Uri.UriSchemeHttps
+                || !string.Equals(webViewUri.Host, "www.videos.example", StringComparison.OrdinalIgnoreCase) || !attachment.Url.Contains("embed"))
                 throw new KSAException(KSAExceptionCode.Upload.FileTypeNotSupported, "Please check if a video link is correct and it's linking to embed url of video", false);
 
             if (attachment.Category != AttachmentCategory.CarouselNews && attachment.Category != AttachmentCategory.CarouselProduct
@@ -323,6 +324,7 @@ namespace TorroRex.Services.Services
                 }
 
                 var fileNameWithExtension = MP4_EXTENSION.AppendTo(fileGuid.ToString());
+                await UploadToParallelServers(ms, directory, fileNameWithExtension);
                 return new SavedFileInformationModel(fileGuid, fileNameWithExtension, FormUrl(directory, fileNameWithExtension));
             }
         }
@@ -473,7 +475,7 @@ namespace TorroRex.Services.Services
                 {
                     P.StartInfo.UseShellExecute = false;
                     P.StartInfo.FileName = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Video\\ffmpeg.exe";
-                    P.StartInfo.Arguments = $"-i \"{videoUrl}\" -ss 00:00:01.000 -vframes 1 \"{imagePath}\" ";
+                    P.StartInfo.Arguments = $"-y -i \"{videoUrl}\" -ss 00:00:01.000 -vframes 1 \"{imagePath}\" ";
                     P.StartInfo.CreateNoWindow = true;
                     P.Start();
                     P.WaitForExit();
