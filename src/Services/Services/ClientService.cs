@@ -137,8 +137,8 @@ namespace TorroRex.Services.Services
                         plan = await uow.PrimaryPlanRepository.FindOneAsync(p => p.OfferingId == response.OfferingId);
                         if (plan != null)
                         {
-                            profile.PlanDescription = plan.Description;
-                            profile.PlanName = plan.Name;
+                            profile.PlanDescription = language == ServiceLanguage.En ? plan.Description : plan.DescriptionAr;
+                            profile.PlanName = language == ServiceLanguage.En ? plan.Name : plan.NameAr;
                         }
                     }
                 }
