@@ -49,11 +49,18 @@ namespace TorroRex.Services.Services
 
                     break;
                 }
-                catch
+                catch (Exception ex)
                 {
+                    _logger.LogError(ex, "Pick Esim attempt {attempt} failed", i + 1);
+
                     if (pickESimResponse != null && pickESimResponse.PickESimResponseBody != null && !string.IsNullOrWhiteSpace(pickESimResponse.PickESimResponseBody.ICCID))
                     {
                         break;
+                    }
+
+                    if (pickESimResponse == null && i == _settings.Huawei.PickESimNumberOfTries - 1)
+                    {
+                        throw;
                     }
                 }
             }
