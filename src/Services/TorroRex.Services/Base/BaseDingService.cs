@@ -85,6 +85,9 @@ namespace TorroRex.Services.Base
                     var responseJson = await response.Content.ReadAsStringAsync();
                     var error = JsonSerializer.Deserialize<ErrorDingResponse>(responseJson);
                     _logger.LogError("Error on Deserialized Ding service response", e.Message);
+
+                    var errorcode = error.Errors[0].Code;
+                    ValidateResponseCode(errorcode.ToString());
                 }
 
 
@@ -270,6 +273,9 @@ namespace TorroRex.Services.Base
                     var responseJson = await response.Content.ReadAsStringAsync();
                     var error = JsonSerializer.Deserialize<ErrorDingResponse>(responseJson);
                     _logger.LogError("Error on Deserialized Ding service response", e.Message);
+
+                    var errorcode = error.Errors[0].Code;
+                    ValidateResponseCode(errorcode.ToString());
                 }
 
 
@@ -382,8 +388,10 @@ namespace TorroRex.Services.Base
                 if (ErrorCode >= 400)
                 {
                     _logger.LogError("Error on Ding service response");
-                    if (((BaseResponse)TransObject).ErrorCodes.Count > 0)
-                        ValidateResponseCode(((BaseResponse)TransObject).ErrorCodes[0].Code.ToString());
+                    var errorCodes = ((BaseResponse)TransObject)?.ErrorCodes;
+                    if (errorCodes != null && errorCodes.Count > 0)
+                        ValidateResponseCode(errorCodes[0].Code.ToString());
+                    throw new KSAException(KSAExceptionCode.Ding.Unknown_Error);
                 }
 
                 var responseDeserialized = await response.Content.ReadAsStringAsync();
