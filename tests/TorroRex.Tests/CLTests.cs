@@ -366,6 +366,21 @@ namespace TorroRex.Tests
         }
 
         [Fact]
+        public async Task MobileClientProfile_OfAnActiveClientCarriesItsPlanAndIsNotBlocked()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var number = NewNumber();
+            var plan = await BssLine(services, number, new PrimaryPlan { PaymentType = PaymentType.Prepaid, NameEN = "Flex" });
+            var nationality = await services.GetNationalityRepository().GetBySematiNationalityId(106);
+            var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), FirstName = "Reem", Nationality = nationality.Id, Status = ClientStatus.Active });
+            await services.GetClientMsisdnRepository().Add(new ClientMsisdn { ClientId = client.Id, PhoneNumber = number });
+
+            var profile = await services.GetRequiredService<IClientService>().GetMobileClientProfile(client.Id, null, ServiceLanguage.English);
+            Assert.Equal((plan.OfferingId, false), (profile.PlanOfferingId, profile.IsBlocked));
+        }
+
+        [Fact]
         public async Task GuestStatus_GivesTheLinePlanSimTypeAndOpenSimReplacement()
         {
             using var scope = _fixture.Scope();

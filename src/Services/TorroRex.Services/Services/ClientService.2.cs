@@ -64,9 +64,8 @@ namespace TorroRex.Services.Services
             bool IsT2AccountActive = false;
             bool? IsEnableAds = null;
 
-            if (client.Status == ClientStatus.Terminated)
+            if (client.Status != ClientStatus.Terminated)
             {
-                isBlocked = true;
                 var purchasedPrimaryOffering = await _offeringHuaweiService.QueryPurchasedPrimaryOffering(client.RdbPhoneNumber.RemoveCountryCode()).ConfigureAwait(false);
 
                 var purchasedSupplementaryOfferings = await _offeringHuaweiService.QueryPurchasedSupplementaryOfferings(client.RdbPhoneNumber.RemoveCountryCode()).ConfigureAwait(false);
@@ -121,7 +120,7 @@ namespace TorroRex.Services.Services
 
             }
 
-            isBlocked = true;
+            isBlocked = client.Status == ClientStatus.Terminated;
 
             var junBlueDashBoardId = clientOfferingPrimary?.IsBlue == true && client != null && !string.IsNullOrEmpty(client.RdbPhoneNumber) ?
                 (await _juniorBlueLogRepository.GetByParentMSDIDN(client.RdbPhoneNumber.RemoveCountryCode(), BlueFlowStatus.Pending).ConfigureAwait(false))?.Id : null;
