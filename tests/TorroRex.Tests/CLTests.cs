@@ -489,12 +489,15 @@ namespace TorroRex.Tests
             var extra = await extraSims.Add(new ExtraSimOtoOrder { OtoOrderId = newLine.Id, Msisdn = NewNumber(), ICCID = "8996603" + number, SimType = SimType.PSIM, AddedDate = DateTime.UtcNow });
             var ported = await extraSims.Add(new ExtraSimOtoOrder { OtoOrderId = mnp.Id, Msisdn = NewNumber(), ICCID = "8996604" + number, SimType = SimType.PSIM, AddedDate = DateTime.UtcNow });
             var other = await extraSims.Add(new ExtraSimOtoOrder { OtoOrderId = newSim.Id, Msisdn = NewNumber(), SimType = SimType.PSIM, AddedDate = DateTime.UtcNow });
+            // The number is already a BSS subscriber: the BSS refuses this eSIM's sale order (RESOURCE_SOLD).
+            var portedInUse = await extraSims.Add(new ExtraSimOtoOrder { OtoOrderId = mnp.Id, Msisdn = number, ICCID = "8996605" + number, SimType = SimType.ESIM, AddedDate = DateTime.UtcNow });
 
-            await services.GetRequiredService<IClientService>().ActivateExtraSims(new[] { extra, ported, other });
+            await services.GetRequiredService<IClientService>().ActivateExtraSims(new[] { extra, ported, other, portedInUse });
             Assert.Equal((SimActivationStatus.Activated, SimActivationStatus.Activated), ((await extraSims.Find(extra.Id)).ActivationStatus, (await extraSims.Find(ported.Id)).ActivationStatus));
             Assert.NotNull(HuaweiStandIn.Store.FindSubscriber(extra.Msisdn));
             Assert.NotNull(HuaweiStandIn.Store.FindSubscriber(ported.Msisdn));
             Assert.Equal(SimActivationStatus.Failed, (await extraSims.Find(other.Id)).ActivationStatus);
+            Assert.Equal(SimActivationStatus.Failed, (await extraSims.Find(portedInUse.Id)).ActivationStatus);
         }
 
         [Fact]

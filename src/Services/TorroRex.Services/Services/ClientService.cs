@@ -118,6 +118,13 @@ namespace TorroRex.Services.Services
                             saleOrderRspMsg = await _orderService.CreateMultiSimSalesOrder(portInActivateExtraSimsOrder, client.HuaweiAccountId, client.IsNewPool.Value);
                         else if (extraSim.SimType == SimType.ESIM)
                             saleOrderRspMsg = await _pickEsimService.CreateMultiSimSalesOrder(portInActivateExtraSimsOrder, client.HuaweiAccountId);
+                        if (saleOrderRspMsg != null && errorsHandled.Contains(saleOrderRspMsg.RspHeader.ReturnCode))
+                        {
+                            if (saleOrderRspMsg.RspHeader.ReturnCode == RESOURCE_SOLD)
+                                throw new KSAException(KSAExceptionCode.Huawei.Huawei_820178);
+
+                            throw new KSAException(KSAExceptionCode.Huawei.Huawei_230149);
+                        }
                     }
                     else
                     {
@@ -248,7 +255,7 @@ namespace TorroRex.Services.Services
                 if (!string.Equals(client.PhoneNumber, clientData.PhoneNumber))
                     isSameData = false;
 
-            UpdateClient(client, clientData, isSameData, hasActiveAccount);
+            await UpdateClient(client, clientData, isSameData, hasActiveAccount);
             if (!string.IsNullOrWhiteSpace(client.HuaweiCustomerId) && !isSameData)
             {
                 CustomerInfo customerInfo = new CustomerInfo
@@ -266,7 +273,7 @@ namespace TorroRex.Services.Services
         /// Updates the contact data when it changed, and the national id when the client has no Huawei customer and no active account
         /// </summary>
         /// <param name="client"></param>
-        private async void UpdateClient(Client client, UpdateCustomerProfileRequest clientData, bool isSameData, bool hasActiveAccount)
+        private async Task UpdateClient(Client client, UpdateCustomerProfileRequest clientData, bool isSameData, bool hasActiveAccount)
         {
             if (!isSameData)
             {
