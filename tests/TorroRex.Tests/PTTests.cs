@@ -197,6 +197,16 @@ namespace TorroRex.Tests
             Assert.Equal(DingTransactionStatus.Failed, await service.CheckTransactionStatus(sent.TransactionId));
             Assert.Equal(DingTransactionStatus.Failed, await service.CheckTransactionStatus(sent.TransactionId));
             Assert.Equal(50m, ITGStandIn.Balances[client.PhoneNumber]);
+
+            // A transfer stored as failed, as when Ding answers the send with Failed, is refunded when checked.
+            var failed = await service.SendTransfer(new CreateTransactionRequestDto { SkuCode = sku, AccountNumber = account, SendValue = 20m }, client.Id, ServiceLanguage.English);
+            DingStandIn.Transfers[failed.DistributorRef].ProcessingState = "Failed";
+            var transfers = scope.ServiceProvider.GetDingInternatationalTransferRepository();
+            var stored = await transfers.Find((int)failed.TransactionId);
+            stored.Status = DingTransactionStatus.Failed;
+            await transfers.Update(stored);
+            Assert.Equal(DingTransactionStatus.Failed, await service.CheckTransactionStatus(failed.TransactionId));
+            Assert.Equal(50m, ITGStandIn.Balances[client.PhoneNumber]);
         }
 
         [Fact]

@@ -115,12 +115,12 @@ namespace TorroRex.Services.Services
             if (transfer == null)
                 throw new KSAException(KSAExceptionCode.Ding.Transaction_Not_Found);
 
-            if (transfer.Status == DingTransactionStatus.Complete || transfer.Status == DingTransactionStatus.Failed || transfer.Status == DingTransactionStatus.Cancelled)
+            if (transfer.Status == DingTransactionStatus.Complete || ((transfer.Status == DingTransactionStatus.Failed || transfer.Status == DingTransactionStatus.Cancelled) && transfer.Refunded))
                 return transfer.Status;
 
             var records = await Post<ListTransferRecordsRequest, ListTransferRecordsResponse>(TRANSFER_RECORDS_URI, new ListTransferRecordsRequest { DistributorRef = transfer.DistributorRef, Take = 1 });
             var record = records?.Items?.FirstOrDefault()?.TransferRecord;
-            if (record == null)
+            if (record == null && transfer.Status != DingTransactionStatus.Failed && transfer.Status != DingTransactionStatus.Cancelled)
                 return transfer.Status;
 
             UpdateFromRecord(transfer, record);
