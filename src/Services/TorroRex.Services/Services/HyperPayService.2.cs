@@ -199,7 +199,7 @@ namespace TorroRex.Services.Services
                         if (!recurringPayment.MonthlyDate.HasValue || recurringPayment.MonthlyDate.Value > DateTimeHelper.SaudiNow)
                         {
                             _logger.LogInformation($"Error on recurring payment: {recurringPayment.Id} monthly date: {recurringPayment.MonthlyDate} still in the future now: {DateTimeHelper.SaudiNow}");
-                            return;
+                            continue;
                         }
                     }
 
