@@ -209,12 +209,14 @@ namespace TorroRex.Services.Services
 
             WebParameters webParams = new WebParameters() { PerPage = 1000 };
             int pageCount = 1;
+            HashSet<int> attemptedIds = new HashSet<int>();
             IEnumerable<Payment> notRefundedPayments = await _paymentRepository.GetManyByPaymentStatus(INITIALIZE_RECURRING_PAYMENT_ORDERID, PaymentStatus.NotRefunded, webParams);
             while (notRefundedPayments != null && notRefundedPayments.Any())
             {
                 _logger.LogInformation($"@RetryRefund: Found {notRefundedPayments.Count()} NotRefunded records.");
                 foreach (Payment payment in notRefundedPayments)
                 {
+                    if (!attemptedIds.Add(payment.Id)) continue;
                     _logger.LogInformation($"@RetryRefund: Retry refund payment id: {payment.Id}.");
                     try
                     {
@@ -233,11 +235,15 @@ namespace TorroRex.Services.Services
                 }
 
                 notRefundedPayments = Enumerable.Empty<Payment>();
-                pageCount += 1;
-                webParams.Page = pageCount;
                 _logger.LogInformation($"@RetryRefund: Getting records to retry refund with page count:{pageCount}.");
 
                 notRefundedPayments = await _paymentRepository.GetManyByPaymentStatus(INITIALIZE_RECURRING_PAYMENT_ORDERID, PaymentStatus.NotRefunded, webParams);
+                while (notRefundedPayments != null && notRefundedPayments.Any() && notRefundedPayments.All(p => attemptedIds.Contains(p.Id)))
+                {
+                    pageCount += 1;
+                    webParams.Page = pageCount;
+                    notRefundedPayments = await _paymentRepository.GetManyByPaymentStatus(INITIALIZE_RECURRING_PAYMENT_ORDERID, PaymentStatus.NotRefunded, webParams);
+                }
                 _logger.LogInformation($"@RetryRefund: Found notRefundedPayments with count {notRefundedPayments.Count()}.");
             }
         }
