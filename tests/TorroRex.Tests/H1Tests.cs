@@ -479,6 +479,13 @@ namespace TorroRex.Tests
             Assert.Contains(summary.ReceiptFields, f => f.Price == 115m);
             Assert.Contains(summary.ReceiptFields, f => f.Price == -23m);
             await Assert.ThrowsAsync<KSAException>(() => utility.OrderSummary(null, ServiceLanguage.English));
+
+            // a picked number whose tier has no number-category mapping still gets its summary
+            var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid() });
+            string picked = NewNumber();
+            await services.GetRequiredService<IPickedMsisdnLogRepository>().Add(new PickedMsisdnLog { ClientId = client.Id, Msisdn = picked, NumberTier = NumberTiers.Economy, IsPick = true }, client.Guid);
+            var chosen = await utility.OrderSummary(new CalOneOffFeeRequest { PhoneNumber = picked, PrimaryOfferingId = plan.OfferingId }, ServiceLanguage.English, client.Id);
+            Assert.Contains(chosen.ReceiptFields, f => f.Name == "Number fees");
         }
     }
 }

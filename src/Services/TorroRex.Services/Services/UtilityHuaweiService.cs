@@ -402,7 +402,7 @@ namespace TorroRex.Services.Services
                 response.ReceiptFields.Add(NumberFeeSummary(oneOffFeeList, settings, language, null, activeNumberCategory));
                 decimal finalMsisdnPrice = 0;
                 //Display MSISDN number amount if there is any discount
-                if (activeNumberCategory.HasDiscount == true && activeNumberCategory.AmountBeforeDiscount != decimal.Zero
+                if (activeNumberCategory != null && activeNumberCategory.HasDiscount == true && activeNumberCategory.AmountBeforeDiscount != decimal.Zero
                     && activeNumberCategory.AmountBeforeDiscount > activeNumberCategory.Price)
                 {
                     //Get MSISDN number Fees (VAT)
@@ -508,9 +508,9 @@ namespace TorroRex.Services.Services
             response.ReceiptFields.Add(new ReceiptField(simDisplayName, extraSimInfo.JuniorSimPrice));
 
             var pickedMSISDNPriceVatInclusive = oneOffFeeList?.Where(x => x?.FeeItemCode == MSISDN_FEE)?.FirstOrDefault()?.OriginalAmt;
-            decimal? pickedMSISDNPriceVatInclusiveConverted = pickedMSISDNPriceVatInclusive.GetValueOrDefault();
+            decimal? pickedMSISDNPriceVatInclusiveConverted = pickedMSISDNPriceVatInclusive.GetValueOrDefault().ConvertHuaweiPrice(settings[SettingsType.ValueToDevideBy]);
             var displayName = language == ServiceLanguage.English ? "Number fees" : "سعر الرقم";
-            response.ReceiptFields.Add(new ReceiptField(displayName, pickedMSISDNPriceVatInclusiveConverted.Value.ConvertHuaweiPrice(settings[SettingsType.ValueToDevideBy])));
+            response.ReceiptFields.Add(new ReceiptField(displayName, pickedMSISDNPriceVatInclusiveConverted.Value));
 
             // Total
             var subtotal = response.ReceiptFields.Sum(x => x?.Price);
@@ -519,7 +519,7 @@ namespace TorroRex.Services.Services
             response.Totals.Add(SubTotalSummary(null, language, subtotal));
             response.Totals.Add(TaxFeeSummary(null, settings, language, vat));
 
-            var totalCharge = pickedMSISDNPriceVatInclusiveConverted == decimal.Zero ? 0 : pickedMSISDNPriceVatInclusiveConverted + vat;
+            var totalCharge = subtotal + vat;
             response.Totals.Add(new ReceiptField(language == ServiceLanguage.English ? "Total" : "المجموع", totalCharge ?? 0));
             response.PriceToPay = totalCharge ?? 0;
 
