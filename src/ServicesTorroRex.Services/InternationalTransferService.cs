@@ -120,7 +120,7 @@ namespace TorroRex.Services.Services
             {
                 throw new KSAException(KSAExceptionCode.Client.ClientIsNotFound);
             }
-            if (transaction == null)
+            if (transaction == null || transaction.ClientId != clientId)
             {
                 throw new KSAException(KSAExceptionCode.DTone.DToneTransactionNotFound);
             }
