@@ -329,8 +329,10 @@ namespace TorroRex.Tests
 
             var created = await tickets.CreateTroubleTicket(new Entities.API.Models.HuaweiModels.CreateTroubleTicketRequest { Title = "No signal", Description = "Since the morning" }, ServiceLanguage.English, client.Id);
             Assert.False(string.IsNullOrEmpty(created.SerialNumber));
+            var billing = await tickets.CreateTroubleTicket(new Entities.API.Models.HuaweiModels.CreateTroubleTicketRequest { Title = "Bills & payments", Description = "Speed < 1 Mbps" }, ServiceLanguage.English, client.Id);
             var listed = await tickets.QueryTroubleTicketList(new Entities.API.Models.HuaweiModels.QueryTroubleTicketListRequest { BeginAcceptDate = DateTime.UtcNow.AddDays(-1), EndAcceptDate = DateTime.UtcNow.AddDays(1), PageSize = 10, BeginPage = 1 }, ServiceLanguage.English, client.Id);
             Assert.Contains(listed.TicketDetails, t => t.SerialNumber == created.SerialNumber && t.Title == "No signal");
+            Assert.Contains(listed.TicketDetails, t => t.SerialNumber == billing.SerialNumber && t.Title == "Bills & payments");
 
             var noLine = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid() });
             Assert.Equal(KSAExceptionCode.Client.Msisdn_20006, (await Assert.ThrowsAsync<KSAException>(() => tickets.CreateTroubleTicket(new Entities.API.Models.HuaweiModels.CreateTroubleTicketRequest { Title = "x" }, ServiceLanguage.English, noLine.Id))).Code);

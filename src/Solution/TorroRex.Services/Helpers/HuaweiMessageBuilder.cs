@@ -8,6 +8,7 @@ using TorroRex.Entities.Enums;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Security;
 
 namespace TorroRex.Services.Helpers
 {
@@ -130,7 +131,7 @@ namespace TorroRex.Services.Helpers
 
             if (!string.IsNullOrEmpty(pattern))
             {
-                matchingPattern = $"<inv:Pattern>%{pattern}%</inv:Pattern>";
+                matchingPattern = $"<inv:Pattern>%{SecurityElement.Escape(pattern)}%</inv:Pattern>";
             }
             else
             {
@@ -669,7 +670,7 @@ namespace TorroRex.Services.Helpers
                             </TTInfo> 
                         </CreateTroubleTicketRequest> 
                     </arg0> 
-                </ser:createNewTT>", (int)TroubleTicketOperationType.Add, msisdn, msisdn, request.Title, request.Description,
+                </ser:createNewTT>", (int)TroubleTicketOperationType.Add, msisdn, msisdn, SecurityElement.Escape(request.Title), SecurityElement.Escape(request.Description),
                 language == ServiceLanguage.English ? client.FirstName : client.FirstNameAR,
                   language == ServiceLanguage.English ? client.LastName : client.LastNameAR, email);
         }
@@ -980,7 +981,7 @@ namespace TorroRex.Services.Helpers
                                         <com:BillMediumId>3000016</com:BillMediumId>
                                         <com:BillMediumCode>3</com:BillMediumCode>
                                         <com:BillContentType>0</com:BillContentType>
-                                        <com:BillMediumInfo>" + request.Customer.Contact.Email + @"</com:BillMediumInfo>
+                                        <com:BillMediumInfo>" + request.Customer?.Contact?.Email + @"</com:BillMediumInfo>
                                     </ord:BillMedium>";
                 addressWithEmail = @"<ord:Address>
                                 <com:AddressClass>2</com:AddressClass>
@@ -1131,7 +1132,7 @@ namespace TorroRex.Services.Helpers
         {
             return $@"<prom:RedeemPromotionReqMsg xmlns:prom=""{XML_PROMOTION_SERVICE}"" xmlns:com=""{XML_COMMON}"">
                 [REQUESTHEADER]
-                <prom:promotioncode>{promoCode}</prom:promotioncode>
+                <prom:promotioncode>{SecurityElement.Escape(promoCode)}</prom:promotioncode>
                 <prom:MSISDN>{serviceNumber}</prom:MSISDN>
              </prom:RedeemPromotionReqMsg>";
         }
