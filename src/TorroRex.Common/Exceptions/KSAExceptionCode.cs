@@ -620,7 +620,7 @@ namespace TorroRex.Common.Exceptions
             HuaweiRequestNotFound = 230018,
             HuaweiSimModelNotFoundInNetwork = 230019,
             HuaweiSimSerialFailed = 230020,
-            Huawei_1211000163 = 230021,
+            Huawei_1211000163 = Huawei1211000163,
             Huawei_230002 = 230022,
             Huawei_230149 = 230023,
             Huawei_820178 = 230024,

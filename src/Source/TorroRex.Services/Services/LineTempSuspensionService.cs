@@ -151,12 +151,13 @@ namespace TorroRex.Services.Services
                     ClientMsisdn juniorDetails = default;
                     int retries = 0;
                     IEnumerable<JuniorBlueLog> juniorBlueChilds = default;
-                    try
-                    {
                         juniorBlueChilds = await _juniorRepository.GetByParentMsisdn(Request.PhoneNumber);
                         if (juniorBlueChilds is not null)
                         {
                             foreach (var juniorBlue in juniorBlueChilds)
+                            {
+                            retries = 0;
+                            try
                             {
 
                                 juniorDetails = await _clientMsisdnRepository.Get(juniorBlue.JuniorClienId, juniorBlue.JuniorMsisdn);
@@ -199,8 +200,6 @@ namespace TorroRex.Services.Services
 
                                 suspension = await _lineTempSuspensioRepository.Add(suspensiondataJunior);
                             }
-                        }
-                    }
                     catch (Exception ex)
                     {
                         if (ex is KSAException { Code: { } exCode } ksaEx && exCode.Equals(KSAExceptionCode.Huawei.Huawei_1211000163))
@@ -248,6 +247,8 @@ namespace TorroRex.Services.Services
                             throw;
                         }
                     }
+                            }
+                        }
                 }
 
                 if (Request.OperateType == LineOperateType.Activate)
