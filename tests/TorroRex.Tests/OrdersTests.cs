@@ -581,6 +581,11 @@ namespace TorroRex.Tests
             var log = await services.GetJuniorBlueLogRepository().GetByOrderId(view.Id);
             Assert.Equal((view.MSISDN, line, parent.Id, junior.OfferingId, BlueFlowStatus.NEW, BlueAccountStep.JUNIOR_E_SIM_REVIEW), (log.JuniorMsisdn, log.ParentMsisdn, log.ParentClienId, log.NewOfferId, log.Status, log.Step));
             Assert.Equal(KSAExceptionCode.Order_JuniorMax, (await Assert.ThrowsAsync<KSAException>(() => creator.CreateOrder(Order(), parent.Id, ServiceLanguage.English))).Code);
+
+            // Once the plan allows fewer juniors than the parent already has, no further junior may be ordered either.
+            blue.AllowedJuniorCount = 0;
+            await plans.Update(blue);
+            Assert.Equal(KSAExceptionCode.Order_JuniorMax, (await Assert.ThrowsAsync<KSAException>(() => creator.CreateOrder(Order(), parent.Id, ServiceLanguage.English))).Code);
         }
 
         [Fact]

@@ -126,7 +126,7 @@ namespace TorroRex.Services.Services.Orders
             }
 
             var juniorActiveList = await _juniorBlueLogRepository.GetJuniorListNotStatus(clientId.GetValueOrDefault(), Entities.Enums.BlueFlowStatus.DEL);
-            if (juniorActiveList.Count() == primaryPlan.AllowedJuniorCount)
+            if (juniorActiveList.Count() >= primaryPlan.AllowedJuniorCount)
                 throw new KSAException(KSAExceptionCode.Order_JuniorMax);
 
             // PICKSIM
