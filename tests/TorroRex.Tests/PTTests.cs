@@ -246,6 +246,10 @@ namespace TorroRex.Tests
             Assert.Equal(("event", "Purchase", "99.5", "SAR"), (sent.Path, sent.Fields["event_token"], sent.Fields["revenue"], sent.Fields["currency"]));
             Assert.Contains("\"order_id\":\"7\"", sent.Fields["callback_params"]);
             Assert.Equal("IDFV-" + msisdn, sent.Fields["idfv"]);
+            Assert.True(await service.SubmitEvent(new AdjustEventRechargeParameters(AdjustEvent.RECHARGE_SUCCESSFUL, PaymentMethod.SharedVoucher, clientId, 5, RechargeType.FIXED, RechargeParty.SELF, msisdn, 20f)));
+            Assert.Contains($"\"msisdn\":\"{msisdn}\"", Sent("IDFA-" + msisdn).Fields["callback_params"]);
+            Assert.Contains($"\"client_id\":\"{clientId}\"", Sent("IDFA-" + msisdn).Fields["callback_params"]);
+            Assert.Contains(await scope.ServiceProvider.GetAdjustEventRepository().GetAll(), e => e.ClientId == clientId && e.Event == "RECHARGE_SUCCESSFUL" && e.Msisdn == msisdn);
 
             Assert.True(await service.SubmitDREvent(new AdjustEventDeepLinkingParameters(AdjustEvent.DeepLinking, clientId, msisdn, "plans", "app://plans")));
             Assert.Equal("dr/event", Sent("IDFA-" + msisdn).Path);

@@ -8,18 +8,15 @@ namespace TorroRex.Entities.API.Models.Adjust
         public int PaymentId { get; set; }
         public RechargeType RechargeType { get; set; }
         public RechargeParty RechargeParty { get; set; }
-        public string Msisdn { get; set; }
         public float Amount { get; set; }
 
         public AdjustEventRechargeParameters(AdjustEvent adjustEvent, PaymentMethod paymentMethod, int clientId, int paymentId, RechargeType rechargeType, RechargeParty rechargeParty, string msisdn, float amount)
+            : base(adjustEvent, clientId, msisdn)
         {
-            Event = adjustEvent;
             PaymentMethod = paymentMethod;
-            ClientId = clientId;
             PaymentId = paymentId;
             RechargeType = rechargeType;
             RechargeParty = rechargeParty;
-            Msisdn = msisdn;
             Amount = amount;
         }
     }
