@@ -153,7 +153,7 @@ namespace TorroRex.Services.Services
                 
             }
             //The transaction is confirmed but not in status confirmed send refund
-            if (response != null && response.status.message != "CONFIRMED")
+            if (response != null && response.status?.message != "CONFIRMED")
             {
                 if(transaction.ChargeStatus != ChargeStatus.Refunded)
                 {
@@ -162,7 +162,8 @@ namespace TorroRex.Services.Services
                     transaction.ChargeStatus = ChargeStatus.Refunded;
                 }
             }
-            transaction.Status = (TransactionStatus)Enum.Parse(typeof(TransactionStatus), response.status.message);
+            if (Enum.TryParse(response.status?.message?.Split('-')[0], true, out TransactionStatus status))
+                transaction.Status = status;
             await _internatationalTransferRepository.Update(transaction);
             return new ConfirmationTransactionDTO(response);
         }

@@ -12,7 +12,11 @@ namespace TorroRex.Entities.API.Models.DToneModels
         {
             TransactionId = response.id;
             ExternalId = response.external_id;
-            Status = (TransactionStatus)Enum.Parse(typeof(TransactionStatus), response.status.message);
+            var statusMessage = response.status?.message;
+            TransactionStatus status = default(TransactionStatus);
+            if (statusMessage != null && !Enum.TryParse(statusMessage, true, out status))
+                Enum.TryParse(statusMessage.Split('-')[0], true, out status);
+            Status = status;
             ProductId = response.product?.id ?? 0;
             ProductName = response.product?.name;
             Price = response.prices?.retail?.amount ?? 0;
