@@ -623,6 +623,12 @@ namespace TorroRex.Services.Base
 				result["Error"] = ex.Message;
 			}
 
+			if (!result.ContainsKey("ReturnCode"))
+			{
+				result["ReturnCode"] = string.Empty;
+				result["ReturnMsg"] = result.TryGetValue("Error", out string error) ? error : "Response header not found.";
+			}
+
 			return result;
 		}
 	}
