@@ -152,7 +152,7 @@ namespace TorroRex.Services.Base
                     throw new ArgumentException("Invalid JWT token format.");
                 }
 
-                var payloadBase64 = parts[1];
+                var payloadBase64 = parts[1].Replace('-', '+').Replace('_', '/');
                 var payloadBytes = Convert.FromBase64String(AddPadding(payloadBase64));
                 return Encoding.UTF8.GetString(payloadBytes);
             }
