@@ -46,7 +46,7 @@ namespace TorroRex.Services.Base
                 httpRequestMessage.Headers.Add("x-api-key", bnm.PrireNo.Api_key);
                 var response = await httpClient.SendAsync(httpRequestMessage);
 
-                if (response.StatusCode == HttpStatusCode.InternalServerError)
+                if (!response.IsSuccessStatusCode)
                 {
                     throw new KSAException(KSAExceptionCode.General.UnexpectedError);
                 }

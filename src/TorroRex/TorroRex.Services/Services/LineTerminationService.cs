@@ -161,7 +161,15 @@ namespace TorroRex.Services.Services
                                         OfferingName = primaryPlan.IsBlue && primaryPlan.Price == 300 ? "RBM300" : "RBM160",
                                         Phone = _mainNumber.PhoneNumber
                                     };
-                                    var res = await _prirenoervice.Deactivate(prirenoRequest);
+                                    CreateCustomerResponse res = null;
+                                    try
+                                    {
+                                        res = await _prirenoervice.Deactivate(prirenoRequest);
+                                    }
+                                    catch (Exception e)
+                                    {
+                                        _logger.LogError(e, "Prireno deactivation failed for {MobileNumber}", _mainNumber.PhoneNumber);
+                                    }
                                     if (res != null)
                                     {
                                         await _prirenoRepository.Add(new PrirenoCustomerLog()
