@@ -167,6 +167,12 @@ namespace TorroRex.Tests
             Assert.Equal(client.FirstNameAR + " " + client.LastNameAR, fields["Customer_Name"]);
             Assert.Equal("منصة رقمية", fields["Full_Name"]);
             Assert.StartsWith("ريال", fields["Number_Fees"]);
+
+            // With a pending promissory note, the number fee (not the bundle) is free with the commitment.
+            await services.GetPromissoryNoteRepository().Add(new PromissoryNote { ClientId = client.Id, Status = PromissoryNoteStatus.Pending, MSISDN = contract.SelectedMsisdn });
+            var fees = (await contracts.GetContract(order.Id, ServiceLanguage.Arabic)).Items.First(i => i.Content?.Contains("رسوم الرقم") == true).Content.Split('\n');
+            Assert.Contains("(مجاني مع الالتزام)", fees.Single(l => l.Contains("رسوم الرقم")));
+            Assert.DoesNotContain("(مجاني مع الالتزام)", fees.Single(l => l.Contains("الباقة + الشريحة")));
         }
 
         [Fact]

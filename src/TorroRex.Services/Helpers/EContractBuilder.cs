@@ -389,8 +389,8 @@ resulting from the services provided to him.
                 $"MSISDN: {contract?.SelectedMsisdn}\n" +
                 $"Number Teir: {numberCategory?.DisplayNameEN}\n" +
                 $"Commitment duration: {commitment?.CommitmentPeriod}",
-                $" ريال {commitString}{MIXED_FIXER}{Math.Round(contract?.SelectedPlanPrice ?? 0, 2)}:الباقة + الشريحة\n" +
-                $"ريال {MIXED_FIXER}{Math.Round(contract?.SelectedCategoryPrice ?? 0, 2)}:رسوم الرقم\n" +
+                $"ريال {MIXED_FIXER}{Math.Round(contract?.SelectedPlanPrice ?? 0, 2)}:الباقة + الشريحة\n" +
+                $" ريال {commitString}{MIXED_FIXER}{Math.Round(contract?.SelectedCategoryPrice ?? 0, 2)}:رسوم الرقم\n" +
                 $"{contract?.SelectedMsisdn} :رقم MSISDN\n" +
                 $"{numberCategory?.DisplayNameAR} :فئة الرقم\n" +
                 $"{commitment?.CommitmentPeriod} :مدة الالتزام",
