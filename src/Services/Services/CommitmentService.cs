@@ -225,13 +225,14 @@ namespace TorroRex.Services.Services
             {
                 var extension = Path.GetExtension(file.FileName);
                 var newFileName = Guid.NewGuid() + extension;
-                var location = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "Excel", newFileName);
+                var location = Path.Combine(Path.GetTempPath(), newFileName);
                 using (var fileStream = File.Create(location))
                 {
                     file.CopyTo(fileStream);
                 }
                 int rowno = 1;
                 var rows = XLWorkbook.OpenFromTemplate(location).Worksheets.First().Rows().ToList();
+                File.Delete(location);
 
                 foreach (var row in rows)
                 {

@@ -257,7 +257,7 @@ namespace TorroRex.Services.Services
                 List<KeyValuePair<string, int>> promoCodesWithDiscount = new List<KeyValuePair<string, int>>();
                 var fileExtension = Path.GetExtension(file.FileName);
                 var fileName = Guid.NewGuid().ToString() + fileExtension;
-                var filePath = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", "Excel", fileName);
+                var filePath = Path.Combine(Path.GetTempPath(), fileName);
 
                 // Save the file to the specified path
                 using (FileStream fileStream = File.Create(filePath))
@@ -267,6 +267,7 @@ namespace TorroRex.Services.Services
 
 
                 var workbook = XLWorkbook.OpenFromTemplate(filePath);
+                File.Delete(filePath);
                 var worksheet = workbook.Worksheets.First();
 
                 int count = 1;
