@@ -119,6 +119,11 @@ namespace TorroRex.Services.Services
                 throw new KSAException(KSAExceptionCode.General10102, LogLevel.Information);
             }
 
+            if (client.FailedAttempt >= (int)ExceedLimit.UserFailedLoginAttempt)
+            {
+                throw new KSAException(KSAExceptionCode.General10102, LogLevel.Information);
+            }
+
             if (!_passwordService.ValidatePassword(login.Password, client.Guid, client.Password))
             {
                 client.FailedAttempt += 1;

@@ -201,6 +201,7 @@ namespace TorroRex.Services.Services
 
             client.PasswordResetToken = null;
             client.PasswordResetTokenExpiration = null;
+            client.FailedAttempt = 0;
 
             client.Password = _passwordService.HashPassword(resetPasswordModel.Password, client.Guid);
 
