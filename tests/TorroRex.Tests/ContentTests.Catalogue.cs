@@ -215,6 +215,10 @@ namespace TorroRex.Tests
             Assert.NotNull(mail);
             Assert.Contains("careers@torrorex.local", mail);
             Assert.Contains("cv.pdf", mail);
+            var marker2 = Unique("applicant");
+            var cv2 = new MemoryStream(new byte[] { 37, 80, 68, 70 });
+            await vacancies.SubmitApplication(new SubmitApplicationRequest { CareerVacancyId = vacancy.Id, FirstName = marker2, EmailAddress = "applicant@example.com", PhoneNumber = "512345678", CvFile = new FormFile(cv2, 0, cv2.Length, "cv", "CV.PDF") });
+            Assert.Contains("CV.PDF", BackEndFixture.ReceivedMail(marker2));
 
             await vacancies.Delete(vacancy.Id);
             Assert.Equal(KSAExceptionCode.CareerVacancy.CareerVacancyNoFound, (await Assert.ThrowsAsync<KSAException>(() => vacancies.Get(vacancy.Id))).Code);

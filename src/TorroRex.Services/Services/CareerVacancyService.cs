@@ -164,7 +164,7 @@ namespace TorroRex.Services.Services
             // Validate the extension
             var extensionFile = Path.GetExtension(cvFileName.FileName);
 
-            if (!this._allowedFileExtensions.Contains(extensionFile))
+            if (!this._allowedFileExtensions.Any(e => string.Equals(e.Trim(), extensionFile, StringComparison.OrdinalIgnoreCase)))
             {
                 throw new KSAException(KSAExceptionCode.General.CareerVacanyInvalidCvFile,
                     $"Possible file extensions: {_config.CareerConfig.AllowedFileExtensons}",
