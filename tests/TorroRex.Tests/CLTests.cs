@@ -94,6 +94,11 @@ namespace TorroRex.Tests
             Assert.Equal(KSAExceptionCode.ClientAddress_AddressIDNotFound, noShipping.Code);
             var noClient = await Assert.ThrowsAsync<KSAException>(() => service.GetAll(null));
             Assert.Equal(KSAExceptionCode.Client_NotFound, noClient.Code);
+            var national = Address("National");
+            national.IsNationalAddress = true;
+            var kept = await service.Create(clientId, national);
+            Assert.Equal(KSAExceptionCode.ClientAddress_DuplicatedName, (await Assert.ThrowsAsync<KSAException>(() => service.Create(clientId, national))).Code);
+            Assert.True((await service.Get(clientId, kept.Id)).IsNationalAddress);
         }
 
         [Fact]

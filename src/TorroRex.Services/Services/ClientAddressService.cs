@@ -37,6 +37,7 @@ namespace TorroRex.Services.Services
                 try
                 {
                     await ResetShippingAddress(clientId.Value, address.IsDefault, uow);
+                    await HandleOneNationalAddress(clientId.Value, address, uow);
                     var newAddress =
                         await uow.ClientAddressRepository.Add(SetAddress(clientId.Value, address));
                     uow.Commit();
@@ -68,6 +69,7 @@ namespace TorroRex.Services.Services
                 try
                 {
                     await ResetShippingAddress(clientId.Value, address.IsDefault, uow);
+                    await HandleOneNationalAddress(clientId.Value, address, uow);
                     await uow.ClientAddressRepository.Update(SetAddress(clientId.Value, address, address.Id));
                     uow.Commit();
                 }
@@ -169,23 +171,21 @@ namespace TorroRex.Services.Services
                 throw new KSAException(KSAExceptionCode.ClientAddress_InvalidZipcode);
 
 
-            await HandleOneNationalAddress(clientId.Value, address);
-
             return await _clientAddressRepository.Get(clientId.Value, address.Name);
         }
 
-        private async Task HandleOneNationalAddress(int clientId, BaseClientAddressRequest address)
+        private static async Task HandleOneNationalAddress(int clientId, BaseClientAddressRequest address, UnitOfWork uow)
         {
             if (address.IsNationalAddress)
             {
-                var existingAddresses = await _clientAddressRepository.GetNationalAddresses(clientId);
+                var existingAddresses = await uow.ClientAddressRepository.GetNationalAddresses(clientId);
 
                 if (existingAddresses != null && existingAddresses.Any())
                 {
                     foreach (var existingAddress in existingAddresses)
                     {
                         existingAddress.IsNationalAddress = false;
-                        await _clientAddressRepository.Update(existingAddress);
+                        await uow.ClientAddressRepository.Update(existingAddress);
                     }
                 }
             }
