@@ -120,6 +120,15 @@ namespace TorroRex.Tests
             Assert.True(await service.DeleteByToken(token));
             Assert.False(await service.DeleteByToken(Guid.NewGuid().ToString("N")));
             Assert.Empty((await service.GetByClientId(clientId)).Items);
+
+            request.CurrentVersion = "1.2";
+            await service.Create(request);
+            Assert.Equal("1.2", Assert.Single((await service.GetByClientId(clientId)).Items).CurrentVersion);
+            var otherClientId = NewClientId();
+            await service.Create(new ClientDeviceDetailsRequest { ClientId = otherClientId, Token = token, DeviceType = DeviceType.Android, CurrentVersion = "1.2" });
+            Assert.Empty((await service.GetByClientId(clientId)).Items);
+            Assert.Equal(added.Id, Assert.Single((await service.GetByClientId(otherClientId)).Items).Id);
+            Assert.True(await service.DeleteByToken(token));
         }
 
         [Fact]

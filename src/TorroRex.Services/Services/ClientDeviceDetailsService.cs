@@ -72,10 +72,13 @@ namespace TorroRex.Services.Services
                 if (clientDeviceDb?.ClientId == request.ClientId && clientDeviceDb?.Token == request.Token && clientDeviceDb?.DeviceType == request?.DeviceType && clientDeviceDb?.CurrentVersion == request.CurrentVersion && !clientDeviceDb.IsDeleted)
                     return new ClientDeviceDetailsDto(clientDeviceDb);
 
-                if (clientDeviceDb?.ClientId == request.ClientId && clientDeviceDb?.Token == request.Token && clientDeviceDb?.DeviceType == request?.DeviceType && clientDeviceDb?.CurrentVersion != request.CurrentVersion)
+                if (clientDeviceDb != null)
                 {
 
+                    clientDeviceDb.ClientId = request.ClientId;
+                    clientDeviceDb.DeviceType = request.DeviceType;
                     clientDeviceDb.CurrentVersion = request.CurrentVersion;
+                    clientDeviceDb.IsDeleted = false;
                     await _clientDeviceDetailsRepository.Update(clientDeviceDb);
                     return new ClientDeviceDetailsDto(clientDeviceDb);
                 }
