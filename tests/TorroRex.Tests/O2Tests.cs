@@ -148,6 +148,12 @@ namespace TorroRex.Tests
             var mail = BackEndFixture.ReceivedMail(client.Email);
             Assert.NotNull(mail);
             Assert.Contains($"Contract_{contract.ContractId}.pdf", mail);
+
+            // A contract for a 57… number of the Lucky tier, which has no tier mapping, is shown all the same.
+            var lucky = await services.GetEContractRepository().Find(contract.Id);
+            (lucky.SelectedMsisdn, lucky.SelectedNumberCategory) = ("57" + RandomNumberGenerator.GetInt32(1000000, 9999999), NumberTiers.Lucky);
+            await services.GetEContractRepository().Update(lucky);
+            Assert.Contains((await contracts.GetContract(order.Id, ServiceLanguage.En)).Items, i => i.Content.Contains(lucky.SelectedMsisdn));
         }
 
         [Fact]

@@ -185,7 +185,7 @@ namespace TorroRex.Services.Services
                 plan.Id);
             var commitment =
                 await _commitmentRepository.GetClientPlan(plan.Id,
-                    numberCategory.Category);
+                    numberCategory?.Category ?? contract.SelectedNumberCategory);
             _logger.LogTrace("Forming contract, commitment {cl}",
                 System.Text.Json.JsonSerializer.Serialize(commitment));
             var extraSim = await _extraSimOtoOrderRepository.FindByOrderId(order.Id);
