@@ -284,6 +284,9 @@ namespace TorroRex.Tests
             var active = (await service.GetActive(ServiceLanguage.Arabic)).Items.ToList();
             Assert.Contains(active, p => p.Id == shown.HeroPackage.Id && p.Title == "الصيف");
             Assert.DoesNotContain(active, p => p.Id == hidden.HeroPackage.Id);
+            // The list just read is cached: a deleted package must drop out of it at once.
+            await service.Delete(shown.HeroPackage.Id);
+            Assert.DoesNotContain((await service.GetActive(ServiceLanguage.Arabic)).Items, p => p.Id == shown.HeroPackage.Id);
 
             await service.Delete(hidden.HeroPackage.Id);
             Assert.Equal(KSAExceptionCode.HeroPackage.HeroPackageNotAddedYet, (await Assert.ThrowsAsync<KSAException>(() => service.Get(hidden.HeroPackage.Id))).Code);

@@ -111,6 +111,7 @@ namespace TorroRex.Services.Services
             }
 
             await _eSimInstructionRepository.Delete(eSimInstuctionToDelete);
+            _cache.Remove(ESIM_INSTRUCTION_KEY + eSimInstuctionToDelete.DeviceType.ToString());
         }
     }
 }

@@ -183,6 +183,8 @@ namespace TorroRex.Services.Services
             }
 
             await _heroPackageRepository.Delete(plan);
+
+            try { _memoryCache.Remove(HERO_PACKAGES_KEY); } catch { }
         }
 
         public async Task<HeroPackageDTO> Get(int id)
