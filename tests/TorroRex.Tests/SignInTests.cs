@@ -302,6 +302,11 @@ namespace TorroRex.Tests
             Assert.Equal(KSAExceptionCode.OTP.OtpExpired, (await Assert.ThrowsAsync<KSAException>(() => otp.ValidateConfirmationCode(phone, code, OTPType.SMS))).Code);
             Assert.Equal(KSAExceptionCode.OTP.OtpRecordNotExist, (await Assert.ThrowsAsync<KSAException>(() => otp.ValidateConfirmationCode("551234567", code, OTPType.SMS))).Code);
             Assert.Equal(KSAExceptionCode.Client.InvalidMobileNumber, (await Assert.ThrowsAsync<KSAException>(() => otp.SendPhoneConfirmationCode(new Entities.API.Models.Auth.Mobile.PhoneNumberMobile { PhoneNumber = "12345", ActionType = ActionType.Login }, ServiceLanguage.English))).Code);
+
+            // Registering with no plan chosen gets the plain code message.
+            var registering = "55" + Random.Shared.Next(1000000, 9999999);
+            await otp.SendPhoneConfirmationCode(new Entities.API.Models.Auth.Mobile.PhoneNumberMobile { PhoneNumber = "+966" + registering, ActionType = ActionType.Register }, ServiceLanguage.English);
+            Assert.Matches(@"^\d{4} is your confirmation code for Skyline Connect app\.", string.Concat(SmscStandIn.Received.Where(m => m.To == "966" + registering).Select(m => m.Text)));
         }
     
 

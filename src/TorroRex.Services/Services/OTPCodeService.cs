@@ -439,6 +439,10 @@ namespace TorroRex.Services.Services
                     plan.PlanUrl = "https://ebt.skylineconnect.example/" + lang + "/plan-details-page?planId=" + primaryPlan.Id.ToString() + "&type=" + ((int)PlanType.PrimaryPlan).ToString();
                 }
             }
+            else
+            {
+                return null;
+            }
 
             return plan;
         }
