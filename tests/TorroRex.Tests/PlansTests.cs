@@ -525,6 +525,36 @@ namespace TorroRex.Tests
             Assert.Equal((bigger, postpaid), (history.OldOfferingId, history.NewOfferingId));
         }
 
+        [Fact]
+        public async Task ParentKeepsAPlanForJuniorsWhileAJuniorLineIsActive()
+        {
+            O2Tests.SalesAppOnPort8010();
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            string family = NewNumber(), single = NewNumber(), number = NewNumber(), junior = NewNumber();
+            foreach (var (offering, juniors) in new[] { (family, 1), (single, 0) })
+                await services.GetPrimaryPlanRepository().Add(new PrimaryPlan { OfferingId = offering, DisplayNameEN = "Plan " + offering, Price = 50, PaymentType = PaymentType.Prepaid, IsActive = true, IsResidentPlan = true, OfferingStatus = OfferingStatus.Start, ExpirationDate = DateTime.UtcNow.AddYears(1), AllowedJuniorCount = juniors });
+            ((MemoryCache)services.GetRequiredService<IMemoryCache>()).Compact(1.0);
+            SalesAppStandIn.Plans[single] = new SalesAppStandIn.Offering { Id = single, NameEn = "Plan " + single, OneTimeCost = 500000 };
+            var subscriber = Seed(number, family);
+            var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), PhoneNumber = number, FirstName = "Sara", LastName = "Ali", Email = $"plans-{Guid.NewGuid():N}@example.com" });
+            var juniorClient = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), PhoneNumber = junior });
+            var line = await services.GetClientMsisdnRepository().Add(new ClientMsisdn { ClientId = juniorClient.Id, PhoneNumber = junior, SubscriberStatus = SubscriberStatus.Active });
+            await services.GetJuniorBlueLogRepository().Add(new JuniorBlueLog { ParentMsisdn = number, JuniorClienId = juniorClient.Id, JuniorMsisdn = junior, Status = BlueFlowStatus.Finished });
+            // A junior request still waiting for approval has no line and holds nothing back.
+            await services.GetJuniorBlueLogRepository().Add(new JuniorBlueLog { ParentMsisdn = number, JuniorMsisdn = NewNumber(), Status = BlueFlowStatus.JuniorApprovalStatus });
+            var offers = services.GetOfferService();
+            var change = new ChangeOfferingRequest { PhoneNumber = number, NewOfferId = single };
+
+            // A plan with no room for juniors is refused while the junior's line is active.
+            var refused = await Assert.ThrowsAsync<KSAException>(() => offers.ChangePrimaryOffering(change, client.Id, ServiceLanguage.English, SessionTokenType.Android));
+            Assert.Equal((KSAExceptionCode.Offer.IsNotEligible, family), (refused.Code, subscriber.PrimaryOfferingId));
+            line.SubscriberStatus = SubscriberStatus.Terminated;
+            await services.GetClientMsisdnRepository().Update(line);
+            Assert.False(string.IsNullOrEmpty(await offers.ChangePrimaryOffering(change, client.Id, ServiceLanguage.English, SessionTokenType.Android)));
+            Assert.Equal(single, subscriber.PrimaryOfferingId);
+        }
+
         // Commitments
 
         private static IFormFile Sheet(params string[][] rows)

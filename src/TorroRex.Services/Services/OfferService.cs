@@ -177,7 +177,7 @@ namespace TorroRex.Services.Services
             {
                 var activationDate = (await _clientRepository.Get(clientId.Value)).SubscriptionDate;
                 var monthsEndDate = activationDate?.AddMonths(ConfigurationHelper.ChangePaymentType.AllowedMonthsAfterActivation);
-                if (DateTime.UtcNow < monthsEndDate.Value && ConfigurationHelper.ChangePaymentType.EnableValidateMonthsAfterActivation)
+                if (DateTime.UtcNow < monthsEndDate && ConfigurationHelper.ChangePaymentType.EnableValidateMonthsAfterActivation)
                     throw new KSAException(KSAExceptionCode.ChangePaymentType.MonthRequiredAfterActivation);
 
                 var latestOrder = await _otoOrderRepository.GetClientsLatestOrder(clientId.Value);
@@ -283,11 +283,11 @@ namespace TorroRex.Services.Services
                     async Task<bool> IsTerminatedJunior(JuniorBlueLog junior)
                     {
                         var juniorMSISDN = await _clientMsisdnRepository.Get(junior.JuniorClienId, junior.JuniorMsisdn);
-                        return juniorMSISDN?.SubscriberStatus == SubscriberStatus.Terminated;
+                        return juniorMSISDN == null || juniorMSISDN.SubscriberStatus == SubscriberStatus.Terminated;
                     }
 
                     var activeJuniors = await Task.WhenAll(juniorPlans.Select(IsTerminatedJunior));
-                    if (activeJuniors.Any(status => status))
+                    if (activeJuniors.Any(status => !status))
                     {
                         throw new KSAException(KSAExceptionCode.Offer.IsNotEligible);
                     }
@@ -401,6 +401,8 @@ namespace TorroRex.Services.Services
                 OldPlan = await GetPlan(purchasedPrimaryOffering.OfferingId, language),
                 NewPlan = await GetPlan(primaryOffering.NewOfferId, language),
             };
+            if (subscribeNewPlanResponse.OldPlan == null || subscribeNewPlanResponse.NewPlan == null)
+                throw new KSAException(KSAExceptionCode.Offer.IsNotEligible);
             subscribeNewPlanResponse.ChangePlanStatus = subscribeNewPlanResponse.OldPlan.Price > subscribeNewPlanResponse.NewPlan.Price ?
                 ChangePlanStatus.Downgrade :
                 ChangePlanStatus.Upgrade;
