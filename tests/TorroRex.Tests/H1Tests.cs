@@ -394,10 +394,13 @@ namespace TorroRex.Tests
             var postponed = services.GetRequiredService<IPostpondedCreditLimitRepository>();
             var ready = await postponed.Add(new PostpondedCreditLimit { Msisdn = number, NewCreditLimit = 300, Status = PostpondedCreditLimitStatus.New, ReadyDate = DateTime.UtcNow.AddDays(-1), ClientId = client.Id });
             var later = await postponed.Add(new PostpondedCreditLimit { Msisdn = number, NewCreditLimit = 900, Status = PostpondedCreditLimitStatus.New, ReadyDate = DateTime.UtcNow.AddMonths(1), ClientId = client.Id });
+            var unknown = await postponed.Add(new PostpondedCreditLimit { Msisdn = NewNumber(), NewCreditLimit = 300, Status = PostpondedCreditLimitStatus.New, ReadyDate = DateTime.UtcNow.AddDays(-1), ClientId = client.Id });
             await offerings.ChangeCreditLimit();
             Assert.Equal(3000000m, line.CreditLimit);
             Assert.Equal(PostpondedCreditLimitStatus.Posted, (await postponed.Find(ready.Id)).Status);
             Assert.Equal(PostpondedCreditLimitStatus.New, (await postponed.Find(later.Id)).Status);
+            // the BSS refuses a number it doesn't know: that limit is in error, not posted
+            Assert.Equal(PostpondedCreditLimitStatus.Error, (await postponed.Find(unknown.Id)).Status);
         }
 
         [Fact]

@@ -438,7 +438,7 @@ namespace TorroRex.Services.Services
                 }
                 catch (Exception ex)
                 {
-                    if (CreditResponse == null)
+                    if (CreditResponse != null)
                     {
                         record.Status = PostpondedCreditLimitStatus.Posted;
                         await _postpondedCreditLimitRepository.Update(record);
