@@ -93,11 +93,11 @@ namespace TorroRex.Services.Services
                 if (extraSimsOrder != null && extraSimsOrder.Any())
                 {
                     // assign order from list iccid sent in request
-                    for (int i = 0; i < extraSimsOrder.Count; i++)
+                    for (int i = 0, j = 0; i < extraSimsOrder.Count; i++)
                     {
                         if (string.IsNullOrEmpty(extraSimsOrder[i].ICCID))
                         {
-                            extraSimsOrder[i].ICCID = request.ICCID?[i];
+                            extraSimsOrder[i].ICCID = request.ICCID?[j++];
                         }
                     }
                 }
@@ -396,7 +396,7 @@ namespace TorroRex.Services.Services
                                 _logger.LogInformation("[Onboarding] eSIM CreateSalesOrder result #3 | OrderId={OrderId} | ReturnCode={ReturnCode}",
                                     order.Id, createSaleOrderResponse?.RspHeader?.ReturnCode);
                             }
-                            else
+                            else if (errorList.Contains(createSaleOrderResponse.RspHeader.ReturnCode))
                             {
                                 _logger.LogWarning("[Onboarding] eSIM error after CustomerPending, picking new ICCID | OrderId={OrderId} | ReturnCode={ReturnCode}",
                                     order.Id, createSaleOrderResponse.RspHeader.ReturnCode);
