@@ -511,6 +511,16 @@ namespace TorroRex.Tests
             Assert.True((await services.GetOtoOrderRepository().Find(order.Id)).IndividualCheckComplete);
             Assert.Equal(SimActivationStatus.Completed, (await extras.Find(extraSim.Id)).ActivationStatus);
             Assert.NotNull(await services.GetSecondaryLineRepository().GetByMSISDN(client.Id, extra));
+
+            // An order of two extra SIMs, the first already holding its ICCID: the request sends only the missing one, for the second.
+            var second = await services.GetOtoOrderRepository().Add(new OtoOrder { ClientId = client.Id, OtoOrderId = Guid.NewGuid().ToString("N"), MSISDN = order.MSISDN, SelectedPlanId = plan.Id, SimType = SimType.Physical, Type = OrderType.ExtraSim });
+            await extras.Add(new ExtraSimOtoOrder { OtoOrderId = second.Id, SimType = SimType.Physical, Msisdn = NewNumber(), ICCID = NewIccid(), AddedDate = DateTime.UtcNow });
+            var missing = await extras.Add(new ExtraSimOtoOrder { OtoOrderId = second.Id, SimType = SimType.Physical, Msisdn = NewNumber(), AddedDate = DateTime.UtcNow });
+            string missingIccid = NewIccid();
+            await services.GetOnboardingService().ActivateExtraSim(new SimActivationRequest { OrderId = second.Id, ICCID = new List<string> { missingIccid } }, client.Id);
+            var stored = await extras.Find(missing.Id);
+            Assert.Equal((missingIccid, SimActivationStatus.Completed), (stored.ICCID, stored.ActivationStatus));
+            Assert.Equal(missingIccid, HuaweiStandIn.Store.FindSubscriber(missing.Msisdn).ICCID);
         }
 
         [Fact]

@@ -213,10 +213,11 @@ namespace TorroRex.Services.Services
             if (extraSimOrders.Any(x => !string.IsNullOrEmpty(x?.ICCID)))
                 request?.ICCID?.RemoveAll(x => extraSimOrders.Select(e => e.ICCID).Contains(x));
 
+            var iccidIndex = 0;
             for (int i = 0; i < extraSimOrders.Count; i++)
             {
                 if (string.IsNullOrEmpty(extraSimOrders[i].ICCID))
-                    extraSimOrders[i].ICCID = request.ICCID[i];
+                    extraSimOrders[i].ICCID = request.ICCID[iccidIndex++];
             }
 
 
@@ -275,11 +276,11 @@ namespace TorroRex.Services.Services
                         if (errorsHandled.Contains(response.RspHeader.ReturnCode))
                         {
                             var pickEsim = await _pickEsimService.PickEsim(new PickESIMBody { ProfileType = (int)SimType.eSim }, true);
-                            order.ICCID = pickEsim.PickESimResponseBody.ICCID;
+                            extraSimOrder.ICCID = pickEsim.PickESimResponseBody.ICCID;
                             _logger.LogTrace("Get new ICCID from pick eSIM for onboarding activate sim : {iccid}", pickEsim.PickESimResponseBody.ICCID);
-                            await _orderRepository.Update(order);
+                            await _extraSimOrderRepository.Update(extraSimOrder);
 
-                            activateExtraSimsOrder.OrderItem.Subscriber.Information.ICCID = order.ICCID;
+                            activateExtraSimsOrder.OrderItem.Subscriber.Information.ICCID = extraSimOrder.ICCID;
 
                             response = await _pickEsimService.CreateMultiSimSalesOrder(activateExtraSimsOrder, client.HuaweiAccountId);
                         }
