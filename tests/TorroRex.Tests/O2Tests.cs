@@ -624,6 +624,20 @@ namespace TorroRex.Tests
             await portability.CheckMNPOrderStatus(await services.GetNumberPortabilityRepository().GetLatestOrder(client.Id), order.Id, order.ClientAddressId, ServiceLanguage.En);
             Assert.Equal(NumberPortingStatus.Completed, (await portability.GetOrder(client.Id)).Status);
             Assert.Contains(await services.GetClientMsisdnRepository().GetAll(), m => m.ClientId == client.Id && m.PhoneNumber == number);
+
+            // A home-delivery port-in order made without customer data (so with no address) is completed by its payment all the same.
+            var other = await SematiClient(services);
+            string otherNumber = "55" + RandomNumberGenerator.GetInt32(1000000, 9999999);
+            await services.GetOTPCodeRepository().Add(new OTPCode { PhoneNumber = "966" + otherNumber, ConfirmationCode = "4321", Type = OTPType.SMS, RetryCount = 3, AddedDate = DateTime.UtcNow });
+            var otherApplied = await portability.SubmitPortInApplication(new SubmitPortInApplication { CurrentMsisdn = otherNumber, OtpCode = "4321", CurrentOperatorId = op.Id }, other.Id);
+            var noAddress = await services.GetOrderFactory().GetOrderCreator<CreatePortInOrderModel, SimOrderView>().CreateOrder(new CreatePortInOrderModel
+            {
+                PortInRequestId = otherApplied.Id, PrimaryPlanId = plan.Id, SimType = SimType.Sim, DeliveryType = PickupType.HomeDelivery, ItemToBeDeliveredName = item
+            }, other.Id, ServiceLanguage.English);
+            var noAddressOrder = await services.GetOtoOrderRepository().Find(noAddress.Id);
+            await PaidAtHyperPay(services, other, noAddressOrder);
+            Assert.True(OTOStandIn.Orders.ContainsKey(noAddressOrder.OtoOrderId));
+            Assert.Equal(DeliveryPaymentStatus.Completed, (await services.GetOtoOrderRepository().Find(noAddress.Id)).PaymentStatus);
         }
 
         // The eSIM order a client makes to port another operator's number to the plan: the port-in application, the code applied

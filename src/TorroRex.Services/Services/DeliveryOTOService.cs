@@ -301,7 +301,7 @@ namespace TorroRex.Services.Services
 
             if (order.DeliveryType == PickupType.HomeDelivery)
             {
-                var addressEntity = await _clientAddressRepository.Find(order.ClientAddressId.Value);
+                var addressEntity = order.ClientAddressId.HasValue ? await _clientAddressRepository.Find(order.ClientAddressId.Value) : null;
                 address = new AddressDto(addressEntity?.City, addressEntity?.Province, addressEntity?.AddressLine4, addressEntity?.Street, addressEntity?.PostCode);
             }
             else if (order.DeliveryType == PickupType.PickupFromStore)

@@ -203,7 +203,9 @@ namespace TorroRex.Services.Services.Orders
 
                 if (order.Base.DeliveryType == PickupType.HomeDelivery)
                 {
-                    var clientAddress = await _clientAddressRepository.Find(order.Base.ClientAddressId.Value);
+                    var clientAddress = order.Base.ClientAddressId.HasValue
+                        ? await _clientAddressRepository.Find(order.Base.ClientAddressId.Value)
+                        : null;
                     deliveryOrderRequest = GetPlaceDeliveryOrderRequest(paymentRecord.Id, paymentDetails.Amount, order,
                         clientAddress);
 

@@ -409,7 +409,7 @@ public SimOrderCreator(IServiceProvider serviceProvider) : base(serviceProvider)
                 PlaceDeliveryOrderRequest placeDeliveryOrderRequest = null;
                 if (order.Base.DeliveryType == PickupType.HomeDelivery)
                 {
-                    var address = await _clientAddressRepository.Find(order.Base.ClientAddressId.Value);
+                    var address = order.Base.ClientAddressId.HasValue ? await _clientAddressRepository.Find(order.Base.ClientAddressId.Value) : null;
                     placeDeliveryOrderRequest = GetPlaceDeliveryOrderRequest(paymentRecord.Id, paymentDetails.Amount, order, clientAddress: address);
                     await _adjustService.SubmitEvent(new AdjustEventParameters(AdjustEvent.Purchase, primaryPlan.PaymentType, primaryPlan.IsHybrid, client.Id, order.Base.Id, isESIM: order.Base.SimType == SimType.eSIM, order.Base.MSISDN, (float)paymentDetails.Amount));
                     message = language == ServiceLanguage.EN ? $"Your order {order.Base.OtoOrderId} has been successfully placed you. Expect your SIM to be delivered shortly" : $"تم انشاء  طلبك رقم {order.Base.OtoOrderId} بنجاح، وسوف تستلم الشريحة الخاصة بك قريباً.";
