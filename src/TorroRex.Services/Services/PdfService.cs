@@ -96,7 +96,7 @@ namespace TorroRex.Services.Services
             }
         }
 
-        public async void GenerateEContractPdf(ServiceLanguage language, EContract contract, PrimaryPlan plan, Client client,
+        public void GenerateEContractPdf(ServiceLanguage language, EContract contract, PrimaryPlan plan, Client client,
                                                ClientAddress address, OtoOrder order, bool isCitizen, Nationality nationality)
         {
             string outputFilename = "Contract_" + contract.ContractId + ".pdf";
