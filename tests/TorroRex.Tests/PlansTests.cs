@@ -342,7 +342,8 @@ namespace TorroRex.Tests
             await service.Update(new UpdatePlanTagRequest { Id = tag.Id, NameEN = "Top", PlanType = PlanType.Data, IsPackage = true, CategoryIdList = new List<int> { video.Id, music.Id } });
             var read = await service.Get(tag.Id);
             Assert.Equal(("Top", true), (read.NameEN, read.IsPackage));
-            // The tag's categories are read from a cache the update leaves as it was; the table holds the new set.
+            // The update drops the cached categories, so the tag reads back the new set, as the table holds it.
+            Assert.Equal(new[] { video.Id, music.Id }.OrderBy(i => i), read.Categories.Select(c => c.PlanCategoryId).OrderBy(i => i));
             var stored = await scope.ServiceProvider.GetPlanCategoryTagRepository().GetCategoriesByTagId(tag.Id);
             Assert.Equal(new[] { "Music", "Video" }, stored.Select(c => c.NameEN).OrderBy(n => n));
 

@@ -67,6 +67,7 @@ namespace TorroRex.Services.Services
                 }
 
                 uow.Commit();
+                _memoryCache.Remove(PLANTAGCATEGORY_KEY);
 
                 IEnumerable<PlanCategoryTagView> categories = null;
                 if (hasCategories)
@@ -110,8 +111,8 @@ namespace TorroRex.Services.Services
             {
                 await uow.PlanTagRepository.Update(dbTag);
               
-                var removeCategories = assignedCategories.Select(x => x.PlanCategoryId).Except(tag.CategoryIdList) ?? new List<int>();
-                var addCategories = tag.CategoryIdList.Except(assignedCategories.Select(x => x.PlanCategoryId)) ?? new List<int>();
+                var removeCategories = assignedCategories.Select(x => x.PlanCategoryId).Except(tag.CategoryIdList ?? Enumerable.Empty<int>()) ?? new List<int>();
+                var addCategories = (tag.CategoryIdList ?? Enumerable.Empty<int>()).Except(assignedCategories.Select(x => x.PlanCategoryId)) ?? new List<int>();
                 
                 foreach (var categoryId in removeCategories)
                 {
@@ -134,6 +135,7 @@ namespace TorroRex.Services.Services
                 }
 
                 uow.Commit();
+                _memoryCache.Remove(PLANTAGCATEGORY_KEY);
             }
             catch (Exception)
             {
