@@ -30,6 +30,7 @@ namespace TorroRex.Services.Services
         private readonly IOfferingHuaweiService _offeringHuaweiService;
         private readonly IAccountHuaweiService _accountHuaweiService;
         private readonly IClientRepository _clientRepository;
+        private readonly IClientMsisdnRepository _clientMsisdnRepository;
 
         public PrimaryPlanService(IServiceProvider services, IMemoryCache memoryCache) : base(services, memoryCache)
         {
@@ -38,6 +39,7 @@ namespace TorroRex.Services.Services
             _offeringHuaweiService = services.GetOfferingHuaweiService();
             _accountHuaweiService = services.GetAccountHuaweiService();
             _clientRepository = services.GetClientRepository();
+            _clientMsisdnRepository = services.GetClientMsisdnRepository();
         }
 
         #region Back office
@@ -319,6 +321,9 @@ namespace TorroRex.Services.Services
                     throw new KSAException(KSAExceptionCode.Client.ClientNotFound);
                 if (string.IsNullOrEmpty(phoneNumber))
                     phoneNumber = client.PhoneNumber;
+                else if (phoneNumber.RemoveCountryCode() != client.PhoneNumber?.RemoveCountryCode()
+                    && !(await _clientMsisdnRepository.GetAllClientMsisdns(client.Id)).Any(m => m.PhoneNumber.RemoveCountryCode() == phoneNumber.RemoveCountryCode()))
+                    throw new KSAException(KSAExceptionCode.General.InvalidRequest);
             }
             if (string.IsNullOrEmpty(phoneNumber))
                 throw new KSAException(KSAExceptionCode.General.InvalidRequest);
