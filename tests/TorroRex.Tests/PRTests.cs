@@ -53,7 +53,8 @@ namespace TorroRex.Tests
                 {
                     for (int c = 0; c < rows[r].Length; c++)
                     {
-                        sheet.Cell(r + 1, c + 1).Value = rows[r][c];
+                        if (rows[r][c] != null)
+                            sheet.Cell(r + 1, c + 1).Value = rows[r][c];
                     }
                 }
                 book.SaveAs(stream);

@@ -189,6 +189,12 @@ namespace TorroRex.Tests
             var row = new[] { "0", "Kiosk", "كشك", "21.5", "39.2", "KSA", "السعودية", "Makkah", "مكة", city + "J", "جدة", "9-5", "9-5", "1", "512345678", "k@example.com", "Active", "P1", "Tahlia St", "شارع التحلية" };
             await stores.ImportStores(PRTests.Sheet(header, row), "Clients", 1);
             Assert.Contains(city + "J", (await stores.GetCities()).Items);
+            // A row without the optional Email cell is imported all the same.
+            var noEmail = (string[])row.Clone();
+            noEmail[9] = city + "K";
+            noEmail[15] = null;
+            await stores.ImportStores(PRTests.Sheet(header, noEmail), "Clients", 1);
+            Assert.Contains(city + "K", (await stores.GetCities()).Items);
             header[1] = "Name";
             Assert.Equal(KSAExceptionCode.WrongImportSheetHeader, (await Assert.ThrowsAsync<KSAException>(() => stores.ImportStores(PRTests.Sheet(header, row), "Clients", 1))).Code);
         }

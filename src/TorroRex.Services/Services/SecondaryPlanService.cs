@@ -565,7 +565,7 @@ namespace TorroRex.Services.Services
         private SecondaryPlan ParseOffer(Row row, List<SharedStringItem> sharedStringItems)
         {
             var plan = new SecondaryPlan();
-            var cells = row.Elements<Cell>().ToArray();
+            var cells = StoreService.GetCellsByColumn(row);
             plan.OfferingId = GetSharedStringItemById(cells[0], sharedStringItems);
             plan.OfferingName = GetSharedStringItemById(cells[2], sharedStringItems);
             plan.DisplayNameEN = GetSharedStringItemById(cells[2], sharedStringItems);
@@ -603,6 +603,9 @@ namespace TorroRex.Services.Services
         /// <returns></returns>
         public static string GetSharedStringItemById(Cell cell, List<SharedStringItem> sharedStringItems)
         {
+            if (cell == null)
+                return null;
+
             if (cell.DataType != null && cell.DataType.Value == CellValues.SharedString)
             {
                 var item = sharedStringItems.ElementAt(int.Parse(cell.InnerText));
@@ -614,7 +617,7 @@ namespace TorroRex.Services.Services
                 return cell.CellValue?.Text?.Trim();
             }
 
-            return cell.CellValue?.Text?.Trim();
+            return (cell.CellValue?.Text ?? cell.InlineString?.InnerText)?.Trim();
         }
 
         #endregion

@@ -205,29 +205,58 @@ namespace TorroRex.Services.Services
 
         private bool RowHasMandatoryValues(SheetData workSheet, Row row)
         {
-            var cells = row.Elements<Cell>().ToArray();
+            var cells = GetCellsByColumn(row);
 
             if (cells.Length < 20)
             {
                 return false;
             }
 
-            if (cells[3] == null || cells[4] == null || cells[18] == null || cells[19] == null || cells[16] == null)
+            if (IsEmptyCell(cells[3]) || IsEmptyCell(cells[4]) || IsEmptyCell(cells[18]) || IsEmptyCell(cells[19]) || IsEmptyCell(cells[16]))
             {
                 throw new KSAException(KSAExceptionCode.StoreCoordinatesError, $"Store coordinates or address is empty: {row.RowIndex}", false);
             }
 
-            if (cells[16] == null)
+            if (IsEmptyCell(cells[16]))
             {
                 throw new KSAException(KSAExceptionCode.StoreCoordinatesError, $"Store status is empty: {row.RowIndex}", false);
             }
 
-            if (cells[17] == null)
+            if (IsEmptyCell(cells[17]))
             {
                 throw new KSAException(KSAExceptionCode.StoreCoordinatesError, $"Pickup Location Code is empty: {row.RowIndex}", false);
             }
 
             return true;
+        }
+
+        public static bool IsEmptyCell(Cell cell)
+        {
+            return cell == null || string.IsNullOrWhiteSpace(cell.InnerText);
+        }
+
+        public static Cell[] GetCellsByColumn(Row row)
+        {
+            var result = new List<Cell>();
+            foreach (var cell in row.Elements<Cell>())
+            {
+                int index = result.Count;
+                string reference = cell.CellReference?.Value;
+                if (!string.IsNullOrEmpty(reference))
+                {
+                    index = 0;
+                    foreach (char c in reference.TakeWhile(char.IsLetter))
+                        index = index * 26 + (char.ToUpperInvariant(c) - 'A' + 1);
+                    index--;
+                }
+                while (result.Count < index)
+                    result.Add(null);
+                if (index >= 0 && index < result.Count)
+                    result[index] = cell;
+                else
+                    result.Add(cell);
+            }
+            return result.ToArray();
         }
 
         private Store ParseStore(Row row, List<SharedStringItem> sharedStringItems, int storeTypeId, int? userId)
@@ -236,7 +265,7 @@ namespace TorroRex.Services.Services
             store.AddedBy = userId;
             store.AddedDate = DateTime.UtcNow;
             store.StoreTypeId = storeTypeId;
-            Cell[] cells = row.Elements<Cell>().ToArray();
+            Cell[] cells = GetCellsByColumn(row);
             store.NameEN = GetSharedStringItemById(cells[1], sharedStringItems);
             store.NameAR = GetSharedStringItemById(cells[2], sharedStringItems);
             store.Latitude = GetSharedStringItemById(cells[3], sharedStringItems);
@@ -297,6 +326,9 @@ namespace TorroRex.Services.Services
 
         public static string GetSharedStringItemById(Cell cell, List<SharedStringItem> sharedStringItems)
         {
+            if (cell == null)
+                return null;
+
             if (cell.DataType != null && cell.DataType.Value == CellValues.SharedString)
             {
                 int id = int.Parse(cell.InnerText);
@@ -308,7 +340,7 @@ namespace TorroRex.Services.Services
             }
             else
             {
-                return cell.CellValue.Text.Trim();
+                return (cell.CellValue?.Text ?? cell.InlineString?.InnerText)?.Trim();
             }
         }
 

@@ -300,7 +300,7 @@ namespace TorroRex.Services.Services
                     break;
                 }
 
-                var cells = rows[i].Elements<DocumentFormat.OpenXml.Spreadsheet.Cell>().ToArray();
+                var cells = StoreService.GetCellsByColumn(rows[i]);
 
                 storeModels.Add(new EarlyAccessCode
                 {
@@ -317,16 +317,16 @@ namespace TorroRex.Services.Services
         }
         private bool RowHasMandatoryValues(DocumentFormat.OpenXml.Spreadsheet.SheetData workSheet, DocumentFormat.OpenXml.Spreadsheet.Row row)
         {
-            var cells = row.Elements<DocumentFormat.OpenXml.Spreadsheet.Cell>().ToArray();
+            var cells = StoreService.GetCellsByColumn(row);
             if (cells.Length < 7)
             {
                 return false;
             }
-            if (cells[1] == null)
+            if (StoreService.IsEmptyCell(cells[1]))
             {
                 throw new KSAException(KSAExceptionCode.Upload.EmptyField, $"Passcode  is empty: {row.RowIndex}", false);
             }
-            if (cells[2] == null)
+            if (StoreService.IsEmptyCell(cells[2]))
             {
                 throw new KSAException(KSAExceptionCode.Upload.EmptyField, $"Phone number is empty: {row.RowIndex}", false);
             }
