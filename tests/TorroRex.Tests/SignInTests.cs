@@ -240,7 +240,7 @@ namespace TorroRex.Tests
             var session = await scope.ServiceProvider.GetSessionTokenService().GenerateAdminToken(admin.Id);
             await users.EditAdministratorDetails(admin.Id, new AdministratorDetailView { Id = admin.Id, Email = email, PhoneNumber = "512345678", Status = ActiveStatus.Inactive, Permissions = new[] { AdminClaimType.AdminWrite, AdminClaimType.AdminView } }, 2);
             Assert.Null(await scope.ServiceProvider.GetRequiredService<Repositories.Repositories.Contracts.ISessionTokenRepository>().Find(session.Id));
-            Assert.Equal(KSAExceptionCode.User.InvalidPermissionCombination_21004, (await Assert.ThrowsAsync<KSAException>(() => users.AddAdministrator(new AdministratorDetailView { Email = "x" + email, PhoneNumber = "512345678", Permissions = new[] { AdminClaimType.AdminView } }, 1))).Code);
+            Assert.Equal(KSAExceptionCode.User.InvalidPermissionCombination_21004, (await Assert.ThrowsAsync<KSAException>(() => users.AddAdministrator(new AdministratorDetailView { Email = "x" + email, PhoneNumber = "512345678", Permissions = new[] { AdminClaimType.AdminWrite } }, 1))).Code);
             Assert.Equal(KSAExceptionCode.User.EmailAlreadyExists_21002, (await Assert.ThrowsAsync<KSAException>(() => users.AddAdministrator(new AdministratorDetailView { Email = email, PhoneNumber = "512345678" }, 1))).Code);
         }
 

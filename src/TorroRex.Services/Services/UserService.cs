@@ -228,8 +228,8 @@ namespace TorroRex.Services.Services
             foreach (var permission in Permissions)
             {
                 var claimPair = ClaimPairs
-                    .Where(writeClaim => writeClaim.Value == permission);
-                if (claimPair.Any() && !Permissions.Any(viewClaim => viewClaim == claimPair.First().Key))
+                    .Where(writeClaim => writeClaim.Key == permission);
+                if (claimPair.Any() && !Permissions.Any(viewClaim => viewClaim == claimPair.First().Value))
                 {
                     throw new KSAException(KSAExceptionCode.User.InvalidPermissionCombination_21004);
                 }
