@@ -195,7 +195,7 @@ namespace TorroRex.Services.Services
                 _logger.LogTrace("Payment {pId} is paid for, completing order {oId}", payment?.Id, order?.Base?.Id);
                 await CompleteOrder(new ConfirmPaymentRequest() { PaymentId = payment.Id }, order.Base.Type, payment.ClientId, payment, uow, order, paymentDetails, language);
                 _logger.LogTrace("Order finalized, will commit...");
-
+                uow.Commit();
             }
             catch (Exception ex)
             {

@@ -459,6 +459,7 @@ namespace TorroRex.Services.Services
                 await CompleteOrder(new ConfirmPaymentRequest() { PaymentId = payment.Id }, fullOrderData.Base.Type, payment.ClientId, payment, uow, fullOrderData, paymentDetails, language);
 
                 _logger.LogTrace("Order finalized, will commit...");
+                uow.Commit();
             }
 
             catch (Exception ex)
