@@ -136,6 +136,23 @@ namespace TorroRex.Tests
         }
 
         [Fact]
+        public async Task BenefitWithARedeemAttachmentAndNoQrImageIsAddedAndRead()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var benefits = services.GetRequiredService<IBenefitService>();
+            var english = await StoredImage(services, ServiceLanguage.EN);
+            var redeem = await StoredImage(services, ServiceLanguage.EN, AttachmentCategory.Benefit_Attachment_Redeem);
+            var details = Details(BenefitType.LIMITED, 1);
+            details.BenefitEN.Attachments = new List<AttachmentModel> { new AttachmentModel(english), new AttachmentModel(redeem) };
+            details.BenefitAR.Attachments = new List<AttachmentModel> { new AttachmentModel(await StoredImage(services, ServiceLanguage.AR)) };
+
+            var added = await benefits.Add(details, null, 1);
+            Assert.Null(added.BenefitEN.Attachments.Single(a => a.Id == redeem.Id).RedeemTokenId);
+            Assert.Null((await benefits.GetDetails(added.Id.Value)).BenefitEN.Attachments.Single(a => a.Id == redeem.Id).RedeemTokenId);
+        }
+
+        [Fact]
         public void EachBenefitTypeIsValidatedByItsStrategy()
         {
             using var scope = _fixture.Scope();

@@ -177,8 +177,9 @@ namespace TorroRex.Services.Services.Benefits
             {
                 if(x.Category == AttachmentCategory.Benefit_Attachment_Redeem)
                 {
-                    var redeemToken = attachments.FirstOrDefault(t => t.Category == AttachmentCategory.Benefit_NQR_Image && x.FileLanguage == t.FileLanguage).Id;
-                    return new AttachmentModel(x, redeemToken);
+                    var redeemImage = attachments.FirstOrDefault(t => t.Category == AttachmentCategory.Benefit_NQR_Image && x.FileLanguage == t.FileLanguage);
+                    if (redeemImage != null)
+                        return new AttachmentModel(x, redeemImage.Id);
                 }
                 return new AttachmentModel(x);
 
