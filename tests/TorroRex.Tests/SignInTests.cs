@@ -106,6 +106,8 @@ namespace TorroRex.Tests
             Assert.Equal("تجربة 42", encryption.Decrypt(encryption.Encrypt("تجربة 42")));
             var (body, iv, tag) = encryption.EncryptGCM("{\"amount\":10}");
             Assert.Equal("{\"amount\":10}", encryption.DecryptGCM(body, iv, tag));
+            var (arBody, arIv, arTag) = encryption.EncryptGCM("{\"name\":\"سارة\"}");
+            Assert.Equal("{\"name\":\"سارة\"}", encryption.DecryptGCM(arBody, arIv, arTag));
             Assert.ThrowsAny<Exception>(() => encryption.DecryptGCM(body, iv, "00" + tag.Substring(2)));
         }
 

@@ -128,7 +128,7 @@ namespace TorroRex.Services.Services
             var len = cipher.ProcessBytes(cipherText, 0, cipherText.Length, result, 0);
             cipher.DoFinal(result, len);
 
-            return Encoding.ASCII.GetString(result);
+            return Encoding.UTF8.GetString(result);
         }
 
         private static byte[] GetRandomIV()
