@@ -380,6 +380,7 @@ namespace TorroRex.Services.Services
                     _logger.LogInformation("Semati Canceled-sim with number : {MobileNumber}", JsonSerializer.Serialize(Request.PhoneNumber));
                     await UpdateLineTerminationStatusAsync(lineTermination, LineTerminationStatus.Complete);
                     _logger.LogInformation("Line Termination Complete successfully for MobileNumber : {MobileNumber} and Msg has been sent", JsonSerializer.Serialize(Request.PhoneNumber));
+                    return;
                 }
                 throw;
             }
