@@ -688,6 +688,7 @@ namespace TorroRex.Services.Services
 
                 return new ApplyPromoCodeResultDTO
                 {
+                    originalPrice = planInfo.Price,
                     discount = discountAmount,
                     percentage = discountPercentage,
                     isPromoCode = false,
@@ -872,9 +873,9 @@ namespace TorroRex.Services.Services
 
         public async Task MarkAsPaid(string code, int orderId)
         {
-            var latestLog = await _acquisitionLogRepository.GetLastLogByPromoCodeAndStatus(code, (int)AcquisitionPromoCodeStatus.Redeemed);
+            var latestLog = await _acquisitionLogRepository.GetPromoLogByOrderAndPromo(orderId, code);
 
-            if (latestLog == null)
+            if (latestLog == null || latestLog.Status != AcquisitionPromoCodeStatus.Redeemed)
                 throw new KSAException(KSAExceptionCode.PromoCode.CodeNotFound);
 
             await _acquisitionLogRepository.Add(new AcquisitionPromoCodeLog
@@ -896,9 +897,9 @@ namespace TorroRex.Services.Services
 
         public async Task MarkAsActivated(string code, string msisdn)
         {
-            var latestLog = await _acquisitionLogRepository.GetLastLogByPromoCodeAndStatus(code, (int)AcquisitionPromoCodeStatus.Paid);
+            var latestLog = await _acquisitionLogRepository.GetLastLog(code, msisdn);
 
-            if (latestLog == null)
+            if (latestLog == null || latestLog.Status != AcquisitionPromoCodeStatus.Paid)
                 throw new KSAException(KSAExceptionCode.PromoCode.CodeNotFound);
 
             await _acquisitionLogRepository.Add(new AcquisitionPromoCodeLog
