@@ -72,7 +72,7 @@ namespace TorroRex.Services.Services
                                 });
                                 _logger.LogTrace("Created sms record");
                                 var parts = SMS.ForSubmit()
-                                    .From(_config.Smpp.SourceNumber)
+                                    .From(_config.mobily_Smpp.SourceNumber)
                                     .To(request.LaunchContactNumber)
                                     .Coding(DataCodings.UCS2)
                                     .DeliveryReceipt(SMSCDeliveryReceipt.SuccessOrFailure)
