@@ -225,6 +225,21 @@ namespace TorroRex.Tests
             await Assert.ThrowsAsync<KSAException>(() => service.Delete(created.Id));
         }
 
+        [Fact]
+        public async Task ValueAddedInformationMovedToAnotherTypeLeavesNoCachedCopyUnderTheOldType()
+        {
+            using var scope = _fixture.Scope();
+            var service = scope.ServiceProvider.GetRequiredService<IValueAddedService>();
+
+            var created = await service.Create(new CreateValueAdded { ServiceType = ValueAddedType.CallForwarding, InformationEn = "Dial *21#", InformationAr = "اطلب *21#" }, 7);
+            Assert.Equal("Dial *21#", (await service.GetValueAdded(ValueAddedType.CallForwarding)).InformationEn);
+
+            await service.Update(new UpdateValueAddedRequest { Id = created.Id, ServiceType = ValueAddedType.MissedCallNotification, InformationEn = "Dial *21#", InformationAr = "اطلب *21#" }, 8);
+            Assert.Null((await service.GetValueAdded(ValueAddedType.CallForwarding)).InformationEn);
+            Assert.Equal("Dial *21#", (await service.GetValueAdded(ValueAddedType.MissedCallNotification)).InformationEn);
+            await service.Delete(created.Id);
+        }
+
         private async Task<(ICallScreenService Service, string Number, HuaweiSubscriber Subscriber)> CallScreenLine(IServiceProvider services, int clientId)
         {
             string number = NewNumber();

@@ -60,6 +60,7 @@ namespace TorroRex.Services.Services
                 valueAddedDb.ModifiedBy = currentUser;
                 valueAddedDb.InformationAr = updateValueAdded.InformationAr;
                 valueAddedDb.InformationEn = updateValueAdded.InformationEn;
+                var oldServiceType = valueAddedDb.ServiceType;
                 valueAddedDb.ServiceType = updateValueAdded.ServiceType;
 
                 await _valueAddedRepository.Update(valueAddedDb);
@@ -67,6 +68,7 @@ namespace TorroRex.Services.Services
                 try
                 {
                     _memoryCache.Remove($"{VALUE_ADDED_KEY}{updateValueAdded.ServiceType}");
+                    _memoryCache.Remove($"{VALUE_ADDED_KEY}{oldServiceType}");
                 }
                 catch (Exception)
                 {
