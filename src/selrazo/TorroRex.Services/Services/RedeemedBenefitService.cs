@@ -188,7 +188,8 @@ namespace TorroRex.Services.Services
                 }
                 else
                 {
-                    redeemedBenefit = await redeemedBenefitTask ?? throw new KSAException(Benefit_NotAvailable);
+                    redeemedBenefit = await uow.RedeemedBenefitRepository.GetSingleAvailableReedemedBenefit(redeemDto.BenefitId)
+                        ?? throw new KSAException(Benefit_NotAvailable);
 
                     if (benefit.IsLimitedToOneUser == true)
                     {
