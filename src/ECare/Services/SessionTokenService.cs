@@ -6,7 +6,6 @@ using TorroRex.Common.Exceptions;
 using TorroRex.Common.Extensions;
 using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Enums;
-using TorroRex.Entities.StaticTypes;
 using TorroRex.Repositories.Base;
 using TorroRex.Repositories.Base.Contracts;
 using TorroRex.Repositories.Repositories.Contracts;

@@ -16,7 +16,6 @@ using TorroRex.Services.Base;
 using TorroRex.Services.Services.Contracts;
 using TorroRex.Common.Exceptions;
 using TorroRex.Common.Extensions;
-using TorroRex.Entities.API.Models.Mobile.StoreModels;
 using TorroRex.Entities.API.Models.StoreModels.Mobile;
 using TorroRex.Entities.API.WebParams.Mobile;
 

@@ -1,1 +1,0 @@
-namespace TorroRex.Entities.API.Models.Mobile.StoreModels { public static class ZZDummyTorroRexEntitiesAPIModelsMobileStoreModels { } }

@@ -1,1 +1,0 @@
-namespace TorroRex.Entities.DTOs { public static class ZZDummyTorroRexEntitiesDTOs { } }

@@ -1,1 +1,0 @@
-namespace TorroRex.Entities.StaticTypes { public static class ZZDummyTorroRexEntitiesStaticTypes { } }
