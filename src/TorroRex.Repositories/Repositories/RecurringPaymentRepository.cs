@@ -17,7 +17,7 @@ namespace TorroRex.Repositories.Repositories
         {
         }
 
-        // Enabled auto-payments that are active or failed and whose monthly date has come.
+        // Enabled auto-payments that are registered (completed), active or failed and whose monthly date has come.
         public Task<IEnumerable<RecurringPayment>> GetAllActiveOfPreviousYears(DateTime now)
         {
             return _dataStore.Query<RecurringPayment>($"SELECT * FROM `RecurringPayment` WHERE {LIVE} AND `IsEnabled` = 1 AND `Status` IN @statuses AND `MonthlyDate` <= @now ORDER BY `Id`",
