@@ -136,8 +136,8 @@ namespace TorroRex.Services.Services
                 if ((General.ReleaseDate != null && DateTime.ParseExact(General.ReleaseDate.Trim(), "yyyyMMddHHmmss", null) <= DateTime.UtcNow.AddYears(-1)) || logs.Count() == 5)
                     throw new KSAException(KSAExceptionCode.ReferralCode.LimitReached);
 
-                decimal DiscountAmount = offeringInfo.Price.ApplyDiscount(decimal.Parse(DiscountPercentage.ToString()));
-                decimal discountedPrice = offeringInfo.Price - DiscountAmount;
+                decimal discountedPrice = offeringInfo.Price.ApplyDiscount(decimal.Parse(DiscountPercentage.ToString()));
+                decimal discountAmount = offeringInfo.Price - discountedPrice;
 
                 int order = 0;
                 order = logs.Count() + 1;
@@ -161,7 +161,7 @@ namespace TorroRex.Services.Services
                     RefferalCode = request.Code,
                     OfferId = PrimaryOfferingId,
                     ReferredPrice = offeringInfo.Price,
-                    ReferredDiscountAmount = discountedPrice,
+                    ReferredDiscountAmount = discountAmount,
                     Status = ReferralCodeStatus.Active,
                     ReferredClientId = clientId,
                     ReferredClientMsisdn = request.PhoneNumber,
@@ -170,7 +170,7 @@ namespace TorroRex.Services.Services
 
                 return new ReferralCodeDTO
                 {
-                    discount = discountedPrice,
+                    discount = discountAmount,
                     percentage = DiscountPercentage,
                     isPromoCode = false,
                     DepositText = orderSummary.DepositText,

@@ -76,8 +76,8 @@ namespace TorroRex.Services.Services
             }
             if (await PromoCodeApplingValidity(request.Code))
             {
-                decimal discountAmount = offeringInfo.Price.ApplyDiscount((decimal)promo.DiscountPercentage);
-                decimal discountedPrice = offeringInfo.Price - discountAmount;
+                decimal discountedPrice = offeringInfo.Price.ApplyDiscount((decimal)promo.DiscountPercentage);
+                decimal discountAmount = offeringInfo.Price - discountedPrice;
                 
                 try
                 {
@@ -100,7 +100,7 @@ namespace TorroRex.Services.Services
                         PromoCode = request.Code,
                         OfferId = request.PrimaryOfferingId,
                         Price = offeringInfo.Price,
-                        DiscountAmount = discountedPrice,
+                        DiscountAmount = discountAmount,
                         Status = AcquisitionPromoCodeStatus.Applied,
                         Validity = promo.ExpiryDate
                     });
@@ -108,7 +108,7 @@ namespace TorroRex.Services.Services
 
                     return new ReferralCodeDTO
                     {
-                        discount = discountedPrice,
+                        discount = discountAmount,
                         percentage = promo.DiscountPercentage,
                         isPromoCode = true,
                         DepositText = orderSummary.DepositText,
