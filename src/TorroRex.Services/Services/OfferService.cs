@@ -286,8 +286,8 @@ namespace TorroRex.Services.Services
                         return juniorMSISDN == null || juniorMSISDN.SubscriberStatus == SubscriberStatus.Terminated;
                     }
 
-                    var activeJuniors = await Task.WhenAll(juniorPlans.Select(IsTerminatedJunior));
-                    if (activeJuniors.Any(status => !status))
+                    var terminatedJuniors = await Task.WhenAll(juniorPlans.Select(IsTerminatedJunior));
+                    if (terminatedJuniors.Any(status => !status))
                     {
                         throw new KSAException(KSAExceptionCode.Offer.IsNotEligible);
                     }
