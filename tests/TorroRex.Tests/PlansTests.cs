@@ -398,7 +398,7 @@ namespace TorroRex.Tests
         [Fact]
         public async Task SecondaryPlanTakesNameAndPriceFromTheSalesAppAndKeepsItsTagsInStep()
         {
-            O2Tests.SalesAppOnPort8010();
+            ActivationAndPortingTests.SalesAppOnPort8010();
             using var scope = _fixture.Scope();
             var service = scope.ServiceProvider.GetSecondaryPlanService();
             await EnsureSetting(scope.ServiceProvider, SettingsType.ConversionRate, "10000");
@@ -427,7 +427,7 @@ namespace TorroRex.Tests
         [Fact]
         public async Task LineIsShownTheActiveAddOnsOnSaleAndOneRetentionOfferPerPeriod()
         {
-            O2Tests.SalesAppOnPort8010();
+            ActivationAndPortingTests.SalesAppOnPort8010();
             using var scope = _fixture.Scope();
             var services = scope.ServiceProvider;
             var service = services.GetSecondaryPlanService();
@@ -496,7 +496,7 @@ namespace TorroRex.Tests
         [Fact]
         public async Task LineChangesPlanAndPaymentTypeAtTheBss()
         {
-            O2Tests.SalesAppOnPort8010();
+            ActivationAndPortingTests.SalesAppOnPort8010();
             using var scope = _fixture.Scope();
             var services = scope.ServiceProvider;
             var plans = services.GetPrimaryPlanRepository();
@@ -529,7 +529,7 @@ namespace TorroRex.Tests
         [Fact]
         public async Task ParentKeepsAPlanForJuniorsWhileAJuniorLineIsActive()
         {
-            O2Tests.SalesAppOnPort8010();
+            ActivationAndPortingTests.SalesAppOnPort8010();
             using var scope = _fixture.Scope();
             var services = scope.ServiceProvider;
             string family = NewNumber(), single = NewNumber(), number = NewNumber(), junior = NewNumber();

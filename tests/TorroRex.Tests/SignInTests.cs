@@ -189,16 +189,16 @@ namespace TorroRex.Tests
 
             var header = new[] { "Id", "English Name", "Arabic Name", "Latitude", "Longitude", "English Country", "Arabic Country", "English Region", "Arabic Region", "English City", "Arabic City", "English Operating Time", "Arabic Operating Time", "Store Type Id", "Phone Number", "Email", "Status", "Pickup Location Code", "English Address", "Arabic Address" };
             var row = new[] { "0", "Kiosk", "كشك", "21.5", "39.2", "KSA", "السعودية", "Makkah", "مكة", city + "J", "جدة", "9-5", "9-5", "1", "512345678", "k@example.com", "Active", "P1", "Tahlia St", "شارع التحلية" };
-            await stores.ImportStores(PRTests.Sheet(header, row), "Clients", 1);
+            await stores.ImportStores(PromoCodesAndReferralsTests.Sheet(header, row), "Clients", 1);
             Assert.Contains(city + "J", (await stores.GetCities()).Items);
             // A row without the optional Email cell is imported all the same.
             var noEmail = (string[])row.Clone();
             noEmail[9] = city + "K";
             noEmail[15] = null;
-            await stores.ImportStores(PRTests.Sheet(header, noEmail), "Clients", 1);
+            await stores.ImportStores(PromoCodesAndReferralsTests.Sheet(header, noEmail), "Clients", 1);
             Assert.Contains(city + "K", (await stores.GetCities()).Items);
             header[1] = "Name";
-            Assert.Equal(KSAExceptionCode.WrongImportSheetHeader, (await Assert.ThrowsAsync<KSAException>(() => stores.ImportStores(PRTests.Sheet(header, row), "Clients", 1))).Code);
+            Assert.Equal(KSAExceptionCode.WrongImportSheetHeader, (await Assert.ThrowsAsync<KSAException>(() => stores.ImportStores(PromoCodesAndReferralsTests.Sheet(header, row), "Clients", 1))).Code);
         }
 
         [Fact]
@@ -266,7 +266,7 @@ namespace TorroRex.Tests
             Assert.Equal(KSAExceptionCode.Client.ClientAlreadyExits, (await Assert.ThrowsAsync<KSAException>(() => codes.VerifyAccessCode(new MobilePasscodeModel { PhoneNumber = phone, Passcode = "RB-42" }))).Code);
 
             var imported = "5" + Random.Shared.Next(10000000, 99999999);
-            await codes.ImportStores(PRTests.Sheet(new[] { "Id", "Passcode", "PhoneNumber", "ExpiryDate", "Status", "RequestedDate", "WasUsed" }, new[] { "0", "RB-7", "966" + imported, "2030-01-01", "ACTIVE", "2026-01-01", "false" }));
+            await codes.ImportStores(PromoCodesAndReferralsTests.Sheet(new[] { "Id", "Passcode", "PhoneNumber", "ExpiryDate", "Status", "RequestedDate", "WasUsed" }, new[] { "0", "RB-7", "966" + imported, "2030-01-01", "ACTIVE", "2026-01-01", "false" }));
             Assert.Equal(PasscodeVerificationStatus.VALID, (await codes.VerifyAccessCode(new MobilePasscodeModel { PhoneNumber = imported, Passcode = "RB-7" })).VerificationStatus);
         }
 

@@ -24,11 +24,11 @@ using Xunit;
 namespace TorroRex.Tests
 {
     [Collection("BackEnd")]
-    public class PRTests
+    public class PromoCodesAndReferralsTests
     {
         private readonly BackEndFixture _fixture;
 
-        public PRTests(BackEndFixture fixture)
+        public PromoCodesAndReferralsTests(BackEndFixture fixture)
         {
             _fixture = fixture;
         }
@@ -342,7 +342,7 @@ namespace TorroRex.Tests
             string code = "POOL" + NewNumber();
             await promo.CreatePool(new CreatePoolRequest { PoolName = "Launch", Code = code, UsageContext = PromoCodeUsageContext.Acquisition, MaxUsageCount = 5, DefaultDiscountPercentage = 20, DiscountValidityMonths = 3, ExpiryMonths = DateTime.UtcNow.AddMonths(1) }, "admin");
 
-            var (client, order) = await O2Tests.ClientSimOrder(services, plan, async (buyer, number) =>
+            var (client, order) = await ActivationAndPortingTests.ClientSimOrder(services, plan, async (buyer, number) =>
             {
                 await promo.ApplyCode(new ApplyPromoCodeRequest { Code = code, PhoneNumber = number, OfferingId = plan.OfferingId, UsageContext = PromoCodeUsageContext.Acquisition }, buyer.Id, ServiceLanguage.English);
                 return code;
@@ -405,7 +405,7 @@ namespace TorroRex.Tests
             Assert.Equal(KSAExceptionCode.ReferralCode.Invalid, (await Assert.ThrowsAsync<KSAException>(() => referrals.ApplyReferralCode(new ReferralCodeReq { Code = "REFnone", PhoneNumber = newcomer, PrimaryOfferingId = plan.OfferingId }, recent.Id, ServiceLanguage.English))).Code);
 
             // A newcomer orders a SIM with the code and pays: once the line is activated the referrer earns the bonus and the newcomer is a member.
-            var (newClient, order) = await O2Tests.ClientSimOrder(services, plan, async (buyer, number) =>
+            var (newClient, order) = await ActivationAndPortingTests.ClientSimOrder(services, plan, async (buyer, number) =>
             {
                 await referrals.ApplyReferralCode(new ReferralCodeReq { Code = code, PhoneNumber = number, PrimaryOfferingId = plan.OfferingId }, buyer.Id, ServiceLanguage.English);
                 return code;

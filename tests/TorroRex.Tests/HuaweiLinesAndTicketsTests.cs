@@ -25,11 +25,11 @@ using static TorroRex.Entities.API.Models.HuaweiModels.CreateSaleOrderRequest;
 namespace TorroRex.Tests
 {
     [Collection("BackEnd")]
-    public class H2Tests
+    public class HuaweiLinesAndTicketsTests
     {
         private readonly BackEndFixture _fixture;
 
-        public H2Tests(BackEndFixture fixture)
+        public HuaweiLinesAndTicketsTests(BackEndFixture fixture)
         {
             _fixture = fixture;
         }

@@ -35,11 +35,11 @@ using Xunit;
 namespace TorroRex.Tests
 {
     [Collection("BackEnd")]
-    public class PTTests
+    public class PartnersTests
     {
         private readonly BackEndFixture _fixture;
 
-        public PTTests(BackEndFixture fixture)
+        public PartnersTests(BackEndFixture fixture)
         {
             _fixture = fixture;
         }
@@ -610,7 +610,7 @@ namespace TorroRex.Tests
             using var scope = _fixture.Scope();
             var services = scope.ServiceProvider;
             var service = services.GetClientActivationService();
-            var (client, _, order) = await O2Tests.SimOrder(services, OrderType.NewLine);
+            var (client, _, order) = await ActivationAndPortingTests.SimOrder(services, OrderType.NewLine);
             SematiStandIn.Answers[client.NationalityId] = "completed";
             string iccid = "8996605" + order.MSISDN;
             Task<InitiateActivationResponse> Initiate() => service.InitiateActivationProcess(new InitiateActivationRequestModel { OrderId = order.Id, MSISDN = order.MSISDN, ICCID = new List<string> { iccid }, ActionType = ActivationActionType.SimSwap }, client.Id, "127.0.0.1");
@@ -623,7 +623,7 @@ namespace TorroRex.Tests
             Assert.Equal(KSAExceptionCode.Payment_NotFound, (await Assert.ThrowsAsync<KSAException>(() => service.CheckActivationStatus(new ActivationStatusRequest { OrderId = order.Id }, "127.0.0.1"))).Code);
 
             // Paid: the approval's token is kept and the order is activated with it.
-            await O2Tests.PaidAtHyperPay(services, client, order);
+            await ActivationAndPortingTests.PaidAtHyperPay(services, client, order);
             var started = await Initiate();
             var process = await Answered(services, order.Id);
             Assert.Equal((started.TransId, "completed", ActivateClientStatus.Completed), (process.TransactionId, process.SematiStatus, process.ActivationStatus));
@@ -673,7 +673,7 @@ namespace TorroRex.Tests
             var services = scope.ServiceProvider;
             var service = services.GetRequiredService<IAbsherService>();
             var records = services.GetAbsherTokenProcessRepository();
-            var (client, _, order) = await O2Tests.SimOrder(services, OrderType.NewLine);
+            var (client, _, order) = await ActivationAndPortingTests.SimOrder(services, OrderType.NewLine);
             (client.NationalityType, order.ICCID) = (1, Unique("8996606", 12));
             await services.GetClientRepository().Update(client);
             await services.GetOtoOrderRepository().Update(order);
@@ -689,7 +689,7 @@ namespace TorroRex.Tests
             var info = new CreateAbshserInfoRequest { TransactionId = created.TransactionId };
             Assert.Equal("PENDING", (await service.CheckActivationStatus(info, ServiceLanguage.English)).VerificationStatus);
             Assert.False((await services.GetOtoOrderRepository().Find(order.Id)).IndividualCheckComplete);
-            await O2Tests.PaidAtHyperPay(services, client, order);
+            await ActivationAndPortingTests.PaidAtHyperPay(services, client, order);
             asked.Status = "COMPLETED";
             Assert.Equal("COMPLETED", (await service.CheckActivationStatus(info, ServiceLanguage.English)).VerificationStatus);
             record = await records.GetTokenInfoByTransactionId(created.TransactionId);

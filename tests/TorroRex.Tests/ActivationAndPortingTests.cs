@@ -32,12 +32,12 @@ using Xunit;
 namespace TorroRex.Tests
 {
     [Collection("BackEnd")]
-    public class O2Tests
+    public class ActivationAndPortingTests
     {
         private static readonly object SalesAppLock = new object();
         private readonly BackEndFixture _fixture;
 
-        public O2Tests(BackEndFixture fixture)
+        public ActivationAndPortingTests(BackEndFixture fixture)
         {
             _fixture = fixture;
         }
@@ -414,7 +414,7 @@ namespace TorroRex.Tests
             HuaweiStandIn.Store.Numbers[number] = new HuaweiNumber { ServiceNumber = number, Level = (int)NumberTiers.Free };
             await services.GetRequiredService<IInventoryHuaweiService>().QueryAvailableNumbers(BrireroSimType.ESIM, number, NumberTiers.Free, 1, client.Id);
             var contract = await services.GetRequiredService<IEContractService>().FormEContract(client.Id, ServiceLanguage.English, new FormEContractRequest { SelectedPlanId = plan.Id, SelectedMsisdn = number, SelectedNumberCategory = NumberTiers.Free });
-            H2Tests.StockEsim();
+            HuaweiLinesAndTicketsTests.StockEsim();
             string code = applyCode == null ? null : await applyCode(client, number);
             var view = await services.GetOrderFactory().GetOrderCreator<CreateDeliveryOrderModel, SimOrderView>().CreateOrder(new CreateDeliveryOrderModel
             {
@@ -655,7 +655,7 @@ namespace TorroRex.Tests
             decimal priceToPay = await applyCode(client, number);
             await EnsureContractSettings(services);
             var contract = await services.GetRequiredService<IEContractService>().FormEContract(client.Id, ServiceLanguage.English, new FormEContractRequest { SelectedPlanId = plan.Id, SelectedMsisdn = number });
-            H2Tests.StockEsim();
+            HuaweiLinesAndTicketsTests.StockEsim();
             var view = await services.GetOrderFactory().GetOrderCreator<CreateDeliveryOrderModel, SimOrderView>().CreateOrder(new CreateDeliveryOrderModel
             {
                 MSISDN = number, PrimaryPlanId = plan.Id, SimType = SimType.eSIM, DeliveryType = PickupType.NoDelivery, EContractId = contract.Id, IsMNP = true, Code = code
@@ -687,7 +687,7 @@ namespace TorroRex.Tests
         {
             using var scope = _fixture.Scope();
             var services = scope.ServiceProvider;
-            await PRTests.ReferralOffersAndBonuses(services);
+            await PromoCodesAndReferralsTests.ReferralOffersAndBonuses(services);
             var plan = await AddPlan(services);
             // A Blue client's referral code.
             string referrer = NewNumber(), code = "REF" + referrer;

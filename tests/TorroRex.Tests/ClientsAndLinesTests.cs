@@ -27,11 +27,11 @@ using Xunit;
 namespace TorroRex.Tests
 {
     [Collection("BackEnd")]
-    public class CLTests
+    public class ClientsAndLinesTests
     {
         private readonly BackEndFixture _fixture;
 
-        public CLTests(BackEndFixture fixture)
+        public ClientsAndLinesTests(BackEndFixture fixture)
         {
             _fixture = fixture;
         }

@@ -23,11 +23,11 @@ using static TorroRex.Entities.API.Models.HuaweiModels.CreateSaleOrderRequest;
 namespace TorroRex.Tests
 {
     [Collection("BackEnd")]
-    public class H1Tests
+    public class HuaweiAccountsAndBillingTests
     {
         private readonly BackEndFixture _fixture;
 
-        public H1Tests(BackEndFixture fixture)
+        public HuaweiAccountsAndBillingTests(BackEndFixture fixture)
         {
             _fixture = fixture;
         }
@@ -406,7 +406,7 @@ namespace TorroRex.Tests
         [Fact]
         public async Task PrimaryOfferingIsChangedToOneOnSaleWithItsFeeAndTheModeOfThePlan()
         {
-            O2Tests.SalesAppOnPort8010();
+            ActivationAndPortingTests.SalesAppOnPort8010();
             using var scope = _fixture.Scope();
             var services = await Billing(scope);
             var offerings = services.GetOfferingHuaweiService();
