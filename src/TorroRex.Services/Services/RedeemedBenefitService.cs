@@ -141,15 +141,7 @@ namespace TorroRex.Services.Services
         public async Task<RedeemedBenefitViewMobile> Redeem(RedeemBenefitAddMobile redeemDto, int clientId,
             ServiceLanguage language)
         {
-            Task<Benefit> benefitTask = _benefitRepository.Get(redeemDto.BenefitId);
-
-            Task<RedeemedBenefit> redeemedBenefitTask = _benefitRedeemedRepository.GetSingleAvailableReedemedBenefit(redeemDto.BenefitId);
-
-            List<Task> tasks = new() { benefitTask, redeemedBenefitTask };
-
-            await Task.WhenAll(tasks);
-
-            Benefit benefit = await benefitTask ?? throw new KSAException(Benefit_NotFound);
+            Benefit benefit = await _benefitRepository.Get(redeemDto.BenefitId) ?? throw new KSAException(Benefit_NotFound);
             benefit.ValidateForRedeemBenefit();
 
             redeemDto.ValidateDeliveryAddressByType(benefit.Type);
