@@ -603,21 +603,7 @@ namespace TorroRex.Services.Services
         /// <returns></returns>
         public static string GetSharedStringItemById(Cell cell, List<SharedStringItem> sharedStringItems)
         {
-            if (cell == null)
-                return null;
-
-            if (cell.DataType != null && cell.DataType.Value == CellValues.SharedString)
-            {
-                var item = sharedStringItems.ElementAt(int.Parse(cell.InnerText));
-                return item?.InnerText?.Trim();
-            }
-
-            if (cell.DataType != null && cell.DataType.Value != CellValues.String)
-            {
-                return cell.CellValue?.Text?.Trim();
-            }
-
-            return (cell.CellValue?.Text ?? cell.InlineString?.InnerText)?.Trim();
+            return StoreService.GetSharedStringItemById(cell, sharedStringItems);
         }
 
         #endregion
