@@ -12,10 +12,7 @@ namespace TorroRex.Entities.API.Models.DToneModels
         {
             TransactionId = response.id;
             ExternalId = response.external_id;
-            var statusMessage = response.status?.message;
-            TransactionStatus status = default(TransactionStatus);
-            if (statusMessage != null && !Enum.TryParse(statusMessage, true, out status))
-                Enum.TryParse(statusMessage.Split('-')[0], true, out status);
+            Enum.TryParse(response.status?.message?.Split('-')[0], true, out TransactionStatus status);
             Status = status;
             ProductId = response.product?.id ?? 0;
             ProductName = response.product?.name;
