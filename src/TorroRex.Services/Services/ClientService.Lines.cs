@@ -101,13 +101,6 @@ namespace TorroRex.Services.Services
                         }
                         if (saleOrderRspMsg == null)
                             throw new KSAException(KSAExceptionCode.Huawei.Huawei_230002);
-                        if (errorsHandled.Contains(saleOrderRspMsg.RspHeader.ReturnCode))
-                        {
-                            if (saleOrderRspMsg.RspHeader.ReturnCode == RESOURCE_SOLD)
-                                throw new KSAException(KSAExceptionCode.Huawei.Huawei_820178);
-
-                            throw new KSAException(KSAExceptionCode.Huawei.Huawei_230149);
-                        }
                     }
                     else if (mainOrder.Type == OrderType.Portability)
                     {
@@ -118,13 +111,6 @@ namespace TorroRex.Services.Services
                             saleOrderRspMsg = await _orderService.CreateMultiSimSalesOrder(portInActivateExtraSimsOrder, client.HuaweiAccountId, client.IsNewPool.Value);
                         else if (extraSim.SimType == SimType.ESIM)
                             saleOrderRspMsg = await _pickEsimService.CreateMultiSimSalesOrder(portInActivateExtraSimsOrder, client.HuaweiAccountId);
-                        if (saleOrderRspMsg != null && errorsHandled.Contains(saleOrderRspMsg.RspHeader.ReturnCode))
-                        {
-                            if (saleOrderRspMsg.RspHeader.ReturnCode == RESOURCE_SOLD)
-                                throw new KSAException(KSAExceptionCode.Huawei.Huawei_820178);
-
-                            throw new KSAException(KSAExceptionCode.Huawei.Huawei_230149);
-                        }
                     }
                     else
                     {
@@ -132,6 +118,13 @@ namespace TorroRex.Services.Services
                         extraSim.ActivationStatus = SimActivationStatus.Failed;
                         extraSim.ModifiedDate = DateTime.UtcNow;
                         await _extraSimOtoOrder.Update(extraSim);
+                    }
+                    if (saleOrderRspMsg != null && errorsHandled.Contains(saleOrderRspMsg.RspHeader.ReturnCode))
+                    {
+                        if (saleOrderRspMsg.RspHeader.ReturnCode == RESOURCE_SOLD)
+                            throw new KSAException(KSAExceptionCode.Huawei.Huawei_820178);
+
+                        throw new KSAException(KSAExceptionCode.Huawei.Huawei_230149);
                     }
                     if (saleOrderRspMsg != null)
                     {
