@@ -30,7 +30,7 @@ namespace TorroRex.Services.Services
         private readonly IOfferingHuaweiService _offeringHuaweiService;
         private readonly IAccountHuaweiService _accountHuaweiService;
         private readonly IClientRepository _clientRepository;
-        private readonly IClientMsisdnRepository _clientMsisdnRepository;
+        private readonly IClientService _clientService;
 
         public PrimaryPlanService(IServiceProvider services, IMemoryCache memoryCache) : base(services, memoryCache)
         {
@@ -39,7 +39,7 @@ namespace TorroRex.Services.Services
             _offeringHuaweiService = services.GetOfferingHuaweiService();
             _accountHuaweiService = services.GetAccountHuaweiService();
             _clientRepository = services.GetClientRepository();
-            _clientMsisdnRepository = services.GetClientMsisdnRepository();
+            _clientService = services.GetClientService();
         }
 
         #region Back office
@@ -322,7 +322,7 @@ namespace TorroRex.Services.Services
                 if (string.IsNullOrEmpty(phoneNumber))
                     phoneNumber = client.PhoneNumber;
                 else if (phoneNumber.RemoveCountryCode() != client.PhoneNumber?.RemoveCountryCode()
-                    && !(await _clientMsisdnRepository.GetAllClientMsisdns(client.Id)).Any(m => m.PhoneNumber.RemoveCountryCode() == phoneNumber.RemoveCountryCode()))
+                    && !await _clientService.ValidateMsisdnWithClientId(client.Id, phoneNumber))
                     throw new KSAException(KSAExceptionCode.General.InvalidRequest);
             }
             if (string.IsNullOrEmpty(phoneNumber))
