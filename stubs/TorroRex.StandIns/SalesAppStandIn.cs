@@ -1,8 +1,7 @@
 // Stand-in for the sales app (the operator's sales back office): promissory notes (created, checked, cancelled; a
-// test signs one with Sign), SIM information for the lines the tests register, and e-invoices, which the code posts
-// to http://localhost:8010/api/Sales/generateEInvoice (so that route is also mapped at the root), as it posts there
-// for the add-ons (getEligibleAddons, JSON) and primary plans (getEligiblePlans, answered as a BSS message) on sale,
-// which are the offerings the tests register.
+// test signs one with Sign), SIM information for the lines the tests register, and, at the root (/api/Sales/...),
+// e-invoices (generateEInvoice) and the add-ons (getEligibleAddons, JSON) and primary plans (getEligiblePlans,
+// answered as a BSS message) on sale, which are the offerings the tests register.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -52,7 +52,7 @@ namespace TorroRex.StandIns
         public static void Main(string[] args)
         {
             SmscStandIn.Start(2775);
-            Build(args.FirstOrDefault() ?? "http://127.0.0.1:5090;http://localhost:8010").Run();
+            Build(args.FirstOrDefault() ?? "http://127.0.0.1:5090").Run();
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Caching.Memory;
@@ -34,7 +33,6 @@ namespace TorroRex.Tests
     [Collection("BackEnd")]
     public class ActivationAndPortingTests
     {
-        private static readonly object SalesAppLock = new object();
         private readonly BackEndFixture _fixture;
 
         public ActivationAndPortingTests(BackEndFixture fixture)
@@ -278,27 +276,9 @@ namespace TorroRex.Tests
             Assert.Equal(KSAExceptionCode.PromissoryNote.PromissoryNote600, unknown.Code);
         }
 
-        // EInvoiceService posts to the sales app at http://localhost:8010; the stand-ins also listen there.
-        internal static void SalesAppOnPort8010()
-        {
-            lock (SalesAppLock)
-            {
-                try
-                {
-                    using var probe = new TcpClient("127.0.0.1", 8010);
-                    return;
-                }
-                catch (SocketException)
-                {
-                }
-                StandInApp.Start("http://localhost:8010");
-            }
-        }
-
         [Fact]
         public async Task EInvoiceIsGeneratedStoredAndListedInTheHistory()
         {
-            SalesAppOnPort8010();
             using var scope = _fixture.Scope();
             var services = scope.ServiceProvider;
             var client = await AddClient(services);

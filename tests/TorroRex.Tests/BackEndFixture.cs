@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Collections.Generic;
 using System.IO;
@@ -25,7 +26,7 @@ namespace TorroRex.Tests
         {
             for (var i = 0; i < 50; i++)
             {
-                var found = Directory.Exists(MailDir) ? Directory.GetFiles(MailDir).Select(File.ReadAllText).FirstOrDefault(m => m.Contains(marker)) : null;
+                var found = Directory.Exists(MailDir) ? Directory.GetFiles(MailDir).Select(File.ReadAllText).FirstOrDefault(m => m.Contains(marker) || Regex.Replace(m, "=\r?\n", "").Contains(marker)) : null;
                 if (found != null)
                 {
                     return found;

@@ -276,7 +276,7 @@ namespace TorroRex.Tests
             Assert.Equal($"A new benefit {benefit.NameEN} has arrived.", englishPush.Notification.Title);
             Assert.Equal(("newBenefit", benefit.Id.ToString()), (englishPush.Data["type"], englishPush.Data["benefitId"]));
             Assert.Empty(FirebaseMessaging.Received(englishSecond));
-            Assert.Contains(benefit.NameAR, Assert.Single(FirebaseMessaging.Received(arabic)).Notification.Title);
+            Assert.Equal($"وصلت ميزة جديدة {benefit.NameAR}.", Assert.Single(FirebaseMessaging.Received(arabic)).Notification.Title);
 
             var stored = (await services.GetNotificationRepository().GetAll()).Where(n => n.BenefitId == benefit.Id).OrderBy(n => n.ClientId).ToList();
             Assert.Equal(clients, stored.Select(n => n.ClientId));

@@ -26,6 +26,7 @@ using TorroRex.Entities.Database.Models;
 using TorroRex.Entities.Enums;
 using TorroRex.Repositories.Repositories.Contracts;
 using TorroRex.Services.Base;
+using TorroRex.Services.Services;
 using Xunit;
 
 namespace TorroRex.Tests
@@ -211,6 +212,7 @@ namespace TorroRex.Tests
             using var scope = _fixture.Scope();
             var reason = await scope.ServiceProvider.GetRequiredService<ILineTerminationReasonRepository>().Add(new LineTerminationReason { ReasonEn = "Moving", ReasonAr = "انتقال" });
             Assert.Contains(await scope.ServiceProvider.GetLineTerminationReasonService().GetReasons(ServiceLanguage.Arabic), r => r.reasonId == reason.Id && r.reason == "انتقال");
+            Assert.Contains(await ((ClientService)scope.ServiceProvider.GetClientService()).GetCancelLineReasons(ServiceLanguage.English), r => r.reasonId == reason.Id && r.reason == "Moving");
             var social = await scope.ServiceProvider.GetRequiredService<ISocialMediaLookupRepository>().Add(new SocialMediaLookup { NameEN = "X", NameAR = "إكس", Url = "https://x.example" });
             Assert.Contains((await scope.ServiceProvider.GetSocialMediaLookupService().GetAllSocialMediaLookup(ServiceLanguage.Arabic)).Items, s => s.Id == social.Id && s.Name == "إكس");
         }

@@ -1,7 +1,9 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Hangfire;
 using MySqlConnector;
+using TorroRex.Entities.API.Models.HealthCheck;
 using TorroRex.Services.Base;
 using Xunit;
 
@@ -27,13 +29,17 @@ namespace TorroRex.Tests
             Assert.Equal("Healthy", response.Health);
             Assert.Equal("Healthy", response.Services["Database"]);
 
+            // All healthy: nothing to report.
             await health.CheckHealthAndReport();
             var database = new MySqlConnectionStringBuilder(_fixture.Configuration["ConnectionStrings:DefaultConnection"]).Database;
+            Assert.Null(BackEndFixture.ReceivedMail(database));
+
+            await health.SendHealthReportMail(new ServiceHealthCheckResult("Database", "Unhealthy", database, null));
             var mail = BackEndFixture.ReceivedMail(database);
             Assert.NotNull(mail);
             Assert.Contains("X-RcptTo: health-employees@torrorex.local", mail);
             Assert.Contains("Important | Services Report at", mail);
-            Assert.Contains("<b> Healthy </b> \" : " + database, mail);
+            Assert.Contains("Service Name : Database Status : <b style=\"color:red; \"> Unhealthy </b>" + database, Regex.Replace(mail, "=\r?\n", "").Replace("=3D", "="));
         }
 
         [Fact]

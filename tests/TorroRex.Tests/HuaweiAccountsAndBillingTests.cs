@@ -406,7 +406,6 @@ namespace TorroRex.Tests
         [Fact]
         public async Task PrimaryOfferingIsChangedToOneOnSaleWithItsFeeAndTheModeOfThePlan()
         {
-            ActivationAndPortingTests.SalesAppOnPort8010();
             using var scope = _fixture.Scope();
             var services = await Billing(scope);
             var offerings = services.GetOfferingHuaweiService();
@@ -489,6 +488,14 @@ namespace TorroRex.Tests
             await services.GetRequiredService<IPickedMsisdnLogRepository>().Add(new PickedMsisdnLog { ClientId = client.Id, Msisdn = picked, NumberTier = NumberTiers.Economy, IsPick = true }, client.Guid);
             var chosen = await utility.OrderSummary(new CalOneOffFeeRequest { PhoneNumber = picked, PrimaryOfferingId = plan.OfferingId }, ServiceLanguage.English, client.Id);
             Assert.Contains(chosen.ReceiptFields, f => f.Name == "Number fees");
+
+            // a junior plan is summed up as a junior SIM
+            var junior = await Plan(services, PaymentType.Postpaid, 50);
+            junior.IsJuniorPlan = true;
+            await services.GetPrimaryPlanRepository().Update(junior);
+            ((MemoryCache)services.GetRequiredService<IMemoryCache>()).Compact(1.0);
+            var juniorSummary = await utility.OrderSummary(new CalOneOffFeeRequest { PhoneNumber = NewNumber(), PrimaryOfferingId = junior.OfferingId, IsMNP = true }, ServiceLanguage.English, client.Id);
+            Assert.Contains(juniorSummary.ReceiptFields, f => f.Name == "Jonior SIM ");
         }
     }
 }

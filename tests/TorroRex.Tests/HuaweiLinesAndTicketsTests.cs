@@ -401,6 +401,28 @@ namespace TorroRex.Tests
             Assert.Null(HuaweiStandIn.Store.FindSubscriber(number));
             Assert.False(SematiStandIn.Lines.ContainsKey("966" + number));
         }
+
+        [Fact]
+        public async Task BusinessESimOfTheClientIsTerminatedAtTheBssAndItsSimTakenOffSemati()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            string number = "8" + RandomNumberGenerator.GetInt32(10000000, 99999999), iccid = "8996603" + number;
+            Seed(number).Offerings.Add(new HuaweiOffering { OfferingId = "B" + number, Primary = true, PurchaseSeq = 1 });
+            await services.GetPrimaryPlanRepository().Add(new PrimaryPlan { OfferingId = "B" + number, PaymentType = PaymentType.Prepaid });
+            var nationality = await services.GetNationalityRepository().Add(new Nationality { NameEN = "Jordanian", SematiNationalityId = 106 });
+            var personId = "1" + RandomNumberGenerator.GetInt32(100000000, 999999999);
+            SematiStandIn.Persons[personId] = new SematiStandIn.Person { NationalityCode = 106, First = "هدى", TrFirst = "Huda" };
+            SematiStandIn.Lines["966" + number] = new SematiStandIn.Line { PersonId = personId, SubscriptionType = 1, Iccids = { iccid, "8996604" + number } };
+            SalesAppStandIn.Sims[number] = new SalesAppStandIn.Sim { MSISDN = number, ICCID = iccid, IsESIM = true };
+            var client = await services.GetClientRepository().Add(new Client { Guid = Guid.NewGuid(), PhoneNumber = NewNumber(), Nationality = nationality.Id, NationalityId = personId, NationalityType = 1 });
+            await services.GetClientMsisdnRepository().Add(new ClientMsisdn { ClientId = client.Id, PhoneNumber = number });
+            ((MemoryCache)services.GetRequiredService<IMemoryCache>()).Compact(1.0);
+
+            await services.GetRequiredService<ILineTerminationService>().CancelNumber(client.Id, new LineTerminationRequest { PhoneNumber = number }, ServiceLanguage.English);
+            Assert.Null(HuaweiStandIn.Store.FindSubscriber(number));
+            Assert.Equal(new[] { "8996604" + number }, SematiStandIn.Lines["966" + number].Iccids);
+        }
     
 
         [Fact]
@@ -421,6 +443,10 @@ namespace TorroRex.Tests
 
             request.ContactNumber = "12345";
             Assert.Equal(KSAExceptionCode.Etisal530005, (await Assert.ThrowsAsync<KSAException>(() => tickets.CreateTroubleTicket(request, ServiceLanguage.English, client.Id, SessionTokenType.Android))).Code);
+
+            // Each kind of promotional call is filed under a call type of its own.
+            var adsCalls = await tickets.Get330330ReportRequests("FraudAdsCall", ServiceLanguage.English);
+            Assert.Equal(adsCalls.Count, adsCalls.Select(r => r.Key).Distinct().Count());
         }
     
 

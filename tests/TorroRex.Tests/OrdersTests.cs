@@ -494,6 +494,37 @@ namespace TorroRex.Tests
             Assert.Contains("Go 100 (Deposit fees)", mail);
         }
 
+        [Fact]
+        public async Task ASimOrderTakesOnlyTheClientsOwnContractAndIsNotKeptForACodeWithoutItsLog()
+        {
+            var (city, item) = DeliveryCityAndItem();
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var client = await AddClient(services);
+            await ActivationAndPortingTests.EnsureContractSettings(services);
+            var plan = await services.GetPrimaryPlanRepository().Add(new PrimaryPlan { OfferingId = NewOfferingId(), DisplayNameEN = "Go 100", Price = 100, PaymentType = PaymentType.Postpaid });
+            services.GetRequiredService<IMemoryCache>().Remove("Client:client-primary-plans-all");
+            var foreign = await services.GetEContractRepository().Add(new EContract { ClientId = (await AddClient(services)).Id, CreatedAt = DateTime.UtcNow });
+            var creator = services.GetOrderFactory().GetOrderCreator<CreateDeliveryOrderModel, SimOrderView>();
+            CreateDeliveryOrderModel Order(string msisdn, string code = null) => new CreateDeliveryOrderModel
+            {
+                MSISDN = msisdn, PrimaryPlanId = plan.Id, SimType = SimType.pSIM, DeliveryType = PickupType.HomeDelivery, ItemToBeDeliveredName = item, EContractId = foreign.Id, Code = code,
+                Customer = new RequestCustomer { City = city, District = "Shafa", Address = "King Faisal Road", PostCode = "26513" }
+            };
+
+            // Another client's contract is not joined to the order; the client gets a contract of its own.
+            var view = await creator.CreateOrder(Order("59" + RandomNumberGenerator.GetInt32(1000000, 9999999)), client.Id, ServiceLanguage.English);
+            Assert.NotEqual(view.Id, (await services.GetEContractRepository().Find(foreign.Id)).AssociatedOrderId);
+            Assert.Equal(client.Id, (await services.GetEContractRepository().GetByOrderId(view.Id)).ClientId);
+
+            // A code with no log for the number and plan is refused before an order is kept, so a retry is refused too.
+            var number = NewNumber();
+            for (int i = 0; i < 2; i++)
+            {
+                Assert.Equal(KSAExceptionCode.AcquisitionPromoCode.PromoCodeNotFound, (await Assert.ThrowsAsync<KSAException>(() => creator.CreateOrder(Order(number, "NOLOG" + number), client.Id, ServiceLanguage.English))).Code);
+            }
+        }
+
         // A line of the Huawei BSS on the plan, as a client's main SIM.
         private static string AddLine(PrimaryPlan plan)
         {

@@ -180,18 +180,27 @@ namespace TorroRex.Tests
             // Buying the small add-on without the code drops its redeemed offer; the code is then used on the big one.
             await service.DeleteRedeemedPromo(1, number, small.OfferingId);
             Assert.Equal(0, await service.GetPromoDiscount(number, small.OfferingId));
-            var log = await service.ValidatePromoForChangeOffering(1, number, code);
+            var log = await service.ValidatePromoForChangeOffering(1, number, code, big.OfferingId);
             Assert.Equal(20, log.DiscountPercentage);
             await service.CompleteChangeOfferingForPromo(new ChangeOfferingRequest { PhoneNumber = number, NewOfferId = big.OfferingId }, log);
             Assert.Empty((await service.GetOffers(1, number, ServiceLanguage.English)).Offers);
-            var used = await Assert.ThrowsAsync<KSAException>(() => service.ValidatePromoForChangeOffering(1, number, code));
+            var used = await Assert.ThrowsAsync<KSAException>(() => service.ValidatePromoForChangeOffering(1, number, code, big.OfferingId));
             Assert.Equal(KSAExceptionCode.PromoOffers.PromoCodeAlreadyUsed, used.Code);
 
             // Another line may still use the code straight away, without redeeming it first.
             string other = NewNumber();
-            var direct = await service.ValidatePromoForChangeOffering(2, other, code);
+            var direct = await service.ValidatePromoForChangeOffering(2, other, code, small.OfferingId);
             await service.CompleteChangeOfferingForPromo(new ChangeOfferingRequest { PhoneNumber = other, NewOfferId = small.OfferingId }, direct);
-            Assert.Equal(KSAExceptionCode.PromoOffers.PromoCodeAlreadyUsed, (await Assert.ThrowsAsync<KSAException>(() => service.ValidatePromoForChangeOffering(2, other, code))).Code);
+            Assert.Equal(KSAExceptionCode.PromoOffers.PromoCodeAlreadyUsed, (await Assert.ThrowsAsync<KSAException>(() => service.ValidatePromoForChangeOffering(2, other, code, small.OfferingId))).Code);
+
+            // A code over several offerings gives the discount of the offering taken, and none for an offering it leaves out.
+            string several = "TWO" + NewNumber(), third = NewNumber();
+            await service.AddPromotions(Promotion(several, 20, small.OfferingId));
+            await service.AddPromotions(Promotion(several, 30, big.OfferingId));
+            await service.RedeemCode(new RedeemPromoCodeRequest { PromoCode = several, PhoneNumber = third }, 3);
+            var taken = await service.ValidatePromoForChangeOffering(3, third, several, big.OfferingId);
+            Assert.Equal((big.OfferingId, 30m), (taken.SecondaryOfferingId, taken.DiscountPercentage.Value));
+            Assert.Equal(KSAExceptionCode.PromoOffers.PromoCodeNotValid, (await Assert.ThrowsAsync<KSAException>(() => service.ValidatePromoForChangeOffering(3, third, several, "none"))).Code);
         }
 
         [Fact]
@@ -398,7 +407,6 @@ namespace TorroRex.Tests
         [Fact]
         public async Task SecondaryPlanTakesNameAndPriceFromTheSalesAppAndKeepsItsTagsInStep()
         {
-            ActivationAndPortingTests.SalesAppOnPort8010();
             using var scope = _fixture.Scope();
             var service = scope.ServiceProvider.GetSecondaryPlanService();
             await EnsureSetting(scope.ServiceProvider, SettingsType.ConversionRate, "10000");
@@ -427,7 +435,6 @@ namespace TorroRex.Tests
         [Fact]
         public async Task LineIsShownTheActiveAddOnsOnSaleAndOneRetentionOfferPerPeriod()
         {
-            ActivationAndPortingTests.SalesAppOnPort8010();
             using var scope = _fixture.Scope();
             var services = scope.ServiceProvider;
             var service = services.GetSecondaryPlanService();
@@ -496,7 +503,6 @@ namespace TorroRex.Tests
         [Fact]
         public async Task LineChangesPlanAndPaymentTypeAtTheBss()
         {
-            ActivationAndPortingTests.SalesAppOnPort8010();
             using var scope = _fixture.Scope();
             var services = scope.ServiceProvider;
             var plans = services.GetPrimaryPlanRepository();
@@ -529,7 +535,6 @@ namespace TorroRex.Tests
         [Fact]
         public async Task ParentKeepsAPlanForJuniorsWhileAJuniorLineIsActive()
         {
-            ActivationAndPortingTests.SalesAppOnPort8010();
             using var scope = _fixture.Scope();
             var services = scope.ServiceProvider;
             string family = NewNumber(), single = NewNumber(), number = NewNumber(), junior = NewNumber();

@@ -244,6 +244,24 @@ namespace TorroRex.Tests
         }
 
         [Fact]
+        public async Task OffersPoolCodeShowsItsAddOnsAndIsCancelledBeforeAnyIsTaken()
+        {
+            using var scope = _fixture.Scope();
+            var services = scope.ServiceProvider;
+            var promo = services.GetRequiredService<IPromoCodeService>();
+            string code = "OFFERS" + NewNumber(), number = NewNumber(), offering = NewOffering();
+            await services.GetSecondaryPlanRepository().Add(new SecondaryPlan { OfferingId = offering, OfferingName = "Addon " + offering, DisplayNameEN = "Addon " + offering, Price = 50, PlanType = TorroRex.Entities.Enums.Plan.PlanType.Data });
+            await promo.CreatePool(new CreatePoolRequest { PoolName = "Add-ons", Code = code, UsageContext = PromoCodeUsageContext.Offers, MaxUsageCount = 5, DefaultDiscountPercentage = 20, ExpiryMonths = DateTime.UtcNow.AddMonths(1),
+                PlanRestrictions = new() { new AddPoolPlanRequest { OfferingId = offering, PlanType = PromoCodePlanType.Secondary, DiscountPercentage = 20 } } }, "admin");
+            var applied = (PromoCodeOfferResultDTO)await promo.ApplyCode(new ApplyPromoCodeRequest { Code = code, PhoneNumber = number, UsageContext = PromoCodeUsageContext.Offers }, 1, ServiceLanguage.English);
+            Assert.Equal(offering, Assert.Single(applied.PromoOfferInfo).OfferingId);
+
+            var cancelled = await promo.CancelCode(code, number, 1, ServiceLanguage.English);
+            Assert.Equal((0m, false), (cancelled.discount, cancelled.isPromoCode));
+            Assert.Equal(OfferPromoStatus.Cancelled, (await services.GetOffersPromoLogRepository().GetPromoLog(1, number, code)).Status);
+        }
+
+        [Fact]
         public async Task BatchCodeIsGeneratedAppliedCancelledRedeemedPaidActivatedAndItsSmsSent()
         {
             using var scope = _fixture.Scope();

@@ -455,6 +455,9 @@ namespace TorroRex.Common.Configuration
         public string CancelPromissoryNote { get; set; }
         public string PromissoryNoteStatus { get; set; }
         public string SimInfoUrl { get; set; }
+        public string GenerateEInvoice { get; set; }
+        public string EligiblePlans { get; set; }
+        public string EligibleAddons { get; set; }
     }
 
     public class PdfConfigSettings

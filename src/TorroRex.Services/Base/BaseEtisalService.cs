@@ -237,7 +237,7 @@ namespace TorroRex.Services.Base
                     .Or<System.IO.IOException>()
                     .Or<TaskCanceledException>()
                     .Or<SocketException>()
-                    .WaitAndRetryAsync(3, retryCount => TimeSpan.FromMinutes(retryCount)
+                    .WaitAndRetryAsync(3, retryCount => TimeSpan.FromSeconds(retryCount)
             , (outcome, timespan, retryAttempt, context) =>
             {
                 _logger.LogError($"Error '{outcome.Exception?.Message ?? outcome.Result?.StatusCode.ToString()}' at etisal base service retry #{retryAttempt} time span: {timespan}.");

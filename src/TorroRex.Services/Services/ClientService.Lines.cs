@@ -375,7 +375,7 @@ namespace TorroRex.Services.Services
                 foreach (var reason in allReasons)
                 {
                     string res = language == ServiceLanguage.English ? reason.ReasonEn : reason.ReasonAr;
-                    reasons.Add(new LineTerminationReasonDto());
+                    reasons.Add(new LineTerminationReasonDto() { reasonId = reason.Id, reason = res });
                 }
             }
             if(reasons != null)

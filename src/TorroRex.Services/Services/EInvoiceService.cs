@@ -41,7 +41,7 @@ namespace TorroRex.Services.Services
         {
             var invoice = SetInvoiceRequest(invoiceRequest);
             Logger.LogTrace("Generate invoice request {inv}", JsonConvert.SerializeObject(invoice));
-            var response = await SendPostRequest<InvoiceRequestDto, InvoiceResponse>("http://localhost:8010/api/Sales/generateEInvoice", _config.SalesApp.Token, invoice);
+            var response = await SendPostRequest<InvoiceRequestDto, InvoiceResponse>(_config.SalesApp.GenerateEInvoice, _config.SalesApp.Token, invoice);
             using var transactionSession = new TransactionSession(_services);
             var uow = transactionSession.UnitOfWork;
             uow.Begin(IsolationLevel.Serializable);

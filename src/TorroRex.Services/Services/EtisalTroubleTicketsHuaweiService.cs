@@ -860,8 +860,8 @@ namespace TorroRex.Services.Services
                     LineTypeAr = "مكالمات من ارقام ثابتة محلية",
                     MainRequest = "Calls",
                     MainRequestAr = "Calls",
-                    SubRequest1 = "LOCAL_CELL_ADS_CALL",
-                    SubRequest1Ar = "LOCAL_CELL_ADS_CALL",
+                    SubRequest1 = "LOCAL_LANDLINE_ADS_CALL",
+                    SubRequest1Ar = "LOCAL_LANDLINE_ADS_CALL",
                     SubRequest2 = "Promotional calls from local landline",
                     SubRequest2Ar = "مكالمات من ارقام ثابتة محلية"
                 }

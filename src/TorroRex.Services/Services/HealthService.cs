@@ -35,7 +35,7 @@ namespace TorroRex.Services.Services
         private readonly PrometheusConfig _prometheusConfig;
         private readonly ConfigurationSettings _config;
         private string ServerName;
-        private DateTime LastReportsTime = DateTime.Now;
+        private static DateTime LastReportsTime = DateTime.Now;
         #endregion
 
 
@@ -98,7 +98,8 @@ namespace TorroRex.Services.Services
                     HealthReportEntry value = healthReport.Entries[key];
                     var healthStatus = value.Status.ToString();
 
-                    unHealthyServices.Add(new ServiceHealthCheckResult(key, healthStatus, value.Description, value.Data));
+                    if (value.Status != HealthStatus.Healthy)
+                        unHealthyServices.Add(new ServiceHealthCheckResult(key, healthStatus, value.Description, value.Data));
                 }
                 await SendHealthReportMail(unHealthyServices);
                 _logger.LogInformation($"[ HealthCheck ] [{ServerName}] | End Health Check....");
@@ -120,6 +121,7 @@ namespace TorroRex.Services.Services
 
             if (keys.Count <= 0)
             {
+                LastReportsTime = DateTime.Now;
                 return;
             }
             var keysList = string.Join(',', keys.Select(x => x.ServerName));
@@ -135,7 +137,7 @@ namespace TorroRex.Services.Services
             {
                 _logger.LogError($"[ HealthCheck ] [{ServerName}] | Important | {keysList} is Down at {_config.General.Environment} Environment.");
 
-                //if report send after a certian time 
+                //if services are down for a certian time 
                 string mails = _prometheusConfig.EmployeesReportMails;
                 if ((DateTime.Now - LastReportsTime).TotalHours >= _prometheusConfig.EscalateMangersAfterHours)
                 {
@@ -151,8 +153,6 @@ namespace TorroRex.Services.Services
                         Title = $"[ HealthCheck ] [{ServerName}] | Important | Services Report at {_config.General.Environment} Environment.",
                         Direction = $"<p> Dears ,</p> <p> please Check the {keysMessage} </p> at {_config.General.Environment} Environment on Server : {ServerName} ."
                     }, mails.Split(','));
-
-                LastReportsTime = DateTime.Now;
             }
             catch (Exception ex)
             {

@@ -275,10 +275,10 @@ namespace TorroRex.Services.Services
                                 }
                                 _logger.LogInformation("Sim Canceled with number : {MobileNumber} in our system", JsonSerializer.Serialize(Request.PhoneNumber));
 
-                                await SematiCancelation(Request, record, lineTermination, nationality, client, language, true);
+                                await SematiCancelation(Request, record, lineTermination, nationality, client, language, record != null);
 
                                 message = language == ServiceLanguage.English ? "Your line " + Request.PhoneNumber + " has been successfully terminated." : " تم الغاء  رقم الهاتف " + Request.PhoneNumber + " بنجاح.";
-                                var order = await _otoOrderRepository.Find(record.OtoOrderId);
+                                var order = record == null ? null : await _otoOrderRepository.Find(record.OtoOrderId);
                                 if (order != null && !string.IsNullOrEmpty(message) && TorroRex.Common.AppSettings.General.SMSSendingEnable)
                                 {
                                     await _smsService.Send(order.MSISDN, message);
@@ -364,7 +364,7 @@ namespace TorroRex.Services.Services
                 {
                     MSISDN = Request.PhoneNumber,
                     SimList = simList
-                }, order, nationality, client);
+                }, order as OtoOrder, nationality, client);
 
 
                 await response;

@@ -114,7 +114,9 @@ namespace TorroRex.Services.Services
 
         private NotificationBody NewlyCreatedBenefitNotificationBody(string benefitName, ServiceLanguage language)
         {
-            return new NotificationBody($"A new benefit {benefitName} has arrived.", $"A new benefit {benefitName} has arrived and it could be all yours!");
+            return language == ServiceLanguage.English
+                ? new NotificationBody($"A new benefit {benefitName} has arrived.", $"A new benefit {benefitName} has arrived and it could be all yours!")
+                : new NotificationBody($"وصلت ميزة جديدة {benefitName}.", $"وصلت ميزة جديدة {benefitName} ويمكن أن تكون لك!");
         }
 
         private async Task SendEnglishNewlyCreatedBenefit(IEnumerable<BenefitPushNotificationView> benefitNotificationData,

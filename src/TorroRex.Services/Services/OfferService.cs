@@ -297,7 +297,7 @@ namespace TorroRex.Services.Services
             OffersPromoLog promoLog = null;
             if (!string.IsNullOrEmpty(primaryOffering.PromoCode))
             {
-                promoLog = await _promoOffersService.ValidatePromoForChangeOffering(clientId, primaryOffering.PhoneNumber, primaryOffering.PromoCode);
+                promoLog = await _promoOffersService.ValidatePromoForChangeOffering(clientId, primaryOffering.PhoneNumber, primaryOffering.PromoCode, primaryOffering.NewOfferId);
             }
             #endregion
             #region Change Offering
@@ -502,7 +502,7 @@ namespace TorroRex.Services.Services
             OffersPromoLog log = null;
             if (!string.IsNullOrEmpty(supplementaryOffering.PromoCode))
             {
-                log = await _promoOffersService.ValidatePromoForChangeOffering(clientId, supplementaryOffering.PhoneNumber, supplementaryOffering.PromoCode);
+                log = await _promoOffersService.ValidatePromoForChangeOffering(clientId, supplementaryOffering.PhoneNumber, supplementaryOffering.PromoCode, supplementaryOffering.NewOfferId);
             }
             else if (supplementaryOffering.IsOfferForYou.HasValue && supplementaryOffering.IsOfferForYou.Value == true)
             {

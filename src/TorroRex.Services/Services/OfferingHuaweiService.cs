@@ -170,7 +170,7 @@ namespace TorroRex.Services.Services
             OfferingServices.QueryAvailablePrimaryOfferingRspMsg availablePrimaryOfferings =
                 await PostJson<OfferingServices.QueryAvailablePrimaryOffering_Rsp,
                     OfferingServices.QueryAvailablePrimaryOfferingRspMsg>(
-                    "http://localhost:8010/api/Sales/getEligiblePlans", availablePrimaryPlanRequest);
+                    _config.SalesApp.EligiblePlans, availablePrimaryPlanRequest);
             PrimaryOffering[] rawResult = availablePrimaryOfferings.PrimaryOffering;
             IEnumerable<AvailableOfferingDTO> result = rawResult?.Select(x => new AvailableOfferingDTO(x));
             result ??= new List<AvailableOfferingDTO>();
@@ -185,7 +185,7 @@ namespace TorroRex.Services.Services
             OfferingServices.QueryAvailablePrimaryOfferingRspMsg availablePrimaryOfferings =
                 await PostJson<OfferingServices.QueryAvailablePrimaryOffering_Rsp,
                     OfferingServices.QueryAvailablePrimaryOfferingRspMsg>(
-                    "http://localhost:8010/api/Sales/getEligiblePlans", availablePrimaryPlanRequest);
+                    _config.SalesApp.EligiblePlans, availablePrimaryPlanRequest);
             PrimaryOffering[] rawResult = availablePrimaryOfferings.PrimaryOffering;
             IEnumerable<AvailableOfferingDTO> result = rawResult?.Select(x => new AvailableOfferingDTO(x));
             result ??= new List<AvailableOfferingDTO>();
@@ -300,7 +300,7 @@ namespace TorroRex.Services.Services
             availableOfferingFilter.PrimaryOffer = PrimaryOffer;
             try
             {
-                List<SalesAppSupplementaryOfferingResponse> rawResult = await PostJsonReceiveJson<List<SalesAppSupplementaryOfferingResponse>>("http://localhost:8010/api/Sales/getEligibleAddons", availableOfferingFilter);
+                List<SalesAppSupplementaryOfferingResponse> rawResult = await PostJsonReceiveJson<List<SalesAppSupplementaryOfferingResponse>>(_config.SalesApp.EligibleAddons, availableOfferingFilter);
                 try
                 {
                     supplementaryOfferings = rawResult?.Select(x => MapToAvailableOfferingDTO(x)).ToList() ?? new List<AvailableOfferingDTO>();
@@ -346,7 +346,7 @@ namespace TorroRex.Services.Services
             var availableOfferingFilter = new AvailableOfferingFilter();
             List<SalesAppSupplementaryOfferingResponse> rawResult =
                 await PostJsonReceiveJson<List<SalesAppSupplementaryOfferingResponse>>(
-                    "http://localhost:8010/api/Sales/getEligibleAddons", availableOfferingFilter);
+                    _config.SalesApp.EligibleAddons, availableOfferingFilter);
             if (rawResult != null && rawResult.Any())
             {
                 var offerings = rawResult.Select(x => MapToSupplementaryOfferingDTO(x));
@@ -368,7 +368,7 @@ namespace TorroRex.Services.Services
             }
             var availableOfferingFilter = new AvailableOfferingFilter();
             availableOfferingFilter.MSISDN = phoneNumber;
-            List<SalesAppSupplementaryOfferingResponse> rawRes = await PostJsonReceiveJson<List<SalesAppSupplementaryOfferingResponse>>("http://localhost:8010/api/Sales/getEligibleAddons", availableOfferingFilter);
+            List<SalesAppSupplementaryOfferingResponse> rawRes = await PostJsonReceiveJson<List<SalesAppSupplementaryOfferingResponse>>(_config.SalesApp.EligibleAddons, availableOfferingFilter);
             if (rawRes != null && rawRes.Any())
             {
                 SalesAppSupplementaryOfferingResponse supplementaryOffering = rawRes.FirstOrDefault(o => o.Id == offeringId);

@@ -780,8 +780,8 @@ namespace TorroRex.Services.Services
                 }
             }
 
-            // Re-calculate price without discount
-            var orderSummary = await _utilityHuaweiService.OrderSummary(
+            // Re-calculate price without discount; an offers code has no offering until a change of offering uses it
+            var orderSummary = offeringId == null ? new OrderSummaryResponse() : await _utilityHuaweiService.OrderSummary(
                 new CalOneOffFeeRequest { PhoneNumber = phoneNumber, PrimaryOfferingId = offeringId, DiscountPercentage = 0},
                 language,
                 clientId);

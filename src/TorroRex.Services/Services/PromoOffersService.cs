@@ -124,15 +124,17 @@ namespace TorroRex.Services.Services
             return new PromoOffersDTO { Offers = offers };
         }
 
-        public async Task<OffersPromoLog> ValidatePromoForChangeOffering(int clientId, string msisdn, string promoCode)
+        public async Task<OffersPromoLog> ValidatePromoForChangeOffering(int clientId, string msisdn, string promoCode, string offeringId)
         {
             msisdn = msisdn.RemoveCountryCode();
-            var promotions = await GetCodePromotions(promoCode, msisdn);
+            var promotions = (await GetCodePromotions(promoCode, msisdn)).Where(p => p.OfferingId == offeringId).ToList();
+            if (!promotions.Any())
+                throw new KSAException(KSAExceptionCode.PromoOffers.PromoCodeNotValid);
             var logs = (await _promoLogRepository.GetByMsisdn(msisdn)).Where(l => l.PromoCode == promotions.First().Code).ToList();
             if (logs.Any(l => l.Status == OfferPromoStatus.Used))
                 throw new KSAException(KSAExceptionCode.PromoOffers.PromoCodeAlreadyUsed);
 
-            return logs.FirstOrDefault() ?? await NewLog(promotions.First(), clientId, msisdn);
+            return logs.FirstOrDefault(l => l.SecondaryOfferingId == offeringId) ?? await NewLog(promotions.First(), clientId, msisdn);
         }
 
         // The change went through: the line's log of the code is marked used for the offering taken.

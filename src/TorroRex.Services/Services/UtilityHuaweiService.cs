@@ -541,6 +541,11 @@ namespace TorroRex.Services.Services
                 return OrderSummaryType.SimReplacement;
             }
 
+            if (primaryPlan.IsJuniorPlan)
+            {
+                return OrderSummaryType.BlueJunior;
+            }
+
             if (primaryPlan.IsDataPlan && secondaryPlan != null)
             {
                 return OrderSummaryType.MBB;

@@ -14,7 +14,7 @@ namespace TorroRex.Services.Services.Contracts
         Task CompleteChangeSuppOfferingForOffer(ChangeOfferingRequest supplementaryOffering, int clientId);
         Task<PromoOffersDTO> ApplyPromoCode(RedeemPromoCodeRequest request, int clientId, ServiceLanguage language);
         Task RedeemCode(RedeemPromoCodeRequest request, int clientId);
-        Task<OffersPromoLog> ValidatePromoForChangeOffering(int clientId, string msisdn, string promoCode);
+        Task<OffersPromoLog> ValidatePromoForChangeOffering(int clientId, string msisdn, string promoCode, string offeringId);
         Task CompleteChangeOfferingForPromo(ChangeOfferingRequest request, OffersPromoLog log);
         Task AddPromotions(Entities.API.Models.PromoOffersModels.InsertPromotionRequest request);
         Task DeleteRedeemedPromo(int clientId, string msisdn, string secondaryOfferingId);

@@ -145,7 +145,7 @@ namespace TorroRex.Services.Services.Orders
             _logger.LogInformation("Added otoOrder to db: {order}", JsonSerializer.Serialize(otoOrder));
 
             var eContract = await _eContractRepository.Find(order.EContractId);
-            if (eContract == null)
+            if (eContract == null || eContract.ClientId != clientId.Value)
             {
                 _logger.LogInformation($"Econtract was null for order: {otoOrder.Id}, Re-Creating a new contract..");
                 var econtractDTO = await _contractService.FormEContract(clientId.Value, language,

@@ -160,7 +160,7 @@ namespace TorroRex.Services.Services.Orders
             }
 
             var econtract = await _eContractRepository.Find(order.EContractId);
-            if (econtract == null)
+            if (econtract == null || econtract.ClientId != clientId.Value)
             {
                 _logger.LogInformation("Econtract was null for order: {0}, Re-Creating a new contract..", otoOrder.Id);
                 // Create new Econtract with the exisiting data

@@ -208,12 +208,12 @@ public SimOrderCreator(IServiceProvider serviceProvider) : base(serviceProvider)
                         }
                     }
 
-                    otoOrder = await _orderRepository.Add(otoOrder);
                     var existingPromoCodeLog = await _PromoLogRepository.Get(order.MSISDN, primaryPlan.OfferingId, order.Code);
                     if (existingPromoCodeLog == null)
                     {
                         throw new KSAException(KSAExceptionCode.AcquisitionPromoCode.PromoCodeNotFound);
                     }
+                    otoOrder = await _orderRepository.Add(otoOrder);
                     await _PromoLogRepository.Add(new ()
                     {
                         AddedDate = DateTime.UtcNow, 
@@ -306,7 +306,7 @@ public SimOrderCreator(IServiceProvider serviceProvider) : base(serviceProvider)
             }
 
             var eContract = await _eContractRepository.Find(order.EContractId);
-            if (eContract == null)
+            if (eContract == null || eContract.ClientId != clientId.Value)
             {
                 _logger.LogInformation($"Econtract was null for order: {otoOrder.Id}, Re-Creating a new contract..");
                 var createdContract = await _contractService.FormEContract(clientId.Value, language, new FormEContractRequest { SelectedPlanId = otoOrder.SelectedPlanId.GetValueOrDefault(), SecondaryPlanId = otoOrder.SecondaryPlanId.GetValueOrDefault(), SelectedNumberCategory = otoOrder.NumberTier, SelectedMsisdn = otoOrder.MSISDN.ToSaudiNationalNumber() });
