@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Hangfire;
 using MySqlConnector;
@@ -39,7 +38,7 @@ namespace TorroRex.Tests
             Assert.NotNull(mail);
             Assert.Contains("X-RcptTo: health-employees@torrorex.local", mail);
             Assert.Contains("Important | Services Report at", mail);
-            Assert.Contains("Service Name : Database Status : <b style=\"color:red; \"> Unhealthy </b>" + database, Regex.Replace(mail, "=\r?\n", "").Replace("=3D", "="));
+            Assert.Contains("Service Name : Database Status : <b style=\"color:red; \"> Unhealthy </b>" + database, OrdersTests.Decoded(mail));
         }
 
         [Fact]

@@ -82,7 +82,7 @@ namespace TorroRex.Tests
             return found == null ? null : found + Decoded(found);
         }
 
-        private static string Decoded(string mail)
+        internal static string Decoded(string mail)
         {
             var text = new StringBuilder();
             foreach (Match part in Regex.Matches(mail, @"Content-Transfer-Encoding: (base64|quoted-printable)\r?\n(?:[^\r\n]+\r?\n)*\r?\n(.*?)(?=\r?\n--|\z)", RegexOptions.Singleline))
